@@ -1,0 +1,107 @@
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Helpers;
+
+namespace Torlador.Melbetro.Ladder.Wechat
+{
+    /// <summary>
+    /// Parses and verifies an incoming payment notification and prepares the XML reply sent back.
+    /// </summary>
+    public class PayNotifyInfo : PayBase
+    {
+        public string TransactionId { get; set; }
+        public string OutTradeNo { get; set; }
+        public long TotalFee { get; set; }
+        public string OpenId { get; set; }
+        public string TimeEnd { get; set; }
+
+        string ReturnXml { get; set; }
+        public string NotifyXML { get; set; }
+
+        public bool Success { get; private set; }
+
+        internal PayNotifyInfo(string key, string notifyXML)
+        {
+            if (!CheckXmlString(notifyXML))
+            {
+                this.Success = false;
+                this.ReturnXml = BuildReturnXml("FAIL", "非法回调请求!");
+                return;
+            }
+
+            this.PayKey = key;
+
+            this.Success = false;
+            var encryptService = ServicesContainer.GetService<IEncryptService>(null);
+            // All spaces are removed before the XML is parsed and signed, so any value that
+            // contains a space is verified and stored without it.
+            this.NotifyXML = notifyXML.Replace(" ", "");
+            try
+            {
+                var doc = GetXmDoc(this.NotifyXML);
+
+                if (GetXmlValue(doc, "return_code") == "SUCCESS")
+                {
+                    if (GetXmlValue(doc, "result_code") == "SUCCESS")
+                    {
+                        string sign = GetXmlValue(doc, "sign").ToUpper();
+
+                        // Verifies the notice with the same sorted signing string, keyed with the
+                        // given PayKey. Field values are read only after the signatures match.
+                        if (encryptService.MD5(ConvertXmlToString(this.NotifyXML)).ToUpper() == sign)
+                        {
+                            this.TransactionId = GetXmlValue(doc, "transaction_id");
+                            this.OutTradeNo = GetXmlValue(doc, "out_trade_no");
+                            this.TotalFee = GetXmlValue(doc, "total_fee").ConvertTo<long>();
+                            this.OpenId = GetXmlValue(doc, "openid");
+                            this.AppId = GetXmlValue(doc, "appid");
+                            this.MerchId = GetXmlValue(doc, "mch_id");
+                            this.TimeEnd = GetXmlValue(doc, "time_end");
+
+                            this.ReturnXml = BuildReturnXml("SUCCESS", "OK");
+                            Success = true;
+                        }
+                        else
+                        {
+                            this.Success = false;
+                            this.ReturnXml = BuildReturnXml("FAIL", "签名不一致!");
+                        }
+                    }
+                    else
+                    {
+                        this.ReturnXml = BuildReturnXml("FAIL", "支付通知失败!");
+                    }
+                }
+                else
+                {
+                    this.Success = false;
+                    this.ReturnXml = BuildReturnXml("FAIL", "支付通知失败!");
+                }
+            }
+            catch (System.Exception ex)
+            {
+                this.Success = false;
+                this.ReturnXml = BuildReturnXml("FAIL", ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Used after verification when no order or update is found, so that the reply reports a
+        /// failure.
+        /// </summary>
+        internal void SetOrderNotExists()
+        {
+            this.Success = false;
+            this.ReturnXml = BuildReturnXml("FAIL", "订单不存在！");
+        }
+        internal void SetOrderUpdateFail()
+        {
+            this.Success = false;
+            this.ReturnXml = BuildReturnXml("FAIL", "订单状态更新失败");
+        }
+
+        public string GetReturnXml()
+        {
+            return this.ReturnXml;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Torlador.Melbetro.DBServices
+{
+    /// <summary>
+    /// 数据库表已存在操作方式
+    /// </summary>
+    public enum TableExistOperationType
+    {
+        /// <summary>
+        /// How table creation treats a table that already exists. Return is the default (0) value.
+        /// </summary>
+        Return,
+        Alter,
+        AlterAndDropColumn,
+        /// <summary>
+        /// Removes the existing object before it is created again. Any data it held is lost.
+        /// </summary>
+        Drop
+    }
+}

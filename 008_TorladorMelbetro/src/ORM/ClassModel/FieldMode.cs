@@ -1,0 +1,10 @@
+namespace Torlador.Melbetro.ORM.ClassModel;
+
+/// <summary>
+/// Whether a view field is merged into or extends the source field.
+/// </summary>
+public enum FieldMode
+{
+    Merge,
+    Extend
+}

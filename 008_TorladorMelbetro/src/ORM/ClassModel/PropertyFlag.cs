@@ -1,0 +1,58 @@
+using Torlador.Melbetro.Attributes;
+using System;
+
+namespace Torlador.Melbetro.ORM.ClassModel
+{
+    /// <summary>
+    /// Values are distinct powers of two so several flags can be OR-ed into one value; 1 and 16 are
+    /// unused, and 0 means no flag set.
+    /// </summary>
+    [BitEnum("字段特性标识,用于控制页面展示和数据库表创建")]
+    public enum PropertyFlag
+    {
+        [Text("无")]
+        None = 0,
+        [Text("视图字段")]
+		ViewField = 2,
+        [Text("可写")]
+		CanWrite = 4,
+        [Text("涉密字符")]
+		Secret=8,
+        [Text("明细状态可见")]
+		VisbileOnDetail=32,
+        [Text("列表状态可见")]
+		VisbileOnList=64,
+        [Text("数据库默认值")]
+        DbDefault=128
+    }
+
+    public class BitEnumAttribute: MyClassAttribute
+    {
+        public BitEnumAttribute(string description) : base(description, ClassType.BitEnum)
+        {
+        }
+    }
+
+    /// <summary>
+    /// 属性附加特性
+    /// </summary>
+    [AttributeUsage(System.AttributeTargets.Property)]
+    public class PropertyFlagAttribute : PropertyBaseAttribute
+    {
+        private PropertyFlag _flag;
+        public PropertyFlag Flag
+        {
+            get { return _flag; }
+            set { _flag = value; }
+        }
+
+        /// <summary>
+        /// The flag is fixed at construction; combine values, e.g. CanWrite | VisbileOnList gives
+        /// 68.
+        /// </summary>
+        public PropertyFlagAttribute(PropertyFlag flag) 
+        {
+            _flag= flag;
+        }
+    }
+}

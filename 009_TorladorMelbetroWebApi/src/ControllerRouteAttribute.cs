@@ -1,0 +1,97 @@
+using Microsoft.AspNetCore.Mvc;
+using System;
+
+namespace Torlador.Melbetro.WebApi
+{
+    /// <summary>
+    /// 控制器路由属性
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
+    public class ControllerRouteAttribute : RouteAttribute, IControllerRoute
+    {
+        /// <summary>
+        /// 构造
+        /// </summary>
+        /// <param name="description"></param>
+        public ControllerRouteAttribute(string description = "")
+            : base("[Controller]/[Action]")
+        {
+            this.Description = description;
+        }
+
+        /// <summary>
+        /// 构造
+        /// </summary>
+        /// <param name="areaPath">区域控制器</param>
+        /// <param name="description">描述</param>
+        public ControllerRouteAttribute(string areaPath, string description)
+             : base(areaPath.Trim('/') + "/[Controller]/[Action]")
+        {
+            this.AreaPath = areaPath;
+            this.Description = description;
+        }
+
+        /// <summary>
+        /// 构造
+        /// </summary>
+        /// <param name="areaPath">区域控制器路径</param>
+        /// <param name="controllerAlias">控制器别名路径</param>
+        /// <param name="description">描述</param>
+        public ControllerRouteAttribute(string areaPath, string controllerAlias, string description)
+             : base(areaPath.Trim('/') + "/" + controllerAlias.Trim('/') + "/[Action]")
+        {
+            if (string.IsNullOrEmpty(controllerAlias) || (string.IsNullOrEmpty(controllerAlias.Trim('/'))))
+                throw new ArgumentNullException("controllerAlias", "ControllerRoute参数controllerAlias不允许为空或为/字符");
+
+            this.AreaPath = areaPath;
+            this.Description = description;
+        }
+
+        /// <summary>
+        /// 构造
+        /// </summary>
+        /// <param name="areaPath">区域控制器路径</param>
+        /// <param name="controllerAlias">控制器别名路径</param>
+        /// <param name="action">方法名</param>
+        /// <param name="description">描述</param>
+        public ControllerRouteAttribute(string areaPath, string controllerAlias, string action, string description)
+             : base(areaPath.Trim('/') + "/" + controllerAlias.Trim('/') + (string.IsNullOrEmpty(action) ? "" : ("/" + action)))
+        {
+            this.AreaPath = areaPath;
+            this.Description = description;
+        }
+
+        /// <summary>
+        /// 区域控制器名称
+        /// </summary>
+        public string AreaPath { get; }
+
+        /// <summary>
+        /// 描述
+        /// </summary>
+        public string Description { get; private set; }
+
+        int IControllerRoute.Order => base.Order;
+    }
+
+    /// <summary>
+    /// 控制器API访问级别属性
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
+    public class ControllerApiAccessLevelAttribute : ControllerAttribute
+    {
+        /// <summary>
+        /// 构造
+        /// </summary>
+        /// <param name="level"></param>
+        public ControllerApiAccessLevelAttribute(ApiAccessLevel level = ApiAccessLevel.Public)
+        {
+            this.AccessLevel = level;
+        }
+
+        /// <summary>
+        /// 访问级别
+        /// </summary>
+        public ApiAccessLevel AccessLevel { get; private set; } = ApiAccessLevel.Public;
+    }
+}

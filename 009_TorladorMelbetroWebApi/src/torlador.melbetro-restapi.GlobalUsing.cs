@@ -1,0 +1,2 @@
+global using Torlador.Melbetro.Debug;
+global using Torlador.Melbetro.WebApi.Core;

@@ -1,0 +1,23 @@
+using Torlador.Melbetro.Core;
+
+namespace Torlador.Melbetro.Attributes;
+
+/// <summary>
+/// 文本说明
+/// </summary>
+[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field,AllowMultiple = false)]
+public class TextAttribute : Attribute
+{
+    public virtual string Text { get; set; }
+    public LangCode Lang { get; set; } = LangCode.zh_CN;
+    /// <summary>
+    /// 实例化文本说明特性对象
+    /// </summary>
+    /// <param name="text">文本说明</param>
+    /// <param name="lang">语言编码</param>
+    public TextAttribute(string text,LangCode lang= LangCode.zh_CN)
+    {
+        this.Text = text;
+        this.Lang = lang;
+    }
+}

@@ -1,0 +1,16 @@
+namespace Torlador.Melbetro.Core;
+
+/// <summary>
+/// Member names are lower-case and "all" is first, so it has the value 0 and is the default of an
+/// unset field.
+/// </summary>
+public enum ApplicationFileType
+{
+    all,
+    msword,
+    ms_excel,
+    x_ppt,
+    pdf,
+    json,
+    other,
+}

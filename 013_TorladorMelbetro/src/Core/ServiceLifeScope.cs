@@ -1,0 +1,22 @@
+namespace Torlador.Melbetro.Core
+{
+    /// <summary>
+    /// 服务实例生命周期范围
+    /// </summary>
+    public enum ServiceLifeScope
+    {
+        /// <summary>
+        /// 单例
+        /// </summary>
+        Sington = 0,
+
+        /// <summary>
+        /// 回话
+        /// </summary>
+        Session=1,
+        /// <summary>
+        /// 线程
+        /// </summary>
+        Thread =2
+    }
+}

@@ -1,0 +1,31 @@
+using System.ComponentModel;
+
+namespace Torlador.Melbetro.Log
+{
+    ///<summary>
+    ///日志来源
+    ///</summary>
+    public enum LogSource
+    {
+        /// <summary>
+        /// 操作日志
+        /// </summary>
+        [Description("操作日志")]
+        Operation = 0,
+        /// <summary>
+        /// 系统日志，由系统本身自动调用记录
+        /// </summary>
+        [Description("系统日志")]
+        System,
+        /// <summary>
+        /// 任务宿主端日志
+        /// </summary>
+        [Description("JobHost日志")]
+        JobHost,
+        /// <summary>
+        /// 消息宿主端日志
+        /// </summary>
+        [Description("MsgHost日志")]
+        MsgHost
+    }
+}

@@ -1,0 +1,7 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Marker attribute in the Microsoft.CodeAnalysis namespace; it defines no members.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : Attribute { }
+}

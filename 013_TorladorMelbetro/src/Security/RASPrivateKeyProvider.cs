@@ -1,0 +1,83 @@
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Torlador.Melbetro.Security
+{
+
+    /// <summary>
+    /// Wraps a private key for signing and decryption; the encoding must match the one used by the
+    /// matching public key provider.
+    /// </summary>
+    public class RASPrivateKeyProvider : RASProviderBase
+    {
+        private readonly RSA _privateKeyRsa;
+        private readonly Encoding _encoding;
+
+
+        public RASPrivateKeyProvider(string? privateKey, PrivateKeyFormat privateKeyFormat, Encoding? encoding = null)
+        {
+            _encoding = encoding == null ? Encoding.UTF8 : encoding;
+            // With a null or empty key the RSA field stays null; Decrypt checks this, but Sign and
+            // ExportPrivateKey do not.
+            if (!string.IsNullOrEmpty(privateKey))
+            {
+                _privateKeyRsa = CreateRsaFromPrivateKey(privateKey, privateKeyFormat);
+            }
+        }
+
+        public string ExportPrivateKey()
+        {
+            // Exports only the private exponent D, not a full key that could be imported again.
+            return Convert.ToBase64String(_privateKeyRsa.ExportParameters(true).D!);
+        }
+        public string Sign(string? data, RSASignaturePadding signaturePadding, RSAAlgorithmType rsaType = RSAAlgorithmType.SHA256)
+        {
+            // Any value other than SHA1 selects SHA256, matching the public key provider's Verify.
+            var hashAlgorithmName = rsaType == RSAAlgorithmType.SHA1 ? HashAlgorithmName.SHA1 : HashAlgorithmName.SHA256;
+
+            var dataBytes = _encoding.GetBytes(data!);
+
+            return Convert.ToBase64String(_privateKeyRsa.SignData(dataBytes, hashAlgorithmName, signaturePadding));
+        }
+
+        public string Decrypt(string? cipherText, RSAEncryptionPadding encryptionPadding)
+        {
+            if (_privateKeyRsa == null)
+            {
+                throw new Exception("_privateKeyRsaProvider is null");
+            }
+
+            // Decrypted bytes are decoded with this provider's encoding, so a mismatch with the
+            // encrypting side corrupts the text.
+            return _encoding.GetString(_privateKeyRsa.Decrypt(Convert.FromBase64String(cipherText!), encryptionPadding));
+        }
+
+        /// <summary>
+        /// The constructor never passes a password, so EncryptedPKCS8 keys import with an empty
+        /// password.
+        /// </summary>
+        public RSA CreateRsaFromPrivateKey(string? privateKey, PrivateKeyFormat privateKeyFormat, int keySize = 2048, string password = "")
+        {
+            var privateRsa = RSA.Create(keySize);
+            var privateKeyRsa = Convert.FromBase64String(privateKey!);
+            var pwd = password;
+            int count = 0;
+            switch (privateKeyFormat)
+            {
+                case PrivateKeyFormat.PKCS1:
+                    privateRsa.ImportRSAPrivateKey(privateKeyRsa, out count);
+                    break;
+                case PrivateKeyFormat.EncryptedPKCS8:
+                    privateRsa.ImportEncryptedPkcs8PrivateKey(pwd, privateKeyRsa, out count);
+                    break;
+                case PrivateKeyFormat.PKCS8:
+                default:
+                    privateRsa.ImportPkcs8PrivateKey(privateKeyRsa, out count);
+                    break;
+            }
+
+            // Returns null when no bytes were read from the key data.
+            return count == 0 ? null : privateRsa;
+        }
+    }
+}

@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Mvc;
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Developer.Core;
+using Torlador.Melbetro.Developer.Models;
+using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.ORM.BizModel;
+using Torlador.Melbetro.WebApi;
+using Torlador.Melbetro.WebApi.Attributes;
+using Torlador.Melbetro.WebApi.Core;
+using Torlador.Melbetro.WebApi.Extensions;
+using Torlador.Melbetro.WebApi.Obroren;
+using Torlador.Melbetro.WebApi.Controllers;
+using ViewResult = Torlador.Melbetro.WebApi.ViewResult;
+
+namespace Torlador.Melbetro.Developer.Controllers;
+
+[ControllerApiAccessLevelAttribute(ApiAccessLevel.Visitor)]
+[ControllerRouteAttribute("/", "[Controller]", "", description: "基于redjs框架的最小业务原型的前端系统实现")]
+public class ContentController : ViewController
+{
+  protected override IDBSession DbSession => ((OrmMetaPlugin) Config.GetConfig()).DbSession;
+
+  public async Task<object> ViewObject(
+    [ServiceAttribute] IModelSchemaCacheServcie schemaCacheServcie,
+    [ArgumentAttribute(description: "页面编号")] 
+    [FromRoute] 
+    string pageNo,
+    [ArgumentAttribute(description: "对象字符键值")]
+    [FromRoute]
+    string key,
+    [FromQuery]
+    string accessToken,
+    [FromQuery]
+    string browserId,
+    [FromQuery]
+    params string[] suffix)
+  {
+    if (string.IsNullOrEmpty(pageNo))
+      return new ViewResult<ResultCode>(ResultCode.D302, nameof (pageNo));
+    if (string.IsNullOrEmpty(key))
+      return new ViewResult<ResultCode>(ResultCode.D302, nameof (key));
+    ModelPage pageInfo = GetObject<ModelPage>(p => p.PageNO == pageNo && p.IsTemplate == true, Array.Empty<string>());
+    if (pageInfo == null)
+      return new ViewResult<ResultCode>(ResultCode.D109, pageNo);
+    IMyType myType = MyType.GetTypeByCode(pageInfo.ModelType, true);
+    if (myType == null)
+      return new ViewResult<ResultCode>(ResultCode.W110, pageInfo.ModelType);
+    IEnumerable<CURDAttribute> source1 = ((MemberInfo) myType.Owner).GetCustomAttributes<CURDAttribute>();
+    if (source1.Count<CURDAttribute>() > 0)
+    {
+      CURDAttribute curdAttribute = null;
+      foreach (CURDAttribute curdAttribute1 in source1)
+      {
+        if (curdAttribute1.CURDFlag != ModelCURDFlag.None)
+        {
+          if (curdAttribute1.ControllerType == null)
+          {
+            curdAttribute = curdAttribute1;
+            break;
+          }
+          if (curdAttribute1.ControllerType.IsInstanceOfType(this))
+          {
+            if (curdAttribute1.Inherited)
+            {
+              curdAttribute = curdAttribute1;
+              break;
+            }
+            if (this.GetType() == curdAttribute1.ControllerType)
+            {
+              curdAttribute = curdAttribute1;
+              break;
+            }
+          }
+        }
+      }
+      if (curdAttribute == null)
+        return this.ErrorResult(ResultCode.D200);
+      if ((curdAttribute.CURDFlag & ModelCURDFlag.View) == 0)
+        return this.ErrorResult(ResultCode.D200);
+    }
+    IOperation operation = this.GetObject(myType.Owner, key, suffix);
+    if (operation == null)
+      return new ViewResult<ResultCode>(ResultCode.ObjectNotExists);
+    string templateText = pageInfo.BaseClass;
+    string str = await this.GetService<ITextTemplateEngineService>(null).RenderTextAsync(templateText, operation.ToJson(pageInfo.ObfuscateType), TemplateFormat.Html);
+    return new ViewResult(str);
+  }
+
+  public async Task<ViewResult> Home()
+  {
+    string host = this.Request.GetHost("X-Host");
+    this.GetService<IDevelopService>(null).GetWebApp(host);
+    return await this.ErrorPage("开发中...");
+  }
+
+  public async Task<ViewResult> View(string pageno)
+  {
+    ModelPage pageInfo = this.GetObject<ModelPage>(p => p.PageNO == pageno, Array.Empty<string>());
+    if (pageInfo == null)
+      return await this.NotFoundPage(pageno);
+    if (!pageInfo.Enable)
+      return await this.ErrorPage("Page is disabled");
+    string modelType = pageInfo.ModelType;
+    if (this.GetService<IObrorenPageBuildService>(null).GetMyType(modelType) == null)
+      return await this.ErrorPage("Page model has not found");
+    if (pageInfo.ControllerType == null)
+      return await this.ErrorPage("Page has not bound sdk");
+    Models.Controller modelController = this.GetObject<Models.Controller>(p => p.FullName == pageInfo.ControllerType, Array.Empty<string>());
+    if (modelController == null)
+      return await this.ErrorPage("Page sdk not found");
+    IDevelopService service = this.GetService<IDevelopService>(null);
+    IObrorenWebApp webApp = service.GetWebApp(this.Request.GetHost("X-Host"));
+    webApp.StartupJsUrl = $"./js/{modelController.Key}.js";
+    IClientAppOwner clientAppOwner = service.GetClientAppOwner(((IRequestClientApp) webApp).MerchKey);
+    WebApplication.Instance.SysCode.Trim().ToLower();
+    return await this.RenderZenPageAsync(webApp, clientAppOwner, pageInfo.PageClassName, "");
+  }
+
+  public async Task<object> AppJs(string key)
+  {
+    string lower = WebApplication.Instance.SysCode.Trim().ToLower();
+    IObrorenWebApp webApp = this.GetService<IDevelopService>(null).GetWebApp(this.Request.GetHost("X-Host"));
+    JsonObject data = new JsonObject();
+    data.Add("accessToken", Guid.Empty.ToString());
+    data.Add("sysCode", lower);
+    data.Add("namespcae", $"Torlador.{lower}.");
+    data.Add("appFolder", "./");
+    data.Add("appAuth", webApp.Authorization);
+    data.Add("gateway", webApp.GatewayType.ToString().ToLower());
+    data.Add("endpoint", webApp.GatewayEndpoint);
+    string text = await this.JsSdkRenderAsync(webApp, "app.js", data);
+    return this.Content(text, "application/javascript; charset=utf-8");
+  }
+
+  public object JsSdk(string key)
+  {
+    Models.Controller controller1 = this.GetObject<Models.Controller>(key, Array.Empty<string>());
+    if (controller1 == null)
+      return this.Content("console.error( 'sdk not found');", "application/javascript; charset=utf-8");
+    string lower1 = controller1.Template.ToLower().Replace("[controller]", controller1.ShortName).Replace("[action]", "").Trim('/');
+    string lower2 = this.Request.GetHost("X-Host").ToLower();
+    string lower3 = WebApplication.Instance.SysCode.Trim().ToLower();
+    string stringToEscape = new StringBuilder().Append("var host = {").Append("            text:'" + controller1.ShortName + "服务',").Append("            name:'" + lower3 + "',").Append($"            url:'{this.Request.Scheme}://{lower2}/', ").Append("            index:'dev/index', ").Append("             isLoaded:false,").Append($"            useSSL:{(this.Request.Scheme == "https").ToString().ToLower()},").Append("             controllers:[").Append("                 " + "{name:'" + lower1.Replace('/', '.') + "',path:'" + lower1 + "',getDescription:'GetDes'}").Append("               ]").Append("           }; ").Append("           Torlador.loadServices(host,[],function(data,state){").Append("                  if(state=='serviceLoaded'){").Append("                  torlador.app.fire('" + controller1.ShortName + "-api',data);").Append("              }});").ToString();
+    return this.Content(stringToEscape, "application/javascript; charset=utf-8");
+  }
+
+  public object Pages(string pageno)
+  {
+    ModelPage modelPage = this.GetObject<ModelPage>(p => p.PageNO == pageno.Substring(4), Array.Empty<string>());
+    if (modelPage == null)
+      return this.Content("alert('page has not found');", "application/javascript;charset=utf-8");
+    if (!modelPage.Enable)
+      return this.Content("alert('page is disabled');", "application/javascript;charset=utf-8");
+    if (!modelPage.AutoCodingEnabled)
+      return this.Content("alert('page is not support auto coding');", "application/javascript;charset=utf-8");
+    IObrorenPageBuildService service = this.GetService<IObrorenPageBuildService>(null);
+    IMyType myType = service.GetMyType(modelPage.ModelType);
+    if (myType == null)
+      return this.Content("alert('model has not found');", "application/javascript;charset=utf-8");
+    JsonObject schema = service.GetSchema(myType, modelPage.ObfuscateType);
+    if (schema == null)
+      return this.Content("alert('对象类型不存在');", "application/javascript;charset=utf-8");
+    string lower = WebApplication.Instance.SysCode.Trim().ToLower();
+    string uniqueClassName = $"Page{modelPage.PageNO}";
+    string fullNamespace = $"Torlador.{lower}.pages.{uniqueClassName}";
+    string stringToEscape = "";
+    switch (modelPage.BaseClass)
+    {
+      case "Torlador.zen.page.ListPage":
+        stringToEscape = service.DefineListPage(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        break;
+      case "Torlador.zen.page.FormPage":
+        stringToEscape = service.DefineFormPage(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        break;
+      case "Torlador.zen.dialog.ListDialog":
+        stringToEscape = service.DefineListDialog(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        break;
+      case "Torlador.zen.dialog.FormDialog":
+        stringToEscape = service.DefineFormDialog(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        break;
+      case "Torlador.zen.page.FolderViewPage":
+        stringToEscape = service.DefineFolderViewPage(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        break;
+      case "Torlador.zen.dialog.FolderViewDialog":
+        stringToEscape = service.DefineFolderViewDialog(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        break;
+    }
+    return this.Content(stringToEscape.ToString(), "application/javascript; charset=utf-8");
+  }
+}

@@ -1,0 +1,34 @@
+using Microsoft.Extensions.Hosting;
+using Torlador.Melbetro.Attributes;
+using Torlador.Melbetro.Containers;
+using System;
+using System.Threading.Tasks;
+
+namespace Torlador.Melbetro.Message.HostedServices
+{
+    [MyClassAttribute("订阅者订阅通道测试程序:测试订阅通道是否处于可用状态", MyClassAttribute.ClassType.Hosting)]
+    internal class SubscriberTestedHostedService : BackgroundService
+    {
+        protected override async Task ExecuteAsync(CancellationToken stoppingToken)
+        {
+            var testService = ServicesContainer.GetService<ISubscriberChannelTestService>();
+            // This blocks hosted-service startup until the test service is registered, since it
+            // runs before the first await.
+            while (testService == null)
+            {
+                Thread.Sleep(100);
+                testService = ServicesContainer.GetService<ISubscriberChannelTestService>();
+            }
+
+            await Task.Run(async () =>
+            {
+                while (!stoppingToken.IsCancellationRequested)
+                {
+                    await testService.TestAllChannelsAsync();
+                    // Channels are tested every 600 seconds. This delay ignores stoppingToken.
+                    await Task.Delay(600000);
+                }
+            });
+        }
+    }
+}

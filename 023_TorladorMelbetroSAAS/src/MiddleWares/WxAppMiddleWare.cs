@@ -1,0 +1,145 @@
+using Torlador.Melbetro.ApiModels;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Extensions;
+using Torlador.Melbetro.Hook;
+using Torlador.Melbetro.SAAS.Extensions;
+using Torlador.Melbetro.WebApi;
+using Torlador.Melbetro.WebApi.Extensions;
+using System;
+using System.Threading.Tasks;
+using ControllerRouteAttribute = Torlador.Melbetro.WebApi.ControllerRouteAttribute;
+
+namespace Torlador.Melbetro.SAAS.MiddleWares
+{
+    public static class WxAppMiddleWareApplicationBuilderExtensions
+    {
+        public static IApplicationBuilder UseWxApp(
+            this IApplicationBuilder app)
+        {
+            return app.UseMiddleware<WxAppMiddleWare>();
+        }
+    }
+
+    /// <summary>
+    /// 云端应用借口验证使用的中间件
+    /// 使用此中间件后，必须调用SetNotCheckAuth打开执行开关
+    /// </summary>
+    public class WxAppMiddleWare
+    {
+        private readonly RequestDelegate _next;
+        public WxAppMiddleWare(RequestDelegate next)
+        {
+            _next = next;
+        }
+
+        public async Task Invoke(HttpContext context)
+        {
+            var _method = context.GetActionMethodAttribute<ApiServiceAttribute>();
+
+            var _class = context.GetActionControllerAttribute<ControllerRouteAttribute>();
+            if (_method == null || _class == null)
+            {
+                await this._next.Invoke(context);
+                return;
+            }
+
+            object _nca = false;
+            if (!context.Items.ContainsKey("_not_check_auth"))
+            {
+                await context.ResponseDataAsync(
+                    new ErrorResult<ResultCode>(ResultCode.AppAuthorizationMiddleWareNotUsing, new string[2]
+                    {
+                        nameof (WxAppMiddleWare),
+                        context.Request.Url ()
+                    }));
+                return;
+            }
+            context.Items.TryGetValue("_not_check_auth", out _nca);
+            if ((bool)_nca)
+            {
+                await this._next.Invoke(context);
+                return;
+            }
+
+            UnionApp.IUnionApp _uapp = context.GetCurrentUnionApp();
+            if (_uapp.UnionAppType == UnionApp.UnionAppType.UnDefine)
+            {
+                await context.ResponseDataAsync(new ErrorResult<ResultCode>(ResultCode.UnionAppTypeError, new string[2]
+                {
+                    _uapp.UnionAppId,
+                    _uapp.UnionAppType.ToString()
+                }));
+                return;
+            }
+
+            if (_uapp.UnionAppType != UnionApp.UnionAppType.WxApp)
+            {
+                await this._next.Invoke(context);
+                return;
+            }
+
+            var timestamp = DateTime.Now.ToShortTimeStamp();
+            if (_uapp.ExpireAt < timestamp)
+            {
+                await context.ResponseDataAsync(
+                    new ErrorResult<ResultCode>(ResultCode.AppAuthExpired, new string[2]
+                    {
+                        _uapp.UnionAppName,
+                        _uapp.UnionAppId
+                    }));
+                return;
+            }
+
+            var _app = context.GetCurrentWxApp();
+            if (_app == null)
+            {
+                await context.ResponseDataAsync(
+                    new ErrorResult<ResultCode>(ResultCode.WxAppNotExists, new string[1]
+                    {
+                        _uapp.UnionAppId
+                    }));
+                return;
+            }
+
+            var timestamp1 = DateTime.Now.ToShortTimeStamp();
+            if (timestamp1 < _app.StartTime || _app.EndTime < timestamp1)
+            {
+                await context.ResponseDataAsync(
+                    new ErrorResult<ResultCode>(ResultCode.AppAuthNotInPeriod, new string[4]
+                    {
+                        _app.Name,
+                        _app.ClientId ,
+                        _app.StartTime.ToDateTimeString(DateTimeFormatType.GeneralYearMonthDay),
+                        _app.EndTime.ToDateTimeString(DateTimeFormatType.GeneralYearMonthDay)
+                    }));
+                return;
+            }
+
+            var _appId = context.Request.GetWechatAppId();
+            if (string.IsNullOrEmpty(_appId))
+            {
+                await context.ResponseDataAsync(
+                    new ErrorResult<ResultCode>(ResultCode.WxAppCheckedFailed, new string[1]
+                    {
+                        _app.WxAppId+",'空',"+context.Request.GetUrlReferrer()
+                    }));
+                return;
+            }
+            else
+            {
+                if (_app.WxAppId != _appId)
+                {
+                    await context.ResponseDataAsync(
+                        new ErrorResult<ResultCode>(ResultCode.WxAppCheckedFailed, new string[1]
+                        {
+                            _app.WxAppId+","+_appId+","+context.Request.GetUrlReferrer()
+                        }));
+                    return;
+                }
+            }
+            await this._next.Invoke(context);
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using Torlador.Melbetro.Job;
+using Torlador.Melbetro.SAAS.UnionApp;
+using Torlador.Melbetro.SDK;
+using System;
+using System.Linq;
+using Torlador.Melbetro.SAAS.Entities;
+using Torlador.Melbetro.Core;
+
+namespace Torlador.Melbetro.SAAS.SDKServices
+{
+    /// <summary>
+    ///     任务调度服务
+    /// </summary>
+    public class JobSDKMerchClientService : SDKBaseService, IJobSDKMerchClientService
+    {
+
+
+        /// <summary>
+        ///     声明服务生命周期范围
+        /// </summary>
+        /// <returns></returns>
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
+
+
+        /// <summary>
+        /// 创建新任务.
+        /// </summary>
+        /// <param name="key"></param>
+        /// <param name="title"></param>
+        /// <param name="group"></param>
+        /// <param name="content"></param>
+        /// <param name="schedule"></param>
+        /// <param name="fromUnApp"></param>
+        /// <param name="fromIp"></param>
+        /// <param name="manualEnabled"></param>
+        /// <param name="hostType"></param>
+        /// <returns></returns>
+        public virtual ITimerJob NewJob<T>(string key, string title, string group, T content, ITimerSchedule schedule
+               , IUnionApp fromUnApp, string fromIp, bool manualEnabled = false, RunHostType hostType = RunHostType.ProjectBase)
+            where T : IJobContent
+        {
+            // This uses the separate merch client type, not the plain job client.
+            var clientType = "Torlador.SDK.Job.MerchClient";
+            var ClientType = GetClientType(clientType);
+            if (ClientType == null)
+            {
+                throw new Exception("客户端类型" + clientType + "未注册");
+            }
+
+            if (string.IsNullOrEmpty(key))
+            {
+                throw new ArgumentNullException(nameof(key));
+            }
+            // The job is created before its schedule is set; the schedule calls use the same key
+            // to find it.
+            var re = InvokeSDKMethod<object>(ClientType, "NewJob", new object[] { key, title, group, content, manualEnabled});
+            // If creation fails, no schedule is set and null is returned.
+            if (!re.Success)
+            {
+                return null;
+            }
+
+            // Schedule results are not checked, so a failed schedule still returns the created
+            // job. A null schedule throws here, after the job has been created.
+            switch (schedule.Type)
+            {
+                case ScheduleType.固定时间:
+                    // Overloads are picked by exact parameter types; if the SDK signature changes,
+                    // GetMethod returns null.
+                    var setJob_cron = ClientType.GetMethod("SetJobSchedule", new Type[] {
+                        typeof(string),typeof(long) ,typeof(long),typeof(long) });
+                    
+                    var re1 = InvokeSDKMethod<object>(ClientType, setJob_cron, new object[] { key, schedule.Interval, schedule.StartTime, schedule.EndTime });
+                    break;
+                case ScheduleType.星期_日_月:
+                    var setJob_weel = ClientType.GetMethod("SetJobSchedule", new Type[] {
+                        typeof(string),typeof(int[]),typeof(int[]),typeof(DayOfWeek[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(long),typeof(long) });
+
+                    // Days are cast to DayOfWeek, so 0 is Sunday and 6 is Saturday.
+                    var hoy= InvokeSDKMethod<object>(ClientType, setJob_weel, new object[] { key, schedule.Years, schedule.Months, schedule.Days
+                        .Select(item=>(DayOfWeek)item).ToArray(), schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime });
+                    break;
+                case ScheduleType.年_月_日:
+                    var setJob_date = ClientType.GetMethod("SetJobSchedule", new Type[] {
+                        typeof(string),typeof(int[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(long),typeof(long) });
+                    var hoy2 = InvokeSDKMethod<object>(ClientType, setJob_date, new object[] { key, schedule.Years, schedule.Months, schedule.Days, schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime });
+                    break;
+            }
+
+
+            // The null check comes after scheduling, so a successful creation with no result still
+            // has its schedule set.
+            if (re.Result == null)
+            {
+                return null;
+            }
+
+            return CloneObject(re.Result, new JobInfo()) as ITimerJob;
+        }
+    }
+
+}

@@ -1,0 +1,63 @@
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.DBContext;
+using Torlador.Melbetro.Message;
+using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.SAAS.Core;
+using Torlador.Melbetro.SAAS.Entities;
+
+namespace Torlador.Melbetro.SAAS.Services
+{
+    /// <summary>
+    /// 消息客户端登录服务
+    /// </summary>
+    public class MessageClientLoginService : BaseService, IMessageClientLoginService
+    {
+        #region 生命周期
+
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
+
+        public MessageClientLoginService() : base(false)
+        {
+        }
+
+        #endregion
+
+        #region 公共方法
+
+        /// <summary>
+        /// 检查客户端配置
+        /// </summary>
+        /// <param name="clientId"></param>
+        /// <param name="clientSecret"></param>
+        /// <param name="hostKey"></param>
+        /// <param name="description"></param>
+        /// <returns></returns>
+        public bool CheckClientHost(string clientId, string clientSecret, string hostKey, string description)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// 注册客户端端点配置
+        /// </summary>
+        /// <param name="clientId"></param>
+        /// <param name="hostKey"></param>
+        /// <param name="description"></param>
+        public IMessageClientApplication RegisterClientHost(string clientId, string hostKey, int interval, string description)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// 更新端点状态
+        /// </summary>
+        /// <param name="clientId"></param>
+        /// <param name="hostKey"></param>
+        /// <param name="status"></param>
+        public void UpdateClientHostStatus(string clientId, string hostKey, string status)
+        {
+        }
+
+        #endregion
+    }
+}

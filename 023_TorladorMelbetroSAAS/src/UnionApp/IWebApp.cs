@@ -1,0 +1,151 @@
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.SAAS.OSS;
+
+namespace Torlador.Melbetro.SAAS.UnionApp
+{
+    /// <summary>
+    /// Web 应用配置
+    /// </summary>
+    public interface IWebApp
+    {
+        /// <summary>
+        /// 缓存版本
+        /// </summary>
+        long LastUpdateTime { get; set; }
+
+        /// <summary>
+        /// 标识ID
+        /// </summary>
+        long Id { get; }
+
+        /// <summary>
+        /// 跨应用场景公开码
+        /// </summary>
+        string Key { get; }
+
+        /// <summary>
+        /// 商户标识
+        /// </summary>
+        string MerchKey { get; }
+
+        /// <summary>
+        /// UnionAppId
+        /// </summary>
+        string UnionAppId { get; }
+
+        /// <summary>
+        /// 客户端ID
+        /// </summary>
+        string ClientId { get; }
+
+        /// <summary>
+        /// 应用名称
+        /// </summary>
+        string Name { get; }
+
+        /// <summary>
+        /// 应用SiteNo
+        /// </summary>
+        string SiteNo { get; }
+
+        /// <summary>
+        /// 应用语言
+        /// </summary>
+        LangCode Lang { get; }
+
+        /// <summary>
+        /// 应用短名称（产品名）
+        /// </summary>
+        string ShortName { get; }
+
+        /// <summary>
+        /// 应用Logo
+        /// </summary>
+        string Logo { get; }
+
+        /// <summary>
+        /// 访问级别
+        /// </summary>
+        int AccessLevel { get; }
+
+        /// <summary>
+        /// 授权状态
+        /// </summary>
+        UnionAppStatus Status { get; }
+
+        /// <summary>
+        /// 授权域名
+        /// </summary>
+        string AuthDomain { get; }
+
+        /// <summary>
+        /// 模板key
+        /// </summary>
+        string TemplateKey { get; }
+
+        /// <summary>
+        /// 授权开始时间戳
+        /// </summary>
+        int StartTime { get; }
+
+        /// <summary>
+        /// 授权结束时间戳
+        /// </summary>
+        int EndTime { get; }
+
+        /// <summary>
+        /// 应用版本
+        /// </summary>
+        string Version { get; }
+
+        /// <summary>
+        /// 发布时间
+        /// </summary>
+        long PublishTime { get; }
+
+        /// <summary>
+        /// 是否开启CDN
+        /// </summary>
+        bool CDNEnabled { get; }
+
+        /// <summary>
+        /// 全局前端JS
+        /// </summary>
+        string GlobalJs { get; }
+
+        /// <summary>
+        /// 版权信息
+        /// </summary>
+        string Copyright { get; }
+
+        /// <summary>
+        /// Oss 服务提供商
+        /// </summary>
+        OssServiceCode OssProvider { get; }
+
+        /// <summary>
+        /// Oss 存储桶
+        /// </summary>
+        string BucketKey { get; }
+
+        /// <summary>
+        /// 是否开启接口白名单
+        /// </summary>
+        bool CheckIp { get; }
+
+        /// <summary>
+        /// 是否开启接口授权
+        /// </summary>
+        bool CheckController { get; }
+
+        /// <summary>
+        /// 接口白名单 IP
+        /// </summary>
+        string[] IpList { get; }
+
+        /// <summary>
+        /// 控制器授权列表
+        /// </summary>
+        string[] AuthControllers { get; }
+    }
+}

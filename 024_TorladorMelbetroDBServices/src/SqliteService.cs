@@ -1,0 +1,914 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Data;
+using System.Data.Common;
+using System.Data.SQLite;
+using System.Reflection;
+using System.IO;
+using Torlador.Melbetro.Job;
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.ORM.ClassModel;
+using Torlador.Melbetro.ORM.DBSchema;
+using Torlador.Melbetro.ORM.OpCompant;
+using Torlador.Melbetro.Exception;
+using Torlador.Melbetro.Log;
+
+namespace Torlador.Melbetro.DBServices
+{
+    /// <summary>
+    /// SQLite back end that works on a database file, or on an in-memory database when the path is
+    /// ":memory:".
+    /// </summary>
+    public class SqliteService : DatabaseService
+    {
+        public override SelectSqlLimitType SelectSqlLimit
+        {
+            get
+            {
+                return SelectSqlLimitType.top;
+            }
+        }
+
+        public override DeleteSqlLimitType DeleteSqlLimit
+        {
+            get
+            {
+                return DeleteSqlLimitType.top1;
+            }
+        }
+
+        public override string LimitVersion
+        {
+            get
+            {
+                return "1.0";
+            }
+        }
+
+        public override bool IsTimeStamp
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public string FilePath { get; private set; }
+
+        public string Password { get; private set; }
+
+        /// <summary>
+        /// The file must already exist; create it first with CreateFile. The password is appended
+        /// to the connection string only when it is non-empty.
+        /// </summary>
+        [Obsolete("【暂不支持】加密功能，需要付费2000美刀购买System.Data.SQLite.SEE.License文件。")]
+        public SqliteService(string filePath, string pwd, ILogService logService, OperationType operationType= OperationType.Sync) : base(logService, operationType)
+        {
+            DBType = DatabaseType.SQLite;
+            FilePath = filePath;
+            Password = pwd;
+            // Fails at construction rather than on first use, so a missing file is reported before
+            // any connection string is built.
+            bool flag = !File.Exists(FilePath);
+            if (flag)
+            {
+                throw new System.Exception("File is not exist.");
+            }
+        }
+
+        /// <summary>
+        /// The file must already exist. No password is set, so the connection string holds only the
+        /// data source.
+        /// </summary>
+        public SqliteService(string filePath, ILogService logService, OperationType operationType = OperationType.Sync)
+            : base(logService, operationType)
+        {
+            DBType = DatabaseType.SQLite;
+            FilePath = filePath;
+            bool flag = !File.Exists(FilePath);
+            if (flag)
+            {
+                throw new System.Exception("File is not exist.");
+            }
+        }
+
+        /// <summary>
+        /// In-memory database. The ":memory:" path is the marker that GetConnectionString checks to
+        /// pick the in-memory settings.
+        /// </summary>
+        public SqliteService(ILogService logService, OperationType operationType = OperationType.Sync) : base(logService, operationType)
+        {
+            DBType = DatabaseType.SQLite;
+            FilePath = ":memory:";
+        }
+
+        /// <summary>
+        /// Returns a new, unopened connection each call; the caller owns it and must open and
+        /// dispose it.
+        /// </summary>
+        public override IDbConnection CreateConnection()
+        {
+            SQLiteConnection result = new SQLiteConnection
+            {
+                ConnectionString = GetConnectionString()
+            };
+            return result;
+        }
+
+        public override IDbDataAdapter CreateDataAdapter()
+        {
+            return new SQLiteDataAdapter();
+        }
+        
+
+        /// <summary>
+        /// The path is compared exactly against ":memory:" to choose the fixed in-memory settings;
+        /// any other value is treated as a file path.
+        /// </summary>
+        public override string GetConnectionString()
+        {
+            bool flag = FilePath == ":memory:";
+
+            // The in-memory string sets Pooling=False. A file path is concatenated as is, so a
+            // path containing ';' would split the connection string.
+            return flag
+                ? "Data Source=:memory:;Version=3; Cache Size = 30000;New=True;Pooling=False;Max Pool Size=100;LongNames = 0; Timeout = 1000; NoTXN = 0; SyncPragma = NORMAL; StepAPI = 0"
+                : "Data Source = " + FilePath + (string.IsNullOrEmpty(Password) ? "" : ";password=" + Password);
+
+        }
+
+        public override string GetHost()
+        {
+            return FilePath;
+        }
+
+        /// <summary>
+        /// An empty or null password is ignored. The password is applied to a fresh connection from
+        /// CreateConnection.
+        /// </summary>
+        public void SetPassword(string password)
+        {
+            bool flag = string.IsNullOrEmpty(password);
+            if (!flag)
+            {
+                ((SQLiteConnection)CreateConnection()).SetPassword(password);
+            }
+        }
+
+        /// <summary>
+        /// Opens the connection if needed, because the password can only be changed on an open
+        /// connection, then closes it again.
+        /// </summary>
+        public void ChangePassword(string password)
+        {
+            SQLiteConnection connection = (SQLiteConnection)CreateConnection();
+            bool flag = connection.State == ConnectionState.Closed;
+            if (flag)
+            {
+                connection.Open();
+            }
+            connection.ChangePassword(password);
+            bool flag2 = connection.State == ConnectionState.Open;
+            if (flag2)
+            {
+                connection.Close();
+            }
+        }
+
+        /// <summary>
+        /// Creates an empty database file at the given path.
+        /// </summary>
+        public static void CreateFile(string fileName)
+        {
+            SQLiteConnection.CreateFile(fileName);
+        }
+
+        /// <summary>
+        /// Creates the file first, because the constructor throws when the file does not exist. The
+        /// password is applied only when it is non-empty.
+        /// </summary>
+        [Obsolete("【暂不支持】加密功能，需要付费2000美刀购买System.Data.SQLite.SEE.License文件。")]
+        public static void CreateFile(string fileName, string pwd, ILogService logService, OperationType operationType= OperationType.Sync)
+        {
+            CreateFile(fileName);
+            SqliteService service = new SqliteService(fileName, pwd, logService, operationType);
+            if (!string.IsNullOrEmpty(pwd))
+            {
+                service.SetPassword(pwd);
+            }
+        }
+
+        /// <summary>
+        /// Maps model data types to the type names GetInitialTableSql switches on. Any unlisted
+        /// type falls to "varchar", which then requires a StringTypeAttribute on the column.
+        /// </summary>
+        public override string ConvertToDbTypeName(BaseDataType dataType)
+        {
+            string sType;
+            switch (dataType)
+            {
+                case BaseDataType.DB_CHAR:
+                    sType = "char";
+                    break;
+
+                case BaseDataType.DB_DATETIME:
+                    sType = "timestamp";
+                    break;
+
+                case BaseDataType.DB_INT:
+                    sType = "int";
+                    break;
+
+                case BaseDataType.DB_NUMERIC:
+                    sType = "numeric";
+                    break;
+
+                case BaseDataType.DB_STRING:
+                    sType = "varchar";
+                    break;
+
+                case BaseDataType.DB_TEXT:
+                    sType = "text";
+                    break;
+
+                default:
+                    sType = "varchar";
+                    break;
+            }
+            return sType;
+        }
+
+        /// <summary>
+        /// Builds a single CREATE TABLE statement, preceded by DROP TABLE when the mode is
+        /// DropAndCreate. The table name is prefix + schema name + suffix, for example "t_" +
+        /// "User" + "_bak" gives [t_User_bak].
+        /// </summary>
+        public override string[] GetInitialTableSql(TableSchema tableSchema, string tableNamePrefix, string tableNameSuffix, TableExistOperationType drop, DbObjectType type = DbObjectType.Table)
+        {
+            // Null schema, empty table name and zero columns are rejected before any SQL is built.
+            bool flag5 = tableSchema == null;
+            if (flag5)
+            {
+                throw new System.Exception("This tableSchema is null.");
+            }
+            bool flag6 = tableSchema.Table.Name == "";
+            if (flag6)
+            {
+                throw new System.Exception("This tableSchema's 'TableName' is null.");
+            }
+            bool flag7 = tableSchema.Columns.Length == 0;
+            if (flag7)
+            {
+                throw new System.Exception("This tableSchema has no data column.");
+            }
+            StringBuilder sql = new StringBuilder();
+            // Despite its name, this flag is true once a column has been written, so the separator
+            // is emitted before every column except the first.
+            bool isFirst = false;
+
+            string tableNameTrimPrefix = tableNamePrefix + tableSchema.Table.Name + tableNameSuffix;
+            //处理语句
+            if (drop == TableExistOperationType.DropAndCreate)
+            {
+                sql.Append($"drop table if exists [{tableNameTrimPrefix}];\r\n");
+            }
+
+            sql.Append($"create table ");
+
+            // Without a drop, "if not exists" makes the statement a no-op when the table is
+            // already present.
+            if (drop != TableExistOperationType.DropAndCreate)
+            {
+                sql.Append($" if not exists ");
+            }
+
+            sql.Append($"[{tableNameTrimPrefix}]");
+
+            sql.Append(" ( ");
+
+            foreach (ITableField currentTc in tableSchema.Columns)
+            {
+                // Redundant fields and any column named exactly "id" are never written as table
+                // columns.
+                bool flag8 = !currentTc.IsRedundance && currentTc.ColumnName != "id";
+                if (flag8)
+                {
+                    bool flag9 = isFirst;
+                    if (flag9)
+                    {
+                        sql.Append(" , \r\n");
+                        isFirst = false;
+                    }
+                    sql.Append(currentTc.ColumnName);
+                    sql.Append(" ");
+                    // Every exception in type rendering, including a missing type attribute, is
+                    // caught and only printed to the console. The column is then emitted with its
+                    // name but no type and no default.
+                    try
+                    {
+                        string dataType = ConvertToDbTypeName(currentTc.DataType);
+                        string text2 = dataType;
+                        // Dispatches on the type name from ConvertToDbTypeName, so renaming a name
+                        // there changes which branch runs here.
+                        if (text2 != null)
+                        {
+                            if (!(text2 == "int"))
+                            {
+                                if (!(text2 == "numeric"))
+                                {
+                                    if (!(text2 == "timestamp"))
+                                    {
+                                        if (!(text2 == "char"))
+                                        {
+                                            if (!(text2 == "text"))
+                                            {
+                                                // Reached for "varchar", which also covers every
+                                                // unmapped data type. Length comes from the
+                                                // attribute, for example Length 50 gives
+                                                // "varchar(50)".
+                                                StringTypeAttribute stringTypeAttribute = currentTc.GetDataTypeAttribute<StringTypeAttribute>();
+                                                bool flag20 = stringTypeAttribute == null;
+                                                if (flag20)
+                                                {
+                                                    throw new System.Exception(currentTc.ColumnName + "未设置StringTypeAttribute。");
+                                                }
+                                                sql.Append("varchar(");
+                                                sql.Append(stringTypeAttribute.Length);
+                                                sql.Append(") ");
+                                                bool flag21 = stringTypeAttribute.DefaultValue != null;
+                                                if (flag21)
+                                                {
+                                                    // The default value is wrapped in single quotes as
+                                                    // is; quote characters inside the value are not
+                                                    // escaped.
+                                                    sql.Append(" DEFAULT('" + stringTypeAttribute.DefaultValue + "')");
+                                                }
+                                            }
+                                            else
+                                            {
+                                                TextTypeAttribute textTypeAttribute = currentTc.GetDataTypeAttribute<TextTypeAttribute>();
+                                                bool flag18 = textTypeAttribute == null;
+                                                if (flag18)
+                                                {
+                                                    throw new System.Exception(currentTc.ColumnName + "未设置TextTypeAttribute。");
+                                                }
+                                                // SQLite accepts a length on text but does not
+                                                // enforce it.
+                                                sql.Append("text(");
+                                                sql.Append(textTypeAttribute.Length);
+                                                sql.Append(") ");
+                                                bool flag19 = textTypeAttribute.DefaultValue != null;
+                                                if (flag19)
+                                                {
+                                                    sql.Append(" DEFAULT('" + textTypeAttribute.DefaultValue + "')");
+                                                }
+                                            }
+                                        }
+                                        else
+                                        {
+                                            CharTypeAttribute charTypeAttribute = currentTc.GetDataTypeAttribute<CharTypeAttribute>();
+                                            bool flag16 = charTypeAttribute == null;
+                                            if (flag16)
+                                            {
+                                                throw new System.Exception(currentTc.ColumnName + "未设置CharTypeAttribute。");
+                                            }
+                                            // Written without a length, unlike varchar and text.
+                                            sql.Append("char");
+                                            bool flag17 = charTypeAttribute.DefaultValue != null;
+                                            if (flag17)
+                                            {
+                                                sql.Append(" DEFAULT('" + charTypeAttribute.DefaultValue + "')");
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        // Timestamp columns need no attribute and never get a
+                                        // default.
+                                        sql.Append("timestamp ");
+                                    }
+                                }
+                                else
+                                {
+                                    NumericTypeAttribute numberTypeAttribute = currentTc.GetDataTypeAttribute<NumericTypeAttribute>();
+                                    bool flag14 = numberTypeAttribute == null;
+                                    if (flag14)
+                                    {
+                                        throw new System.Exception(currentTc.ColumnName + "未设置NumericTypeAttribute。");
+                                    }
+                                    // Precision and scale come from the attribute, for example
+                                    // Length 10 and Scale 2 give "numeric(10,2)".
+                                    sql.Append("numeric(");
+                                    sql.Append(numberTypeAttribute.Length);
+                                    sql.Append(",");
+                                    sql.Append(numberTypeAttribute.Scale);
+                                    sql.Append(") ");
+                                    bool flag15 = numberTypeAttribute.DefaultValue != null;
+                                    if (flag15)
+                                    {
+                                        sql.Append(" DEFAULT('" + numberTypeAttribute.DefaultValue + "')");
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                IntegerTypeAttribute intTypeAttribute = currentTc.GetDataTypeAttribute<IntegerTypeAttribute>();
+                                bool flag12 = intTypeAttribute == null;
+                                if (flag12)
+                                {
+                                    throw new System.Exception(currentTc.ColumnName + "未设置IntegerTypeAttribute。");
+                                }
+                                sql.Append("int ");
+                                bool flag13 = intTypeAttribute.DefaultValue != null;
+                                if (flag13)
+                                {
+                                    sql.Append(" DEFAULT('" + intTypeAttribute.DefaultValue + "')");
+                                }
+                            }
+                        }
+                    }
+                    catch (System.Exception ex)
+                    {
+                        System.Exception e = ex;
+                        Console.WriteLine("获取创建表SQL异常:" + e.ToString());
+                    }
+                    // The IdField is the primary key. The KeyField becomes the primary key only
+                    // when there is no IdField, so at most one of the two applies.
+                    bool flag22 = tableSchema.IdField == currentTc;
+                    if (flag22)
+                    {
+                        sql.Append(" PRIMARY KEY ");
+                    }
+                    bool flag23 = tableSchema.IdField == null && tableSchema.KeyField == currentTc;
+                    if (flag23)
+                    {
+                        sql.Append(" PRIMARY KEY ");
+                    }
+                    bool unique = currentTc.Unique;
+                    if (unique)
+                    {
+                        sql.Append(" UNIQUE ");
+                    }
+                    bool notNull = currentTc.NotNull;
+                    if (notNull)
+                    {
+                        sql.Append(" NOT NULL ");
+                    }
+                    isFirst = true;
+                }
+            }
+            sql.Append(")");
+            return new string[] { sql.ToString() };
+        }
+
+        /// <summary>
+        /// Builds a view that UNIONs the same column list from every sub-table.
+        /// </summary>
+        public override string[] GetInitialUnionViewSql(TableSchema baseTable, string tableNamePrefix, ITable[] subTables, TableExistOperationType opType)
+        {
+            bool flag = baseTable == null;
+            if (flag)
+            {
+                throw new ArgumentNullException("baseTable");
+            }
+            // When the view already exists and the mode is None, no SQL is returned and the
+            // existing view is left as it is.
+            ITable[] dbTableSchemas = GetDbTableSchemas(baseTable.Table.Name);
+            bool flag2 = dbTableSchemas.Length != 0 && opType == TableExistOperationType.None;
+            string[] result;
+            if (flag2)
+            {
+                result = new string[0];
+            }
+            else
+            {
+                ITableField[] viewFields = baseTable.Columns;
+                StringBuilder sbSelect = new StringBuilder();
+                bool flag3 = false;
+                // Null arguments are checked here, after Columns has already been read.
+                bool flag4 = baseTable == null || viewFields == null || subTables == null;
+                if (flag4)
+                {
+                    throw new System.Exception(" Arguments view ,viewFields or subTables is null.");
+                }
+                // The select list keeps the non-redundant columns in schema order, comma
+                // separated.
+                foreach (ITableField f in viewFields)
+                {
+                    bool flag5 = f.IsRedundance;
+                    if (!flag5)
+                    {
+                        bool flag7 = flag3;
+                        if (flag7)
+                        {
+                            sbSelect.Append(",");
+                        }
+                        sbSelect.Append(GetFormatName(f.ColumnName));
+                        flag3 = true;
+                    }
+                }
+                flag3 = false;
+                StringBuilder sql = new StringBuilder();
+                bool flag8 = opType == TableExistOperationType.DropAndCreate || opType == TableExistOperationType.DropAndUpdate || opType == TableExistOperationType.Update;
+                if (flag8)
+                {
+                    // DropAndCreate, DropAndUpdate and Update all replace the view. The view name
+                    // takes the prefix but no suffix.
+                    sql.AppendFormat("drop VIEW if EXISTS  {0}; ", tableNamePrefix + baseTable.Table.Name);
+                }
+                sql.AppendFormat("create view {0} as  ", tableNamePrefix + baseTable.Table.Name);
+                foreach (ITable st in subTables)
+                {
+                    bool flag9 = flag3;
+                    if (flag9)
+                    {
+                        // UNION, not UNION ALL, so rows that are identical across sub-tables are
+                        // merged into one.
+                        sql.Append(" union ");
+                    }
+
+                    sql.AppendFormat("select {0} from {1} ", sbSelect.ToString(),tableNamePrefix + st.Name);
+                    flag3 = true;
+                }
+                sql.Append(";");
+                result = new string[] { sql.ToString() };
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Builds a view that selects from the left model's table, aliased A, and joins the
+        /// referenced tables, aliased B, C, D and so on in the order they are first needed.
+        /// </summary>
+        public override string[] GetInitialJoinViewSql(TableSchema tableSchema, string tableNamePrefix, TableExistOperationType opType)
+        {
+            bool flag = tableSchema == null;
+            if (flag)
+            {
+                throw new ArgumentNullException("tableSchema");
+            }
+            ITable[] dbTableSchemas = GetDbTableSchemas(tableSchema.Table.Name);
+            // When the view already exists and the mode is None, no SQL is returned.
+            bool flag2 = dbTableSchemas.Length != 0 && opType == TableExistOperationType.None;
+            string[] result;
+            if (flag2)
+            {
+                result = new string[0];
+            }
+            else
+            {
+                ITableField[] array = tableSchema.Columns;
+                StringBuilder sbSelect = new StringBuilder("");
+                StringBuilder sbJoin = new StringBuilder();
+                // The table must be an IJoinView; for any other table, joinView is null.
+                IJoinView joinView = tableSchema.Table as IJoinView;
+                string viewName = tableNamePrefix + tableSchema.Table.Name;
+                IMyType leftType = MyType.GetType(joinView.LeftModel, false);
+                string leftTableName = tableNamePrefix + leftType.GetTableName();
+                // 65 is the character code of 'A', the alias of the left table. Each new join
+                // increments it first, so the first join gets 'B' and the second gets 'C'.
+                int num = 65;
+                // Maps a join key to its alias code, so fields that share a join reuse one alias
+                // instead of adding a second join.
+                Dictionary<string, int> dic = new Dictionary<string, int>();
+                foreach (ITableField f in array)
+                {
+                    bool isRedundance = f.IsRedundance;
+                    if (!isRedundance)
+                    {
+                        bool flag5 = f is IViewField;
+                        if (flag5)
+                        {
+                            IViewField viewField = (IViewField)f;
+                            string selectName = "";
+                            char cZimu = (char)num;
+                            // A view field whose OnField is not a property of the left model is
+                            // skipped entirely and produces no select column.
+                            PropertyInfo key = leftType.GetProperty(viewField.OnField, true);
+                            bool flag6 = key == null;
+                            if (!flag6)
+                            {
+                                FieldMode fieldMode = viewField.FieldMode;
+                                // This branch covers Text and Extension modes and any lower mode
+                                // value. These modes join through the ForeignerKeyAttribute on the
+                                // left model's property.
+                                if (fieldMode <= FieldMode.Extension)
+                                {
+                                    ForeignerKeyAttribute fkAttribute = Attribute.GetCustomAttribute(key, typeof(ForeignerKeyAttribute)) as ForeignerKeyAttribute;
+                                    bool flag7 = fkAttribute == null;
+                                    if (flag7)
+                                    {
+                                        throw new System.Exception("字段" + viewField.OnField + "未设置ForeignerKeyAttribute特性");
+                                    }
+                                    IMyType fkType = MyType.GetType(fkAttribute.ModelType, false);
+                                    // The join key here is the OnField alone, so every foreign-key
+                                    // field on the same left column shares one join.
+                                    bool exist = !dic.ContainsKey(viewField.OnField);
+                                    if (exist)
+                                    {
+                                        string refTableName = tableNamePrefix + fkType.GetTableName();
+                                        string fkKeyField = GetFormatName(fkType.GetTableField(fkAttribute.KeyColumn).ColumnName);
+                                        string onField = GetFormatName(leftType.GetTableField(viewField.OnField).ColumnName);
+                                        num++;
+                                        dic.Add(viewField.OnField, num);
+                                        string onOpName = "=";
+                                        // Less and Greater both produce "=". Include produces
+                                        // "like", and any other operator keeps "=".
+                                        switch (viewField.OperatorType)
+                                        {
+                                            case OperatorType.Less:
+                                            case OperatorType.Greater:
+                                                onOpName = "=";
+                                                break;
+                                            case OperatorType.Include:
+                                                onOpName = "like";
+                                                break;
+                                        }
+                                        string joinName = "left join";
+                                        // One join kind is used for every join in the view. Outer
+                                        // maps to "full join".
+                                        switch (joinView.JoinType)
+                                        {
+                                            case JoinType.Inner:
+                                                joinName = "inner join";
+                                                break;
+
+                                            case JoinType.Outer:
+                                                joinName = "full join";
+                                                break;
+                                            case JoinType.Left:
+                                                joinName = "left join";
+                                                break;
+
+                                            case JoinType.Right:
+                                                joinName = "right join";
+                                                break;
+                                        }
+                                        sbJoin.Append($" {joinName} {refTableName} as {((char)num)} on A.{onField} {onOpName} {((char)num)}.{fkKeyField}");
+                                    }
+                                    // In Text mode the column comes from the foreign key's
+                                    // TextColumn. In Extension mode it comes from FromField, which
+                                    // must exist on the referenced model.
+                                    bool flag8 = viewField.FieldMode == FieldMode.Text;
+                                    if (flag8)
+                                    {
+                                        selectName = GetFormatName(fkType.GetTableField(fkAttribute.TextColumn).ColumnName);
+                                    }
+                                    bool flag9 = viewField.FieldMode == FieldMode.Extension;
+                                    if (flag9)
+                                    {
+                                        ITableField fkField = fkType.GetTableField(viewField.FromField);
+                                        bool flag10 = fkField == null;
+                                        if (flag10)
+                                        {
+                                            throw new System.Exception($"字段{viewField.ColumnName}关联的扩展字段{viewField.FromField}不存在");
+                                        }
+
+                                        selectName = GetFormatName(fkField.ColumnName);
+                                    }
+                                    cZimu = (char)dic[viewField.OnField];
+                                }
+                                else
+                                {
+                                    // Fields mode joins a separate model. The model GUID is
+                                    // combined with OnField in the key, so the same OnField can
+                                    // join different models under different aliases.
+                                    bool flag11 = fieldMode == FieldMode.Fields;
+                                    if (flag11)
+                                    {
+                                        string key2 = viewField.FromModel.GUID.ToString() + viewField.OnField;
+                                        IMyType fromType = MyType.GetType(viewField.FromModel, false);
+                                        bool exist2 = !dic.ContainsKey(key2);
+                                        if (exist2)
+                                        {
+                                            num++;
+                                            dic.Add(key2, num);
+                                            string refTableName = tableNamePrefix + fromType.GetTableName();
+                                            string fkKeyField = GetFormatName(fromType.GetTableField(viewField.FromFkField).ColumnName);
+                                            string onField = GetFormatName(leftType.GetTableField(viewField.OnField).ColumnName);
+                                            string onOpName = "=";
+                                            switch (viewField.OperatorType)
+                                            {
+                                                case OperatorType.Less:
+                                                case OperatorType.Greater:
+                                                    onOpName = "=";
+                                                    break;
+
+                                                case OperatorType.Include:
+                                                    onOpName = "like";
+                                                    break;
+                                            }
+                                            string joinName = "left join";
+                                            switch (joinView.JoinType)
+                                            {
+                                                case JoinType.Inner:
+                                                    joinName = "inner join";
+                                                    break;
+
+                                                case JoinType.Outer:
+                                                    joinName = "full join";
+                                                    break;
+
+                                                case JoinType.Left:
+                                                    joinName = "left join";
+                                                    break;
+
+                                                case JoinType.Right:
+                                                    joinName = "right join";
+                                                    break;
+                                            }
+                                            sbJoin.Append($" {joinName} {refTableName} as {((char)num)} on A.{onField} {onOpName} {((char)num)}.{fkKeyField}");
+                                        }
+                                        selectName = GetFormatName(fromType.GetTableField(viewField.FromField).ColumnName);
+                                        cZimu = (char)dic[key2];
+                                    }
+                                }
+                                // Each view column is aliased to the view field's ColumnName. The
+                                // trailing comma is trimmed when the statement is assembled.
+                                sbSelect.Append($"{cZimu}.{selectName} as '{viewField.ColumnName}'");
+                                sbSelect.Append(",");
+                            }
+                        }
+                        else
+                        {
+                            // Plain fields are selected from the left table, alias A.
+                            sbSelect.Append("A." + GetFormatName(f.ColumnName));
+                            sbSelect.Append(",");
+                        }
+                    }
+                }
+                StringBuilder sql = new StringBuilder();
+                bool flag12 = opType == TableExistOperationType.DropAndCreate || opType == TableExistOperationType.DropAndUpdate || opType == TableExistOperationType.Update;
+                if (flag12)
+                {
+                    sql.Append("drop view if exists " + viewName + ";\r\n");
+                }
+                sql.AppendFormat("create view {0} as  ", viewName);
+                sql.AppendFormat("select {0} from {1} as A {2}", sbSelect.ToString().TrimEnd(','), leftTableName, sbJoin.ToString());
+                sql.Append(";");
+                result = new string[] { sql.ToString() };
+            }
+
+            return result;
+        }
+
+        public override DataTable GetTables(params string[] tableNameList)
+        {
+            // Lists only objects of type 'table'. The KEY column is always the literal 'id', and
+            // IS_VIEW is always 0.
+            string sql = "SELECT a.type,a.tbl_name as 'ALIAS', a.name as 'NAME',0 as 'IS_VIEW','id' as 'KEY'  ,a.sql   from sqlite_master a where a.`type` = 'table' ";
+            string w = "";
+            List<DbParameter> parameters = new List<DbParameter>();
+            bool flag = tableNameList != null && tableNameList.Length != 0;
+            if (flag)
+            {
+                // The filter starts from the always-false "1<>1", so each name can be added with
+                // "or"; a row matches if any name matches.
+                w = "1<>1";
+                int index = 0;
+                foreach (string tableName in tableNameList)
+                {
+                    // Names are matched with LIKE, so '%' and '_' in a name act as wildcards. Each
+                    // name gets its own numbered parameter: @tableName0, @tableName1 and so on.
+                    string parameterName = "@tableName" + index;
+                    w = w + " or a.NAME like " + parameterName;
+                    parameters.Add(new SQLiteParameter(parameterName, tableName));
+                    index++;
+                }
+                sql = sql + " and (" + w + ")";
+            }
+            return GetDataTable(sql, CommandType.Text, parameters.ToArray());
+        }
+
+        /// <summary>
+        /// Reads the column metadata through GetSchema("Columns"), restricted to the given table,
+        /// on its own short-lived connection.
+        /// </summary>
+        public override DataTable GetTableColumns(string tableName)
+        {
+            Dictionary<string, string> columns = new Dictionary<string, string>();
+            columns.Add("COLUMN_NAME", "NAME");
+            columns.Add("IS_NULLABLE", "ISNULLABLE");
+            columns.Add("DATA_TYPE", "XTYPE");
+            columns.Add("DESCRIPTION", "ALIAS");
+            columns.Add("ORDINAL_POSITION", "INDEX");
+            columns.Add("COLUMN_HASDEFAULT", "HASDEFAULT");
+            columns.Add("COLUMN_DEFAULT", "DEFAULT");
+            columns.Add("CHARACTER_MAXIMUM_LENGTH", "LENGTH");
+            columns.Add("NUMERIC_PRECISION", "PREC");
+            columns.Add("NUMERIC_SCALE", "SCALE");
+            columns.Add("DATETIME_PRECISION", "PRECISION");
+            SQLiteConnection conn = new SQLiteConnection(GetConnectionString());
+            conn.Open();
+            DataTable tbTemp = conn.GetSchema("Columns", new string[3]
+            {
+                null,
+                null,
+                tableName
+            });
+            conn.Close();
+            // Renames the provider's schema columns to the names this layer expects. Each key must
+            // be present in the returned table.
+            foreach (string clmName in columns.Keys)
+            {
+                tbTemp.Columns[clmName].ColumnName = columns[clmName];
+            }
+            return tbTemp;
+        }
+
+        /// <summary>
+        /// Normalises a SQLite type name to a SqlDbType name. For example "mediumtext" becomes
+        /// "text", and "longblob" becomes "blob" and then "image".
+        /// </summary>
+        public override SqlDbType ConvertToSqlDbType(object type)
+        {
+            string t = type.ToString().ToLower();
+            bool flag = t.StartsWith("medium");
+            if (flag)
+            {
+                // Only one prefix is removed at each step: "medium" is checked first, then "long".
+                t = t.Remove(0, 6);
+            }
+            bool flag2 = t.StartsWith("long");
+            if (flag2)
+            {
+                t = t.Remove(0, 4);
+            }
+            bool flag3 = t.Equals("blob");
+            if (flag3)
+            {
+                t = "image";
+            }
+            bool flag4 = t.Equals("double");
+            if (flag4)
+            {
+                t = "float";
+            }
+            bool flag5 = t.Equals("enum");
+            if (flag5)
+            {
+                t = "int";
+            }
+            bool flag6 = t.Equals("tinytext");
+            if (flag6)
+            {
+                t = "text";
+            }
+            // Parsing ignores case. A name that is not a SqlDbType member after the rewrites
+            // throws an ArgumentException.
+            return (SqlDbType)Enum.Parse(typeof(SqlDbType), t, true);
+        }
+
+        public override string FormatDate(DateTime dateTime)
+        {
+            // Formats the time with six fractional digits, to microsecond precision.
+            return dateTime.ToString("yyyy-MM-dd HH:mm:ss.ffffff");
+        }
+
+        public override DbParameter CreateParameter()
+        {
+            return new SQLiteParameter();
+        }
+
+        public override string GetVersionNO()
+        {
+            return "1.0";
+        }
+
+        public override string GetDriverVersion()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override int ExecuteAt(string key, ITimerSchedule schedule, bool drop, bool enable, bool selfDestruct, params string[] commandTextList)
+        {
+            throw new NotImplementedException("数据库定时器功能暂未实现");
+        }
+
+        public override int DropTimer(string key)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override int SetTimerEnable(string key, bool enable)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override IMonitorInfo GetMonitorInfo()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Equivalent to the constructor without a path, which opens an in-memory database.
+        /// </summary>
+        public static SqliteService CreateMemorySqlite(ILogService logService, OperationType operationType = OperationType.Sync)
+        {
+            return new SqliteService(logService, operationType);
+        }
+        
+    }
+}

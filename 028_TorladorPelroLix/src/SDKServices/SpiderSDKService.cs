@@ -1,0 +1,47 @@
+using Melbetro=Torlador.Melbetro;
+using MelbetroCore=Torlador.Melbetro.Core;
+using MelbetroDB=Torlador.Melbetro.DB;
+using MelbetroORM=Torlador.Melbetro.ORM;
+using System.Text.Json;
+using Torlador.Melbetro.Common;
+using Torlador.Melbetro.SAAS;
+using Torlador.Melbetro.Job;
+using Torlador.Melbetro.SDK;
+using Torlador.PelroLix;
+using Torlador.PelroLix.Entities;
+
+namespace Torlador.PelroLix.SDKServices
+{
+    /// <summary>
+    /// 爬虫SDK
+    /// </summary>
+    public class SpiderSDKService : SDKBaseService
+    {
+        #region Constructors
+        /// <summary>
+        /// 默认构造函数
+        /// </summary>
+        public SpiderSDKService()
+        {
+        }
+        #endregion
+
+        #region Properties
+        /// <summary>
+        /// 获取服务生命周期方式
+        /// </summary>
+        public override Melbetro.Core.ServiceLifeScope LifeScope
+        {
+            // A singleton with no members of its own beyond the lifetime setting; all behaviour
+            // comes from SDKBaseService.
+            get
+            {                //实现 Melbetro.Core.IService 接口时生效
+                //指定服务的生命周期处理方式
+                //Singleton:服务被创建后，对全局有效，内存保持服务实例，默认方式
+                //RequestLifetime:服务从创建到Http请求完成，此作用域在http请求完成后释放
+                return Melbetro.Core.ServiceLifeScope.Singleton;
+            }
+        }
+        #endregion
+    }
+}
