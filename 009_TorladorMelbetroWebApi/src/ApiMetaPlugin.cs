@@ -1,7 +1,6 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.ORM.BizModel;
-using Torlador.Melbetro.ORM.SchemaModel;
 using Torlador.Melbetro.WebApi.Core;
 using System;
 using System.Collections.Generic;

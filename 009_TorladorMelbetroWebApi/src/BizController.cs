@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Data;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.Hook;

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using Torlador.Melbetro.Attributes;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.WebApi.AccessFilters;
 using System;
 
 namespace Torlador.Melbetro.WebApi

@@ -1,4 +1,3 @@
-using Torlador.Melbetro.WebApi.Responses;
 using System;
 
 namespace Torlador.Melbetro.WebApi

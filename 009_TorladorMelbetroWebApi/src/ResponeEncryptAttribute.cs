@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Mvc.Filters;
-using Torlador.Melbetro.WebApi.Responses;
 using System;
 
 namespace Torlador.Melbetro.WebApi

@@ -1,2 +1,1 @@
-global using Torlador.Melbetro.Debug;
 global using Torlador.Melbetro.WebApi.Core;

@@ -160,7 +160,7 @@ namespace Torlador.Melbetro
                     await InitialTypeAync(type);
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // Any exception, including one thrown by the callback or a subclass, stops the
                 // walk for the remaining types; it is reported only through the handler and

@@ -7,6 +7,7 @@ using System.Linq.Expressions;
 
 namespace Torlador.Melbetro.Core
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 类名：BizBaseService
     /// 摘要：业务类的默认实现例。间接实现了 IBizService 接口.

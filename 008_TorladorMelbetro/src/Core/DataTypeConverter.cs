@@ -78,10 +78,10 @@ namespace Torlador.Melbetro.Core
                     break;
                 // Decimal shares the Double category, so callers see one numeric kind for both.
                 case TypeCode.Decimal:
-                    basedatatype = BaseDataType.Double;
+                    basedatatype = BaseDataType.Numeric;
                     break;
                 case TypeCode.Double:
-                    basedatatype = BaseDataType.Double;
+                    basedatatype = BaseDataType.Numeric;
                     break;
                 case TypeCode.Int16:
                     basedatatype = BaseDataType.Int;

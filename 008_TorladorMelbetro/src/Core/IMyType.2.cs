@@ -5,8 +5,6 @@ using System.Linq.Expressions;
 using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.ORM.DBSchema;
 using Torlador.Melbetro.ORM.BizModel;
-using Torlador.Melbetro.ORM.Management;
-using Torlador.Melbetro.Core.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.ORM.Core;
 using Torlador.Melbetro.ORM;

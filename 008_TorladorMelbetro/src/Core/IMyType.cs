@@ -2,7 +2,6 @@ using System;
 using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.ORM.DBSchema;
 using Torlador.Melbetro.ORM.BizModel;
-using Torlador.Melbetro.ORM.Management;
 using Torlador.Melbetro.ORM.Core;
 using Torlador.Melbetro.DBServices;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Torlador.Melbetro.ORM.ClassModel;
-using Torlador.Melbetro.ORM.Management;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.Core;
 namespace Torlador.Melbetro.Core

@@ -3,7 +3,6 @@ using Torlador.Melbetro.ORM.DBSchema;
 using System.Collections;
 using System.Collections.Concurrent;
 using Torlador.Melbetro.ORM.BizModel;
-using Torlador.Melbetro.ORM.Management;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.ORM.Core;
 using IOperation = Torlador.Melbetro.ORM.BizModel.IOperation;

@@ -1,4 +1,3 @@
-using Torlador.Melbetro.Core.Core;
 using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.ORM.Core;
 using Torlador.Melbetro.ORM.DBSchema;
@@ -25,7 +24,7 @@ namespace Torlador.Melbetro.Core
         /// When onlyOwner is true, the schema is limited to the owner type.
         /// </summary>
         TableSchema GetTableSchema(bool onlyOwner = false);
-        ITableField GetTableField(string name, NameObfuscateType obfuscateType = NameObfuscateType.Clear);
+        ITableField GetTableField(string name, NameObfuscateType obfuscateType = NameObfuscateType.None);
         ITableField GetTableField(PropertyInfo p);
         IPropertyValueRule GetPropertyValueRule(PropertyInfo p);
         /// <summary>

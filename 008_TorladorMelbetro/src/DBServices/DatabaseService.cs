@@ -70,7 +70,7 @@ namespace Torlador.Melbetro.DBServices {
         public OperationType ErrorDefaultOperation { get; set; }
 
         // 数据库构造函数中注入
-        protected DatabaseService(ILogService logService, OperationType defaultOperation = OperationType.Output)
+        protected DatabaseService(ILogService logService, OperationType defaultOperation = OperationType.CommitAndError)
             : base(logService, false) {
 
             ErrorDefaultOperation = defaultOperation;
@@ -98,7 +98,7 @@ namespace Torlador.Melbetro.DBServices {
         /// Each resolution gets a new instance. The connection dictionaries below are static, so
         /// they are shared by every instance and every provider subclass.
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Transient;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Thread;
 
         public bool AutoCloseConnection { get; set; } = true;
 
@@ -483,7 +483,7 @@ namespace Torlador.Melbetro.DBServices {
                             // have already run.
                             batchCommand.Remove(0, batchCommand.Length);
 
-                            LogDbSql(cmd.CommandText, queryType, SqlOpType.Successfully);
+                            LogDbSql(cmd.CommandText, queryType, SqlOpType.Execute);
                         }
                     }
                     // Runs the remainder when the count is not a multiple of frequency. With an
@@ -496,7 +496,7 @@ namespace Torlador.Melbetro.DBServices {
 
                         batchCommand.Remove(0, batchCommand.Length);
 
-                        LogDbSql(cmd.CommandText, queryType, SqlOpType.Successfully);
+                        LogDbSql(cmd.CommandText, queryType, SqlOpType.Execute);
                     }
                 }
                 catch (System.Exception ex) {
@@ -507,7 +507,7 @@ namespace Torlador.Melbetro.DBServices {
                     // the rows from those earlier batches.
                     foreach (string commandText in commandTextList) {
 
-                        LogDbSql(commandText, queryType, SqlOpType.Failed);
+                        LogDbSql(commandText, queryType, SqlOpType.Error);
                     }
 
                     this.LogError(MetaCodes.S1010, ex.ToString(), "{多条语句,请查看SQL日志}");
@@ -560,12 +560,12 @@ namespace Torlador.Melbetro.DBServices {
                 try {
                     result = cmd.ExecuteNonQuery();
 
-                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", queryType, SqlOpType.Successfully);
+                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", queryType, SqlOpType.Execute);
                 }
                 catch (System.Exception ex) {
                     exceptionAction?.Invoke(GetDbExceptionMessage(ex));
 
-                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", queryType, SqlOpType.Failed);
+                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", queryType, SqlOpType.Error);
 
                     this.LogError(MetaCodes.S1011, ex.ToString(), commandText);
                 }
@@ -646,12 +646,12 @@ namespace Torlador.Melbetro.DBServices {
                             try {
                                 result += cmd.ExecuteNonQuery();
 
-                                LogDbSql(cmd.CommandText, SqlQueryType.Transaction, SqlOpType.Successfully);
+                                LogDbSql(cmd.CommandText, SqlQueryType.Transaction, SqlOpType.Execute);
                             }
                             catch (System.Exception ex1) {
                                 exceptionAction?.Invoke(GetDbExceptionMessage(ex1));
 
-                                LogDbSql(parameter.Sql, SqlQueryType.Transaction, SqlOpType.Failed);
+                                LogDbSql(parameter.Sql, SqlQueryType.Transaction, SqlOpType.Error);
 
                                 this.LogError(MetaCodes.S1003, ex1.ToString(), parameter.Sql);
                             }
@@ -722,12 +722,12 @@ namespace Torlador.Melbetro.DBServices {
                         // Failed and is followed by a rollback attempt.
                         tran.Commit();
 
-                        LogDbSql(cmd.CommandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Transaction, SqlOpType.Successfully);
+                        LogDbSql(cmd.CommandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Transaction, SqlOpType.Execute);
                     }
                     catch (System.Exception ex) {
                         exceptionAction?.Invoke(GetDbExceptionMessage(ex));
 
-                        LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Transaction, SqlOpType.Failed);
+                        LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Transaction, SqlOpType.Error);
 
                         this.LogError(MetaCodes.S1003, ex.ToString(), (commandText + "{" + sbParaValues.ToString() + "}"));
 
@@ -800,12 +800,12 @@ namespace Torlador.Melbetro.DBServices {
                         }
                     }
 
-                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Successfully);
+                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Execute);
                 }
                 catch (System.Exception ex) {
                     exceptionAction?.Invoke(GetDbExceptionMessage(ex));
 
-                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Failed);
+                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Error);
 
                     this.LogError(MetaCodes.S1012, ex.ToString());
                 }
@@ -852,12 +852,12 @@ namespace Torlador.Melbetro.DBServices {
                     // 执行命令并把数据表返回给数据集
                     adapter.Fill(ds);
 
-                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Successfully);
+                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Execute);
                 }
                 catch (System.Exception ex) {
                     exceptionAction?.Invoke(GetDbExceptionMessage(ex));
 
-                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Failed);
+                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Error);
 
                     this.LogError(MetaCodes.S1006, ex.ToString());
                 }
@@ -916,12 +916,12 @@ namespace Torlador.Melbetro.DBServices {
                 try {
                     result = cmd.ExecuteScalar();
 
-                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Successfully);
+                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Execute);
                 }
                 catch (System.Exception ex) {
                     exceptionAction?.Invoke(GetDbExceptionMessage(ex));
 
-                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Failed);
+                    LogDbSql(commandText + "{" + sbParaValues.ToString() + "}", SqlQueryType.Select, SqlOpType.Error);
 
                     this.LogError(MetaCodes.S1007, ex.ToString());
                 }
@@ -942,16 +942,16 @@ namespace Torlador.Melbetro.DBServices {
         /// the binary, VarChar and Xml cases that only break out, stays VARCHAR.
         /// </summary>
         public BaseDataType ConvertToBaseDataType(SqlDbType type) {
-            BaseDataType result = BaseDataType.VARCHAR;
+            BaseDataType result = BaseDataType.String;
 
             switch (type) {
                 // Bit and UniqueIdentifier are treated as NUMBER, so length checks apply to them
                 // like integers.
                 case SqlDbType.Bit:
-                result = BaseDataType.NUMBER;
+                result = BaseDataType.Int;
                 break;
                 case SqlDbType.Char:
-                result = BaseDataType.CHAR;
+                result = BaseDataType.Char;
                 break;
                 case SqlDbType.BigInt:
                 case SqlDbType.Int:
@@ -959,21 +959,21 @@ namespace Torlador.Melbetro.DBServices {
                 case SqlDbType.UniqueIdentifier:
                 case SqlDbType.SmallInt:
                 case SqlDbType.TinyInt:
-                result = BaseDataType.NUMBER;
+                result = BaseDataType.Int;
                 break;
                 case SqlDbType.Decimal:
                 case SqlDbType.Float:
                 case SqlDbType.Money:
                 case SqlDbType.SmallMoney:
-                result = BaseDataType.Decimal;
+                result = BaseDataType.Numeric;
                 break;
                 case SqlDbType.DateTime:
                 case SqlDbType.SmallDateTime:
                 case SqlDbType.Timestamp:
-                result = BaseDataType.DATETIME;
+                result = BaseDataType.DateTime;
                 break;
                 case SqlDbType.Text:
-                result = BaseDataType.CharLong;
+                result = BaseDataType.Text;
                 break;
                 case SqlDbType.Binary:                //System.Byte[]  binary(50) 
                 case SqlDbType.Image:                 //System.Byte[]  image 专用于其他各种图形文件存储的二进制值的数据类型。
@@ -982,7 +982,7 @@ namespace Torlador.Melbetro.DBServices {
                 case SqlDbType.Xml:
                 break;
                 default:
-                result = BaseDataType.VARCHAR;
+                result = BaseDataType.String;
                 break;
             }
 
@@ -1021,20 +1021,20 @@ namespace Torlador.Melbetro.DBServices {
                         // The metadata reports nullability as text, and "0" means the column is
                         // NOT NULL.
                         property.NotNull = row["ISNULLABLE"].ToString() == "0" ? true : false;
-                        property.PropertyFlag = ViewFlag.EditAble | ViewFlag.QueryAble | ViewFlag.TableAble;
+                        property.PropertyFlag = ViewFlag.CanWrite | ViewFlag.CanRead | ViewFlag.VisbileOnList;
                         property.Caption = row["ALIAS"].ToString().Trim();
                         property.DataType = ConvertToBaseDataType(ConvertToSqlDbType(row["XTYPE"]));
                         property.ColumnIndex = Convert.ToInt32((row["INDEX"] == System.DBNull.Value) ? 0 : row["INDEX"]);
 
                         switch (property.DataType) {
-                            case BaseDataType.DATETIME: {
+                            case BaseDataType.DateTime: {
                                 if (row.Table.Columns.Contains("PRECISION")) {
                                     // A DBNull precision becomes 0.
                                     property.PrecisionMS = Convert.ToInt32((row["PRECISION"] == System.DBNull.Value) ? 0 : row["PRECISION"]);
                                 }
                             }
                             break;
-                            case BaseDataType.Decimal: {
+                            case BaseDataType.Numeric: {
                                 if (row.Table.Columns.Contains("PREC")) {
                                     property.Length = Convert.ToInt32((row["PREC"] == System.DBNull.Value) ? 0 : row["PREC"]);
                                 }
@@ -1045,15 +1045,15 @@ namespace Torlador.Melbetro.DBServices {
                                 }
                             }
                             break;
-                            case BaseDataType.NUMBER:
-                            case BaseDataType.VARCHAR: {
+                            case BaseDataType.Int:
+                            case BaseDataType.String: {
                                 if (row.Table.Columns.Contains("LENGTH")) {
                                     // A DBNull length defaults to 256.
                                     property.Length = Convert.ToInt32(row["LENGTH"] == System.DBNull.Value ? 256 : row["LENGTH"]);
                                 }
                             }
                             break;
-                            case BaseDataType.CharLong:
+                            case BaseDataType.Text:
                             break;
                         }
 
@@ -1088,8 +1088,8 @@ namespace Torlador.Melbetro.DBServices {
             if (dt != null && dt.Rows.Count > 0) {
                 dbModel = new DBModel(
                     alias: dt.Rows[0]["ALIAS"] == null ? "" : dt.Rows[0]["ALIAS"].ToString(), //alias一定有，但为了省事，空字符依然可用
-                    tableName: tableName,
-                    beforeSave: "",
+                    name: tableName,
+                    titleField: "",
                     idField: dt.Rows[0]["KEY"].ToString(),
                     keyField: "",
                     baseClass: baseClass,
@@ -1103,7 +1103,7 @@ namespace Torlador.Melbetro.DBServices {
         private DBModel GetDBModel(string alias, string tableName, string idField, string keyField,
             string baseClass = null, DbObjectType objectType = DbObjectType.Table) {
 
-            DBModel dbModel = new DBModel(alias: alias, tableName: tableName, beforeSave: "",
+            DBModel dbModel = new DBModel(alias: alias, name: tableName, titleField: "",
                 idField: idField, keyField: keyField, baseClass: baseClass, objectType: objectType);
 
             return dbModel;
@@ -1197,7 +1197,7 @@ namespace Torlador.Melbetro.DBServices {
         //ITableField modelTableField 是 模型定义字段  ITableField dbTableField 是数据库查到的字段信息
         public virtual bool CheckTableField(ITableField modelTableField, ITableField dbTableField) {
             // VARCHAR 类型 字段长度不对 需要修改
-            if (modelTableField.DataType == BaseDataType.VARCHAR) {
+            if (modelTableField.DataType == BaseDataType.String) {
                 // A longer database column is accepted, and only a shorter one means the column
                 // needs changing.
                 if (dbTableField.Length < modelTableField.Length) {
@@ -1205,13 +1205,13 @@ namespace Torlador.Melbetro.DBServices {
                 }
             }
             // Number 类型  字段长度不对 需要修改
-            if (modelTableField.DataType == BaseDataType.NUMBER) {
+            if (modelTableField.DataType == BaseDataType.Int) {
                 if (dbTableField.Length < modelTableField.Length) {
                     return false;
                 }
             }
             // Decimal 类型 
-            if (modelTableField.DataType == BaseDataType.Decimal) {
+            if (modelTableField.DataType == BaseDataType.Numeric) {
                 //Prec和 scale 不相同  需要修改
                 if (dbTableField.Length != modelTableField.Length || dbTableField.Scale != modelTableField.Scale) {
                     // A decimal must match exactly, because Length holds the precision here and a
@@ -1220,7 +1220,7 @@ namespace Torlador.Melbetro.DBServices {
                 }
             }
             // DateTime 类型
-            if (modelTableField.DataType == BaseDataType.DATETIME) {
+            if (modelTableField.DataType == BaseDataType.DateTime) {
                 // 时间精度不相同 需要修改
                 if (dbTableField.PrecisionMS != modelTableField.PrecisionMS) {
                     return false;

@@ -13,25 +13,35 @@ namespace Torlador.Melbetro.DBServices
         /// 存储表
         /// </summary>
         [Color("green")]
-        [Text("存储表", LangCode.zh_cn)]
+        [Text("存储表", LangCode.zh_CN)]
         Table,
         /// <summary>
         /// 内存表
         /// </summary>
         [Color("green")]
-        [Text("内存表", LangCode.zh_cn)]
+        [Text("内存表", LangCode.zh_CN)]
         Memory,
         /// <summary>
         /// 临时表
         /// </summary>
         [Color("green")]
-        [Text("临时表", LangCode.zh_cn)]
+        [Text("临时表", LangCode.zh_CN)]
         Temporary,
         /// <summary>
         /// 视图
         /// </summary>
         [Color("red")]
-        [Text("视图", LangCode.zh_cn)]
-        View
+        [Text("视图", LangCode.zh_CN)]
+        View,
+        /// <summary>
+        /// 存储过程
+        /// </summary>
+        [Text("存储过程", LangCode.zh_CN)]
+        Procedure,
+        /// <summary>
+        /// 函数
+        /// </summary>
+        [Text("函数", LangCode.zh_CN)]
+        Function
     }
 }

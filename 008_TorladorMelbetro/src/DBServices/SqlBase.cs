@@ -9,7 +9,6 @@ using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.Hook;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
-using Torlador.Melbetro.Expression;
 using Torlador.Melbetro.Log;
 
 namespace Torlador.Melbetro.DBServices
@@ -191,8 +190,8 @@ namespace Torlador.Melbetro.DBServices
             {
                 switch (_sql_type)
                 {
-                    case SqlQueryType.First:
-                    case SqlQueryType.Sql:
+                    case SqlQueryType.Select:
+                    case SqlQueryType.Scalar:
                         {
                             sb.Append(" select ");
 
@@ -319,7 +318,7 @@ namespace Torlador.Melbetro.DBServices
                 // instead of an exception reaching the caller.
                 sb.Clear();
 
-                new ExceptionHook<MetaCodes>(MetaCodes.BuildSqlError, ex.ToString()).Submit(OperationType.Initializing, LogSource.Orm);
+                new ExceptionHook<MetaCodes>(MetaCodes.BuildSqlError, ex.ToString()).Submit(OperationType.CommitAndError, LogSource.System);
             }
 
             // Subqueries are embedded in an outer statement, so they get no terminating semicolon.
@@ -343,7 +342,7 @@ namespace Torlador.Melbetro.DBServices
         {
             var logger = GetService<Torlador.Melbetro.Log.ILogService>(Torlador.Melbetro.Log.LogService.Default);
             logger.BeginCapture("");
-            logger.DbSql(sql, sqlType, Torlador.Melbetro.Log.SqlOpType.DoQuery, start, end);
+            logger.DbSql(sql, sqlType, Torlador.Melbetro.Log.SqlOpType.Execute, start, end);
             logger.CommitCapture();
         }
 

@@ -24,7 +24,15 @@ namespace Torlador.Melbetro.DBServices
         /// <summary>
         /// 服务生命周期
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Instance;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Thread;
+
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override IMonitorInfo GetMonitorInfo()
+        {
+            return new MonitorInfo(this);
+        }
 
         /// <summary>
         /// 表名前缀

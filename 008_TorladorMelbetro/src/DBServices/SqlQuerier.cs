@@ -9,6 +9,7 @@ using Torlador.Melbetro.ORM.DBSchema;
 
 namespace Torlador.Melbetro.DBServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Sql操作工具类
     /// </summary>
@@ -24,7 +25,15 @@ namespace Torlador.Melbetro.DBServices
         
         public override Core.ServiceLifeScope LifeScope
         {
-            get { return Core.ServiceLifeScope.Transient; }
+            get { return Core.ServiceLifeScope.Thread; }
+        }
+
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override Core.IMonitorInfo GetMonitorInfo()
+        {
+            return new Core.MonitorInfo(this);
         }
 
         public string Prefix { get { if (this._prefix != null) return this._prefix; else return ""; } }
@@ -112,11 +121,11 @@ namespace Torlador.Melbetro.DBServices
         {
             if (value == null)
             {
-                return Where(LogicType.And, "default", LogicType.And, fieldName, OperatorType.IsNull, value);
+                return Where(LogicType.AND, "default", LogicType.AND, fieldName, OperatorType.IsNull, value);
             }
             else
             {
-                return Where(LogicType.And, "default", LogicType.And, fieldName, OperatorType.Equal, value);
+                return Where(LogicType.AND, "default", LogicType.AND, fieldName, OperatorType.Equal, value);
             }
         }
 
@@ -124,11 +133,11 @@ namespace Torlador.Melbetro.DBServices
         {
             if (value == null)
             {
-                return Where(gLogic,group, LogicType.And, fieldName, OperatorType.IsNull, value);
+                return Where(gLogic,group, LogicType.AND, fieldName, OperatorType.IsNull, value);
             }
             else
             {
-                return Where(gLogic,group, LogicType.And, fieldName, OperatorType.Equal, value);
+                return Where(gLogic,group, LogicType.AND, fieldName, OperatorType.Equal, value);
             }
         }
 
@@ -143,7 +152,7 @@ namespace Torlador.Melbetro.DBServices
         /// <returns></returns>
         public SqlQuerier Where(string field, OperatorType op, object value)
         {
-            return Where(LogicType.And, "default", LogicType.And, field, op, value);
+            return Where(LogicType.AND, "default", LogicType.AND, field, op, value);
         }
 
         /// <summary>
@@ -156,7 +165,7 @@ namespace Torlador.Melbetro.DBServices
         /// <returns></returns>
         public SqlQuerier Where(LogicType gLogic, string group, string fieldName, OperatorType op, object value)
         {
-            return Where(gLogic,group, LogicType.And, fieldName, op, value);
+            return Where(gLogic,group, LogicType.AND, fieldName, op, value);
         }
 
 
@@ -197,7 +206,7 @@ namespace Torlador.Melbetro.DBServices
         public SqlQuerier Where(LogicType logic, string fieldName, OperatorType op, object value)
         {
 
-            return Where(WhereTypes.Where, LogicType.And, "default", logic, new Condition(ConditionType.Constant, fieldName), op, new Condition(ConditionType.Value, value));
+            return Where(WhereTypes.Where, LogicType.AND, "default", logic, new Condition(ConditionType.FieldName, fieldName), op, new Condition(ConditionType.Value, value));
         }
 
         private SqlQuerier Where(WhereTypes type, IExpression expression, string group = "root")
@@ -205,7 +214,7 @@ namespace Torlador.Melbetro.DBServices
             if (expression == null) return this;
 
             //案两侧走表达式时，需套括弧
-            if (expression.Left.Type == ConditionType.Exp && expression.Right.Type == ConditionType.Exp)
+            if (expression.Left.Type == ConditionType.Expression && expression.Right.Type == ConditionType.Expression)
             {
                 this.Where(type, expression.Op.Logic, group, expression.Op.Logic, (IExpression)expression.Left, expression.Op.Logic, (IExpression)expression.Right);
                 return this;
@@ -318,11 +327,11 @@ namespace Torlador.Melbetro.DBServices
             string returnVal = "";
             switch (condition.Type)
             {
-                case ConditionType.Variable:
+                case ConditionType.Field:
                     returnVal = _dbService.GetFormatName(((ITableField)condition.GetObject()).ColumnName);
                     break;
 
-                case ConditionType.Constant:
+                case ConditionType.FieldName:
                     returnVal = _dbService.GetFormatName(condition.GetObject().ToString());
                     break;
                 case ConditionType.Value:
@@ -380,11 +389,11 @@ namespace Torlador.Melbetro.DBServices
                     }
 
                     break;
-                case ConditionType.SubSelect:
+                case ConditionType.Funcion:
                     returnVal = condition.GetObject().ToString();
                     break;
                 
-                case ConditionType.Exp:
+                case ConditionType.Expression:
                     returnVal = "(" + GetExpressionSql((IExpression)condition) + ")";
                     break;
             }
@@ -393,7 +402,7 @@ namespace Torlador.Melbetro.DBServices
 
         string GetExpressionSql(IExpression expression)
         {
-            if (expression.Left.Type == ConditionType.Exp && expression.Right.Type == ConditionType.Exp)
+            if (expression.Left.Type == ConditionType.Expression && expression.Right.Type == ConditionType.Expression)
             {
                 return $"{GetConditionSql(expression.Left)} {expression.Op.Logic.GetValue()} {GetConditionSql(expression.Right)}";
             }
@@ -410,7 +419,7 @@ namespace Torlador.Melbetro.DBServices
         /// <returns></returns>
         public SqlQuerier WhereIn(string field, SqlView view)
         {
-            return WhereIn(LogicType.And, field, view);
+            return WhereIn(LogicType.AND, field, view);
         }
         public SqlQuerier WhereIn(LogicType logic, string field, SqlView view)
         {
@@ -430,7 +439,7 @@ namespace Torlador.Melbetro.DBServices
         /// <returns></returns>
         public SqlQuerier WhereNotIn(string field, SqlView view)
         {
-            return WhereNotIn(LogicType.And, field, view);
+            return WhereNotIn(LogicType.AND, field, view);
         }
         public SqlQuerier WhereNotIn(LogicType logic, string field, SqlView view)
         {
@@ -665,17 +674,17 @@ namespace Torlador.Melbetro.DBServices
             switch (op)
             {
                 case OperatorType.Equal:
-                case OperatorType.Eq:
+                case OperatorType.Equals:
                     _joinOn.AppendFormat("{0}.{1} = {2}.{3}", _leftTableName, leftField_format, _rightTableName, rightField_format);
                     break;
-                case OperatorType.No:
-                case OperatorType.Not:
+                case OperatorType.NotEqual:
+                case OperatorType.NotEquals:
                     _joinOn.AppendFormat("{0}.{1} != {2}.{3}", _leftTableName, leftField_format, _rightTableName, rightField_format);
                     break;
                 case OperatorType.Like:
                     _joinOn.AppendFormat("{0}.{1}  like {2}.{3}", _leftTableName, leftField_format, _rightTableName, rightField_format);
                     break;
-                case OperatorType.NoLike:
+                case OperatorType.NotLike:
                     _joinOn.AppendFormat("{0}.{1}  not like {2}.{3}", _leftTableName, leftField_format, _rightTableName, rightField_format);
                     break;
                 default:
@@ -798,7 +807,7 @@ namespace Torlador.Melbetro.DBServices
                         if (_is_limit)//mysql,sqlite
                             sbRtn.Append(GetDeleteLimitString());
                         break;
-                    case SqlQueryType.Unknow:
+                    case SqlQueryType.None:
                         break;
                     default:
                         break;
@@ -876,7 +885,7 @@ namespace Torlador.Melbetro.DBServices
         /// <param name="fieldExpressions">需要返回的列，包含字段名称以及别名</param>
         public SqlQuerier Select(params string[] fieldExpressions)
         {
-            if (this._sql_type != SqlQueryType.Unknow &&
+            if (this._sql_type != SqlQueryType.None &&
                 this._sql_type != SqlQueryType.Select)
                 throw new Exception("当前Sql操作已指定，Select操作被拒绝。");
 
@@ -899,7 +908,7 @@ namespace Torlador.Melbetro.DBServices
             if (string.IsNullOrEmpty(fieldExpression))
                 throw new ArgumentNullException("fieldExpression");
 
-            if (this._sql_type != SqlQueryType.Unknow &&
+            if (this._sql_type != SqlQueryType.None &&
                 this._sql_type != SqlQueryType.Select)
                 throw new Exception("当前Sql操作已指定，Select操作被拒绝。");
             this._sql_type = SqlQueryType.Scalar;
@@ -909,7 +918,7 @@ namespace Torlador.Melbetro.DBServices
         public SqlQuerier Count(string fieldExpression = "*")
         {
 
-            if (this._sql_type != SqlQueryType.Unknow &&
+            if (this._sql_type != SqlQueryType.None &&
                 this._sql_type != SqlQueryType.Scalar)
                 throw new Exception("当前Sql操作已指定，Count操作被拒绝。");
             this._sql_type = SqlQueryType.Scalar;
@@ -934,7 +943,7 @@ namespace Torlador.Melbetro.DBServices
         /// <param name="value">对应字段的值，若为Sql语句则直接添加为对应字段值</param>
         public SqlQuerier Insert()
         {
-            if (this._sql_type != SqlQueryType.Unknow
+            if (this._sql_type != SqlQueryType.None
                 && this._sql_type != SqlQueryType.Insert)
                 throw new Exception("当前Sql操作已指定，Insert操作被拒绝。");
             if (_view != null)
@@ -952,7 +961,7 @@ namespace Torlador.Melbetro.DBServices
         {
             if (string.IsNullOrEmpty(fieldName))
                 throw new ArgumentNullException(fieldName);
-            if (_sql_type == SqlQueryType.Unknow)
+            if (_sql_type == SqlQueryType.None)
                 Insert();
             if (_sql_type != SqlQueryType.Insert)
                 throw new Exception("当前Sql操作已指定，Insert操作被拒绝。");
@@ -999,7 +1008,7 @@ namespace Torlador.Melbetro.DBServices
         public SqlQuerier Update()
         {
 
-            if (this._sql_type != SqlQueryType.Unknow &&
+            if (this._sql_type != SqlQueryType.None &&
                    this._sql_type != SqlQueryType.Update)
                 throw new Exception("当前Sql操作已指定，Update操作被拒绝。");
             if (_view != null)
@@ -1020,7 +1029,7 @@ namespace Torlador.Melbetro.DBServices
             if (string.IsNullOrWhiteSpace(fieldName) || string.IsNullOrEmpty(fieldName))
                 throw new ArgumentNullException("field");
 
-            if (_sql_type == SqlQueryType.Unknow)
+            if (_sql_type == SqlQueryType.None)
                 Update();
 
             if (this._sql_type != SqlQueryType.Update)
@@ -1066,7 +1075,7 @@ namespace Torlador.Melbetro.DBServices
         /// <returns></returns>
         public SqlQuerier Delete()
         {
-            if (this._sql_type != SqlQueryType.Unknow &&
+            if (this._sql_type != SqlQueryType.None &&
                    this._sql_type != SqlQueryType.Delete)
                 throw new Exception("当前Sql操作已指定，Delete操作被拒绝。");
             if (_view != null)
@@ -1100,7 +1109,7 @@ namespace Torlador.Melbetro.DBServices
             bool unSupportOperationException = false;
             switch (this._sql_type)
             {
-                case SqlQueryType.Unknow:
+                case SqlQueryType.None:
                 case SqlQueryType.Scalar:
                 case SqlQueryType.Select:
                 default:
@@ -1131,7 +1140,7 @@ namespace Torlador.Melbetro.DBServices
         /// <returns></returns>
         public object Execute(object defaultValue, bool reset = true)
         {
-            if (this._sql_type == SqlQueryType.Unknow)
+            if (this._sql_type == SqlQueryType.None)
                 throw new Exception("没有有效的执行内容：请执行Select、Update、Insert或Delete方法，指定执行内容。");
             object returnVal = null;
             string sql_text = "";
@@ -1195,7 +1204,7 @@ namespace Torlador.Melbetro.DBServices
                     case SqlQueryType.Delete:
                         returnVal = _dbService.ExecuteByTransaction(_exceptionAction, sql_text, _params.ToArray());
                         break;
-                    case SqlQueryType.Unknow:
+                    case SqlQueryType.None:
                         break;
                     default:
                         break;
@@ -1209,6 +1218,23 @@ namespace Torlador.Melbetro.DBServices
                 return defaultValue;
             }
             return returnVal;
+        }
+
+        /// <summary>
+        /// Runs the statement and returns its result as an object, or null when there is none.
+        /// </summary>
+        public object Execute()
+        {
+            return Execute(null, true);
+        }
+
+        /// <summary>
+        /// Runs the statement and converts its result to the type of defaultValue, which is returned
+        /// when there is no result.
+        /// </summary>
+        public T Execute<T>(T defaultValue, bool reset = true)
+        {
+            return Execute((object)defaultValue, reset).ConvertTo<T>(defaultValue);
         }
         #endregion
         #region GetSql组成部分相关

@@ -12,19 +12,19 @@ namespace Torlador.Melbetro.DBServices
         /// 简单视图
         /// </summary>
         [Color("blue")]
-        [Text("简单视图", LangCode.zh_cn)]
+        [Text("简单视图", LangCode.zh_CN)]
         Simple,
         /// <summary>
         /// 二维关联视图
         /// </summary>
         [Color("green")]
-        [Text("Join视图", LangCode.zh_cn)]
+        [Text("Join视图", LangCode.zh_CN)]
         JoinView,
         /// <summary>
         /// 纵向并集关联视图
         /// </summary>
         [Color("red")]
-        [Text("Union视图", LangCode.zh_cn)]
+        [Text("Union视图", LangCode.zh_CN)]
         UnionView
     }
 }

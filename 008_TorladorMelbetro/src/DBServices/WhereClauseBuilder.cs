@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace Torlador.Melbetro.DBServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// WhereClauseBuilder 类，带组的表达式树构造器
     /// </summary>

@@ -5,6 +5,7 @@ using System.Text;
 
 namespace Torlador.Melbetro.DBServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// WhereClauseExpression表达式实现类
     /// </summary>

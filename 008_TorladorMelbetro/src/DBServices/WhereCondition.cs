@@ -5,6 +5,7 @@ using Torlador.Melbetro.Extensions;
 
 namespace Torlador.Melbetro.DBServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 表示下层查询条件
     ///  封装生成的Where条件组信息
@@ -63,8 +64,8 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         public string Field
         {
-            get { return field; }
-            private set { field = value; }
+            get { return this.field; }
+            private set { this.field = value; }
         }
 
         /// <summary>
@@ -102,8 +103,8 @@ namespace Torlador.Melbetro.DBServices
         /// overwrites all of them.
         /// </summary>
         private string group = "default";
-        private LogicType glogicOp = LogicType.And;
-        private LogicType logicOp = LogicType.And;
+        private LogicType glogicOp = LogicType.AND;
+        private LogicType logicOp = LogicType.AND;
         private string field = "";
         private OperatorType op = OperatorType.Equal;
         
@@ -114,19 +115,19 @@ namespace Torlador.Melbetro.DBServices
         /// Passes null as group, so Group ends up null here, not "default".
         /// </summary>
         public WhereCondition(string field, OperatorType op, params string[] value)
-            : this(LogicType.And, null, LogicType.And, field, op, value)
+            : this(LogicType.AND, null, LogicType.AND, field, op, value)
         {
         }
 
         public WhereCondition(LogicType gLogicOp, string group, string field, OperatorType op, params string[] value)
-            : this(gLogicOp, group, LogicType.And, field, op, value)
+            : this(gLogicOp, group, LogicType.AND, field, op, value)
         {
         }
         /// <summary>
         /// Any opType that converts to OperatorType.None makes the main constructor throw.
         /// </summary>
         public WhereCondition(LogicType gLogicOp, string group, string field, string opType, params string[] value)
-            : this(gLogicOp, group, LogicType.And, field, opType.ConvertTo<OperatorType>(OperatorType.None), value)
+            : this(gLogicOp, group, LogicType.AND, field, opType.ConvertTo<OperatorType>(OperatorType.None), value)
         {
         }
         /// <param name="gLogicOp">组逻辑</param>
@@ -136,7 +137,7 @@ namespace Torlador.Melbetro.DBServices
         /// <param name="op">操作符</param>
         /// <param name="values">操作值限定有多个值时，需要作为子集条件对象来处理</param>
         public WhereCondition(LogicType gLogicOp, string group, LogicType logicOp, string field, OperatorType op, params string[] values)
-            : this(gLogicOp, ConditionType.None, group, logicOp, field, op, values)
+            : this(gLogicOp, ConditionType.FieldName, group, logicOp, field, op, values)
         {
         }
         /// <param name="gLogicOp">组逻辑</param>

@@ -127,11 +127,11 @@ namespace Torlador.Melbetro.ORM
                         if (setValue != null && setValue.ToString().Length > tableSchema.Length)
                         {
                             setValue = setValue.ToString().Substring(0, tableSchema.Length);
-                            new ExceptionHook<MetaCodes>(MetaCodes.S3101, new string[] { typeof(T).FullName, tableSchema.ColumnName, tableSchema.Length.ToString(), setValue.ToString() }).Submit(OperationType.WriteValue, LogSource.DBService);
+                            new ExceptionHook<MetaCodes>(MetaCodes.S3101, new string[] { typeof(T).FullName, tableSchema.ColumnName, tableSchema.Length.ToString(), setValue.ToString() }).Submit(OperationType.CommitAndError, LogSource.System);
                         }
                         break;
                     }
-                case BaseDataType.Boolean:
+                case BaseDataType.Int:
                     {
                         // Booleans are stored as 0 or 1. The match ignores case, so "True" and
                         // "TRUE" both become 1.
@@ -166,11 +166,11 @@ namespace Torlador.Melbetro.ORM
                         if (setValue != null && setValue.ToString().Length > tableSchema.Length)
                         {
                             setValue = setValue.ToString().Substring(0, tableSchema.Length);
-                            new ExceptionHook<MetaCodes>(MetaCodes.S3101, new string[] { typeof(T).FullName, tableSchema.ColumnName, tableSchema.Length.ToString(), setValue.ToString() }).Submit(OperationType.WriteValue, LogSource.DBService);
+                            new ExceptionHook<MetaCodes>(MetaCodes.S3101, new string[] { typeof(T).FullName, tableSchema.ColumnName, tableSchema.Length.ToString(), setValue.ToString() }).Submit(OperationType.CommitAndError, LogSource.System);
                         }
                         break;
                     }
-                case BaseDataType.Boolean:
+                case BaseDataType.Int:
                     {
                         if (setValue?.ToString().ToLower() == "false")
                         {
@@ -256,7 +256,7 @@ namespace Torlador.Melbetro.ORM
             }
             // Rows are updated only where a matching view row exists on the left column compared
             // to the right expression. The joinType argument is not used here.
-            this.WhereExists(new ConditionExpression(leftFiled.GetCondition("default", null), new LambdaExpressionOperator() { Operator = op }, new Condition(ConditionType.ExpressionFormat, rightField)));
+            this.WhereExists(new ConditionExpression(leftFiled.GetCondition("default", null), new LambdaExpressionOperator() { Operator = op }, new Condition(ConditionType.Funcion, rightField)));
             return this;
         }
         public IDBOperator<T> Where(Expression<Func<T, bool>> expression)

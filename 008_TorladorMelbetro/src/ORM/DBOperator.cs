@@ -45,7 +45,7 @@ namespace Torlador.Melbetro.ORM
             _modelType = modelType;
             _tableNameSuffix = tableNameSuffix;
             /*构建SQLBuilder*/
-            var sqlBuilder = dbSession.CreateSqlBuilder(usingParameter ? SqlBuilderType.SqlParamsBuilder : SqlBuilderType.SqlBuilder, ErrorHandler);
+            var sqlBuilder = dbSession.CreateSqlBuilder(usingParameter ? SqlBuilderType.UsingParameter : SqlBuilderType.NotParameter, ErrorHandler);
             // The table name is resolved here, once; a suffix passed in the constructor is fixed
             // for the life of the operator.
             sqlQuerier = (SqlQuerier)(sqlBuilder.Table(modelType.GetTableName(), _tableNameSuffix, ""));

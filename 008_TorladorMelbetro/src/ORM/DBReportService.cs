@@ -13,6 +13,7 @@ using Torlador.Melbetro.ORM.Extensions;
 
 namespace Torlador.Melbetro.ORM
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 统计 服务
     /// </summary>
@@ -22,7 +23,7 @@ namespace Torlador.Melbetro.ORM
         /// Transient lifetime gives each resolve a fresh instance. The fields below build up query
         /// state across calls and are cleared only after a query runs or a view is taken.
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Transient;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Thread;
 
         public IDBSession DbSession { get; private set; }
 
@@ -286,7 +287,7 @@ namespace Torlador.Melbetro.ORM
 		public DataTable Execute(DataTable defaultValue = null)
         {
             // Debug mode builds with EasyCompile; otherwise SafeCompile is used.
-            var builder = DbSession.CreateSqlBuilder(this.IsDebug ? Core.SqlBuilderType.EasyCompile : Core.SqlBuilderType.SafeCompile)
+            var builder = DbSession.CreateSqlBuilder(this.IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter)
                                     .Table(_table_name, _table_name_suffix)
                                     .Select(_select_fields.ToArray())
                                     .GroupBy(_groupby_fields.ToArray())
@@ -339,7 +340,7 @@ namespace Torlador.Melbetro.ORM
         /// </summary>
         private SqlQuerier GetSqlQuerier(string paramsPrefix)
         {
-            var builder = DbSession.CreateSqlBuilder(this.IsDebug ? Core.SqlBuilderType.EasyCompile : Core.SqlBuilderType.SafeCompile)
+            var builder = DbSession.CreateSqlBuilder(this.IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter)
                            .Table(_table_name, _table_name_suffix, paramsPrefix)
                            .Select(_select_fields.ToArray())
                            .GroupBy(_groupby_fields.ToArray())

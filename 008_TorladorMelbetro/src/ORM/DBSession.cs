@@ -40,7 +40,7 @@ namespace Torlador.Melbetro.ORM
         /// <summary>
         /// 服务提供方式
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Transient;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Thread;
 
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace Torlador.Melbetro.ORM
             // Inside a transaction this is always ForTransaction, and the debug and parameter
             // choices apply only outside one. Insert then rejects every non-transactional builder
             // anyway.
-            SqlBuilder sqlBuilder = GetSqlBuilder(IsTransaction ? SqlBuilderType.ForTransaction : IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter);
+            SqlBuilder sqlBuilder = GetSqlBuilder(IsTransaction ? SqlBuilderType.ForTransaction : IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter);
 
             return Insert(sqlBuilder, owner, schema, tableNameSuffix, collection, whereNotExits);
         }
@@ -172,7 +172,7 @@ namespace Torlador.Melbetro.ORM
             // rows.
             if (schema.Columns.Length == 0)
             {
-                new ExceptionHook<MetaCodes>(MetaCodes.S2006, schema.Owner.Owner.FullName).Submit(OperationType.Insert);
+                new ExceptionHook<MetaCodes>(MetaCodes.S2006, schema.Owner.Owner.FullName).Submit(OperationType.CommitAndError);
                 return 0;
             }
 
@@ -265,7 +265,7 @@ namespace Torlador.Melbetro.ORM
                         if (val.ToString().Length > field.Length)
                         {
                             val = val.ToString().Substring(0, field.Length);
-                            new ExceptionHook<MetaCodes>(MetaCodes.S3101, type, field.ColumnName, field.Length.ToString(), val.ToString()).Submit(OperationType.Insert);
+                            new ExceptionHook<MetaCodes>(MetaCodes.S3101, type, field.ColumnName, field.Length.ToString(), val.ToString()).Submit(OperationType.CommitAndError);
                         }
                         break;
                     }
@@ -280,7 +280,7 @@ namespace Torlador.Melbetro.ORM
                         }
                         break;
                     }
-                case BaseDataType.Int64:
+                case BaseDataType.Int:
                     {
                         if (val is DateTime)
                         {
@@ -345,7 +345,7 @@ namespace Torlador.Melbetro.ORM
                 IService securityService = this.GetService(attribute.EncryptService);
                 if (securityService is IFieldSecurityService)
                 {
-                    val = ((IFieldSecurityService)securityService).EncryptAsync(owner, schema.Table, field, val.ToString(), attribute.Area);
+                    val = ((IFieldSecurityService)securityService).EncryptAsync(owner, schema.Table, field, val.ToString(), attribute.Area).Result;
                 }
             }
 
@@ -391,7 +391,7 @@ namespace Torlador.Melbetro.ORM
 
             // Builds the duplicate check on the schema's key column with EqualS against the given
             // key.
-            return Insert(owner, schema, tableNameSuffix, collection, new ConditionExpression(schema.KeyField.ColumnName, OperatorType.EqualS, key));
+            return Insert(owner, schema, tableNameSuffix, collection, new ConditionExpression(schema.KeyField.ColumnName, OperatorType.Equals, key));
         }
 
         /// <summary>
@@ -429,7 +429,7 @@ namespace Torlador.Melbetro.ORM
             }
 
             // Updates the single row whose key column equals key.
-            return Update(owner, schema, tableNameSuffix, collection, new ConditionExpression(schema.KeyField.ColumnName, OperatorType.EqualS, key));
+            return Update(owner, schema, tableNameSuffix, collection, new ConditionExpression(schema.KeyField.ColumnName, OperatorType.Equals, key));
         }
 
         /// <summary>
@@ -455,7 +455,7 @@ namespace Torlador.Melbetro.ORM
         /// <returns></returns>
         public int Update(IDataOwner owner, TableSchema schema, string tableNameSuffix, IPropertyValueCollection collection, IExpression whereExpression)
         {
-            SqlBuilder sqlBuilder = GetSqlBuilder(IsTransaction ? SqlBuilderType.ForTransaction : IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter);
+            SqlBuilder sqlBuilder = GetSqlBuilder(IsTransaction ? SqlBuilderType.ForTransaction : IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter);
 
             return Update(sqlBuilder, owner, schema, tableNameSuffix, collection, whereExpression);
         }
@@ -496,7 +496,7 @@ namespace Torlador.Melbetro.ORM
             // An empty collection issues no SQL. It submits a hook and returns 0.
             if (collection.Keys.Count == 0)
             {
-                new ExceptionHook<MetaCodes>(MetaCodes.S1200, schema.Owner.Owner.FullName).Submit(OperationType.Update);
+                new ExceptionHook<MetaCodes>(MetaCodes.S1200, schema.Owner.Owner.FullName).Submit(OperationType.CommitAndError);
                 return 0;
             }
 
@@ -517,7 +517,7 @@ namespace Torlador.Melbetro.ORM
                 ITableField field = schema.GetColumn(item.ToString());
                 if(field == null)
                 {
-                    new ExceptionHook<MetaCodes>(MetaCodes.UpdateObjectFieldNotExists, schema.Owner.Owner.FullName, item.ToString()).Submit(OperationType.Update);
+                    new ExceptionHook<MetaCodes>(MetaCodes.UpdateObjectFieldNotExists, schema.Owner.Owner.FullName, item.ToString()).Submit(OperationType.CommitAndError);
                     continue;
                 }
 
@@ -593,7 +593,7 @@ namespace Torlador.Melbetro.ORM
                 throw new System.Exception("whereExpression 不允许为空.");
             }
 
-            SqlBuilder sqlBuilder = GetSqlBuilder(IsTransaction ? SqlBuilderType.ForTransaction : IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter);
+            SqlBuilder sqlBuilder = GetSqlBuilder(IsTransaction ? SqlBuilderType.ForTransaction : IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter);
 
             if (!sqlBuilder.IsTransaction)
             {
@@ -638,7 +638,7 @@ namespace Torlador.Melbetro.ORM
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Delete Perssmison");
             }
 
-            SqlBuilder sqlBuilder = GetSqlBuilder(IsTransaction ? SqlBuilderType.ForTransaction : IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter);
+            SqlBuilder sqlBuilder = GetSqlBuilder(IsTransaction ? SqlBuilderType.ForTransaction : IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter);
 
             // Delete also requires an open transaction on the current builder.
             if (!sqlBuilder.IsTransaction)
@@ -670,7 +670,7 @@ namespace Torlador.Melbetro.ORM
             get
             {
                 var key = "is_trans_" + this.Token;
-                var stack = GetData<Stack<string>>(key, ServiceLifeScope.Context);
+                var stack = GetData<Stack<string>>(key, ServiceLifeScope.Thread);
                 return stack != null && stack.Count > 0;
             }
         }
@@ -686,11 +686,11 @@ namespace Torlador.Melbetro.ORM
             // order, so the innermost transaction always ends first.
             var key = "is_trans_" + this.Token;
             //表示事务锁的是当前的这个dbsession
-            var stack = GetData<Stack<string>>(key, ServiceLifeScope.Context);
+            var stack = GetData<Stack<string>>(key, ServiceLifeScope.Thread);
             if (stack == null)
             {
                 stack = new Stack<string>();
-                SetData(key, stack, ServiceLifeScope.Context);
+                SetData(key, stack, ServiceLifeScope.Thread);
             }
             //用flag唯一标识当前这次事务
             var flag = Guid.NewGuid().ToString();
@@ -716,7 +716,7 @@ namespace Torlador.Melbetro.ORM
         public void CancelTransaction()
         {
             var key = "is_trans_" + this.Token;
-            var stack = GetData<Stack<string>>(key, ServiceLifeScope.Context);
+            var stack = GetData<Stack<string>>(key, ServiceLifeScope.Thread);
             if (stack == null || stack.Count == 0)
             {
                 throw new System.Exception("取消事务前，必须先执行BeginTransaction");
@@ -742,7 +742,7 @@ namespace Torlador.Melbetro.ORM
         public int CommitTransaction()
         {
             var key = "is_trans_" + this.Token;
-            var stack = GetData<Stack<string>>(key, ServiceLifeScope.Context);
+            var stack = GetData<Stack<string>>(key, ServiceLifeScope.Thread);
             if (stack == null || stack.Count == 0)
             {
                 throw new System.Exception("提交事务前，必须先执行BeginTransaction");
@@ -804,7 +804,7 @@ namespace Torlador.Melbetro.ORM
             // given order and the first hit is returned.
             if(tableNameSuffix == null || tableNameSuffix.Length == 0)
             {
-                DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
+                DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
                                                      .Select(names)
                                                      .Where(new ConditionExpression(key, OperatorType.Equal, id.ToString()))
                                                      .LimitForSelect(1, 0)
@@ -820,7 +820,7 @@ namespace Torlador.Melbetro.ORM
             {
                 foreach(var item in tableNameSuffix)
                 {
-                    DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
+                    DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
                                                      .Select(names)
                                                      .Where(new ConditionExpression(key, OperatorType.Equal, id.ToString()))
                                                      .LimitForSelect(1, 0)
@@ -874,7 +874,7 @@ namespace Torlador.Melbetro.ORM
 
             if (tableNameSuffix == null || tableNameSuffix.Length == 0)
             {
-                SqlQuerier querier = GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
+                SqlQuerier querier = GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
                                                      .Select(names)
                                                      .Where(new ConditionExpression(keyColumn, OperatorType.Equal, key));
 
@@ -898,7 +898,7 @@ namespace Torlador.Melbetro.ORM
             {
                 foreach (var item in tableNameSuffix)
                 {
-                    SqlQuerier querier = GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
+                    SqlQuerier querier = GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
                                                          .Select(names)
                                                          .Where(new ConditionExpression(keyColumn, OperatorType.Equal, key));
 
@@ -949,7 +949,7 @@ namespace Torlador.Melbetro.ORM
             // A null whereExpression is passed to Where unchanged.
             if (tableNameSuffix == null || tableNameSuffix.Length == 0)
             {
-                DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
+                DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
                                                      .Select(columns)
                                                      .Where(whereExpression)
                                                      .LimitForSelect(1, 0)
@@ -961,7 +961,7 @@ namespace Torlador.Melbetro.ORM
             {
                 foreach (var item in tableNameSuffix)
                 {
-                    DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
+                    DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
                                                          .Select(columns)
                                                          .Where(whereExpression)
                                                          .LimitForSelect(1, 0)
@@ -999,7 +999,7 @@ namespace Torlador.Melbetro.ORM
             Int64 result = 0; ;
             if (tableNameSuffix == null || tableNameSuffix.Length == 0)
             {
-                result += GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
+                result += GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
                                                      .Count("*")
                                                      .Where(whereExpression)
                                                      .Execute(0, true);
@@ -1010,7 +1010,7 @@ namespace Torlador.Melbetro.ORM
                 // first table and 4 in the second give 7.
                 foreach(var item in tableNameSuffix)
                 {
-                    result += GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
+                    result += GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
                                              .Count("*")
                                              .Where(whereExpression)
                                              .Execute(0, true);
@@ -1044,7 +1044,7 @@ namespace Torlador.Melbetro.ORM
             List<IPropertyValueCollection> result = new List<IPropertyValueCollection>();
             if (tableNameSuffix == null || tableNameSuffix.Length == 0)
             {
-                DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
+                DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
                                               .Select(columns)
                                               .Where(whereExpression)
                                               .Execute();
@@ -1057,7 +1057,7 @@ namespace Torlador.Melbetro.ORM
                 // table the order is whatever the database returns.
                 foreach(var item in tableNameSuffix)
                 {
-                    DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
+                    DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
                                               .Select(columns)
                                               .Where(whereExpression)
                                               .Execute();
@@ -1097,7 +1097,7 @@ namespace Torlador.Melbetro.ORM
             List<IPropertyValueCollection> result = new List<IPropertyValueCollection>();
             if (tableNameSuffix == null || tableNameSuffix.Length == 0)
             {
-                DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
+                DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
                                               .Select(columns)
                                               .Where(whereExpression)
                                               .OrderBy(sort)
@@ -1108,7 +1108,7 @@ namespace Torlador.Melbetro.ORM
             {
                 foreach (var item in tableNameSuffix)
                 {
-                    DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
+                    DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
                                                   .Select(columns)
                                                   .Where(whereExpression)
                                                   .Execute();
@@ -1147,7 +1147,7 @@ namespace Torlador.Melbetro.ORM
             List<IPropertyValueCollection> result = new List<IPropertyValueCollection>();
             if (tableNameSuffix == null || tableNameSuffix.Length == 0)
             {
-                DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotUsingParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
+                DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name)
                                               .Select(columns)
                                               .Where(whereExpression)
                                               .OrderBy(sort)
@@ -1202,7 +1202,7 @@ namespace Torlador.Melbetro.ORM
         {
             // The name goes into the SQL text as it is. IF NOT EXISTS makes repeated calls
             // harmless. Errors go to ExceptionHandler.
-            return DbService.Execute(ExceptionHandler, "create database if not EXISTS " + dbName + ";", SqlQueryType.OtherUsing, CommandType.Text);
+            return DbService.Execute(ExceptionHandler, "create database if not EXISTS " + dbName + ";", SqlQueryType.Create, CommandType.Text);
         }
 
         /// <summary>
@@ -1284,7 +1284,7 @@ namespace Torlador.Melbetro.ORM
             if (ts.DivisionTableRoute != null && string.IsNullOrEmpty(tableNameSuffix))
             {
                 new ExceptionHook<MetaCodes>(MetaCodes.S1102, ts.Table.Name, "该表对应类型设置了分表路由特性（DivisionTableRouteAttribute），tableNameSuffix参数不能为空")
-                    .Submit(OperationType.Insert);
+                    .Submit(OperationType.CommitAndError);
                 return;
             }
 
@@ -1302,7 +1302,7 @@ namespace Torlador.Melbetro.ORM
                 if (result.Length == 0)
                 {
                     new ExceptionHook<MetaCodes>(MetaCodes.S1102, ts.Table.Name, "表" + tableName + "不存在。")
-                        .Submit(OperationType.Insert);
+                        .Submit(OperationType.CommitAndError);
                     return;
                 }
 
@@ -1310,7 +1310,7 @@ namespace Torlador.Melbetro.ORM
             }
             catch (System.Exception ex)
             {
-                new ExceptionHook<MetaCodes>(MetaCodes.S1102, ts.Table.Name, ex.ToString()).Submit(OperationType.Insert);
+                new ExceptionHook<MetaCodes>(MetaCodes.S1102, ts.Table.Name, ex.ToString()).Submit(OperationType.CommitAndError);
             }
         }
 
@@ -1341,7 +1341,7 @@ namespace Torlador.Melbetro.ORM
                 column.ColumnExist = !string.IsNullOrEmpty(column.ColumnName) && columns.ContainsKey(column.ColumnName) ? ColumnExistState.Exists : ColumnExistState.NotExists;
                 if (column.ColumnExist == ColumnExistState.NotExists)
                 {
-                    new ExceptionHook<MetaCodes>(MetaCodes.S1100, modelTableSchema.Table.Name, column.ColumnName).Submit(OperationType.Insert);
+                    new ExceptionHook<MetaCodes>(MetaCodes.S1100, modelTableSchema.Table.Name, column.ColumnName).Submit(OperationType.CommitAndError);
                     continue;
                 }
 
@@ -1355,13 +1355,13 @@ namespace Torlador.Melbetro.ORM
                 // are accepted silently.
                 switch (column.DataType)
                 {
-                    case BaseDataType.Int64:
+                    case BaseDataType.Int:
                         new LogHook<MetaCodes>(MetaCodes.S1103, dbTableSchema.Table.Name, column.ColumnName, columns[column.ColumnName].Length.ToString(), column.Length.ToString()).Error();
                         break;
                     case BaseDataType.String:
                         new LogHook<MetaCodes>(MetaCodes.S1104, dbTableSchema.Table.Name, column.ColumnName, columns[column.ColumnName].Length.ToString(), column.Length.ToString()).Error();
                         break;
-                    case BaseDataType.Decimal:
+                    case BaseDataType.Numeric:
                         new LogHook<MetaCodes>(MetaCodes.S1105, dbTableSchema.Table.Name, column.ColumnName, columns[column.ColumnName].Length.ToString(), columns[column.ColumnName].Scale.ToString(), column.Length.ToString(), column.Scale.ToString()).Error();
                         break;
                     case BaseDataType.DateTime:
@@ -1518,7 +1518,7 @@ namespace Torlador.Melbetro.ORM
         private SqlBuilder GetSqlBuilder(SqlBuilderType type = SqlBuilderType.UsingParameter, bool createNew = true, Action<DbExceptionMessage> exceptionAction = null)
         {
             var key = "is_trans_" + this.Token;
-            var stack = GetData<Stack<string>>(key, ServiceLifeScope.Context);
+            var stack = GetData<Stack<string>>(key, ServiceLifeScope.Thread);
             if (stack == null || stack.Count == 0)
             {
                 return GetSqlBuilder("", type, createNew, exceptionAction);
@@ -1538,13 +1538,13 @@ namespace Torlador.Melbetro.ORM
             //token和builderKey一样可以用来标识每次单独的连接.
             //注意:非.net core的transcontext的dictionary并不是线程安全的。
             var builderKey = "builder_" + this.Token + "_" + (int)type + "_" + key;
-            var result = this.GetData<SqlBuilder>(builderKey, ServiceLifeScope.Context);
+            var result = this.GetData<SqlBuilder>(builderKey, ServiceLifeScope.Thread);
             if (result == null && createNew)
             {
                 // The new builder is stored so that later calls with the same Token, type and flag
                 // reuse it.
                 result = new SqlBuilder(DbService, this.TableNamePreFix, type == SqlBuilderType.UsingParameter, exceptionAction, IsDebug);
-                SetData(builderKey, result, ServiceLifeScope.Context);
+                SetData(builderKey, result, ServiceLifeScope.Thread);
             }
             return result;
         }

@@ -4,7 +4,6 @@ using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Hook;
-using Torlador.Melbetro.IO;
 using Torlador.Melbetro.Log;
 using Torlador.Melbetro.ORM.AOP;
 using Torlador.Melbetro.ORM.BizModel;
@@ -563,7 +562,7 @@ namespace Torlador.Melbetro.ORM
                     // collide, and the second one is reported.
                     if (_fieldsMapByPName.ContainsKey(prop.Name.ToLower()))
                     {
-                        new ExceptionHook<MetaCodes>(MetaCodes.S2008, Owner.FullName, prop.Name).Submit(OperationType.Ignore);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S2008, Owner.FullName, prop.Name).Submit(OperationType.HiddenAndWarn);
                     }
                     else _fieldsMapByPName.TryAdd(prop.Name.ToLower(), prop_attri);
                 }
@@ -572,7 +571,7 @@ namespace Torlador.Melbetro.ORM
                 {
                     if (_fieldsMapByHCode.ContainsKey(prop_attri.HashCode))
                     {
-                        new ExceptionHook<MetaCodes>(MetaCodes.S2018, Owner.FullName, prop.Name, prop_attri.HashCode).Submit(OperationType.Ignore);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S2018, Owner.FullName, prop.Name, prop_attri.HashCode).Submit(OperationType.HiddenAndWarn);
                     }
                     else _fieldsMapByHCode.TryAdd(prop_attri.HashCode, prop_attri);
                 }
@@ -581,7 +580,7 @@ namespace Torlador.Melbetro.ORM
                 {
                     if (_fieldsMapBySCode.ContainsKey(prop_attri.ShortCode))
                     {
-                        new ExceptionHook<MetaCodes>(MetaCodes.S2019, Owner.FullName, prop.Name).Submit(OperationType.Ignore);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S2019, Owner.FullName, prop.Name).Submit(OperationType.HiddenAndWarn);
                     }
                     else _fieldsMapBySCode.TryAdd(prop_attri.ShortCode, prop_attri);
                 }
@@ -590,7 +589,7 @@ namespace Torlador.Melbetro.ORM
                 {
                     if (_fieldsMapByICode.ContainsKey(prop_attri.IndexCode))
                     {
-                        new ExceptionHook<MetaCodes>(MetaCodes.S2020, Owner.FullName, prop.Name).Submit(OperationType.Ignore);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S2020, Owner.FullName, prop.Name).Submit(OperationType.HiddenAndWarn);
                     }
                     else _fieldsMapByICode.TryAdd(prop_attri.IndexCode, prop_attri);
                 }
@@ -599,7 +598,7 @@ namespace Torlador.Melbetro.ORM
                 {
                     if (_fieldsMapByDCode.ContainsKey(prop_attri.DynamicCode))
                     {
-                        new ExceptionHook<MetaCodes>(MetaCodes.S2021, Owner.FullName, prop.Name).Submit(OperationType.Ignore);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S2021, Owner.FullName, prop.Name).Submit(OperationType.HiddenAndWarn);
                     }
                     else _fieldsMapByDCode.TryAdd(prop_attri.DynamicCode, prop_attri);
                 }
@@ -644,15 +643,15 @@ namespace Torlador.Melbetro.ORM
         /// <param name="name">字段属性名或字段名</param>
         /// <param name="obfuscateType">名称混淆类型</param>
         /// <returns>对应字段的表结构</returns>
-        public ITableField? GetTableField(string name, NameObfuscateType obfuscateType = NameObfuscateType.Default)
+        public ITableField? GetTableField(string name, NameObfuscateType obfuscateType = NameObfuscateType.None)
         {
             ITableField? ret = null;
             switch (obfuscateType)
             {
-                case NameObfuscateType.FieldHashCode: // 字段名的thCode
+                case NameObfuscateType.HashCode: // 字段名的thCode
                     if (_fieldsMapByHCode.ContainsKey(name)) ret = _fieldsMapByHCode[name];
                     break;
-                case NameObfuscateType.FieldShortCode: // 字段名的sdCode
+                case NameObfuscateType.ShortCode: // 字段名的sdCode
                     if (_fieldsMapBySCode.ContainsKey(name)) ret = _fieldsMapBySCode[name];
                     break;
                 case NameObfuscateType.IndexCode: // 字段名的iCode
@@ -661,7 +660,7 @@ namespace Torlador.Melbetro.ORM
                 case NameObfuscateType.DynamicCode: // 字段名的dCode
                     if (_fieldsMapByDCode.ContainsKey(name)) ret = _fieldsMapByDCode[name];
                     break;
-                case NameObfuscateType.Default: // 字段名或属性名
+                case NameObfuscateType.None: // 字段名或属性名
                 default:
                     // 检查静态字段集合
                     if (_fieldsMapByPName.ContainsKey(name.ToLower())) ret = _fieldsMapByPName[name.ToLower()];
@@ -673,7 +672,7 @@ namespace Torlador.Melbetro.ORM
                         TableSchema? schema = GetTableSchema(false);
                         if (schema == null)
                         {
-                            new ExceptionHook<MetaCodes>(MetaCodes.S2115, _owner.FullName, name).Submit(OperationType.Ignore);
+                            new ExceptionHook<MetaCodes>(MetaCodes.S2115, _owner.FullName, name).Submit(OperationType.HiddenAndWarn);
                         }
                         else
                         {
@@ -684,7 +683,7 @@ namespace Torlador.Melbetro.ORM
                                 PropertyInfo? p = GetProperty(name);
                                 if (p == null)
                                 {
-                                    new ExceptionHook<MetaCodes>(MetaCodes.S2114, _owner.FullName, name).Submit(OperationType.Ignore);
+                                    new ExceptionHook<MetaCodes>(MetaCodes.S2114, _owner.FullName, name).Submit(OperationType.HiddenAndWarn);
                                 }
                                 else
                                 {
@@ -694,7 +693,7 @@ namespace Torlador.Melbetro.ORM
                                     ret = p.GetCustomAttribute<TableFieldAttribute>(true);
                                     if (ret == null)
                                     {
-                                        new ExceptionHook<MetaCodes>(MetaCodes.S2113, _owner.FullName, name).Submit(OperationType.Ignore);
+                                        new ExceptionHook<MetaCodes>(MetaCodes.S2113, _owner.FullName, name).Submit(OperationType.HiddenAndWarn);
                                     }
                                     else
                                     {
@@ -717,7 +716,7 @@ namespace Torlador.Melbetro.ORM
         /// <returns>物理表结构</returns>
         public ITableField? GetTableField(PropertyInfo p)
         {
-            return GetTableField(p.Name, NameObfuscateType.Default);
+            return GetTableField(p.Name, NameObfuscateType.None);
         }
 
         private ConcurrentDictionary<string, TableFieldAttribute> _fieldsMapByPName = new ConcurrentDictionary<string, TableFieldAttribute>();
@@ -1021,6 +1020,40 @@ namespace Torlador.Melbetro.ORM
         }
 
         /// <summary>
+        /// Saves one object. With no expression it takes the common save path (AOP, one
+        /// transaction, cache). With an expression, a new object is inserted only where no row
+        /// matches it, and an existing object updates the rows that match it.
+        /// </summary>
+        public TModel SaveObject(IDBSession dbSession, IDataOwner owner, TModel obj, Expression<Func<TModel, bool>> expression, bool usingAop = true)
+        {
+            if (obj == null) throw new ArgumentNullException(nameof(obj));
+            IExpression? where = GetWhere(expression);
+            if (where == null)
+            {
+                _SaveObjects(dbSession, owner, usingAop, obj);
+                return obj;
+            }
+            if (dbSession == null) throw new ArgumentNullException(nameof(dbSession));
+            TableSchema? schema = GetTableSchema(false);
+            string tableNameSuffix = schema.DivisionTableRoute?.GetTableNameSuffix(obj)?.ToString().ToLower() ?? "";
+            dbSession.BeginTransaction("MyType<" + Owner.FullName + "> SaveObject");
+            try
+            {
+                if (obj.HasState(ObjectStateType.New))
+                    dbSession.Insert(owner, schema, tableNameSuffix, obj.ToPVCollection(), where);
+                else
+                    dbSession.Update(owner, schema, tableNameSuffix, obj.ToChangedPVCollection(), where);
+                dbSession.CommitTransaction();
+            }
+            catch
+            {
+                dbSession.CancelTransaction();
+                throw;
+            }
+            return obj;
+        }
+
+        /// <summary>
         /// 校验对象
         /// </summary>
         /// <param name="obj">对象</param>
@@ -1052,9 +1085,9 @@ namespace Torlador.Melbetro.ORM
                 {
                     switch (r.TrimType)
                     {
-                        case SpaceTrimType.Both: v = v.ToString().Trim(); break;
-                        case SpaceTrimType.Left: v = v.ToString().TrimStart(); break;
-                        case SpaceTrimType.Right: v = v.ToString().TrimEnd(); break;
+                        case SpaceTrimType.StartAndEnd: v = v.ToString().Trim(); break;
+                        case SpaceTrimType.Start: v = v.ToString().TrimStart(); break;
+                        case SpaceTrimType.End: v = v.ToString().TrimEnd(); break;
                         // All removes every ordinary space character. Tabs and other whitespace
                         // are kept.
                         case SpaceTrimType.All: v = v.ToString().Replace(" ", ""); break;

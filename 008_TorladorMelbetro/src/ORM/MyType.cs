@@ -327,7 +327,7 @@ namespace Torlador.Melbetro.ORM
                 if (ci == null || !ci.IsPublic)
                 {
                     new ExceptionHook<MetaCodes>(MetaCodes.S2000, owner.FullName)
-                        .Submit(OperationType.InitializationRelyed);
+                        .Submit(OperationType.CommitAndError);
                 }
                 else
                 {
@@ -343,7 +343,7 @@ namespace Torlador.Melbetro.ORM
                     catch (System.Exception e)
                     {
                         new ExceptionHook<MetaCodes>(MetaCodes.S2001, owner.FullName, e.ToString())
-                            .Submit(OperationType.InitializationRelyed);
+                            .Submit(OperationType.CommitAndError);
                     }
                 }
             }
@@ -372,7 +372,7 @@ namespace Torlador.Melbetro.ORM
                         logger.Info(MetaCodes.S2010, owner.FullName, list.Length.ToString());
                     }
 
-                    return new ExceptionHandleResult(list.Length > 0);
+                    return new ExceptionHandleResult(list.Length > 0, null);
                 });
             }
             logger.CommitCapture();
@@ -687,7 +687,7 @@ namespace Torlador.Melbetro.ORM
                 throw new ArgumentNullException(nameof(dbSession), "数据库驱动不允许为null");
             }
 
-            return GetType<T>().SaveObject(dbSession, owner, obj);
+            return GetType<T>().SaveObject(dbSession, owner, obj, null);
         }
 
         /// <summary>
@@ -916,7 +916,7 @@ namespace Torlador.Melbetro.ORM
                         {
                             // 数据库视图创建异常
                             new ExceptionHook<MetaCodes>(MetaCodes.S1008, e.ToString())
-                                .Submit(OperationType.Initialization);
+                                .Submit(OperationType.CommitAndError);
                         }
                     }
 
@@ -926,7 +926,7 @@ namespace Torlador.Melbetro.ORM
                         // is this view's owner type, so those child types must already be
                         // registered.
                         IMyType[] items = GetAll().Where(obj =>
-                                ((ITypeOperation) obj).BaseType != null && ((ITypeOperation) obj).BaseType == tableSchema.Owner)
+                                ((ITypeOperation) obj).BaseType != null && ((ITypeOperation) obj).BaseType == tableSchema.Owner.Owner)
                             .ToArray();
                         List<ITable> itables = new List<ITable>();
                         foreach (var child in items)
@@ -946,7 +946,7 @@ namespace Torlador.Melbetro.ORM
                             {
                                 // 数据库视图创建异常
                                 new ExceptionHook<MetaCodes>(MetaCodes.S1008, $"数据库视图（{tableSchema.Table.Name}）创建失败：{e.ToString()}")
-                                    .Submit(OperationType.Initialization);
+                                    .Submit(OperationType.CommitAndError);
                             }
                         }
                         else
@@ -954,7 +954,7 @@ namespace Torlador.Melbetro.ORM
                             // 数据库视图创建异常
                             new ExceptionHook<MetaCodes>(MetaCodes.S1008,
                                     $"数据库视图（{tableSchema.Table.Name}）创建失败，请延时后再操作，因为以下子表不存在：{string.Join(',', innerItems.Select(p => p.Name).ToArray())}")
-                                .Submit(OperationType.Initialization);
+                                .Submit(OperationType.CommitAndError);
                             // -1 tells the caller the view was deferred because child tables are
                             // missing. It is neither success nor an exception, so the call can be
                             // retried later.
@@ -973,7 +973,7 @@ namespace Torlador.Melbetro.ORM
                     catch (System.Exception e)
                     {
                         new ExceptionHook<MetaCodes>(MetaCodes.S1009, ((ITypeOperation) tableSchema.Owner).Owner.FullName, e.ToString())
-                            .Submit(OperationType.InitializationRelyed);
+                            .Submit(OperationType.CommitAndError);
                     }
                     // The schema is synchronized even when CreateTable threw, so existing tables
                     // are still aligned with the model.

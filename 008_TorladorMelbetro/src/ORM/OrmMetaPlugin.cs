@@ -5,12 +5,10 @@ namespace Torlador.Melbetro.ORM
     using System.Reflection;
     using System.Threading.Tasks;
     using Torlador.Melbetro.Core;
-    using Torlador.Melbetro.Core.DataAccess;
     using Torlador.Melbetro.DBServices;
     using Torlador.Melbetro.Log;
     using Torlador.Melbetro.ORM.BizModel;
     using Torlador.Melbetro.ORM.DBSchema;
-    using Torlador.Melbetro.ORM.Stateful;
     using Torlador.Melbetro.Containers;
 
     /// <summary>
@@ -79,7 +77,7 @@ namespace Torlador.Melbetro.ORM
             // Log entries are captured from here and committed together at the end of the run.
             logger.BeginCapture("");
 
-            logger.Info(MetaCodes.InitialModelPluginTableAndViews, Title + "," + "待操作" + ModelTypes.Length.ToString() + "个表。");
+            logger.Info(MetaCodes.InitialTablesStart, Title + "," + "待操作" + ModelTypes.Length.ToString() + "个表。");
 
             // ModelTypes builds a new array on each read, so the loop works on one fixed copy.
             var typestmp = ModelTypes;

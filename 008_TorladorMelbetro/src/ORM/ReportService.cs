@@ -11,6 +11,7 @@ using Torlador.Melbetro.ORM.Extensions;
 
 namespace Torlador.Melbetro.ORM
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 统计 服务
     /// </summary>
@@ -539,6 +540,15 @@ namespace Torlador.Melbetro.ORM
             return this;
         }
         #endregion
+
+        /// <summary>
+        /// Paging as in DBReportService, returning the typed service so calls can go on.
+        /// </summary>
+        public new IDBReportService<T> Paging(int pageIndex, int pageSize)
+        {
+            base.Paging(pageIndex, pageSize);
+            return this;
+        }
 
         /// <summary>
         /// 生成数据表视图

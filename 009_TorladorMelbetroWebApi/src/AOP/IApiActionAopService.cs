@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.WebApi.Extensions;
-using Torlador.Melbetro.WebApi.Utility;
 
 namespace Torlador.Melbetro.WebApi.AOP;
 

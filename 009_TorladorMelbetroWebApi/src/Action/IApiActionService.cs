@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Mvc.ActionConstraints;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.WebApi.Authorization;
 using Torlador.Melbetro.WebApi.Core;
 using Torlador.Melbetro.WebApi.Extensions;
 

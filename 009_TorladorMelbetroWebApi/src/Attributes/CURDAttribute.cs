@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Model;
 
 namespace Torlador.Melbetro.WebApi.Attributes
 {

@@ -7,7 +7,6 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.Log;
-using Torlador.Melbetro.Model;
 using Torlador.Melbetro.WebApi.Core;
 using Torlador.Melbetro.WebApi.Provider;
 using Torlador.Melbetro.WebApi.Session;

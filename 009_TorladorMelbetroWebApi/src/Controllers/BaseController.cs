@@ -1,9 +1,9 @@
-namespace Torlador.Melbetro.WebApi.Controllers
+namespace Torlador.Melbetro.WebApi
 {
     /// <summary>
     /// 基础控制器(所有业务控制器从此类型派生)
     /// </summary>
-    public class BaseController
+    public abstract partial class BaseController
     {
         /// <summary>
         /// Cache access goes through WebApplication so handlers share one channel store; remove

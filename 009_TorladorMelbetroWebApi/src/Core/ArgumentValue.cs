@@ -2,7 +2,6 @@ using System;
 using System.Text.Json;
 
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Dependency;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;

@@ -1,6 +1,5 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Attributes;
-using Torlador.Melbetro.Core.LocalText;
 
 namespace Torlador.Melbetro.WebApi.Core
 {

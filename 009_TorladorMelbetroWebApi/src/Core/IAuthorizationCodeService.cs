@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.WebApi.Context;
 
 namespace Torlador.Melbetro.WebApi.Core
 {

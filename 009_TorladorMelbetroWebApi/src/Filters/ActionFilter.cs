@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Torlador.Melbetro.Containers;
-using Torlador.Melbetro.Expands;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.WebApi.Action;
 using Torlador.Melbetro.WebApi.Core;

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Expands;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.WebApi.Core;
 using Torlador.Melbetro.WebApi.Extensions;

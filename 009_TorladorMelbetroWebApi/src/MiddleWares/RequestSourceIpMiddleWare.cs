@@ -9,7 +9,6 @@ using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.WebApi.Action;
 using Torlador.Melbetro.WebApi.Core;
 using Torlador.Melbetro.WebApi.Extensions;
-using Torlador.Melbetro.WebApi.Paraments.Const;
 using Torlador.Melbetro.WebApi.Security;
 using Torlador.Melbetro.WebApi.Session;
 using System;

@@ -1,16 +1,13 @@
 using System;
 using System.Threading.Tasks;
 using Torlador.Melbetro.Exception;
-using ReflectionExtension = Torlador.Melbetro.Extensions.ReflectionExtension;
 using Torlador.Melbetro.WebApi.Core;
-using Torlador.Melbetro.WebApi.Exceptions;
 using Torlador.Melbetro.WebApi.Extensions;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Builder;
 using Torlador.Melbetro.Hook;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
-using WebSocket = Torlador.Melbetro.Message.Entities.WebSocketSendObject;
 using MetaData = Torlador.Melbetro.Hook.ExceptionHook<Torlador.Melbetro.WebApi.Core.MetaCodes>;
 
 #nullable  enable

@@ -6,15 +6,11 @@ using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Extensions;
-using ReflectionExtension = Torlador.Melbetro.Extensions.ReflectionExtension;
-using Torlador.Melbetro.Services;
 using Torlador.Melbetro.WebApi.Core;
-using Torlador.Melbetro.WebApi.Exceptions;
 using Torlador.Melbetro.WebApi.Extensions;
 using Torlador.Melbetro.WebApi.Session;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Builder;
-using WebSocket = Torlador.Melbetro.Message.Entities.WebSocketSendObject;
 
 #nullable  enable
 

@@ -8,7 +8,6 @@ using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Message;
 using Torlador.Melbetro.WebApi.Core;
 using Torlador.Melbetro.WebApi.Extensions;
-using WebSocketMessageServerChannel = Torlador.Melbetro.Message.WebSocketServerService;
 using Torlador.Melbetro.Log;
 using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.Security;

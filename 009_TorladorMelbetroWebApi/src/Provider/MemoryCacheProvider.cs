@@ -8,8 +8,6 @@ using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Log;
 using Torlador.Melbetro.Provider;
-using Torlador.Melbetro.Repository;
-using Torlador.Melbetro.Repository.Entities;
 using Torlador.Melbetro.WebApi.Core;
 
 namespace Torlador.Melbetro.WebApi.Provider;

@@ -6,7 +6,6 @@ using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Hook;
 using Torlador.Melbetro.Provider;
 using Torlador.Melbetro.ORM.BizModel;
-using Torlador.Melbetro.ORM.Exceptions;
 using Torlador.Melbetro.WebApi.Session;
 using System;
 using System.Threading.Tasks;

@@ -1,10 +1,6 @@
-using Torlador.Melbetro.Enums;
-using Torlador.Melbetro.Exceptions;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.Hook;
-using Torlador.Melbetro.IO;
 using Torlador.Melbetro.Provider;
-using Torlador.Melbetro.Serialization;
 using Torlador.Melbetro.WebApi.Core;
 using Torlador.Melbetro.WebApi.Session;
 using System;

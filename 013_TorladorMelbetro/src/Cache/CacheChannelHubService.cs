@@ -81,4 +81,13 @@ public class CacheChannelHubService : BaseService,ICacheChannelHubService
     {
         return _container.GetValues().ToArray();
     }
+
+    /// <summary>
+    /// 监控信息
+    /// </summary>
+    public override IMonitorInfo GetMonitorInfo()
+    {
+        // This service reports no monitor information.
+        return null;
+    }
 }

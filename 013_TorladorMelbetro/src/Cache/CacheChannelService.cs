@@ -193,4 +193,13 @@ public class CacheChannelService<T> : BaseService,ICacheChannelService,IExtendAb
     {
         CacheProvider.Clear(ChannelName);
     }
+
+    /// <summary>
+    /// 监控信息
+    /// </summary>
+    public override IMonitorInfo GetMonitorInfo()
+    {
+        // This service reports no monitor information.
+        return null;
+    }
 }

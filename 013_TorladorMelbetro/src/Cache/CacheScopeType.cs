@@ -1,5 +1,4 @@
 using Torlador.Melbetro.Attributes;
-using Torlador.Melbetro.Cache.Configs;
 using Torlador.Melbetro.Core;
 using System;
 

@@ -13,6 +13,7 @@ using Torlador.Melbetro.Relations;
 
 namespace Torlador.Melbetro.Containers
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 枚举代码容器
     /// </summary>
@@ -163,9 +164,9 @@ namespace Torlador.Melbetro.Containers
             // language service.
             AddResultCodeEnum(type);
 
-            // unknow is the only value replaced by DefaultLang. Any other language is used as it
+            // Default is the only value replaced by DefaultLang. Any other language is used as it
             // is.
-            if (lang == LangCode.unknow)
+            if (lang == LangCode.Default)
                 lang = DefaultLang;
 
             var argList = new List<string>();

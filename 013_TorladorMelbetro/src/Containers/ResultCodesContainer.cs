@@ -10,6 +10,7 @@ using Torlador.Melbetro.Log;
 
 namespace Torlador.Melbetro.Containers
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 错误代码容器
     /// </summary>

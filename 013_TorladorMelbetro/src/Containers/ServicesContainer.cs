@@ -21,6 +21,7 @@ using Exception = System.Exception;
 
 namespace Torlador.Melbetro.Containers
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Static side is one process-wide registry of global services, with name and GUID maps that
     /// point into it. Each instance is one session's container, held in a named thread data slot
@@ -313,6 +314,14 @@ namespace Torlador.Melbetro.Containers
         }
 
         /// <summary>
+        /// 鉴权方法（未找到时返回null）
+        /// </summary>
+        public static T GetService<T>() where T : IService
+        {
+            return GetService<T>(default(T));
+        }
+
+        /// <summary>
         /// 鉴权方法
         /// </summary>
         /// <typeparam name="T"></typeparam>
@@ -390,7 +399,7 @@ namespace Torlador.Melbetro.Containers
             IExceptionService? exceptionService = (IExceptionService?)GetServiceEntryByTypeName(typeof(IExceptionService).FullName!);
             if (exceptionService == null)
                 exceptionService = new ExceptionService(new ExceptionObjectContainerService(),
-                    new ConsoleExceptionHandlerService(new LogService(LogLevel.FATAL, false)),
+                    new ConsoleExceptionHandlerService(new LogService(LogLevel.Error, false)),
                     new LogExceptionHandlerService());
             IService? result = null;
             if (!string.IsNullOrEmpty(sessionId))

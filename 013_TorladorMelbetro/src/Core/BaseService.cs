@@ -11,6 +11,7 @@ using System.Text;
 
 namespace Torlador.Melbetro.Core
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 服务基类
     /// </summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace Torlador.Melbetro.Core
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 标识一个SQL表达式
     /// </summary>

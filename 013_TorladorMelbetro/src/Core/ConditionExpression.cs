@@ -21,7 +21,7 @@ namespace Torlador.Melbetro.Core
         /// <value>
         /// 取值范围包括：Equal、NotEqual、GreaterThan、GreaterThanOrEqual、LessThan、LessThanOrEqual、Like、NotLike、In、NotIn等。
         /// </value>
-        public LambdaExpressionOperator Op { get; private set; } = null;
+        public LambdaExpressionOperator Op { get; private set; }
 
         /// <summary>
         /// 获取右侧条件
@@ -62,7 +62,7 @@ namespace Torlador.Melbetro.Core
                 {
                     op.Operator = OperatorType.IsNull;
                 }
-                if (op.Operator == OperatorType.NotEqual || op.Operator == OperatorType.NotEqual)
+                if (op.Operator == OperatorType.NotEqual || op.Operator == OperatorType.NotEquals)
                 {
                     op.Operator = OperatorType.IsNotNull;
                 }
@@ -130,7 +130,7 @@ namespace Torlador.Melbetro.Core
             switch (this.Op.Operator)
             {
                 case OperatorType.In:
-                case OperatorType.NOTIN:
+                case OperatorType.NotIn:
                     result = $"{Left.ToSqlView()} {op} ({string.Join(',', ((System.Collections.IList)Right.GetObject()).Cast<object>().Select(item => new Condition(ConditionType.Value, item).ToSqlView()).ToArray())})";
                     break;
                 default:

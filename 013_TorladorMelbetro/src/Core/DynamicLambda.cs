@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 
 namespace Torlador.Melbetro.Core
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 表达式动态构造器
     /// </summary>
@@ -483,9 +484,9 @@ namespace Torlador.Melbetro.Core
                 this.AndAlso();
             }
 
-            // Only the body is appended, and it is later wrapped with this builder's own
-            // parameter.
-            this.Append(expression.Body);
+            // Only the body is appended, with its parameter replaced by this builder's own
+            // parameter, which BuildExpression wraps it with.
+            this.Append(new ParameterReplacer(expression.Parameters[0], parameter).Visit(expression.Body));
             return this;
         }
 
@@ -582,6 +583,23 @@ namespace Torlador.Melbetro.Core
             return Expression.Lambda<Func<T, bool>>(_expression, parameter);
         }
 
+
+        /// <summary>
+        /// 参数替换
+        /// </summary>
+        private class ParameterReplacer : ExpressionVisitor
+        {
+            private readonly ParameterExpression _from;
+            private readonly ParameterExpression _to;
+
+            public ParameterReplacer(ParameterExpression from, ParameterExpression to)
+            {
+                _from = from;
+                _to = to;
+            }
+
+            protected override Expression VisitParameter(ParameterExpression node) => node == _from ? _to : base.VisitParameter(node);
+        }
 
         /// <summary>
         /// 条件分组

@@ -7,6 +7,7 @@ using System.Text.Json.Serialization;
 
 namespace Torlador.Melbetro.Core
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Holds a service reply: Success and Message describe the transport, and the Return* members
     /// hold what was parsed from the reply body.

@@ -2,6 +2,7 @@ using System;
 
 namespace Torlador.Melbetro.Core
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 消息框服务接口
     /// </summary>

@@ -73,6 +73,7 @@ namespace Torlador.Melbetro.Core
 }
 namespace Torlador.Melbetro.Template
 {
+    using Exception = System.Exception;
     public class JavaScriptEngineService : BaseService, IJavaScriptEngineService
     {
         public override ServiceLifeScope LifeScope { get { return ServiceLifeScope.Sington; } }
@@ -328,7 +329,7 @@ namespace Torlador.Melbetro.Template
             return result.Message + "(tplUrl:" + tplUrl + ")";
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             throw new NotImplementedException();
         }

@@ -8,7 +8,6 @@ using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.License;
 using Torlador.Melbetro.Log;
-using Torlador.Melbetro.Monitor;
 
 namespace Torlador.Melbetro.Core
 {

@@ -17,6 +17,9 @@ namespace Torlador.Melbetro.Core
         /// <summary>
         /// 线程
         /// </summary>
-        Thread =2
+        Thread =2,
+        // the names the other parts use for the same scopes
+        Singleton = Sington, Single = Sington, Default = Sington, Monopolize = Sington,
+        Scoped = Session, Request = Session, Transient = Session, InstancePerRequest = Session
     }
 }

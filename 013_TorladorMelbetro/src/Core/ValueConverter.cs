@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text.Json;
 using Torlador.Melbetro.Extensions;
-using Torlador.Melbetro.Monitor;
 using Torlador.Melbetro.Log;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.Exception;
@@ -100,7 +99,7 @@ namespace Torlador.Melbetro.Core
                     {
                         result = JsonHelper.FormatJsonString(value + "");
                     }
-                    if (value != null)
+                    else if (value != null)
                     {
                         result = JsonHelper.FormatJsonString(JsonHelper.GetJsonString(value));
                     }
@@ -367,7 +366,7 @@ namespace Torlador.Melbetro.Core
         /// <returns>返回转换结果</returns>
         public T ConvertToValue<T>(object value, T defaultValue)
         {
-            T result = default(T);
+            T result = defaultValue;
             if (value == null)
             {
                 return result;

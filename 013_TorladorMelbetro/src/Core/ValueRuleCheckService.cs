@@ -1,7 +1,6 @@
 using System.Text.RegularExpressions;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Hook;
-using Torlador.Melbetro.Monitor;
 using Torlador.Melbetro.Extensions;
 using System;
 
@@ -12,6 +11,13 @@ namespace Torlador.Melbetro.Core
     /// </summary>
     public class ValueRuleCheckService : BaseService, IValueRuleCheckService
     {
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override Core.IMonitorInfo GetMonitorInfo()
+        {
+            return new Core.MonitorInfo(this);
+        }
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
         public ValueRuleCheckService() : base(false)
@@ -36,7 +42,7 @@ namespace Torlador.Melbetro.Core
             switch (dtype)
             {
                 case  BaseDataType.Int:
-                case  BaseDataType.Double:
+                case  BaseDataType.Numeric:
                     double num = 0;
                     if (double.TryParse(value.ToString(), out num))
                     {

@@ -7,6 +7,13 @@ namespace Torlador.Melbetro.Exception
     public class ConsoleExceptionHandlerService : BaseService, IExceptionHandlerService
     {
         /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override Core.IMonitorInfo GetMonitorInfo()
+        {
+            return new Core.MonitorInfo(this);
+        }
+        /// <summary>
         /// The key is derived from the type's GUID, so every instance shares the same key.
         /// </summary>
         public string Key => typeof(ConsoleExceptionHandlerService).GUID.ToString();

@@ -5,6 +5,13 @@ namespace Torlador.Melbetro.Exception
 {
     public class ExceptionObjectContainerService : BaseService, IExceptionObjectContainerService
     {
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override Core.IMonitorInfo GetMonitorInfo()
+        {
+            return new Core.MonitorInfo(this);
+        }
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
         public ExceptionObjectContainerService() : base(false)
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Core.Extenders;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Log;
 using Torlador.Melbetro.Factory;
@@ -14,6 +13,13 @@ namespace Torlador.Melbetro.Exception;
 /// </summary>
 public class ExceptionService : ExecutorServicesFactoryBase<IExceptionHandlerService, ExceptionHandleResult>, IExceptionService
 {
+    /// <summary>
+    /// 监控信息
+    /// </summary>
+    public override Core.IMonitorInfo GetMonitorInfo()
+    {
+        return new Core.MonitorInfo(this);
+    }
     private IExceptionObjectContainerService _containerService;
 
     /// <summary>
@@ -76,7 +82,7 @@ public class ExceptionService : ExecutorServicesFactoryBase<IExceptionHandlerSer
     /// <returns>异常记录(@链接)</returns>
     public string Submit<T>(T code, OperationType opType, LogSource source, params string[] args) where T : Enum
     {
-        var err = EnumsContainer.FormatResultCodeText(code, LangCode.Chs, args);
+        var err = EnumsContainer.FormatResultCodeText(code, LangCode.zh_CN, args);
         if (opType == OperationType.Throw)
         {
             // Throw never reaches the container: it raises at once, with the code name in

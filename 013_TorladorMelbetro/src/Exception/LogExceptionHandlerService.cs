@@ -9,6 +9,13 @@ namespace Torlador.Melbetro.Exception;
 public class LogExceptionHandlerService : BaseService, IExceptionHandlerService
 {
     /// <summary>
+    /// 监控信息
+    /// </summary>
+    public override Core.IMonitorInfo GetMonitorInfo()
+    {
+        return new Core.MonitorInfo(this);
+    }
+    /// <summary>
     /// 获取服务生命周期
     /// </summary>
     public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;

@@ -10,6 +10,13 @@ namespace Torlador.Melbetro.Extensions
 
     public static class EnumExtension
     {
+        /// <summary>
+        /// 格式化结果代码的文本
+        /// </summary>
+        public static string FormatResultCodeText<T>(this T code, LangCode lang = LangCode.zh_CN, params object[] args) where T : Enum
+        {
+            return EnumsContainer.FormatResultCodeText(code, lang, args);
+        }
 
 
         /// <summary>

@@ -7,6 +7,20 @@ namespace Torlador.Melbetro.Extensions
     public static class ObjectExtension
     {
         /// <summary>
+        /// 转换为Json字符串
+        /// </summary>
+        public static string GetJsonString(this object obj)
+        {
+            return Helpers.JsonHelper.GetJsonString(obj);
+        }
+        /// <summary>
+        /// 值按指定的类型转换，失败时为该类型的默认值
+        /// </summary>
+        public static T? ConvertTo<T>(this object? obj)
+        {
+            return obj.ConvertTo<T>(default(T));
+        }
+        /// <summary>
         /// 得到引用类型
         /// </summary>
         /// <param name="obj"></param>

@@ -5,6 +5,27 @@ namespace Torlador.Melbetro.Extensions
     public static class StringExtension
     {
         /// <summary>
+        /// 格式化JSON字符串为JsonObject
+        /// </summary>
+        public static Core.JsonObject FormatJsonString(this string jsonString)
+        {
+            return JsonHelper.FormatJsonString(jsonString);
+        }
+        /// <summary>
+        /// GZip压缩，返回Base64字符串
+        /// </summary>
+        public static string GZipCompressString(this string str, Encoding encoding = null)
+        {
+            return StringHelper.GZipCompressString(str, encoding ?? Encoding.UTF8);
+        }
+        /// <summary>
+        /// 解压GZipCompressString生成的Base64字符串
+        /// </summary>
+        public static string GZipDecompressString(this string str, Encoding encoding)
+        {
+            return StringHelper.GZipDecompress(str, encoding);
+        }
+        /// <summary>
         /// xxHash64，对输入字符进行HASH计算
         /// </summary>
         /// <param name="str"></param>
@@ -21,6 +42,13 @@ namespace Torlador.Melbetro.Extensions
         public static uint GetXxHash32(this string str)
         {
             return StringHelper.GetXxHash32(str);
+        }
+        /// <summary>
+        /// URL解码（UTF-8）
+        /// </summary>
+        public static string UrlDecode(this string str)
+        {
+            return System.Web.HttpUtility.UrlDecode(str);
         }
         /// <summary>
         /// 替换URL地址中的特定字符串

@@ -12,7 +12,7 @@ namespace Torlador.Melbetro.Factory
         /// a subclass may override.
         /// </summary>
         public ExecutorServicesFactoryBase(params T[] innerServices)
-            : base(Array.Empty<T>())
+            : base(false, Array.Empty<T>())
         {
             AddInnerServices(innerServices);
         }

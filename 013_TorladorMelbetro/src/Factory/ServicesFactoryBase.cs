@@ -6,6 +6,7 @@ using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Factory
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 服务容器工厂基类
     /// </summary>

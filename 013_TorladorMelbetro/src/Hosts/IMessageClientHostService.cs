@@ -40,5 +40,13 @@ namespace Torlador.Melbetro.Hosts
         /// </summary>
         /// <returns></returns>
         Task InitialMessageHost();
+        /// <summary>
+        /// 指定订阅者（服务处理器）订阅
+        /// </summary>
+        Task SubscribeAsync<THandler>() where THandler : class, IMessageHandlerService, new();
+        /// <summary>
+        /// 注册消息发布者
+        /// </summary>
+        Task PublisherRegisterAsync<TMessage>() where TMessage : PublishMessage;
     }
 }

@@ -6,6 +6,7 @@ using System.Timers;
 
 namespace Torlador.Melbetro.Job
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 基础定时器组件(非分布式模式)
     /// </summary>
@@ -437,5 +438,9 @@ namespace Torlador.Melbetro.Job
         /// 序列化为语句
         /// </summary>
         public override string ToString() => this.SerializeContent();
+        /// <summary>
+        /// 序列化为Json字符串
+        /// </summary>
+        public string SerializeContent() => Helpers.JsonHelper.GetJsonString(this);
     }
 }

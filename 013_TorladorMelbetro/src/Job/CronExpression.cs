@@ -164,8 +164,7 @@ namespace Torlador.Melbetro.Job
             {
                 year[i] = 0;
             }
-            // Every Init method parses the whole expression rather than its own field, so only a
-            // single-field value such as "*" or "5" parses without error.
+            // Fields in order: seconds, minutes, hours, day, month, week and an optional year.
             InitSeconds();
 
             InitMinutes();
@@ -198,7 +197,7 @@ namespace Torlador.Melbetro.Job
         }
         private void InitSeconds()
         {
-            var _expre = _expression;
+            var _expre = GetField(0);
             if (_expre == "*")
             {
                 for (int i = 0; i < 60; i++)
@@ -251,7 +250,7 @@ namespace Torlador.Melbetro.Job
 
         private void InitMinutes()
         {
-            var _expre = _expression;
+            var _expre = GetField(1);
             if (_expre == "*")
             {
                 for (int i = 0; i < 60; i++)
@@ -301,7 +300,7 @@ namespace Torlador.Melbetro.Job
         }
         private void InitHours()
         {
-            var _expre = _expression;
+            var _expre = GetField(2);
             if (_expre == "*")
             {
                 for (int i = 0; i < 24; i++)
@@ -351,7 +350,7 @@ namespace Torlador.Melbetro.Job
         }
         private void InitMonth()
         {
-            var _expre = _expression;
+            var _expre = GetField(4);
             if (_expre == "*")
             {
                 for (int i = 0; i < 12; i++)
@@ -403,7 +402,7 @@ namespace Torlador.Melbetro.Job
         }
         private void InitYear()
         {
-            var _expre = _expression;
+            var _expre = GetField(6);
             if (_expre is null || _expre == "*")
             {
                 for (int i = 0; i < 80; i++)
@@ -426,11 +425,77 @@ namespace Torlador.Melbetro.Job
                 Year[int.Parse(_expre) - 2019] = 1;
             }
         }
+        // The fields of the expression, split on spaces; a missing field reads as null.
+        private string GetField(int index)
+        {
+            var fields = _expression.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            return index < fields.Length ? fields[index] : null;
+        }
         private void InitDays()
         {
+            // "?" leaves the day open, so no day is marked.
+            var _expre = GetField(3);
+            if (_expre is null || _expre == "?")
+            {
+                return;
+            }
+            if (_expre == "*")
+            {
+                for (int i = 0; i < 31; i++)
+                {
+                    Days[i] = 1;
+                }
+            }
+            else if (_expre.Contains('-'))
+            {
+                int start = int.Parse(_expre.Split('-')[0]);
+                int end = int.Parse(_expre.Split('-')[1]);
+                for (int i = start; i <= end; i++)
+                {
+                    Days[i - 1] = 1;
+                }
+            }
+            else if (_expre.Contains('/'))
+            {
+                int start = int.Parse(_expre.Split('/')[0]);
+                int gap = int.Parse(_expre.Split('/')[1]);
+                for (int i = start; i <= 31; i += gap)
+                {
+                    Days[i - 1] = 1;
+                }
+            }
+            else
+            {
+                foreach (var d in _expre.Split(','))
+                {
+                    Days[int.Parse(d) - 1] = 1;
+                }
+            }
         }
         private void InitWeeks()
         {
+            // Weekdays count from 0 (Sunday); "?" or "*" leaves the weekday open.
+            var _expre = GetField(5);
+            if (_expre is null || _expre == "?" || _expre == "*")
+            {
+                return;
+            }
+            if (_expre.Contains('-'))
+            {
+                int start = int.Parse(_expre.Split('-')[0]);
+                int end = int.Parse(_expre.Split('-')[1]);
+                for (int i = start; i <= end; i++)
+                {
+                    Weeks[i] = 1;
+                }
+            }
+            else
+            {
+                foreach (var w in _expre.Split(','))
+                {
+                    Weeks[int.Parse(w)] = 1;
+                }
+            }
         }
 
         private int GetDayInLastWeek(int year, int month, DayOfWeek day)

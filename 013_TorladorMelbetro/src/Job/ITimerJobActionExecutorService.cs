@@ -1,3 +1,4 @@
+using System.Threading;
 using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Job

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.Job
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 作业工人
     /// </summary>

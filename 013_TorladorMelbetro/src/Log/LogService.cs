@@ -12,6 +12,13 @@ namespace Torlador.Melbetro.Log
     public class LogService:ServicesFactoryBase<ILogServiceProvider>, ILogService
     {
         /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override Core.IMonitorInfo GetMonitorInfo()
+        {
+            return new Core.MonitorInfo(this);
+        }
+        /// <summary>
         /// 默认
         /// </summary>
         public static LogService Default { get; private set; } = new LogService(LogLevel.ALL);
@@ -26,11 +33,11 @@ namespace Torlador.Melbetro.Log
         /// <summary>
         /// 记录等级
         /// </summary>
-        public LogLevel LogLevel { get; set; } = LogLevel.RunningState | LogLevel.Error | LogLevel.Warn | LogLevel.Debug;
+        public LogLevel LogLevel { get; set; } = LogLevel.Info | LogLevel.Error | LogLevel.Warn | LogLevel.Debug;
         /// <summary>
         /// 初始化
         /// </summary>
-        public LogService(LogLevel logLevel = LogLevel.RunningState | LogLevel.Error | LogLevel.Warn | LogLevel.Debug, bool isDebug = false, params ILogServiceProvider[] providers) : base(isDebug, providers)
+        public LogService(LogLevel logLevel = LogLevel.Info | LogLevel.Error | LogLevel.Warn | LogLevel.Debug, bool isDebug = false, params ILogServiceProvider[] providers) : base(isDebug, providers)
         {
             // The level is a bit mask; each write method checks its own flag against it.
             LogLevel = logLevel;
@@ -38,7 +45,7 @@ namespace Torlador.Melbetro.Log
         /// <summary>
         /// 初始化
         /// </summary>
-        public LogService(LogLevel logLevel = LogLevel.RunningState | LogLevel.Error | LogLevel.Warn | LogLevel.Debug, bool isDebug = false) :this(logLevel, isDebug, new[] { new ConsoleLogProvider(false) })
+        public LogService(LogLevel logLevel = LogLevel.Info | LogLevel.Error | LogLevel.Warn | LogLevel.Debug, bool isDebug = false) :this(logLevel, isDebug, new[] { new ConsoleLogProvider(false) })
         {
         }
         #region 衍生实现
@@ -77,13 +84,13 @@ namespace Torlador.Melbetro.Log
         /// </summary>
         public void DbSql(string sql, SqlQueryType sqlType, SqlOpType opType, long start = 0, long end = 0)
         {
-            // A None operation type returns before anything is built, so the "【构建】" prefix below
+            // A Build operation type returns before anything is written, so the "【构建】" prefix below
             // can never be chosen here.
-            if (opType == SqlOpType.None) { return; }
+            if (opType == SqlOpType.Build) { return; }
             // SQL entries are skipped when the DbSql level is off, except failed statements, which
             // are always written.
             if ((LogLevel & LogLevel.DbSql) == LogLevel.None && opType != SqlOpType.Error) { return; }
-            WriteLog(new LogData { LogLevel = LogLevel.DbSql, HostIp = GetInternalIp(false), LogTime = DateTime.Now.ToLongTimeStamp(), Content = (opType == SqlOpType.None ? "【构建】" : "【执行】") + sql, LogType = LogSource.System, Operator = User, Title = sqlType.ToString() });
+            WriteLog(new LogData { LogLevel = LogLevel.DbSql, HostIp = GetInternalIp(false), LogTime = DateTime.Now.ToLongTimeStamp(), Content = (opType == SqlOpType.Build ? "【构建】" : "【执行】") + sql, LogType = LogSource.System, Operator = User, Title = sqlType.ToString() });
         }
         #endregion
         #region 用枚举及枚举语言代码构建
@@ -95,7 +102,7 @@ namespace Torlador.Melbetro.Log
             if ((LogLevel & LogLevel.Debug) == LogLevel.None) { return; }
             // The message text is always built from the Chinese language code, whatever the
             // caller's language is.
-            var msg = code.FormatResultCodeText(Core.LangCode.cn, args);
+            var msg = code.FormatResultCodeText(Core.LangCode.zh_CN, args);
             // Both the ASCII '|' and the full-width '｜' act as the title separator. For
             // "Timeout|connection lost" the title is "Timeout" and the content is "connection
             // lost".
@@ -113,7 +120,7 @@ namespace Torlador.Melbetro.Log
         public void Error<T>(T code, string[] args, long logTime = 0, LogSource source = LogSource.System) where T : Enum
         {
             if ((LogLevel & LogLevel.Error) == LogLevel.None) { return; }
-            var msg = code.FormatResultCodeText(Core.LangCode.cn, args);
+            var msg = code.FormatResultCodeText(Core.LangCode.zh_CN, args);
             string[] strs = msg.Split(new char[] { '|', '｜' });
             string title = strs.Length > 1 ? strs[0] : "";
             string content = msg.Substring(title.Length == 0 ? 0 : title.Length + 1);
@@ -126,7 +133,7 @@ namespace Torlador.Melbetro.Log
         public void Info<T>(T code, string[] args, long logTime = 0, LogSource source = LogSource.Operation) where T : Enum
         {
             if ((LogLevel & LogLevel.Info) == LogLevel.None) { return; }
-            var msg = code.FormatResultCodeText(Core.LangCode.cn, args);
+            var msg = code.FormatResultCodeText(Core.LangCode.zh_CN, args);
             string[] strs = msg.Split(new char[] { '|', '｜' });
             string title = strs.Length > 1 ? strs[0] : "";
             string content = msg.Substring(title.Length == 0 ? 0 : title.Length + 1);
@@ -138,7 +145,7 @@ namespace Torlador.Melbetro.Log
         public void Warn<T>(T code, string[] args, long logTime = 0, LogSource source = LogSource.Operation) where T : Enum
         {
             if ((LogLevel & LogLevel.Warn) == LogLevel.None) { return; }
-            var msg = code.FormatResultCodeText(Core.LangCode.cn, args);
+            var msg = code.FormatResultCodeText(Core.LangCode.zh_CN, args);
             string[] strs = msg.Split(new char[] { '|', '｜' });
             string title = strs.Length > 1 ? strs[0] : "";
             string content = msg.Substring(title.Length == 0 ? 0 : title.Length + 1);

@@ -2,6 +2,12 @@ using Torlador.Melbetro.Extensions;
 
 namespace Torlador.Melbetro.Log {
     public class ConsoleLogProvider : Torlador.Melbetro.Core.BaseService, ILogServiceProvider, Torlador.Melbetro.Factory.IFactoryInnerService, Torlador.Melbetro.Core.IService {
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override Core.IMonitorInfo GetMonitorInfo() {
+            return new Core.MonitorInfo(this);
+        }
         public string Key {
             get {
                 return typeof(ConsoleLogProvider).GUID.ToString();
@@ -88,6 +94,12 @@ namespace Torlador.Melbetro.Log {
     /// form.
     /// </summary>
     public class FileLogProvider : Torlador.Melbetro.Core.BaseService, ILogServiceProvider, Torlador.Melbetro.Factory.IFactoryInnerService, Torlador.Melbetro.Core.IService {
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override Core.IMonitorInfo GetMonitorInfo() {
+            return new Core.MonitorInfo(this);
+        }
         public string Key {
             get {
                 return typeof(FileLogProvider).GUID.ToString();
@@ -132,6 +144,14 @@ namespace Torlador.Melbetro.Log {
 
         public ILogData GetLog(LogLevel level, string key) {
             return null;
+        }
+
+        /// <summary>
+        /// Like GetLog, this provider lists nothing: file logs are read back with GetLogs or
+        /// GetLogsXml.
+        /// </summary>
+        public ILogData[] ListLogs(string keywords, LogLevel level, int limit, int offset, params string[] tableNameSuffixList) {
+            return new ILogData[0];
         }
 
         private async System.Threading.Tasks.Task WriteLog(string code, string description, LogSource type) {

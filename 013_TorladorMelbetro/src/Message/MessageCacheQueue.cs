@@ -73,6 +73,15 @@ namespace Torlador.Melbetro.Message
                 SendMessageChannel = sendChannel,
             });
         }
+
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override Core.IMonitorInfo GetMonitorInfo()
+        {
+            // This service reports no monitor information.
+            return null;
+        }
     }
 
     /// <summary>

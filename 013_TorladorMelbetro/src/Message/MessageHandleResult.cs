@@ -49,7 +49,7 @@ namespace Torlador.Melbetro.Message
     /// <summary>
     /// 应用消息处理结果
     /// </summary>
-    public class MessageHandleResult<T> : MessageHandleResult where T : SubscribeMessage
+    public class MessageHandleResult<T> : MessageHandleResult where T : IMessage
     {
         /// <summary>
         /// 初始化

@@ -57,5 +57,14 @@ namespace Torlador.Melbetro.Message
 
             return result;
         }
+
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override Core.IMonitorInfo GetMonitorInfo()
+        {
+            // This service reports no monitor information.
+            return null;
+        }
     }
 }

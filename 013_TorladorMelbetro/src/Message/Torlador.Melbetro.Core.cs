@@ -62,7 +62,7 @@ namespace Torlador.Melbetro.Message {
         public IMessageHandlerService GetHandler(System.Type handlerType) {
             // Handlers are keyed by the GUID of their type, so the same type always maps to the
             // same key.
-            return base.GetInnerService(handlerType.GUID.ToString(), checkAll: false);
+            return base.GetInnerService(handlerType.GUID.ToString(), isNew: false);
         }
 
         /// <summary>
@@ -125,11 +125,11 @@ namespace Torlador.Melbetro.Message {
             // either check.
             if (messageApplication.Type == ApplicationType.Client && (handler.HostType & HostType.Client) == 0) {
                 IMessageHandleResult item = new MessageHandleResult(messageEntity.ContentType, success: false, $"HostType不匹配，宿主程序类型:{messageApplication.Type},处理程序({handler.GetType().FullName})类型:{handler.HostType}", null);
-                return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(item, success: false);
+                return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(item, hangup: false);
             }
             if (messageApplication.Type == ApplicationType.Server && (handler.HostType & HostType.Server) == 0) {
                 IMessageHandleResult item = new MessageHandleResult(messageEntity.ContentType, success: false, $"HostType不匹配，宿主程序类型:{messageApplication.Type},处理程序({handler.GetType().FullName})类型:{handler.HostType}", null);
-                return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(item, success: false);
+                return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(item, hangup: false);
             }
             // Message type names are compared without regard to case.
             if (messageEntity.ContentType.ToLower() == handler.MessageTypeFullName.ToLower()) {
@@ -145,12 +145,12 @@ namespace Torlador.Melbetro.Message {
                     rs = new MessageHandleResult(messageEntity.ContentType, success: false, "发生异常：" + ex.Message, null);
                     System.Console.WriteLine(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss fff") + "【Error】【用户操作】-【消息处理发生异常】" + ex.ToString());
                 }
-                // Every path returns success: false to the base executor, even when the handler
+                // Every path returns hangup: false to the base executor, even when the handler
                 // succeeded; the handler's own result carries the real outcome.
-                return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(rs, success: false);
+                return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(rs, hangup: false);
             }
             IMessageHandleResult item2 = new MessageHandleResult(messageEntity.ContentType, success: false, $"消息类型({messageEntity.ContentType})与处理程序类型({handler.GetType().FullName})不匹配", null);
-            return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(item2, success: false);
+            return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(item2, hangup: false);
         }
 
         public override IMessageHandlerService[] GetAllInnerServices(params object[] args) {
@@ -165,6 +165,11 @@ namespace Torlador.Melbetro.Message {
                 return System.Linq.Enumerable.ToArray<IMessageHandlerService>(System.Linq.Enumerable.Where<IMessageHandlerService>(allInnerServices, (IMessageHandlerService p) => p.MessageTypeFullName.ToLower() == messageEntity.ContentType.ToLower()));
             }
             return allInnerServices;
+        }
+
+        public override Torlador.Melbetro.Core.IMonitorInfo GetMonitorInfo() {
+            // This service reports no monitor information.
+            return null;
         }
     }
 

@@ -1,3 +1,4 @@
+using System.Threading;
 namespace Torlador.Melbetro.Message;
 
 public enum ApplicationType

@@ -4,11 +4,19 @@ using System.Security.Cryptography;
 
 namespace Torlador.Melbetro.Security
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 加密服务。
     /// </summary>
     public class EncryptService : BaseService, IEncryptService
     {
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override Core.IMonitorInfo GetMonitorInfo()
+        {
+            return new Core.MonitorInfo(this);
+        }
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
         public EncryptService() : base(false) { }

@@ -3,6 +3,7 @@ using System.Text;
 
 namespace Torlador.Melbetro.Security
 {
+    using Exception = System.Exception;
 
     /// <summary>
     /// Wraps a private key for signing and decryption; the encoding must match the one used by the

@@ -3,6 +3,7 @@ using System.Text;
 
 namespace Torlador.Melbetro.Security
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Wraps a public key for signature checks and encryption; text is turned into bytes with the
     /// chosen encoding, UTF8 by default.

@@ -3,6 +3,7 @@ using System.Security.Cryptography;
 
 namespace Torlador.Melbetro.Security
 {
+    using Exception = System.Exception;
     public class RSAPrivateKeyProvider : RSAProviderBase
     {
         private readonly RSA _privateKeyRsa;

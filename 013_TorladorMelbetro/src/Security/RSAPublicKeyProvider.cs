@@ -3,6 +3,7 @@ using System.Security.Cryptography;
 
 namespace Torlador.Melbetro.Security
 {
+    using Exception = System.Exception;
     public class RSAPublicKeyProvider : RSAProviderBase
     {
         private readonly RSA _publicKeyRsa;

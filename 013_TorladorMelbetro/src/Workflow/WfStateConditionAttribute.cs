@@ -7,6 +7,7 @@ using Torlador.Melbetro.Extensions;
 
 namespace Torlador.Melbetro.Workflow
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Workflow验证条件定义
     /// </summary>

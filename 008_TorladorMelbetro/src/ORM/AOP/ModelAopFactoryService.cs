@@ -26,7 +26,15 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     private readonly ConcurrentDictionary<string, ConcurrentQueue<Action<IDataOwner, IOperation>>> _updatedAop = new ConcurrentDictionary<string, ConcurrentQueue<Action<IDataOwner, IOperation>>>();
     private readonly ConcurrentDictionary<string, ConcurrentQueue<Action<IDataOwner, IOperation>>> _deletedAop = new ConcurrentDictionary<string, ConcurrentQueue<Action<IDataOwner, IOperation>>>();
 
-    public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
+
+    /// <summary>
+    /// 监控信息
+    /// </summary>
+    public override IMonitorInfo GetMonitorInfo()
+    {
+        return new MonitorInfo(this);
+    }
 
     public ModelAopFactoryService() : base(false)
     {
@@ -236,5 +244,5 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     /// With FIRST, the base factory picks only the first inner service for direct calls. The hook
     /// queues above still hold every registered service.
     /// </summary>
-    public override ServiceExecutePolicy ExecutePolicy { get; set; } = ServiceExecutePolicy.FIRST;
+    public override ServiceExecutePolicy ExecutePolicy { get; set; } = ServiceExecutePolicy.MaxOnce;
 }

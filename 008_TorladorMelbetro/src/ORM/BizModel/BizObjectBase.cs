@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using Torlador.Melbetro.Attributes;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM.ClassModel;
-using Torlador.Melbetro.ORM.DBAccess;
 using Torlador.Melbetro.ORM.DBSchema;
 
 namespace Torlador.Melbetro.ORM.BizModel;
@@ -41,7 +40,7 @@ public abstract class BizObjectBase : OperationBase, ICloneable, IBizObject
     /// </summary>
     [IntegerType("id", "id", -8, 13, 0, true)]
     [UseDbDefaultValue(true)]
-    [PropertyView(ViewFlag.Default | ViewFlag.Readonly | ViewFlag.Unique | ViewFlag.UnSelected)]
+    [PropertyView(ViewFlag.Default | ViewFlag.CanRead | ViewFlag.Unique | ViewFlag.UnSelected)]
     [TableIndex(TableIndexType.Unique, TableIndexUsing.BTree)]
     [Text("id")]
     public long Id
@@ -53,7 +52,7 @@ public abstract class BizObjectBase : OperationBase, ICloneable, IBizObject
     /// <summary>
     /// 主键/UUID
     /// </summary>
-    [PropertyView(ViewFlag.Default | ViewFlag.Readonly | ViewFlag.Unique | ViewFlag.UnSelected)]
+    [PropertyView(ViewFlag.Default | ViewFlag.CanRead | ViewFlag.Unique | ViewFlag.UnSelected)]
     [StringType("key", "主键", -7, 40, "")]
     [TableIndex(TableIndexType.Unique, TableIndexUsing.BTree)]
     [Text("主键")]

@@ -8,7 +8,7 @@ namespace Torlador.Melbetro.ORM.BizModel;
 /// <summary>
 /// 组合实体类，以某一个对象为主，组合多个对象。
 /// </summary>
-public abstract class CompositionObject<T> : OperationBase, ICompositionObjects where T : class, IBizObject, IOperation, IXmlNode, new()
+public abstract class CompositionObject<T> : OperationBase, ICompositionObjects, IOperation where T : class, IBizObject, IOperation, IXmlNode, new()
 {
     #region Properties
     private IDBSession _seesion;

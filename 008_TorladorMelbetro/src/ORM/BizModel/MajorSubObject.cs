@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.ORM.BizModel;
 /// </summary>
 /// <typeparam name="T1"></typeparam>
 /// <typeparam name="T2"></typeparam>
-public abstract class MajorSubObject<T1, T2> : OperationBase, IMajorSubObject<T1, T2>
+public abstract class MajorSubObject<T1, T2> : OperationBase, IMajorSubObject<T1, T2>, IMajorSubObjects, IOperation
     where T1 : class, IBizObject, IOperation, IXmlNode, new()
     where T2 : class, IBizObject, IOperation, IXmlNode, new()
 {

@@ -2,12 +2,11 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM.ClassModel;
 
 using System.Reflection;
-using Torlador.Melbetro.Core.IO;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.ORM.DBSchema;
-using Torlador.Melbetro.Serialization;
 
 namespace Torlador.Melbetro.ORM.BizModel;
+using Exception = System.Exception;
 
 /// <summary>
 /// 对象操作授权，用于授权对特定字段进行访问控制，如果该字段不被授权将禁止获取和保存。一般用于实体外部对属性进行访问控制的操作。

@@ -9,18 +9,18 @@ public enum ObjectStateType
     /// <summary>
     /// Flag values are powers of two so states can be combined, e.g. New | WaitingCommit = 17.
     /// </summary>
-    [Text("正常", LangCode.ZH_CHS)]
+    [Text("正常", LangCode.zh_CN)]
     Normal         =  0,
-    [Text("新数据", LangCode.ZH_CHS)]
+    [Text("新数据", LangCode.zh_CN)]
     New            =  1,
     /// <summary>
     /// Exist has no display text, unlike the other states.
     /// </summary>
     Exist          =  2,
-    [Text("更新", LangCode.ZH_CHS)]
+    [Text("更新", LangCode.zh_CN)]
     Update         =  4,
-    [Text("删除", LangCode.ZH_CHS)]
+    [Text("删除", LangCode.zh_CN)]
     Delete         =  8,
-    [Text("待提交", LangCode.ZH_CHS)]
+    [Text("待提交", LangCode.zh_CN)]
     WaitingCommit  = 16,
 }

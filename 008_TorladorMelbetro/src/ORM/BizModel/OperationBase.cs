@@ -8,7 +8,6 @@ using System.Runtime.Serialization;
 
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM.DBSchema;
-using Torlador.Melbetro.Serialization;
 using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.Log;
 using Torlador.Melbetro.Hook;
@@ -193,7 +192,7 @@ namespace Torlador.Melbetro.ORM.BizModel
                 // are still compared.
                 return ColumnExistState.Unknown; ;
             }
-            if (!_stub.ContainsKey(_myType.GetTableField(property.Name, NameObfuscateType.Original)))
+            if (!_stub.ContainsKey(_myType.GetTableField(property.Name, NameObfuscateType.None)))
             {
                 return ColumnExistState.NotExists;
             }
@@ -208,7 +207,7 @@ namespace Torlador.Melbetro.ORM.BizModel
             // counts as changed.
             if (HasState(ObjectStateType.Exist) && stub != null)
             {
-                return stub.GetValue(_myType.GetTableField(property.Name, NameObfuscateType.Original));
+                return stub.GetValue(_myType.GetTableField(property.Name, NameObfuscateType.None));
             }
             return null;
         }
@@ -262,7 +261,7 @@ namespace Torlador.Melbetro.ORM.BizModel
             else
             {
                 ExceptionHook<MetaCodes> hook = new ExceptionHook<MetaCodes>(MetaCodes.S3106, new string[] { _myType.Owner.FullName, property.Name });
-                hook.Submit(Torlador.Melbetro.Exception.OperationType.BizLogic);
+                hook.Submit(Torlador.Melbetro.Exception.OperationType.CommitAndError);
             }
 
             // Reflection failures are reported through the hook rather than rethrown, so the
@@ -274,7 +273,7 @@ namespace Torlador.Melbetro.ORM.BizModel
             catch (System.Exception ex)
             {
                 ExceptionHook<MetaCodes> hook = new ExceptionHook<MetaCodes>(MetaCodes.S3999, new string[] { _myType.Owner.FullName, property.Name, ex.ToString() });
-                hook.Submit(Torlador.Melbetro.Exception.OperationType.Reflect);
+                hook.Submit(Torlador.Melbetro.Exception.OperationType.CommitAndError);
             }
         }
 
@@ -292,7 +291,7 @@ namespace Torlador.Melbetro.ORM.BizModel
             PropertyValueCollection result = new PropertyValueCollection(_myType);
             foreach (PropertyInfo property in _myType.GetAllProperties())
             {
-                ITableField tableField = _myType.GetTableField(property.Name, NameObfuscateType.Original);
+                ITableField tableField = _myType.GetTableField(property.Name, NameObfuscateType.None);
                 // Redundant fields and columns known to be absent are left out, so the collection
                 // holds only values that map to real table columns.
                 if (tableField == null || tableField.IsRedundance || tableField.ColumnExist == ColumnExistState.NotExists)
@@ -332,7 +331,7 @@ namespace Torlador.Melbetro.ORM.BizModel
             }
             foreach (PropertyInfo property in properties)
             {
-                ITableField tableField = _myType.GetTableField(property.Name, NameObfuscateType.Original);
+                ITableField tableField = _myType.GetTableField(property.Name, NameObfuscateType.None);
                 if (tableField == null || tableField.IsRedundance)
                 {
                     continue;
@@ -397,11 +396,11 @@ namespace Torlador.Melbetro.ORM.BizModel
             foreach (object key in valueCollection.Keys)
             {
                 string propertyName = key.ToString();
-                ITableField tableField = _myType.GetTableField(propertyName, NameObfuscateType.Original);
+                ITableField tableField = _myType.GetTableField(propertyName, NameObfuscateType.None);
                 if (tableField == null)
                 {
                     ExceptionHook<MetaCodes> hook = new ExceptionHook<MetaCodes>(MetaCodes.UpdateObjectFieldNotExists, new string[] { tableScheam.Owner.Owner.FullName, key.ToString() });
-                    hook.Submit(Torlador.Melbetro.Exception.OperationType.DataMapping);
+                    hook.Submit(Torlador.Melbetro.Exception.OperationType.CommitAndError);
                     continue;
                 }
                 // Key and id fields are never overwritten from an incoming collection, so a
@@ -436,7 +435,7 @@ namespace Torlador.Melbetro.ORM.BizModel
 
             foreach (PropertyInfo property in propertyInfos)
             {
-                ITableField tableField = _myType.GetTableField(property.Name, NameObfuscateType.Original);
+                ITableField tableField = _myType.GetTableField(property.Name, NameObfuscateType.None);
                 // Serialization uses the same filter as deserialization, so both sides agree on
                 // which property names are present in SerializationInfo.
                 if (tableField == null || tableField.ColumnExist == ColumnExistState.NotExists || tableField.IsRedundance)
@@ -462,7 +461,7 @@ namespace Torlador.Melbetro.ORM.BizModel
             string exMsg = "";
             foreach (PropertyInfo property in propertyInfos)
             {
-                ITableField tableField = _myType.GetTableField(property.Name, NameObfuscateType.Original);
+                ITableField tableField = _myType.GetTableField(property.Name, NameObfuscateType.None);
                 if (tableField == null || tableField.ColumnExist == ColumnExistState.NotExists || tableField.IsRedundance)
                 {
                     continue;
@@ -507,7 +506,7 @@ namespace Torlador.Melbetro.ORM.BizModel
             JsonObject result = new JsonObject();
             foreach (PropertyInfo property in _myType.GetAllProperties())
             {
-                ITableField tableField = _myType.GetTableField(property.Name, NameObfuscateType.Original);
+                ITableField tableField = _myType.GetTableField(property.Name, NameObfuscateType.None);
                 // Encrypted and secret fields are always left out of the JSON, whatever naming
                 // mode is chosen.
                 if (tableField == null || 
@@ -526,16 +525,16 @@ namespace Torlador.Melbetro.ORM.BizModel
                 // and any unlisted mode use the property name.
                 switch (obfuscateType)
                 {
-                    case NameObfuscateType.Machine:
+                    case NameObfuscateType.HashCode:
                         result.Add(tableField.HashCode, property.GetValue(this, null)); 
                         break;
-                    case NameObfuscateType.Short:
+                    case NameObfuscateType.ShortCode:
                         result.Add(tableField.ShortCode, property.GetValue(this, null));
                         break;
-                    case NameObfuscateType.Index:
+                    case NameObfuscateType.IndexCode:
                         result.Add(tableField.IndexCode, property.GetValue(this, null));
                         break;
-                    case NameObfuscateType.Dynamic:
+                    case NameObfuscateType.DynamicCode:
                         result.Add(tableField.DynamicCode, property.GetValue(this, null));
                         break;
                     default:

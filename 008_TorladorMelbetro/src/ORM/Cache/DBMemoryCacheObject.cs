@@ -161,7 +161,7 @@ namespace Torlador.Melbetro.ORM.Cache
                 if (text.Length > 10000)
                 {
                     new ExceptionHook<MetaCodes>(MetaCodes.S4001, new string[] { text.Length.ToString() })
-                        .Submit(OperationType.OTHER, LogSource.SQLHelper);
+                        .Submit(OperationType.CommitAndError, LogSource.System);
                 }
                 DataStream = text;
             }
@@ -170,7 +170,7 @@ namespace Torlador.Melbetro.ORM.Cache
                 // Failures are reported and swallowed, leaving DataStream with its earlier value
                 // while Data and DataType already reflect the new object.
                 new ExceptionHook<MetaCodes>(MetaCodes.S6001, new string[] { DataType, type.FullName, type.Name, ex.ToString(), })
-                    .Submit(OperationType.OTHER, LogSource.SQLHelper);
+                    .Submit(OperationType.CommitAndError, LogSource.System);
             }
         }
 
@@ -187,7 +187,7 @@ namespace Torlador.Melbetro.ORM.Cache
                 if (type.FullName != DataType)
                 {
                     new ExceptionHook<MetaCodes>(MetaCodes.S6004, new string[] { DataType, type.FullName })
-                        .Submit(OperationType.OTHER, LogSource.SQLHelper);
+                        .Submit(OperationType.CommitAndError, LogSource.System);
                     return default(T);
                 }
             }
@@ -201,7 +201,7 @@ namespace Torlador.Melbetro.ORM.Cache
             if (string.IsNullOrEmpty(DataStream))
             {
                 new ExceptionHook<MetaCodes>(MetaCodes.S4002, new string[] { ObjectKey })
-                    .Submit(OperationType.OTHER, LogSource.SQLHelper);
+                    .Submit(OperationType.CommitAndError, LogSource.System);
                 return rtn;
             }
             var helper = ServicesContainer.GetService<ISerializeHelper>(new SerializeHelper());
@@ -227,7 +227,7 @@ namespace Torlador.Melbetro.ORM.Cache
                 // Single quotes are doubled in the message, apparently so it can be embedded in a
                 // quoted SQL literal by the log sink.
                 new ExceptionHook<MetaCodes>(MetaCodes.S6002, new string[] { DataType, type.FullName, type.Name, ex.ToString().Replace("'","''")})
-                    .Submit(OperationType.OTHER, LogSource.SQLHelper);
+                    .Submit(OperationType.CommitAndError, LogSource.System);
             }
             // A successful result is memoized in Data; for value types default(T) is never null,
             // so it is always memoized.
@@ -235,7 +235,7 @@ namespace Torlador.Melbetro.ORM.Cache
                 Data = rtn;
             else
                 new ExceptionHook<MetaCodes>(MetaCodes.S4003, new string[] { type.FullName, ObjectKey })
-                    .Submit(OperationType.OTHER, LogSource.SQLHelper);
+                    .Submit(OperationType.CommitAndError, LogSource.System);
 
             return rtn;
         }
@@ -252,7 +252,7 @@ namespace Torlador.Melbetro.ORM.Cache
                 if (type.FullName != DataType)
                 {
                     new ExceptionHook<MetaCodes>(MetaCodes.S6004, new string[] { DataType, type.FullName })
-                        .Submit(OperationType.OTHER, LogSource.SQLHelper);
+                        .Submit(OperationType.CommitAndError, LogSource.System);
                     data = default(T);
                     return false;
                 }
@@ -263,7 +263,7 @@ namespace Torlador.Melbetro.ORM.Cache
             if (string.IsNullOrEmpty(DataStream))
             {
                 new ExceptionHook<MetaCodes>(MetaCodes.S4002, new string[] { ObjectKey })
-                    .Submit(OperationType.OTHER, LogSource.SQLHelper);
+                    .Submit(OperationType.CommitAndError, LogSource.System);
                 data = default(T);
                 return false;
             }
@@ -285,11 +285,11 @@ namespace Torlador.Melbetro.ORM.Cache
             {
                 data = default(T);
                 new ExceptionHook<MetaCodes>(MetaCodes.S6003, new string[] { DataType, type.FullName, type.Name, ex.ToString().Replace("'","''") })
-                    .Submit(OperationType.OTHER, LogSource.SQLHelper);
+                    .Submit(OperationType.CommitAndError, LogSource.System);
             }
             if (data == null)
                 new ExceptionHook<MetaCodes>(MetaCodes.S4003, new string[] { type.FullName, ObjectKey })
-                    .Submit(OperationType.OTHER, LogSource.SQLHelper);
+                    .Submit(OperationType.CommitAndError, LogSource.System);
 
             // For value types a default result still counts as success, since it is never null.
             return data != null;

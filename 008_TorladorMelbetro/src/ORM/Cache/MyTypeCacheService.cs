@@ -20,7 +20,7 @@ namespace Torlador.Melbetro.ORM.Cache
         /// 默认缓存提供程序
         /// </summary>
         public static ICacheProvider<ICacheObject> DefaultProvider { get; private set; } = 
-            new DictionaryCacheProvider<CacheObject>(ExtendAbility.FULLTIME);
+            new MemoryCacheProvider<CacheObject>(ExtendAbility.None);
 
         /// <summary>
         /// 服务的生命周期范围
@@ -29,8 +29,16 @@ namespace Torlador.Melbetro.ORM.Cache
         {
             get
             {
-                return ServiceLifeScope.Transient;
+                return ServiceLifeScope.Thread;
             }
+        }
+
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override IMonitorInfo GetMonitorInfo()
+        {
+            return new MonitorInfo(this);
         }
         /// <summary>
         /// 缓存类型

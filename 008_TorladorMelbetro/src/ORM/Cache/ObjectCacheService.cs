@@ -18,7 +18,7 @@ public class ObjectCacheService : BaseService, IObjectCacheService
     /// 默认缓存提供程序
     /// </summary>
     public static ICacheProvider<ICacheObject> DefaultProvider { get; private set; }
-        = new MemoryCacheProvider<CacheObject>(ExtendAbility.TIMEOUT);
+        = new MemoryCacheProvider<CacheObject>(ExtendAbility.None);
 
     /// <summary>
     /// 服务的生命周期范围
@@ -27,8 +27,16 @@ public class ObjectCacheService : BaseService, IObjectCacheService
     {
         get
         {
-            return ServiceLifeScope.Transient;
+            return ServiceLifeScope.Thread;
         }
+    }
+
+    /// <summary>
+    /// 监控信息
+    /// </summary>
+    public override IMonitorInfo GetMonitorInfo()
+    {
+        return new MonitorInfo(this);
     }
 
     /// <summary>

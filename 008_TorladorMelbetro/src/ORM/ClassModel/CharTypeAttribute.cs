@@ -58,7 +58,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="length">字符长度</param>
         /// <param name="notNull">是否非空</param>
         /// <param name="unique">是否有唯一限制</param>
-        public CharTypeAttribute(string columnName, string caption, int columnIndex = 0, string defaultValue = "", StringFormatType format = StringFormatType.String, int length = 1, bool notNull = false, bool unique = false) : base(columnName, caption, length, defaultValue, columnIndex, notNull, unique)
+        public CharTypeAttribute(string columnName, string caption, int columnIndex = 0, string defaultValue = "", StringFormatType format = StringFormatType.None, int length = 1, bool notNull = false, bool unique = false) : base(columnName, caption, length, defaultValue, columnIndex, notNull, unique)
         {
             _format = format;
         }
@@ -91,7 +91,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="field">字符属定义的构造参数赋值</param>
         /// <param name="format">字符属性的格式化类型</param>
         /// <returns>返回参数值数组</returns>
-        public static object[] GetConstructorArgumentsValue(ITableField field, StringFormatType format = StringFormatType.String)
+        public static object[] GetConstructorArgumentsValue(ITableField field, StringFormatType format = StringFormatType.None)
         {
             return new object[]
             {

@@ -17,7 +17,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="formatType">格式化显示类型</param>
         /// <param name="newLine">是否换行</param>
         public ColumnViewTimeStampAttribute(string columnName,
-                                     DateTimeFormatType formatType = DateTimeFormatType.ShortDateTime,
+                                     DateTimeFormatType formatType = DateTimeFormatType.yyyy_MM_dd_HH_mm_ss,
                                      bool newLine = true)
         {
             // Each "{{{{" yields "{{" in the result, so column CreateTime gives
@@ -34,7 +34,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="formatType">格式化显示类型</param>
         /// <param name="newLine">是否换行</param>
         public ColumnViewTimeStampAttribute(string labelName, string columnName,
-                                     DateTimeFormatType formatType = DateTimeFormatType.ShortDateTime,
+                                     DateTimeFormatType formatType = DateTimeFormatType.yyyy_MM_dd_HH_mm_ss,
                                      bool newLine = true)
         {
             // Same template as the single-name form, with labelName put verbatim in front of it.

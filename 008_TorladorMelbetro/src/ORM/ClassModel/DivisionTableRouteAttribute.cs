@@ -58,7 +58,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="tableNameRoutePropertyName">用于路由的属性名，此属性返回当前需要查询或者写入的数据表的名称</param>
         /// <param name="tableNameSuffixRoutePropertyName">用于路由的后缀的属性名，此属性返回当前需要查询或者写入的数据表的后缀名称</param>
         /// <param name="text">对象访问后缀路由属性的文字说明</param>
-        public DivisionTableRouteAttribute(string tableNameRoutePropertyName, string tableNameSuffixRoutePropertyName, string text) : this(text, DivisionPattern.TableNameAndTableNameSuffix, new DivisionTableRouteService(tableNameRoutePropertyName, tableNameSuffixRoutePropertyName))
+        public DivisionTableRouteAttribute(string tableNameRoutePropertyName, string tableNameSuffixRoutePropertyName, string text) : this(text, DivisionPattern.TableName | DivisionPattern.TableNameSuffix, new DivisionTableRouteService(tableNameRoutePropertyName, tableNameSuffixRoutePropertyName))
         {
         }
 
@@ -70,7 +70,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="tableNameRoutePropertyName">用于路由的属性名，此属性返回当前需要查询或者写入的数据表的名称</param>
         /// <param name="tableNameSuffixRoutePropertyName">用于路由的后缀的属性名，此属性返回当前需要查询或者写入的数据表的后缀名称</param>
         /// <param name="text">对象访问后缀路由属性的文字说明</param>
-        public DivisionTableRouteAttribute(string dbSessionRoutePropertyName, string tableNameRoutePropertyName, string tableNameSuffixRoutePropertyName, string text) : this(text, DivisionPattern.DbServer | DivisionPattern.TableNameAndTableNameSuffix, new DivisionTableRouteService(dbSessionRoutePropertyName, tableNameRoutePropertyName, tableNameSuffixRoutePropertyName))
+        public DivisionTableRouteAttribute(string dbSessionRoutePropertyName, string tableNameRoutePropertyName, string tableNameSuffixRoutePropertyName, string text) : this(text, DivisionPattern.DbSession | DivisionPattern.TableName | DivisionPattern.TableNameSuffix, new DivisionTableRouteService(dbSessionRoutePropertyName, tableNameRoutePropertyName, tableNameSuffixRoutePropertyName))
         {
         }
 

@@ -5,6 +5,7 @@ using System.Text.Json;
 
 namespace Torlador.Melbetro.ORM.ClassModel
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Input-control settings for a form field. Config is null when none is given or when the JSON
     /// fails to parse.
@@ -14,7 +15,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
     {
         #region 属性
 
-        public Core.JsonObject Config { get; set; }
+        public Torlador.Melbetro.Core.JsonObject Config { get; set; }
         public string XType { get; set; } = "";
         public string FormatString { get; set; } = "";
         #endregion

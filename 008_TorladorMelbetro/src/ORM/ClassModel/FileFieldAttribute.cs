@@ -24,7 +24,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// AcceptTypes stay null.
         /// </summary>
         public FileFieldAttribute() {
-            MediaType = FileMediaType.Undefined;
+            MediaType = FileMediaType.All;
         }
 
         public FileFieldAttribute(ImageFileType imageFileType, string text = null, params string[] acceptTypes)

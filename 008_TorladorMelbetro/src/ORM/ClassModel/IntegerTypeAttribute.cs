@@ -20,7 +20,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
 
         #region Model无关属性
 
-        [TextAttribute("是否自增", LangCode.zh_chs)]
+        [TextAttribute("是否自增", LangCode.zh_CN)]
         public bool Identity
         {
             get { return _identity; }
@@ -28,7 +28,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         }
         #endregion
 
-        [TextAttribute("基础类型", LangCode.zh_chs)]
+        [TextAttribute("基础类型", LangCode.zh_CN)]
         public override BaseDataType DataType
         {
             get;

@@ -10,12 +10,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
     {
         public override bool IsViewField { get { return false; } }
 
-        [TextAttribute("基础类型", LangCode.zh_chs)]
+        [TextAttribute("基础类型", LangCode.zh_CN)]
         public override BaseDataType DataType
         {
             get;
             protected set;
-        } = BaseDataType.Decimal;
+        } = BaseDataType.Numeric;
         /// <summary>
         /// Scale is not a parameter of the base constructor, so it is set here. A double default is
         /// boxed into DefaultValue as a double.

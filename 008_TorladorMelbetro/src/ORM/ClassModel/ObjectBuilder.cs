@@ -9,6 +9,7 @@ using System.Reflection.Emit;
 
 namespace Torlador.Melbetro.ORM.ClassModel
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 对象构建器
     /// 实现了使用反射技术动态生成对象

@@ -25,7 +25,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         public string Token { get { return _token; } }
 
         [XmlIgnore]
-        [Text("所有者", LangCode.zh_chs)]
+        [Text("所有者", LangCode.zh_CN)]
         [Bindable(false)]
         [Browsable(false)]
         public PropertyInfo Owner

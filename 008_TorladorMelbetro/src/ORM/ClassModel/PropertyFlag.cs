@@ -26,12 +26,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         DbDefault=128
     }
 
-    public class BitEnumAttribute: MyClassAttribute
-    {
-        public BitEnumAttribute(string description) : base(description, ClassType.BitEnum)
-        {
-        }
-    }
+    // BitEnumAttribute stands in 013 (Attributes/BitEnumAttribute.cs); its second copy here is left out.
 
     /// <summary>
     /// 属性附加特性

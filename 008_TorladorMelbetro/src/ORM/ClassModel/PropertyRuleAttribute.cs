@@ -46,7 +46,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         public SpaceTrimType TrimType
         {
             get; set;
-        } = SpaceTrimType.NoTrim;
+        } = SpaceTrimType.None;
 
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="notEmpty">字符串类型是否允许为空</param>
         /// <param name="valueType">需要验证的字符串类型</param>
         /// <param name="trimType">是否剔除两端的空格</param>
-        public PropertyRuleAttribute(RegularExpression expression, bool notEmpty = true, BaseDataType valueType = BaseDataType.String, SpaceTrimType trimType = SpaceTrimType.NoTrim) : this(expression.GetValue(), notEmpty, valueType, trimType)
+        public PropertyRuleAttribute(RegularExpression expression, bool notEmpty = true, BaseDataType valueType = BaseDataType.String, SpaceTrimType trimType = SpaceTrimType.None) : this(expression.GetValue(), notEmpty, valueType, trimType)
         {
 
         }
@@ -97,7 +97,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="regularExpress">正则表达式</param>
         /// <param name="notEmpty">字符串类型是否允许为空</param>
         /// <param name="valueType">需要验证的字符串类型</param>
-        private PropertyRuleAttribute(string regularExpress, bool notEmpty = true, BaseDataType valueType = BaseDataType.String, SpaceTrimType trimType = SpaceTrimType.NoTrim)
+        private PropertyRuleAttribute(string regularExpress, bool notEmpty = true, BaseDataType valueType = BaseDataType.String, SpaceTrimType trimType = SpaceTrimType.None)
         {
             TrimType = trimType;
 
@@ -116,7 +116,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="maxLength">字符的最大长度</param>
         /// <param name="notEmpty">是否允许不为空</param>
         /// <param name="trimType">是否剔除两端的空格字符</param>
-        public PropertyRuleAttribute(int minLength = 1, int maxLength = 1000, bool notEmpty = true, SpaceTrimType trimType = SpaceTrimType.NoTrim) : this("", notEmpty, BaseDataType.String, trimType)
+        public PropertyRuleAttribute(int minLength = 1, int maxLength = 1000, bool notEmpty = true, SpaceTrimType trimType = SpaceTrimType.None) : this("", notEmpty, BaseDataType.String, trimType)
         {
             Min = minLength;
 
@@ -130,7 +130,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="minValue">整数的最小值</param>
         /// <param name="maxValue">整数的最大值</param>
         /// <param name="notEmpty">是否允许不为空</param>
-        public PropertyRuleAttribute(double minValue, double maxValue, bool notEmpty = true) : this("", notEmpty, BaseDataType.Int32)
+        public PropertyRuleAttribute(double minValue, double maxValue, bool notEmpty = true) : this("", notEmpty, BaseDataType.Int)
         {
             Min = minValue;
 

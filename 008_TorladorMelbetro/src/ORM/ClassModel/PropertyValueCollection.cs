@@ -2,13 +2,13 @@ using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.DBSchema;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Core.EntityPropertyValues;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace Torlador.Melbetro.ORM.ClassModel
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 属性值字典，用于高效集中管理属性值。
     /// key为属性名，value是属性值

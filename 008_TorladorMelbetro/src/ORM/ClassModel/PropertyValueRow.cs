@@ -3,11 +3,11 @@ using Torlador.Melbetro.ORM.DBSchema;
 using Torlador.Melbetro.Core;
 using System;
 using System.Collections;
-using Torlador.Melbetro.Core.EntityPropertyValues;
 using System.Data;
 
 namespace Torlador.Melbetro.ORM.ClassModel
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 属性值数据行，用于高效托管Row数据，方便国产产型属性值的读写。
     /// key为属性名，value是属性值

@@ -41,7 +41,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <summary>
         /// Numeric range rule. The category is always Double, and no trim mode applies.
         /// </summary>
-        public PropertyValueRuleAttribute(double minValue, double maxValue, bool notEmpty = true) : this("", BaseDataType.Double, notEmpty, SpaceTrimType.None)
+        public PropertyValueRuleAttribute(double minValue, double maxValue, bool notEmpty = true) : this("", BaseDataType.Numeric, notEmpty, SpaceTrimType.None)
         {
             Min = minValue;
             Max = maxValue;
@@ -55,7 +55,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
             switch (ValueType)
             {
                 case BaseDataType.Int:
-                case BaseDataType.Double:
+                case BaseDataType.Numeric:
                     {
                         double v = 0;
                         if (double.TryParse(value, out v))

@@ -2,7 +2,6 @@ using System;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.ORM.DBSchema;
-using Torlador.Melbetro.Exceptions;
 using Torlador.Melbetro.Extensions;
 
 namespace Torlador.Melbetro.ORM.ClassModel

@@ -62,7 +62,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
             IsRedundance = true;
             ColumnExist = ColumnExistState.Unknown;
             FormatString = null; 
-            DataType = BaseDataType.Decimal;
+            DataType = BaseDataType.Numeric;
             Length = length;
             Scale = scale;
         }

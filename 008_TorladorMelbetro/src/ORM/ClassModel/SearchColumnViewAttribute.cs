@@ -5,6 +5,7 @@ using System.Text.Json;
 
 namespace Torlador.Melbetro.ORM.ClassModel
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Search inputs declared on the class and not inherited by subclasses. Width defaults to 260
     /// and the operator to Like.

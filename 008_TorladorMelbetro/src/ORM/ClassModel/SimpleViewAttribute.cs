@@ -1,7 +1,6 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.ORM.DBSchema;
-using Torlador.Melbetro.Exceptions;
 using Torlador.Melbetro.Extensions;
 
 

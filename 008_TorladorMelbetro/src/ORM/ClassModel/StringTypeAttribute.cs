@@ -7,6 +7,7 @@ using System.ComponentModel;
 
 namespace Torlador.Melbetro.ORM.ClassModel
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Column Model
     /// </summary>
@@ -23,7 +24,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// 输出格式
         /// </summary>
         [Browsable(true)]
-        [TextAttribute("输出格式", LangCode.zh_chs)]
+        [TextAttribute("输出格式", LangCode.zh_CN)]
         public StringFormatType Format
         {
             get { return _format; }
@@ -31,7 +32,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         }
         #endregion
 
-        [TextAttribute("基础类型", LangCode.zh_chs)]
+        [TextAttribute("基础类型", LangCode.zh_CN)]
         public override BaseDataType DataType
         {
             get;

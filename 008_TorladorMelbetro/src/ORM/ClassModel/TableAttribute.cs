@@ -5,13 +5,13 @@ using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.DBSchema;
-using Torlador.Melbetro.Serialization;
 using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
 
 namespace Torlador.Melbetro.ORM.ClassModel
 {
+    using Exception = System.Exception;
     [AttributeUsage(AttributeTargets.Class)]
     [Serializable]
     public class TableAttribute : Attribute, ITable
@@ -25,7 +25,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// </summary>
         public bool TableExists { get; set; } = false;
 
-        [Text("名称", LangCode.zh_chs)]
+        [Text("名称", LangCode.zh_CN)]
         public string Name { get; private set; }
         public string InnerName { get; private set; }
         public string HashCode { get; private set; }
@@ -35,7 +35,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         public NameObfuscateType ObfuscateType { get; private set; }
         private string _caption = "";
 
-        [Text("标题", LangCode.zh_chs)]
+        [Text("标题", LangCode.zh_CN)]
         public string Caption
         {
             get { return _caption; }
@@ -68,7 +68,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// 主键Id字段
         /// </summary>
 
-        [Text("Id主键字段", LangCode.zh_chs)]
+        [Text("Id主键字段", LangCode.zh_CN)]
         [ReadOnly(true)]
         public string IdColumn
         {
@@ -80,7 +80,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <summary>
         /// 主键Key字段
         /// </summary>
-        [Text("Key主键字段", LangCode.zh_chs)]
+        [Text("Key主键字段", LangCode.zh_CN)]
         [ReadOnly(true)]
         public string KeyColumn
         {
@@ -91,7 +91,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <summary>
         /// 标题字段
         /// </summary>
-        [Text("标题字段", LangCode.zh_chs)]
+        [Text("标题字段", LangCode.zh_CN)]
         [ReadOnly(true)]
         public string TitleColumn
         {
@@ -102,7 +102,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <summary>
         /// 标识前缀
         /// </summary>
-        [Text("Token前缀", LangCode.zh_chs)]
+        [Text("Token前缀", LangCode.zh_CN)]
         [ReadOnly(true)]
         public string TokenPrefix
         {
@@ -113,7 +113,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <summary>
         /// 默认删除类型
         /// </summary>
-        [Text("默认删除方式", LangCode.zh_chs)]
+        [Text("默认删除方式", LangCode.zh_CN)]
         [ReadOnly(true)]
         public DeleteType DefaultDeleteType { get; set; } = DeleteType.Shift;
         #endregion
@@ -191,7 +191,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
             // base-62 code. None keeps InnerName.
             switch (this.ObfuscateType)
             {
-                case NameObfuscateType.Hash:
+                case NameObfuscateType.HashCode:
                 case NameObfuscateType.DynamicCode:
                     this.Name = HashCode; break;
                 case NameObfuscateType.ShortCode:

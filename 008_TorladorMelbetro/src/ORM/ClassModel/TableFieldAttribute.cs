@@ -11,6 +11,7 @@ using Torlador.Melbetro.Attributes;
 
 namespace Torlador.Melbetro.ORM.ClassModel
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Base for all column attributes. Names and codes are only final after SetOwner(owner, table)
     /// has run.
@@ -22,14 +23,14 @@ namespace Torlador.Melbetro.ORM.ClassModel
 
         #region ModelField
 
-        [Text("表名称", LangCode.zh_chs)]
+        [Text("表名称", LangCode.zh_CN)]
         public string TableName
         {
             get;
             private set;
         } = "";
 
-        [Text("注释", LangCode.zh_chs)]
+        [Text("注释", LangCode.zh_CN)]
         public string Caption
         {
             get;
@@ -47,14 +48,14 @@ namespace Torlador.Melbetro.ORM.ClassModel
             get;
             protected set;
         } = 10;
-        [Text("毫秒精度", LangCode.zh_chs)]
+        [Text("毫秒精度", LangCode.zh_CN)]
         [Browsable(true)]
         public int PrecisionMS
         {
             get;
             protected set;
         } = 3;
-        [Text("字段不允许为空", LangCode.zh_chs)]
+        [Text("字段不允许为空", LangCode.zh_CN)]
         public bool NotNull
         {
             get;
@@ -88,7 +89,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
             get;
             private set;
         }
-        [Text("字段名称", LangCode.zh_chs)]
+        [Text("字段名称", LangCode.zh_CN)]
         public string ColumnName
         {
             get;
@@ -103,14 +104,14 @@ namespace Torlador.Melbetro.ORM.ClassModel
         public string IndexCode { get; private set; }
 
         public string DynamicCode { get; private set; }
-        [Text("排序号", LangCode.zh_chs)]
+        [Text("排序号", LangCode.zh_CN)]
         public int ColumnIndex
         {
             get;
             private set;
         }
 
-        [Text("备注", LangCode.zh_chs)]
+        [Text("备注", LangCode.zh_CN)]
         public string Remark
         {
             get;
@@ -125,14 +126,14 @@ namespace Torlador.Melbetro.ORM.ClassModel
             protected set;
         }
 
-        [Text("字段值唯一", LangCode.zh_chs)]
+        [Text("字段值唯一", LangCode.zh_CN)]
         public bool Unique
         {
             get;
             set;
         }
 
-        [Text("默认值", LangCode.zh_chs)]
+        [Text("默认值", LangCode.zh_CN)]
         public object DefaultValue
         {
             get;
@@ -235,12 +236,9 @@ namespace Torlador.Melbetro.ORM.ClassModel
             switch (this.DataType)
             {
                 case BaseDataType.DateTime:
-                    val =  p.GetValue(obj, null);
-                    break;
-                case BaseDataType.Date:
                     val = p.GetValue(obj, null);
-                    // DateTime.MinValue on a Date column is treated as unset and written as null.
-                    if ((DateTime)val == DateTime.MinValue)
+                    // DateTime.MinValue on a date column is treated as unset and written as null.
+                    if (val is DateTime && (DateTime)val == DateTime.MinValue)
                     {
                         val = null;
                     }
@@ -256,13 +254,10 @@ namespace Torlador.Melbetro.ORM.ClassModel
                         val = p.GetValue(obj, null);
                     }
                     break;
-                case BaseDataType.Decimal:
+                case BaseDataType.Numeric:
                     val = p.GetValue(obj, null);                    
                     break;
                 case BaseDataType.String:
-                    val = p.GetValue(obj, null);
-                    break;
-                case BaseDataType.Time:
                     val = p.GetValue(obj, null);
                     break;
                 default:
@@ -298,7 +293,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
             DynamicCode = StringHelper.GetRandomString(5);
             switch (table.ObfuscateType)
             {
-                case NameObfuscateType.Hash:
+                case NameObfuscateType.HashCode:
                 case NameObfuscateType.DynamicCode:
                     this.ColumnName = HashCode; break;
                 case NameObfuscateType.ShortCode:

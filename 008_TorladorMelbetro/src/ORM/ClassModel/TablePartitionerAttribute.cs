@@ -1,7 +1,6 @@
 using System;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
-using Torlador.Melbetro.Exceptions;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.ORM.DBSchema;
 

@@ -1,5 +1,4 @@
 using System;
-using Torlador.Melbetro.Exceptions;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.ORM.DBSchema;
 
@@ -12,7 +11,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
 	{
 		public override bool IsViewField { get { return false; } }
 
-		public override Core.BaseDataType DataType { get; protected set; } = Core.BaseDataType.Text;
+		public override Torlador.Melbetro.Core.BaseDataType DataType { get; protected set; } = Torlador.Melbetro.Core.BaseDataType.Text;
 
 		public TextTypeAttribute(string columnName, string caption, int columnIndex = 0, int length = 256, string defaultValue = "", bool notNull = false, bool unique = false)
 			: base(columnName, caption, length, defaultValue, columnIndex, notNull, unique)

@@ -3,7 +3,6 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.DBSchema;
-using Torlador.Melbetro.Exceptions;
 using Torlador.Melbetro.Extensions;
 
 namespace Torlador.Melbetro.ORM.ClassModel

@@ -3,13 +3,13 @@ using System.Data;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.ORM.DBSchema;
-using Torlador.Melbetro.Exceptions;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
 using System.Text.Json;
 
 namespace Torlador.Melbetro.ORM.ClassModel
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Base for list-column display settings. Config holds the parsed JSON, or null when none was
     /// given or parsing failed.
@@ -19,7 +19,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
     {
         public JsonObject Config { get; set; }
 
-        public TextAlign Align { get; set; } = TextAlign.Default;
+        public TextAlign Align { get; set; } = TextAlign.Left;
         public string XType { get; set; } = "";
         /// <summary>
         /// ${PropertyName}列表中该列显示的格式化字符串 例如{{=Torlador.formatMoney({money},3)}}
@@ -29,20 +29,20 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <summary>
         /// Plain alignment with empty format and xtype.
         /// </summary>
-        public ColumnViewAttribute(TextAlign textAlign = TextAlign.Default)
+        public ColumnViewAttribute(TextAlign textAlign = TextAlign.Left)
             : this("", textAlign, "")
         {
 
         }
 
         public ColumnViewAttribute(string xtype, string config)
-            : this("", TextAlign.Default, xtype, config)
+            : this("", TextAlign.Left, xtype, config)
         {
 
         }
 
         public ColumnViewAttribute(string formatString, string xtype, string config)
-            : this(formatString, TextAlign.Default, xtype, config)
+            : this(formatString, TextAlign.Left, xtype, config)
         {
 
         }
@@ -53,7 +53,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="textAlign">该列文本对齐方式</param>
         /// <param name="xtype"></param>
         /// <param name="config"></param>
-        public ColumnViewAttribute(string formatString, TextAlign textAlign = TextAlign.Default, string xtype = "", string config = null)
+        public ColumnViewAttribute(string formatString, TextAlign textAlign = TextAlign.Left, string xtype = "", string config = null)
         {
             FormatString = formatString;
             Align = textAlign;
@@ -82,7 +82,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// 列表中该列显示的格式化字符串 例如{{Torlador.formatMoney(value,3)}}
         /// </summary>
         /// <param name="textAlign">该列文本对齐方式</param>
-        public ColumnViewXtypeAttribute(TextAlign textAlign = TextAlign.Default)
+        public ColumnViewXtypeAttribute(TextAlign textAlign = TextAlign.Left)
             : base("", textAlign, "", null)
         {
 
@@ -92,7 +92,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// 列 json 结构
         /// </summary>
         public ColumnViewXtypeAttribute(string xtype, string config)
-            : base("", TextAlign.Default, xtype, config)
+            : base("", TextAlign.Left, xtype, config)
         {
         }
         /// <summary>
@@ -103,7 +103,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="formatString"></param>
         /// <param name="textAlign"></param>
         /// <param name="config"></param>
-        public ColumnViewXtypeAttribute(string xtype, string formatString, TextAlign textAlign = TextAlign.Default, string config = "")
+        public ColumnViewXtypeAttribute(string xtype, string formatString, TextAlign textAlign = TextAlign.Left, string config = "")
             : base(formatString, textAlign, xtype, config)
         {
         }
@@ -136,13 +136,13 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// Used by subclasses that build FormatString themselves. This path leaves XType empty, not
         /// "template".
         /// </summary>
-        protected ColumnViewFormatStringAttribute() : base(TextAlign.Default)
+        protected ColumnViewFormatStringAttribute() : base(TextAlign.Left)
         {
 
         }
 
 
-        public ColumnViewFormatStringAttribute(string formatString, TextAlign textAlign = TextAlign.Default)
+        public ColumnViewFormatStringAttribute(string formatString, TextAlign textAlign = TextAlign.Left)
             : base(formatString, textAlign, "template")
         {
 
@@ -153,7 +153,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = true, Inherited = true)]
     public class ColumnViewFSDateTimeAttribute : ColumnViewFormatStringAttribute
     {
-        public ColumnViewFSDateTimeAttribute(string columnName, DateTimeFormatType formatType = DateTimeFormatType.FullDateTime, bool newLine = true)
+        public ColumnViewFSDateTimeAttribute(string columnName, DateTimeFormatType formatType = DateTimeFormatType.yyyy_MM_dd_HH_mm_ss_fff, bool newLine = true)
         {
             // Doubled braces are escaping, so the output is
             // {{=Torlador.formatTimestamp(col,'fmt')}}, optionally followed by <br>. Example:
@@ -164,7 +164,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <summary>
         /// Same as above, with labelName written in front as literal text.
         /// </summary>
-        public ColumnViewFSDateTimeAttribute(string labelName, string columnName, DateTimeFormatType formatType = DateTimeFormatType.FullDateTime, bool newLine = true)
+        public ColumnViewFSDateTimeAttribute(string labelName, string columnName, DateTimeFormatType formatType = DateTimeFormatType.yyyy_MM_dd_HH_mm_ss_fff, bool newLine = true)
         {
             this.FormatString = $"{labelName}{{{{=Torlador.formatTimestamp({columnName},'{formatType.GetValue("")}')}}}}" + (newLine ? "<br>" : "");
         }
@@ -176,14 +176,14 @@ namespace Torlador.Melbetro.ORM.ClassModel
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = true, Inherited = true)]
     public class ColumnViewFSEnumAttribute : ColumnViewAttribute
     {
-        public ColumnViewFSEnumAttribute(string columnName, Type enumType, bool newLine = true) : base(TextAlign.Default)
+        public ColumnViewFSEnumAttribute(string columnName, Type enumType, bool newLine = true) : base(TextAlign.Left)
         {
             // Emits {{=Torlador.enumText('Full.Type.Name',col).innerHTML}}. The enum is identified
             // by its .NET FullName, so renaming or moving the enum changes the client-side key.
             this.FormatString = $"{{{{=Torlador.enumText('{enumType.FullName}',{columnName}).innerHTML}}}}" + (newLine ? "<br>" : "");
         }
 
-        public ColumnViewFSEnumAttribute(string labelName, string columnName, Type enumType, bool newLine = true) : base(TextAlign.Default)
+        public ColumnViewFSEnumAttribute(string labelName, string columnName, Type enumType, bool newLine = true) : base(TextAlign.Left)
         {
             this.FormatString = $"{labelName}{{{{=Torlador.enumText('{enumType.FullName}',{columnName}).innerHTML}}}}" + (newLine ? "<br>" : "");
         }
@@ -322,7 +322,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <summary>
         /// Passes the format type's text as an argument, unquoted.
         /// </summary>
-        public ColumnViewFNTimestampAttribute(string name, DateTimeFormatType formatType = DateTimeFormatType.FullDateTime, string config = null)
+        public ColumnViewFNTimestampAttribute(string name, DateTimeFormatType formatType = DateTimeFormatType.yyyy_MM_dd_HH_mm_ss_fff, string config = null)
             : base("formatTimestamp", name, formatType.GetValue(""), config)
         {
         }

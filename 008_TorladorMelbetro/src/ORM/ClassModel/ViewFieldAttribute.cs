@@ -2,7 +2,6 @@ using System;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.ORM.DBSchema;
-using Torlador.Melbetro.Exceptions;
 using Torlador.Melbetro.Extensions;
 
 namespace Torlador.Melbetro.ORM.ClassModel
@@ -22,7 +21,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <summary>
         /// Defaults to View; the overloads without a dataType leave it that way.
         /// </summary>
-        public override BaseDataType DataType { get; protected set; } = BaseDataType.View;
+        public override BaseDataType DataType { get; protected set; } = BaseDataType.String;
 
         /// <summary>
         /// 视图字段模式

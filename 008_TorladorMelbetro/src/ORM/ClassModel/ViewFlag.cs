@@ -9,32 +9,45 @@ namespace Torlador.Melbetro.ORM.ClassModel;
 [BitEnum("字段特性标识,用于控制页面展示与操作权限,与数据库创建无关")]
 public enum ViewFlag
 {
-    [Text("无", LangCode.ZH_CHS)]
+    [Text("无", LangCode.zh_CN)]
     None                =  0,
     /// <summary>
     /// Default shares 0x2 with CanRead, so Default means readable only.
     /// </summary>
-    [Text("默认特性", LangCode.ZH_CHS)]
+    [Text("默认特性", LangCode.zh_CN)]
     Default             =  0x00000002,
     /// <summary>
     /// MetaField is 0x1, smaller than Default, so flags are not listed in value order.
     /// </summary>
-    [Text("元数据字段", LangCode.ZH_CHS)]
+    [Text("元数据字段", LangCode.zh_CN)]
     MetaField           =  0x00000001,
-    [Text("可读", LangCode.ZH_CHS)]
+    [Text("可读", LangCode.zh_CN)]
     CanRead             =  0x00000002,
-    [Text("可写", LangCode.ZH_CHS)]
+    [Text("可写", LangCode.zh_CN)]
     CanWrite            =  0x00000004,
-    [Text("明细状态可见", LangCode.ZH_CHS)]
+    [Text("明细状态可见", LangCode.zh_CN)]
     VisbileOnDetail     =  0x00000008,
     /// <summary>
     /// Visible and hidden flags are separate bits, so a field may carry both; a caller decides
     /// which wins.
     /// </summary>
-    [Text("列表状态可见", LangCode.ZH_CHS)]
+    [Text("列表状态可见", LangCode.zh_CN)]
     VisbileOnList       =  0x00000010,
-    [Text("明细中隐藏", LangCode.ZH_CHS)]
+    [Text("明细中隐藏", LangCode.zh_CN)]
     HiddenOnDetail      =  0x00000020,
-    [Text("列表中隐藏", LangCode.ZH_CHS)]
+    [Text("列表中隐藏", LangCode.zh_CN)]
     HiddenOnList        =  0x00000040,
+    [Text("唯一", LangCode.zh_CN)]
+    Unique              =  0x00000080,
+    [Text("不可选择", LangCode.zh_CN)]
+    UnSelected          =  0x00000100,
+    [Text("新建时不可用", LangCode.zh_CN)]
+    UnNewable           =  0x00000200,
+    [Text("业务访问令牌", LangCode.zh_CN)]
+    BizAccessToken      =  0x00000400,
+    /// <summary>
+    /// Every flag above; a property with no PropertyViewAttribute counts as All.
+    /// </summary>
+    [Text("全部", LangCode.zh_CN)]
+    All                 =  0x000007FF,
 }

@@ -1,5 +1,6 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM.DBSchema;
+using Torlador.Melbetro.ORM.BizModel;
 
 namespace Torlador.Melbetro.ORM.Core;
 
@@ -18,4 +19,11 @@ public interface IQueryDataSource
     string[] TableNameSuffix { get; }
 
     ITableField[] SelectFields { get; }
+}
+
+/// <summary>
+/// Data source typed by the model T, whose MyType gives the schema.
+/// </summary>
+public interface IQueryDataSource<T> : IQueryDataSource where T : IOperation, new()
+{
 }

@@ -157,11 +157,11 @@ internal class DBModelProperty : IModelProperty, ITableField
         {
             switch (DataType)
             {
-                case BaseDataType.Integer:
+                case BaseDataType.Int:
                     {
                         return typeof(int);
                     }
-                case BaseDataType.Double:
+                case BaseDataType.Numeric:
                     {
                         return typeof(decimal);
                     }
@@ -264,12 +264,12 @@ internal class DBModelProperty : IModelProperty, ITableField
                     rt = new DateTimeTypeAttribute(ColumnName, Caption, ColumnIndex, 3, DateTimeDefaultValueTypes.Null, 50, false, false);
                     break;
                 }
-            case BaseDataType.Integer:
+            case BaseDataType.Int:
                 {
                     rt = new IntegerTypeAttribute(ColumnName, Caption, ColumnIndex, 10, 0, false, false, false);
                     break;
                 }
-            case BaseDataType.Double:
+            case BaseDataType.Numeric:
                 {
                     rt = new NumericTypeAttribute(ColumnName, Caption, ColumnIndex, 10, 2, 0, false, false);
                     break;
@@ -308,12 +308,12 @@ internal class DBModelProperty : IModelProperty, ITableField
                     rt = new CustomAttributeBuilder((typeof(DateTimeTypeAttribute)).GetConstructor(DateTimeTypeAttribute.GetConstructorArgumentsType()), DateTimeTypeAttribute.GetConstructorArgumentsValue(this));
                     break;
                 }
-            case BaseDataType.Integer:
+            case BaseDataType.Int:
                 {
                     rt = new CustomAttributeBuilder((typeof(IntegerTypeAttribute)).GetConstructor(IntegerTypeAttribute.GetConstructorArgumentsType()), IntegerTypeAttribute.GetConstructorArgumentsValue(this));
                     break;
                 }
-            case BaseDataType.Double:
+            case BaseDataType.Numeric:
                 {
                     rt = new CustomAttributeBuilder((typeof(NumericTypeAttribute)).GetConstructor(NumericTypeAttribute.GetConstructorArgumentsType()), NumericTypeAttribute.GetConstructorArgumentsValue(this));
                     break;
@@ -351,5 +351,14 @@ internal class DBModelProperty : IModelProperty, ITableField
     public void ResetLength(int value)
     {
         Length = value;
+    }
+
+    /// <summary>
+    /// A column read from the database has no model property; the value is read from the object's
+    /// property of the same name, ignoring case.
+    /// </summary>
+    public object? GetValue(object? obj, object?[]? index)
+    {
+        return obj?.GetType().GetProperty(ColumnName, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase)?.GetValue(obj, index);
     }
 }

@@ -73,7 +73,7 @@ public class TableSchema : ITableSchema
                             { nameof(_table.IdColumn), Table.IdColumn },
                             { nameof(_table.KeyColumn), Table.KeyColumn }
                         };
-                        var format = textEngine.RenderTextTemplate(attr.FormatString, prop , TemplateFormat.HandleBars);
+                        var format = textEngine.RenderTextTemplate(attr.FormatString, prop , TemplateFormat.Double);
                         // An empty render is reported and the original format string is kept. The
                         // column is still added.
                         if (string.IsNullOrEmpty(format))
@@ -81,7 +81,7 @@ public class TableSchema : ITableSchema
                             new ExceptionHook<MetaCodes>(
                              MetaCodes.S2117,
                              new string[] { Owner.Owner.FullName, field.ColumnName, attr.FormatString }
-                            ).Submit(OperationType.ModelValidate, LogSource.ORM);
+                            ).Submit(OperationType.CommitAndError, LogSource.System);
                         }
                         else
                         {
@@ -110,7 +110,7 @@ public class TableSchema : ITableSchema
                     new ExceptionHook<MetaCodes>(
                              MetaCodes.S2007,
                              new string[] { Owner.Owner.FullName, field.ColumnName }
-                            ).Submit(OperationType.ModelValidate, LogSource.ORM);
+                            ).Submit(OperationType.CommitAndError, LogSource.System);
                     continue;
                 }
                 else
@@ -128,7 +128,7 @@ public class TableSchema : ITableSchema
                     new ExceptionHook<MetaCodes>(
                              MetaCodes.S2008,
                              new string[] { Owner.Owner.FullName, field.ColumnName }
-                            ).Submit(OperationType.ModelValidate, LogSource.ORM);
+                            ).Submit(OperationType.CommitAndError, LogSource.System);
                 }
 
                 _columns.Add(field);

@@ -12,7 +12,7 @@ namespace Torlador.Melbetro.ORM.DBServices;
 /// </summary>
 public class DivisionTableRouteService : BaseService, IDivisionTableRouteService
 {
-    public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
     public string DbSessionRoutePropertyName { get; private set; }
 
@@ -25,7 +25,7 @@ public class DivisionTableRouteService : BaseService, IDivisionTableRouteService
     /// </summary>
     /// <param name="tableNameSuffixRoutePropertyName">分表后缀字段（依赖数据库连接字符串）</param>
     public DivisionTableRouteService(string tableNameSuffixRoutePropertyName)
-        : base(isAsync: false)
+        : base(false)
     {
         TableNameSuffixRoutePropertyName = tableNameSuffixRoutePropertyName;
     }
@@ -36,7 +36,7 @@ public class DivisionTableRouteService : BaseService, IDivisionTableRouteService
     /// <param name="tableNameRoutePropertyName">分表字段（数据表名）</param>
     /// <param name="tableNameSuffixRoutePropertyName">分表后缀字段（依赖数据库连接字符串）</param>
     public DivisionTableRouteService(string tableNameRoutePropertyName, string tableNameSuffixRoutePropertyName)
-        : base(isAsync: false)
+        : base(false)
     {
         TableNameRoutePropertyName = tableNameRoutePropertyName;
         TableNameSuffixRoutePropertyName = tableNameSuffixRoutePropertyName;
@@ -49,7 +49,7 @@ public class DivisionTableRouteService : BaseService, IDivisionTableRouteService
     /// <param name="tableNameRoutePropertyName">分表字段（数据表名）</param>
     /// <param name="tableNameSuffixRoutePropertyName">分表后缀字段（依赖数据库连接字符串）</param>
     public DivisionTableRouteService(string dbSessionRoutePropertyName, string tableNameRoutePropertyName, string tableNameSuffixRoutePropertyName)
-        : base(isAsync: false)
+        : base(false)
     {
         DbSessionRoutePropertyName = dbSessionRoutePropertyName;
         TableNameRoutePropertyName = tableNameRoutePropertyName;

@@ -57,7 +57,7 @@ public class QueryDataSource : IQueryDataSource
         }
         switch (obfuscateType)
         {
-            case NameObfuscateType.Origin:
+            case NameObfuscateType.None:
                 {
                     // A column is selectable only when it matches a requested name and is not
                     // redundant, encrypted or secret, is not marked as missing from the database,
@@ -66,22 +66,22 @@ public class QueryDataSource : IQueryDataSource
                     rt = ModelType.GetTableSchema().Columns.Where(p => fieldNames.Contains(p.ColumnAlias) && p.IsRedundance == false && p.IsEncrypted == false && p.IsSecret == false && p.ColumnExist != ColumnExistState.NotExists && p.DataType != BaseDataType.Text).Select(p => p).ToArray();
                     break;
                 }
-            case NameObfuscateType.Hash:
+            case NameObfuscateType.HashCode:
                 {
                     rt = ModelType.GetTableSchema().Columns.Where(p => fieldNames.Contains(p.HashCode) && p.IsRedundance == false && p.IsEncrypted == false && p.IsSecret == false && p.ColumnExist != ColumnExistState.NotExists && p.DataType != BaseDataType.Text).Select(p => p).ToArray();
                     break;
                 }
-            case NameObfuscateType.Serial:
+            case NameObfuscateType.ShortCode:
                 {
                     rt = ModelType.GetTableSchema().Columns.Where(p => fieldNames.Contains(p.ShortCode) && p.IsRedundance == false && p.IsEncrypted == false && p.IsSecret == false && p.ColumnExist != ColumnExistState.NotExists && p.DataType != BaseDataType.Text).Select(p => p).ToArray();
                     break;
                 }
-            case NameObfuscateType.Index:
+            case NameObfuscateType.IndexCode:
                 {
                     rt = ModelType.GetTableSchema().Columns.Where(p => fieldNames.Contains(p.IndexCode) && p.IsRedundance == false && p.IsEncrypted == false && p.IsSecret == false && p.ColumnExist != ColumnExistState.NotExists && p.DataType != BaseDataType.Text).Select(p => p).ToArray();
                     break;
                 }
-            case NameObfuscateType.Dynamic:
+            case NameObfuscateType.DynamicCode:
                 {
                     rt = ModelType.GetTableSchema().Columns.Where(p => fieldNames.Contains(p.DynamicCode) && p.IsRedundance == false && p.IsEncrypted == false && p.IsSecret == false && p.ColumnExist != ColumnExistState.NotExists && p.DataType != BaseDataType.Text).Select(p => p).ToArray();
                     break;

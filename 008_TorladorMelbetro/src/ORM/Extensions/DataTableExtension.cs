@@ -65,14 +65,14 @@ public static class DataTableExtension
                     {
                         // A bad expression is reported rather than thrown, so one broken formula
                         // does not stop the whole read.
-                        new ExceptionHook<MetaCodes>(MetaCodes.S1402, tableField.TableName, tableField.ColumnName, p.FormatString, ex.Message).Submit(exceptionType: OperationType.Read);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S1402, tableField.TableName, tableField.ColumnName, p.FormatString, ex.Message).Submit(exceptionType: OperationType.CommitAndError);
                     }
                     // Existence is read back from the table, so a failed add is recorded as absent
                     // and reported again as a missing column.
                     tableField.ColumnExist = dt.Columns.Contains(tableField.ColumnAlias) ? ColumnExistState.Exists : ColumnExistState.NotExists;
                     if (tableField.ColumnExist == ColumnExistState.NotExists)
                     {
-                        new ExceptionHook<MetaCodes>(MetaCodes.S1401, tableField.TableName, tableField.ColumnName).Submit(exceptionType: OperationType.Read);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S1401, tableField.TableName, tableField.ColumnName).Submit(exceptionType: OperationType.CommitAndError);
                     }
                 }
             }
@@ -123,7 +123,7 @@ public static class DataTableExtension
     /// Picks the output fields for the given view flags, then converts. Secret fields and
     /// properties without a table field never reach the output; the latter are reported.
     /// </summary>
-    public static List<BizJsonObject> ToBizJsonList(this DataTable dt, IMyType mytype, NameObfuscateType obfuscateType, ViewFlag propertyFlag = ViewFlag.Read | ViewFlag.Write)
+    public static List<BizJsonObject> ToBizJsonList(this DataTable dt, IMyType mytype, NameObfuscateType obfuscateType, ViewFlag propertyFlag = ViewFlag.CanRead | ViewFlag.CanWrite)
     {
         PropertyInfo[] infos = mytype.GetAllProperties();
         List<ITableField> validFields = new List<ITableField>();
@@ -132,7 +132,7 @@ public static class DataTableExtension
             var field = mytype.GetTableField(propertyInfo);
             if (field == null)
             {
-                new ExceptionHook<MetaCodes>(MetaCodes.S1400, mytype.Owner.FullName, propertyInfo.Name).Submit(exceptionType: OperationType.Read);
+                new ExceptionHook<MetaCodes>(MetaCodes.S1400, mytype.Owner.FullName, propertyInfo.Name).Submit(exceptionType: OperationType.CommitAndError);
                 continue;
             }
 
@@ -168,7 +168,7 @@ public static class DataTableExtension
             var field = mytype.GetTableField(propertyInfo);
             if (field == null)
             {
-                new ExceptionHook<MetaCodes>(MetaCodes.S1400, mytype.Owner.FullName, propertyInfo.Name).Submit(exceptionType: OperationType.Read);
+                new ExceptionHook<MetaCodes>(MetaCodes.S1400, mytype.Owner.FullName, propertyInfo.Name).Submit(exceptionType: OperationType.CommitAndError);
                 continue;
             }
 
@@ -183,7 +183,7 @@ public static class DataTableExtension
                     DataType = typeof(string)
                 });
             }
-            else if (field.DataType == BaseDataType.Blob && !dt.Columns.Contains(field.ColumnName))
+            else if (field.DataType == BaseDataType.Text && !dt.Columns.Contains(field.ColumnName))
             {
                 dt.Columns.Add(new DataColumn
                 {
@@ -214,7 +214,7 @@ public static class DataTableExtension
                     }
                     catch (System.Exception ex)
                     {
-                        new ExceptionHook<MetaCodes>(MetaCodes.S1402, field.TableName, field.ColumnName, p.FormatString, ex.Message).Submit(exceptionType: OperationType.Read);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S1402, field.TableName, field.ColumnName, p.FormatString, ex.Message).Submit(exceptionType: OperationType.CommitAndError);
                     }
                 }
                 // Only this branch updates ColumnExist. Encrypted and blob fields keep whatever
@@ -222,7 +222,7 @@ public static class DataTableExtension
                 field.ColumnExist = dt.Columns.Contains(field.ColumnAlias) ? ColumnExistState.Exists : ColumnExistState.NotExists;
                 if (field.ColumnExist == ColumnExistState.NotExists)
                 {
-                    new ExceptionHook<MetaCodes>(MetaCodes.S1401, field.TableName, field.ColumnName).Submit(exceptionType: OperationType.Read);
+                    new ExceptionHook<MetaCodes>(MetaCodes.S1401, field.TableName, field.ColumnName).Submit(exceptionType: OperationType.CommitAndError);
                 }
             }
         }
@@ -274,11 +274,11 @@ public static class DataTableExtension
                 // A missing column raises ArgumentException. The field is then marked absent, so
                 // the remaining rows skip it instead of failing again.
                 tableField.ColumnExist = ColumnExistState.NotExists;
-                new ExceptionHook<MetaCodes>(MetaCodes.S3208, field.Owner.ReflectedType.FullName, field.Owner.Name, ex.ToString()).Submit(exceptionType: OperationType.Read);
+                new ExceptionHook<MetaCodes>(MetaCodes.S3208, field.Owner.ReflectedType.FullName, field.Owner.Name, ex.ToString()).Submit(exceptionType: OperationType.CommitAndError);
             }
             catch (System.Exception ex)
             {
-                new ExceptionHook<MetaCodes>(MetaCodes.S3209, field.Owner.ReflectedType.FullName, field.Owner.Name, ex.ToString()).Submit(exceptionType: OperationType.Read);
+                new ExceptionHook<MetaCodes>(MetaCodes.S3209, field.Owner.ReflectedType.FullName, field.Owner.Name, ex.ToString()).Submit(exceptionType: OperationType.CommitAndError);
             }
         }
         return json;

@@ -1,5 +1,4 @@
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.EntityModel;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Hook;
@@ -60,7 +59,7 @@ static class ExpressionExtension
             // a left and a right condition.
             if (expression.NodeType == ExpressionType.Coalesce)
             {
-                return new Condition(ConditionType.Constant, expression.DynamicComputeValue());
+                return new Condition(ConditionType.Value, expression.DynamicComputeValue());
             }
 
             return (expression as BinaryExpression).GetWhereCondition();
@@ -75,7 +74,7 @@ static class ExpressionExtension
         }
         else if (expression is ConstantExpression)
         {
-            return new Condition(ConditionType.Constant, expression.DynamicComputeValue(_field));
+            return new Condition(ConditionType.Value, expression.DynamicComputeValue(_field));
         }
         else if (expression is MethodCallExpression)
         {
@@ -89,7 +88,7 @@ static class ExpressionExtension
             }
             else
             {
-                return new Condition(ConditionType.Constant, methodExpression.DynamicComputeValue(_field));
+                return new Condition(ConditionType.Value, methodExpression.DynamicComputeValue(_field));
             }
         }
         else if (expression is UnaryExpression)
@@ -197,7 +196,7 @@ static class ExpressionExtension
         if (_type == null)
             return null;
 
-        IMyType myType = _type.GetType(isEntityClass: false);
+        IMyType myType = MyType.GetType(_type, false);
         if (myType == null)
         {
             new ExceptionHook<MetaCodes>(MetaCodes.S2003, member.Member.Name, _type.FullName).Submit();
@@ -210,7 +209,7 @@ static class ExpressionExtension
         }
         if (_field.ColumnExist == ColumnExistState.NotExists)
         {
-            new ExceptionHook<MetaCodes>(MetaCodes.S2211, _field.TableName, _field.ColumnName).Submit(OperationType.Database);
+            new ExceptionHook<MetaCodes>(MetaCodes.S2211, _field.TableName, _field.ColumnName).Submit(OperationType.CommitAndError);
         }
 
         //分析结果
@@ -349,7 +348,7 @@ static class ExpressionExtension
                         type = (expression.Expression as UnaryExpression).Operand.Type;
                     }
 
-                    IMyType myType = type.GetType(isEntityClass: false);
+                    IMyType myType = MyType.GetType(type, false);
                     if (myType == null)
                     {
                         new ExceptionHook<MetaCodes>(MetaCodes.S2003, member.Name, type.FullName).Submit();
@@ -365,18 +364,18 @@ static class ExpressionExtension
                     }
                     if (c.ColumnExist == ColumnExistState.NotExists)
                     {
-                        new ExceptionHook<MetaCodes>(MetaCodes.S2211, c.TableName, c.ColumnName).Submit(OperationType.Database);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S2211, c.TableName, c.ColumnName).Submit(OperationType.CommitAndError);
                     }
                     condition = new Condition(ConditionType.Field, c);
                 }
                 else
                 {
-                    condition = new Condition(ConditionType.Constant, expression.DynamicComputeValue(_field)?.ToString());
+                    condition = new Condition(ConditionType.Value, expression.DynamicComputeValue(_field)?.ToString());
                 }
                 break;
             case "System.Linq.Expressions.FieldExpression":
                 var value = expression.DynamicComputeValue(_field);
-                condition = new Condition(ConditionType.Constant, value == null ? null : value.ToString());
+                condition = new Condition(ConditionType.Value, value == null ? null : value.ToString());
                 break;
             default:
                 condition = expression.Expression.GetCondition(expression.GetType().FullName, _field);
@@ -392,7 +391,7 @@ static class ExpressionExtension
     /// <returns></returns>
     static ICondition GetCondition(this ParameterExpression expression, ITableField _field = null)
     {
-        return new Condition(ConditionType.Constant, expression.DynamicComputeValue(_field));
+        return new Condition(ConditionType.Value, expression.DynamicComputeValue(_field));
     }
 
     /// <summary>
@@ -433,8 +432,8 @@ static class ExpressionExtension
             if (((TableFieldAttribute)_field).Owner.PropertyType.IsEnum
                 || expression.Type.IsEnum)
             {
-                if (_field.DataType == BaseDataType.LongString
-                    || _field.DataType == BaseDataType.VarString
+                if (_field.DataType == BaseDataType.Text
+                    || _field.DataType == BaseDataType.String
                     || _field.DataType == BaseDataType.String
                     )
                 {
@@ -443,16 +442,16 @@ static class ExpressionExtension
             }
         }
 
-        //如果是布尔值，数据库存储的是BaseDataType.Bool，则将布尔值转化为整数，传给数据库
-        if (_obj is bool && _field.DataType == BaseDataType.Bool)
+        //如果是布尔值，数据库存储的是BaseDataType.Int，则将布尔值转化为整数，传给数据库
+        if (_obj is bool && _field.DataType == BaseDataType.Int)
         {
             if (!Convert.ToBoolean(_obj))
                 return "0";
 
             return "1";
         }
-        //如果是DateTime类型，数据库存储的是BaseDataType.Bool，则将DateTime类型转为时间戳类型
-        if (_obj is DateTime && _field.DataType == BaseDataType.Bool)
+        //如果是DateTime类型，数据库存储的是BaseDataType.Int，则将DateTime类型转为时间戳类型
+        if (_obj is DateTime && _field.DataType == BaseDataType.Int)
         {
             // A field length of 13 or more selects the long timestamp; shorter lengths select the
             // short one.
@@ -481,7 +480,7 @@ static class ExpressionExtension
     /// <returns></returns>
     static LambdaExpressionOperator GetNodeOprator(this Expression expression)
     {
-        OperatorType _operator = OperatorType.Unknown;
+        OperatorType _operator = OperatorType.None;
         LogicType _logic = LogicType.None;
         string _strflag = "";
         // AndAlso and OrElse set only the logic type, while comparisons and arithmetic set only
@@ -499,49 +498,49 @@ static class ExpressionExtension
                 _operator = OperatorType.And;
                 break;
             case ExpressionType.AndAlso:
-                _logic = LogicType.AndAlso;
+                _logic = LogicType.AND;
                 break;
             case ExpressionType.Divide:
-                _operator = OperatorType.Div;
+                _operator = OperatorType.Divide;
                 break;
             case ExpressionType.Equal:
-                _operator = OperatorType.Eq;
+                _operator = OperatorType.Equals;
                 break;
             case ExpressionType.ExclusiveOr:
                 _operator = OperatorType.Or;
                 break;
             case ExpressionType.GreaterThan:
-                _operator = OperatorType.Gt;
+                _operator = OperatorType.GreaterThan;
                 break;
             case ExpressionType.GreaterThanOrEqual:
-                _operator = OperatorType.Ge;
+                _operator = OperatorType.GreaterThanOrEqual;
                 break;
             case ExpressionType.LeftShift:
                 _strflag = "<<";
                 break;
             case ExpressionType.LessThan:
-                _operator = OperatorType.Lt;
+                _operator = OperatorType.LessThan;
                 break;
             case ExpressionType.LessThanOrEqual:
-                _operator = OperatorType.Le;
+                _operator = OperatorType.LessThanOrEqual;
                 break;
             case ExpressionType.Modulo:
-                _operator = OperatorType.Mod;
+                _operator = OperatorType.Modulo;
                 break;
             case ExpressionType.Multiply:
-                _operator = OperatorType.Mul;
+                _operator = OperatorType.Multiply;
                 break;
             case ExpressionType.MultiplyChecked:
-                _operator = OperatorType.Mul;
+                _operator = OperatorType.Multiply;
                 break;
             case ExpressionType.NotEqual:
-                _operator = OperatorType.NotEq;
+                _operator = OperatorType.NotEqual;
                 break;
             case ExpressionType.Or:
                 _operator = OperatorType.Or;
                 break;
             case ExpressionType.OrElse:
-                _logic = LogicType.OrElse;
+                _logic = LogicType.OR;
                 break;
             case ExpressionType.Power:
                 _operator = OperatorType.Power;
@@ -550,10 +549,10 @@ static class ExpressionExtension
                 _strflag = ">>";
                 break;
             case ExpressionType.Subtract:
-                _operator = OperatorType.Sub;
+                _operator = OperatorType.Subtract;
                 break;
             case ExpressionType.SubtractChecked:
-                _operator = OperatorType.Sub;
+                _operator = OperatorType.Subtract;
                 break;
             case ExpressionType.ArrayLength:
             case ExpressionType.ArrayIndex:

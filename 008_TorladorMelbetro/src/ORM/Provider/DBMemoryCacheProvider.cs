@@ -19,7 +19,7 @@ namespace Torlador.Melbetro.ORM.Provider
         /// <summary>
         /// 初始化作用域参数为Database
         /// </summary>
-        public DBMemoryCacheProvider(IDBSession dbSession, ExtendAbility ability = ExtendAbility.Observable)
+        public DBMemoryCacheProvider(IDBSession dbSession, ExtendAbility ability = ExtendAbility.None)
             : base(ability)
         {
             _dbSession = dbSession;
@@ -37,7 +37,7 @@ namespace Torlador.Melbetro.ORM.Provider
         {
             get
             {
-                return ServiceLifeScope.Global;
+                return ServiceLifeScope.Sington;
             }
         }
 
@@ -48,7 +48,7 @@ namespace Torlador.Melbetro.ORM.Provider
         { 
             get;
             set; 
-        } = CacheScopeType.Database;
+        } = CacheScopeType.ApplicationInner;
 
         /// <summary>
         /// 是否含有日志

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Log;
+using Xunit;
+
+namespace Tests.P013;
+
+public interface IP013GreetService : IService
+{
+    string Greet();
+}
+
+public class P013GreetService : BaseService, IP013GreetService
+{
+    private readonly string _name;
+    public P013GreetService(string name, ServiceLifeScope scope = ServiceLifeScope.Sington) : base(false)
+    {
+        _name = name;
+        LifeScope = scope;
+    }
+    public override ServiceLifeScope LifeScope { get; }
+    public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+    public string Greet() => "hello " + _name;
+}
+
+[Collection(P013App.Name)]
+public class RegistryTests
+{
+    [Fact]
+    public void GlobalServicesResolveByInterfaceAndTheLastRegistrationWins()
+    {
+        // the app registered its own services when it was created
+        Assert.IsType<LogService>(ServicesContainer.GetService<ILogService>());
+
+        ServicesContainer.AddServices(new P013GreetService("a"));
+        Assert.Equal("hello a", ServicesContainer.GetService<IP013GreetService>().Greet());
+        ServicesContainer.AddServices(new P013GreetService("b"));
+        Assert.Equal("hello b", ServicesContainer.GetService<IP013GreetService>().Greet());
+    }
+
+    [Fact]
+    public void SessionServicesResolveInTheSessionOfTheThread()
+    {
+        var service = new P013GreetService("session", ServiceLifeScope.Session);
+        ServicesContainer.AddServices(service);
+
+        ServicesContainer.NewSession("P013-Session");
+        Assert.Equal("p013-session", ServicesContainer.GetSessionId());
+        Assert.Same(service, ServicesContainer.GetService<IP013GreetService>());
+        Assert.Same(service, ServicesContainer.GetService<IP013GreetService>(null, "p013-session"));
+        ServicesContainer.DestroySession();
+    }
+}
