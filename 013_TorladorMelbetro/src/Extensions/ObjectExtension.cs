@@ -103,5 +103,12 @@ namespace Torlador.Melbetro.Extensions
         {
             return ValueConverter.New().ConvertToValue(obj, target, defaultValue);
         }
+        /// <summary>
+        /// 值转换为运行时给定的类型（转换失败为null）；没有它，value.ConvertTo(type)会绑定到ConvertTo&lt;Type&gt;
+        /// </summary>
+        public static object? ConvertTo(this object? obj, Type target)
+        {
+            return obj.ConvertTo(target, null);
+        }
     }
 }

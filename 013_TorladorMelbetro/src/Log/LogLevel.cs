@@ -32,6 +32,8 @@ namespace Torlador.Melbetro.Log
         /// </summary>
         [Description("警告")]
         Warn = 8,
+        // the name other parts use for Error; standing before Error keeps Error.ToString() "Error"
+        Fatal = Error,
         /// <summary>
         /// 错误
         /// </summary>

@@ -26,6 +26,8 @@ namespace Torlador.Melbetro.Log
         /// 消息宿主端日志
         /// </summary>
         [Description("MsgHost日志")]
-        MsgHost
+        MsgHost,
+        // the name other parts use for System (logged by the service itself)
+        Service = System
     }
 }

@@ -7,6 +7,7 @@ using System.Linq;
 
 namespace Torlador.Melbetro.Office.Excel
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Reads delimited text whose first line after skipped rows is the title row.
     /// </summary>
@@ -65,9 +66,8 @@ namespace Torlador.Melbetro.Office.Excel
                         {
                             var CustomSendTaskProperty = mapping[j];
                             string cellValue = strRow[j].Replace("\r", "").Trim();
-                            // Only the last mapped cell's result is kept, so a row with an earlier
-                            // failing cell can still be added.
-                            isSuccess = TryProcessValue(cellValue, CustomSendTaskProperty, t);
+                            // One failing cell leaves the whole row out.
+                            isSuccess = TryProcessValue(cellValue, CustomSendTaskProperty, t) && isSuccess;
                         }
                     }
                     if (isSuccess) result.Add(t);

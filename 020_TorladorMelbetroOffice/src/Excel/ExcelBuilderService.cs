@@ -10,6 +10,7 @@ using System.Text;
 
 namespace Torlador.Melbetro.Office.Excel
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Excel生成服务
     /// </summary>
@@ -258,7 +259,7 @@ namespace Torlador.Melbetro.Office.Excel
                 }
             }
             // Commits the log entries captured since BeginCapture above.
-            logger.CommitCapture(string.Empty);
+            logger.CommitCapture();
             _content_builder.Append("</Workbook>");
             _is_end = true;
         }

@@ -22,8 +22,6 @@ namespace Torlador.Melbetro.Office.Excel
 
         private ExcelReader()
         {
-            // EPPlus requires a license context before any package is opened.
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             ErrorMessageList = new();
         }
 

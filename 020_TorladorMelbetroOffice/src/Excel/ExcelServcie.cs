@@ -18,7 +18,7 @@ namespace Torlador.Melbetro.Office.Excel
 
         public override ServiceLifeScope LifeScope { get { return ServiceLifeScope.InstancePerRequest; } }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

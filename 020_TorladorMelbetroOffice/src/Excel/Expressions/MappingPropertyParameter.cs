@@ -7,6 +7,7 @@ using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Office.Excel.Expressions
 {
+    using Exception = System.Exception;
     //////////////////////////////////////////////////
     /// Excel方法参数构造封装
     //////////////////////////////////////////////////

@@ -11,8 +11,12 @@ namespace Torlador.Melbetro.Excel
     {
         protected void ProcessValue<T>(string value, IMappingProperty<T> propertyMapping, T t)
         {
-            // Any empty value returns here whichever way AllowEmpty is set, so the default-value
-            // step below only ever sees non-empty input.
+            // An empty value takes the default value when one is set; otherwise it returns here
+            // whichever way AllowEmpty is set.
+            if (string.IsNullOrEmpty(value) && propertyMapping.DefaultValue != null)
+            {
+                value = $"{propertyMapping.DefaultValue}";
+            }
             if (string.IsNullOrEmpty(value) && !propertyMapping.AllowEmpty)
             {
                 return;
@@ -21,16 +25,12 @@ namespace Torlador.Melbetro.Excel
             {
                 return;
             }
-            if (string.IsNullOrEmpty(value) && propertyMapping.DefaultValue != null)
-            {
-                value = $"{propertyMapping.DefaultValue}";
-            }
             propertyMapping.SetValue(t, value);
         }
 
         /// <summary>
         /// Any exception from conversion or SetValue becomes false so one bad cell marks the row
-        /// failed instead of aborting the read.
+        /// failed instead of aborting the read; with IgnoreException the value is left empty instead.
         /// </summary>
         protected bool TryProcessValue<T>(string value, IMappingProperty<T> propertyMapping, T t)
         {
@@ -41,7 +41,7 @@ namespace Torlador.Melbetro.Excel
             }
             catch
             {
-                return false;
+                return propertyMapping.IgnoreException;
             }
         }
 
