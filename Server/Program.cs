@@ -49,7 +49,7 @@ namespace Server
             app.LoadPlugins();
 
             // Controller.GetDes reads the API description channel, which the application never adds
-            app.AddCacheChannel(app.ApiDescriptionCacheChannelName, new DictionaryCacheProvider<CacheObject>(ExtendAbility.CapacityControl), "API描述缓存通道");
+            app.AddCacheChannel(app.ApiDescriptionCacheChannelName, new MemoryCacheProvider<CacheObject>(ExtendAbility.None), "API描述缓存通道");
 
             app.Build(null);
             app.WebHostBuilder.UseUrls(settings["Urls"] ?? "http://127.0.0.1:5000");

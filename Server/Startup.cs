@@ -6,6 +6,7 @@ using Torlador.Melbetro.WebApi;
 using Torlador.Melbetro.WebApi.Extensions;
 using Torlador.Melbetro.WebApi.MiddleWares;
 using Torlador.Melbetro.WebApi.Security;
+using WebApplication = Torlador.Melbetro.WebApi.WebApplication;
 
 namespace Server
 {

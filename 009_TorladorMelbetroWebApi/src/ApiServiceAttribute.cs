@@ -126,9 +126,6 @@ namespace Torlador.Melbetro.WebApi
                     return !(controller.AccessLevel == ApiAccessLevel.Public || controller.AccessLevel == ApiAccessLevel.OpenApi);
                 case TokenCheckType.NotCheck:
                     return false;
-                case TokenCheckType.Public:
-                case TokenCheckType.Private:
-                case TokenCheckType.Partner:
                 default:
                     return true;
 

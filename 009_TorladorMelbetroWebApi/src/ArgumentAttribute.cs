@@ -16,7 +16,7 @@ namespace Torlador.Melbetro.WebApi
         /// </summary>
         /// <param name="paramNameCN">参数中文名</param>
         public ArgumentAttribute(string paramNameCN)
-            : this(paramNameCN, typeof(object), true, ValueFilterLevel.NULL)
+            : this(paramNameCN, typeof(object), true, ValueFilterLevel.None)
         {
 
         }
@@ -27,7 +27,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="paramNameCN">参数中文名</param>
         /// <param name="targetType">值类型</param>
         public ArgumentAttribute(string paramNameCN, Type targetType)
-            : this(paramNameCN, targetType, true, ValueFilterLevel.NULL)
+            : this(paramNameCN, targetType, true, ValueFilterLevel.None)
         {
         }
         /// <summary>
@@ -37,7 +37,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="targetType">值类型</param>
         /// <param name="notEmpty">不允许为空</param>
         public ArgumentAttribute(string paramNameCN, Type targetType, bool notEmpty)
-            : this(paramNameCN, targetType, notEmpty, ValueFilterLevel.NULL)
+            : this(paramNameCN, targetType, notEmpty, ValueFilterLevel.None)
         {
         }
 
@@ -57,7 +57,7 @@ namespace Torlador.Melbetro.WebApi
 
             if (this._targetType.IsValueType)
             {
-                this._valueType = ValueType.Numeric;
+                this._valueType = ValueType.Decimal;
             }
             else if (this._targetType == typeof(string))
             {
@@ -77,15 +77,15 @@ namespace Torlador.Melbetro.WebApi
             }
             else if (this._targetType == typeof(JsonObject[]))
             {
-                this._valueType = ValueType.Jsons;
+                this._valueType = ValueType.JsonArray;
             }
             else if (this._targetType == typeof(Microsoft.AspNetCore.Http.IFormFile) || this._targetType == typeof(Microsoft.AspNetCore.Http.FormFile))
             {
-                this._valueType = ValueType.FormFile;
+                this._valueType = ValueType.File;
             }
             else if (this._targetType.IsArray && (this._targetType.GetElementType() == typeof(Microsoft.AspNetCore.Http.IFormFile)) || this._targetType == typeof(Microsoft.AspNetCore.Http.FormFile))
             {
-                this._valueType = ValueType.FormFiles;
+                this._valueType = ValueType.FileArray;
             }
         }
 
@@ -109,7 +109,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="minLength">最小长度</param>
         /// <param name="maxLength">最大长度</param>
         public ArgumentAttribute(string paramNameCN, int minLength = 0, int maxLength = 1000)
-            : this(paramNameCN, minLength, maxLength, true, ValueFilterLevel.NULL)
+            : this(paramNameCN, minLength, maxLength, true, ValueFilterLevel.None)
         {
 
         }
@@ -122,7 +122,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="maxLength">最大长度</param>
         /// <param name="notEmpty">是否为空</param>
         /// <param name="filterLevel">过滤级别</param>
-        public ArgumentAttribute(string paramNameCN, int minLength = 0, int maxLength = 1000, bool notEmpty = true, ValueFilterLevel filterLevel = ValueFilterLevel.NULL)
+        public ArgumentAttribute(string paramNameCN, int minLength = 0, int maxLength = 1000, bool notEmpty = true, ValueFilterLevel filterLevel = ValueFilterLevel.None)
         {
             this._targetType = typeof(string);
             this._valueType = ValueType.String;
@@ -143,7 +143,7 @@ namespace Torlador.Melbetro.WebApi
         public ArgumentAttribute(string paramNameCN, double min, double max, bool notEmpty = true)
         {
             this._targetType = typeof(decimal);
-            this._valueType = ValueType.Numeric;
+            this._valueType = ValueType.Decimal;
             this.ArgumentNameCN = paramNameCN;
             this.Min = min;
             this.Max = max;

@@ -19,7 +19,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="paramNameCN">参数中文名 或uield 客户端中使用</param>
         /// <param name="notEmpty">不允许为空</param>
         public ArgumentRuleAttribute(string paramNameCN, bool notEmpty = true)
-            : this("", paramNameCN, typeof(object), notEmpty, ValueFilterLevel.NULL)
+            : this("", paramNameCN, typeof(object), notEmpty, ValueFilterLevel.None)
         {
 
         }
@@ -32,7 +32,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="targetType">要转的类型</param>
         /// <param name="notEmpty">不允许为空</param>
         /// <param name="filterLevel">过滤级别</param>
-        public ArgumentRuleAttribute(string paramName, string paramNameCN, Type targetType, bool notEmpty = true, ValueFilterLevel filterLevel = ValueFilterLevel.NULL)
+        public ArgumentRuleAttribute(string paramName, string paramNameCN, Type targetType, bool notEmpty = true, ValueFilterLevel filterLevel = ValueFilterLevel.None)
         {
             this._paramName = paramName;
             this._paramNameCN = paramNameCN;
@@ -42,7 +42,7 @@ namespace Torlador.Melbetro.WebApi
 
             if (this._targetType.IsValueType)
             {
-                this._valueType = ValueType.Numeric;
+                this._valueType = ValueType.Decimal;
             }
             else if (this._targetType == typeof(string))
             {
@@ -62,15 +62,15 @@ namespace Torlador.Melbetro.WebApi
             }
             else if (this._targetType == typeof(JsonObject[]))
             {
-                this._valueType = ValueType.Jsons;
+                this._valueType = ValueType.JsonArray;
             }
             else if (this._targetType == typeof(Microsoft.AspNetCore.Http.IFormFile) || this._targetType == typeof(Microsoft.AspNetCore.Http.FormFile))
             {
-                this._valueType = ValueType.FormFile;
+                this._valueType = ValueType.File;
             }
             else if (this._targetType.IsArray && (this._targetType.GetElementType() == typeof(Microsoft.AspNetCore.Http.IFormFile)) || this._targetType == typeof(Microsoft.AspNetCore.Http.FormFile))
             {
-                this._valueType = ValueType.FormFiles;
+                this._valueType = ValueType.FileArray;
             }
         }
 
@@ -82,7 +82,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="regularExpress">正则验证表达式</param>
         /// <param name="notEmpty">不允许为空</param>
         /// <param name="filterLevel">过滤级别</param>
-        public ArgumentRuleAttribute(string pramaName, string pramaNameCN, string regularExpress, bool notEmpty = true, ValueFilterLevel filterLevel = ValueFilterLevel.NULL)
+        public ArgumentRuleAttribute(string pramaName, string pramaNameCN, string regularExpress, bool notEmpty = true, ValueFilterLevel filterLevel = ValueFilterLevel.None)
             : this(pramaName, pramaNameCN, typeof(string), notEmpty, filterLevel)
         {
             this._regularExpress = regularExpress;
@@ -97,7 +97,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="maxLength">最大长度</param>
         /// <param name="notEmpty">不允许为空</param>
         /// <param name="filterLevel">过滤级别</param>
-        public ArgumentRuleAttribute(string paramName, string paramNameCN, int minLength = 0, int maxLength = 1000, bool notEmpty = true, ValueFilterLevel filterLevel = ValueFilterLevel.NULL)
+        public ArgumentRuleAttribute(string paramName, string paramNameCN, int minLength = 0, int maxLength = 1000, bool notEmpty = true, ValueFilterLevel filterLevel = ValueFilterLevel.None)
         {
             this._paramName = paramName;
             this._paramNameCN = paramNameCN;
@@ -125,7 +125,7 @@ namespace Torlador.Melbetro.WebApi
             this._max = max;
             this._notEmpty = notEmpty;
             this._targetType = typeof(decimal);
-            this._valueType = ValueType.Numeric;
+            this._valueType = ValueType.Decimal;
         }
 
         private string _token = Guid.NewGuid().ToString();

@@ -57,7 +57,7 @@ namespace Torlador.Melbetro.WebApi
                     }
 
                     break;
-                case ValueType.Numeric:
+                case ValueType.Decimal:
 
                     if (minV != maxV || minV != 0)
                     {
@@ -88,15 +88,13 @@ namespace Torlador.Melbetro.WebApi
                     break;
                 case ValueType.Json:
                     break;
-                case ValueType.Jsons:
+                case ValueType.JsonArray:
                     break;
                 case ValueType.Array:
                     break;
-                case ValueType.Boolean:
+                case ValueType.File:
                     break;
-                case ValueType.FormFile:
-                    break;
-                case ValueType.FormFiles:
+                case ValueType.FileArray:
                     break;
             }
 
@@ -108,19 +106,11 @@ namespace Torlador.Melbetro.WebApi
 
             switch (rule.Filter)
             {
-                case ValueFilterLevel.NULL:
+                case ValueFilterLevel.None:
                     break;
-                case ValueFilterLevel.SQL:
+                case ValueFilterLevel.Sql:
                     break;
-                case ValueFilterLevel.XSS:
-                    break;
-                case ValueFilterLevel.URL:
-                    break;
-                case ValueFilterLevel.HTML:
-                    break;
-                case ValueFilterLevel.SCRIPT:
-                    break;
-                case ValueFilterLevel.JSON:
+                case ValueFilterLevel.Javascript:
                     break;
             }
 

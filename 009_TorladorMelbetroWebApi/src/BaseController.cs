@@ -4,6 +4,7 @@ using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Log;
+using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.ORM.Core;
@@ -130,7 +131,7 @@ namespace Torlador.Melbetro.WebApi
         /// </summary>
         protected ErrorResult<T> LogError<T>(T code, params string[] args) where T : struct, Enum
         {
-            ServicesContainer.GetService<ILogService>()?.Error(code, args, DateTime.Now.ToLongTimeStamp(), LogSource.WebApi);
+            ServicesContainer.GetService<ILogService>()?.Error(code, args, DateTime.Now.ToLongTimeStamp(), LogSource.System);
             return ErrorResult(code, args);
         }
 
@@ -139,7 +140,7 @@ namespace Torlador.Melbetro.WebApi
         /// </summary>
         protected void LogInfo<T>(T code, params string[] args) where T : struct, Enum
         {
-            ServicesContainer.GetService<ILogService>()?.Info(code, args, DateTime.Now.ToLongTimeStamp(), LogSource.WebApi);
+            ServicesContainer.GetService<ILogService>()?.Info(code, args, DateTime.Now.ToLongTimeStamp(), LogSource.System);
         }
 
         /// <summary>
@@ -147,7 +148,7 @@ namespace Torlador.Melbetro.WebApi
         /// </summary>
         protected void LogDebug<T>(T code, params string[] args) where T : struct, Enum
         {
-            ServicesContainer.GetService<ILogService>()?.Debug(code, args, DateTime.Now.ToLongTimeStamp(), LogSource.WebApi);
+            ServicesContainer.GetService<ILogService>()?.Debug(code, args, DateTime.Now.ToLongTimeStamp(), LogSource.System);
         }
 
         /// <summary>
@@ -231,7 +232,7 @@ namespace Torlador.Melbetro.WebApi
         /// </summary>
         protected JsonObject GetPagingJson(IQueryDataSource source, IPagingQueryOption option, ViewFlag flag)
         {
-            return GetPagingJson(NameObfuscateType.Clear, source, option, flag);
+            return GetPagingJson(NameObfuscateType.None, source, option, flag);
         }
 
         /// <summary>

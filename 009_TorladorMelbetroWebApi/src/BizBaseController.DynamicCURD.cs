@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.ORM.DBSchema;
 using Torlador.Melbetro.WebApi.Attributes;
@@ -33,7 +34,7 @@ namespace Torlador.Melbetro.WebApi
         /// <summary>
         /// 返回对象字段标志
         /// </summary>
-        public virtual ViewFlag ReturnPropertyFlag => ViewFlag.ForWebRead;
+        public virtual ViewFlag ReturnPropertyFlag => ViewFlag.CanRead;
         /// <summary>
         /// 保存（新增或修改）对象
         /// </summary>
@@ -70,7 +71,7 @@ namespace Torlador.Melbetro.WebApi
                 record.Remove("ModifyTime");
             if (record.ContainsKey("Modifier"))
                 record.Remove("Modifier");
-            var argument = new BizJsonObject(record);
+            var argument = new BizJsonObject(type, NameObfuscateType.None, record);
             if (argument.Count == 0)
                 return ErrorResult(MetaCodes.W3014, "record");
             var curdAttr = type.Owner.GetCustomAttribute<CURDAttribute>();
@@ -108,7 +109,7 @@ namespace Torlador.Melbetro.WebApi
                         continue;
                     }
                     var viewAttr = property.GetCustomAttribute<PropertyViewAttribute>();
-                    if (viewAttr != null && (viewAttr.Flag & ViewFlag.ForWebWrite) == 0)
+                    if (viewAttr != null && (viewAttr.Flag & ViewFlag.CanWrite) == 0)
                     {
                         argument.Remove(item.Key);
                     }
@@ -165,7 +166,7 @@ namespace Torlador.Melbetro.WebApi
                 record.Remove("ModifyTime");
             if (record.ContainsKey("Modifier"))
                 record.Remove("Modifier");
-            var argument = new BizJsonObject(record);
+            var argument = new BizJsonObject(type, NameObfuscateType.None, record);
             if (argument.Count == 0)
                 return ErrorResult(MetaCodes.W3014, "record");
             var curdAttr = type.Owner.GetCustomAttribute<CURDAttribute>();
@@ -192,7 +193,7 @@ namespace Torlador.Melbetro.WebApi
                         continue;
                     }
                     var viewAttr = property.GetCustomAttribute<PropertyViewAttribute>();
-                    if (viewAttr != null && (viewAttr.Flag & ViewFlag.ForWebWrite) == 0)
+                    if (viewAttr != null && (viewAttr.Flag & ViewFlag.CanWrite) == 0)
                     {
                         argument.Remove(item.Key);
                     }
@@ -316,15 +317,8 @@ namespace Torlador.Melbetro.WebApi
                 { "value", ServicesContainer.ProjectId }
             });
             var selectFields = type.GetTableSchema(false).Columns.Where(p =>
-                   !p.IsRedundance && p.ColumnExist && p.DataType != BaseDataType.NonStandard)
-                .Select(p => $"{DbSession.DbService.Brackets[0]}{p.ColumnName}{DbSession.DbService.Brackets[1]}").ToArray();
-            var queryDataSource = new QueryDataSource()
-            {
-                DBSession = DbSession,
-                ModelType = type,
-                SelectFields = selectFields,
-                TableNameSuffix = suffix
-            };
+                   !p.IsRedundance && p.ColumnExist != ColumnExistState.NotExists).ToArray();
+            var queryDataSource = new QueryDataSource(DbSession, type, selectFields, suffix);
             return GetPagingJson(queryDataSource, queryArgs.ConvertToOption(type), ReturnPropertyFlag);
         }
         /// <summary>
@@ -397,7 +391,7 @@ namespace Torlador.Melbetro.WebApi
                 return value;
             if (ServicesContainer.GetService(encAttr.EncryptService) is IFieldSecurityService securityService)
             {
-                value = securityService.Encrypt(type.GetITable(), column, value);
+                value = securityService.EncryptAsync(DataOwner, type.GetITable(), column, value, encAttr.Area).GetAwaiter().GetResult();
             }
             return value;
         }
@@ -431,7 +425,7 @@ namespace Torlador.Melbetro.WebApi
             if (tokenAttr is not null && tokenAttr.IsStructToken)
             {
                 //  结构Token
-                var token = type.GetObject(DbSession, key, suffix).GetPropertyValue(name);
+                var token = type.GetObject(DbSession, DataOwner, key, suffix).GetPropertyValue(name);
                 var structToken = StructToken.Parse(token.ToString());
                 key = structToken.Key;
                 type = MyType.GetType(tokenAttr.ModelType, false);
@@ -513,13 +507,13 @@ namespace Torlador.Melbetro.WebApi
                 return new ViewResult<MetaCodes>(MetaCodes.ObjectNotExists, "-");
             try
             {
-                schemaCacheServcie.GetSchemaInfo(type.Owner);
+                schemaCacheServcie.GetSchemaInfo(type.Owner, NameObfuscateType.None);
             }
             catch (System.Exception ex)
             {
                 LogError(MetaCodes.GetModelSchemaError, modelType, ex.ToString());
             }
-            return new ViewResult(await tplEngine.RenderTextAsync("", ((IOperation)jRw).ToJson()));
+            return new ViewResult(await tplEngine.RenderTextAsync("", ((IOperation)jRw).ToJson(NameObfuscateType.None)));
         }
     }
 }

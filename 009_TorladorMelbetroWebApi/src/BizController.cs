@@ -24,11 +24,11 @@ using System.Threading.Tasks;
 namespace Torlador.Melbetro.WebApi
 {
     /// <remarks>业务模型读写操作(数据只支持Json方式传输)</remarks>
-    [NameObfuscate(NameObfuscateType.Underline)]
+    [NameObfuscate(NameObfuscateType.None)]
     public abstract class BizController<TTerminal> : Controller<TTerminal> where TTerminal : IRequestTerminal
     {
         #region Methods
-        public virtual ViewFlag ReturnPropertyFlag => ViewFlag.Form | ViewFlag.Audit;
+        public virtual ViewFlag ReturnPropertyFlag => ViewFlag.CanRead;
         /// <summary>
         /// 保存数据（新增或修改）
         /// </summary>
@@ -80,11 +80,11 @@ namespace Torlador.Melbetro.WebApi
             if (table == null)
                 return ErrorResult(MetaCodes.S0209, page.ModelType);
 
-            BizJsonObject obj = new BizJsonObject(type, codeType, record, StringFormatType.FirstLetterLower);
+            BizJsonObject obj = new BizJsonObject(type, codeType, record, StringFormatType.FirstLower);
             if (obj.Count == 0)
                 return ErrorResult(MetaCodes.W3014, "record");
 
-            CURDAttribute[] attrs = type.GetOwnerCustomAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute a = null;
@@ -117,12 +117,12 @@ namespace Torlador.Melbetro.WebApi
                     return ErrorResult(MetaCodes.W2007);
                 if (record.ContainsKey("Key"))
                 {
-                    if ((a.CURDFlag & ModelCURDFlag.Set) == 0)
+                    if ((a.CURDFlag & ModelCURDFlag.Update) == 0)
                         return ErrorResult(MetaCodes.W2007);
                 }
                 else
                 {
-                    if ((a.CURDFlag & ModelCURDFlag.Add) == 0)
+                    if ((a.CURDFlag & ModelCURDFlag.Create) == 0)
                         return ErrorResult(MetaCodes.W2007);
                 }
 
@@ -135,7 +135,7 @@ namespace Torlador.Melbetro.WebApi
             }
             catch (System.Exception ex)
             {
-                new ExceptionHook(MetaCodes.S0204, page.ModelType, ex.ToString()).Submit(OperationType.BussinessProcess, LogSource.WebApi);
+                new ExceptionHook(MetaCodes.S0204, page.ModelType, ex.ToString()).Submit(OperationType.CommitAndError, LogSource.System);
             }
 
             return JsonHelper.GetJsonObject(obj2);
@@ -194,11 +194,11 @@ namespace Torlador.Melbetro.WebApi
             if (table == null)
                 return ErrorResult(MetaCodes.S0208, page.ModelType);
 
-            BizJsonObject obj = new BizJsonObject(type, codeType, record, StringFormatType.FirstLetterLower);
+            BizJsonObject obj = new BizJsonObject(type, codeType, record, StringFormatType.FirstLower);
             if (obj.Count == 0)
                 return ErrorResult(MetaCodes.W3014, "record");
 
-            CURDAttribute[] attrs = type.GetOwnerCustomAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute a = null;
@@ -229,7 +229,7 @@ namespace Torlador.Melbetro.WebApi
                 }
                 if (a == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Set) == 0)
+                if ((a.CURDFlag & ModelCURDFlag.Update) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
@@ -242,7 +242,7 @@ namespace Torlador.Melbetro.WebApi
             }
             catch (System.Exception ex)
             {
-                new ExceptionHook(MetaCodes.S0205, page.ModelType, ex.ToString()).Submit(OperationType.BussinessProcess, LogSource.WebApi);
+                new ExceptionHook(MetaCodes.S0205, page.ModelType, ex.ToString()).Submit(OperationType.CommitAndError, LogSource.System);
             }
 
             return JsonHelper.GetJsonObject(obj2);
@@ -295,7 +295,7 @@ namespace Torlador.Melbetro.WebApi
             if (table == null)
                 return ErrorResult(MetaCodes.S0211, page.ModelType);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute a = null;
@@ -326,7 +326,7 @@ namespace Torlador.Melbetro.WebApi
                 }
                 if (a == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Del) == 0)
+                if ((a.CURDFlag & ModelCURDFlag.Delete) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
@@ -336,7 +336,7 @@ namespace Torlador.Melbetro.WebApi
             }
             catch (System.Exception ex)
             {
-                new ExceptionHook(MetaCodes.S0210, page.ModelType, ex.ToString()).Submit(OperationType.BussinessProcess, LogSource.WebApi);
+                new ExceptionHook(MetaCodes.S0210, page.ModelType, ex.ToString()).Submit(OperationType.CommitAndError, LogSource.System);
             }
 
             return new EmptyResult();
@@ -377,7 +377,7 @@ namespace Torlador.Melbetro.WebApi
             if (type == null)
                 return ErrorResult(MetaCodes.W1002, page.ModelType);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute a = null;
@@ -408,7 +408,7 @@ namespace Torlador.Melbetro.WebApi
                 }
                 if (a == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Get) == 0)
+                if ((a.CURDFlag & ModelCURDFlag.Read) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
@@ -449,7 +449,7 @@ namespace Torlador.Melbetro.WebApi
             if (type == null)
                 return ErrorResult(MetaCodes.W1002, page.ModelType);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute a = null;
@@ -480,13 +480,13 @@ namespace Torlador.Melbetro.WebApi
                 }
                 if (a == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Get) == 0)
+                if ((a.CURDFlag & ModelCURDFlag.Read) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
             queryArgs.AddSort(new RequestJson[] { new RequestJson { { "name", "createtime" }, { "direction", "desc" } } });
-            queryArgs.AddWhere(new RequestJson[] { new RequestJson { { "name", nameof(IProjectModel.ProjectId) }, { "op", OperatorType.Equal.ToString() }, { "value", ServicesContainer.ProjectId } } });
-            ITableField[] fields = type.GetTableSchema().Columns.Where(p => !p.IsRedundance && !p.IsEncrypted && !p.IsSecret && p.ColumnExist != TableFieldExistStatus.NoExists && p.DataType != BaseDataType.Text).Select(p => p).ToArray();
+            queryArgs.AddWhere(new RequestJson[] { new RequestJson { { "name", nameof(IBizObject.ProjectId) }, { "op", OperatorType.Equal.ToString() }, { "value", ServicesContainer.ProjectId } } });
+            ITableField[] fields = type.GetTableSchema().Columns.Where(p => !p.IsRedundance && !p.IsEncrypted && !p.IsSecret && p.ColumnExist != ColumnExistState.NotExists && p.DataType != BaseDataType.Text).Select(p => p).ToArray();
             QueryDataSource source = new QueryDataSource(DbSession, type, fields, suffix);
             return GetPagingJson(page.ObfuscateType, source, queryArgs.ConvertToOption(type), ReturnPropertyFlag);
         }
@@ -528,7 +528,7 @@ namespace Torlador.Melbetro.WebApi
             if (type == null)
                 return ErrorResult(MetaCodes.W1002, page.ModelType);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute a = null;
@@ -559,7 +559,7 @@ namespace Torlador.Melbetro.WebApi
                 }
                 if (a == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Get) == 0)
+                if ((a.CURDFlag & ModelCURDFlag.Read) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
@@ -621,7 +621,7 @@ namespace Torlador.Melbetro.WebApi
             if (type == null)
                 return ErrorResult(MetaCodes.W1002, page.ModelType);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute a = null;
@@ -652,7 +652,7 @@ namespace Torlador.Melbetro.WebApi
                 }
                 if (a == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Get) == 0)
+                if ((a.CURDFlag & ModelCURDFlag.Read) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
@@ -730,7 +730,7 @@ namespace Torlador.Melbetro.WebApi
             if (tableField == null)
                 return ErrorResult(MetaCodes.W3016, name);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute a = null;
@@ -761,7 +761,7 @@ namespace Torlador.Melbetro.WebApi
                 }
                 if (a == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Set) == 0)
+                if ((a.CURDFlag & ModelCURDFlag.Update) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 

@@ -62,9 +62,26 @@ namespace Torlador.Melbetro.WebApi
         }
 
         /// <summary>
+        /// 构造
+        /// </summary>
+        /// <param name="areaPath">区域控制器路径</param>
+        /// <param name="controllerAlias">控制器别名路径</param>
+        /// <param name="accessLevel">访问级别（控制器未设置ControllerApiAccessLevel时采用）</param>
+        public ControllerRouteAttribute(string areaPath, string controllerAlias, ApiAccessLevel accessLevel)
+             : this(areaPath, controllerAlias, "")
+        {
+            this.AccessLevel = accessLevel;
+        }
+
+        /// <summary>
         /// 区域控制器名称
         /// </summary>
         public string AreaPath { get; }
+
+        /// <summary>
+        /// 访问级别（未设置为null）
+        /// </summary>
+        public ApiAccessLevel? AccessLevel { get; }
 
         /// <summary>
         /// 描述

@@ -40,7 +40,22 @@ public enum ApiAccessLevel
     /// SDK客户端
     /// </summary>
     [Text("SDK客户端")]
-    OpenApi = 5
+    OpenApi = 5,
+    /// <summary>
+    /// 受保护的访问 (Developer plug-in (014) pages)
+    /// </summary>
+    [Text("受保护访问")]
+    Protect = 6,
+    /// <summary>
+    /// 私有访问 (Developer plug-in (014) controller rows)
+    /// </summary>
+    [Text("私有访问")]
+    Private = 7,
+    // the names the Developer plug-in (014) uses for the levels above
+    Visitor = Public,
+    User = Member,
+    Root = Admin,
+    AuthorizedClient = OpenApi
 }
 
 /// <summary>
@@ -161,7 +176,14 @@ public enum ApiUsingType
     /// 定制API
     /// </summary>
     [Text("定制API")]
-    ForCustomiztion = 3
+    ForCustomiztion = 3,
+    /// <summary>
+    /// 未限定 (a controller with no ControllerApiUsingType, as the Developer plug-in (014) records it)
+    /// </summary>
+    [Text("未限定")]
+    Any = 4,
+    // the name the Developer plug-in (014) uses for business web APIs
+    WebApi = ForBiz
 }
 
 /// <summary>

@@ -88,7 +88,7 @@ namespace Torlador.Melbetro.WebApi
             catch (System.Exception ex)
             {
                 new ExceptionHook<MetaCodes>(MetaCodes.W1110, new string[] { code.ToString(), ex.ToString() })
-                        .Submit(OperationType.Create, Log.LogSource.WebApi);
+                        .Submit(OperationType.CommitAndError, Log.LogSource.System);
 
                 Msg = $"发生错误(代码：{code.ToString()})，错误码解析失败。\r\n{ex.ToString()}";
             }

@@ -111,7 +111,7 @@ namespace Torlador.Melbetro.WebApi
                         fieldDefinition = myType.GetTableField(strName.ToString());
                         // Unknown fields and fields with no backing column are logged and skipped,
                         // so a bad sort entry never fails the query.
-                        if (fieldDefinition is null || fieldDefinition.ColumnExist == E_ColumnExist.NoColumn)
+                        if (fieldDefinition is null || fieldDefinition.ColumnExist == ColumnExistState.NotExists)
                         {
                             new LogHook<MetaCodes>(MetaCodes.W3012, new string[] { strName, fieldDefinition?.ColumnName }).Error();
                             continue;
@@ -178,7 +178,7 @@ namespace Torlador.Melbetro.WebApi
                             fieldDefinition = myType.GetTableField(propName.ToString());
                             // Unlike sorting, an unknown filter field raises an exception through
                             // the hook instead of being skipped.
-                            if (fieldDefinition is null || fieldDefinition.ColumnExist == E_ColumnExist.NoColumn)
+                            if (fieldDefinition is null || fieldDefinition.ColumnExist == ColumnExistState.NotExists)
                             {
                                 // 触发异常。
                                 new ExceptionHook<MetaCodes>(MetaCodes.W3012, new string[] { propName, fieldDefinition?.ColumnName }).Throw();
@@ -198,7 +198,7 @@ namespace Torlador.Melbetro.WebApi
                             {
                                 conditionTree.AddCondtionExpression(
                                     strGroup,
-                                    item.Get("logic").ToString()!.ConvertTo<LogicType>(LogicType.And),
+                                    item.Get("logic").ToString()!.ConvertTo<LogicType>(LogicType.AND),
                                     fieldDefinition,
                                     item.Get("op").ToString()!.ConvertTo<OperatorType>(OperatorType.None),
                                     value

@@ -18,11 +18,11 @@ namespace Torlador.Melbetro.WebApi
         {
         }
 
-        public RequestJson(IDictionary<string, string>? dictionary, StringFormatType nameFormat = StringFormatType.Default) : base(dictionary, nameFormat)
+        public RequestJson(IDictionary<string, string>? dictionary, StringFormatType nameFormat = StringFormatType.None) : base(dictionary, nameFormat)
         {
         }
 
-        public RequestJson(string name, StringFormatType nameFormat = StringFormatType.Default) : base(name, nameFormat)
+        public RequestJson(string name, StringFormatType nameFormat = StringFormatType.None) : base(name, nameFormat)
         {
         }
     }

@@ -28,9 +28,9 @@ namespace Torlador.Melbetro.WebApi
         /// JSON keys are PascalCase ("Name", "EncryptedFields", "KeyMember"), unlike the request
         /// attribute's lowercase keys.
         /// </summary>
-        public Core.JsonObject ToJson()
+        public Torlador.Melbetro.Core.JsonObject ToJson()
         {
-            Core.JsonObject json = new Core.JsonObject();
+            Torlador.Melbetro.Core.JsonObject json = new Torlador.Melbetro.Core.JsonObject();
             json.Add("Name", EncryptMemberName);
             json.Add("EncryptedFields",EncryptedFields);
             json.Add("KeyMember", RsaKeyMemberName);

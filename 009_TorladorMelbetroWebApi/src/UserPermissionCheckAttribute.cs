@@ -20,7 +20,7 @@ namespace Torlador.Melbetro.WebApi
             // A null type throws NullReferenceException here, after the property was already set.
             if(checkServiceType.GetInterface(typeof(Security.IUserPermissionCheckService).FullName) == null)
             {
-                throw new Exception(checkServiceType.FullName + "不是继承接口IUserPermissionCheckService的类型");
+                throw new System.Exception(checkServiceType.FullName + "不是继承接口IUserPermissionCheckService的类型");
             }
         }
     }

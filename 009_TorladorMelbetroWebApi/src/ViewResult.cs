@@ -2,6 +2,7 @@ using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Hook;
+using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Log;
 using Torlador.Melbetro.WebApi.Core;
 
@@ -41,7 +42,7 @@ namespace Torlador.Melbetro.WebApi
                 await textTemplateService.RenderTextAsync(
                     tplUrl,
                     data,
-                    TemplateFormat.Object)!);
+                    TemplateFormat.Double)!);
         }
 
         /// <summary>
@@ -69,7 +70,7 @@ namespace Torlador.Melbetro.WebApi
                 await textTemplateService.RenderTextAsync(
                     tplUrl,
                     data,
-                    TemplateFormat.Object)!);
+                    TemplateFormat.Double)!);
         }
     }
 
@@ -95,7 +96,7 @@ namespace Torlador.Melbetro.WebApi
             catch (System.Exception ex)
             {
                 new ExceptionHook<MetaCodes>(MetaCodes.W1110, new string[] { code.ToString(), ex.ToString() })
-                    .Submit(OperationType.Create, LogSource.WebApi);
+                    .Submit(OperationType.CommitAndError, LogSource.System);
 
                 Html = $"发生错误(代码：{code.ToString()})，错误码解析失败。";
             }

@@ -240,10 +240,10 @@ namespace Torlador.Melbetro.WebApi
             this._cacheChannelHubService = ServicesContainer.GetService<ICacheChannelHubService>(null);
 
             //系统应用缓存
-            this.AddCacheChannel(this.ApplicationInnerCacheChannelName, new DictionaryCacheProvider<CacheObject>(ExtendAbility.CapacityControl), "当前应用内部缓存通道");
+            this.AddCacheChannel(this.ApplicationInnerCacheChannelName, new MemoryCacheProvider<CacheObject>(ExtendAbility.None), "当前应用内部缓存通道");
 
             //系统应用跨域缓存
-            this.AddCacheChannel(this.CrossApplicationCacheChannelName, new DictionaryCacheProvider<CacheObject>(ExtendAbility.CapacityControl), "跨应用共享缓存通道");
+            this.AddCacheChannel(this.CrossApplicationCacheChannelName, new MemoryCacheProvider<CacheObject>(ExtendAbility.None), "跨应用共享缓存通道");
 
             //会话缓存
             this.AddCacheChannel(this.SessionCacheChannelName, Cache.SessionCacheService.DefaultProvider as ICacheProvider<ICacheObject>, "Session缓存通道");
@@ -262,7 +262,7 @@ namespace Torlador.Melbetro.WebApi
 
             // Each cache service gets the same name its channel was registered under above, so it
             // resolves the channel just created.
-            ServicesContainer.AddServices(new Cache.SessionCacheService(this.SessionCacheChannelName), new Cache.ApiRequestCacheService(this.ApiRequestCacheChannelName), new MyTypeCacheService(this.MyTypeCacheChannelName), new Cache.ModelSchemaCacheService(this.ModelSchemaCacheChannelName), new ObjectCacheService(this.ObjectCacheChannelName)
+            ServicesContainer.AddServices(new Cache.SessionCacheService(this.SessionCacheChannelName), new Cache.ApiRequestCacheService(this.ApiRequestCacheChannelName), new MyTypeCacheService(this.MyTypeCacheChannelName), new Cache.ModelSchemaCacheService(this.ModelSchemaCacheChannelName), new ObjectCacheService()
                 , new Template.TextTemplateEngineService(),
                  new Obroren.NoCodeTemplatePageBuildService()
                 );
@@ -310,7 +310,7 @@ namespace Torlador.Melbetro.WebApi
         /// </summary>
         /// <param name="channelName">缓存通道名称</param>
         /// <param name="operationType">初始化类型</param>
-        public async void InitialDBCacheChannelAsync(string channelName, DBServices.TableExistOperationType operationType = DBServices.TableExistOperationType.CreateNoExist)
+        public async void InitialDBCacheChannelAsync(string channelName, DBServices.TableExistOperationType operationType = DBServices.TableExistOperationType.Return)
         {
             // Being async void, this returns to the caller at the first await, and the caller
             // cannot await completion or catch its exceptions.
@@ -353,7 +353,7 @@ namespace Torlador.Melbetro.WebApi
                     //完成环境变量配置
                     if (this.WebHostEnvironment.IsProduction()) this.SystemEnvironment = SystemEnvironment.Production;
                     if (this.WebHostEnvironment.IsDevelopment()) this.SystemEnvironment = SystemEnvironment.Development;
-                    if (this.WebHostEnvironment.IsStaging()) this.SystemEnvironment = SystemEnvironment.Staging;
+                    if (this.WebHostEnvironment.IsStaging()) this.SystemEnvironment = SystemEnvironment.Test;
 
                     //过渡方法
                     configure?.Invoke(this);

@@ -73,7 +73,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="methodType">方法</param>
         /// <param name="environment">应用环境</param>
         /// <param name="logLevel">日志级别控制</param>
-        public WebApplicationOption(string title, string projectId, string projectKey, string registData = "http://registry.example/project/regist", RegistMethodType methodType = RegistMethodType.ApiPut, SystemEnvironment environment = SystemEnvironment.DevelopTest, LogLevel logLevel = LogLevel.Debug | LogLevel.Warn | LogLevel.Info | LogLevel.Error | LogLevel.Fatal) : base(projectId, projectKey,registData,methodType, environment, logLevel)
+        public WebApplicationOption(string title, string projectId, string projectKey, string registData = "http://registry.example/project/regist", RegistMethodType methodType = RegistMethodType.RemoteHost, SystemEnvironment environment = SystemEnvironment.Development, LogLevel logLevel = LogLevel.Debug | LogLevel.Warn | LogLevel.Info | LogLevel.Error) : base(projectId, projectKey,registData,methodType, environment, logLevel)
         {
             // Only the title is checked here; project id, key and registration data are passed to
             // the base constructor unchecked at this level.

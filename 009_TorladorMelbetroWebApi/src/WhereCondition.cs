@@ -38,7 +38,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="value">值。</param>
         public void AddCondtionExpression(string group, ITableField field, OperatorType op, object value)
         {
-            AddCondtionExpression(group, LogicType.And, field, op, value);
+            AddCondtionExpression(group, LogicType.AND, field, op, value);
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace Torlador.Melbetro.WebApi
                     Logic=logic,
                     Operator = op
                 },
-                new Condition(ConditionType.Data, value)
+                new Condition(ConditionType.Value, value)
             ));
         }
 

@@ -26,6 +26,9 @@ namespace Torlador.Melbetro
         /// <summary>
         /// Windows应用
         /// </summary>
-        WinApplication
+        WinApplication,
+
+        // the name the test harness (026) uses
+        UnitTest = TestApplication
     }
 }

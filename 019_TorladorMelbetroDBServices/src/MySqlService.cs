@@ -44,8 +44,8 @@ namespace Torlador.Melbetro.DBServices
         /// 支持的数据库最低版本
         /// </summary>
         public override string LimitVersion { get { return "5.6.0"; } }
-        public override SelectSqlLimitType SelectSqlLimit { get { return SelectSqlLimitType.LIMIT; } }
-        public override DeleteSqlLimitType DeleteSqlLimit { get { return DeleteSqlLimitType.NONE; } }
+        public override SelectSqlLimitType SelectSqlLimit { get { return SelectSqlLimitType.LimitOffset; } }
+        public override DeleteSqlLimitType DeleteSqlLimit { get { return DeleteSqlLimitType.Limit; } }
         public override bool IsTimeStamp { get { return true; } }
         public bool AllowZeroDatetime { get; set; }
 
@@ -80,17 +80,17 @@ namespace Torlador.Melbetro.DBServices
         }
 
         #region 构造函数
-        public MySqlService(ILogService logService = null, OperationType operationType= OperationType.UseBroken) : base(logService, operationType)
+        public MySqlService(ILogService logService = null, OperationType operationType= OperationType.CommitAndError) : base(logService, operationType)
         {
-            DBType = DatabaseType.MYSQL;
+            DBType = DatabaseType.MySql;
         }
 
-        public MySqlService(MySqlConnection sqlConnection, ILogService logService = null, OperationType operationType= OperationType.UseBroken,bool allowZeroDatetime = false)
-            : this(sqlConnection.Host, sqlConnection.Port.ToString(), sqlConnection.DbName, sqlConnection.User, sqlConnection.Pwd, logService, operationType, allowZeroDatetime)
+        public MySqlService(DBConfig sqlConnection, ILogService logService = null, OperationType operationType= OperationType.CommitAndError,bool allowZeroDatetime = false)
+            : this(sqlConnection.Host, sqlConnection.Port.ToString(), sqlConnection.DbName, sqlConnection.User, sqlConnection.Password, logService, operationType, allowZeroDatetime)
         {
         }
 
-        public MySqlService(string server, string port, string dbName, string user, string password, ILogService logService = null, OperationType operationType = OperationType.UseBroken, bool allowZeroDatetime = false)
+        public MySqlService(string server, string port, string dbName, string user, string password, ILogService logService = null, OperationType operationType = OperationType.CommitAndError, bool allowZeroDatetime = false)
             : this(logService, operationType)
         {
 
@@ -162,22 +162,22 @@ namespace Torlador.Melbetro.DBServices
             string s = "";
             switch (dataType)
             {
-                case BaseDataType.TEXT:
+                case BaseDataType.Char:
                     s = "char";
                     break;
-                case BaseDataType.TIMESTAMP:
+                case BaseDataType.DateTime:
                     s = "timestamp";
                     break;
-                case BaseDataType.INTEGER:
+                case BaseDataType.Int:
                     s = "int";
                     break;
-                case BaseDataType.NUMERIC:
+                case BaseDataType.Numeric:
                     s = "numeric";
                     break;
-                case BaseDataType.STRING:
+                case BaseDataType.String:
                     s = "varchar";
                     break;
-                case BaseDataType.LONGTEXT:
+                case BaseDataType.Text:
                     s = "text";
                     break;
                 default:
@@ -187,14 +187,14 @@ namespace Torlador.Melbetro.DBServices
             return s;
         }
 
-        public override string[] GetInitialTableSql(TableSchema tableSchema, string tableNamePrefix, string tableNameSuffix, TableExistOperationType drop, DbObjectType type = DbObjectType.NORMAL)
+        public override string[] GetInitialTableSql(TableSchema tableSchema, string tableNamePrefix, string tableNameSuffix, TableExistOperationType drop, DbObjectType type = DbObjectType.Table)
         {
             if (tableSchema == null)
                 throw new Exception("This tableSchema is null.");
             if (tableSchema.Table.Name == "")
-                throw new Exception("The tableSchema of " + tableSchema.Owner.FullName + " has no TableName value.");
+                throw new Exception("The tableSchema of " + tableSchema.Owner.Owner.FullName + " has no TableName value.");
             if (tableSchema.Columns.Length == 0)
-                throw new Exception("The tableSchema of " + tableSchema.Owner.FullName + " has no data column.");
+                throw new Exception("The tableSchema of " + tableSchema.Owner.Owner.FullName + " has no data column.");
 
             StringBuilder reVal = new StringBuilder();
             bool twoField = false;
@@ -202,13 +202,13 @@ namespace Torlador.Melbetro.DBServices
 
             var dbOldTable = GetDbTableSchemas(tableName);
             //表已经存在，并且不处理已经存在的表
-            if (dbOldTable.Length > 0 && drop == TableExistOperationType.NotHandle)
+            if (dbOldTable.Length > 0 && drop == TableExistOperationType.Return)
             {
                 return new string[] { };
             }
             DataTable dt = null;
 
-            if (dbOldTable.Length == 0 || drop == TableExistOperationType.DropAndCreate)
+            if (dbOldTable.Length == 0 || drop == TableExistOperationType.Drop)
             {
                 reVal.Append("drop table if exists " + tableName + ";\r\n");
                 reVal.Append("create table ");
@@ -243,7 +243,7 @@ namespace Torlador.Melbetro.DBServices
                     reVal.Append(")");
                 }
                 reVal.Append(") ");
-                reVal.AppendFormat("ENGINE={0} DEFAULT CHARSET=utf8mb4 ", type == DbObjectType.NORMAL ? "InnoDB" : "MEMORY");
+                reVal.AppendFormat("ENGINE={0} DEFAULT CHARSET=utf8mb4 ", type == DbObjectType.Table ? "InnoDB" : "MEMORY");
                 reVal.Append("COMMENT='" + tableSchema.Table.Name + "'");
                 reVal.Append(";\r\n");
             }
@@ -264,7 +264,7 @@ namespace Torlador.Melbetro.DBServices
                     {
                         if (f1.DataType != field.DataType ||
                             f1.ColumnIndex != colIndex ||
-                            ((f1.DataType != BaseDataType.TIMESTAMP && f1.DataType != BaseDataType.LONGTEXT)
+                            ((f1.DataType != BaseDataType.DateTime && f1.DataType != BaseDataType.Text)
                             && (f1.Length != field.Length)) ||
                             (f1.NotNull != field.NotNull || f1.Unique != field.Unique || f1.PrecisionMS != field.PrecisionMS
                             || f1.Scale != field.Scale))
@@ -278,7 +278,7 @@ namespace Torlador.Melbetro.DBServices
                     }
                     else
                     {
-                        var oldName = field.GetOwnerCustomerAttribute<OldNameAtrribute>();
+                        var oldName = field.GetOwnerCustomerAttribute<OldNameAttribute>();
                         if (oldName != null)
                         {
                             var oldField = oTable.GetColumn(oldName.OldName);
@@ -323,7 +323,7 @@ namespace Torlador.Melbetro.DBServices
                 }
             }
             //删除字段
-            if (dbOldTable.Length > 0 && drop == TableExistOperationType.Compare)
+            if (dbOldTable.Length > 0 && drop == TableExistOperationType.AlterAndDropColumn)
             {
                 foreach (ITableField field in dbOldTable[0].Columns)
                 {
@@ -339,11 +339,11 @@ namespace Torlador.Melbetro.DBServices
             //查找索引
 
             string sql = "SELECT INDEX_NAME FROM information_schema.statistics WHERE table_schema= @dbName AND table_name = @tableName0; ";
-            dt = GetDataTable(sql, CommandType.Text, CreateTableParameters(new string[] { tableName }));
+            dt = GetDataTable(null, sql, CommandType.Text, CreateTableParameters(new string[] { tableName }));
             for (int i1 = 0; i1 < dt.Rows.Count; i1++)
             {
                 var indexName = dt.Rows[i1]["INDEX_NAME"].ToString();
-                if (indexName.ToUpper() != "PRIMARY")
+                if (indexName.ToUpper() != "PRIMARY" && drop != TableExistOperationType.Drop)
                 {
                     reVal.AppendFormat("ALTER TABLE {0} drop index {1} ;\r\n", tableName, indexName);
                 }
@@ -358,7 +358,7 @@ namespace Torlador.Melbetro.DBServices
                         s += ",";
                     s += this.Brackets[0] + str + this.Brackets[1];
                 }
-                reVal.AppendFormat("ALTER TABLE {0} ADD {1} INDEX {2} ({3}) USING {4} ;\r\n", tableName, index.Type == TableIndexType.NORMAL ? "" : index.Type.ToString(), index.Name, s, index.Using);
+                reVal.AppendFormat("ALTER TABLE {0} ADD {1} INDEX {2} ({3}) USING {4} ;\r\n", tableName, index.Type == TableIndexType.Normal ? "" : index.Type.ToString(), index.Name, s, index.Using);
             }
             return new string[] { reVal.ToString() };
         }
@@ -421,15 +421,15 @@ namespace Torlador.Melbetro.DBServices
                         if (attr.DefaultValue is DateTimeDefaultValueTypes)
                         {
                             var defType = (DateTimeDefaultValueTypes)attr.DefaultValue;
-                            if (defType == DateTimeDefaultValueTypes.Current)
+                            if (defType == DateTimeDefaultValueTypes.CurrentTimeSpan)
                             {
                                 reVal.Append($" DEFAULT CURRENT_TIMESTAMP({attr.PrecisionMS})");
                             }
-                            if (defType == DateTimeDefaultValueTypes.CurrentOnUpdated)
+                            if (defType == DateTimeDefaultValueTypes.CurrentTimeSpanOnUpdate)
                             {
                                 reVal.Append($" DEFAULT CURRENT_TIMESTAMP({attr.PrecisionMS}) ON UPDATE CURRENT_TIMESTAMP({attr.PrecisionMS})");
                             }
-                            if (defType == DateTimeDefaultValueTypes.NoSet && !field.NotNull)
+                            if (defType == DateTimeDefaultValueTypes.Null && !field.NotNull)
                             {
                                 reVal.Append($"NULL DEFAULT NULL");
                             }
@@ -491,7 +491,7 @@ namespace Torlador.Melbetro.DBServices
 
             var dbOldTable = GetDbTableSchemas(baseTable.Table.Name);
             //表已经存在，并且不处理已经存在的表
-            if (dbOldTable.Length > 0 && opType == TableExistOperationType.NotHandle)
+            if (dbOldTable.Length > 0 && opType == TableExistOperationType.Return)
             {
                 return new string[] { };
             }
@@ -514,7 +514,7 @@ namespace Torlador.Melbetro.DBServices
             twoField = false;
 
             StringBuilder selectSql = new StringBuilder();
-            if (opType == TableExistOperationType.DropAndCreate || opType == TableExistOperationType.ForceDrop || opType == TableExistOperationType.Compare)
+            if (opType == TableExistOperationType.Drop || opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn)
             {
                 selectSql.AppendFormat("drop VIEW if EXISTS  {0}; ", tableNamePrefix + baseTable.Table.Name);
             }
@@ -536,7 +536,7 @@ namespace Torlador.Melbetro.DBServices
                 throw new ArgumentNullException("tableSchema");
             var dbOldTable = GetDbTableSchemas(tableSchema.Table.Name);
             //表已经存在，并且不处理已经存在的表
-            if (dbOldTable.Length > 0 && opType == TableExistOperationType.NotHandle)
+            if (dbOldTable.Length > 0 && opType == TableExistOperationType.Return)
             {
                 return new string[] { };
             }
@@ -568,7 +568,7 @@ namespace Torlador.Melbetro.DBServices
                     if (info == null)
                         continue;
                     #region FieldMode.ExtensionField
-                    if (viewField.FieldMode <= FieldMode.ExtensionField)
+                    if (viewField.FieldMode <= FieldMode.Merge)
                     {
                         ForeignerKeyAttribute fkAttr = info.GetCustomAttribute<ForeignerKeyAttribute>();
                         if (fkAttr == null)
@@ -600,27 +600,27 @@ namespace Torlador.Melbetro.DBServices
                             string rightTable = "left join";
                             switch (joinView.JoinType)
                             {
-                                case JoinType.InnerJoin:
+                                case JoinType.Inner:
                                     rightTable = "inner join";
                                     break;
-                                case JoinType.FullJoin:
+                                case JoinType.Full:
                                     rightTable = "out join";
                                     break;
-                                case JoinType.LeftJoin:
+                                case JoinType.Left:
                                     rightTable = "left join";
                                     break;
-                                case JoinType.RightJoin:
+                                case JoinType.Right:
                                     rightTable = "right join";
                                     break;
                             }
                             selectFrom.Append($" {rightTable} {foreignTableName} as {(char)aliaCode}" +
                                 $" on A.{onField} {onSymbol} {(char)aliaCode}.{foreignFkField}");
                         }
-                        if (viewField.FieldMode == FieldMode.Normal)
+                        if (viewField.FieldMode == FieldMode.Text)
                         {
-                            fieldName = GetFormatName(foreignType.GetTableField(fkAttr.DisplayColumn).ColumnName);
+                            fieldName = GetFormatName(foreignType.GetTableField(fkAttr.TextColumnFormatString).ColumnName);
                         }
-                        if (viewField.FieldMode == FieldMode.ExtensionField)
+                        if (viewField.FieldMode == FieldMode.Merge)
                         {
                             var tField = foreignType.GetTableField(viewField.FromField);
                             if (tField == null)
@@ -630,7 +630,7 @@ namespace Torlador.Melbetro.DBServices
                         alian = (char)aliasCodeList[viewField.OnField];
                     }
                     #endregion FieldMode.ExtensionField
-                    else if (viewField.FieldMode == FieldMode.Affected)
+                    else if (viewField.FieldMode == FieldMode.Extend)
                     {
                         string aliasKey = viewField.FromModel.GUID.ToString() + viewField.OnField;
                         IMyType foreignType = MyType.GetType(viewField.FromModel);
@@ -659,16 +659,16 @@ namespace Torlador.Melbetro.DBServices
                             string joinType = "left join";
                             switch (joinView.JoinType)
                             {
-                                case JoinType.InnerJoin:
+                                case JoinType.Inner:
                                     joinType = "inner join";
                                     break;
-                                case JoinType.FullJoin:
+                                case JoinType.Full:
                                     joinType = "full join";
                                     break;
-                                case JoinType.LeftJoin:
+                                case JoinType.Left:
                                     joinType = "left join";
                                     break;
-                                case JoinType.RightJoin:
+                                case JoinType.Right:
                                     joinType = "right join";
                                     break;
                             }
@@ -690,7 +690,7 @@ namespace Torlador.Melbetro.DBServices
             }
 
             StringBuilder selectSql = new StringBuilder();
-            if (opType == TableExistOperationType.DropAndCreate || opType == TableExistOperationType.ForceDrop || opType == TableExistOperationType.Compare)
+            if (opType == TableExistOperationType.Drop || opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn)
             {
                 selectSql.Append("drop view if exists " + viewName + ";\r\n");
             }
@@ -720,8 +720,8 @@ namespace Torlador.Melbetro.DBServices
                 sql += " and (" + whereStr1 + ")";
                 sql2 += " " + op + " (" + whereStr1 + ")";
             }
-            var dt0 = this.GetDataTable(sql, CommandType.Text, CreateTableParameters(tableNameList));
-            var dt = this.GetDataTable(sql2, CommandType.Text, CreateTableParameters(tableNameList));
+            var dt0 = this.GetDataTable(null, sql, CommandType.Text, CreateTableParameters(tableNameList));
+            var dt = this.GetDataTable(null, sql2, CommandType.Text, CreateTableParameters(tableNameList));
             if (dt != null)
             {
                 foreach (DataRow dr in dt.Rows)
@@ -746,7 +746,7 @@ namespace Torlador.Melbetro.DBServices
             string sql = "SELECT a.COLUMN_NAME as 'NAME',a.IS_NULLABLE as 'ISNULLABLE',a.DATA_TYPE as 'XTYPE',a.COLUMN_COMMENT as 'ALIAS',a.ORDINAL_POSITION as 'INDEX',"
                 + "a.CHARACTER_MAXIMUM_LENGTH as 'LENGTH',a.NUMERIC_PRECISION as 'PREC',a.NUMERIC_SCALE as 'SCALE',a.DATETIME_PRECISION as 'PRECISION',a.* "
                 + " from information_schema.`COLUMNS` a where a.TABLE_SCHEMA like @dbName and a.TABLE_NAME like @tableName0";
-            DataTable dt = this.GetDataTable(sql, CommandType.Text, CreateTableParameters(new string[] { tableName }));
+            DataTable dt = this.GetDataTable(null, sql, CommandType.Text, CreateTableParameters(new string[] { tableName }));
             return dt;
         }
 
@@ -794,13 +794,13 @@ namespace Torlador.Melbetro.DBServices
         {
             StringBuilder sql = new StringBuilder();
             sql.AppendFormat("set global {0} = {1};", name, value);
-            Execute(sql.ToString(), SqlQueryType.Others, CommandType.Text);
+            Execute(null, sql.ToString(), SqlQueryType.Set, CommandType.Text);
         }
 
         public DataTable GetGlobalValues()
         {
             string sql = "show variables;";
-            return GetDataTable(sql);
+            return GetDataTable(null, sql);
         }
 
         #endregion 全局参数
@@ -811,14 +811,14 @@ namespace Torlador.Melbetro.DBServices
         {
             key = key.Replace("-", "_");
             var sql = string.Format("DROP EVENT IF EXISTS `{0}`;", key);
-            return this.ExecuteByTransaction(sql);
+            return this.ExecuteByTransaction(null, sql);
         }
 
         public override int SetTimerEnable(string key, bool enable)
         {
             key = key.Replace("-", "_");
             var sql = string.Format("ALTER EVENT `{0}` {1};", key, enable ? "ENABLE" : "DISABLE");
-            return this.ExecuteByTransaction(sql);
+            return this.ExecuteByTransaction(null, sql);
         }
 
         /// <summary>
@@ -881,7 +881,7 @@ namespace Torlador.Melbetro.DBServices
                 builder.Append(" END; ");
             sqlList.Add(builder.ToString());
             builder.Clear();
-            return this.ExecuteByTransaction(sqlList.ToArray());
+            return this.ExecuteByTransaction(null, sqlList.ToArray());
         }
 
         /// <summary>
@@ -898,7 +898,7 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         public override string GetVersionNO()
         {
-            var data = GetScalar("SELECT VERSION();", CommandType.Text);
+            var data = GetScalar(null, "SELECT VERSION();", CommandType.Text);
             return data.ToString().Split('-').First();
         }
 
@@ -907,9 +907,9 @@ namespace Torlador.Melbetro.DBServices
             return typeof(MySql.Data.MySqlClient.MySqlConnection).Assembly.GetName().Version.ToString();
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
-            return new { ConnectionCount = ConnectionList.Count + DatabaseService.FreeConnectionList.Count };
+            return new MonitorInfo(this);
         }
     }
 }

@@ -11,7 +11,6 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.ORM.DBSchema;
-using Torlador.Melbetro.ORM.OpCompant;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Log;
 
@@ -27,7 +26,7 @@ namespace Torlador.Melbetro.DBServices
         {
             get
             {
-                return SelectSqlLimitType.top;
+                return SelectSqlLimitType.LimitOffset;
             }
         }
 
@@ -35,7 +34,7 @@ namespace Torlador.Melbetro.DBServices
         {
             get
             {
-                return DeleteSqlLimitType.top1;
+                return DeleteSqlLimitType.Top;
             }
         }
 
@@ -64,9 +63,9 @@ namespace Torlador.Melbetro.DBServices
         /// to the connection string only when it is non-empty.
         /// </summary>
         [Obsolete("【暂不支持】加密功能，需要付费2000美刀购买System.Data.SQLite.SEE.License文件。")]
-        public SqliteService(string filePath, string pwd, ILogService logService, OperationType operationType= OperationType.Sync) : base(logService, operationType)
+        public SqliteService(string filePath, string pwd, ILogService logService, OperationType operationType= OperationType.CommitAndError) : base(logService, operationType)
         {
-            DBType = DatabaseType.SQLite;
+            DBType = DatabaseType.Sqlite;
             FilePath = filePath;
             Password = pwd;
             // Fails at construction rather than on first use, so a missing file is reported before
@@ -82,10 +81,10 @@ namespace Torlador.Melbetro.DBServices
         /// The file must already exist. No password is set, so the connection string holds only the
         /// data source.
         /// </summary>
-        public SqliteService(string filePath, ILogService logService, OperationType operationType = OperationType.Sync)
+        public SqliteService(string filePath, ILogService logService, OperationType operationType = OperationType.CommitAndError)
             : base(logService, operationType)
         {
-            DBType = DatabaseType.SQLite;
+            DBType = DatabaseType.Sqlite;
             FilePath = filePath;
             bool flag = !File.Exists(FilePath);
             if (flag)
@@ -98,9 +97,9 @@ namespace Torlador.Melbetro.DBServices
         /// In-memory database. The ":memory:" path is the marker that GetConnectionString checks to
         /// pick the in-memory settings.
         /// </summary>
-        public SqliteService(ILogService logService, OperationType operationType = OperationType.Sync) : base(logService, operationType)
+        public SqliteService(ILogService logService, OperationType operationType = OperationType.CommitAndError) : base(logService, operationType)
         {
-            DBType = DatabaseType.SQLite;
+            DBType = DatabaseType.Sqlite;
             FilePath = ":memory:";
         }
 
@@ -190,7 +189,7 @@ namespace Torlador.Melbetro.DBServices
         /// password is applied only when it is non-empty.
         /// </summary>
         [Obsolete("【暂不支持】加密功能，需要付费2000美刀购买System.Data.SQLite.SEE.License文件。")]
-        public static void CreateFile(string fileName, string pwd, ILogService logService, OperationType operationType= OperationType.Sync)
+        public static void CreateFile(string fileName, string pwd, ILogService logService, OperationType operationType= OperationType.CommitAndError)
         {
             CreateFile(fileName);
             SqliteService service = new SqliteService(fileName, pwd, logService, operationType);
@@ -209,27 +208,27 @@ namespace Torlador.Melbetro.DBServices
             string sType;
             switch (dataType)
             {
-                case BaseDataType.DB_CHAR:
+                case BaseDataType.Char:
                     sType = "char";
                     break;
 
-                case BaseDataType.DB_DATETIME:
+                case BaseDataType.DateTime:
                     sType = "timestamp";
                     break;
 
-                case BaseDataType.DB_INT:
+                case BaseDataType.Int:
                     sType = "int";
                     break;
 
-                case BaseDataType.DB_NUMERIC:
+                case BaseDataType.Numeric:
                     sType = "numeric";
                     break;
 
-                case BaseDataType.DB_STRING:
+                case BaseDataType.String:
                     sType = "varchar";
                     break;
 
-                case BaseDataType.DB_TEXT:
+                case BaseDataType.Text:
                     sType = "text";
                     break;
 
@@ -270,7 +269,7 @@ namespace Torlador.Melbetro.DBServices
 
             string tableNameTrimPrefix = tableNamePrefix + tableSchema.Table.Name + tableNameSuffix;
             //处理语句
-            if (drop == TableExistOperationType.DropAndCreate)
+            if (drop == TableExistOperationType.Drop)
             {
                 sql.Append($"drop table if exists [{tableNameTrimPrefix}];\r\n");
             }
@@ -279,7 +278,7 @@ namespace Torlador.Melbetro.DBServices
 
             // Without a drop, "if not exists" makes the statement a no-op when the table is
             // already present.
-            if (drop != TableExistOperationType.DropAndCreate)
+            if (drop != TableExistOperationType.Drop)
             {
                 sql.Append($" if not exists ");
             }
@@ -475,8 +474,8 @@ namespace Torlador.Melbetro.DBServices
             }
             // When the view already exists and the mode is None, no SQL is returned and the
             // existing view is left as it is.
-            ITable[] dbTableSchemas = GetDbTableSchemas(baseTable.Table.Name);
-            bool flag2 = dbTableSchemas.Length != 0 && opType == TableExistOperationType.None;
+            TableSchema[] dbTableSchemas = GetDbTableSchemas(baseTable.Table.Name);
+            bool flag2 = dbTableSchemas.Length != 0 && opType == TableExistOperationType.Return;
             string[] result;
             if (flag2)
             {
@@ -511,7 +510,7 @@ namespace Torlador.Melbetro.DBServices
                 }
                 flag3 = false;
                 StringBuilder sql = new StringBuilder();
-                bool flag8 = opType == TableExistOperationType.DropAndCreate || opType == TableExistOperationType.DropAndUpdate || opType == TableExistOperationType.Update;
+                bool flag8 = opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn || opType == TableExistOperationType.Alter;
                 if (flag8)
                 {
                     // DropAndCreate, DropAndUpdate and Update all replace the view. The view name
@@ -549,9 +548,9 @@ namespace Torlador.Melbetro.DBServices
             {
                 throw new ArgumentNullException("tableSchema");
             }
-            ITable[] dbTableSchemas = GetDbTableSchemas(tableSchema.Table.Name);
+            TableSchema[] dbTableSchemas = GetDbTableSchemas(tableSchema.Table.Name);
             // When the view already exists and the mode is None, no SQL is returned.
-            bool flag2 = dbTableSchemas.Length != 0 && opType == TableExistOperationType.None;
+            bool flag2 = dbTableSchemas.Length != 0 && opType == TableExistOperationType.Return;
             string[] result;
             if (flag2)
             {
@@ -594,7 +593,7 @@ namespace Torlador.Melbetro.DBServices
                                 // This branch covers Text and Extension modes and any lower mode
                                 // value. These modes join through the ForeignerKeyAttribute on the
                                 // left model's property.
-                                if (fieldMode <= FieldMode.Extension)
+                                if (fieldMode <= FieldMode.Merge)
                                 {
                                     ForeignerKeyAttribute fkAttribute = Attribute.GetCustomAttribute(key, typeof(ForeignerKeyAttribute)) as ForeignerKeyAttribute;
                                     bool flag7 = fkAttribute == null;
@@ -618,11 +617,11 @@ namespace Torlador.Melbetro.DBServices
                                         // "like", and any other operator keeps "=".
                                         switch (viewField.OperatorType)
                                         {
-                                            case OperatorType.Less:
-                                            case OperatorType.Greater:
+                                            case OperatorType.LessThan:
+                                            case OperatorType.GreaterThan:
                                                 onOpName = "=";
                                                 break;
-                                            case OperatorType.Include:
+                                            case OperatorType.Like:
                                                 onOpName = "like";
                                                 break;
                                         }
@@ -635,7 +634,7 @@ namespace Torlador.Melbetro.DBServices
                                                 joinName = "inner join";
                                                 break;
 
-                                            case JoinType.Outer:
+                                            case JoinType.Full:
                                                 joinName = "full join";
                                                 break;
                                             case JoinType.Left:
@@ -654,9 +653,9 @@ namespace Torlador.Melbetro.DBServices
                                     bool flag8 = viewField.FieldMode == FieldMode.Text;
                                     if (flag8)
                                     {
-                                        selectName = GetFormatName(fkType.GetTableField(fkAttribute.TextColumn).ColumnName);
+                                        selectName = GetFormatName(fkType.GetTableField(fkAttribute.TextColumnFormatString).ColumnName);
                                     }
-                                    bool flag9 = viewField.FieldMode == FieldMode.Extension;
+                                    bool flag9 = viewField.FieldMode == FieldMode.Merge;
                                     if (flag9)
                                     {
                                         ITableField fkField = fkType.GetTableField(viewField.FromField);
@@ -675,7 +674,7 @@ namespace Torlador.Melbetro.DBServices
                                     // Fields mode joins a separate model. The model GUID is
                                     // combined with OnField in the key, so the same OnField can
                                     // join different models under different aliases.
-                                    bool flag11 = fieldMode == FieldMode.Fields;
+                                    bool flag11 = fieldMode == FieldMode.Extend;
                                     if (flag11)
                                     {
                                         string key2 = viewField.FromModel.GUID.ToString() + viewField.OnField;
@@ -691,12 +690,12 @@ namespace Torlador.Melbetro.DBServices
                                             string onOpName = "=";
                                             switch (viewField.OperatorType)
                                             {
-                                                case OperatorType.Less:
-                                                case OperatorType.Greater:
+                                                case OperatorType.LessThan:
+                                                case OperatorType.GreaterThan:
                                                     onOpName = "=";
                                                     break;
 
-                                                case OperatorType.Include:
+                                                case OperatorType.Like:
                                                     onOpName = "like";
                                                     break;
                                             }
@@ -707,7 +706,7 @@ namespace Torlador.Melbetro.DBServices
                                                     joinName = "inner join";
                                                     break;
 
-                                                case JoinType.Outer:
+                                                case JoinType.Full:
                                                     joinName = "full join";
                                                     break;
 
@@ -740,7 +739,7 @@ namespace Torlador.Melbetro.DBServices
                     }
                 }
                 StringBuilder sql = new StringBuilder();
-                bool flag12 = opType == TableExistOperationType.DropAndCreate || opType == TableExistOperationType.DropAndUpdate || opType == TableExistOperationType.Update;
+                bool flag12 = opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn || opType == TableExistOperationType.Alter;
                 if (flag12)
                 {
                     sql.Append("drop view if exists " + viewName + ";\r\n");
@@ -779,7 +778,7 @@ namespace Torlador.Melbetro.DBServices
                 }
                 sql = sql + " and (" + w + ")";
             }
-            return GetDataTable(sql, CommandType.Text, parameters.ToArray());
+            return GetDataTable(null, sql, CommandType.Text, parameters.ToArray());
         }
 
         /// <summary>
@@ -905,7 +904,7 @@ namespace Torlador.Melbetro.DBServices
         /// <summary>
         /// Equivalent to the constructor without a path, which opens an in-memory database.
         /// </summary>
-        public static SqliteService CreateMemorySqlite(ILogService logService, OperationType operationType = OperationType.Sync)
+        public static SqliteService CreateMemorySqlite(ILogService logService, OperationType operationType = OperationType.CommitAndError)
         {
             return new SqliteService(logService, operationType);
         }

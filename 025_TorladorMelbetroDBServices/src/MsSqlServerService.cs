@@ -75,12 +75,12 @@ namespace Torlador.Melbetro.DBServices
 
         public override SelectSqlLimitType SelectSqlLimit
         {
-            get { return SelectSqlLimitType.NONE; }
+            get { return SelectSqlLimitType.TopNoOffset; }
         }
 
         public override DeleteSqlLimitType DeleteSqlLimit
         {
-            get { return DeleteSqlLimitType.NONE; }
+            get { return DeleteSqlLimitType.Top; }
         }
 
         public Melbetro.DBServices.MsSqlServerService.VersionType DBVersion
@@ -117,21 +117,21 @@ namespace Torlador.Melbetro.DBServices
             get { return true; }
         }
 
-        public MsSqlServerService(Log.ILogService logService, Exception.OperationType operationType = Exception.OperationType.EVERYOUR):
+        public MsSqlServerService(Log.ILogService logService, Exception.OperationType operationType = Exception.OperationType.CommitAndError):
             base(logService, operationType)
         {
-            DBType = DatabaseType.MsSqlServer;
+            DBType = DatabaseType.MSSqlServer;
         }
         /// <summary>
         /// Builds a SQL Server login connection string from the parts, in the order data source,
         /// catalog, user, password. GetHost relies on Data Source coming first.
         /// </summary>
-        public MsSqlServerService(string dataSource, string database, string user, string pwd, VersionType dbVersion, Log.ILogService logService, Exception.OperationType operationType = Exception.OperationType.EVERYOUR):
+        public MsSqlServerService(string dataSource, string database, string user, string pwd, VersionType dbVersion, Log.ILogService logService, Exception.OperationType operationType = Exception.OperationType.CommitAndError):
             this(string.Format("Data Source = {0};Initial Catalog = {1};User Id = {2};Password = {3};", dataSource, database, user, pwd), dbVersion, logService, operationType)
         {
 
         }
-        public MsSqlServerService(string connenctionString, VersionType dbVersion, Log.ILogService logService, Exception.OperationType operationType = Exception.OperationType.EVERYOUR):
+        public MsSqlServerService(string connenctionString, VersionType dbVersion, Log.ILogService logService, Exception.OperationType operationType = Exception.OperationType.CommitAndError):
             this(logService, operationType)
         {
             _connectionString = connenctionString;
@@ -170,22 +170,22 @@ namespace Torlador.Melbetro.DBServices
             string type = "";
             switch (dataType)
             {
-                case BaseDataType.CHAR:
+                case BaseDataType.Char:
                     type = "char";
                     break;
-                case BaseDataType.DATETIME:
+                case BaseDataType.DateTime:
                     type = "datetime";
                     break;
-                case BaseDataType.INT:
+                case BaseDataType.Int:
                     type = "int";
                     break;
-                case BaseDataType.NUMERIC:
+                case BaseDataType.Numeric:
                     type = "numeric";
                     break;
-                case BaseDataType.STRING:
+                case BaseDataType.String:
                     type = "varchar";
                     break;
-                case BaseDataType.TEXT:
+                case BaseDataType.Text:
                     type = "text";
                     break;
                 default:
@@ -200,7 +200,7 @@ namespace Torlador.Melbetro.DBServices
         /// statement, or two for DROP_CREATE with the drop statement first. The schema must have a
         /// non-empty table name and at least one column, or an exception is thrown.
         /// </summary>
-        public override string[] GetInitialTableSql(Torlador.Melbetro.ORM.DBSchema.TableSchema tableSchema, string tableNamePrefix, string tableNameSuffix, TableExistOperationType drop, DbObjectType type = DbObjectType.TABLE_OR_VIEW)
+        public override string[] GetInitialTableSql(Torlador.Melbetro.ORM.DBSchema.TableSchema tableSchema, string tableNamePrefix, string tableNameSuffix, TableExistOperationType drop, DbObjectType type = DbObjectType.Table)
         {
             if (tableSchema == null)
             {
@@ -222,20 +222,20 @@ namespace Torlador.Melbetro.DBServices
             // result is what selects the alter, create or skip path below.
             var tableSchemas = GetDbTableSchemas(tableName);
 
-            if (tableSchemas.Length > 0 && drop == TableExistOperationType.NONE)
+            if (tableSchemas.Length > 0 && drop == TableExistOperationType.Return)
             {
                 return null;
             }
-            else if (tableSchemas.Length > 0 && drop != TableExistOperationType.DELETE)
+            else if (tableSchemas.Length > 0 && drop != TableExistOperationType.Drop)
             {
-                AlterTypes mstype = AlterTypes.ADD_COLUMN;
+                AlterTypes mstype = AlterTypes.Add;
 
                 TableSchema dbTableSchema = tableSchemas[0];
                 int i = -1;
                 foreach (ITableField table_FIELD in tableSchema.Columns)
                 {
                     i++;
-                    mstype = AlterTypes.ADD_COLUMN;
+                    mstype = AlterTypes.Add;
                     //存在，做更改操作
                     var dbField = dbTableSchema.GetColumn(table_FIELD.ColumnName);
                     if (dbField != null)
@@ -246,13 +246,13 @@ namespace Torlador.Melbetro.DBServices
                         // non-short-circuit | still evaluates both sides, and with bools the
                         // result is the same.
                         if (dbField.DataType != table_FIELD.DataType ||
-                            (dbField.DataType == BaseDataType.STRING && (dbField.Length != table_FIELD.Length)) |
+                            (dbField.DataType == BaseDataType.String && (dbField.Length != table_FIELD.Length)) |
                             dbField.NotNull != table_FIELD.NotNull ||
                             dbField.Unique != table_FIELD.Unique ||
                             dbField.Scale != table_FIELD.Scale
                             )
                         {
-                            mstype = AlterTypes.ALTER_COLUMN;
+                            mstype = AlterTypes.Modify;
 
                             result.Append("alter table ");
                             result.Append(tableName);
@@ -277,7 +277,7 @@ namespace Torlador.Melbetro.DBServices
                         {
                             if (dbTableSchema.GetColumn(oldName.OldName) != null)
                             {
-                                mstype = AlterTypes.ALTER_COLUMN;
+                                mstype = AlterTypes.Modify;
 
                                 result.Append("alter table ");
                                 result.Append(tableName);
@@ -291,7 +291,7 @@ namespace Torlador.Melbetro.DBServices
                             }
                             else
                             {
-                                mstype = AlterTypes.ADD_COLUMN;
+                                mstype = AlterTypes.Add;
                                 result.Append("alter table ");
                                 result.Append(tableName);
                                 result.Append(" add ");
@@ -303,7 +303,7 @@ namespace Torlador.Melbetro.DBServices
                         }
                         else
                         {
-                            mstype = AlterTypes.ADD_COLUMN;
+                            mstype = AlterTypes.Add;
                             result.Append("alter table ");
                             result.Append(tableName);
                             result.Append(" add ");
@@ -320,7 +320,7 @@ namespace Torlador.Melbetro.DBServices
 
             // In DROP_ALTER mode, every database column that has no matching model column is
             // dropped.
-            if (tableSchemas.Length > 0 && drop == TableExistOperationType.DROP_ALTER)
+            if (tableSchemas.Length > 0 && drop == TableExistOperationType.AlterAndDropColumn)
             {
                 TableSchema dbTableSchema = tableSchemas[0];
                 foreach (ITableField dbField in dbTableSchema.Columns)
@@ -334,7 +334,7 @@ namespace Torlador.Melbetro.DBServices
             }
 
             // Create Table runs for a new table, or for DROP_CREATE against an existing one.
-            if (tableSchemas.Length == 0 || drop == TableExistOperationType.DROP_CREATE)
+            if (tableSchemas.Length == 0 || drop == TableExistOperationType.Drop)
             {
                 result.Append("Create Table ");
                 // The table name is wrapped in literal square brackets here, while column names
@@ -349,13 +349,13 @@ namespace Torlador.Melbetro.DBServices
                     }
                     result.Append(base.Brackets[0] + columnSchema.ColumnName + base.Brackets[1]);
                     result.Append(" ");
-                    result.Append(GetColumnSql(columnSchema, AlterTypes.ADD_COLUMN, tableSchema.IsKeyField(columnSchema)));
+                    result.Append(GetColumnSql(columnSchema, AlterTypes.Add, tableSchema.IsKeyField(columnSchema)));
                     hasCommon = true;
                 }
                 result.Append(" )");
             }
 
-            if (drop == TableExistOperationType.DROP_CREATE)
+            if (drop == TableExistOperationType.Drop)
             {
 
                 // The guard matches xtype='V', a view, yet the statement drops a TABLE. So an
@@ -408,7 +408,7 @@ namespace Torlador.Melbetro.DBServices
                     }
                     // IDENTITY and DEFAULT are only emitted when a column is being added. An alter
                     // keeps the type alone.
-                    if (type == AlterTypes.ADD_COLUMN)
+                    if (type == AlterTypes.Add)
                     {
                         if (intType.Identity)
                         {
@@ -450,11 +450,11 @@ namespace Torlador.Melbetro.DBServices
                     if (dateTimeType.DefaultValue != null && dateTimeType.DefaultValue is DateTimeDefaultValueTypes)
                     {
                         var defaultValueType = (DateTimeDefaultValueTypes)dateTimeType.DefaultValue;
-                        if (defaultValueType == DateTimeDefaultValueTypes.LOCALTIME)
+                        if (defaultValueType == DateTimeDefaultValueTypes.CurrentTimeSpan)
                         {
                             result.Append(string.Format(" DEFAULT (GETDATE())"));
                         }
-                        if (defaultValueType == DateTimeDefaultValueTypes.NULL && !field.NotNull)
+                        if (defaultValueType == DateTimeDefaultValueTypes.Null && !field.NotNull)
                         {
                             result.Append("NULL DEFAULT NULL");
                         }
@@ -546,7 +546,7 @@ namespace Torlador.Melbetro.DBServices
             }
             result.Append(";");
 
-            if (opType == TableExistOperationType.DROP_CREATE)
+            if (opType == TableExistOperationType.Drop)
             {
                 string sql_drop = $"if exists (select * from sysobjects where id = object_id('{baseTable.Table.Name}') and xtype='V') begin drop VIEW {baseTable.Table.Name}; end ";
 
@@ -609,7 +609,7 @@ namespace Torlador.Melbetro.DBServices
                     {
                         continue;
                     }
-                    if (viewField.FieldMode == FieldMode.FROM || viewField.FieldMode == FieldMode.TEXT)
+                    if (viewField.FieldMode == FieldMode.Merge || viewField.FieldMode == FieldMode.Text)
                     {
                         ForeignerKeyAttribute keyAttr = joinkeyProperty.GetCustomAttribute<ForeignerKeyAttribute>();
                         if (keyAttr == null)
@@ -632,11 +632,11 @@ namespace Torlador.Melbetro.DBServices
                             {
                                 // NE falls through to "=" just like EQ. Only LIKE changes the
                                 // operator.
-                                case OperatorType.EQ:
-                                case OperatorType.NE:
+                                case OperatorType.Equal:
+                                case OperatorType.NotEqual:
                                     operSymbol = "=";
                                     break;
-                                case OperatorType.LIKE:
+                                case OperatorType.Like:
                                     operSymbol = "like";
                                     break;
                             }
@@ -644,27 +644,27 @@ namespace Torlador.Melbetro.DBServices
                             string joinTypeString = "left join";
                             switch (joinView.JoinType)
                             {
-                                case JoinType.LEFT:
+                                case JoinType.Left:
                                     joinTypeString = "left join";
                                     break;
-                                case JoinType.RIGHT:
+                                case JoinType.Right:
                                     joinTypeString = "right join";
                                     break;
-                                case JoinType.INNER:
+                                case JoinType.Inner:
                                     joinTypeString = "inner join";
                                     break;
-                                case JoinType.OUTER:
+                                case JoinType.Full:
                                     joinTypeString = "full join";
                                     break;
                             }
                             joins.Append($" {joinTypeString} {joinToTableName} as {((char)(ascCode))} on A.{joinKeyFromField} {operSymbol} {((char)(ascCode))}.{joinKeyField}");
 
                         }
-                        if (viewField.FieldMode == FieldMode.TEXT)
+                        if (viewField.FieldMode == FieldMode.Text)
                         {
-                            showField = GetFormatName(joinKeyTypedModel.GetTableField(keyAttr.TextColumn).ColumnName);
+                            showField = GetFormatName(joinKeyTypedModel.GetTableField(keyAttr.TextColumnFormatString).ColumnName);
                         }
-                        if (viewField.FieldMode == FieldMode.FROM)
+                        if (viewField.FieldMode == FieldMode.Merge)
                         {
                             showField = GetFormatName(joinKeyTypedModel.GetTableField(viewField.FromField).ColumnName);
                         }
@@ -673,7 +673,7 @@ namespace Torlador.Melbetro.DBServices
                         tableASCii = (char)joinModels[viewField.OnField];
 
                     }
-                    else if (viewField.FieldMode == FieldMode.IFNULL_FROM)
+                    else if (viewField.FieldMode == FieldMode.Extend)
                     {
                         // For IFNULL_FROM, joins are keyed by the from-model GUID plus OnField.
                         // The same model reached through two different fields therefore gets two
@@ -692,11 +692,11 @@ namespace Torlador.Melbetro.DBServices
                             string operSymbol = "=";
                             switch (viewField.OperatorType)
                             {
-                                case OperatorType.EQ:
-                                case OperatorType.NE:
+                                case OperatorType.Equal:
+                                case OperatorType.NotEqual:
                                     operSymbol = "=";
                                     break;
-                                case OperatorType.LIKE:
+                                case OperatorType.Like:
                                     operSymbol = "like";
                                     break;
                             }
@@ -704,16 +704,16 @@ namespace Torlador.Melbetro.DBServices
                             string joinTypeString = "left join";
                             switch (joinView.JoinType)
                             {
-                                case JoinType.LEFT:
+                                case JoinType.Left:
                                     joinTypeString = "left join";
                                     break;
-                                case JoinType.RIGHT:
+                                case JoinType.Right:
                                     joinTypeString = "right join";
                                     break;
-                                case JoinType.INNER:
+                                case JoinType.Inner:
                                     joinTypeString = "inner join";
                                     break;
-                                case JoinType.OUTER:
+                                case JoinType.Full:
                                     joinTypeString = "full join";
                                     break;
                                 default:
@@ -744,7 +744,7 @@ namespace Torlador.Melbetro.DBServices
             result.AppendFormat(" {0} as  ", joinTableName);
             result.AppendFormat("select {0} from {1} as A {2}", fields.ToString().TrimEnd(','), leftTableName, joins.ToString());
             result.Append(";");
-            if (opType == TableExistOperationType.DROP_CREATE)
+            if (opType == TableExistOperationType.Drop)
             {
                 string sql_drop = $"if exists (select * from sysobjects where id = object_id('{joinTableName}') and xtype='V') begin drop VIEW {joinTableName}; end ";
                 string[] sqls = new string[]
@@ -789,7 +789,7 @@ namespace Torlador.Melbetro.DBServices
             var sql = string.Format("select a.name as 'NAME',a.{0} as 'ALIAS',  0 as 'IS_VIEW','' as 'KEY' ,a.*  from sysobjects a where xtype= 'U' and {0} not like 'dtproperties' and ({1})",
                 TableNameMember, sbwhere.Length > 0 ? sbwhere.ToString() : " 1=1 ");
 
-            return GetDataTable(sql, CommandType.Text, parameters.ToArray());
+            return GetDataTable(null, sql, CommandType.Text, parameters.ToArray());
         }
 
         public override DataTable GetTableColumns(string tableName)
@@ -797,7 +797,7 @@ namespace Torlador.Melbetro.DBServices
             // object_id resolves the name as given, so a name that does not resolve yields null
             // and matches no rows.
             var sql = "select a.name as 'ALIAS', a.colid as 'INDEX', a.* from syscolumns a  where [id] = object_id(@tableName)";
-            return GetDataTable(sql, CommandType.Text, new SqlParameter("@tableName", (object)tableName ?? string.Empty));
+            return GetDataTable(null, sql, CommandType.Text, new SqlParameter("@tableName", (object)tableName ?? string.Empty));
         }
 
         /// <summary>
@@ -806,26 +806,26 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         public override bool CheckTableField(ITableField modelTableField, ITableField dbTableField)
         {
-            if (modelTableField.DataType == BaseDataType.STRING && dbTableField.Length < modelTableField.Length)
+            if (modelTableField.DataType == BaseDataType.String && dbTableField.Length < modelTableField.Length)
             {
                 modelTableField.Length = dbTableField.Length;
                 return false;
             }
             // The database length of an int column is compared after multiplying by 8. A 4-byte
             // int gives 32, so any model length above 32 counts as too wide.
-            if (modelTableField.DataType == BaseDataType.INT && dbTableField.Length * 8 < modelTableField.Length)
+            if (modelTableField.DataType == BaseDataType.Int && dbTableField.Length * 8 < modelTableField.Length)
             {
                 modelTableField.Length = dbTableField.Length;
                 return false;
             }
-            if (modelTableField.DataType == BaseDataType.NUMERIC)
+            if (modelTableField.DataType == BaseDataType.Numeric)
             {
                 if (dbTableField.Length != modelTableField.Length || dbTableField.Scale != modelTableField.Scale)
                 {
                     return false;
                 }
             }
-            if (modelTableField.DataType == BaseDataType.DATETIME)
+            if (modelTableField.DataType == BaseDataType.DateTime)
             {
                 int dbFsp = dbTableField.PrecisionMS;
                 int fsp = modelTableField.PrecisionMS;

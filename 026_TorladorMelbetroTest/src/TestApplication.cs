@@ -11,6 +11,8 @@ using Torlador.Melbetro.Test.Services;
 
 namespace Torlador.Melbetro.Test
 {
+    // the plug-ins of the ORM (008), which cache their model types; 013's MetaPlugin is their base
+    using MetaPlugin = Torlador.Melbetro.ORM.OrmMetaPlugin;
     /// <summary>
     /// Application host for unit tests: it registers every testing service and keeps plugins,
     /// plugin errors and an optional database session.
@@ -76,14 +78,14 @@ namespace Torlador.Melbetro.Test
 
                 // Names compare lower-cased, so "Foo" and "foo" count as the same plugin; the
                 // second one is only logged as TW8001.
-                if (!this._pluginsMap.ContainsKey(plugin.Name.ToLower()))
+                if (!this._pluginsMap.ContainsKey(plugin.AssemblyName.ToLower()))
                 {
-                    this._pluginsMap.Add(plugin.Name.ToLower(), plugin);
+                    this._pluginsMap.Add(plugin.AssemblyName.ToLower(), plugin);
                     this._plugins.Add(plugin);
                 }
                 else
                 {
-                    log.Error(this, ErrorCodes.TW8001, plugin.Name);
+                    log.Error(ErrorCodes.TW8001, plugin.AssemblyName);
                 }
             }
 
@@ -109,7 +111,7 @@ namespace Torlador.Melbetro.Test
                 }
             }
 
-            log.CommitCapture("LoadPlguins");
+            log.CommitCapture();
         }
         /// <summary>
         /// Appends in arrival order; Errors returns a copy of this list.

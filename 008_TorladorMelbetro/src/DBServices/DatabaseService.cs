@@ -98,7 +98,7 @@ namespace Torlador.Melbetro.DBServices {
         /// Each resolution gets a new instance. The connection dictionaries below are static, so
         /// they are shared by every instance and every provider subclass.
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Thread;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
         public bool AutoCloseConnection { get; set; } = true;
 
@@ -1271,11 +1271,11 @@ namespace Torlador.Melbetro.DBServices {
         #endregion
 
         /// <summary>
-        /// Only the "Unknown column ... in 'field list'" message is classified as ColumnNotExists.
+        /// Only the "Unknown column ... in 'field list'" message (MariaDB: "in 'SELECT'") is classified as ColumnNotExists.
         /// The pattern is anchored, so any other wording falls back to Unknown.
         /// </summary>
         private DbExceptionMessage GetDbExceptionMessage(System.Exception exception) {
-            if (Regex.IsMatch(exception.Message, @"^Unknown column '\w+' in 'field list'$"))
+            if (Regex.IsMatch(exception.Message, @"^Unknown column '\w+' in '(field list|SELECT)'$"))
             {
                 return new DbExceptionMessage(DbExceptionType.ColumnNotExists, exception.Message);
             }

@@ -24,7 +24,7 @@ namespace Torlador.Melbetro.DBServices
         /// <summary>
         /// 服务生命周期
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Thread;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
         /// <summary>
         /// 监控信息

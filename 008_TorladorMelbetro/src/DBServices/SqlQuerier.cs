@@ -25,7 +25,7 @@ namespace Torlador.Melbetro.DBServices
         
         public override Core.ServiceLifeScope LifeScope
         {
-            get { return Core.ServiceLifeScope.Thread; }
+            get { return Core.ServiceLifeScope.Sington; }
         }
 
         /// <summary>

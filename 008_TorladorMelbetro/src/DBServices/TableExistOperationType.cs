@@ -14,6 +14,8 @@ namespace Torlador.Melbetro.DBServices
         /// <summary>
         /// Removes the existing object before it is created again. Any data it held is lost.
         /// </summary>
-        Drop
+        Drop,
+        // the name the Developer plug-in (014) uses
+        DROP_AND_RECREATE = Drop
     }
 }

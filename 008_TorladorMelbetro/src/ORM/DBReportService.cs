@@ -23,7 +23,7 @@ namespace Torlador.Melbetro.ORM
         /// Transient lifetime gives each resolve a fresh instance. The fields below build up query
         /// state across calls and are cleared only after a query runs or a view is taken.
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Thread;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
         public IDBSession DbSession { get; private set; }
 

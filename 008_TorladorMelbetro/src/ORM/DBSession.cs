@@ -40,7 +40,7 @@ namespace Torlador.Melbetro.ORM
         /// <summary>
         /// 服务提供方式
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Thread;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Torlador.Melbetro.ORM
         {
             // A null owner skips the permission check entirely. Only a non-null owner is tested
             // against the Create flag.
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Create))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Create))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Create Perssmison");
             }
@@ -473,7 +473,7 @@ namespace Torlador.Melbetro.ORM
         public int Update(SqlBuilder sqlBuilder, IDataOwner owner, TableSchema schema, string tableNameSuffix, IPropertyValueCollection collection, IExpression whereExpression)
         {
             // A null owner skips the Update permission check.
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Update))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Update))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Update Perssmison");
             }
@@ -582,7 +582,7 @@ namespace Torlador.Melbetro.ORM
         public int Delete(IDataOwner owner, TableSchema schema, string tableNameSuffix, IExpression whereExpression, int limit = 0)
         {
             // A null owner skips the Delete permission check.
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Delete))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Delete))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Delete Perssmison");
             }
@@ -633,7 +633,7 @@ namespace Torlador.Melbetro.ORM
         /// <param name="keyValue">键值</param>
         public int Delete(IDataOwner owner, TableSchema schema, string tableNameSuffix, string keyValue)
         {
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Delete))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Delete))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Delete Perssmison");
             }
@@ -775,7 +775,7 @@ namespace Torlador.Melbetro.ORM
         /// <returns></returns>
         public IPropertyValueCollection GetObject(IDataOwner owner, TableSchema schema, long id, bool cache = false, params string[] tableNameSuffix)
         {
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Read Perssmison");
             }
@@ -850,7 +850,7 @@ namespace Torlador.Melbetro.ORM
         /// <returns></returns>
         public IPropertyValueCollection GetObject(IDataOwner owner, TableSchema schema, string key, bool cache = false, params string[] tableNameSuffix)
         {
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Read Perssmison");
             }
@@ -932,7 +932,7 @@ namespace Torlador.Melbetro.ORM
         /// <param name="whereExpression">条件表达式</param>
         public IPropertyValueCollection GetObject(IDataOwner owner, TableSchema schema, IExpression whereExpression, params string[] tableNameSuffix)
         {
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Read Perssmison");
             }
@@ -991,7 +991,7 @@ namespace Torlador.Melbetro.ORM
         public long GetObjectCount(IDataOwner owner, TableSchema schema, IExpression whereExpression, params string[] tableNameSuffix)
         {
             // A null owner skips the Read permission check.
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Read Perssmison");
             }
@@ -1029,7 +1029,7 @@ namespace Torlador.Melbetro.ORM
         /// <param name="tableNameSuffix">表名后缀</param>
         public IPropertyValueCollection[] GetObjects(IDataOwner owner, TableSchema schema, IExpression whereExpression, params string[] tableNameSuffix)
         {
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Read Perssmison");
             }
@@ -1080,7 +1080,7 @@ namespace Torlador.Melbetro.ORM
         /// <param name="tableNameSuffix">表名后缀</param>
         public IPropertyValueCollection[] GetObjects(IDataOwner owner, TableSchema schema, IExpression whereExpression, SortCondition[] sort, bool cache = false, params string[] tableNameSuffix)
         {
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Read Perssmison");
             }
@@ -1132,7 +1132,7 @@ namespace Torlador.Melbetro.ORM
         /// <param name="tableNameSuffix">表名后缀，业务参数</param>
         public IPropertyValueCollection[] GetObjects(IDataOwner owner, TableSchema schema, IExpression whereExpression, SortCondition[] sort, int limit, int offset = 0, bool cache = false, params string[] tableNameSuffix)
         {
-            if (owner != null && owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
+            if (owner != null && !owner.Check(schema.Owner.Owner, ModelCURDFlag.Read))
             {
                 throw new ArgumentNullException("Current DataOwner(" + owner.ToString() + ") Has No Read Perssmison");
             }

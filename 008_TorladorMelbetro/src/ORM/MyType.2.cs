@@ -1157,10 +1157,9 @@ namespace Torlador.Melbetro.ORM
             IModelAopFactoryService? aopFactory = ServicesContainer.GetService<IModelAopFactoryService>();
             // Aop检查
             List<IOperation> checkedObjs = new List<IOperation>();
-            // With no AOP factory registered, every object goes straight to the save list. With a
-            // factory present but usingAop false, neither this line nor the block below adds
-            // anything, so the save list stays empty.
-            if (aopFactory == null) checkedObjs.AddRange(objs);
+            // With no AOP factory registered, or with usingAop false, every object goes straight to
+            // the save list.
+            if (aopFactory == null || !usingAop) checkedObjs.AddRange(objs);
             if (usingAop && aopFactory != null) //需要执行Aop
             {
                 var updateAction = aopFactory.GetUpdatingActions(Owner);

@@ -383,4 +383,13 @@ internal class ApiActionAopFactoryService : BaseService, IApiActionAopFactorySer
 
         return aopList.ToArray();
     }
+
+    /// <summary>
+    /// 监控信息
+    /// </summary>
+    public override IMonitorInfo GetMonitorInfo()
+    {
+        // This service reports no monitor information.
+        return null;
+    }
 }

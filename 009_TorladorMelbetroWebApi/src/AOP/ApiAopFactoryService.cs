@@ -293,7 +293,7 @@ namespace Torlador.Melbetro.WebApi.AOP
         /// 获取监控信息
         /// </summary>
         /// <returns>监控信息</returns>
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             // Callers of the monitoring hook get an exception from this service.
             throw new NotImplementedException();

@@ -19,7 +19,7 @@ namespace Torlador.Melbetro.WebApi.AOP
         /// <summary>
         /// 构造函数
         /// </summary>
-        public ApiAopService() : base()
+        public ApiAopService() : base(false)
         {
         }
         /// <summary>
@@ -195,6 +195,15 @@ namespace Torlador.Melbetro.WebApi.AOP
             }
 
             return lst.ToArray();
+        }
+
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override IMonitorInfo GetMonitorInfo()
+        {
+            // This service reports no monitor information.
+            return null;
         }
     }
 }

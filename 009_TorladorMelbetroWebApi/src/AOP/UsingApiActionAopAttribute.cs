@@ -1,6 +1,7 @@
 using Torlador.Melbetro.WebApi.Core;
 
 namespace Torlador.Melbetro.WebApi.AOP;
+using Exception = System.Exception;
 
 /// <summary>
 /// 请求AOP注册属性

@@ -45,4 +45,13 @@ public class ApiLogConsoleService : BaseService, IApiLogService
     public void CancelCapture(string? key = null) { }
 
     public void CommitCapture(int sleep = 0, string? key = null) { }
+
+    /// <summary>
+    /// 监控信息
+    /// </summary>
+    public override IMonitorInfo GetMonitorInfo()
+    {
+        // This service reports no monitor information.
+        return null;
+    }
 }

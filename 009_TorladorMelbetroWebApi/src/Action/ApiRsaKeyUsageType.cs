@@ -16,5 +16,10 @@ public enum ApiRsaKeyUsageType
     /// 请求返回加密
     /// </summary>
     [Text("请求返回加密")]
-    ForResponse = 1
+    ForResponse = 1,
+    // the names the Developer plug-in (014) uses: the server's key pair for encrypted requests, the browser's uploaded key for responses
+    RequestEncrypt = ForRequest,
+    SendDataWithoutOtp = ForRequest,
+    ResponseEncrypt = ForResponse,
+    PostFormData = ForResponse
 }

@@ -2,7 +2,6 @@ using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Torlador.Melbetro.Security;
-using Torlador.Melbetro.Web;
 
 namespace Torlador.Melbetro.WebApi.Action
 {
@@ -17,7 +16,7 @@ namespace Torlador.Melbetro.WebApi.Action
 		/// Defaults give a 2048-bit pair with a PKCS8 private key and an X.509 SubjectPublicKeyInfo
 		/// public key, intended for request use.
 		/// </summary>
-		IApiRsaKeyPair GetRsaKeyPair(string requestHostAddress, ApiRsaKeyUsageType usageType = ApiRsaKeyUsageType.ForRequest, PrivateKeyFormat privateKeyFormat = PrivateKeyFormat.PKCS8, PublicKeyFormat publicKeyFormat = PublicKeyFormat.X509PublicKeyInfo, int keySize = 2048);
+		IApiRsaKeyPair GetRsaKeyPair(string requestHostAddress, ApiRsaKeyUsageType usageType = ApiRsaKeyUsageType.ForRequest, PrivateKeyFormat privateKeyFormat = PrivateKeyFormat.PKCS8, PublicKeyFormat publicKeyFormat = PublicKeyFormat.SPKI, int keySize = 2048);
 
 
 		IApiRsaKeyPair GetRsaKeyPairByKey(string key);

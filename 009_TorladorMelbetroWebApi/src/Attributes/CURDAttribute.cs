@@ -73,7 +73,7 @@ namespace Torlador.Melbetro.WebApi.Attributes
         /// <param name="flags">需要生成的CURD选项</param>
         /// <param name="controller">需生成的控制器类型</param>
         /// <param name="inherited">继承自父类</param>
-        public CURDAttribute(ModelCURDFlag flags, Type controller, bool inherited = false)
+        public CURDAttribute(ModelCURDFlag flags, Type controller = null, bool inherited = false)
         {
             CURDFlag       = flags;
             ControllerType = controller;

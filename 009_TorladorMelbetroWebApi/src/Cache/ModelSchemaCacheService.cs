@@ -94,7 +94,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         view.Remove("indexcode");
                         view.Remove("dynamiccode");
                         if (view.ContainsKey("formatString") && view["formatString"] != null) {
-                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping, TemplateFormat.Default);
+                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping, TemplateFormat.Double);
                         }
                         return view;
                     }).ToArray());
@@ -106,7 +106,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         view.Remove("indexcode");
                         view.Remove("dynamiccode");
                         if (view.ContainsKey("formatString") && view["formatString"] != null) {
-                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping, TemplateFormat.Default);
+                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping, TemplateFormat.Double);
                         }
                         return view;
                     }).ToArray());
@@ -116,13 +116,13 @@ namespace Torlador.Melbetro.WebApi.Cache
                     var _sort = _schama.Get<JsonObject[]>("sortColumns");
                     if (_search != null) {
                         _search.Select(p => {
-                            new JsonObject(p.ToArray())["dataIndex"] = tplEngineService.RenderTextTemplate(p["dataIndex"].ToString(), name_mapping, TemplateFormat.Default);
+                            new JsonObject(p.ToArray())["dataIndex"] = tplEngineService.RenderTextTemplate(p["dataIndex"].ToString(), name_mapping, TemplateFormat.Double);
                             return p;
                         }).Where(p => p.ContainsKey("dataIndex") && p["dataIndex"] != null);
                     }
                     if (_sort != null) {
                         _sort.Select(p => {
-                            new JsonObject(p.ToArray())["name"] = tplEngineService.RenderTextTemplate(p["name"].ToString(), name_mapping, TemplateFormat.Default);
+                            new JsonObject(p.ToArray())["name"] = tplEngineService.RenderTextTemplate(p["name"].ToString(), name_mapping, TemplateFormat.Double);
                             return p;
                         }).Where(p => p.ContainsKey("name") && p["name"] != null);
                     }
@@ -133,7 +133,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                     var Functions = _schama.Get<JsonObject[]>("functions").Select(p => {
                         JsonObject view = new JsonObject();
                         view.Add("name", p["name"].ToString());
-                        view.Add("body", tplEngineService.RenderTextTemplate(p["body"].ToString(), name_mapping, TemplateFormat.Default));
+                        view.Add("body", tplEngineService.RenderTextTemplate(p["body"].ToString(), name_mapping, TemplateFormat.Double));
                         return view;
                     }).ToArray();
                     _schema.Add("functions", Functions);
@@ -155,7 +155,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         view.Remove("indexcode");
                         view.Remove("dynamiccode");
                         if (view.ContainsKey("formatString") && view["formatString"]!=null) {
-                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_hc, TemplateFormat.Default);
+                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_hc, TemplateFormat.Double);
                         }
                         return view;
                     }).ToArray());
@@ -169,7 +169,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         view.Remove("indexcode");
                         view.Remove("dynamiccode");
                         if (view.ContainsKey("formatString") && view["formatString"] != null) {
-                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_hc, TemplateFormat.Default);
+                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_hc, TemplateFormat.Double);
                         }
                         return view;
                     }).ToArray());
@@ -177,13 +177,13 @@ namespace Torlador.Melbetro.WebApi.Cache
                     var _sort_hc = _schama.Get<JsonObject[]>("sortColumns");
                     if (_search_hc != null) {
                         _search_hc.Select(p => {
-                            new JsonObject(p.ToArray())["dataIndex"] = tplEngineService.RenderTextTemplate(p["dataIndex"].ToString(), name_mapping_hc, TemplateFormat.Default);
+                            new JsonObject(p.ToArray())["dataIndex"] = tplEngineService.RenderTextTemplate(p["dataIndex"].ToString(), name_mapping_hc, TemplateFormat.Double);
                             return p;
                         }).Where(p=> p.ContainsKey("dataIndex") && p["dataIndex"] != null);
                     }
                     if (_sort_hc != null) {
                         _sort_hc.Select(p => {
-                            new JsonObject(p.ToArray())["name"] = tplEngineService.RenderTextTemplate(p["name"].ToString(), name_mapping_hc, TemplateFormat.Default);
+                            new JsonObject(p.ToArray())["name"] = tplEngineService.RenderTextTemplate(p["name"].ToString(), name_mapping_hc, TemplateFormat.Double);
                             return p;
                         }).Where(p => p.ContainsKey("name") && p["name"] != null);
                     }
@@ -192,7 +192,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                     var Functions_hc = _schama.Get<JsonObject[]>("functions").Select(p => {
                         JsonObject view = new JsonObject();
                         view.Add("name", p["name"].ToString());
-                        view.Add("body", tplEngineService.RenderTextTemplate(p["body"].ToString(), name_mapping_hc, TemplateFormat.Default));
+                        view.Add("body", tplEngineService.RenderTextTemplate(p["body"].ToString(), name_mapping_hc, TemplateFormat.Double));
                         return view;
                     }).ToArray();
                     _schema.Add("functions", Functions_hc);
@@ -210,7 +210,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         view.Remove("indexcode");
                         view.Remove("dynamiccode");
                         if (view.ContainsKey("formatString") && view["formatString"] != null) {
-                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_sc, TemplateFormat.Default);
+                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_sc, TemplateFormat.Double);
                         }
                         return view;
                     }).ToArray());
@@ -224,7 +224,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         view.Remove("indexcode");
                         view.Remove("dynamiccode");
                         if (view.ContainsKey("formatString") && view["formatString"] != null) {
-                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_sc, TemplateFormat.Default);
+                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_sc, TemplateFormat.Double);
                         }
                         return view;
                     }).ToArray());
@@ -232,13 +232,13 @@ namespace Torlador.Melbetro.WebApi.Cache
                     var _sort_sc = _schama.Get<JsonObject[]>("sortColumns");
                     if (_search_sc != null) {
                         _search_sc.Select(p => {
-                            new JsonObject(p.ToArray())["dataIndex"] = tplEngineService.RenderTextTemplate(p["dataIndex"].ToString(), name_mapping_sc, TemplateFormat.Default);
+                            new JsonObject(p.ToArray())["dataIndex"] = tplEngineService.RenderTextTemplate(p["dataIndex"].ToString(), name_mapping_sc, TemplateFormat.Double);
                             return p;
                         }).Where(p => p.ContainsKey("dataIndex") && p["dataIndex"] != null);
                     }
                     if (_sort_sc != null) {
                         _sort_sc.Select(p => {
-                            new JsonObject(p.ToArray())["name"] = tplEngineService.RenderTextTemplate(p["name"].ToString(), name_mapping_sc, TemplateFormat.Default);
+                            new JsonObject(p.ToArray())["name"] = tplEngineService.RenderTextTemplate(p["name"].ToString(), name_mapping_sc, TemplateFormat.Double);
                             return p; 
                         }).Where(p => p.ContainsKey("name") && p["name"] != null);
                     }
@@ -247,7 +247,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                     var Functions_sc = _schama.Get<JsonObject[]>("functions").Select(p => {
                         JsonObject view = new JsonObject();
                         view.Add("name",p["name"].ToString());
-                        view.Add("body", tplEngineService.RenderTextTemplate(p["body"].ToString(), name_mapping_sc, TemplateFormat.Default));
+                        view.Add("body", tplEngineService.RenderTextTemplate(p["body"].ToString(), name_mapping_sc, TemplateFormat.Double));
                         return view;
                     }).ToArray();
                     _schema.Add("functions", Functions_sc);
@@ -267,7 +267,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         view.Remove("indexcode");
                         view.Remove("dynamiccode");
                         if (view.ContainsKey("formatString") && view["formatString"] != null) {
-                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_ic, TemplateFormat.Default);
+                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_ic, TemplateFormat.Double);
                         }
                         return view;
                     }).ToArray());
@@ -281,7 +281,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         view.Remove("indexcode");
                         view.Remove("dynamiccode");
                         if (view.ContainsKey("formatString") && view["formatString"] != null) {
-                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_ic, TemplateFormat.Default);
+                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_ic, TemplateFormat.Double);
                         }
                         return view;
                     }).ToArray());
@@ -289,13 +289,13 @@ namespace Torlador.Melbetro.WebApi.Cache
                     var _sort_ic = _schama.Get<JsonObject[]>("sortColumns");
                     if (_search_ic != null) {
                         _search_ic.Select(p => {
-                            new JsonObject(p.ToArray())["dataIndex"] = tplEngineService.RenderTextTemplate(p["dataIndex"].ToString(), name_mapping_ic, TemplateFormat.Default);
+                            new JsonObject(p.ToArray())["dataIndex"] = tplEngineService.RenderTextTemplate(p["dataIndex"].ToString(), name_mapping_ic, TemplateFormat.Double);
                             return p;
                         }).Where(p => p.ContainsKey("dataIndex") && p["dataIndex"] != null);
                     }
                     if (_sort_ic != null) {
                         _sort_ic.Select(p => {
-                            new JsonObject(p.ToArray())["name"] = tplEngineService.RenderTextTemplate(p["name"].ToString(), name_mapping_ic, TemplateFormat.Default);
+                            new JsonObject(p.ToArray())["name"] = tplEngineService.RenderTextTemplate(p["name"].ToString(), name_mapping_ic, TemplateFormat.Double);
                             return p;
                         }).Where(p => p.ContainsKey("name") && p["name"] != null);
                     }
@@ -304,7 +304,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                     var Functions_ic = _schama.Get<JsonObject[]>("functions").Select(p => {
                         JsonObject view = new JsonObject();
                         view.Add("name", p["name"].ToString());
-                        view.Add("body", tplEngineService.RenderTextTemplate(p["body"].ToString(), name_mapping_ic, TemplateFormat.Default));
+                        view.Add("body", tplEngineService.RenderTextTemplate(p["body"].ToString(), name_mapping_ic, TemplateFormat.Double));
                         return view;
                     }).ToArray();
                     _schema.Add("functions", Functions_ic);
@@ -324,7 +324,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         view.Remove("indexcode");
                         view.Remove("dynamiccode");
                         if (view.ContainsKey("formatString") && view["formatString"] != null) {
-                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_dc, TemplateFormat.Default);
+                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_dc, TemplateFormat.Double);
                         }
                         return view;
                     }).ToArray());
@@ -338,7 +338,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         view.Remove("indexcode");
                         view.Remove("dynamiccode");
                         if (view.ContainsKey("formatString") && view["formatString"] != null) {
-                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_dc, TemplateFormat.Default);
+                            view["formatString"] = tplEngineService.RenderTextTemplate(view["formatString"].ToString(), name_mapping_dc, TemplateFormat.Double);
                         }
                         return view;
                     }).ToArray());
@@ -346,13 +346,13 @@ namespace Torlador.Melbetro.WebApi.Cache
                     var _sort_dc = _schama.Get<JsonObject[]>("sortColumns");
                     if (_search_dc != null) {
                         _search_dc.Select(p => {
-                            new JsonObject(p.ToArray())["dataIndex"] = tplEngineService.RenderTextTemplate(p["dataIndex"].ToString(), name_mapping_dc, TemplateFormat.Default);
+                            new JsonObject(p.ToArray())["dataIndex"] = tplEngineService.RenderTextTemplate(p["dataIndex"].ToString(), name_mapping_dc, TemplateFormat.Double);
                             return p;
                         }).Where(p => p.ContainsKey("dataIndex") && p["dataIndex"] != null);
                     }
                     if (_sort_dc != null) {
                         _sort_dc.Select(p => {
-                            new JsonObject(p.ToArray())["name"] = tplEngineService.RenderTextTemplate(p["name"].ToString(), name_mapping_dc, TemplateFormat.Default);
+                            new JsonObject(p.ToArray())["name"] = tplEngineService.RenderTextTemplate(p["name"].ToString(), name_mapping_dc, TemplateFormat.Double);
                             return p;
                         }).Where(p => p.ContainsKey("name") && p["name"] != null);
                     }
@@ -361,7 +361,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                     var Functions_dc = _schama.Get<JsonObject[]>("functions").Select(p => {
                         JsonObject view = new JsonObject();
                         view.Add("name", p["name"].ToString());
-                        view.Add("body", tplEngineService.RenderTextTemplate(p["body"].ToString(), name_mapping_dc, TemplateFormat.Default));
+                        view.Add("body", tplEngineService.RenderTextTemplate(p["body"].ToString(), name_mapping_dc, TemplateFormat.Double));
                         return view;
                     }).ToArray();
                     _schema.Add("functions", Functions_dc);
@@ -427,14 +427,14 @@ namespace Torlador.Melbetro.WebApi.Cache
                 var propview = item.GetCustomAttribute<PropertyViewAttribute>();
                 // With no PropertyViewAttribute a property is shown and editable everywhere; the
                 // two hidden flags default to false.
-                bool isFormEditable = propview == null || (propview.Flag & PropertyViewFlag.FormEditable) == PropertyViewFlag.FormEditable;
-                bool isGridColumnable = propview == null || (propview.Flag & PropertyViewFlag.GridColumnable) == PropertyViewFlag.GridColumnable;
-                bool isEditable = propview == null || (propview.Flag & PropertyViewFlag.Editable) == PropertyViewFlag.Editable;
-                bool isReadable = propview == null || (propview.Flag & PropertyViewFlag.Readable) == PropertyViewFlag.Readable;
+                bool isFormEditable = propview == null || (propview.Flag & ViewFlag.VisbileOnDetail) == ViewFlag.VisbileOnDetail;
+                bool isGridColumnable = propview == null || (propview.Flag & ViewFlag.VisbileOnList) == ViewFlag.VisbileOnList;
+                bool isEditable = propview == null || (propview.Flag & ViewFlag.CanWrite) == ViewFlag.CanWrite;
+                bool isReadable = propview == null || (propview.Flag & ViewFlag.CanRead) == ViewFlag.CanRead;
                 // The hidden flags keep the entry in the output but, at the end of the loop, force
                 // its xtype to "hidden".
-                bool isFormHidden = propview != null && ((propview.Flag & PropertyViewFlag.FormHidden) == PropertyViewFlag.FormHidden);
-                bool isGridColumnHidden = propview != null && ((propview.Flag & PropertyViewFlag.GridColumnHidden) == PropertyViewFlag.GridColumnHidden);
+                bool isFormHidden = propview != null && ((propview.Flag & ViewFlag.HiddenOnDetail) == ViewFlag.HiddenOnDetail);
+                bool isGridColumnHidden = propview != null && ((propview.Flag & ViewFlag.HiddenOnList) == ViewFlag.HiddenOnList);
 
                 // The table field supplies the caption, column index, length, data type and the
                 // four name codes for this property.
@@ -486,8 +486,8 @@ namespace Torlador.Melbetro.WebApi.Cache
                             {
                                 switch (tabfield.DataType)
                                 {
-                                    case BaseDataType.Int32:
-                                    case BaseDataType.Number:
+                                    case BaseDataType.Int:
+                                    case BaseDataType.Numeric:
                                     case BaseDataType.DateTime:
                                         break;
                                     default:
@@ -647,7 +647,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                                 griditem.Set("precision", tabfield.PrecisionMS);
                                 break;
                             //整数
-                            case BaseDataType.Int32:
+                            case BaseDataType.Int:
                                 // A bool stored as an integer column is shown as a checkbox; the
                                 // grid needs the id property, or else the key property, as its key
                                 // member.
@@ -695,7 +695,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                                 }
                                 break;
                             //数值
-                            case BaseDataType.Number:
+                            case BaseDataType.Numeric:
                                 formfield.Set("xtype", "number");
                                 formfield.Set("precision", tabfield.Scale);
                                 if (propertyValueRule != null){
@@ -707,7 +707,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                                 griditem.Set("precision", tabfield.Scale);
                                 break;
                             //备注
-                            case BaseDataType.Memo:
+                            case BaseDataType.Text:
                                 formfield.Set("xtype", "textarea");
                                 formfield.Set("maxlength", tabfield.Length);
                                 if (propertyValueRule != null){
@@ -726,7 +726,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                                     string enumType = item.PropertyType.FullName;
                                     // A flags-style enum (one marked BitEnum) stored as Int32 gets
                                     // a multi-select control; every other enum gets a combobox.
-                                    if (tabfield.DataType == BaseDataType.Int32 && item.PropertyType.GetCustomAttribute<BitEnumAttribute>() != null){
+                                    if (tabfield.DataType == BaseDataType.Int && item.PropertyType.GetCustomAttribute<BitEnumAttribute>() != null){
                                         formfield.Set("xtype", "mulitiselect-enum");
                                         formfield.Set("enum", enumType);
                                         // "code" is chosen only for string columns; inside this
@@ -1077,14 +1077,14 @@ namespace Torlador.Melbetro.WebApi.Cache
                     if (curdConfigs == null || curdConfigs.Length == 0)
                     {
                         var  baseTableType = type.BaseType.GetCustomAttribute<TableAttribute>(false);
-                        curd.Add("name", "*");curd.Add("value", baseTableType != null && !baseTableType.IsView ? ModelCURDFlag.CURD : ModelCURDFlag.R);
+                        curd.Add("name", "*");curd.Add("value", baseTableType != null && !baseTableType.IsView ? ModelCURDFlag.All : ModelCURDFlag.Read);
                     }
                 }
                 else 
                 {
                     // A model that is not a view, or that has no TableAttribute, defaults to full
                     // CURD under the name "*".
-                    curd.Add("name", "*"); curd.Add("value", tableType == null || !tableType.IsView ? ModelCURDFlag.CURD : ModelCURDFlag.R);
+                    curd.Add("name", "*"); curd.Add("value", tableType == null || !tableType.IsView ? ModelCURDFlag.All : ModelCURDFlag.Read);
                 }
                 
             }
@@ -1163,5 +1163,14 @@ namespace Torlador.Melbetro.WebApi.Cache
         }
         
         #endregion 模式缓存操作定义
+
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override IMonitorInfo GetMonitorInfo()
+        {
+            // This service reports no monitor information.
+            return null;
+        }
     }
 }

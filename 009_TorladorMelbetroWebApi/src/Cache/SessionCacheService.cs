@@ -59,7 +59,7 @@ public class SessionCacheService : BaseCacheService<ISession>, ISessionCacheServ
         // Logging happens only after the provider returns, so the logged expiry is the one the
         // provider actually set, not one computed from the requested span.
         ServicesContainer.GetService<ILogService>()
-                         .Info(MetaCodes.Info_AddSeesion, new[] { $"来自{clientIp}会话({key})已建立,有效时间至：{session.ExpireAt:yyyy-MM-dd HH:mm:ss}。" }, DateTime.Now.ToShortTimeStamp(), LogSource.WebApi);
+                         .Info(MetaCodes.Info_AddSeesion, new[] { $"来自{clientIp}会话({key})已建立,有效时间至：{session.ExpireAt:yyyy-MM-dd HH:mm:ss}。" }, DateTime.Now.ToShortTimeStamp(), LogSource.System);
 
         return session;
     }
@@ -81,7 +81,7 @@ public class SessionCacheService : BaseCacheService<ISession>, ISessionCacheServ
         var session = (GetCacheChannel().CacheProvider as ISessionCacheProvider)!.Add(CacheChannelName, key, userKey, data, clientIp, host, referer, userAgent, minutes);
 
         ServicesContainer.GetService<ILogService>()
-                         .Info(MetaCodes.Info_AddSeesion, new[] { $"来自{clientIp}会话({key})已建立,有效时间至：{session.ExpireAt:yyyy-MM-dd HH:mm:ss}。" }, DateTime.Now.ToShortTimeStamp(), LogSource.WebApi);
+                         .Info(MetaCodes.Info_AddSeesion, new[] { $"来自{clientIp}会话({key})已建立,有效时间至：{session.ExpireAt:yyyy-MM-dd HH:mm:ss}。" }, DateTime.Now.ToShortTimeStamp(), LogSource.System);
 
         return session;
     }
@@ -146,11 +146,11 @@ public class SessionCacheService : BaseCacheService<ISession>, ISessionCacheServ
             {
                 data = s.GetData<T>();
                 if (data == null)
-                    log.Error(MetaCodes.GetSessionFailed, new[] { $"Session({key})中不包含类型为{typeof(T).FullName}的数据。" }, DateTime.Now.ToLongTimeStamp(), LogSource.WebApi);
+                    log.Error(MetaCodes.GetSessionFailed, new[] { $"Session({key})中不包含类型为{typeof(T).FullName}的数据。" }, DateTime.Now.ToLongTimeStamp(), LogSource.System);
             }
             else
             {
-                log.Error(MetaCodes.GetSessionFailed, new[] { $"Session({key})已过期（{s.ExpireAt}）。" }, DateTime.Now.ToLongTimeStamp(), LogSource.General);
+                log.Error(MetaCodes.GetSessionFailed, new[] { $"Session({key})已过期（{s.ExpireAt}）。" }, DateTime.Now.ToLongTimeStamp(), LogSource.System);
                 // An expired session found on read is removed at once, so a later lookup of the
                 // same key logs it as missing rather than expired.
                 Remove(key);
@@ -158,7 +158,7 @@ public class SessionCacheService : BaseCacheService<ISession>, ISessionCacheServ
         }
         else
         {
-            log.Error(MetaCodes.GetSessionFailed, new[] { $"Session({key})不存在。" }, DateTime.Now.ToLongTimeStamp(), LogSource.General);
+            log.Error(MetaCodes.GetSessionFailed, new[] { $"Session({key})不存在。" }, DateTime.Now.ToLongTimeStamp(), LogSource.System);
         }
 
         // Returns null for a missing, expired or wrongly typed session; each case is logged but
@@ -231,5 +231,14 @@ public class SessionCacheService : BaseCacheService<ISession>, ISessionCacheServ
         var key = Guid.NewGuid().ToString().ToLower().Trim();
 
         return key;
+    }
+
+    /// <summary>
+    /// 监控信息
+    /// </summary>
+    public override IMonitorInfo GetMonitorInfo()
+    {
+        // This service reports no monitor information.
+        return null;
     }
 }

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Primitives;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Web;
 
 namespace Torlador.Melbetro.WebApi.Core
 {

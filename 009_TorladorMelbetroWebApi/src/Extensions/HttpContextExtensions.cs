@@ -72,7 +72,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
                 {
                     // Only the first preferred language is used; hyphens become underscores before
                     // conversion, and Chinese is the fallback when conversion fails.
-                    lang = langs[0].Replace("-", "_").ConvertTo(LangCode.Chinese);
+                    lang = langs[0].Replace("-", "_").ConvertTo(LangCode.zh_CN);
                 }
                 else
                 {
@@ -482,7 +482,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
             }
             catch (System.Exception sessionEx)
             {
-                new ExceptionHook<MetaCodes>(MetaCodes.W1004, new[] { sessionEx.ToString() }).Submit(OperationType.Query);
+                new ExceptionHook<MetaCodes>(MetaCodes.W1004, new[] { sessionEx.ToString() }).Submit(OperationType.CommitAndError);
             }
             return id;
         }
@@ -624,7 +624,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
             // Missing attributes default to Public access, Internet scope and ForBiz use.
             ControllerSetting ctrlSetting = new ControllerSetting()
             {
-                AccessLevel = (context.GetControllerAttribute<ControllerApiAccessLevelAttribute>() ?? new ControllerApiAccessLevelAttribute(ApiAccessLevel.Public)).AccessLevel,
+                AccessLevel = (context.GetControllerAttribute<ControllerApiAccessLevelAttribute>() ?? new ControllerApiAccessLevelAttribute(ctrlAttribute.AccessLevel ?? ApiAccessLevel.Public)).AccessLevel,
                 AccessScope = (context.GetControllerAttribute<ControllerApiAccessScopeAttribute>() ?? new ControllerApiAccessScopeAttribute(ApiAccessScope.Internet)).AccessScope,
                 UsingType = (context.GetControllerAttribute<ControllerApiUsingTypeAttribute>() ?? new ControllerApiUsingTypeAttribute(ApiUsingType.ForBiz)).UsingType,
                 Route = ctrlAttribute

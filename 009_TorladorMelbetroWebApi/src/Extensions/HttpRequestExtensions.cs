@@ -442,7 +442,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
             }
             catch (System.Exception ex)
             {
-                new ExceptionHook<MetaCodes>(MetaCodes.W5002, ex.Message).Submit(Exception.OperationType.GET, Log.LogSource.Unknown);
+                new ExceptionHook<MetaCodes>(MetaCodes.W5002, ex.Message).Submit(Torlador.Melbetro.Exception.OperationType.CommitAndError, Log.LogSource.System);
             }
             return string.Join(",", list.Select(item => item == "::1" ? "127.0.0.1" : item).ToArray());
         }
@@ -572,7 +572,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
                 }
                 catch (System.Exception ex)
                 {
-                    new ExceptionHook<MetaCodes>(MetaCodes.W8002, ex.ToString()).Submit(Exception.OperationType.GET, Log.LogSource.RequestHeader);
+                    new ExceptionHook<MetaCodes>(MetaCodes.W8002, ex.ToString()).Submit(Torlador.Melbetro.Exception.OperationType.CommitAndError, Log.LogSource.System);
                 }
             }
 
@@ -612,7 +612,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
                 }
                 catch (System.Exception ex)
                 {
-                    new ExceptionHook<MetaCodes>(MetaCodes.W5004, ex.ToString()).Submit(Exception.OperationType.GET, Log.LogSource.RequestHeader);
+                    new ExceptionHook<MetaCodes>(MetaCodes.W5004, ex.ToString()).Submit(Torlador.Melbetro.Exception.OperationType.CommitAndError, Log.LogSource.System);
                 }
             }
 
@@ -733,7 +733,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
             if (result || apiPartten.Length == 0)
             {
                 var endpoints = WebApplication.Instance.ApplicationBuilder.GetEndpointRouting();
-                foreach (var endpoint in endpoints)
+                foreach (var endpoint in endpoints.OfType<Microsoft.AspNetCore.Routing.RouteEndpoint>())
                 {
                     var regex = new Regex("^" + Regex.Replace(endpoint.RoutePattern.RawText, @"\{[^\{\}]*\}", ".*") + "$", RegexOptions.IgnoreCase);
                     if (regex.IsMatch(request.Path.Value.Trim('/')))

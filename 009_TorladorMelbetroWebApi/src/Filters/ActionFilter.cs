@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.WebApi.Action;
 using Torlador.Melbetro.WebApi.Core;

@@ -162,7 +162,7 @@ namespace Torlador.Melbetro.WebApi.Filters
                     // Write failures are submitted as W2008.
                     new Thread( async () =>
                     {
-                        var _exService = ServicesContainer.GetService<Exception.IExceptionService>();
+                        var _exService = ServicesContainer.GetService<Torlador.Melbetro.Exception.IExceptionService>();
                         try
                         {
                             logSvr.BeginCapture( null );
@@ -173,7 +173,7 @@ namespace Torlador.Melbetro.WebApi.Filters
                         catch (System.Exception exp)
                         {
                             new Hook.ExceptionHook<MetaCodes>( MetaCodes.W2008, exp.Message ).Submit(
-                                Exception.OperationType.Write );
+                                Torlador.Melbetro.Exception.OperationType.CommitAndError );
                         }
                         await _exService.HandleAsync();
                     } )

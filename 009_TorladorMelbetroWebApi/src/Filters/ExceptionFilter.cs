@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Filters;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Hook;
 using Torlador.Melbetro.Log;
@@ -25,7 +27,7 @@ namespace Torlador.Melbetro.WebApi.Filters
                 string url = context.HttpContext.Request.Url();
 
                 new ExceptionHook<MetaCodes>(MetaCodes.ActionExecuteException, ex.Message, ex.ToString(), url)
-                    .Submit(OperationType.Error);
+                    .Submit(OperationType.CommitAndError);
 
                 //获取是否携带token
                 string token = context.HttpContext.GetRequestToken();

@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.WebApi.Action;
@@ -86,7 +88,7 @@ namespace Torlador.Melbetro.WebApi.Filters
                 {
                     // Plain values become code "0" with success true; the formatter is re-added
                     // because a fresh ObjectResult has none.
-                    var originRes = new DataResult(0.ToStringInvariant(), true, "", uoriginRes.Value);
+                    var originRes = new DataResult(0.ToString(System.Globalization.CultureInfo.InvariantCulture), true, "", uoriginRes.Value);
                     var dataRes = new ObjectResult(originRes);
                     dataRes.Formatters.Add(new SystemTextJsonOutputFormatter(options));
 
@@ -145,7 +147,7 @@ namespace Torlador.Melbetro.WebApi.Filters
             if (apiService == null) return;
             // Timing header and logging happen only for actions whose service attribute enables
             // logging.
-            if (apiService.LogStatus != ApiLogStatus.Enabled) return;
+            if (apiService.LogStatus != ApiLogStatus.Enable) return;
 
             //写入接口日志
             object _requestTimeObj = (long)0;
@@ -160,7 +162,7 @@ namespace Torlador.Melbetro.WebApi.Filters
             if (_requestTime>0&&!context.HttpContext.Response.HasStarted)
             {
                 long _executingTime = _reponseTime - _requestTime;
-                context.HttpContext.Response.Headers["x-timing-ms"] = _executingTime.ToStringInvariant();
+                context.HttpContext.Response.Headers["x-timing-ms"] = _executingTime.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
 
 
@@ -203,7 +205,7 @@ namespace Torlador.Melbetro.WebApi.Filters
                     catch (System.Exception ex)
                     {
                         new ExceptionHook<MetaCodes>(MetaCodes.W2008, ex.Message)
-                            .Submit(OperationType.Warning);
+                            .Submit(OperationType.CommitAndWarn);
                     }
 
                     excepSvr.HandleAsync();

@@ -30,6 +30,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
     public class RequestSecurityMiddleWare
     {
         private readonly RequestDelegate _next;
+        private static int _clientIpChangedLogged;
 
         public RequestSecurityMiddleWare(RequestDelegate next) {
             this._next = next;
@@ -86,7 +87,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
             //4.是否需要验证会话中的客户端IP
             //
             if (apiSvcAttr.CheckToken == TokenCheckType.AlwaysCheck ||
-                (apiSvcAttr.CheckToken == TokenCheckType.Auto &&
+                (apiSvcAttr.CheckToken == TokenCheckType.Default &&
                   (controllerSetting.AccessLevel == ApiAccessLevel.Admin ||
                    controllerSetting.AccessLevel == ApiAccessLevel.Console ||
                    controllerSetting.AccessLevel == ApiAccessLevel.Member)
@@ -108,18 +109,17 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
                         new ExceptionHook<MetaCodes>(MetaCodes.W2111,
                                                        session.ClientIp,
                                                        usrClientIP,
-                                                       context.Request.Url()).Submit(OperationType.Security,
-                                                                                     LogSource.Server);
+                                                       context.Request.Url()).Submit(OperationType.CommitAndError,
+                                                                                     LogSource.System);
                     } else {
-                        // LogPolicy.Once with this key limits how often the IP change is logged;
-                        // the request itself is not stopped.
+                        // The IP change is logged once (W2114_CLIENT_IP_CHANGED); the request
+                        // itself is not stopped.
+                        if (Interlocked.Exchange(ref _clientIpChangedLogged, 1) == 0)
                         new ExceptionHook<MetaCodes>(MetaCodes.W2114,
                                                        session.ClientIp,
                                                        usrClientIP,
-                                                       context.Request.Url()).Submit("W2114_CLIENT_IP_CHANGED",
-                                                                                     LogPolicy.Once,
-                                                                                     OperationType.Auth,
-                                                                                     LogSource.Server);
+                                                       context.Request.Url()).Submit(OperationType.CommitAndError,
+                                                                                     LogSource.System);
                     }
                 }
             }

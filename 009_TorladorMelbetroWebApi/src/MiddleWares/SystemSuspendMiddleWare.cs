@@ -70,7 +70,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
             }
 
             //3.系统是否暂停
-            if (WebApplication.Instance.Status == ApplicationStatus.Suspend) {
+            if (WebApplication.Instance.Status == WebApplicationStatus.Suspended) {
                 //  上线/下线相关接口需要允许
                 var aplvAuthorizable = context.GetControllerActionDescriptor()
                             .EndpointMetadata.OfType<ApiServiceNotSuspendAttribute>()

@@ -92,7 +92,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
             //4.权限验证
             //
             if (apiSvcAttr.IsCheckToken(ctrlSetting) &&
-                apiSvcAttr.CheckPermission != UserPermissionCheckType.Skip) {
+                apiSvcAttr.CheckPermission != PermissionCheckType.NotCheck) {
                 // With no global service the step is skipped and only the attribute-named service
                 // can refuse the request.
                 if (this._permCheckService != null) {

@@ -89,12 +89,12 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
             string clientIpAddr = context.Request.GetClientIp();
             // zh_Hans is the default and also the fallback when the first Accept-Language entry,
             // e.g. "en-US" read as en_US, is not a LangCode.
-            LangCode userLang = LangCode.zh_Hans;
+            LangCode userLang = LangCode.zh_CN;
              
             string[] languages = context.Request.GetUserLanguages();
             if (languages.Length > 0) {
 
-                userLang = (languages[0].Replace("-", "_").ConvertTo<LangCode>(LangCode.zh_Hans));
+                userLang = (languages[0].Replace("-", "_").ConvertTo<LangCode>(LangCode.zh_CN));
             }
 
             //

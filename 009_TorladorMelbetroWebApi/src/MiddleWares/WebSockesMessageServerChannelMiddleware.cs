@@ -8,6 +8,7 @@ using Torlador.Melbetro.WebApi.Extensions;
 
 namespace Torlador.Melbetro.WebApi.MiddleWares
 {
+    using Exception = System.Exception;
     /// <summary>
     /// WebSockes消息通道服务器端模型
     /// </summary>
@@ -56,7 +57,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
             if (_authCheckService != null)
             {
                 // WebSocket认证
-                var authResult = _authCheckService.Check(context);
+                var authResult = await _authCheckService.CheckAsync(context);
                 if (authResult is null || !authResult.Success)
                 {
                     // The connection is aborted before logging, so an unauthorized client gets no
@@ -110,14 +111,13 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
             MessageClientApplication clientApp = new()
             {
                 FromIp = clientIp,
-                ClientId = "",
                 Name = "",
             };
             IMessageSendChannel sendChannel = _serverService.AddClientMessageChannel(requestId, webSocket, clientApp, _serverService.MessageEncypt);
 
             // The connected notice is sent before any receive, so the client learns of its channel
             // first.
-            MessageEntity clientMsg = new(_serverService.GetClientConnectedMessage("None", sendChannel), MessageFromHostType.Self, BodyFormatType.Json);
+            MessageEntity clientMsg = new(_serverService.GetClientConnectedMessage("None", sendChannel), MessageFromHostType.Server, BodyFormatType.Json);
             await sendChannel.SendAsync(clientMsg);
 
             // Invoke awaits the whole receive loop, so the request stays open for the life of the

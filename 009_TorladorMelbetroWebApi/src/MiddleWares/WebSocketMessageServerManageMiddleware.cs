@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.WebApi.MiddleWares
 {
+    using Exception = System.Exception;
     /// <summary>
     /// WebSocket服务管端请求中间件扩展方法
     /// </summary>
@@ -112,14 +113,13 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
             IMessageClientApplication app = new MessageClientApplication()
             {
                 FromIp = fromIp,
-                ClientId = "",
                 Name = ""
             };
 
             // The channel is keyed by request id and removed again when the receive loop ends.
             IMessageSendChannel sendChannel = _serverService.AddClientMessageChannel(requestId, webSocket, app, _serverService.MessageEncypt);
 
-            MessageEntity connectMsg = new MessageEntity(_serverService.GetClientConnectedMessage("None", sendChannel), MessageFromHostType.Server, BodyFormatType.Text);
+            MessageEntity connectMsg = new MessageEntity(_serverService.GetClientConnectedMessage("None", sendChannel), MessageFromHostType.Server, BodyFormatType.Json);
             // The welcome message is sent before any client message is read.
             await sendChannel.SendAsync(connectMsg);
             // Awaited so the request stays alive for the whole connection. The socket is only
@@ -157,7 +157,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
                             {
                                 await webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "服务接收关闭客户端请求", System.Threading.CancellationToken.None);
                                 logger.Info(MetaCodes.Info_WebSocketCloseMessage, result.CloseStatusDescription);
-                                logger.CommitCapture("");
+                                logger.CommitCapture();
                                 break;
                             }
 
@@ -168,7 +168,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
                             await _serverService.OnReceivedAsync(sendChannel, msg);
                         }
                         Array.Clear(buffer, 0, buffer.Length);
-                        logger.CommitCapture("");
+                        logger.CommitCapture();
                         result = null;
                     }
                     // Runs for both a normal close and a socket that stopped being Open, so the

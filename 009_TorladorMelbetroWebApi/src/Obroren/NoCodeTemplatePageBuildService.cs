@@ -269,14 +269,23 @@ namespace Torlador.Melbetro.WebApi.Obroren
             var tpl_engine = GetService<ITextTemplateEngineService>();
             if (!string.IsNullOrEmpty(tplHtml))
             {
-                return tpl_engine.RenderTextTemplate(tplHtml, data, TemplateFormat.Xml).Replace("&lt;", "<").Replace("&rt;", ">");
+                return tpl_engine.RenderTextTemplate(tplHtml, data, TemplateFormat.Double).Replace("&lt;", "<").Replace("&rt;", ">");
             }
             else
             {
                 // Reached only when the fetched template is empty; the engine then loads the URL
                 // itself.
-                return await tpl_engine.RenderTextAsync(tplUrl, data, TemplateFormat.Xml);
+                return await tpl_engine.RenderTextAsync(tplUrl, data, TemplateFormat.Double);
             }
+        }
+
+        /// <summary>
+        /// 监控信息
+        /// </summary>
+        public override IMonitorInfo GetMonitorInfo()
+        {
+            // This service reports no monitor information.
+            return null;
         }
     }
 }

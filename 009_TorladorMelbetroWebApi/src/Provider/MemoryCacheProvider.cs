@@ -20,7 +20,7 @@ public class MemoryCacheProvider<T>
 
     public override bool HasTimer => true;
 
-    public override CacheScopeType Scope { get; set; } = CacheScopeType.Memory;
+    public override CacheScopeType Scope { get; set; } = CacheScopeType.Local;
 
     private MemoryCache _cache = new MemoryCache(new MemoryCacheOptions());
     /// <summary>
@@ -33,6 +33,48 @@ public class MemoryCacheProvider<T>
     public MemoryCacheProvider(ExtendAbility ability = ExtendAbility.None)
         : base(ability)
         { }
+
+    /// <summary>
+    /// 缓存组名(Put时记录)
+    /// </summary>
+    private ConcurrentDictionary<string, byte> _groups = new ConcurrentDictionary<string, byte>();
+
+    /// <summary>
+    /// 放置（更新）缓存对象：键为“组名_键名”，TimeSpan为正时滑动过期，否则在ExpireAt过期；
+    /// 启用FIFO/LIFO时键名入队/入栈
+    /// </summary>
+    /// <param name="objs">缓存对象</param>
+    protected override void Put(params T[] objs)
+    {
+        foreach (var obj in objs)
+        {
+            // Objects without a group are not cached, as in the core's provider.
+            if (string.IsNullOrEmpty(obj.Group))
+                continue;
+
+            var options = new MemoryCacheEntryOptions();
+            if (obj.TimeSpan.Ticks > 0)
+                options.SlidingExpiration = obj.TimeSpan;
+            else
+                options.AbsoluteExpiration = obj.ExpireAt;
+
+            _cache.Set($"{obj.Group}_{obj.ObjectKey.ToLower().Trim()}", obj, options);
+            _groups.TryAdd(obj.Group, 0);
+
+            if (this.FIFOEnable)
+                _queues.GetOrAdd(obj.Group, _ => new ConcurrentQueue<string>()).Enqueue(obj.ObjectKey);
+            if (this.LIFOEnable)
+                _stacks.GetOrAdd(obj.Group, _ => new ConcurrentStack<string>()).Push(obj.ObjectKey);
+        }
+    }
+
+    /// <summary>
+    /// 获取全部缓存组名
+    /// </summary>
+    public override string[] GetAllChannels()
+    {
+        return _groups.Keys.ToArray();
+    }
 
     /// <summary>
     /// 清除指定频道内的所有缓存数据
@@ -127,7 +169,7 @@ public class MemoryCacheProvider<T>
             if (result.TimeSpan.Ticks > 0)
             {
                 result.ExpireAt = DateTime.Now.Add(result.TimeSpan);
-                ServicesContainer.GetService<ILogService>(this).Debug(MetaCodes.Debug_CacheManage, $"延时缓存数据({key}),有效时间至：{result.ExpireAt:yyyy-MM-dd HH:mm:ss}。");
+                ServicesContainer.GetService<ILogService>().Debug(MetaCodes.Debug_CacheManage, $"延时缓存数据({key}),有效时间至：{result.ExpireAt:yyyy-MM-dd HH:mm:ss}。");
             }
         }
 

@@ -26,7 +26,7 @@ namespace Torlador.Melbetro.WebApi.Provider
         /// </summary>
         /// <param name="dBSession">数据库会话管理接口</param>
         public SessionInDBCacheProvider(IDBSession dBSession)
-            : base(dBSession, ExtendAbility.SaveGroupCache)
+            : base(dBSession, ExtendAbility.None)
         {
         }
 
@@ -59,7 +59,7 @@ namespace Torlador.Melbetro.WebApi.Provider
             };
             // The state must be set before Put, since the base provider decides from it how to
             // persist the record.
-            cacheModel.SetState(ObjectStateType.Added);
+            cacheModel.SetState(ObjectStateType.New);
             this.Put(new SessionInDBMemoryModel[] { cacheModel });
             return cacheModel;
         }
@@ -91,7 +91,7 @@ namespace Torlador.Melbetro.WebApi.Provider
                 FromReferer = referer,
                 FromUserAgent = userAgent,
             };
-            cacheModel.SetState(ObjectStateType.Added);
+            cacheModel.SetState(ObjectStateType.New);
             this.Put(new SessionInDBMemoryModel[] { cacheModel });
             return cacheModel;
         }
@@ -158,7 +158,7 @@ namespace Torlador.Melbetro.WebApi.Provider
                     memoryModel.ModifyTime = DateTime.Now;
 
                     //覆盖式更新(延长缓存实效性)
-                    memoryModel.SetState(ObjectStateType.Modified);
+                    memoryModel.SetState(ObjectStateType.Update);
                     // Put runs on a separate task, so a failure here is not seen by the caller of
                     // Get, and the returned object may show the old ExpireAt.
                     this.Put(new SessionInDBMemoryModel[] { memoryModel });

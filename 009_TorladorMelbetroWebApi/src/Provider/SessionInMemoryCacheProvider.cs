@@ -20,7 +20,7 @@ namespace Torlador.Melbetro.WebApi.Provider
         /// 构造函数
         /// </summary>
         public SessionInMemoryCacheProvider()
-            : base(ExtendAbility.SaveMemory)
+            : base(ExtendAbility.None)
         {
         }
 

@@ -10,6 +10,7 @@ using System.Text.Json;
 
 namespace Torlador.Melbetro.WebApi.Session
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 会话数据
     /// </summary>

@@ -41,6 +41,8 @@ public class MyClassAttribute : Attribute
         /// </summary>
         [Text("对象模型", LangCode.zh_CN)]
         Model,
+        // the name the Developer plug-in (014) uses
+        MODEL = Model,
         /// <summary>
         /// 服务
         /// </summary>

@@ -14,10 +14,10 @@ public class TextAttribute : Attribute
     /// 实例化文本说明特性对象
     /// </summary>
     /// <param name="text">文本说明</param>
-    /// <param name="lang">语言编码</param>
-    public TextAttribute(string text,LangCode lang= LangCode.zh_CN)
+    /// <param name="langCode">语言编码</param>
+    public TextAttribute(string text,LangCode langCode= LangCode.zh_CN)
     {
         this.Text = text;
-        this.Lang = lang;
+        this.Lang = langCode;
     }
 }

@@ -34,5 +34,6 @@ namespace Torlador.Melbetro.Cache
         [System.ComponentModel.Description("跨应用：可不同应用不同主机之间共享")]
         [Text("跨应用缓存", LangCode.zh_CN)]
         CrossApplication =3,
+        Shared = CrossApplication,
     }
 }

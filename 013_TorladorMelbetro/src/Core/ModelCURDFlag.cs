@@ -22,6 +22,14 @@ namespace Torlador.Melbetro.Core
 
         CUR = Create | Update | Read,
 
-        All = Create | Update | Read | Delete 
+        All = Create | Update | Read | Delete,
+
+        // the names the Developer plug-in (014) uses: reading (a list, a view), a form writes, pages do all
+        NONE = None,
+        Retrieve = Read,
+        View = Read,
+        ListPage = Read,
+        FormPage = Create | Update,
+        PageCURD = All
     }
 }

@@ -70,7 +70,9 @@ public enum PublicKeyFormat
     /// <summary> PKCS#1 </summary>
     PKCS1,
     /// <summary> PKCS#8 </summary>
-    SPKI
+    SPKI,
+    // the name the Developer plug-in (014) uses (PEM text of the SPKI key)
+    Pem = SPKI
 }
 public enum PrivateKeyFormat
 {
@@ -79,7 +81,11 @@ public enum PrivateKeyFormat
     /// <summary> PKCS#8 </summary>
     PKCS8,
     /// <summary> PKCS#8 </summary>
-    EncryptedPKCS8
+    EncryptedPKCS8,
+    // the names the Developer plug-in (014) uses: Pem for its default key pair (PKCS#8, beside the SPKI public key),
+    // Xml for the other format it asks for; this build keeps that key as PKCS#1
+    Pem = PKCS8,
+    Xml = PKCS1
 }
 /// <summary>
 /// None is 0 so that a default value means the algorithm was not set.
@@ -95,12 +101,16 @@ public enum RSAHashAlgorithmType
     /// <summary> SHA384 </summary>
     SHA384,
     /// <summary> SHA512 </summary>
-    SHA512
+    SHA512,
+    /// <summary> MD5 (set by the Developer plug-in (014) beside PKCS#1 padding, which uses no hash) </summary>
+    MD5
 }
 public enum RSAPaddingMode
 {
     /// <summary> PaddingMode.Pkcs1 </summary>
     PKCS1,
     /// <summary> PaddingMode.OAEP </summary>
-    OAEP
+    OAEP,
+    // the name the Developer plug-in (014) uses (OAEP with SHA-256, the hash it sets beside it)
+    OaepSHA256 = OAEP
 }

@@ -6,7 +6,6 @@ using Torlador.Melbetro.DBServices;
 
 using Torlador.Melbetro.Developer.Models;
 using Torlador.Melbetro.Developer.Services;
-using Torlador.Melbetro.ORM.Entities;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Security;
 using Torlador.Melbetro.WebApi.Security;

@@ -66,7 +66,7 @@ namespace Torlador.Melbetro.Cache
                     // The store key is Group followed by ObjectKey with no separator, so group
                     // "ab" with key "c" and group "a" with key "bc" both map to "abc" and
                     // overwrite each other.
-                    RedisDriver.Add<T>(item.Group + item.ObjectKey, item, item.ExpireAt);
+                    RedisDriver.Set<T>(item.Group + item.ObjectKey, item, item.ExpireAt);
                 }
             }
         }
@@ -84,7 +84,7 @@ namespace Torlador.Melbetro.Cache
         {
             // KeyPrefix is not applied here or elsewhere in this class; the key is only group plus
             // key.
-            RedisDriver.Add(group + key, new CacheObject(group, key, data, expireAt, description), expireAt);
+            RedisDriver.Set(group + key, new CacheObject(group, key, data, expireAt, description), expireAt);
         }
         /// <summary>
         /// Put the specified key and value and expireTime.
@@ -98,7 +98,7 @@ namespace Torlador.Melbetro.Cache
         {
             // The absolute expiry is computed from local time at the moment of the call, so a span
             // of 30 minutes at 10:00 expires at 10:30 local time.
-            RedisDriver.Add<CacheObject>(group + key, new CacheObject(group, key, data, timeSpan, description),DateTime.Now.Add(timeSpan));
+            RedisDriver.Set<CacheObject>(group + key, new CacheObject(group, key, data, timeSpan, description),DateTime.Now.Add(timeSpan));
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace Torlador.Melbetro.Cache
             return GetByLIFO(channel);
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             throw new System.NotImplementedException();
         }

@@ -5,14 +5,14 @@ using ServiceStack.Redis;
 using ServiceStack.Caching;
 using System.Collections.Generic;
 using ServiceStack.Redis.Generic;
-using ServiceStack.Redis.Pipeline;
 
 namespace Torlador.Melbetro.Redis
 {
     /// <summary>
     /// Represents the redis client service.
     /// </summary>
-    public class RedisClientService : BaseService, IRedisClientService
+    public class RedisClientService : BaseService, IRedisClientService, IRedisClientStringService, IRedisClientListService, IRedisClientCache,
+        IRedisClientHashService, IRedisClientSetService, IRedisClientZSetService, IRedisClientLuaScriptService, IRedisClientHyperLogLogService, IRedisClienPubSubService
     {
         public long DbId { get; private set; }
         public string[] Hosts { get; private set; }
@@ -587,7 +587,7 @@ namespace Torlador.Melbetro.Redis
             }
         }
         
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             throw new System.NotImplementedException();
         }

@@ -5,6 +5,7 @@ using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Redis
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Queue cache over a list store: Write pushes at the beginning and Read pops from the end, so
     /// items come back oldest first.
@@ -16,6 +17,11 @@ namespace Torlador.Melbetro.Redis
         public string KeyPrefix { get; private set; }
 
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
+
+        /// <summary>
+        /// This service reports no monitor information.
+        /// </summary>
+        public override IMonitorInfo GetMonitorInfo() => null;
 
         public RedisListCacheService(IRedisClientListService redis, string keyPrefix = "TORLADOR_OBJ_") : base(false)
         {
@@ -50,14 +56,13 @@ namespace Torlador.Melbetro.Redis
             {
                 // This first pop per key sits outside the try, so its exception reaches the
                 // caller.
-                T oResult = redis.PopFromEnd<T>(Keys);
-                // An item popped after count is reached is neither added nor pushed back.
+                T oResult = listCache.Count < count ? redis.PopFromEnd<T>(Keys) : default;
                 while (oResult!=null&&listCache.Count< count)
                 {
                     listCache.Add(oResult);
                     try
                     {
-                        oResult = redis.PopFromEnd<T>(Keys);
+                        oResult = listCache.Count < count ? redis.PopFromEnd<T>(Keys) : default;
                     }
                     catch (Exception)
                     {

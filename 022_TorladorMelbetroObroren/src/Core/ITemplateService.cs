@@ -20,14 +20,14 @@ namespace Torlador.Melbetro.Obroren.Core
         /// <param name="tplFile"></param>
         /// <param name="tplData"></param>
         /// <returns></returns>
-        string RenderHtmlFile(string tplFile, JsonObject tplData);
+        string RenderHtmlLocalFile(string tplFile, JsonObject tplData);
         /// <summary>
         /// 根据 网络文件 渲染 HTML
         /// </summary>
         /// <param name="tplUrl"></param>
         /// <param name="tplData"></param>
         /// <returns></returns>
-        string RenderHtmlUrl(string tplUrl, JsonObject tplData);
+        Task<string> RenderHtmlUrlAsync(string tplUrl, JsonObject tplData);
         /// <summary>
         /// 添加一个日志
         /// </summary>

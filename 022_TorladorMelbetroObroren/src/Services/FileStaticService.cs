@@ -48,15 +48,15 @@ public class FileStaticService : BaseService, IFileStaticService
     {
         // The engine is looked up on each call rather than cached, which fits the transient
         // lifetime.
-        var templateEngineService = GetService<IObrorenTemplateEngineService>();
-        return await templateEngineService.RenderHtmlTemplateAsync(tplUrl, tplData);
+        var templateEngineService = GetService<IJavaScriptEngineService>();
+        return await templateEngineService.RenderHtmlAsync(tplUrl, tplData);
     }
     /// <summary>
     /// Synchronous variant that takes template source code directly instead of an address.
     /// </summary>
     public string RenderHtmlTemplate(string tplCode, JsonObject tplData)
     {
-        var templateEngineService = GetService<IObrorenTemplateEngineService>();
+        var templateEngineService = GetService<IJavaScriptEngineService>();
         return templateEngineService.RenderHtmlTemplate(tplCode, tplData);
     }
 
@@ -65,12 +65,17 @@ public class FileStaticService : BaseService, IFileStaticService
     /// </summary>
     public string RenderHtmlTemplateFromLocalFile(string tplFile, JsonObject tplData)
     {
-        var templateEngineService = GetService<IObrorenTemplateEngineService>();
-        return templateEngineService.RenderHtmlTemplateFromLocalFile(tplFile, tplData);
+        var templateEngineService = GetService<IJavaScriptEngineService>();
+        return templateEngineService.RenderHtmlFromLocalFile(tplFile, tplData);
     }
 
     public void AddLog(string filePath, string content)
     {
 
+    }
+
+    public override IMonitorInfo GetMonitorInfo()
+    {
+        return new MonitorInfo(this);
     }
 }

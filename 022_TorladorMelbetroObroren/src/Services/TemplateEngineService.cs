@@ -1,17 +1,21 @@
 using Microsoft.ClearScript;
 using Microsoft.ClearScript.V8;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.ORM.BizSessions;
 using Torlador.Melbetro.Obroren.Core;
 using Torlador.Melbetro.Obroren.Models;
+using Torlador.Melbetro.Template;
 using System;
 using System.IO;
 using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.Obroren.Services
 {
-    public class TemplateEngineService : BizBaseService
+    public class TemplateEngineService : BizBaseService, ITemplateService
     {
+        public TemplateEngineService() : base(false)
+        {
+        }
+
         /// <summary>
         /// 服务的生命周期范围。
         /// </summary>
@@ -30,24 +34,14 @@ namespace Torlador.Melbetro.Obroren.Services
         /// <returns></returns>
         public string RenderHtmlCode(string tplCode, JsonObject tplData)
         {
-            // A fresh V8 engine is created on each call and disposed at the end of the using
-            // block, so no script state carries over between renders.
-            using (var engine = new V8ScriptEngine())
+            // A fresh V8 engine (013's, with document file loading and full access to exposed host
+            // members) is created on each call and disposed at the end of the using block, so no
+            // script state carries over between renders.
+            var engineService = new JavaScriptEngineService();
+            using (V8ScriptEngine engine = engineService.Engine)
             {
-                engine.DocumentSettings.AccessFlags = DocumentAccessFlags.EnableFileLoading;
-                // Scripts get full access to exposed host members, and document file loading is
-                // enabled.
-                engine.DefaultAccess = ScriptAccess.Full;
-                engine.ExecuteDocument("");
-
-                string testJsFun = @"function GetValue(a,b,c){ return a+b+c; }";
-                engine.Execute(testJsFun);
-
-
-                dynamic n = engine.Script.GetValue(1, 2, 3);
-
+                return engineService.RenderHtmlTemplate(tplCode, tplData);
             }
-            return null;
         }
         /// <summary>
         /// 根据 本机文件 渲染 HTML
@@ -79,10 +73,10 @@ namespace Torlador.Melbetro.Obroren.Services
             // A failed request also yields an empty string, matching the missing-file case.
             if (reqRet.Success)
             {
-                // Angle brackets in the downloaded text become &lt; and &gt; before it reaches
-                // RenderHtmlCode, so the code passed on holds no literal tags; the local file path
-                // does no such replacement.
-                var tplCode = reqRet.Respone.Replace("<","&lt;").Replace(">", "&gt;");
+                // Angle brackets in the downloaded text become &lt; and &rt; (the engine's marks,
+                // turned back after rendering) before it reaches RenderHtmlCode, so the code passed on
+                // holds no literal tags; the local file path does no such replacement.
+                var tplCode = reqRet.Respone.Replace("<","&lt;").Replace(">", "&rt;");
                 return RenderHtmlCode(tplCode, tplData);
             }
             return "";
@@ -100,10 +94,10 @@ namespace Torlador.Melbetro.Obroren.Services
             log.Content = content;
             // The log is marked Added before SaveObject is called.
             log.SetState(ORM.BizModel.ObjectStateType.Added);
-            this.SaveObject(log);
+            this.SaveObject(null, log);
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

@@ -26,6 +26,12 @@ namespace Torlador.Melbetro.Test.Core
         void ExecuteInSandbox(string sandboxId);
     }
     /// <summary>
+    /// Functions without input; they run once through Execute.
+    /// </summary>
+    public interface ITestFunc<TResult> : ITestAction
+    {
+    }
+    /// <summary>
     /// Typed functions whose cases also carry an expected return value.
     /// </summary>
     public interface ITestFunc <Tin, TResult>:ITestAction

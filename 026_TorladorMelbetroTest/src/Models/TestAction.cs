@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.Test.Models
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Base test action without input; it runs a parameterless function once against an empty
     /// ActionCase.
@@ -41,7 +42,7 @@ namespace Torlador.Melbetro.Test.Models
             {
                 result = new ActionExecuteResult(caseData, ex);
             }
-            return new ActionExecuteResult(caseData, result);
+            return result;
         }
 
         public async Task<ActionExecuteResult> ExecuteAsync()
@@ -58,7 +59,7 @@ namespace Torlador.Melbetro.Test.Models
             {
                 result = new ActionExecuteResult(caseData, ex);
             }
-            return new ActionExecuteResult(caseData, result);
+            return result;
         }
         
         public ITestAction AddCaseData(string no, string name, ExpectOut expectOut = null)
@@ -177,7 +178,7 @@ namespace Torlador.Melbetro.Test.Models
     public class TestFunc<TResult> : TestAction, ITestFunc<TResult>
     {
         private Func<TResult> _func;
-        public TestFunc(Func<TResult> action)
+        public TestFunc(Func<TResult> action) : base(() => action())
         {
             _func = action;
         }

@@ -24,7 +24,7 @@ namespace Torlador.Melbetro.Test.Services
             return this.AddAction<TResult>(name, func);
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

@@ -5,6 +5,7 @@ using Torlador.Melbetro.Test.Core;
 
 namespace Torlador.Melbetro.Test.Services
 {
+    using Exception = System.Exception;
     /// <summary>
     /// HTTP testing service; each action binds one fixed URL, and its input carries the method and
     /// settings.
@@ -27,14 +28,14 @@ namespace Torlador.Melbetro.Test.Services
                 }
                 else if (method == "POST")
                 {
-                    return this.HttpGetAsync(url, arg.Timeout, arg.Encoding, arg.Headers).Result;
+                    return this.HttpPostAsync(url, arg.Data, arg.Timeout, arg.ContentType, arg.Encoding, arg.Headers).Result;
                 }
                 else throw new Exception( $"Http Method {arg.Method} is not support.");
             });
             return tAction;
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

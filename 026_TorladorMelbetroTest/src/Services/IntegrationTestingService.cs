@@ -15,7 +15,7 @@ namespace Torlador.Melbetro.Test.Services
         {
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.Test.Services
     {
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

@@ -21,7 +21,7 @@ namespace Torlador.Melbetro.Test.Services
         {
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

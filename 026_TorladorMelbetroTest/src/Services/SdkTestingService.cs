@@ -16,7 +16,7 @@ namespace Torlador.Melbetro.Test.Services
             return this.AddAction(name, func);
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

@@ -5,6 +5,7 @@ using Torlador.Melbetro.Test.Core;
 
 namespace Torlador.Melbetro.Test.Services
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Registers test actions that resolve a framework service when they run, rather than when they
     /// are created.
@@ -43,7 +44,7 @@ namespace Torlador.Melbetro.Test.Services
 
             return tfunc;
         }
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

@@ -8,4 +8,7 @@ public enum DeleteType
     None,
     Shift,
     Logic,
+    // the names the Developer plug-in (014) uses for the physical delete (Shift)
+    Physical = Shift,
+    Delete = Shift,
 }

@@ -23,4 +23,6 @@ public enum ObjectStateType
     Delete         =  8,
     [Text("待提交", LangCode.zh_CN)]
     WaitingCommit  = 16,
+    // the names the other parts use for the same states
+    Added = New,
 }

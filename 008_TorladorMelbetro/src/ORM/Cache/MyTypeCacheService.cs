@@ -29,7 +29,7 @@ namespace Torlador.Melbetro.ORM.Cache
         {
             get
             {
-                return ServiceLifeScope.Thread;
+                return ServiceLifeScope.Sington;
             }
         }
 

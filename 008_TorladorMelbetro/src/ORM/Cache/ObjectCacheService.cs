@@ -27,7 +27,7 @@ public class ObjectCacheService : BaseService, IObjectCacheService
     {
         get
         {
-            return ServiceLifeScope.Thread;
+            return ServiceLifeScope.Sington;
         }
     }
 

@@ -6,5 +6,7 @@ namespace Torlador.Melbetro.ORM.ClassModel;
 public enum FieldMode
 {
     Merge,
-    Extend
+    Extend,
+    // the joined model's text column (ForeignerKeyAttribute.TextColumnFormatString); the DB services' join views read it
+    Text = -1
 }

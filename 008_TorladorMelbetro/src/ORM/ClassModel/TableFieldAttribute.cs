@@ -46,7 +46,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         public int Length
         {
             get;
-            protected set;
+            set;
         } = 10;
         [Text("毫秒精度", LangCode.zh_CN)]
         [Browsable(true)]
@@ -59,8 +59,13 @@ namespace Torlador.Melbetro.ORM.ClassModel
         public bool NotNull
         {
             get;
-            private set;
+            set;
         } = true;
+
+        /// <summary>
+        /// The name the Developer plug-in's (014) models give Length
+        /// </summary>
+        public int Size { get => Length; set => Length = value; }
 
         public abstract bool IsViewField { get; }
         #endregion

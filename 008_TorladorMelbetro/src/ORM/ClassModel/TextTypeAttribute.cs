@@ -13,6 +13,11 @@ namespace Torlador.Melbetro.ORM.ClassModel
 
 		public override Torlador.Melbetro.Core.BaseDataType DataType { get; protected set; } = Torlador.Melbetro.Core.BaseDataType.Text;
 
+		/// <summary>
+		/// Set by the Developer plug-in's (014) models; the DB services give every text column the table's charset
+		/// </summary>
+		public bool IsUnicode { get; set; } = true;
+
 		public TextTypeAttribute(string columnName, string caption, int columnIndex = 0, int length = 256, string defaultValue = "", bool notNull = false, bool unique = false)
 			: base(columnName, caption, length, defaultValue, columnIndex, notNull, unique)
 		{

@@ -50,4 +50,8 @@ public enum ViewFlag
     /// </summary>
     [Text("全部", LangCode.zh_CN)]
     All                 =  0x000007FF,
+    // the names the Developer plug-in's (014) models use: shown in lists, in details, written in create/modify/edit forms
+    List                =  VisbileOnList,
+    Detail              =  VisbileOnDetail,
+    Cme                 =  CanWrite,
 }

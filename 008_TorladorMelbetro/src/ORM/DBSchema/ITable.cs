@@ -137,7 +137,7 @@ public interface ITableField
     /// <summary>
     /// 常规类型长度
     /// </summary>
-    int Length { get; }
+    int Length { get; set; }
 
     /// <summary>
     /// 小数点位数，目前只适用于numeric类型,暂时不含时间类型

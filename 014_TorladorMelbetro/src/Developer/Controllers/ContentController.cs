@@ -29,10 +29,10 @@ public class ContentController : ViewController
 
   public async Task<object> ViewObject(
     [ServiceAttribute] IModelSchemaCacheServcie schemaCacheServcie,
-    [ArgumentAttribute(description: "页面编号")] 
+    [ArgumentAttribute("页面编号")] 
     [FromRoute] 
     string pageNo,
-    [ArgumentAttribute(description: "对象字符键值")]
+    [ArgumentAttribute("对象字符键值")]
     [FromRoute]
     string key,
     [FromQuery]

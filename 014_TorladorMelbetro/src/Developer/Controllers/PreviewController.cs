@@ -16,8 +16,7 @@ using System.Text;
 using System.Text.Encodings.Web;
 using System.Threading.Tasks;
 using CC = Torlador.Melbetro.WebApi;
-using DC = Torlador.Melbetro.Developer.Core.Config;
-using DST = Torlador.Melbetro.Developer.Strategys;
+using DC = Torlador.Melbetro.Developer.Config;
 namespace Torlador.Melbetro.Developer.Controllers
 {
     /// <summary>

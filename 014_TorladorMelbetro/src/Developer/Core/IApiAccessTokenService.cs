@@ -1,6 +1,5 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.WebApi.Core;
-using CC = Torlador.Melbetro.WebApi.Config;
 namespace Torlador.Melbetro.Developer.Core
 {
     /// <summary>

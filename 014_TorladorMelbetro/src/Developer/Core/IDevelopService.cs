@@ -2,7 +2,6 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.WebApi;
 using Torlador.Melbetro.WebApi.Core;
 using Torlador.Melbetro.WebApi.Obroren;
-using CC = Torlador.Melbetro.WebApi.Config;
 
 namespace Torlador.Melbetro.Developer.Core
 {

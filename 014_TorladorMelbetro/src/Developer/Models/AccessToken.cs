@@ -14,33 +14,33 @@ namespace Torlador.Melbetro.Developer.Models
     [Table("临时授权访问AccessToken", "dev_access_token","id")]
     [CURD(ModelCURDFlag.FormPage|ModelCURDFlag.ListPage, typeof(DevopsController))]
     [Serializable]
-    [ModelPage(pageTitle:"授权访问令牌",pageType:"Torlador.zen.page.ListPage",curdControllerType: typeof(DevopsController))]
-    [ModelPage(pageTitle: "授权访问令牌", pageType: "Torlador.zen.page.FormPage", curdControllerType: typeof(DevopsController))]
+    [ModelPage("授权访问令牌", "Torlador.zen.page.ListPage", typeof(DevopsController))]
+    [ModelPage("授权访问令牌", "Torlador.zen.page.FormPage", typeof(DevopsController))]
     class AccessToken:BizObjectBase
     {
         /// <summary>
         /// Token columns here and in FromAccessToken are both 40 characters long, so the source
         /// token fits the same width.
         /// </summary>
-        [StringType("token_v", "访问令牌", defaultIsNullable: false, length: 40, isPrimaryKey: false, isDataOwner: false)]
+        [StringType("token_v", "访问令牌", length: 40, notNull: true)]
         [Text("访问令牌", LangCode.Chinese)]        
         public string TokenValue { get; set; } = "";
 
-        [StringType("url_p", "地址匹配", defaultIsNullable: false, length: 100, isPrimaryKey: false, isDataOwner: false)]
+        [StringType("url_p", "地址匹配", length: 100, notNull: true)]
         [Text("地址匹配", LangCode.Chinese)]        
         public string UrlPattner { get; set; } = "";
 
         /// <summary>
         /// Labelled as requests per minute.
         /// </summary>
-        [IntegerType("rate_l", "频率限制(每分钟)", defaultIsNullable: false, length: 10, isPrimaryKey: false, isDataOwner: false)]
+        [IntegerType("rate_l", "频率限制(每分钟)", length: 10, notNull: true)]
         [Text("频率限制(每分钟)", LangCode.Chinese)]        
         public int RateLimiting { get; set; }
 
         /// <summary>
         /// Daily quota, labelled per day.
         /// </summary>
-        [IntegerType("day_q", "每日配额", defaultIsNullable: false, length: 13, isPrimaryKey: false, isDataOwner: false)]
+        [IntegerType("day_q", "每日配额", length: 13, notNull: true)]
         [Text("每日配额", LangCode.Chinese)]        
         public int DayQuota { get; set; }
 
@@ -48,18 +48,18 @@ namespace Torlador.Melbetro.Developer.Models
         /// MaxCount and UsedCount are stored side by side; nothing in this class compares them or
         /// increments UsedCount.
         /// </summary>
-        [IntegerType("m_count", "最大访问次数", defaultIsNullable: false, length: 10, isPrimaryKey: false, isDataOwner: false)]
+        [IntegerType("m_count", "最大访问次数", length: 10, notNull: true)]
         [Text("最大访问次数", LangCode.Chinese)]        
         public int MaxCount { get; set; }
 
-        [IntegerType("u_count", "已使用次数", defaultIsNullable: false, length: 10, isPrimaryKey: false, isDataOwner: false)]
+        [IntegerType("u_count", "已使用次数", length: 10, notNull: true)]
         [Text("已使用次数", LangCode.Chinese)]        
         public int UsedCount { get; set; }
 
         /// <summary>
         /// Stored as a long integer column of length 13, the same length as DayQuota.
         /// </summary>
-        [IntegerType("ex_at", "过期时间", defaultIsNullable: false, length: 13, isPrimaryKey: false, isDataOwner: false)]
+        [IntegerType("ex_at", "过期时间", length: 13, notNull: true)]
         [Text("过期时间", LangCode.Chinese)]        
         public long ExpireAt { get; set; }
 
@@ -67,26 +67,26 @@ namespace Torlador.Melbetro.Developer.Models
         /// Client id, client IP and host id are each non-nullable and default to an empty string
         /// rather than null.
         /// </summary>
-        [StringType("client_id", "授权访问的客户端Id", defaultIsNullable: false, length: 50, isPrimaryKey: false, isDataOwner: false)]
+        [StringType("client_id", "授权访问的客户端Id", length: 50, notNull: true)]
         [Text("授权访问的客户端Id", LangCode.Chinese)]        
         public string ClientId { get; set; } = "";
 
-        [StringType("client_ip", "授权访问的IP", defaultIsNullable: false, length: 100, isPrimaryKey: false, isDataOwner: false)]
+        [StringType("client_ip", "授权访问的IP", length: 100, notNull: true)]
         [Text("授权访问的IP", LangCode.Chinese)]        
         public string ClientIp { get; set; } = "";
 
-        [StringType("host_id", "客户端主机标识", defaultIsNullable: false, length: 150, isPrimaryKey: false, isDataOwner: false)]
+        [StringType("host_id", "客户端主机标识", length: 150, notNull: true)]
         [Text("客户端主机标识", LangCode.Chinese)]         
         public string HostId { get; set; } = "";
 
         /// <summary>
         /// Records the token this one was issued from, with the issuing IP in FromIp.
         /// </summary>
-        [StringType("from_acc_token", "授权来源AccessToken", defaultIsNullable: false, length: 40, isPrimaryKey: false, isDataOwner: false)]
+        [StringType("from_acc_token", "授权来源AccessToken", length: 40, notNull: true)]
         [Text("授权来源AccessToken", LangCode.Chinese)]        
         public string FromAccessToken { get; set; } = "";
 
-        [StringType("from_ip", "授权来源IP", defaultIsNullable: false, length: 50, isPrimaryKey: false, isDataOwner: false)]
+        [StringType("from_ip", "授权来源IP", length: 50, notNull: true)]
         [Text("授权来源IP", LangCode.Chinese)]        
         public string FromIp { get; set; } = "";
     }

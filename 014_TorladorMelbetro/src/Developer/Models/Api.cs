@@ -16,7 +16,7 @@ namespace Torlador.Melbetro.Developer.Models
     /// </summary>	
     [Serializable]
     [CURD(ModelCURDFlag.Read, typeof(Torlador.Melbetro.Developer.Controllers.DevopsController), false)]
-    [Table("系统服务端API", tableName: "dev_api")]
+    [Table("系统服务端API", "dev_api")]
     class Api : DevModelBase, IApiDescription
     {
         #region 属性

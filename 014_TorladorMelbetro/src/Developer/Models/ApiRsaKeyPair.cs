@@ -14,7 +14,7 @@ namespace Torlador.Melbetro.Developer.Models
     /// </summary>	
     [Serializable]
     [CURD(ModelCURDFlag.Read, typeof(Torlador.Melbetro.Developer.Controllers.DevopsController), false)]
-    [Table("API通讯安全密钥配置", tableName: "dev_rsa_key_pair")]
+    [Table("API通讯安全密钥配置", "dev_rsa_key_pair")]
     class ApiRsaKeyPair : BizObjectBase, IApiRsaKeyPair
     {
         #region 属性

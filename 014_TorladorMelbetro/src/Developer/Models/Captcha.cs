@@ -12,7 +12,7 @@ namespace Torlador.Melbetro.Developer.Models
     /// </summary>	
     [Serializable]
     [CURD(ModelCURDFlag.Read, typeof(Torlador.Melbetro.Developer.Controllers.DevopsController), false)]
-    [Table("系统验证码", tableName: "dev_captcha")]
+    [Table("系统验证码", "dev_captcha")]
     class Captcha : BizObjectBase
     {
         #region 属性

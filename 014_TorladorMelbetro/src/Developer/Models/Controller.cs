@@ -12,7 +12,7 @@ namespace Torlador.Melbetro.Developer.Models
     /// </summary>	
     [Serializable]
     [CURD(ModelCURDFlag.Read, typeof(Torlador.Melbetro.Developer.Controllers.DevopsController), false)]
-    [Table("控制类", tableName: "dev_controller")]
+    [Table("控制类", "dev_controller")]
     class Controller : DevModelBase
     {
         #region 属性

@@ -13,7 +13,7 @@ namespace Torlador.Melbetro.Developer.Models
     /// <summary>
     /// 页面
     /// </summary>
-    [Table("控制类页面方案配置", "dev_page", "id", "key", DeleteType.Delete)]
+    [Table("控制类页面方案配置", "dev_page", "id", "key", deleteType: DeleteType.Delete)]
     [Serializable]
     internal class Page : BizObjectBase, IObrorenPage, IMetaProperty
     {

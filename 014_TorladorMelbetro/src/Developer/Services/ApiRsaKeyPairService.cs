@@ -6,10 +6,8 @@ using System.Linq.Expressions;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Security;
 using Torlador.Melbetro.ORM.Core;
-using Torlador.Melbetro.ORM.Entities;
 using Torlador.Melbetro.ORM.BizModel;
 
-using Torlador.Melbetro.ORM.Entities.SqlOperator;
 
 using Microsoft.AspNetCore.Http;
 

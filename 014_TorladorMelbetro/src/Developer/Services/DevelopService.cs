@@ -21,7 +21,6 @@ using Torlador.Melbetro.WebApi.Obroren;
 using Torlador.Melbetro.Developer.Entities;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.ClassModel;
-using Torlador.Melbetro.ORM.Clients;
 
 namespace Torlador.Melbetro.Developer.Services;
 

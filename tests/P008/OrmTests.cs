@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using Tests.P013;
+using Torlador.Melbetro.Cache;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.ORM.BizModel;
+using Torlador.Melbetro.ORM.Cache;
+using Torlador.Melbetro.ORM.ClassModel;
+using Torlador.Melbetro.ORM.DBSchema;
+using Xunit;
+
+namespace Tests.P008;
+
+[Table("P008测试", "p008_item")]
+public class P008Item : BizObjectBase
+{
+    [StringType("name", "名称", 1, 50)]
+    public string Name { get; set; }
+
+    [IntegerType("", "库存", 2, 10, 0)]
+    public int StockQty { get; set; }
+
+    [NumericType("price", "价格", 3, 10, 2, 0)]
+    public decimal Price { get; set; }
+}
+
+[Collection(P013App.Name)]
+public class OrmTests
+{
+    /// <summary>
+    /// The MyType cache channel and service, as the web application registers them.
+    /// </summary>
+    private static IMyType<P008Item> ItemType()
+    {
+        var hub = ServicesContainer.GetService<ICacheChannelHubService>();
+        if (hub.GetCacheChannel("FOR_MYTYPE") == null)
+        {
+            hub.AddCacheChannel("FOR_MYTYPE", MyTypeCacheService.DefaultProvider, "MyType缓存通道");
+            ServicesContainer.AddServices(new MyTypeCacheService("FOR_MYTYPE"));
+        }
+        return MyType.GetType<P008Item>();
+    }
+
+    [Fact]
+    public void AModelsAttributesBecomeItsTableSchema()
+    {
+        var schema = ItemType().GetTableSchema();
+
+        Assert.Equal("p008_item", schema.Table.Name);
+        Assert.Equal("id", schema.Table.IdColumn);
+        Assert.Equal("key", schema.KeyField.ColumnName);
+        var name = schema.Columns.Single(c => c.ColumnAlias == "Name");
+        Assert.Equal(("name", BaseDataType.String, 50), (name.ColumnName, name.DataType, name.Length));
+        // a column with no name of its own is named after its property
+        var qty = schema.Columns.Single(c => c.ColumnAlias == "StockQty");
+        Assert.Equal(("stock_qty", BaseDataType.Int), (qty.ColumnName, qty.DataType));
+        Assert.Equal(BaseDataType.Numeric, schema.Columns.Single(c => c.ColumnAlias == "Price").DataType);
+        // the columns BizObjectBase brings
+        Assert.Contains(schema.Columns, c => c.ColumnName == "create_time" && c.DataType == BaseDataType.DateTime);
+    }
+
+    [Fact]
+    public void ALambdaBecomesAWhereConditionOnTheMappedColumns()
+    {
+        var where = (ConditionExpression)ItemType().GetWhere(p => p.StockQty >= 2 && p.Name == "a'b");
+
+        Assert.Equal(LogicType.AND, where.Op.Logic);
+        var left = (ConditionExpression)where.Left;
+        Assert.Equal(ConditionType.Field, left.Left.Type);
+        Assert.Equal("stock_qty", ((ITableField)left.Left.GetObject()).ColumnName);
+        Assert.Equal(OperatorType.GreaterThanOrEqual, left.Op.Operator);
+        Assert.Equal((ConditionType.Value, (object)2), (left.Right.Type, left.Right.GetObject()));
+        var right = (ConditionExpression)where.Right;
+        Assert.Equal("name", ((ITableField)right.Left.GetObject()).ColumnName);
+        Assert.True(right.Op.Operator is OperatorType.Equal or OperatorType.Equals);
+        Assert.Equal("a'b", right.Right.GetObject());
+    }
+}
