@@ -289,9 +289,8 @@ namespace Torlador.Melbetro.DBServices
 
             foreach (ITableField currentTc in tableSchema.Columns)
             {
-                // Redundant fields and any column named exactly "id" are never written as table
-                // columns.
-                bool flag8 = !currentTc.IsRedundance && currentTc.ColumnName != "id";
+                // Redundant fields are never written as table columns.
+                bool flag8 = !currentTc.IsRedundance;
                 if (flag8)
                 {
                     bool flag9 = isFirst;
@@ -419,8 +418,9 @@ namespace Torlador.Melbetro.DBServices
                                 {
                                     throw new System.Exception(currentTc.ColumnName + "未设置IntegerTypeAttribute。");
                                 }
-                                sql.Append("int ");
-                                bool flag13 = intTypeAttribute.DefaultValue != null;
+                                // an identity column is "integer" with no default: as the PRIMARY KEY below it is SQLite's auto-numbered rowid
+                                sql.Append(intTypeAttribute.Identity ? "integer " : "int ");
+                                bool flag13 = !intTypeAttribute.Identity && intTypeAttribute.DefaultValue != null;
                                 if (flag13)
                                 {
                                     sql.Append(" DEFAULT('" + intTypeAttribute.DefaultValue + "')");

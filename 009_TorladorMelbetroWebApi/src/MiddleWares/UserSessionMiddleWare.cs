@@ -20,7 +20,8 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
     {
         public static IApplicationBuilder UseUserSession(this IApplicationBuilder app, Security.IUserSessionCheckService userSessionService)
         {
-            return app.UseMiddleware<UserSessionMiddleWare>(userSessionService);
+            // Without a check service the middleware still checks the session itself (steps 1-6).
+            return userSessionService == null ? app.UseMiddleware<UserSessionMiddleWare>() : app.UseMiddleware<UserSessionMiddleWare>(userSessionService);
         }
     }
 
@@ -32,7 +33,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
         private readonly RequestDelegate _next;
         private Security.IUserSessionCheckService? _userSessionService;
 
-        public UserSessionMiddleWare(RequestDelegate next,Security.IUserSessionCheckService? userSessionService)
+        public UserSessionMiddleWare(RequestDelegate next,Security.IUserSessionCheckService? userSessionService = null)
         {
             this._next = next;
             this._userSessionService = userSessionService;

@@ -20,6 +20,19 @@ namespace Torlador.Melbetro.Core
         /// 本地
         /// </summary>
         [Text("本地", LangCode.zh_CN)]
-        Local
+        Local,
+
+        // the gateways the Developer plug-in (014) names (their lower-case names go to the page scripts)
+        [Text("LIMS网关", LangCode.zh_CN)]
+        LimsGateway,
+
+        [Text("Torlador网关", LangCode.zh_CN)]
+        TorladorGateway,
+
+        [Text("智能应用", LangCode.zh_CN)]
+        SmartApp,
+
+        [Text("公共网关", LangCode.zh_CN)]
+        Public
     }
 }
