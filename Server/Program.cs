@@ -2,9 +2,14 @@ using System;
 using System.IO;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Torlador.Melbetro;
 using Torlador.Melbetro.Cache;
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.DBServices;
+using Torlador.Melbetro.Developer.HostedServices;
+using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.Provider;
 using Torlador.Melbetro.WebApi;
 
@@ -46,12 +51,47 @@ namespace Server
             IDBSession dbSession = CreateDbSession(settings.GetSection("Database"));
 
             // plug-ins, each with its Config.InitialConfig(dbSession, ...) as its part comes into the build
-            app.LoadPlugins();
+            app.LoadPlugins(Torlador.Melbetro.Developer.Config.InitialConfig(dbSession, app.ApplicationInnerCacheChannelName),
+                Torlador.Melbetro.Logger.Config.Initial(dbSession),
+                // no host user system here to adapt (IAdminAdapterService) and no SDK client assemblies
+                Torlador.Melbetro.Admin.Config.InitialConfig(dbSession, null, app.ApplicationInnerCacheChannelName),
+                // the Account plug-in, with this program's adapter over the client apps of the settings (Account:ClientApps)
+                Torlador.Melbetro.Account.Config.InitialConfig(dbSession, new Server.Account.AccountAdapterService(settings.GetSection("Account:ClientApps").Get<Server.Account.ClientApp[]>())),
+                Torlador.Melbetro.ClientLogger.Config.Initial(dbSession),
+                // the Workflow plug-in: its wf_* tables and the DB state logger its engines write their lifecycle steps to
+                Torlador.Melbetro.Workflow.Config.GetConfig(dbSession));
+
+            // the plug-ins' model tables, made (or altered) before the start jobs below write to them
+            foreach (var plugin in app.Plugins)
+            {
+                plugin.Initial(type => { }, error => app.AddError(error));
+                plugin.InitialTablesAndViewsAsync().Wait();
+            }
+
+            // the Logger plug-in's jobs: the monthly log tables, the daily purge at 03:00
+            app.AddHostedService<Torlador.Melbetro.Logger.HostedServices.DbLogTableInitialService>();
+            app.AddHostedService<Torlador.Melbetro.Logger.HostedServices.LogClearService>();
+            // the ClientLogger plug-in's daily purge of the browser logs at 03:00
+            app.AddHostedService<Torlador.Melbetro.ClientLogger.HostedServices.DbLogClearService>();
+            // the Account plug-in's jobs: expired captchas every 30 minutes, expired RSA key pairs at start and daily at midnight
+            app.AddHostedService<Torlador.Melbetro.Account.HostedServices.RemoveCaptchaHostedService>();
+            app.AddHostedService<Torlador.Melbetro.Account.HostedServices.RemoveEncryptConfigHostedService>();
 
             // Controller.GetDes reads the API description channel, which the application never adds
             app.AddCacheChannel(app.ApiDescriptionCacheChannelName, new MemoryCacheProvider<CacheObject>(ExtendAbility.None), "API描述缓存通道");
 
             app.Build(null);
+            // the Developer plug-in's start jobs: DB cache tables, API info, model schemas, enum texts; the API info is
+            // read from the app's endpoint routing, so they are added after the web host's service and start once it runs
+            app.HostBuilder.ConfigureServices((context, services) =>
+            {
+                // as hosts did before .NET 6: a start job that throws is logged and the application goes on
+                services.Configure<HostOptions>(options => options.BackgroundServiceExceptionBehavior = BackgroundServiceExceptionBehavior.Ignore);
+                services.AddHostedService<InitialCacheDbService>();
+                services.AddHostedService<SyncApiInfoService>();
+                services.AddHostedService<SyncModelSchemasService>();
+                services.AddHostedService<SyncEnumItemsService>();
+            });
             app.WebHostBuilder.UseUrls(settings["Urls"] ?? "http://127.0.0.1:5000");
             return app;
         }
@@ -63,10 +103,11 @@ namespace Server
         {
             switch (database["Service"])
             {
-                // "MySql" (MariaDB, the default): 019's MySqlService over Database:ConnectionString,
-                // joined here once 019 is in the build.
+                // "MySql" (MariaDB, the default): 019's MySqlService over Database:ConnectionString
                 default:
-                    return null;
+                    var connection = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = database["ConnectionString"] };
+                    var service = new MySqlService((string)connection["Server"], (string)connection["Port"], (string)connection["Database"], (string)connection["Uid"], (string)connection["Pwd"]);
+                    return new DefaultDBSession(service, database["TablePrefix"]);
             }
         }
     }

@@ -43,7 +43,32 @@ namespace Torlador.Melbetro.WebApi
         /// </summary>
         internal virtual Task InitialAsync(IApiService apiService, bool checkToken, bool checkAuthorization)
         {
-            return Task.CompletedTask;
+            InitialTerminal(apiService, checkToken, checkAuthorization);
+            return InitialTerminalAsync(apiService);
+        }
+
+        /// <summary>
+        /// 终端初始化(同步；插件控制器(011、012、023)重写，建立各自的终端)
+        /// </summary>
+        protected virtual IRequestTerminal InitialTerminal(IApiService apiService, bool checkToken, bool checkAuthorization)
+        {
+            return InitialTerminal(apiService);
+        }
+
+        /// <summary>
+        /// 终端初始化(同步，不分检查项；插件控制器(010、012)重写)
+        /// </summary>
+        protected virtual IRequestTerminal InitialTerminal(IApiService apiService)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// 终端初始化(直接派生的控制器按需重写；Controller与ViewController有各自的终端)
+        /// </summary>
+        protected virtual Task<IRequestTerminal> InitialTerminalAsync(IApiService apiService)
+        {
+            return Task.FromResult<IRequestTerminal>(null);
         }
 
         #endregion
@@ -53,9 +78,9 @@ namespace Torlador.Melbetro.WebApi
         /// <summary>
         /// 获取服务(会话服务按请求token取)
         /// </summary>
-        protected T GetService<T>() where T : IService
+        protected T GetService<T>(T defaultValue = default) where T : IService
         {
-            return ServicesContainer.GetService<T>(default, GetAccessToken());
+            return ServicesContainer.GetService<T>(defaultValue, GetAccessToken());
         }
 
         /// <summary>
@@ -201,6 +226,71 @@ namespace Torlador.Melbetro.WebApi
         protected IOperation GetObject(Type type, string key, params string[] suffix)
         {
             return MyType.GetType(type).GetObject(DbSession, DataOwner, key, suffix);
+        }
+
+        /// <summary>
+        /// 获取对象(按主键)
+        /// </summary>
+        protected T GetObject<T>(string key, params string[] suffix) where T : IOperation, new()
+        {
+            return MyType.GetObject<T>(DbSession, DataOwner, key, suffix);
+        }
+
+        /// <summary>
+        /// 获取对象(按ID；Account 010)
+        /// </summary>
+        protected T GetObject<T>(long id, params string[] suffix) where T : IOperation, new()
+        {
+            return MyType.GetType<T>(false).GetObject(DbSession, DataOwner, id, suffix);
+        }
+
+        /// <summary>
+        /// 保存业务对象并按Key重新读取(Account 010)
+        /// </summary>
+        protected T SaveAndGetObject<T>(T obj) where T : IOperation, new()
+        {
+            SaveObject(obj);
+            return GetObject<T>(obj.Key);
+        }
+
+        /// <summary>
+        /// 获取对象(按条件，取第一个)
+        /// </summary>
+        protected T GetObject<T>(System.Linq.Expressions.Expression<Func<T, bool>> expression, params string[] suffix) where T : IOperation, new()
+        {
+            return MyType.GetObject<T>(DbSession, DataOwner, expression, suffix);
+        }
+
+        /// <summary>
+        /// 保存业务对象
+        /// </summary>
+        protected T SaveObject<T>(T obj, bool usingAop = true) where T : IOperation, new()
+        {
+            return MyType.GetType<T>().SaveObject(DbSession, DataOwner, obj, null, usingAop);
+        }
+
+        /// <summary>
+        /// 获取对象列表(按条件与排序；条件为null时取全部；Admin 011)
+        /// </summary>
+        protected T[] GetObjects<T, T1>(System.Linq.Expressions.Expression<Func<T, bool>> expression, System.Linq.Expressions.Expression<Func<T, T1>> orderBy, DBServices.SortType sortType = DBServices.SortType.DESC, params string[] suffix) where T : IOperation, new()
+        {
+            return MyType.GetType<T>(false).GetObjects(DbSession, DataOwner, expression, orderBy, sortType, suffix);
+        }
+
+        /// <summary>
+        /// 对象不存在的错误结果(Admin 011)
+        /// </summary>
+        protected DataResult ObjectNotExists<T>()
+        {
+            return ErrorResult(MetaCodes.ObjectNotExists, typeof(T).Name);
+        }
+
+        /// <summary>
+        /// 获取数据操作器
+        /// </summary>
+        protected IDBOperator<T> GetDBOperator<T>(string tableNameSuffix = "") where T : IOperation, new()
+        {
+            return MyType.GetDBOperator<T>(DbSession, tableNameSuffix);
         }
 
         /// <summary>

@@ -74,6 +74,35 @@ namespace Torlador.Melbetro.WebApi
         }
 
         /// <summary>
+        /// 构造（Admin插件011：访问级别与描述，[Controller]/[Action]；ClientLogger插件012只给访问级别）
+        /// </summary>
+        /// <param name="accessLevel">访问级别</param>
+        /// <param name="description">描述</param>
+        public ControllerRouteAttribute(ApiAccessLevel accessLevel, string description = "")
+             : this(description)
+        {
+            this.AccessLevel = accessLevel;
+        }
+
+        /// <summary>
+        /// 构造（Admin插件011：访问级别、描述、访问范围、使用类型与路由模板）
+        /// </summary>
+        public ControllerRouteAttribute(ApiAccessLevel accessLevel, string description, ApiAccessScope accessScope, ApiUsingType usingType, string template)
+             : base(template)
+        {
+            this.Description = description;
+            this.AccessLevel = accessLevel;
+            this.AccessScope = accessScope;
+            this.UsingType = usingType;
+        }
+
+        /// <summary>
+        /// 访问范围、使用类型（未设置为null；控制器未设置ControllerApiAccessScope、ControllerApiUsingType时采用）
+        /// </summary>
+        public ApiAccessScope? AccessScope { get; }
+        public ApiUsingType? UsingType { get; }
+
+        /// <summary>
         /// 区域控制器名称
         /// </summary>
         public string AreaPath { get; }

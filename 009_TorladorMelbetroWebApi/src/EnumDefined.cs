@@ -51,11 +51,13 @@ public enum ApiAccessLevel
     /// </summary>
     [Text("私有访问")]
     Private = 7,
-    // the names the Developer plug-in (014) uses for the levels above
-    Visitor = Public,
-    User = Member,
-    Root = Admin,
-    AuthorizedClient = OpenApi
+    // the names the Account plug-in (010) uses for the levels of member, merchant (console) and admin requests
+    MemberRequest = Member,
+    MerchantRequest = Console,
+    AdminRequest = Admin,
+    // the names the Admin plug-in (011) uses: its internal management APIs, the system managers' APIs
+    API_INTERNAL = Private,
+    Manager = Admin
 }
 
 /// <summary>
@@ -78,6 +80,10 @@ public enum ApiAccessScope
     /// </summary>
     [Text("绑定指定IP范围")]
     BindIpScope = 2,
+    // the name the Developer plug-in (014) uses for a controller with no scope attribute
+    Manage = Internal,
+    // the name the Admin plug-in (011) uses for an API reachable from anywhere
+    Global = Internet,
 }
 
 /// <summary>
@@ -93,6 +99,8 @@ public enum ApiLogStatus
     /// 无效
     /// </summary>
     Disable = 1,
+    // the name the Developer plug-in (014) uses for an API with no ApiService attribute
+    WithoutParameters = Enable,
 }
 
 /// <summary>
@@ -115,7 +123,9 @@ public enum AuthorizationCheckType
     /// <summary>
     /// 检查全部授权
     /// </summary>
-    CheckAll = 3
+    CheckAll = 3,
+    // the name the Developer plug-in (014) uses
+    NoDenied = NotCheck
 }
 
 /// <summary>
@@ -130,7 +140,9 @@ public enum PermissionCheckType
     /// <summary>
     /// 强制检查
     /// </summary>
-    AlwaysCheck = 1
+    AlwaysCheck = 1,
+    // the name the Developer plug-in (014) uses
+    NoCheck = NotCheck
 }
 
 /// <summary>
@@ -149,7 +161,9 @@ public enum TokenCheckType
     /// <summary>
     /// 强制检查
     /// </summary>
-    AlwaysCheck = 2
+    AlwaysCheck = 2,
+    // the name the Developer plug-in (014) uses
+    NoCheck = NotCheck
 }
 
 /// <summary>
@@ -183,7 +197,9 @@ public enum ApiUsingType
     [Text("未限定")]
     Any = 4,
     // the name the Developer plug-in (014) uses for business web APIs
-    WebApi = ForBiz
+    WebApi = ForBiz,
+    // the name the Admin plug-in (011) uses for the APIs of its PC console
+    PC = ForBiz
 }
 
 /// <summary>

@@ -64,7 +64,7 @@ namespace Torlador.Melbetro.WebApi
             }
 
             _tree[group].Add(new ConditionExpression(
-                new Condition(ConditionType.Value, field),
+                new Condition(ConditionType.Field, field),
                 new LambdaExpressionOperator()
                 {
                     Logic=logic,

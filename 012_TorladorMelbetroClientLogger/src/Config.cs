@@ -8,6 +8,9 @@ using System.Reflection;
 
 namespace Torlador.Melbetro.ClientLogger
 {
+    // the plug-in the web application loads (009 LoadPlugins takes ApiMetaPlugin); 013's MetaPlugin is abstract
+    using MetaPlugin = Torlador.Melbetro.WebApi.ApiMetaPlugin;
+
     /// <summary>
     /// 插件配置类
     /// </summary>

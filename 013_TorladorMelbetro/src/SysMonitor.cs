@@ -207,6 +207,14 @@ namespace Torlador.Melbetro
             return ServicesContainer.GetService<IEncryptService>(null).AesEncrypt(processInfo, ServicesContainer.ProjectId.Replace("-", "").PadRight(32, '='));
         }
 
+        /// <summary>
+        /// 获取入口程序集名称（消息客户端以此作为客户端程序标识）
+        /// </summary>
+        public static string GetEntryAssemblyName()
+        {
+            return System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name ?? "";
+        }
+
         #endregion 方法
     }
 }

@@ -6,6 +6,7 @@ using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Job
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Job主机服务
     /// </summary>
@@ -110,7 +111,7 @@ namespace Torlador.Melbetro.Job
                 throw new Exception("使用HostedApp功能前，必须先调用HostedApp方法Start");
             }
 
-            _clientService.SendJobNotice(key, action, text);
+            _clientService.SendJobNotice(null, key, action, text);
         }
 
 

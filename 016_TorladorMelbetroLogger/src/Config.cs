@@ -7,6 +7,9 @@ using System.Reflection;
 
 namespace Torlador.Melbetro.Logger
 {
+    // the plug-in the web application loads (009 LoadPlugins takes ApiMetaPlugin); 013's MetaPlugin is abstract
+    using MetaPlugin = Torlador.Melbetro.WebApi.ApiMetaPlugin;
+
     /// <summary>
     /// Holds the plugin registration for the logging service; callers must run Initial once before
     /// GetConfig returns anything but null.

@@ -7,7 +7,7 @@ namespace Torlador.Melbetro.Message;
 /// 客户端已链接消息
 /// </summary>
 [MessageSchemaBound(typeof(IClientConnectedMessage))]
-[MyClass("客户端已链接消息", MyClassAttribute.ClassType.ClientApp)]
+[MyClass("客户端已链接消息", MyClassAttribute.ClassType.Message)]
 sealed class ClientConnectedMessage : IClientConnectedMessage
 {
     /// <summary>

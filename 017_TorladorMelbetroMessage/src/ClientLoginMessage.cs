@@ -6,7 +6,7 @@ namespace Torlador.Melbetro.Message;
 /// 客户端登录消息
 /// </summary>
 [MessageSchemaBound(typeof(IClientLoginMessage))]
-[MyClass("客户端登录消息", MyClassAttribute.ClassType.ClientApp)]
+[MyClass("客户端登录消息", MyClassAttribute.ClassType.Message)]
 sealed class ClientLoginMessage : IClientLoginMessage
 {
     /// <summary>

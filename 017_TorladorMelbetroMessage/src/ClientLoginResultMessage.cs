@@ -6,7 +6,7 @@ namespace Torlador.Melbetro.Message;
 /// 客户端登录结果消息
 /// </summary>
 [MessageSchemaBound(typeof(IClientLoginResultMessage))]
-[MyClass("客户端登录结果消息", MyClassAttribute.ClassType.ClientApp)]
+[MyClass("客户端登录结果消息", MyClassAttribute.ClassType.Message)]
 public class ClientLoginResultMessage : IClientLoginResultMessage
 {
     /// <summary>

@@ -7,7 +7,7 @@ namespace Torlador.Melbetro.Message;
 /// 客户端消息类型(/消息数据模式）注册消息
 /// </summary>
 [MessageSchemaBound(typeof(IMessageSchema))]
-[MyClass("客户端消息类型注册消息", MyClassAttribute.ClassType.ClientApp)]
+[MyClass("客户端消息类型注册消息", MyClassAttribute.ClassType.Message)]
 class ClientMessageTypeRegisterMessage : IClientMessageTypeRegister
 {
     /// <summary>

@@ -7,7 +7,7 @@ namespace Torlador.Melbetro.Message;
 /// 客户端发布者注册消息
 /// </summary>
 [MessageSchemaBound(typeof(IClientPublisherRegisterMessage))]
-[MyClass("发布者注册消息", MyClassAttribute.ClassType.ClientApp)]
+[MyClass("发布者注册消息", MyClassAttribute.ClassType.Message)]
 sealed class ClientPublisherRegisterMessage : IClientPublisherRegisterMessage
 {
     /// <summary>

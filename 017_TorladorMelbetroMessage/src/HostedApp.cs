@@ -3,19 +3,14 @@ using Torlador.Melbetro.Attributes;
 using Torlador.Melbetro.Cache;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Exceptions;
 using Torlador.Melbetro.Extensions;
-using Torlador.Melbetro.Logger;
 using Torlador.Melbetro.Message.Handlers;
 using Torlador.Melbetro.Message.HostedServices;
 using Torlador.Melbetro.Message.Http;
 using Torlador.Melbetro.Message.Pipelines;
-using Torlador.Melbetro.Message.Retry;
 using Torlador.Melbetro.Message.Services;
 using Torlador.Melbetro.Message.WebSocket;
 using Torlador.Melbetro.Provider;
-using Torlador.Melbetro.Services;
-using Torlador.Melbetro.Transmitter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,6 +18,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.Message;
+using Exception = System.Exception;
 
 /// <summary>
 /// 应用程序端
@@ -63,12 +59,12 @@ public class HostedApp
     /// <summary>
     /// 发布者缓存
     /// </summary>
-    private DictionaryCacheProvider<CacheObject> publishersCache = new(Cache.ExtendAbility.Permanent);
+    private MemoryCacheProvider<CacheObject> publishersCache = new(Cache.ExtendAbility.None);
 
     /// <summary>
     /// 订阅者缓存
     /// </summary>
-    private DictionaryCacheProvider<CacheObject> subscribersCache = new(Cache.ExtendAbility.Permanent);
+    private MemoryCacheProvider<CacheObject> subscribersCache = new(Cache.ExtendAbility.None);
 
     /// <summary>
     /// Only the HTTP config is used by the token and channel checks below; the other protocols
@@ -441,7 +437,7 @@ public class HostedApp
         Type? msgType = typeBase?.GenericTypeArguments[0];
         if (msgType == null)
         {
-            throw new Exception($"Message.{nameof(IMessageHandlerService)}服务未集成基类{nameof(MessageHandlerServiceBase<IMessage>)}<T>");
+            throw new Exception($"Message.{nameof(IMessageHandlerService)}服务未集成基类{nameof(BaseMessageHandlerService<>)}<T>");
         }
         #endregion
 

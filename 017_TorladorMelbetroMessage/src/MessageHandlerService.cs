@@ -14,10 +14,11 @@ namespace Torlador.Melbetro.Message
     /// 消息处理程序虚基类
     /// </summary>
     /// <typeparam name="TMessage">相关消息类型</typeparam>
-    abstract class MessageHandlerInnerService<TMessage> : InnerMessageHandlerService<TMessage>, IExecutorFactoryInnerService<IMessageHandleResult> where TMessage : IMessage, new()
+    abstract class MessageHandlerInnerService<TMessage> : InnerMessageHandlerService<TMessage>, IMessageHandlerService where TMessage : IMessage, new()
     {
         public MessageHandlerInnerService() : base() { }
         public MessageHandlerInnerService(string key) : base(key) { }
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
     }
 
@@ -55,7 +56,7 @@ namespace Torlador.Melbetro.Message
     [MyClass("客户端登录消息处理服务,消息由客户端发送给服务端", ClassType.Service, UsingMode.NewInstanceByFramework)]
     class ClientLoginMessageHandler : MessageHandlerInnerService<ClientLoginMessage>
     {
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Scope;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Scoped;
         public override HostType HostType => HostType.Server;
 
         public ClientLoginMessageHandler(string hostKey) : base(hostKey) { }
@@ -207,7 +208,7 @@ namespace Torlador.Melbetro.Message
         {
             var subscriber = await Task.Run(() =>
             {
-                return ServerApp.Instance.HandleSubscribeMessage(application.Key, message.MessageTypeName, message.HandlerType, message.GetText(),sendChannel);
+                return ServerApp.Instance.HandleSubscribeMessage(((IMessageSendChannelInServer)sendChannel).ServerId, message.MessageTypeName, message.HandlerType, message.GetText(),sendChannel);
             });
             MessageHandleResultMessage callbackMsg = new MessageHandleResultMessage(HostKey)
             {

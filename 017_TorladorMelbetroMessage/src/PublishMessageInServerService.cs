@@ -22,6 +22,7 @@ internal class PublishMessageInServerService : BaseService, IPublishMessageToQue
     private bool _is_working=false;
 
     public override ServiceLifeScope LifeScope => ServiceLifeScope.Single;
+    public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
     public bool IsEmpty { get => _queue.IsEmpty; }
     public PublishMessageInServerService(IMessageAdapterService adapterService) : base(false)

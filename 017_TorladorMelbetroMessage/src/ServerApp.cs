@@ -13,12 +13,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.Message
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 消息服务端应用类
     /// </summary>
@@ -65,7 +65,8 @@ namespace Torlador.Melbetro.Message
                 new MessageHandleResultFromClientMessageHandler(this.HostKey),
                 new ClientLoginMessageHandler(this.HostKey),
                 new ClientSubscribeMessageMessageHandler(this.HostKey),
-                new ClientPublisherRegisterMessageHandler(this.HostKey), new ClientPublishMessageRequestMessageHandler(this.HostKey));
+                new ClientPublisherRegisterMessageHandler(this.HostKey), new ClientPublishMessageRequestMessageHandler(this.HostKey),
+                new ClientMessageTypeRegisterMessageHandler(this.HostKey));
 
         }
 

@@ -112,7 +112,7 @@ namespace Torlador.Melbetro.Message
                 entity.MerchId = MessageSchedule.MerchId;
                 entity.FromIp = MessageSchedule.FromIp;
                 entity.Receipt = MessageSchedule.Receipt;
-                entity.SetBodyString(MessageSchedule.MessageKey, MessageSchedule.MessageSchemaKey, MessageSchedule.MessageTypeFullName,
+                entity.SetBodyString(MessageSchedule.MessageKey, MessageSchedule.MessageTypeFullName,
                     MessageSchedule.MessageData, MessageSchedule.BodyFormat);
                 // If a publish throws, the loop stops, the remaining items stay queued and
                 // _is_working stays true.

@@ -3,7 +3,6 @@ using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Message.Entities;
 using Torlador.Melbetro.Provider;
-using Torlador.Melbetro.Sql.Interfaces;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -21,8 +20,9 @@ namespace Torlador.Melbetro.Message
         /// </summary>
         public override ServiceLifeScope LifeScope
         {
-            get => ServiceLifeScope.Property;
+            get => ServiceLifeScope.Singleton;
         }
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         public ServersCollectionManageService(string hostKey) : base(false)
         {
@@ -286,7 +286,7 @@ namespace Torlador.Melbetro.Message
             // The logged total is resolved plus unresolved subscribers. For example, 3 resolved
             // and 2 missing logs a total of 5 and a missing count of 2, even when First sent to
             // only one.
-            LogInfo(ResultCodes.ServiceBusPublishMessage,
+            LogInfo(ResultCodes.PublishMessage,
                 publishPolicy.ToString(),
                 (allSubChannels.Count + count).ToString(),
                 count.ToString(),

@@ -1,13 +1,9 @@
 global using System.Diagnostics;
 global using Torlador.Melbetro;
 global using Torlador.Melbetro.Core;
-global using Torlador.Melbetro.Message.Shared;
-global using Torlador.Melbetro.FileDatabaseIO;
 global using Torlador.Melbetro.Containers;
 global using Torlador.Melbetro.Message.Http;
 global using Microsoft.Extensions.Hosting;
-global using Torlador.Melbetro.Message.Dtos;
-global using Torlador.Melbetro.Message.MessageEvent;
 global using System;
 global using System.Collections.Concurrent;
 global using System.Collections.Generic;

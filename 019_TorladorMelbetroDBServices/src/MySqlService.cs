@@ -514,7 +514,7 @@ namespace Torlador.Melbetro.DBServices
             twoField = false;
 
             StringBuilder selectSql = new StringBuilder();
-            if (opType == TableExistOperationType.Drop || opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn)
+            if (opType == TableExistOperationType.Drop || opType == TableExistOperationType.Alter || opType == TableExistOperationType.AlterAndDropColumn)
             {
                 selectSql.AppendFormat("drop VIEW if EXISTS  {0}; ", tableNamePrefix + baseTable.Table.Name);
             }
@@ -690,7 +690,7 @@ namespace Torlador.Melbetro.DBServices
             }
 
             StringBuilder selectSql = new StringBuilder();
-            if (opType == TableExistOperationType.Drop || opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn)
+            if (opType == TableExistOperationType.Drop || opType == TableExistOperationType.Alter || opType == TableExistOperationType.AlterAndDropColumn)
             {
                 selectSql.Append("drop view if exists " + viewName + ";\r\n");
             }

@@ -34,7 +34,7 @@ namespace Torlador.Melbetro.DBServices
         {
             get
             {
-                return DeleteSqlLimitType.Top;
+                return DeleteSqlLimitType.Limit;
             }
         }
 
@@ -101,7 +101,14 @@ namespace Torlador.Melbetro.DBServices
         {
             DBType = DatabaseType.Sqlite;
             FilePath = ":memory:";
+            // each call opens and disposes its own connection: this one stays open, so the in-memory database lives as long as the service
+            _memoryConnection = (SQLiteConnection)CreateConnection();
+            _memoryConnection.Open();
         }
+
+        private readonly string _memoryName = Guid.NewGuid().ToString("N");
+
+        private SQLiteConnection _memoryConnection;
 
         /// <summary>
         /// Returns a new, unopened connection each call; the caller owns it and must open and
@@ -130,10 +137,11 @@ namespace Torlador.Melbetro.DBServices
         {
             bool flag = FilePath == ":memory:";
 
-            // The in-memory string sets Pooling=False. A file path is concatenated as is, so a
+            // The in-memory string names this service's shared-cache memory database, so all its
+            // connections see the same data. A file path is concatenated as is, so a
             // path containing ';' would split the connection string.
             return flag
-                ? "Data Source=:memory:;Version=3; Cache Size = 30000;New=True;Pooling=False;Max Pool Size=100;LongNames = 0; Timeout = 1000; NoTXN = 0; SyncPragma = NORMAL; StepAPI = 0"
+                ? "FullUri=file:" + _memoryName + "?mode=memory&cache=shared;Version=3; Cache Size = 30000;New=True;Pooling=False;Max Pool Size=100;LongNames = 0; Timeout = 1000; NoTXN = 0; SyncPragma = NORMAL; StepAPI = 0"
                 : "Data Source = " + FilePath + (string.IsNullOrEmpty(Password) ? "" : ";password=" + Password);
 
         }
@@ -854,6 +862,15 @@ namespace Torlador.Melbetro.DBServices
             if (flag6)
             {
                 t = "text";
+            }
+            // SQLite reports the rowid column as "integer" and numeric(p,s) as "numeric": SqlDbType calls them Int and Decimal
+            if (t.Equals("integer"))
+            {
+                t = "int";
+            }
+            if (t.Equals("numeric"))
+            {
+                t = "decimal";
             }
             // Parsing ignores case. A name that is not a SqlDbType member after the rewrites
             // throws an ArgumentException.

@@ -1,15 +1,18 @@
 using System;
 using System.Reflection;
 using Torlador.Melbetro;
-using Torlador.Melbetro.Web;
+using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Web.Core;
+using Torlador.Melbetro.Workflow.Engine;
 using Torlador.Melbetro.Workflow.Model;
 using Torlador.Melbetro.Workflow.Core;
 using Torlador.Melbetro.Workflow.Services;
 
 namespace Torlador.Melbetro.Workflow
 {
+	// the plug-in the web application loads (009 LoadPlugins takes ApiMetaPlugin)
+	using PluginConfig = Torlador.Melbetro.WebApi.ApiMetaPlugin;
+
 	public class Config
 	{
 		static PluginConfig _config;
@@ -27,27 +30,27 @@ namespace Torlador.Melbetro.Workflow
 		{
 			if (_config == null)
 			{
-				ServicesContainer.AddService(new IService[] { new WfStateDbLoggerService(dbSession) });
+				ServicesContainer.AddServices(new IService[] { new WfStateDbLoggerService(dbSession) });
 
 				_config = new PluginConfig(
 					Assembly.GetExecutingAssembly(),
-					path,
 					"melbetro",
-					dbSession);
+					dbSession,
+					true);
 				// Error codes for this plug-in span 0 to 999, matching ResultCode.Start and
 				// ResultCode.End.
 				_config.ErrorCodeStart = 0;
 				_config.ErrorCodeEnd = 999;
-				_config.AddModelType<WfActionLogModel>();
-				_config.AddModelType<WfActionModel>();
-				_config.AddModelType<WfPathModel>();
-				_config.AddModelType<WfStateConditionModel>();
-				_config.AddModelType<WfStateLogModel>();
-				_config.AddModelType<WfStateModel>();
-				_config.AddModelType<WfTemplateModel>();
-				_config.AddModelType<WfTemplateActionModel>();
-				_config.AddModelType<WfEntityModel>();
-				_config.AddModelType<WfEventModel>();
+				_config.InitialModelType<WfActionLogModel>();
+				_config.InitialModelType<WfActionModel>();
+				_config.InitialModelType<WfPathModel>();
+				_config.InitialModelType<WfStateConditionModel>();
+				_config.InitialModelType<WfStateLogModel>();
+				_config.InitialModelType<WfStateModel>();
+				_config.InitialModelType<WfTemplateModel>();
+				_config.InitialModelType<WfTemplateActionModel>();
+				_config.InitialModelType<WfEntityModel>();
+				_config.InitialModelType<WfEventModel>();
 			}
 			return _config;
 		}

@@ -1,6 +1,7 @@
 using System;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
+using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.Workflow.Core;
 using Torlador.Melbetro.Workflow.Model;
 using System.Linq.Expressions;
@@ -28,16 +29,16 @@ namespace Torlador.Melbetro.Workflow
         static WfDataStorage()
         {
             //进行类型缓存
-            MyType.CacheInLocal<WfActionLogModel>();
-            MyType.CacheInLocal<WfActionModel>();
-            MyType.CacheInLocal<WfPathModel>();
-            MyType.CacheInLocal<WfStateConditionModel>();
-            MyType.CacheInLocal<WfStateLogModel>();
-            MyType.CacheInLocal<WfStateModel>();
-            MyType.CacheInLocal<WfTemplateModel>();
-            MyType.CacheInLocal<WfTemplateActionModel>();
-            MyType.CacheInLocal<WfEntityModel>();
-            MyType.CacheInLocal<WfEventModel>();
+            MyType.GetType<WfActionLogModel>();
+            MyType.GetType<WfActionModel>();
+            MyType.GetType<WfPathModel>();
+            MyType.GetType<WfStateConditionModel>();
+            MyType.GetType<WfStateLogModel>();
+            MyType.GetType<WfStateModel>();
+            MyType.GetType<WfTemplateModel>();
+            MyType.GetType<WfTemplateActionModel>();
+            MyType.GetType<WfEntityModel>();
+            MyType.GetType<WfEventModel>();
         }
 
         /// <summary>
@@ -91,20 +92,22 @@ namespace Torlador.Melbetro.Workflow
         /// </summary>
         public T GetObject<T>(string id) where T : WfModelBase, new()
         {
-            return DBSession.GetObject<T>(id);
+            return MyType.GetObject<T>(DBSession, null, id);
         }
 
         public T[] GetObjects<T>(Expression<Func<T, bool>> expression) where T : WfModelBase, new()
         {
-            return DBSession.GetObjects<T>(expression);
+            return MyType.GetObjects<T>(DBSession, null, expression);
         }
 
         /// <summary>
         /// Reports this service to the base class as single.
         /// </summary>
-        public override ServiceProxcy Proxcy
+        public override ServiceLifeScope LifeScope
         {
-            get { return ServiceProxcy.Single; }
+            get { return ServiceLifeScope.Single; }
         }
+
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
     }
 }

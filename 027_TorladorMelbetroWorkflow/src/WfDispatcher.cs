@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 
 namespace Torlador.Melbetro.Workflow
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 工作流引擎。
     /// </summary>

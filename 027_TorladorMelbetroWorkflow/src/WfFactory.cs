@@ -4,6 +4,7 @@ using System.Reflection;
 
 namespace Torlador.Melbetro.Workflow
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 工作流工厂。
     /// </summary>
@@ -142,9 +143,8 @@ namespace Torlador.Melbetro.Workflow
             }
             if (_cache_engines.ContainsKey(key.ToLower()))
             {
-                // The entity removed is the one keyed by the self engine's random key, looked up
-                // under the lower-cased engine key.
-                RemoveWfEntity(_cache_engines[key.ToLower()].SelfEngine.Entity.Key);
+                // The entity removed is the business entity NewEngine added under the engine's key.
+                RemoveWfEntity(_cache_engines[key.ToLower()].Key);
                 _cache_engines.Remove(key.ToLower());
             }
         }

@@ -21,7 +21,7 @@ namespace Tests.P013;
 public sealed class P013App
 {
     public const string Name = "P013 app";
-    public const string ProjectId = "p013-test-project-000000000000000001";
+    public const string ProjectId = "p013-test-project-0000000000001";
     public const string ProjectKey = "0a1b2c3d-4e5f-6a7b-8c9d-0e1f2a3b4c5d";
 
     public ConsoleApplication App { get; }

@@ -103,6 +103,22 @@ namespace Torlador.Melbetro.Core
             return MyType.GetType<T>(false).GetObjects(DbSession, owner, expression, tableNameSuffixList);
         }
         /// <summary>
+        /// 取业务对象(不限对象所属人)
+        /// </summary>
+        protected T GetObject<T>(Expression<Func<T, bool>> expression)
+            where T : IOperation, new()
+        {
+            return GetObject<T>(null, expression);
+        }
+        /// <summary>
+        /// 取业务对象集合(不限对象所属人)
+        /// </summary>
+        protected T[] GetObjects<T>(Expression<Func<T, bool>> expression)
+            where T : IOperation, new()
+        {
+            return GetObjects<T>(null, expression);
+        }
+        /// <summary>
         /// 取业务对象集合
         /// </summary>
         /// <typeparam name="T">对象类型</typeparam>
@@ -334,6 +350,39 @@ namespace Torlador.Melbetro.Core
                 return 0;
             }
             return MyType.DeleteObject(DbSession, owner, obj, type);
+        }
+        /// <summary>
+        /// 保存业务对象集合(不限对象所属人)
+        /// </summary>
+        protected T[] SaveObjects<T>(params T[] objs) where T : IOperation, new()
+        {
+            return SaveObjects<T>(null, objs);
+        }
+        /// <summary>
+        /// 删除业务对象集合(不限对象所属人)
+        /// </summary>
+        protected int DeleteObjects<T>(params T[] objs) where T : IOperation, new()
+        {
+            return DeleteObjects<T>(null, objs);
+        }
+        /// <summary>
+        /// 取业务对象、业务对象集合，保存业务对象，按谓词删除(不限对象所属人；Admin 011、Logger 016 插件的调用形式)
+        /// </summary>
+        protected T GetObject<T>(string key) where T : class, IOperation, new()
+        {
+            return GetObject<T>((IDataOwner)null, key);
+        }
+        protected T[] GetObjects<T>() where T : IOperation, new()
+        {
+            return GetObjects<T>((IDataOwner)null);
+        }
+        protected T SaveObject<T>(T obj) where T : IOperation, new()
+        {
+            return SaveObject<T>(null, obj);
+        }
+        protected int DeleteObjects<T>(Expression<Func<T, bool>> where, int limit = 0) where T : IOperation, new()
+        {
+            return DeleteObjects<T>(null, where, limit);
         }
         /// <summary>
         /// 删除业务对象

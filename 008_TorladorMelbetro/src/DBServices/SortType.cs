@@ -16,6 +16,8 @@ namespace Torlador.Melbetro.DBServices
         /// 升序。
         /// </summary>
         [Value("asc")]
-        ASC
+        ASC,
+        // the name the Logger plug-in (016) uses
+        Descending = DESC
     }
 }

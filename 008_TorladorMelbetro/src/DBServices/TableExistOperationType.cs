@@ -16,6 +16,10 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         Drop,
         // the name the Developer plug-in (014) uses
-        DROP_AND_RECREATE = Drop
+        DROP_AND_RECREATE = Drop,
+        // the name the Logger plug-in (016) uses: create the table when it is missing, leave an existing one as it is
+        CheckAndCreate = Return,
+        // the name the Workflow plug-in (027) uses: drop and create again
+        Recreate = Drop
     }
 }

@@ -580,7 +580,7 @@ namespace Torlador.Melbetro.ORM
                 {
                     if (_fieldsMapBySCode.ContainsKey(prop_attri.ShortCode))
                     {
-                        new ExceptionHook<MetaCodes>(MetaCodes.S2019, Owner.FullName, prop.Name).Submit(OperationType.HiddenAndWarn);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S2019, Owner.FullName, prop.Name, prop_attri.ShortCode).Submit(OperationType.HiddenAndWarn);
                     }
                     else _fieldsMapBySCode.TryAdd(prop_attri.ShortCode, prop_attri);
                 }
@@ -589,7 +589,7 @@ namespace Torlador.Melbetro.ORM
                 {
                     if (_fieldsMapByICode.ContainsKey(prop_attri.IndexCode))
                     {
-                        new ExceptionHook<MetaCodes>(MetaCodes.S2020, Owner.FullName, prop.Name).Submit(OperationType.HiddenAndWarn);
+                        new ExceptionHook<MetaCodes>(MetaCodes.S2020, Owner.FullName, prop.Name, prop_attri.IndexCode).Submit(OperationType.HiddenAndWarn);
                     }
                     else _fieldsMapByICode.TryAdd(prop_attri.IndexCode, prop_attri);
                 }
@@ -1166,6 +1166,10 @@ namespace Torlador.Melbetro.ORM
                 var insertAction = aopFactory.GetInsertingActions(Owner);
                 foreach (var obj in objs)
                 {
+                    // An object in neither state gets here the state the write below gives it, so it
+                    // passes the checks instead of being left out.
+                    if (!obj.HasState(ObjectStateType.Update) && !obj.HasState(ObjectStateType.New))
+                        obj.SetState(obj.HasState(ObjectStateType.Exist) ? ObjectStateType.Update : ObjectStateType.New);
                     // The table-name suffix is computed here, again in the write loop and again in
                     // the after-hook loop. An object whose route returns null is logged and
                     // skipped at each stage.
@@ -1950,11 +1954,11 @@ namespace Torlador.Melbetro.ORM
         {
             if (predicate == null)
             {
-                return _customerAttrs.Select(p=>(TAttribute)(object)p).Where(p => p.GetType() == typeof(TableAttribute)).ToArray();
+                return _customerAttrs.OfType<TAttribute>().ToArray();
             }
             else
             {
-                return _customerAttrs.Select(p => (TAttribute)(object)p).Where(p => p.GetType() == typeof(TableAttribute)).Where(predicate).ToArray();
+                return _customerAttrs.OfType<TAttribute>().Where(predicate).ToArray();
             }
         }
 

@@ -830,7 +830,7 @@ namespace Torlador.Melbetro.ORM
         /// <param name="operationType">操作类型</param>
         /// <param name="tableNameSuffix">表名后缀</param>
         /// <typeparam name="T"></typeparam>
-        public static async Task<int> InitialTableOrViewAsync<T>(IDBSession dbSession,
+        public static async Task<int> InitialTableOrViewAsync<T>(this IDBSession dbSession,
             TableExistOperationType operationType = TableExistOperationType.Alter, string tableNameSuffix = "")
             where T : IOperation, new()
         {

@@ -49,7 +49,7 @@ namespace Torlador.Melbetro.WebApi.Cache
             {
                 throw new System.Exception("缓存通道" + channelName + "不存在");
             }
-            return (IResponseResult)this.GetData(key);
+            return this.GetData<IResponseResult>(key);
 
         }
 

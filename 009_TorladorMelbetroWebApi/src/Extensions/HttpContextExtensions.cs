@@ -625,8 +625,8 @@ namespace Torlador.Melbetro.WebApi.Extensions
             ControllerSetting ctrlSetting = new ControllerSetting()
             {
                 AccessLevel = (context.GetControllerAttribute<ControllerApiAccessLevelAttribute>() ?? new ControllerApiAccessLevelAttribute(ctrlAttribute.AccessLevel ?? ApiAccessLevel.Public)).AccessLevel,
-                AccessScope = (context.GetControllerAttribute<ControllerApiAccessScopeAttribute>() ?? new ControllerApiAccessScopeAttribute(ApiAccessScope.Internet)).AccessScope,
-                UsingType = (context.GetControllerAttribute<ControllerApiUsingTypeAttribute>() ?? new ControllerApiUsingTypeAttribute(ApiUsingType.ForBiz)).UsingType,
+                AccessScope = (context.GetControllerAttribute<ControllerApiAccessScopeAttribute>() ?? new ControllerApiAccessScopeAttribute(ctrlAttribute.AccessScope ?? ApiAccessScope.Internet)).AccessScope,
+                UsingType = (context.GetControllerAttribute<ControllerApiUsingTypeAttribute>() ?? new ControllerApiUsingTypeAttribute(ctrlAttribute.UsingType ?? ApiUsingType.ForBiz)).UsingType,
                 Route = ctrlAttribute
             };
 

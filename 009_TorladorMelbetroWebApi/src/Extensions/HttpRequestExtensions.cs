@@ -45,7 +45,8 @@ namespace Torlador.Melbetro.WebApi.Extensions{
             foreach (var rule in rules)
             {
                 var name = rule.ArgumentName.Trim().ToLower();
-                var item = new ArgumentValue(name, actionArgs.ContainsKey(name) ? actionArgs[name] : null, false, rule);
+                // a rule may name a request value the action takes inside a model (pagesize of a PagingQueryModel, ...)
+                var item = new ArgumentValue(name, actionArgs.ContainsKey(name) ? actionArgs[name] : request.GetRequestData().Get(name)?.ToString(), false, rule);
                 result.AddRange(item.Check().ErrorList);
             }
             return result.ToArray();
@@ -506,7 +507,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
-        internal static string GetAuthorization(this HttpRequest request)
+        public static string GetAuthorization(this HttpRequest request)
         {
             string token = request.Headers.ContainsKey("Authorization") ? request.Headers["Authorization"].ToString() : null;
             if (string.IsNullOrEmpty(token))

@@ -63,6 +63,8 @@ namespace Torlador.Melbetro.WebApi.Filters
                     }
                 }
                 _jsonOption.Converters.Add( new JsonStringEnumConverter() );
+                // the formatter makes the options read-only, which since .NET 8 needs a resolver
+                _jsonOption.TypeInfoResolver = new System.Text.Json.Serialization.Metadata.DefaultJsonTypeInfoResolver();
 
                 _obj.Formatters.Add( new SystemTextJsonOutputFormatter( _jsonOption ) );
                 // IResponseResult values are already enveloped, so they keep their own shape and

@@ -61,6 +61,8 @@ namespace Torlador.Melbetro.WebApi.Filters
                 }
                 //设置枚举为字符类型
                 options.Converters.Add(new JsonStringEnumConverter(null, true));
+                // the formatter makes the options read-only, which since .NET 8 needs a resolver
+                options.TypeInfoResolver = new System.Text.Json.Serialization.Metadata.DefaultJsonTypeInfoResolver();
 
                 uoriginRes.Formatters.Add(new SystemTextJsonOutputFormatter(options));
 

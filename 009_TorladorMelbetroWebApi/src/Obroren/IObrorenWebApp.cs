@@ -21,8 +21,8 @@ namespace Torlador.Melbetro.WebApi.Obroren
 
         string Authorization { get; }
         ApiGatewayType GatewayType { get; }
-        string GatewayEndpoint { get; }
-        string StartupJsUrl { get; }
+        string GatewayEndpoint { get; set; }
+        string StartupJsUrl { get; set; }
         string LogoUrl { get; }
 
         /// <summary>

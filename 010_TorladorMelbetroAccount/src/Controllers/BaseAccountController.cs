@@ -27,6 +27,7 @@ using Torlador.Melbetro.WebApi.Extensions;
 
 namespace Torlador.Melbetro.Account.Controllers
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 账户管理Controller基类
     /// </summary>
@@ -67,6 +68,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// 消核验接口是否正常工作的示例
         /// </summary>
         /// <param name="adapterService">客户端适配器服务</param>
+        [HttpGetService("核验接口是否正常工作的示例")]
         public async Task<object> Test([Service] IAccountAdapterService adapterService)
         {
             var adminAccount = GetObject<Models.Account>(p => p.LoginName == "admin");
@@ -92,6 +94,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// </summary>
         /// <param name="adapterService">客户端适配器服务</param>
         /// <param name="unionAppId">需要获取授权应用的联合ID</param>
+        [HttpPostService("应用授权")]
         public async Task<object> AppAuthorize([Service] IAccountAdapterService adapterService, string unionAppId)
         {
             var accountService = GetService<IAccountService>();
@@ -133,6 +136,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="once">一次性登陆认证码</param>
         /// <param name="browserId">浏览器ID</param>
         [ResponeCache(30)]
+        [HttpGetService("图文验证码")]
         public object ImageCaptcha([Service] IAccountAdapterService adapterService, string once, string browserId)
         {
             var ip = HttpContext.Request.GetClientIp();
@@ -157,6 +161,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="user">用户标识(手机号码|邮箱地址|登录账号)</param>
         /// <param name="channelType">通道类型</param>
         /// <param name="browserId">浏览器ID</param>
+        [HttpPostService("获取验证码")]
         public async Task<object> GetCaptcha(
             [Service] IAccountAdapterService adapterService,
             [FromForm] CaptchaUsageType usageType,
@@ -257,6 +262,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// 登录 WebSocket
         /// </summary>
         /// <param name="adapterService">客户端适配器服务</param>
+        [WebSocketService("登录(WebSocket)")]
         public async Task Login([Service] IAccountAdapterService adapterService)
         {
             if (!HttpContext.WebSockets.IsWebSocketRequest) return;
@@ -290,6 +296,7 @@ namespace Torlador.Melbetro.Account.Controllers
         [ArgumentRule("___data", "数据", 1, 2048)]
         [ArgumentRule("captchaChannel", "验证码通道", 10, 200)]
         [ArgumentRule("browserId", "浏览器ID", 10, 250)]
+        [HttpPostService("登录")]
         public async Task<object> Login([Service] IAccountAdapterService adapterService,
             string browserId, [FromForm] string ___data, [FromForm] string captchaChannel)
         {
@@ -371,8 +378,9 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="captcha">验证码</param>
         /// <param name="captchaChannel">验证码通道</param>
         /// <param name="browserId">浏览器ID</param>
-        [ArgumentRule("channel", "", 11, 11)]
+        [ArgumentRule("captchaChannel", "", 11, 11)]
         [ArgumentRule("captcha", " 验证码", 6, 12)]
+        [HttpPostService("验证码登录")]
         public async Task<object> LoginByCaptcha([Service] IAccountAdapterService adapterService,
             [FromForm] string captcha, [FromForm] string captchaChannel, [FromForm] string browserId)
         {
@@ -464,6 +472,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="adapterService">客户端适配器服务</param>
         /// <param name="token">会话标识(token)</param>
         [ArgumentRule("token", "会话标识(token)", 3, 50)]
+        [HttpPostService("{token}", "检查会话")]
         public async Task<object> CheckSession([Service] IAccountAdapterService adapterService, string token)
         {
             var sessionService = GetService<IAccountSessionService>();
@@ -563,6 +572,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// 退出登录
         /// </summary>
         /// <param name="adapterService">客户端适配器服务</param>
+        [HttpPostService("退出登录")]
         public async Task<object> Logout([Service] IAccountAdapterService adapterService)
         {
             var requestClientApp = await adapterService.GetClientAppAsync(HttpContext);
@@ -598,6 +608,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="newPwd">新密码</param>
         [RequestEncrypt(typeof(ClientKeyPairService), "oldPwd", "newPwd")]
         [ArgumentRule("token", "会话标识(token)", 3, 50)]
+        [HttpPostService("修改密码")]
         public async Task<object> ModifyPassword([Service] IAccountAdapterService adapterService, string oldPwd,
             string newPwd)
         {
@@ -628,6 +639,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="code">验证码</param>
         [ArgumentRule("email", "邮箱地址", 10, 200)]
         [ArgumentRule("code", "验证码", 1, 50)]
+        [HttpPostService("链接邮箱地址")]
         public async Task<object> SetEmailAddress([Service] IAccountAdapterService adapterService,
             [FromForm] string email, string code)
         {
@@ -674,6 +686,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="code">短信验证码</param>
         [ArgumentRule("code", "短信验证码", 4, 8)]
         [ArgumentRule("telephoneNo", "手机号", 5, 11)]
+        [HttpPostService("链接手机号码")]
         public async Task<object> SetTelephoneNo([Service] IAccountAdapterService adapterService, string telephoneNo,
             string code)
         {
@@ -723,6 +736,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="fromIp">来源ip</param>
         [ArgumentRule("code", "加密code", 1, 2000)]
         [ArgumentRule("fromIp", "fromIp", 1, 100)]
+        [HttpPostService("OAuth2的登录接口")]
         public async Task<object> LoginByOAuth2([Service] IAccountAdapterService adapterService, string code, string fromIp)
         {
             var sessionService = GetService<IAccountSessionService>();
@@ -751,7 +765,7 @@ namespace Torlador.Melbetro.Account.Controllers
             json.Add("XingMing", account.LoginName);
             Response.Cookies.Append("token", token);
             Response.Cookies.Append("XingMing", account.LoginName);
-            Response.Cookies.Append("Authorization", HttpContext.Request.GetAuthorization());
+            Response.Cookies.Append("Authorization", HttpContext.Request.GetAuthorization() ?? "");
             return new SuccessResult(json, msg);            
         }
         
@@ -763,6 +777,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="fromIp">来源ip</param>
         [ArgumentRule("code", "加密code", 1, 2000)]
         [ArgumentRule("fromIp", "fromIp", 1, 100)]
+        [HttpPostService("微信小程序的登录回调")]
         public async Task<object> WxAppLoginCallback([Service] IAccountAdapterService adapterService, [FromForm] string code, [FromForm] string fromIp)
         {
             var sessionService = GetService<IAccountSessionService>();
@@ -802,6 +817,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="fromIp">来源ip</param>
         [ArgumentRule("fromIp", "fromIp", 1, 100, false)]
         [ArgumentRule("code", "加密code", 10, 2000)]
+        [HttpPostService("微信网站的登录回调")]
         public async Task<object> WxWebLoginCallback([Service] IAccountAdapterService adapterService, [FromForm] string code, [FromForm] string fromIp)
         {
             var sessionService = GetService<IAccountSessionService>();
@@ -845,6 +861,7 @@ namespace Torlador.Melbetro.Account.Controllers
         [ArgumentRule("fromIp", "fromIp", 1, 100, false)]
         [ArgumentRule("code", "加密code", 10, 2000)]
         [ArgumentRule("state", "state", 1, 200)]
+        [HttpPostService("微信公众号的登录回调")]
         public async Task<object> WxMpLoginCallback([Service] IAccountAdapterService adapterService, [FromForm] string code,
             [FromForm] string state, [FromForm] string fromIp)
         {
@@ -903,7 +920,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// 获取请求公钥信息
         /// </summary>
         /// <param name="browserId">浏览器标识</param>
-        protected override KeyInfo GetRequestKeyInfo(string browserId)
+        protected virtual KeyInfo GetRequestKeyInfo(string browserId)
         {
             var ccs = GetService<IClientKeyPairService>();
             var keyPair = ccs.GetRsaKeyPairByHostKey(browserId, RsaUsageType.ForRequest) ?? ccs.GetRsaKeyPair();
@@ -917,7 +934,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// 获取响应公钥信息
         /// </summary>
         /// <param name="browserId">浏览器标识</param>
-        protected override KeyInfo GetResponeKeyInfo(string browserId)
+        protected virtual KeyInfo GetResponeKeyInfo(string browserId)
         {
             var ccs = GetService<IClientKeyPairService>();
             var keyPair = ccs.GetRsaKeyPairByHostKey(browserId, RsaUsageType.ForResponse) ?? ccs.GetRsaKeyPair();
@@ -934,6 +951,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <param name="key">公钥Key</param>
         [ArgumentRule("browserId", "浏览器ID", 20, 100)]
         [ResponeCache(30)]
+        [HttpGetService("获取公钥信息")]
         public object GetKey(string browserId, string key)
         {
             var ip = HttpContext.Request.GetClientIp();
@@ -946,6 +964,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// <summary>
         /// 上传公钥
         /// </summary>
+        [HttpPostService("上传公钥")]
         public async Task<object> UploadKey([FromForm] string browserId, [FromForm] string captchaChannel, [FromForm] string captcha,
             [FromForm] string fileName)
         {
@@ -984,6 +1003,30 @@ namespace Torlador.Melbetro.Account.Controllers
         #endregion
 
         #region core method
+
+        /// <summary>
+        /// 会话的应用(授权)不存在
+        /// </summary>
+        private DataResult ClientAppNotExists()
+        {
+            return ErrorResult(ResultCode.CurrentAppNotExists, GetClientIp());
+        }
+
+        /// <summary>
+        /// 接收WebSocket消息，直到客户端关闭连接(派生类重写以处理消息)
+        /// </summary>
+        /// <param name="webSocket">已接受的WebSocket</param>
+        /// <param name="authorization">请求的授权信息</param>
+        protected virtual async Task OnWebSocketReceivedMessageAsync(WebSocket webSocket, string authorization)
+        {
+            var buffer = new byte[4096];
+            var result = await webSocket.ReceiveAsync(new ArraySegment<byte>(buffer), HttpContext.RequestAborted);
+            while (!result.CloseStatus.HasValue)
+            {
+                result = await webSocket.ReceiveAsync(new ArraySegment<byte>(buffer), HttpContext.RequestAborted);
+            }
+            await webSocket.CloseAsync(result.CloseStatus.Value, result.CloseStatusDescription, CancellationToken.None);
+        }
 
         private async Task<object> CreateSession(Models.Account account, IRequestClientApp clientApp, string browserId)
         {

@@ -1,4 +1,5 @@
 using Torlador.Melbetro.Account.Models;
+using Torlador.Melbetro.Core;
 using Torlador.Melbetro.WebApi.Core;
 
 namespace Torlador.Melbetro.Account.Core

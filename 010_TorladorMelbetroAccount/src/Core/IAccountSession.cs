@@ -12,5 +12,6 @@ namespace Torlador.Melbetro.Account.Core
         string OpenId { get; }
         string UnionAppId { get; }
         int Status { get; }
+        string NickName { get; }
     }
 }

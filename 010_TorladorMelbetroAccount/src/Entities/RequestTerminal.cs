@@ -1,5 +1,6 @@
 using Torlador.Melbetro.Account.Core;
 using Torlador.Melbetro.Extensions;
+using Torlador.Melbetro.ORM.Core;
 using Torlador.Melbetro.WebApi.Core;
 using LangCode = Torlador.Melbetro.Core.LangCode;
 
@@ -20,6 +21,19 @@ namespace Torlador.Melbetro.Account.Entities
         /// </summary>
         public string LoginName => Account?.Key!;
         public string UserName => Account?.UnionCode!;
+
+        /// <summary>
+        /// 账户终端不做数据权限检查
+        /// </summary>
+        public IDataOwner DataOwner => null;
+
+        /// <summary>
+        /// 指定语言的终端
+        /// </summary>
+        public RequestTerminal(IAccount account, IRequestClientInfo clientInfo, LangCode lang) : this(account, clientInfo)
+        {
+            this.DefaultLang = lang;
+        }
 
         public RequestTerminal(IAccount account, IRequestClientInfo clientInfo)
         {

@@ -14,6 +14,11 @@ namespace Torlador.Melbetro.Account.Handlers
     {
         public override Message.HostType HostType => Message.HostType.AuthorizeCenter;
 
+        public override Melbetro.Core.IMonitorInfo GetMonitorInfo()
+        {
+            return new Melbetro.Core.MonitorInfo(this);
+        }
+
         /// <summary>
         /// Finds the account, checks the password or the captcha for the chosen channel, and signs
         /// the user in. The result message always reports the outcome; the handler result itself is

@@ -9,7 +9,7 @@ namespace Torlador.Melbetro.Account.Messages
     /// several are filled in, the handler lets Email win over PhoneNumber, and PhoneNumber win over
     /// UserName.
     /// </summary>
-    public class UserLoginMessage : BaseMessage
+    public class UserLoginMessage : SubscribeMessage
     {
         public override bool DefaultReceipt { get; set; }
         /// <summary>

@@ -1,5 +1,7 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
+// ModelAopService hands the data owner (IDataOwner, an IOwner) to its hooks
+using IOwner = Torlador.Melbetro.ORM.Core.IDataOwner;
 using Torlador.Melbetro.Helpers;
 
 namespace Torlador.Melbetro.Account.ModelAop
@@ -16,6 +18,11 @@ namespace Torlador.Melbetro.Account.ModelAop
         private const int _TIME = 1742908577;//"2025-03-25 13:16:17 UTC"
 
         protected override IDBSession DbSession => Config.GetConfig().DbSession;
+
+        public override IMonitorInfo GetMonitorInfo()
+        {
+            return new MonitorInfo(this);
+        }
 
         public override bool OnInserting(IOwner owner, Models.Account obj)
         {

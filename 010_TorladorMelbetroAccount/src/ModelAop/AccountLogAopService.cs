@@ -1,5 +1,7 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
+// ModelAopService hands the data owner (IDataOwner, an IOwner) to its hooks
+using IOwner = Torlador.Melbetro.ORM.Core.IDataOwner;
 
 namespace Torlador.Melbetro.Account.ModelAop
 {
@@ -11,6 +13,11 @@ namespace Torlador.Melbetro.Account.ModelAop
     {
 
         protected override IDBSession DbSession => Config.GetConfig().DbSession;
+
+        public override IMonitorInfo GetMonitorInfo()
+        {
+            return new MonitorInfo(this);
+        }
 
         /// <summary>
         /// 插入后执行

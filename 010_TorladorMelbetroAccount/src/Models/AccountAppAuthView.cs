@@ -14,14 +14,14 @@ namespace Torlador.Melbetro.Account.Models {
         /// from the account row linked to this authorization.
         /// </summary>
         [ViewField("login_name", "登录名", 23, "login_name", "account_id", OperatorType.Equal)]
-        [Text("登录名", LangCode.SimpleChinese)]
+        [Text("登录名", LangCode.zh_CN)]
         public string LoginName { get; set; } = "";
 
         [ViewField("telephone", "手机号", 27, "telephone", "account_id", OperatorType.Equal)]
         public string Telephone { get; set; } = "";
 
         [ViewField("email", "邮箱", 26, "email", "account_id", OperatorType.Equal)]
-        [Text("邮箱", LangCode.SimpleChinese)]
+        [Text("邮箱", LangCode.zh_CN)]
         public string Email { get; set; } = "";
 
         /// <summary>
@@ -29,12 +29,12 @@ namespace Torlador.Melbetro.Account.Models {
         /// rather than as a snake_case column name.
         /// </summary>
         [ViewField("wx_union_id", "用户UnionId", 28, "WxUnionId", "account_id", OperatorType.Equal)]
-        [Text("用户UnionId", LangCode.SimpleChinese)]
+        [Text("用户UnionId", LangCode.zh_CN)]
         public string WxUnionId { get; set; } = "";
 
 
         [ViewField("wx_open_id", "用户UnionId", 30, "WxOpenId", "account_id", OperatorType.Equal)]
-        [Text("用户OpenId", LangCode.SimpleChinese)]
+        [Text("用户OpenId", LangCode.zh_CN)]
         public string WxOpenId { get; set; } = "";
     }
 

@@ -18,14 +18,14 @@ namespace Torlador.Melbetro.Account.Models {
         /// 账户ID
         /// </summary>
         [IntegerType("account_id", "加密文件配置id", 22, 13)]
-        [Text("加密文件配置id", LangCode.SimpleChinese)]
+        [Text("加密文件配置id", LangCode.zh_CN)]
         public long AccountId { get; set; }
 
         /// <summary>
         /// 说明,用途备注
         /// </summary>
         [StringType("note_memo", "用途标识", 24, 50)]
-        [Text("用途标识", LangCode.SimpleChinese)]
+        [Text("用途标识", LangCode.zh_CN)]
         public string NoteMemo { get; set; } = "";
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace Torlador.Melbetro.Account.Models {
         /// </summary>
         [PropertyView(ViewFlag.NotList, "default")]
         [TextType("priv_key", "私钥", 26, 1000)]
-        [Text("私钥", LangCode.SimpleChinese)]
+        [Text("私钥", LangCode.zh_CN)]
         public string PrivateKey { get; set; } = "";
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Torlador.Melbetro.Account.Models {
         /// </summary>
         [PropertyView(ViewFlag.None, "default")]
         [TextType("pub_key", "公钥", 32, 1000)]
-        [Text("公钥", LangCode.SimpleChinese)]
+        [Text("公钥", LangCode.zh_CN)]
         public string PublicKey { get; set; } = "";
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Torlador.Melbetro.Account.Models {
         /// 密钥
         /// </summary>
         [TextType("secret", "密钥", 36, 100)]
-        [Text("密钥", LangCode.SimpleChinese)]
+        [Text("密钥", LangCode.zh_CN)]
         public string HmacSHA256Key { get; set; } = "";
 
         /// <summary>
@@ -80,14 +80,14 @@ namespace Torlador.Melbetro.Account.Models {
         /// 过期时间
         /// </summary>
         [IntegerType("expire_at", "过期时间", 40, 13)]
-        [Text("过期时间", LangCode.SimpleChinese)]
+        [Text("过期时间", LangCode.zh_CN)]
         public long ExpireAt { get; set; }
 
         /// <summary>
         /// 指示密钥对状态，0常规，1失效
         /// </summary>
         [IntegerType("is_abandoned", "已弃置", 42, 10)]
-        [Text("已弃置", LangCode.SimpleChinese)]
+        [Text("已弃置", LangCode.zh_CN)]
         public int IsAbandoned { get; set; }
     }
 }

@@ -9,21 +9,25 @@ using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.Core;
 using Torlador.Melbetro.Security;
-using Torlador.Melbetro.Web;
-using Torlador.Melbetro.WebApi.Monitor;
 using Torlador.Melbetro.WebApi.Security;
 
 namespace Torlador.Melbetro.Account.Services;
+using Exception = System.Exception;
 
 /// <summary>
 /// 客户端密钥对服务
 /// </summary>
-internal class ClientKeyPairService : BizBaseService, IClientKeyPairService
+internal class ClientKeyPairService : BizBaseService, IClientKeyPairService, IRequestDecryptService
 {
     public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
     protected override IDBSession DbSession => Config.GetConfig().DbSession;
 
     public ClientKeyPairService() : base(false) { }
+
+    public override IMonitorInfo GetMonitorInfo()
+    {
+        return new MonitorInfo(this);
+    }
 
     /// <summary>
     /// 获取用户端加密客户端请求数据的密钥对
@@ -147,7 +151,7 @@ internal class ClientKeyPairService : BizBaseService, IClientKeyPairService
 
     public ClientRsaKeyPair[] GetExpiredObjects(RsaUsageType usageType)
     {
-        var objs = GetObjects<ClientRsaKeyPair>(null, p => p.ExpireAt > DateTime.Now.ToLongTimeStamp() && p.UsageType == usageType);
+        var objs = GetObjects<ClientRsaKeyPair>(null, p => p.ExpireAt < DateTime.Now.ToLongTimeStamp() && p.UsageType == usageType);
         // Never returns null, so callers can iterate without checking.
         return objs != null ? objs : Array.Empty<ClientRsaKeyPair>();
     }
@@ -157,9 +161,9 @@ internal class ClientKeyPairService : BizBaseService, IClientKeyPairService
         var result = 0;
         try
         {
-            GetDBOperator<ClientRsaKeyPair>()
+            result = GetDBOperator<ClientRsaKeyPair>()
                 .Delete()
-                .Where(p => p.ExpireAt > DateTime.Now.AddDays(1).ToLongTimeStamp() && p.UsageType == usageType)
+                .Where(p => p.ExpireAt < DateTime.Now.AddDays(-1).ToLongTimeStamp() && p.UsageType == usageType)
                 .Execute<int>();
         }
         catch (Exception)
@@ -192,6 +196,14 @@ internal class ClientKeyPairService : BizBaseService, IClientKeyPairService
         }
         return requestData;
     }
+    /// <summary>
+    /// 解密客户端请求([RequestEncrypt]的ActionFilter按此调用)
+    /// </summary>
+    string IRequestDecryptService.RequestDecrypt(string requestHostAddress, string requestData, string rsakey)
+    {
+        return RequestDecrypt(requestData, rsakey);
+    }
+
     public async Task<string> ResponeEncryptAsync(string responeData, string hostKey, string clientIp, HttpContext context)
     {
         var accountSvc = GetService<IAccountAdapterService>();

@@ -38,6 +38,7 @@ namespace Torlador.Melbetro.Admin.Controllers
         /// <returns></returns>
         [ArgumentRule("keyword", "关键字【keyword】", 1, 100, false, ValueFilterLevel.Strict)]
 
+        [HttpGetService("获取页面列表")]
         public object[] GetPageList([FromQuery]string keyword)
         {
             if (string.IsNullOrEmpty(keyword))
@@ -67,6 +68,7 @@ namespace Torlador.Melbetro.Admin.Controllers
         /// </summary>
         /// <param name="pageNo"></param>
         /// <returns></returns>
+        [HttpGetService("获取页面配置")]
         public object AddPageConfig(string pageNo)
         {
             string authorization = this.GetRequestAuthorization();
@@ -89,6 +91,7 @@ namespace Torlador.Melbetro.Admin.Controllers
         /// <param name="labelWidth"></param>
         /// <param name="sortIndex"></param>
         /// <returns></returns>
+        [HttpPostService("添加页面Form字段")]
         public object AddFormField(string pageNo,
             [FromForm] string name,
             [FromForm]string text,
@@ -142,6 +145,7 @@ namespace Torlador.Melbetro.Admin.Controllers
         /// <param name="format"></param>
         /// <param name="sortIndex"></param>
         /// <returns></returns>
+        [HttpPostService("添加页面Grid字段")]
         public object AddGridColumn(string pageNo,
             [FromForm] string name,
             [FromForm] string text,
@@ -194,6 +198,7 @@ namespace Torlador.Melbetro.Admin.Controllers
         /// <param name="dataIndexList"></param>
         /// <param name="sortIndex"></param>
         /// <returns></returns>
+        [HttpPostService("添加页面条件字段")]
         public object AddSearchColumn(string pageNo,
             [FromForm] string name,
             [FromForm] string xtype,

@@ -52,6 +52,7 @@ namespace Torlador.Melbetro.Admin.Controllers
 
         [ArgumentRuleAttribute("pageIndex", "分页页码", 0, 99999)]
         [ArgumentRuleAttribute("pageSize", "分页大小", 1, 99999)]
+        [HttpGetService("会话列表")]
         public object GetSessionList(int pageIndex = 0, int pageSize = 100)
         {
             var sessions = ServicesContainer.GetService<ISessionCacheService>().GetAllSession();
@@ -72,7 +73,7 @@ namespace Torlador.Melbetro.Admin.Controllers
                 table.Rows.Add(new object[]
                 {
                     session.ObjectKey,
-                    session.UserId,
+                    session.UserKey,
                     session.ClientIp,
                     session.CreateTime.ToString(),
                     session.ExpireAt.ToString(),
@@ -91,6 +92,7 @@ namespace Torlador.Melbetro.Admin.Controllers
             return response;
         }
 
+        [HttpGetService("测试SDK客户端登录")]
         public async Task<object> TestSDKClient([Service]ISDKReferenceService sdkReferenceService, string key)
         {
             var sdkReference = GetObject<SDKReference>(key);
@@ -141,6 +143,7 @@ namespace Torlador.Melbetro.Admin.Controllers
             return ErrorResult(ResultCode.SDKReferenceTestLoginFail, JsonObject<object>.GetJsonString(args[0], true));
         }
 
+        [HttpPostService("设置SDK引用")]
         public object SetSDKReference(string key, [FromForm]string loginUrl, [FromForm]string clientId, [FromForm]string authorization)
         {
             var item = GetObject<SDKReference>(key);
@@ -158,9 +161,10 @@ namespace Torlador.Melbetro.Admin.Controllers
             return item;
         }
 
+        [HttpPostService("同步SDK引用")]
         public object SyncSDKReferences([Service]ISDKReferenceService referenceService)
         {
-            return referenceService.SyncSDKReferences();
+            return referenceService.SyncSDKReferences(DateTime.Now.ToLongTimeStamp());
         }
     }
 }

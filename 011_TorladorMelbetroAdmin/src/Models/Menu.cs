@@ -19,7 +19,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// <summary>
         /// 前端应用ID
         /// </summary>
-        [PropertyView(ViewFlag.GridAndForm, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnList | ViewFlag.VisbileOnDetail, "default")]
         [ForeignerValue(typeof(SysConfig), "Value", "选择页面基类", new[] { "Text", "Code", "Value" },
             "Group", "Equals", ConfigGroupType.UnionAppId)]
         [StringType("un_app_id", "前端应用ID", 24, 50)]
@@ -57,7 +57,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// <summary>
         /// 页面ID
         /// </summary>
-        [PropertyView(ViewFlag.GridAndForm, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnList | ViewFlag.VisbileOnDetail, "default")]
         [ForeignerKey(typeof(Page), "Name", "Id", false, "选择页面",
             new[] { "PageNO", "UnionAppId", "Name", "ClassName", "Description" },
             "UnionAppId", "equals", "{{=UnionAppId}}")]

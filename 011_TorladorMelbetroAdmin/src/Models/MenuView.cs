@@ -14,9 +14,9 @@ namespace Torlador.Melbetro.Admin.Models
         /// Hidden from the view and from search. It is shown as a centered image whose URL is built
         /// from UnionAppId.
         /// </summary>
-        [PropertyView(ViewFlag.Hide | ViewFlag.DoNotSearch)]
+        [PropertyView(ViewFlag.HiddenOnList | ViewFlag.HiddenOnDetail | ViewFlag.UnSelected)]
         [RedundanceProperty("un_app_logo", "所属应用", Width = 80)]
-        [ColumnView(ColumnViewType.Image, Align = TextAlign.Center, NavigateUrlFormat = "http://unapp.logo-host.example/merch/logo/{{=UnionAppId}}.png")]
+        [ColumnViewXtype("image", "http://unapp.logo-host.example/merch/logo/{{=UnionAppId}}.png", TextAlign.Center)]
         [Text("所属应用", Localize = "un_app_logo")]
         public string UnionAppLogo { get; set; }
 

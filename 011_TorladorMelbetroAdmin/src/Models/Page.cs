@@ -29,7 +29,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// <summary>
         /// 页面编号
         /// </summary>
-        [PropertyView(ViewFlag.UniqueForm, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail | ViewFlag.Unique, "default")]
         [StringType("page_no", "页面编号", 24, 10)]
         [Text("页面编号")]
         public string PageNO { get; set; }
@@ -123,7 +123,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// <summary>
         /// 配置Json
         /// </summary>
-        [PropertyView(ViewFlag.Form, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
         [FileField(ApplicationFileType.PageJsonOrHtml)]
         [TextType("config_json", "配置数据", 58, 256)]
         [Text("配置数据")]
@@ -139,7 +139,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// <summary>
         /// 静态化页面通用配置冗余属性：是表单
         /// </summary>
-        [PropertyView(ViewFlag.Form, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
         [RedundanceProperty("is_form", "是表单", 500, 300, BaseDataType.Boolean)]
         public bool IsForm {
             // These redundant flags have no setter and are worked out from Type on every read, so
@@ -151,7 +151,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// <summary>
         /// 静态化页面通用配置冗余属性：是列表
         /// </summary>
-        [PropertyView(ViewFlag.Form, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
         [RedundanceProperty("is_list", "是列表", 500, 300, BaseDataType.Boolean)]
         public bool IsList {
             // Type == 0 compares against the enum's zero value, which is also the default of an
@@ -163,7 +163,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// <summary>
         /// 静态化页面通用配置冗余属性：是对话框
         /// </summary>
-        [PropertyView(ViewFlag.Form, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
         [RedundanceProperty("is_dialog", "是对话框", 500, 300, BaseDataType.Boolean)]
         public bool IsDialog {
             // The flags are not exclusive. For example, FormDialog makes both IsForm and IsDialog
@@ -175,7 +175,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// <summary>
         /// 静态化页面通用配置冗余属性：是页面
         /// </summary>
-        [PropertyView(ViewFlag.Form, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
         [RedundanceProperty("is_page", "是页面", 500, 300, BaseDataType.Boolean)]
         public bool IsPage {
             // No type named here also appears in the IsDialog check, so for these named values a

@@ -16,7 +16,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// <summary>
         /// 页面ID
         /// </summary>
-        [PropertyView(ViewFlag.ReadOnlyForm, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail, "default")]
         [IntegerType("page_id", "页面ID", 22, 13, 0)]
         [Text("页面ID")]
         public long PageId { get; set; }

@@ -18,7 +18,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// <summary>
         /// PageId can be edited but is hidden from list views.
         /// </summary>
-        [PropertyView(ViewFlag.Edit | ViewFlag.ListHide, "default")]
+        [PropertyView(ViewFlag.CanWrite | ViewFlag.HiddenOnList, "default")]
         [IntegerType("page_id", "页面ID", 22, 13)]
         [Text("页面ID")]
         public long PageId { get; set; }

@@ -14,12 +14,12 @@ namespace Torlador.Melbetro.Admin.Models
     {
         #region EntityProperties
 
-        [PropertyView(ViewFlag.Edit | ViewFlag.ListHide, "default")]
+        [PropertyView(ViewFlag.CanWrite | ViewFlag.HiddenOnList, "default")]
         [IntegerType("page_id", "页面ID", 22, 13)]
         [Text("页面ID")]
         public long PageId { get; set; }
 
-        [StringType("名 称", "name", 24, 50)]
+        [StringType("name", "名 称", 24, 50)]
         [Text("name")]
         public string Name { get; set; }
 

@@ -19,7 +19,7 @@ namespace Torlador.Melbetro.Admin.Models
         /// AssemblyName, AssemblyTitle, ProductName and SDKClientType are shown in lists and edit
         /// forms of the default view.
         /// </summary>
-        [PropertyView(ViewFlag.ListShow | ViewFlag.Edit, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnList | ViewFlag.CanWrite, "default")]
         [StringType("assembly_name", "SDK程序集标识", 20, 100)]
         [Text("SDK程序集标识")]
         public string AssemblyName { get; set; }
@@ -28,19 +28,19 @@ namespace Torlador.Melbetro.Admin.Models
         [Text("SDK程序集版本")]
         public string AssemblyVersion { get; set; }
 
-        [PropertyView(ViewFlag.ListShow | ViewFlag.Edit, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnList | ViewFlag.CanWrite, "default")]
         [StringType("assembly_title", "SDK程序集标题", 24, 50)]
         [Text("SDK程序集标题")]
         public string AssemblyTitle { get; set; }
 
 
-        [PropertyView(ViewFlag.ListShow | ViewFlag.Edit, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnList | ViewFlag.CanWrite, "default")]
         [StringType("product_name", "SDK程序集产品名称", 26, 100)]
         [Text("SDK程序集产品名称")]
         public string ProductName { get; set; }
 
 
-        [PropertyView(ViewFlag.ListShow | ViewFlag.Edit, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnList | ViewFlag.CanWrite, "default")]
         [StringType("sdk_client_type", "SDK客户端类名称", 27, 100)]
         [Text("SDK客户端类名称")]
         public string SDKClientType { get; set; }

@@ -3,6 +3,7 @@ using Torlador.Melbetro.Admin.Models;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.ORM.BizModel;
 using System;
 
 namespace Torlador.Melbetro.Admin.Services

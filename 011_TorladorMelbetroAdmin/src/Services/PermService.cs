@@ -3,6 +3,7 @@ using Torlador.Melbetro.Admin.Models;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.Extensions;
 using System;
 using System.Collections.Generic;
@@ -25,6 +26,8 @@ namespace Torlador.Melbetro.Admin.Services
             }
         }
         public PermService() : base(false) { }
+
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         /// <summary>
         /// Upserts a role keyed by name within the organisation; orgId 0 is matched as an ordinary

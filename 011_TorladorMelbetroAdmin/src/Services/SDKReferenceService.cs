@@ -1,6 +1,7 @@
 using Torlador.Melbetro.Admin.Models;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.SDK;
 using Torlador.Melbetro.WebApi;
 using System;
@@ -42,6 +43,8 @@ namespace Torlador.Melbetro.Admin.Services
             CacheChannelName = sdkReferenceCacheChannelName;
             AddSDKReferences(sdkAssemblyList);
         }
+
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         /// <summary>
         /// Cancels only once; a source that is already cancelled stays cancelled until a caller

@@ -19,6 +19,8 @@ namespace Torlador.Melbetro.Admin.Services
         {
 
         }
+
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
         /// <summary>
         /// Loads the SysUser row by its key and returns it through the ISysUser interface.
         /// </summary>

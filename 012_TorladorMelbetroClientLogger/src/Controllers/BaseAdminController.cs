@@ -121,7 +121,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
                 },
                 {
                     "op",
-                    OperatorType.equal.ToString()
+                    OperatorType.Equal.ToString()
                 },
                 {
                     "value",
@@ -130,10 +130,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
             });
             // The where and sort names are resolved against the chosen model type, so they must be
             // properties of that type.
-            return  base.GetPagingJson(new QueryDataSource()
-            {
-                ModelType       =objType
-            }, queryArgs.ConvertToOption(objType), ViewFlag.DefaultViewAndDefaultSaveLoad);
+            return  base.GetPagingJson(new QueryDataSource(DbSession, objType), queryArgs.ConvertToOption(objType), ViewFlag.DefaultViewAndDefaultSaveLoad);
         }
 
         /// <summary>
@@ -178,7 +175,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
             }
             // The key is looked up only in the table of the mapped type, so a key from another log
             // kind is not found through this type.
-            return	objType.GetObject(DbSession, key);
+            return	objType.GetObject(DbSession, DataOwner, key);
         }
 
         /// <summary>

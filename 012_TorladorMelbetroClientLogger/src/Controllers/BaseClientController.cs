@@ -520,7 +520,7 @@ public abstract class BaseClientController : BaseController
             System.Console.WriteLine($"{DateTime.Now:yyyy-MM-dd HH:mm:ss}-ClientLogApi异常：{item.Message}");
         }
         // It always returns true for the whole list, whatever the exceptions were.
-        return new ExceptionHandleResult(true);
+        return new ExceptionHandleResult(true, null);
     }
     #endregion
 }

@@ -8,7 +8,6 @@ using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.ORM;
-using Torlador.Melbetro.ORM.Attributes;
 using Torlador.Melbetro.ORM.Core;
 using Torlador.Melbetro.ORM.DBServices;
 using Torlador.Melbetro.WebApi;
@@ -20,6 +19,9 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.ClientLogger.Controllers
 {
+    // the older name of the page log levels
+    using PageLogType = Torlador.Melbetro.ClientLogger.Core.PageActionType;
+
     /// <summary>
     /// 前端日志服务
     /// </summary>
@@ -62,7 +64,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
         public object GetLogList(ClientLogType logType, [FromQuery] PagingQueryModel queryArgs)
         {
             // The ClientLogType value selects the mapped entity whose table is queried; any value
-            // not listed falls through to PageLog, so the NULL check below has to reject NULL
+            // not listed falls through to PageActionLog, so the NULL check below has to reject NULL
             // explicitly.
             IMyType my = null;
             switch (logType)
@@ -84,12 +86,12 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
                     break;
                 case ClientLogType.PageLog:
                 default:
-                    my = MyType.GetType<PageLog>();
+                    my = MyType.GetType<PageActionLog>();
                     break;
             }
 
             // Runs after the switch, so a NULL type is rejected only here; without it the request
-            // would list PageLog rows.
+            // would list PageActionLog rows.
             if (logType == ClientLogType.NULL)
             {
                 return LogError(ResultCode.L102, logType.ToString());
@@ -105,14 +107,13 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
             // Newest entries come first by logtime, and the ProjectId filter is always appended,
             // so a client can only list rows of the project this container serves, whatever where
             // clause it sends.
-            queryArgs.AddSort(new { name = "logtime", direction = "desc" });
-            queryArgs.AddWhere(new { name = "ProjectId", op = OperatorType.Equal.ToString(), value = ServicesContainer.ProjectId });
-            // Excluding comments and mapping-only fields keeps the paged rows to the stored
-            // columns.
+            queryArgs.AddSort(new RequestJson { { "name", "logtime" }, { "direction", "desc" } });
+            queryArgs.AddWhere(new RequestJson { { "name", "ProjectId" }, { "op", OperatorType.Equal.ToString() }, { "value", ServicesContainer.ProjectId } });
+            // The rows carry the fields of the default view and the saved fields.
             return GetPagingJson(
-                new QueryDataSource() { ModelType = my },
+                new QueryDataSource(DbSession, my),
                 queryArgs.ConvertToOption(my),
-                ORM.ClassModel.PropertyFlag.ExcludeComments | ORM.ClassModel.PropertyFlag.ExcludeIsMappingField);
+                ORM.ClassModel.ViewFlag.DefaultViewAndDefaultSaveLoad);
         }
 
         /// <summary>
@@ -122,7 +123,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
         /// <param name="key">日志记录主键</param>
         [ArgumentRule("modeltype", "modeltype", 0, 1000, true)]
         [ArgumentRule("key", "key", 30, 40, true)]
-        [HttpGetService("{logType}", "获取日志详细信息", true)]
+        [HttpGetService("{logType}", "获取日志详细信息")]
         public object GetLog(ClientLogType logType, string key)
         {
             // A NULL type is logged and answered with an empty object instead of an error result,
@@ -133,7 +134,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
                 return new { };
             }
             IMyType my = null;
-            // Same mapping as in GetLogList: unlisted types read from the PageLog table.
+            // Same mapping as in GetLogList: unlisted types read from the PageActionLog table.
             switch (logType)
             {
                 case ClientLogType.PageTiming:
@@ -153,12 +154,12 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
                     break;
                 case ClientLogType.PageLog:
                 default:
-                    my = MyType.GetType<PageLog>();
+                    my = MyType.GetType<PageActionLog>();
                     break;
             }
             // Looks up the row by primary key in the table chosen above; the key length is limited
             // to 30 to 40 characters by the argument rule.
-            return my.GetObject(DbSession, key);
+            return my.GetObject(DbSession, DataOwner, key);
         }
 
         /// <summary>
@@ -167,7 +168,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
         /// <param name="enable">需要设置成的状态</param>
         [ArgumentRule("logLevel", "日志级别【logLevel】", 1, 50, true)]
         [ArgumentRule("enable", "启动【enable】", 1, 50, true)]
-        [HttpPostService("启动或关闭指定级别UI日志(系统重启后失效)", true, false, true, true, false)]
+        [HttpPostService("启动或关闭指定级别UI日志(系统重启后失效)")]
         public object SetLogLevel([ServiceAttribute] IClientLogService logService, [FromForm] ClientLogType logLevel, [FromForm] bool enable)
         {
             // LogLevel is a flag set, so enabling ORs in the bits and disabling clears them; a
@@ -203,7 +204,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
         /// <param name="enable">需要设置成的状态</param>
         [ArgumentRule("pageLogLevel", "日志级别【pageLogLevel】", 1, 50, true)]
         [ArgumentRule("enable", "启动【enable】", 1, 50, true)]
-        [HttpPostService("启动或关闭指定级别UI日志(系统重启后失效)", true, false, true, true, false)]
+        [HttpPostService("启动或关闭指定级别UI日志(系统重启后失效)")]
         public object SetPageLogLevel([ServiceAttribute] IClientLogService logService, [FromForm] PageLogType pageLogLevel, [FromForm] bool enable)
         {
             // Same flag handling as SetLogLevel, applied to the page log levels Debug, Info, Warn
@@ -233,7 +234,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
         /// <summary>
         /// 获取当前启用的详细日志类型
         /// </summary>
-        [HttpGetService("获取日志等级开启状态", true, false, true, false, true, false)]
+        [HttpGetService("获取日志等级开启状态")]
         public object GetLogLevel([ServiceAttribute] IClientLogService logService)
         {
             // A type counts as enabled only when all of its bits are set in the current level.
@@ -460,35 +461,35 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
                                     case PageLogType.None:
                                         break;
                                     case PageLogType.Debug:
-                                        clientLogSvr.Debug(logTime, user, info, item);
+                                        clientLogSvr.Debug(null, null, null, null, 0, 0, null, logTime, user, info, item);
                                         break;
                                     case PageLogType.Info:
-                                        clientLogSvr.Info(logTime, user, info, item);
+                                        clientLogSvr.Info(null, null, null, null, 0, 0, null, logTime, user, info, item);
                                         break;
                                     case PageLogType.Warn:
-                                        clientLogSvr.Warn(logTime, user, info, item);
+                                        clientLogSvr.Warn(null, null, null, null, 0, 0, null, logTime, user, info, item);
                                         break;
                                     case PageLogType.Error:
-                                        clientLogSvr.Error(logTime, user, info, item);
+                                        clientLogSvr.Error(null, null, null, null, 0, 0, null, logTime, user, info, item);
                                         break;
                                     default:
                                         break;
                                 }
                                 break;
                             case ClientLogType.ClientMemory:
-                                clientLogSvr.PageMemory(logTime, user, info, item);
+                                clientLogSvr.PageMemory(null, null, null, null, 0, 0, null, logTime, user, info, item);
                                 break;
                             case ClientLogType.PageEvent:
-                                clientLogSvr.PageEvent(logTime, user, info, item);
+                                clientLogSvr.PageEvent(null, null, null, null, 0, 0, null, logTime, user, info, item);
                                 break;
                             case ClientLogType.PageTiming:
-                                clientLogSvr.PageTiming(logTime, user, info, item);
+                                clientLogSvr.PageTiming(null, null, null, null, 0, 0, null, logTime, user, info, item);
                                 break;
                             case ClientLogType.PageView:
-                                clientLogSvr.PageView(logTime, user, info, item);
+                                clientLogSvr.PageView(null, null, null, null, 0, 0, null, logTime, user, info, item);
                                 break;
                             case ClientLogType.PerformanceEntry:
-                                clientLogSvr.PageEntry(logTime, user, info, item);
+                                clientLogSvr.PageEntry(null, null, null, null, 0, 0, null, logTime, user, info, item);
                                 break;
                             default:
                                 LogError(ResultCode.L501, "UILogLevelTypes", item.ToString(), info.URL);

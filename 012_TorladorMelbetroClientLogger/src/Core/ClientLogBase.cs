@@ -45,7 +45,12 @@ namespace Torlador.Melbetro.ClientLogger.Core
         /// be added here too, or it is left out of All.
         /// </summary>
         [Text("全部")]
-        All = PageAction | ClientMemory | PerformanceEntry | PageView | PageEvent | PageTiming
+        All = PageAction | ClientMemory | PerformanceEntry | PageView | PageEvent | PageTiming,
+
+        // the names the admin controllers use for no category, and the older name of the page actions
+        NotSet = None,
+        NULL = None,
+        PageLog = PageAction
     }
 
     /// <summary>

@@ -29,6 +29,12 @@ namespace Torlador.Melbetro.ClientLogger.Core
         Error = 1 << 3,
 
         /// <summary>
+        /// A page's own action type; the intake writes no entry for it.
+        /// </summary>
+        [Text("自定义")]
+        Custom = 1 << 4,
+
+        /// <summary>
         /// All is 15 and must be extended when a level is added.
         /// </summary>
         [Text("全部")]

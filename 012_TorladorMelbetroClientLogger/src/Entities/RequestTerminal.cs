@@ -1,5 +1,6 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
+using Torlador.Melbetro.ORM.Core;
 using Torlador.Melbetro.WebApi.Core;
 
 namespace Torlador.Melbetro.ClientLogger.Entities;
@@ -11,6 +12,10 @@ public class RequestTerminal : IRequestTerminal, ITerminal
     public IRequestClientInfo ClientInfo { get; private set; }
 
     public string FromIp { get; private set; }
+
+    public string RequestId => ClientInfo?.RequestId;
+
+    public IDataOwner DataOwner => null;
 
     /// <summary>
     /// Both arguments may be null; DefaultLang keeps its default value when no Accept-Language

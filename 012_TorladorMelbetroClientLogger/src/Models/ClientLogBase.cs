@@ -26,12 +26,12 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     /// </summary>
     public abstract string GetIndex();
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("url", "URL", 24, 500, "", StringFormatType.Text, "", false, false)]
     [Text("URL", LangCode.zh_CN)]
     public string URL { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("title", "标题", 26, 300, "", StringFormatType.Text, "", false, false)]
     [Text("标题", LangCode.zh_CN)]
     public string Title { get; set; }
@@ -39,27 +39,27 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     /// <summary>
     /// Time reported by the browser, stored as an integer column with 13 digits.
     /// </summary>
-    [ColumnView("yyyy-MM-dd HH:mm:ss fff", TextAlign.Center, "date", null)]
-    [PropertyView(ViewFlag.Search | ViewFlag.Column | ViewFlag.Form, "default")]
+    [ColumnViewXtype("date", "yyyy-MM-dd HH:mm:ss fff", TextAlign.Center, null)]
+    [PropertyView(ViewFlag.Search | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [IntegerType("c_log_time", "客户端记录时间", 28, 13, 0, false, "", false, false)]
     public DateTime LogTime { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("origin", "Origin", 32, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Origin", LangCode.zh_CN)]
     public string Origin { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("referer", "Referrer", 34, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Referrer", LangCode.zh_CN)]
     public string Referrer { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("referr", "渠道", 35, 30, "", StringFormatType.Text, "", false, false)]
     [Text("渠道", LangCode.zh_CN)]
     public string ReferrChannel { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("user_agent", "UserAgent", 36, 1000, "", StringFormatType.Text, "", false, false)]
     [Text("UserAgent", LangCode.zh_CN)]
     public string UserAgent { get; set; }
@@ -84,7 +84,7 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     [Text("分辨率:高", LangCode.zh_CN)]
     public int AvailHeight { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("client_ip", "客户端IP", 44, 50, "", StringFormatType.Text, "", false, false)]
     [Text("客户端IP", LangCode.zh_CN)]
     public string ClientIp { get; set; }
@@ -102,7 +102,7 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     [Text("DNT", LangCode.zh_CN)]
     public int DNT { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("cookies", "cookies", 72, 1000, "", StringFormatType.Text, "", false, false)]
     [Text("cookies", LangCode.zh_CN)]
     public string Cookies { get; set; }
@@ -112,7 +112,7 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     [Text("会话ID", LangCode.zh_CN)]
     public string SessionId { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("op_user", "操作人", 74, 40, "", StringFormatType.Text, "", false, false)]
     [Text("操作人", LangCode.zh_CN)]
     public string User { get; set; }
@@ -142,22 +142,22 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     [Text("Content-Length", LangCode.zh_CN)]
     public long ContentLength { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("content_type", "Content-Type", 166, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Content-Type", LangCode.zh_CN)]
     public string ContentType { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("remote_host", "Remote Host", 167, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Host", LangCode.zh_CN)]
     public string RemoteHost { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("from_unapp_id", "终端应用", 168, 100, "", StringFormatType.Text, "", false, false)]
     [Text("终端应用", LangCode.zh_CN)]
     public string FromUnionAppId { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("host_ip", "主机IP", 180, 30, "", StringFormatType.Text, "", false, false)]
     [Text("主机IP", LangCode.zh_CN)]
     public string HostIp { get; set; }
@@ -166,8 +166,8 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     /// Time the server built the object, set at construction, independent of the browser-reported
     /// LogTime.
     /// </summary>
-    [ColumnView("yyyy-MM-dd HH:mm:ss fff", TextAlign.Center, "date", null)]
-    [PropertyView(ViewFlag.Search | ViewFlag.Column | ViewFlag.Form, "default")]
+    [ColumnViewXtype("date", "yyyy-MM-dd HH:mm:ss fff", TextAlign.Center, null)]
+    [PropertyView(ViewFlag.Search | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [IntegerType("s_log_time", "服务端记录时间", 30, 13, 0, false, "", false, false)]
     public DateTime ServerLogTime { get; set; } = DateTime.Now;
 
@@ -188,7 +188,7 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     {
         if (dbSession != null)
         {
-            MyType.GetType(GetType()).SaveObject(dbSession, this);
+            MyType.GetType(GetType()).SaveObject(dbSession, null, this);
         }
     }
 

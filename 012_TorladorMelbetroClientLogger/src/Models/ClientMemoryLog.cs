@@ -18,7 +18,7 @@ public class ClientMemoryLog : ClientLogBase
 {
     private static long index;
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("log_level", "日志等级", 31, 20, "", StringFormatType.Text, "", false, false)]
     [Text("日志等级", LangCode.zh_CN)]
     public override ClientLogType LogType
@@ -32,22 +32,22 @@ public class ClientMemoryLog : ClientLogBase
         }
     }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("size_limit", "内存大小限制", 40, 20, "", StringFormatType.Text, "", false, false)]
     [Text("内存大小限制", LangCode.zh_CN)]
     public long JsHeapSizeLimit { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("total_size", "可使用的内存", 41, 21, "", StringFormatType.Text, "", false, false)]
     [Text("可使用的内存", LangCode.zh_CN)]
     public long TotalJSHeapSize { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("used_size", "占用的内存", 42, 22, "", StringFormatType.Text, "", false, false)]
     [Text("占用的内存", LangCode.zh_CN)]
     public long UsedJSHeapSize { get; set; }
 
-    [PropertyView(ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("is_warn", "内存告警", 42, 23, "", StringFormatType.Text, "", false, false)]
     [Text("内存告警", LangCode.zh_CN)]
     public bool IsWarn
@@ -63,7 +63,7 @@ public class ClientMemoryLog : ClientLogBase
         }
     }
 
-    [PropertyView(ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("using_percent", "使用率", 146, 30, "", StringFormatType.Text, "", false, false)]
     [Text("使用率", LangCode.zh_CN)]
     public string UsingPercent
@@ -78,7 +78,7 @@ public class ClientMemoryLog : ClientLogBase
         }
     }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.Form, "default")]
+    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("origin_data", "原始数据", 77, 2500, "", StringFormatType.Text, "", false, false)]
     [Text("原始数据", LangCode.zh_CN)]
     public string OriginData { get; set; }

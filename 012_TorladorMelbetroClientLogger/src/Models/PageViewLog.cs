@@ -1,5 +1,6 @@
 using Torlador.Melbetro.Attributes;
 using Torlador.Melbetro.ClientLogger.Core;
+using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.WebApi.Attributes;

@@ -1,5 +1,6 @@
 using Torlador.Melbetro.Attributes;
 using Torlador.Melbetro.ClientLogger.Core;
+using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.ORM.BizModel;
 using System;
@@ -13,7 +14,7 @@ namespace Torlador.Melbetro.ClientLogger.Models
 	/// 页面加载日志
 	/// </summary>
 	[Serializable,CURD(ModelCURDFlag.Put)]
-	[Table("页面加载日志","log_p_entry","id","key",DeleteType.UserName)]
+	[Table("页面加载日志","log_p_entry","id","key",DeleteType.Physical)]
 	public class PerformanceEntryLog: ClientLogBase
 	{
 		/// <summary>

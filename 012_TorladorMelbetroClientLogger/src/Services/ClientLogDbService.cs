@@ -169,8 +169,8 @@ namespace Torlador.Melbetro.ClientLogger.Services
 
             foreach (ClientLogBase log in cl.Values)
             {
-                // Each log is inserted into its type's table with a condition on its key column.
-                dbSession.Insert(MyType.GetType(log.GetType(), false).GetTableSchema(false), log.ToPVCollection(FieldNameMemberType.Alias), new WhereCondition("key", OperatorType.Equal, log.Key));
+                // Each log is inserted into its type's table unless a row with its key is there.
+                dbSession.Insert(null, MyType.GetType(log.GetType(), false).GetTableSchema(false), log.ToPVCollection(), log.Key);
             }
 
             // Storage errors are set to throw before commit, so a failed commit raises instead of
@@ -178,6 +178,9 @@ namespace Torlador.Melbetro.ClientLogger.Services
             dbSession.DbService.ErrorDefaultOperation = OperationType.Throw;
 
             dbSession.CommitTransaction();
+
+            // The committed batch ends here, so the thread's next capture starts empty.
+            this.ClearData(localKey, ServiceLifeScope.OperationProxy);
 
             // Sleep runs after commit; the default of 0 gives up the rest of the time slice and
             // does not block.

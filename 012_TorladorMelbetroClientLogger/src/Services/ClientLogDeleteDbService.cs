@@ -23,7 +23,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
         /// 构造方法
         /// </summary>
         /// <param name="DbSession">数据库会话对象</param>
-        public ClientLogDeleteDbService(IDBSession DbSession) : base()
+        public ClientLogDeleteDbService(IDBSession DbSession) : base(false)
         {
             this.DbSession = DbSession;
         }

@@ -155,11 +155,13 @@ namespace Torlador.Melbetro.ClientLogger.Services
             }
 
             // Pushes each project's logs as one array under the same key form as the direct push.
-            // The batch is not cleared afterward, so a second commit pushes the same logs again.
             foreach (string projectId in cache.Keys)
             {
                 this.RedisListCache.PushToBeginning(this.KeyPrefix + projectId.Replace("-", "_"), cache[projectId].ToArray());
             }
+
+            // The pushed batch ends here, so a second commit does not push the same logs again.
+            this.ClearData(localKey, ServiceLifeScope.OperationProxy);
         }
 
         /// <summary>

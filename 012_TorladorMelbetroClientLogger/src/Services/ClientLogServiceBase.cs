@@ -106,7 +106,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
 
             // Fields parsed from logData are overwritten below by the explicit arguments, except
             // User.
-            var log = new BizJsonObject(logData).ConvertToObject<PageActionLog>();
+            var log = new BizJsonObject<PageActionLog>(logData).ConvertToObject<PageActionLog>();
             log.Title = title;
             log.URL = url;
             log.Referrer = referrer;
@@ -162,7 +162,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
                 return;
             }
 
-            var log = new BizJsonObject(logData).ConvertToObject<PageActionLog>();
+            var log = new BizJsonObject<PageActionLog>(logData).ConvertToObject<PageActionLog>();
             log.Title = title;
             log.URL = url;
             log.Referrer = referrer;
@@ -212,7 +212,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
                 return;
             }
 
-            var log = new BizJsonObject(logData).ConvertToObject<PageActionLog>();
+            var log = new BizJsonObject<PageActionLog>(logData).ConvertToObject<PageActionLog>();
             log.Title = title;
             log.URL = url;
             log.Referrer = referrer;
@@ -262,7 +262,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
                 return;
             }
 
-            var log = new BizJsonObject(logData).ConvertToObject<PageActionLog>();
+            var log = new BizJsonObject<PageActionLog>(logData).ConvertToObject<PageActionLog>();
             log.Title = title;
             log.URL = url;
             log.Referrer = referrer;
@@ -307,7 +307,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
             }
 
             // Unlike the page action methods, LogType is not set here.
-            var log = new BizJsonObject(logData).ConvertToObject<PageViewLog>();
+            var log = new BizJsonObject<PageViewLog>(logData).ConvertToObject<PageViewLog>();
             log.Title = title;
             log.URL = url;
             log.Referrer = referrer;
@@ -350,7 +350,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
                 return;
             }
 
-            var log = new BizJsonObject(logData).ConvertToObject<PageEventLog>();
+            var log = new BizJsonObject<PageEventLog>(logData).ConvertToObject<PageEventLog>();
             log.Title = title;
             log.URL = url;
             log.Referrer = referrer;
@@ -393,7 +393,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
                 return;
             }
 
-            var log = new BizJsonObject(logData).ConvertToObject<PageTimingLog>();
+            var log = new BizJsonObject<PageTimingLog>(logData).ConvertToObject<PageTimingLog>();
             log.Title = title;
             log.URL = url;
             log.Referrer = referrer;
@@ -436,7 +436,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
                 return;
             }
 
-            var log = new BizJsonObject(logData).ConvertToObject<ClientMemoryLog>();
+            var log = new BizJsonObject<ClientMemoryLog>(logData).ConvertToObject<ClientMemoryLog>();
             log.Title = title;
             log.URL = url;
             log.Referrer = referrer;
@@ -479,7 +479,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
                 return;
             }
 
-            var log = new BizJsonObject(logData).ConvertToObject<PerformanceEntryLog>();
+            var log = new BizJsonObject<PerformanceEntryLog>(logData).ConvertToObject<PerformanceEntryLog>();
             log.Title = title;
             log.URL = url;
             log.Referrer = referrer;

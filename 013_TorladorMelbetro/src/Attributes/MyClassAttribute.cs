@@ -14,7 +14,11 @@ public class MyClassAttribute : Attribute
     public enum UsingMode
     {
         Manual,
-        Auto
+        Auto,
+        // the name the Job part (015) uses for its inner workers and providers (not set: the default)
+        NotSetting = Manual,
+        // the names the Message part (017) uses: the framework makes (and keeps) the instance
+        NewInstanceByFramework = Auto, Singleton = Auto
     }
     /// <summary>
     /// 类型
@@ -92,7 +96,9 @@ public class MyClassAttribute : Attribute
         /// 返回值编码
         /// </summary>
         [Text("返回值编码", LangCode.zh_CN)]
-        ReturnCode
+        ReturnCode,
+        // the names the Job part (015) uses: a timer provider is a job driver; MessageHandler is MessageHnadler spelt right
+        TimerProvider = JobProvider, MessageHandler = MessageHnadler
     }
     /// <summary>
     /// 自定义描述
@@ -112,7 +118,7 @@ public class MyClassAttribute : Attribute
     /// <param name="description">自定义描述</param>
     /// <param name="type">类型</param>
     /// <param name="mode">使用模式</param>
-    public MyClassAttribute(string description, ClassType type, UsingMode mode = UsingMode.Manual)
+    public MyClassAttribute(string description, ClassType type = ClassType.Unset, UsingMode mode = UsingMode.Manual)
     {
         this.Description = description;
         this.Type = type;

@@ -248,6 +248,18 @@ namespace Torlador.Melbetro.Containers
             return dsttext;
         }
 
+        /// <summary>
+        /// 结果枚举代码的文本（不格式化），找不到时退回到中文
+        /// </summary>
+        internal static string GetResultCodeText(Type type, string code, LangCode lang)
+        {
+            AddResultCodeEnum(type);
+            if (lang == LangCode.Default)
+                lang = DefaultLang;
+            _errorCodeLangs.TryGetValue(type.FullName + "." + code + "_" + lang.ToString(), out var text);
+            return string.IsNullOrEmpty(text) && lang != LangCode.zh_CN ? GetResultCodeText(type, code, LangCode.zh_CN) : text;
+        }
+
         #endregion IResultCodesContainer implications
 
         #region Enums

@@ -13,4 +13,6 @@ public enum ApplicationFileType
     pdf,
     json,
     other,
+    // the name the Admin plug-in (011) gives a page's configuration file (JSON)
+    PageJsonOrHtml = json,
 }

@@ -42,6 +42,8 @@ namespace Torlador.Melbetro.Core
         /// 文本
         /// </summary>
         [Text("文本",LangCode.zh_CN)]
-        Text
+        Text,
+        // the name the Admin plug-in (011) uses: a bool is stored in an integer column
+        Boolean = Int
     }
 }

@@ -54,7 +54,7 @@ namespace Torlador.Melbetro.Core
                 {
                     Code = f.Name,
                     Value = Convert.ToInt32(f.GetValue(null)),
-                    Text = EnumsContainer.FormatResultCodeText(type, f.Name, lang)
+                    Text = EnumsContainer.GetResultCodeText(type, f.Name, lang)
                 })
                 .ToArray();
         }
@@ -67,7 +67,7 @@ namespace Torlador.Melbetro.Core
             var item = Items.FirstOrDefault(p => p.Code == value || p.Value.ToString() == value);
             if (item == null || lang == Lang)
                 return item;
-            return new EnumTypeItem { Code = item.Code, Value = item.Value, Text = EnumsContainer.FormatResultCodeText(_type, item.Code, lang) };
+            return new EnumTypeItem { Code = item.Code, Value = item.Value, Text = EnumsContainer.GetResultCodeText(_type, item.Code, lang) };
         }
     }
 }

@@ -174,13 +174,5 @@ public enum LangCode
     uz_UZ,
     vi_VN,
     xh_ZA,
-    zu_ZA,
-    // names the Developer plug-in (014) uses for members above
-    zh_chs = zh_CN,
-    Chinese = zh_CN,
-    CN = zh_CN,
-    ZhCN = zh_CN,
-    EnUs = en_US,
-    // the name the test harness (026) uses
-    TW = zh_TW
+    zu_ZA
 }

@@ -22,6 +22,8 @@ namespace Torlador.Melbetro.Core
         /// 或者
         /// </summary>
         [Value("or")]
-        OR
+        OR,
+        // the name the Workflow engine (027, WfEnumState) uses
+        Or = OR
     }
 }

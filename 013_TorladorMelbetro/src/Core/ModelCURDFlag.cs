@@ -30,6 +30,10 @@ namespace Torlador.Melbetro.Core
         View = Read,
         ListPage = Read,
         FormPage = Create | Update,
-        PageCURD = All
+        PageCURD = All,
+        // the name the Account plug-in (010) uses for reading
+        Query = Read,
+        // the names the ClientLogger plug-in (012) uses: its logs are listed and read in detail; the browser puts them
+        List = Read, 获取详情 = Read, Put = Create | Update
     }
 }

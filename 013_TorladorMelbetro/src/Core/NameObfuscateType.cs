@@ -27,6 +27,9 @@ namespace Torlador.Melbetro.Core
         /// <summary>
         /// 动态编码：执行时程序内部自动生成。为了能从json串中获取到客户端名称混淆时的Key值，动态编码结果依然保存在xxx.json文件中，且全局Json配置不能保存包含此值。
         /// </summary>
-        DynamicCode =4
+        DynamicCode =4,
+        // the names the Developer plug-in (014) uses for its pages' plain names
+        Uppercase = None,
+        CurEnv = None
     }
 }

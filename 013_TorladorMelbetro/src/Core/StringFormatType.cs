@@ -39,7 +39,11 @@ namespace Torlador.Melbetro.Core
         /// 移除下划线且首字母大写
         /// </summary>
         [System.ComponentModel.Description("移除下划线且首字母大写")]
-        RemoveLineAndFirstUpper = 6
+        RemoveLineAndFirstUpper = 6,
+        // the name the ClientLogger plug-in's (012) models use for plain text (no conversion)
+        Text = None,
+        // the name the Admin plug-in (011) uses for names as they are (no conversion)
+        Standard = None
 
     }
 }

@@ -16,6 +16,8 @@ namespace Torlador.Melbetro.Core
         /// <summary>
         /// 以@起始，带大括号或不带 [@key|@{key}]
         /// </summary>
-        Single = 2
+        Single = 2,
+        // the name the Developer plug-in (014) uses for its HTML templates ({{key}})
+        Html = Double
     }
 }

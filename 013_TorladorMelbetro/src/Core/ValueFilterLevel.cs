@@ -32,6 +32,8 @@ namespace Torlador.Melbetro.Core
         /// <summary>
         /// Python脚本
         /// </summary>
-        Python = 6
+        Python = 6,
+        // the name the Admin plug-in (011) gives its keyword arguments (they go into SQL conditions)
+        Strict = Sql
     }
 }

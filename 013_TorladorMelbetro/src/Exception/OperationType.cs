@@ -14,6 +14,8 @@ namespace Torlador.Melbetro.Exception
         HiddenAndError = 4,
         HiddenAndWarn = 5,
         HiddenAndInfo = 6,
-        HiddenAndDebug = 7
+        HiddenAndDebug = 7,
+        // the name the Logger plug-in (016) gives the handling of its own insert errors: kept hidden, no error raised
+        None = HiddenAndDebug
     }
 }

@@ -7,6 +7,21 @@ namespace Torlador.Melbetro.Extensions
     public static class ObjectExtension
     {
         /// <summary>
+        /// 以0-9A-Z表示的数值(负数取绝对值)，如1000000为"LFLS"
+        /// </summary>
+        public static string ToBase36(this int value)
+        {
+            var n = value < 0 ? (ulong)(-(long)value) : (ulong)value;
+            var s = "";
+            do
+            {
+                s = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ"[(int)(n % 36)] + s;
+                n /= 36;
+            } while (n > 0);
+            return s;
+        }
+
+        /// <summary>
         /// 转换为Json字符串
         /// </summary>
         public static string GetJsonString(this object obj)

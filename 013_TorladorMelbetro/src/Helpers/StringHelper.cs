@@ -209,6 +209,14 @@ namespace Torlador.Melbetro.Helpers
         }
 
         /// <summary>
+        /// 是否为http(s)地址（015 HttpRequestTimerProvider以扩展方法调用）
+        /// </summary>
+        public static bool IsUrl(this string str)
+        {
+            return Uri.TryCreate(str, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
+        }
+
+        /// <summary>
         /// 合并字符串数组（逗号分隔）
         /// </summary>
         public static string MergeString(string[] list)

@@ -296,7 +296,7 @@ namespace Torlador.Melbetro.Job
                     var _id = Thread.CurrentThread.ManagedThreadId;
                     AddTimerLog($"定时器({GetType().FullName})异步线程({_id})开始执行。");
                     JobResult rs = null;
-                    // A null content (no job of TJobContent type, or a fetch error) skips Run and
+                    // A null content (none supplied by the worker or the adapter, or a fetch error) skips Run and
                     // yields a success result.
                     var content = await GetContentAsync(null);
                     if (content != null)
@@ -381,10 +381,19 @@ namespace Torlador.Melbetro.Job
             IJobContent content = null;
             try
             {
-                // Only jobs of type TimerJob<TJobContent> supply content; any other job gets null.
+                // A local job (TimerJob<TJobContent>) gets its content through its worker; a remote job
+                // from the job server, through the job host adapter.
                 if (Job is TimerJob<TJobContent>)
                 {
                     content = await (Job as TimerJob<TJobContent>).GetContentAsync(owner, time);
+                }
+                else
+                {
+                    var adapter = Containers.ServicesContainer.GetService<IJobHostAdapterService>(null);
+                    if (adapter != null)
+                    {
+                        content = await adapter.GetJobContent<TJobContent>(owner, Job.JobKey);
+                    }
                 }
             }
             catch (Exception error)

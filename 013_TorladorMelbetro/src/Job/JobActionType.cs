@@ -25,6 +25,8 @@ namespace Torlador.Melbetro.Job
         /// <summary>
         /// 立即执行指定任务项
         /// </summary>
-        Execution =3
+        Execution =3,
+        // the names the Job part (015) uses: Execute for Execution, Unknow for an action that does not convert
+        Execute = Execution, Unknow = None
     }
 }

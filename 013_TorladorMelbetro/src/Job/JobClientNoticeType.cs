@@ -80,5 +80,10 @@ namespace Torlador.Melbetro.Job
         /// </summary>
         [Description("已关闭")]
         Closed,
+        /// <summary>
+        /// 其他（如任务不属于该主机）
+        /// </summary>
+        [Description("其他")]
+        Other,
     }
 }

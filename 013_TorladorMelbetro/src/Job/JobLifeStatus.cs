@@ -53,6 +53,9 @@ namespace Torlador.Melbetro.Job
         /// 已关闭
         /// </summary>
         [Text("已关闭", LangCode.zh_CN)]
-        Closed = 0b_1000_00
+        Closed = 0b_1000_00,
+        // the names the Job part (015) uses: running is executing, a stopped job sleeps until its next load,
+        // ready is loaded; Unknown stands for a status that does not convert (not set)
+        Running = Executing, Stop = Sleep, Ready = Loaded, Unknown = None
     }
 }

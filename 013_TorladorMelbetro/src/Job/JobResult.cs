@@ -27,7 +27,7 @@ namespace Torlador.Melbetro.Job
         /// <summary>
         /// 构造
         /// </summary>
-        public JobResult(bool success, string msg, Object data)
+        public JobResult(bool success, string msg, Object data = null)
         {
             Success = success;
             Message = msg;

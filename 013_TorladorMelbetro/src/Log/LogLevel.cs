@@ -32,8 +32,6 @@ namespace Torlador.Melbetro.Log
         /// </summary>
         [Description("警告")]
         Warn = 8,
-        // the name other parts use for Error; standing before Error keeps Error.ToString() "Error"
-        Fatal = Error,
         /// <summary>
         /// 错误
         /// </summary>
@@ -43,6 +41,11 @@ namespace Torlador.Melbetro.Log
         /// 全部
         /// </summary>
         [Description("全部")]
-        ALL = 31
+        ALL = 31,
+        // the names other parts use: Fatal (Error), Warning (Warn, 014), Information, Sql and All (016); standing after the members
+        // keeps Error.ToString() "Error" (for equal values the first declared name is the one ToString gives)
+        Fatal = Error, Warning = Warn, Information = Info, Sql = DbSql, All = ALL,
+        // the name the Job part (015) uses for its host's failures
+        Critical = Error
     }
 }

@@ -28,6 +28,10 @@ namespace Torlador.Melbetro.Log
         [Description("MsgHost日志")]
         MsgHost,
         // the name other parts use for System (logged by the service itself)
-        Service = System
+        Service = System,
+        // the names the Logger plug-in (016) uses: business/user logs are operation logs, server logs system logs
+        BizLog = Operation, User = Operation, Server = System,
+        // the name the Job part (015) uses for its job host
+        TimerHost = JobHost
     }
 }

@@ -4,7 +4,8 @@ namespace Torlador.Melbetro.Message;
 
 /// <summary>
 /// Http接口虚拟套接字：把消息以上传文件的方式POST到对端接口
-/// 地址为 Endpoint/{消息类型}/{应答通道}?accesstoken=AccessToken
+/// 地址为 Endpoint/{消息类型}?accesstoken=AccessToken：通道已在Endpoint中（其{channel}由配置填入），应答通道随消息（ReplayChannelName）发送，
+/// 接收端（SAAS/WebApi的HandleMessageIn*Async）只读路由值channel与messagetype
 /// </summary>
 public class HttpApiVirtualSocket
 {
@@ -35,7 +36,7 @@ public class HttpApiVirtualSocket
     /// </summary>
     public async Task<SendMessageResult> SendMessageAsync(IMessageEntity message, MessageFromHostType from, bool encrypt = false)
     {
-        var url = $"{Endpoint.TrimEnd('/')}/{Uri.EscapeDataString(message.ContentType)}/{Uri.EscapeDataString(message.ReplayChannelName ?? "")}?accesstoken={Uri.EscapeDataString(AccessToken ?? "")}";
+        var url = $"{Endpoint.TrimEnd('/')}/{Uri.EscapeDataString(message.ContentType)}?accesstoken={Uri.EscapeDataString(AccessToken ?? "")}";
         using var form = new MultipartFormDataContent();
         form.Add(new ByteArrayContent(message.GetBytes(encrypt)), from.ToString(), message.ContentType + ".msg");
         using var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = form };

@@ -517,6 +517,15 @@ namespace Torlador.Melbetro.Message
             return msg.GetJsonString();
         }
 
+        /// <summary>
+        /// 获取消息类型绑定的消息结构（<see cref="MessageSchemaBoundAttribute"/>），未绑定返回null
+        /// </summary>
+        /// <param name="msgType">消息类型</param>
+        public static IMessageSchemaBound GetMessageSchemaBound(Type msgType)
+        {
+            return msgType.GetCustomAttribute<MessageSchemaBoundAttribute>();
+        }
+
         private static KeyValuePair<string, string>[] FormatJsonString(string jsonString)
         {
             Dictionary<string, string> dicValues = new Dictionary<string, string>();

@@ -4,7 +4,7 @@ namespace Torlador.Melbetro.Message {
     /// handler whose message type matches the entity's ContentType, after checking that the handler
     /// supports the host type.
     /// </summary>
-    internal class MessageHandlersFactory : Torlador.Melbetro.Factory.ExecutorServicesFactoryBase<IMessageHandlerService, IMessageHandleResult>, IMessageHandlersFactory, Torlador.Melbetro.Factory.IServicesFactory<IMessageHandlerService>, Torlador.Melbetro.Core.IService {
+    public class MessageHandlersFactory : Torlador.Melbetro.Factory.ExecutorServicesFactoryBase<IMessageHandlerService, IMessageHandleResult>, IMessageHandlersFactory, Torlador.Melbetro.Factory.IServicesFactory<IMessageHandlerService>, Torlador.Melbetro.Core.IService {
         public override Torlador.Melbetro.Core.ServiceLifeScope LifeScope {
             get {
                 return Torlador.Melbetro.Core.ServiceLifeScope.Sington;
@@ -224,7 +224,7 @@ namespace Torlador.Melbetro.Message {
 
         public object Data { get; private set; }
 
-        public SendMessageResult(bool success, string message, object data = null) {
+        public SendMessageResult(bool success, string message = "", object data = null) {
             Success = success;
             Message = message;
             Data = data;

@@ -8,11 +8,17 @@ public enum ApplicationType
 }
 public enum AuthorizationScope
 {
-    Private, Public
+    Private, Public,
+    // the Message server (017 ServerApp) registers its own types line-wide, that is for all
+    Line = Public
 }
 public enum BodyFormatType
 {
-    Object, Json, JsonCompress
+    Object, Json, JsonCompress,
+    // the Account plug-in (010) asks for the compact (MessagePack) body: the compact form here
+    Mpk = JsonCompress,
+    // the names the Message part (017) uses: Text is the plain (base64 JSON) body, GzipText the compressed one
+    JSON = Json, Text = Json, GzipText = JsonCompress
 }
 public enum ChannelProtocolType
 {
@@ -21,7 +27,9 @@ public enum ChannelProtocolType
     /// Values are distinct bits, so protocols can be combined as flags; Http | WebSocket is 5, and
     /// None (0) means no protocol.
     /// </summary>
-    Http = 1, PipeLine = 2, WebSocket = 4, Cache = 8
+    Http = 1, PipeLine = 2, WebSocket = 4, Cache = 8,
+    // the names the Message part (017) uses
+    HttpApi = Http, Api = Http, Pipe = PipeLine, Pipeline = PipeLine, Unknow = None
 }
 public enum ChannelRoleType
 {
@@ -29,11 +37,17 @@ public enum ChannelRoleType
     /// SendAndReceive is 3, which is Send (1) | Receive (2), so a role test can check each bit on
     /// its own.
     /// </summary>
-    Send = 1, Receive = 2, SendAndReceive = 3
+    Send = 1, Receive = 2, SendAndReceive = 3,
+    // the names the Message part (017) uses: a server's channel to a client (subscriber) only sends
+    Any = SendAndReceive, Both = SendAndReceive, TwoWay = SendAndReceive, Subscriber = Send, Server = Send
 }
 public enum HostType
 {
-    None, Client, Server
+    None, Client, Server,
+    // the Account plug-in (010): the authorisation center serves the clients' login messages
+    AuthorizeCenter = Server,
+    // the Job part (015): the job host takes the job server's action messages, as a client
+    JobHost = Client
 }
 public interface IClientLoginMessage : IMessage
 {
@@ -309,9 +323,14 @@ public interface IMessageHandlersFactory : Factory.IServicesFactory<IMessageHand
 }
 public interface IMessageHostAdapterService : Core.IService
 {
-    Task<Core.ActionExecuteResult> MessageTypeRegister<T>(string channelName, AuthorizationScope scope) where T : SubscribeMessage;
+    // the client channels' settings the Message client app (017 HostedApp) starts with; null or disabled: not used
+    IMessageWebSocketClientConfig GetMessageWebSocketClientConfig();
+    IMessageHttpClientConfig GetMessageHttpClientConfig();
+    IMessagePipeClientConfig GetMessagePipeClientConfig();
 
-    Task<Core.ActionExecuteResult> MessageTypeRegister(string channelName, Type msgType, AuthorizationScope scope);
+    Task<Core.ActionExecuteResult> MessageTypeRegisterAsync<T>(string channelName, AuthorizationScope scope) where T : SubscribeMessage;
+
+    Task<Core.ActionExecuteResult> MessageTypeRegisterAsync(string channelName, Type msgType, AuthorizationScope scope = AuthorizationScope.Public);
 
     /// <summary>
     /// 注册已发布消息
@@ -319,25 +338,25 @@ public interface IMessageHostAdapterService : Core.IService
     /// <typeparam name="TMessage"></typeparam>
     /// <param name="channelName"></param>
     /// <returns></returns>
-    Task<Core.ActionExecuteResult> PublisherRegister<TMessage>(string channelName) where TMessage : IMessage;
+    Task<Core.ActionExecuteResult> PublisherRegisterAsync<TMessage>(string channelName) where TMessage : IMessage;
 
     /// <summary>
     /// 注册已发布消息
     /// </summary>
     /// <param name="channelName"></param>
     /// <returns></returns>
-    Task<Core.ActionExecuteResult> PublisherRegister(string channelName, string messageType, string description);
+    Task<Core.ActionExecuteResult> PublisherRegisterAsync(string channelName, string messageType, string description);
     /// <summary>
     /// 注册消息订阅
     /// </summary>
     /// <typeparam name="THandler"></typeparam>
     /// <param name="channelName"></param>
     /// <returns></returns>
-    Task<Core.ActionExecuteResult> SubscriberRegister<THandler>(string channelName) where THandler : class, IMessageHandlerService;
+    Task<Core.ActionExecuteResult> SubscriberRegisterAsync<THandler>(string channelName) where THandler : class, IMessageHandlerService;
     /// <summary>
     /// Non-generic form of SubscriberRegister for handler types that are only known at run time.
     /// </summary>
-    Task<Core.ActionExecuteResult> SubscriberRegister(string channelName, Type handlerType);
+    Task<Core.ActionExecuteResult> SubscriberRegisterAsync(string channelName, Type handlerType);
     /// <summary>
     /// 订阅消息
     /// </summary>
@@ -345,12 +364,12 @@ public interface IMessageHostAdapterService : Core.IService
     /// <param name="channelName"></param>
     /// <param name="scope"></param>
     /// <returns></returns>
-    Task<Core.ActionExecuteResult> Subscribe<THandler>(string channelName, AuthorizationScope scope = AuthorizationScope.Private) where THandler : class, IMessageHandlerService, new();
+    Task<Core.ActionExecuteResult> SubscribeAsync<THandler>(string channelName, AuthorizationScope scope = AuthorizationScope.Private) where THandler : class, IMessageHandlerService, new();
     /// <summary>
     /// 获取商户下消息主键列表
     /// </summary>
     /// <returns></returns>
-    Task<string[]> GetMessageKeyList(string channelName);
+    Task<string[]> GetMessageKeyListAsync(string channelName);
     /// <summary>
     /// 取消订阅
     /// </summary>
@@ -358,7 +377,7 @@ public interface IMessageHostAdapterService : Core.IService
     /// <param name="channelName"></param>
     /// <param name="desc"></param>
     /// <returns></returns>
-    Task<Core.ActionExecuteResult> Unsubscribe<T>(string channelName, string desc) where T : SubscribeMessage;
+    Task<Core.ActionExecuteResult> UnsubscribeAsync<T>(string channelName, string desc) where T : SubscribeMessage;
 
     /// <summary>
     /// 发布消息
@@ -369,7 +388,7 @@ public interface IMessageHostAdapterService : Core.IService
     /// <param name="receipt"></param>
     /// <param name="cronExpression"></param>
     /// <returns></returns>
-    Task<Core.ActionExecuteResult> Publish<T>(string channelName, T msg, MessagePublishPolicy publishPolicy = MessagePublishPolicy.All, bool receipt = true, string cronExpression = "", string desc = "") where T : SubscribeMessage;
+    Task<Core.ActionExecuteResult> PublishAsync<T>(string channelName, T msg, MessagePublishPolicy publishPolicy = MessagePublishPolicy.All, bool receipt = true, string cronExpression = "", string desc = "") where T : SubscribeMessage;
     /// <summary>
     /// 发布消息
     /// </summary>
@@ -377,7 +396,7 @@ public interface IMessageHostAdapterService : Core.IService
     /// <param name="receipt"></param>
     /// <param name="cronExpression"></param>
     /// <returns></returns>
-    Task<Core.ActionExecuteResult> Publish(string channelName, string msgKey, string messageType, string msgBodyString, BodyFormatType formatType, MessagePublishPolicy publishPolicy = MessagePublishPolicy.All, bool receipt = true, string cronExpression = "", string desc = "");
+    Task<Core.ActionExecuteResult> PublishAsync(string channelName, string msgKey, string messageType, string msgBodyString, BodyFormatType formatType, MessagePublishPolicy publishPolicy = MessagePublishPolicy.All, bool receipt = true, string cronExpression = "", string desc = "");
     /// <summary>
     /// Writes a log entry for the channel; success defaults to true.
     /// </summary>
@@ -550,7 +569,11 @@ public interface IMessageWebSocketClientConfig : IMessageClientConfig
 }
 public enum MessageFromHostType
 {
-    Unknown, Client, Server
+    Unknown, Client, Server,
+    // the Account plug-in (010): replies of the authorisation center come from a server
+    AuthorizeCenter = Server,
+    // the Message part (017): scheduled messages the server publishes
+    WebControlCreate = Server
 }
 public interface IPipeServerService : IMessageServerService, Core.IService
 {
@@ -610,7 +633,9 @@ public enum MessagePublishPolicy
     [Attributes.Text("仅向一个订阅者发送", Core.LangCode.zh_CN)]
     Once,
     [Attributes.Text("向所有订阅者发送", Core.LangCode.zh_CN)]
-    All
+    All,
+    // the names the Message part (017) and SAAS (023) use
+    Single = Once, First = Once, OnlyOnce = Once, Queue = Once, Broadcast = All, Pushlish = All
 }
 public interface ISubscriber
 {

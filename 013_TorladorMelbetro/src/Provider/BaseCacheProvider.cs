@@ -65,6 +65,8 @@ public abstract class BaseCacheProvider<T> : BaseService, ICacheProvider<T> wher
 
     public abstract void PutData<TData>(string channel, string key, TData data, DateTime expireAt, string description = "");
     public abstract void PutData<TData>(string channel, string key, TData data, TimeSpan timeSpan, string description = "");
+    // the Message client (017) keeps its publishers and subscribers with no expiry
+    public void PutData<TData>(string channel, string key, TData data) => PutData(channel, key, data, MaxExpireAt);
     public abstract string[] GetAllChannels();
     public abstract T[] GetList(string channel);
     public abstract T Get(string channel, string key);

@@ -184,9 +184,10 @@ namespace Torlador.Melbetro.Provider
             // skipped.
             if (_groupKeysList.TryGetValue(group, out listkeys))
             {
-                // The List is not locked, so a Put on the same group during this loop can make
-                // enumeration throw.
-                foreach (var key in listkeys)
+                // a copy taken under the lock Put takes, so a Put on the same group meanwhile does not break the loop
+                string[] keys;
+                lock (listkeys) { keys = listkeys.ToArray(); }
+                foreach (var key in keys)
                 {
                     T t = _Get(group, key);
                     if (t != null)
@@ -271,8 +272,12 @@ namespace Torlador.Melbetro.Provider
                     var listkeys = _groupKeysList.GetOrAdd(obj.Group, new List<string>());
                     // Key list holds the normalized key so re-putting the same key does not
                     // duplicate it.
-                    if (!listkeys.Contains(obj.ObjectKey.ToLower().Trim()))
-                        listkeys.Add(obj.ObjectKey.ToLower().Trim());
+                    // Locked: two threads putting the same key at once would both miss it and list it twice.
+                    lock (listkeys)
+                    {
+                        if (!listkeys.Contains(obj.ObjectKey.ToLower().Trim()))
+                            listkeys.Add(obj.ObjectKey.ToLower().Trim());
+                    }
 
                     // The queue and stack receive the raw ObjectKey on every Put, including
                     // re-puts, so one key can sit there several times; _Get normalizes it on

@@ -220,6 +220,11 @@ namespace Torlador.Melbetro.Security
             return RSAPrivateKey.Decrypt(data, usePadding);
         }
 
+        public string RsaDecrypt(string data, string privateKey, PrivateKeyFormat privateKeyFormat, RSAEncryptionPadding padding)
+        {
+            return new RSAPrivateKeyProvider(privateKey, privateKeyFormat).Decrypt(data, padding);
+        }
+
         public bool RsaVerifySign(string data, string sign, string publicKey, PublicKeyFormat publicKeyFormat, RSASignaturePadding signaturePadding, RSAHashAlgorithmType rsaType = RSAHashAlgorithmType.SHA256)
         {
             RSAPublicKeyProvider RSAPublicKey = new RSAPublicKeyProvider(publicKey, publicKeyFormat);

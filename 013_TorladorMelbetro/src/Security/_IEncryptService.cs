@@ -43,6 +43,8 @@ public interface IEncryptService : Core.IService
     /// <param name="algorithmType">rsa hash algorithm type</param>
     /// <returns></returns>
     string RsaDecrypt(string data, string privateKey, PrivateKeyFormat privateKeyFormat, RSAPaddingMode paddingMode, RSAHashAlgorithmType algorithmType);
+    // the form the Account plug-in (010) calls: the padding given as such
+    string RsaDecrypt(string data, string privateKey, PrivateKeyFormat privateKeyFormat, System.Security.Cryptography.RSAEncryptionPadding padding);
     /// <summary>
     /// RSA验签
     /// <para>
@@ -72,7 +74,9 @@ public enum PublicKeyFormat
     /// <summary> PKCS#8 </summary>
     SPKI,
     // the name the Developer plug-in (014) uses (PEM text of the SPKI key)
-    Pem = SPKI
+    Pem = SPKI,
+    // the name the Account plug-in (010) records an uploaded public key under (as PrivateKeyFormat.Xml: PKCS#1)
+    Xml = PKCS1
 }
 public enum PrivateKeyFormat
 {

@@ -92,14 +92,14 @@ namespace Torlador.Melbetro.Workflow
         public WfStateConditionAttribute(LogicType gLogicOp, string group, LogicType logicOp, string fieldName, OperatorType op, object value)
         {
             // The params constructors pass their whole values array as this single value. Right
-            // then holds the array itself, which In/NotIn enumerate and the other operators
-            // compare as one object.
+            // holds the array itself for In/NotIn, which enumerate it; the other operators compare
+            // with its first item (null when no value is given).
             GroupLogicOp = gLogicOp;
             Group = group;
             LogicOp = logicOp;
             this.Left = new Condition(ConditionType.FieldName, fieldName);
             this.Op = new LambdaExpressionOperator() { Logic = logicOp, Operator = op };
-            this.Right = new Condition(ConditionType.Value, value);
+            this.Right = new Condition(ConditionType.Value, value is object[] values && op != OperatorType.In && op != OperatorType.NotIn ? (values.Length > 0 ? values[0] : null) : value);
         }
 
         /// <summary>

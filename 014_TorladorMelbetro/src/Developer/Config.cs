@@ -29,6 +29,14 @@ namespace Torlador.Melbetro.Developer
         }
 
         /// <summary>
+        /// 获取插件配置(指定类型)
+        /// </summary>
+        public static T GetConfig<T>() where T : class
+        {
+            return _config as T;
+        }
+
+        /// <summary>
         /// 系统初始化配置
         /// </summary>
         /// <param name="dbSession">数据库会话</param>
@@ -39,11 +47,11 @@ namespace Torlador.Melbetro.Developer
             if (_config == null)
             {
                 //一些枚举类型的的默认本地化设置
-                MyType.InitialEnum<DbObjectType>(LangCode.ZhCN);
+                MyType.InitialEnum<DbObjectType>(LangCode.zh_CN);
 
-                MyType.InitialEnum<DeleteType>(LangCode.ZhCN);
-                MyType.InitialEnum<NameObfuscateType>(LangCode.ZhCN); //名字隐藏方式，这是数据库模型的大小写用的类
-                MyType.InitialEnum<EnvVersion>(LangCode.ZhCN);
+                MyType.InitialEnum<DeleteType>(LangCode.zh_CN);
+                MyType.InitialEnum<NameObfuscateType>(LangCode.zh_CN); //名字隐藏方式，这是数据库模型的大小写用的类
+                MyType.InitialEnum<EnvVersion>(LangCode.zh_CN);
 
                 ServicesContainer.AddServices(
                     new DevelopService(systemConfigCacheChannelName),
@@ -51,7 +59,8 @@ namespace Torlador.Melbetro.Developer
                     new ModelPageCacheService(),
                     new AccessTokenService(), 
                     new ApiRsaKeyPairService(), 
-                    new LangService()
+                    new LangService(),
+                    new ImageCaptchaService()
                 );
 
                 ApiMetaPlugin p = new ApiMetaPlugin(System.Reflection.Assembly.GetExecutingAssembly(), "开发辅助", dbSession);

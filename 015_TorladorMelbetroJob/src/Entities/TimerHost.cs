@@ -13,6 +13,7 @@ namespace Torlador.Melbetro.Job.Entities
         public string FromIp { get; set; }
         public int HeartingInterval { get; set; }
         public int LoadJobInterval { get; set; }
+        public HostStatus Status { get; set; }
 
     }
 }

@@ -49,6 +49,11 @@ namespace Torlador.Melbetro.Job.Entities
         /// </summary>
         public bool ManualEnabled { get; set; }
         public string Key { get; set; } = "";
+        public string JobKey => Key;
+        public JobFromType JobFrom { get; set; }
+        public string OwnerWorker { get; set; }
+        public string ProviderType { get; set; }
+        public ScheduleType ScheduleType => Type;
         public string Title { get; set; } = "";
         /// <summary>
         /// 开始时间戳

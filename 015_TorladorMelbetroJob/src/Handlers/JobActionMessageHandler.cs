@@ -7,8 +7,8 @@ using Torlador.Melbetro.Message;
 
 namespace Torlador.Melbetro.Job.Handlers
 {
-    [MyClass(remark: "JobActionMessage消息调度处理服务", classType: MyClassAttribute.ClassType.MessageHandler)]
-    public class JobActionMessageHandler : MessageHandlerServiceBase<JobActionMessage>
+    [MyClass(description: "JobActionMessage消息调度处理服务", type: MyClassAttribute.ClassType.MessageHandler)]
+    public class JobActionMessageHandler : BaseMessageHandlerService<JobActionMessage>
     {
         public override HostType HostType => HostType.JobHost;
 

@@ -4,7 +4,7 @@ using Microsoft.Extensions.Hosting;
 
 namespace Torlador.Melbetro.Job.HostedServices
 {
-    [MyClass(remark: "JOB主机心跳通讯程序,该主机心跳保持执行程序（更新数据库记录中的过期时间） ", classType: MyClassAttribute.ClassType.HostedService, usingMode: MyClassAttribute.UsingMode.NotSetting)]
+    [MyClass(description: "JOB主机心跳通讯程序,该主机心跳保持执行程序（更新数据库记录中的过期时间） ", type: MyClassAttribute.ClassType.HostedService, mode: MyClassAttribute.UsingMode.NotSetting)]
     internal class HostHeartingHostedWorker : BackgroundService
     {
         /// <summary>

@@ -4,7 +4,8 @@ using Microsoft.Extensions.Hosting;
 
 namespace Torlador.Melbetro.Job.HostedServices
 {
-    [MyClass(remark: "JOB任务执行程序,Job系统本身不实现具体业务逻辑的执行工作；仅根据执行计划触发JobProvider的执行", classType: MyClassAttribute.ClassType.HostedService, usingMode: MyClassAttribute.UsingMode.NotSetting)]
+    using Exception = System.Exception;
+    [MyClass(description: "JOB任务执行程序,Job系统本身不实现具体业务逻辑的执行工作；仅根据执行计划触发JobProvider的执行", type: MyClassAttribute.ClassType.HostedService, mode: MyClassAttribute.UsingMode.NotSetting)]
     internal class JobActionExecutorHostedWorker : BackgroundService
     {
         public JobActionExecutorHostedWorker()

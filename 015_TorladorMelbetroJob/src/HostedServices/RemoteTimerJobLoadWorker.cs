@@ -4,7 +4,7 @@ using Microsoft.Extensions.Hosting;
 
 namespace Torlador.Melbetro.Job.HostedServices
 {
-    [MyClass(remark: "管理JOB任务同步程序：创建一个JOB同步定时器,定时将管理端任务配置信息同步到本地（管理的任务与本地任务无关，是两套独立的任务）", classType: MyClassAttribute.ClassType.HostedService, usingMode: MyClassAttribute.UsingMode.NotSetting)]
+    [MyClass(description: "管理JOB任务同步程序：创建一个JOB同步定时器,定时将管理端任务配置信息同步到本地（管理的任务与本地任务无关，是两套独立的任务）", type: MyClassAttribute.ClassType.HostedService, mode: MyClassAttribute.UsingMode.NotSetting)]
     internal class RemoteTimerJobLoadWorker : BackgroundService
     {
         /// <summary>

@@ -7,6 +7,7 @@ using Torlador.Melbetro.Job.Contents;
 
 namespace Torlador.Melbetro.Job.Providers
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 代码执行器~Job任务驱动
     /// </summary>

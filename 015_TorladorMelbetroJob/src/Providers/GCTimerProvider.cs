@@ -30,7 +30,7 @@ namespace Torlador.Melbetro.Job.Providers
                     catch { }
                 }
             }
-            return null;
+            return Task.FromResult<JobResult>(null);
         }
     }
 }

@@ -8,7 +8,8 @@ using Torlador.Melbetro.Job.Contents;
 
 namespace Torlador.Melbetro.Job.Providers
 {
-    [MyClass(remark: "API请求程序", classType: MyClassAttribute.ClassType.TimerProvider, usingMode: MyClassAttribute.UsingMode.NotSetting)]
+    using Exception = System.Exception;
+    [MyClass(description: "API请求程序", type: MyClassAttribute.ClassType.TimerProvider, mode: MyClassAttribute.UsingMode.NotSetting)]
     public class HttpRequestTimerProvider : BaseTimerProvider<HttpRequestJob>
     {
         public HttpRequestTimerProvider()

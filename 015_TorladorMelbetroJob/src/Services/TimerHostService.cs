@@ -4,6 +4,7 @@ using Torlador.Melbetro.Log;
 
 namespace Torlador.Melbetro.Job.Services
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 定时Job主服务类
     /// </summary>
@@ -86,7 +87,7 @@ namespace Torlador.Melbetro.Job.Services
         /// </summary>
         public async Task<ITimerHost> RegisterHost()
         {
-            var host = await _adapterService.HostRegister();
+            var host = await _adapterService.HostRegister(null);
 
             BindHost(host);
             _adapterService.AddHostLog(Log.LogLevel.Information, "Job主机已注册成功");
@@ -131,7 +132,7 @@ namespace Torlador.Melbetro.Job.Services
             {
                 // 保存Job任务配置
                 var jobs = new[] { jobtask };
-                _adapterService.HostJobsRegister(jobs);
+                _adapterService.HostJobsRegister(null, jobs);
             }
         }
 
@@ -149,7 +150,7 @@ namespace Torlador.Melbetro.Job.Services
             var task = worker.GetTimerJob();
             if (task != null)
             {
-                LogInfo(ResultCode.LoadBindJobWorker, LogSource.TimerHost,
+                LogInfo(ResultCode.LoadJobWorker, LogSource.TimerHost,
                         $"加载任务({task.Title})\r\n" +
                         $"{"".PadRight(50, ' ')}=====>{worker.GetSchedule().ToString()}。下次执行时间:{next.ToDateTime().ToString("yyyy-MM-dd HH:mm:ss")};\r\n" +
                         $"{"".PadRight(50, ' ')}=====> 主机:{HostKey}({HostIp})");
@@ -211,7 +212,7 @@ namespace Torlador.Melbetro.Job.Services
         public async Task<ITimerJob[]> GetRemoteJobList()
         {
             var dataSource = GetService<IJobHostAdapterService>();
-            return await dataSource.GetRemoteJobs();
+            return await dataSource.GetRemoteJobs(null);
         }
 
         /// <summary>
@@ -275,6 +276,8 @@ namespace Torlador.Melbetro.Job.Services
         {
             return schedule.GetNextTime(current);
         }
+
+        public override IMonitorInfo GetMonitorInfo() => null;
     }
 
 }

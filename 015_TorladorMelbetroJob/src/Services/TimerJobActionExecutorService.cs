@@ -6,10 +6,11 @@ using Torlador.Melbetro.Job.Entities;
 
 namespace Torlador.Melbetro.Job.Services
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Job执行器服务
     /// </summary>
-    public class TimerJobActionExecutorService : BaseService, ITimerJobActionExecutorService
+    public class TimerJobActionExecutorService : BaseService, ITimerJobActionExecutorService, ITimerJobActionService
     {
         #region 属性、字段
 
@@ -62,7 +63,7 @@ namespace Torlador.Melbetro.Job.Services
         /// 手动执行一次Job
         /// </summary>
         /// <param name="key"></param>
-        public object ExecuteJob(string key)
+        public object ExecuteJob(IOwner owner, string key)
         {
             var hostService = GetService<ITimerHostService>();
 
@@ -77,7 +78,7 @@ namespace Torlador.Melbetro.Job.Services
 
             if (jobProviderContainer.ContainsKey(key))
             {
-                executeResult = jobProviderContainer[key].ExecuteAsync();
+                executeResult = jobProviderContainer[key].ExecuteAsync(owner);
             }
 
             return executeResult;
@@ -104,7 +105,7 @@ namespace Torlador.Melbetro.Job.Services
                 Console.WriteLine("客户端主机未注册。");
             }
 
-            var job = await _adapterService.GetJob(key);
+            var job = await _adapterService.GetJob(null, key);
 
             if (job == null)
             {
@@ -124,7 +125,7 @@ namespace Torlador.Melbetro.Job.Services
             // 过期的任务要通知，与上传日志；
             if (schedule.EndTime > 0 && schedule.EndTime < DateTime.Now.ToLongTimeStamp())
             {
-                _adapterService.SendJobNotice(timerJob.JobKey, JobClientNoticeType.Closed, "任务已失效");
+                _adapterService.SendJobNotice(null, timerJob.JobKey, JobClientNoticeType.Closed, "任务已失效");
                 return;
             }
 
@@ -158,7 +159,7 @@ namespace Torlador.Melbetro.Job.Services
                 Console.WriteLine($"{DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss fff")}【Debug】【用户操作】客户端主机未注册。");
             }
 
-            var job = await _adapterService.GetJob(key);
+            var job = await _adapterService.GetJob(null, key);
 
             if (job == null)
             {
@@ -233,7 +234,7 @@ namespace Torlador.Melbetro.Job.Services
 
             if (timerJob.RunHostId != hostService.HostKey)
             {
-                _adapterService.SendJobNotice(job.JobKey, JobClientNoticeType.Other, "任务不属于该主机");
+                _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.Other, "任务不属于该主机");
                 return;
             }
 
@@ -244,7 +245,7 @@ namespace Torlador.Melbetro.Job.Services
             {
                 var provider = (ITimerProvider)sender;
                 job.Status = JobLifeStatus.Running;
-                _adapterService.SendJobNotice(provider.Key, JobClientNoticeType.Inner, "计划内(手动/定时)执行");
+                _adapterService.SendJobNotice(null, provider.Key, JobClientNoticeType.Executing, "计划内(手动/定时)执行");
             };
             #endregion
 
@@ -256,12 +257,12 @@ namespace Torlador.Melbetro.Job.Services
                 if (rs.Success)
                 {
                     // 执行成功：发送事件
-                    _adapterService.SendJobNotice(job.JobKey, JobClientNoticeType.Success, "任务执行成功:" + rs.Message + $"{rs.Data}");
+                    _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.RunSuccess, "任务执行成功:" + rs.Message + $"{rs.Data}");
                 }
                 else
                 {
                     // 执行失败：发送事件
-                    _adapterService.SendJobNotice(job.JobKey, JobClientNoticeType.Failed, "任务执行失败：" + (rs.Message ?? "未知原因") + $"{rs.Data}");
+                    _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.RunFailure, "任务执行失败：" + (rs.Message ?? "未知原因") + $"{rs.Data}");
                 }
 
                 //如果执行完所有的计划，则移除驱动程序
@@ -274,7 +275,7 @@ namespace Torlador.Melbetro.Job.Services
                     if (t > hostService.IntervalForLoadJob * 1000)
                     {
                         job.Status = JobLifeStatus.Stop;
-                        _adapterService.SendJobNotice(job.JobKey, JobClientNoticeType.Sleep, "本次计划执行完,距下次执行还剩：" + new TimeSpan((long)t * 10000).GetSpanDisplay(true));
+                        _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.Sleeped, "本次计划执行完,距下次执行还剩：" + new TimeSpan((long)t * 10000).GetSpanDisplay(true));
                         provider.Stop("Job本次计划执行完,进入休眠等待。");
                     }
                     else
@@ -286,7 +287,7 @@ namespace Torlador.Melbetro.Job.Services
                 {
                     UnloadJob(timerJob, "所有计划执行完。");
                     job.Status = JobLifeStatus.Closed;
-                    _adapterService.SendJobNotice(job.JobKey, JobClientNoticeType.Closed, "所有计划执行完");
+                    _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.Closed, "所有计划执行完");
                 }
             };
             #endregion
@@ -306,7 +307,7 @@ namespace Torlador.Melbetro.Job.Services
             #endregion
 
             job.Status = JobLifeStatus.Ready; // 调度器成功加载，状态改为加载完成。
-            _adapterService.SendJobNotice(job.JobKey, JobClientNoticeType.Load, $"执行主机加载");
+            _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.Load, $"执行主机加载");
 
             jobProviderContainer.Add(timerProvider.Key, timerProvider);
             timerProvider.StartAsync(runAtOnce);
@@ -337,7 +338,7 @@ namespace Torlador.Melbetro.Job.Services
 
             if (timerJob.RunHostId != hostService.HostKey)
             {
-                _adapterService.SendJobNotice(job.JobKey, JobClientNoticeType.Unload, "主机主动卸载");
+                _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.Unload, "主机主动卸载");
                 return;
             }
 
@@ -353,7 +354,7 @@ namespace Torlador.Melbetro.Job.Services
             {
                 // 主动发起，移除JOB内存驱动
                 job.Status = JobLifeStatus.Unloaded;  // 加载默认为否
-                _adapterService.SendJobNotice(job.JobKey, JobClientNoticeType.Unloaded, $"主机主动卸载");
+                _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.Unloaded, $"主机主动卸载");
 
                 if (jobProviderContainer.ContainsKey(job.JobKey))
                 {
@@ -407,7 +408,7 @@ namespace Torlador.Melbetro.Job.Services
             }
 
             // 从服务端获取相应的Job任务
-            var job = await _adapterService.GetJob(jobKey);
+            var job = await _adapterService.GetJob(null, jobKey);
 
             if (job == null)
             {
@@ -449,7 +450,7 @@ namespace Torlador.Melbetro.Job.Services
                     {
                         case JobActionType.Execute:
                             var job = action.Job;
-                            ExecuteJob(job.JobKey);
+                            ExecuteJob(null, job.JobKey);
                             break;
                         case JobActionType.Load:
                             LoadJob(action.Job, false);
@@ -464,5 +465,7 @@ namespace Torlador.Melbetro.Job.Services
             }
         }
         #endregion
+
+        public override IMonitorInfo GetMonitorInfo() => null;
     }
 }

@@ -1,5 +1,6 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
+using Torlador.Melbetro.ORM.Core;
 using Torlador.Melbetro.WebApi.Core;
 using System;
 
@@ -10,6 +11,8 @@ namespace Torlador.Melbetro.Logger.Entities
         public IRequestClientInfo ClientInfo { get; private set; }
         public LangCode DefaultLang { get; private set; } = LangCode.zh_CN;
         public string FromIp { get; private set; }
+        public string RequestId => ClientInfo?.RequestId;
+        public IDataOwner DataOwner => null;
 
         public RequestTerminal(IRequestClientInfo clientInfo, string fromIp)
         {

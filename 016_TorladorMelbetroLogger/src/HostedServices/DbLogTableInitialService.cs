@@ -5,6 +5,7 @@ using Torlador.Melbetro.Logger.Models;
 using Torlador.Melbetro.ORM;
 namespace Torlador.Melbetro.Logger.HostedServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 后台服务 监测日志存储表是否存在。不存在时会自动创建数据表
     /// </summary>

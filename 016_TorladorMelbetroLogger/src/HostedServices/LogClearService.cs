@@ -8,7 +8,7 @@ namespace Torlador.Melbetro.Logger.HostedServices
     /// <summary>
     /// Log日志记录清除服务:每隔天清除Log日志
     /// </summary>
-    [MyClass(desc:"每天凌晨3点,清除Log日志",classType: MyClassAttribute.ClassType.HostedService)]
+    [MyClass("每天凌晨3点,清除Log日志", MyClassAttribute.ClassType.HostedService)]
     public class LogClearService : Microsoft.Extensions.Hosting.BackgroundService
     {
         public LogClearService():base() { }

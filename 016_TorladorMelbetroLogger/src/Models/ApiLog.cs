@@ -20,7 +20,7 @@ public class ApiLog:BizObjectBase
 
     #region property of ApiLog
 
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("log_time", "记录时间", 30, 26)]
     public long LogTime
     {
@@ -29,147 +29,147 @@ public class ApiLog:BizObjectBase
     }
     #region table type 28 op_user:---
 
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("op_user","操作人",40,40)]
-    [Text("操作人",LangCode.Zh)] public string? User {get;set;}
+    [Text("操作人",LangCode.zh)] public string? User {get;set;}
     #endregion ---
 
     #region table type 28 url:---
 
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("url", "URL",60,500)]
-    [Text("URL",LangCode.Zh)]
+    [Text("URL",LangCode.zh)]
     public string? URL {get;set;}
     #endregion ---
 
     #region table type 28 method:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("method", "Method",62,10)]
-    [Text("Method",LangCode.Zh)]
+    [Text("Method",LangCode.zh)]
     public string? Method {get;set;}
     #endregion ---
 
     #region table type 28 accept:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("accept", "Accept",63,200)]
-    [Text("Accept",LangCode.Zh)]
+    [Text("Accept",LangCode.zh)]
     public string? Accept {get;set;}
     #endregion ---
 
     #region table type 28 accept_encoding:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("accept_encoding", "Accept-Encoding",64,200)]
-    [Text("Accept-Encoding",LangCode.Zh)]
+    [Text("Accept-Encoding",LangCode.zh)]
     public string? AcceptEncoding {get;set;}
     #endregion ---
 
     #region table type 28 content_length:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [IntegerType("content_length", "Content-Length",65,13)]
-    [Text("Content-Length",LangCode.Zh)]
+    [Text("Content-Length",LangCode.zh)]
     public long ContentLength {get;set;}
     #endregion ---
 
     #region table type 28 content_type:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("content_type", "Content-Type",66,200)]
-    [Text("Content-Type",LangCode.Zh)]
+    [Text("Content-Type",LangCode.zh)]
     public string? ContentType {get;set;}
     #endregion ---
 
     #region table type 28 host:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("host", "Host",67,200)]
-    [Text("Host",LangCode.Zh)]
+    [Text("Host",LangCode.zh)]
     public string? Host {get;set;}
     #endregion ---
 
     #region table type 28 origin:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("origin", "Origin",68,500)]
-    [Text("Origin",LangCode.Zh)]
+    [Text("Origin",LangCode.zh)]
     public string? Origin {get;set;}
     #endregion ---
 
     #region table type 28 referer:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("referer", "Referer",69,200)]
-    [Text("Refer",LangCode.Zh)]
+    [Text("Refer",LangCode.zh)]
     public string? Referer {get;set;}
     #endregion ---
 
     #region table type 28 user_agent:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("user_agent", "UserAgent",70,1000)]
-    [Text("UserAgent",LangCode.Zh)]
+    [Text("UserAgent",LangCode.zh)]
     public string? UserAgent {get;set;}
     #endregion ---
 
     #region table type 28 dnt:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("dnt", "DNT",71,2000)]
-    [Text("DNT",LangCode.Zh)]
+    [Text("DNT",LangCode.zh)]
     public int DNT { get; set; }
     #endregion ---
 
     #region table type 28 cookies:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("cookies", "cookies",72,1000)]
-    [Text("cookies",LangCode.Zh)]
+    [Text("cookies",LangCode.zh)]
     public string? Cookies { get; set; }
     #endregion ---
 
     #region table type 28 session_id:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("session_id", "会话ID", 73, 100)]
-    [Text("会话ID", LangCode.Zh)]
+    [Text("会话ID", LangCode.zh)]
     public string? SessionId { get; set; }
     #endregion ---
 
     #region table type 28 auth:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("auth", "Authorization", 74, 250)]
-    [Text("Authorization", LangCode.Zh)]
+    [Text("Authorization", LangCode.zh)]
     public string? Authorization { get; set; }
     #endregion ---
 
     #region table type 28 client_ip:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("client_ip", "客户端IP", 75, 150)]
-    [Text("客户端IP", LangCode.Zh)]
+    [Text("客户端IP", LangCode.zh)]
     public string? ClientIp { get; set; }
     #endregion ---
 
     #region table type 28 browser_id:---
     [StringType("browser_id", "浏览器ID", 76, 202)]
-    [Text("浏览器ID", LangCode.Zh)]
+    [Text("浏览器ID", LangCode.zh)]
     public string? BrowserId { get; set; }
     #endregion ---
 
     #region table type 28 host_ip:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("host_ip", "主机IP", 80, 30)]
-    [Text("主机IP", LangCode.Zh)]
+    [Text("主机IP", LangCode.zh)]
     public string? HostIp { get; set; }
     #endregion ---
 
     #region table type 28 from_unapp_id:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("from_unapp_id", "终端应用", 82, 100)]
-    [Text("终端应用", LangCode.Zh)]
+    [Text("终端应用", LangCode.zh)]
     public string? FromAppId { get; set; }
     #endregion ---
 
     #region table type 28 message:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("message", "Message", 44, 200)]
-    [Text("Message", LangCode.Zh)]
+    [Text("Message", LangCode.zh)]
     public string? ApiDescription { get; set; }
     #endregion ---
 
     #region property of StartTime
     [IntegerType("start_time", "请求开始时间", 46, 20)]
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     public long StartTime
     {
         get { return _startTime; }
@@ -179,7 +179,7 @@ public class ApiLog:BizObjectBase
 
     #region property of EndTime
     [IntegerType("end_time", "请求结束时间", 48, 20)]
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     public long EndTime
     {
         get { return _endTime; }
@@ -190,21 +190,21 @@ public class ApiLog:BizObjectBase
     #region table type 12 req_id:---
     [PropertyView(ViewFlag.List)]
     [TextType("req_id", "请求ID", 50,50)]
-    [Text("请求ID",LangCode.Zh)]
+    [Text("请求ID",LangCode.zh)]
     public string? RequestId {get;set;}
     #endregion ---
 
     #region table type 12 req_data:---
     [PropertyView(ViewFlag.List)]
     [TextType("req_data", "请求数据", 52, 5000)]
-    [Text("请求数据",LangCode.Zh)]
+    [Text("请求数据",LangCode.zh)]
     public string? RequestData {get;set;}
     #endregion ---
 
     #region table type 12 rep_data:---
     [PropertyView(ViewFlag.List)]
     [TextType("rep_data", "返回数据", 54, 5000)]
-    [Text("返回数据",LangCode.Zh)]
+    [Text("返回数据",LangCode.zh)]
     public string? ResponseData {get;set;}
 
     private long _startTime = DateTime.Now.ToLongTimeStamp();
@@ -235,7 +235,7 @@ public class ApiLog:BizObjectBase
         if (dbSession == null)
             return;
         var b = MyType.GetType(GetType(), false);
-        b.SaveObject(dbSession, this,true);
+        b.SaveObject(dbSession, null, this,true);
     }
 
     public void MergeLogInfo(IRequestClientInfo? info)

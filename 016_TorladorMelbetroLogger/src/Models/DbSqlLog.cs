@@ -39,30 +39,30 @@ public class DbSqlLog:LogBase
     }
 
     [StringType("log_level", "日志级别", 41, 30)]
-    [Text("日志级别", LangCode.Zh)]
+    [Text("日志级别", LangCode.zh)]
     public override LogLevel LogLevel => LogLevel.Info;
 
     #region table type 28 sql_type:Select、Insert、Update、Delete、Replace、Truncate
 
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("sql_type", "SQL类型", 51, 100)]
-    [Text("SQL类型", LangCode.Zh)]
+    [Text("SQL类型", LangCode.zh)]
     public SqlQueryType SqlType { get; set; }
     #endregion ---
         
     #region table type 28 op_type:C\R\U\D
         
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("op_type", "操作类型", 53, 100)]
-    [Text("操作类型", LangCode.Zh)]
+    [Text("操作类型", LangCode.zh)]
     public SqlOpType OpType { get; set; }
 
     #endregion ---
 
     #region table type 28 content:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [TextType("content", "日志内容", 50,2000)]
-    [Text("日志内容",LangCode.Zh)]
+    [Text("日志内容",LangCode.zh)]
     public override string Content
     {
         get => _content;
@@ -71,9 +71,9 @@ public class DbSqlLog:LogBase
     #endregion ---
 
     #region table type 28 duration:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [IntegerType("duration", "耗时", 54,0,999999999 )]
-    [Text("耗时",LangCode.Zh)]
+    [Text("耗时",LangCode.zh)]
     public int Duration { get; set; }
     #endregion ---
     

@@ -39,13 +39,13 @@ public class DebugLog:LogBase
     }
 
     [StringType("log_level", "日志级别", 41, 30)]
-    [Text("日志级别", LangCode.Zh)]
+    [Text("日志级别", LangCode.zh)]
     public override LogLevel LogLevel => LogLevel.Debug;
 
     #region table type 28 content:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [TextType("content", "日志内容", 50,2000)]
-    [Text("日志内容",LangCode.Zh)]
+    [Text("日志内容",LangCode.zh)]
     public override string Content
     {
         get => _content;

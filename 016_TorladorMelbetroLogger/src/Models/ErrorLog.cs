@@ -28,9 +28,9 @@ public class ErrorLog:LogBase
     }
 
     #region table type 28 operation_type:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [StringType("operation_type", "处理方式", 51, 20)]
-    [Text("处理方式", LangCode.Zh)]
+    [Text("处理方式", LangCode.zh)]
     public OperationType OperationType { get; set; }
     #endregion ---
     
@@ -48,13 +48,13 @@ public class ErrorLog:LogBase
     }
 
     [StringType("log_level", "日志级别", 41, 30)]
-    [Text("日志级别", LangCode.Zh)]
+    [Text("日志级别", LangCode.zh)]
     public override LogLevel LogLevel => LogLevel.Fatal;
 
     #region table type 28 content:---
-    [PropertyView(ViewFlag.RecordView)]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnDetail)]
     [TextType("content", "日志内容", 50,2500)]
-    [Text("日志内容",LangCode.Zh)]
+    [Text("日志内容",LangCode.zh)]
     public override string Content
     {
         get => _content;

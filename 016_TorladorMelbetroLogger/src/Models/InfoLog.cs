@@ -45,7 +45,7 @@ namespace Torlador.Melbetro.Logger.Models
         [Text("日志级别")]
         public override LogLevel LogLevel => LogLevel.Information;
 
-        [PropertyView(ViewFlag.AllViewMode, "default")]
+        [PropertyView(ViewFlag.All, "default")]
         [TextType(dbType: 300)]
         [Text("日志内容")]
         public override string Content

@@ -30,7 +30,7 @@ namespace Torlador.Melbetro.Logger.Models
 		/// 记录时间
 		/// </summary>
 		[StringType(dbType: 26)]
-		[PropertyView(ViewFlag.AllViewMode, "default")]
+		[PropertyView(ViewFlag.All, "default")]
 		public string LogTime
 		{
 			get => _logTime;
@@ -47,7 +47,7 @@ namespace Torlador.Melbetro.Logger.Models
 		/// <summary>
 		/// 线程标识
 		/// </summary>
-		[PropertyView(ViewFlag.AllViewMode, "default")]
+		[PropertyView(ViewFlag.All, "default")]
 		[StringType(dbType: 100)]
 		[Text("线程标识")]
 		public string ThreadFlag
@@ -61,7 +61,7 @@ namespace Torlador.Melbetro.Logger.Models
 		/// <summary>
 		/// 操作人
 		/// </summary>
-		[PropertyView(ViewFlag.AllViewMode, "default")]
+		[PropertyView(ViewFlag.All, "default")]
 		[StringType(dbType: 40)]
 		[Text("操作人")]
 		public string Operator { get; set; } = "";
@@ -83,7 +83,7 @@ namespace Torlador.Melbetro.Logger.Models
 		/// <summary>
 		/// 日志类型
 		/// </summary>
-		[PropertyView(ViewFlag.AllViewMode, "default")]
+		[PropertyView(ViewFlag.All, "default")]
 		[StringType(dbType: 20)]
 		[Text("日志类型")]
 		public LogSource LogType { get; set; }
@@ -91,7 +91,7 @@ namespace Torlador.Melbetro.Logger.Models
 		/// <summary>
 		/// 引用所在类
 		/// </summary>
-		[PropertyView(ViewFlag.AllViewMode, "default")]
+		[PropertyView(ViewFlag.All, "default")]
 		[StringType(dbType: 100)]
 		[Text("引用所在类")]
 		public string RefType { get; set; } = "";
@@ -99,7 +99,7 @@ namespace Torlador.Melbetro.Logger.Models
 		/// <summary>
 		/// 引用所在方法
 		/// </summary>
-		[PropertyView(ViewFlag.AllViewMode, "default")]
+		[PropertyView(ViewFlag.All, "default")]
 		[StringType(dbType: 100)]
 		[Text("引用所在方法")]
 		public string RefMethod { get; set; } = "";
@@ -107,7 +107,7 @@ namespace Torlador.Melbetro.Logger.Models
 		/// <summary>
 		/// 会话ID
 		/// </summary>
-		[PropertyView(ViewFlag.AllViewMode, "default")]
+		[PropertyView(ViewFlag.All, "default")]
 		[StringType(dbType: 100)]
 		[Text("会话ID")]
 		public string SessionId { get; set; } = "";
@@ -115,7 +115,7 @@ namespace Torlador.Melbetro.Logger.Models
 		/// <summary>
 		/// 主机IP
 		/// </summary>
-		[PropertyView(ViewFlag.AllViewMode, "default")]
+		[PropertyView(ViewFlag.All, "default")]
 		[StringType(dbType: 30)]
 		[Text("主机IP")]
 		public string HostIp { get; set; } = "";
@@ -161,9 +161,9 @@ namespace Torlador.Melbetro.Logger.Models
 		{
 			try
 			{
-				MyType myType = MyType.GetType(this.GetType());
+				var myType = MyType.GetType(this.GetType());
 
-				myType.SaveObject(dbSession, this, true);
+				myType.SaveObject(dbSession, null, this, true);
 			}
 			catch { }
 		}

@@ -38,7 +38,7 @@ namespace Torlador.Melbetro.Logger.Models
         [Text("日志级别")]
         public override LogLevel LogLevel => LogLevel.Warning;
 
-        [PropertyView(ViewFlag.AllViewMode, "default")]
+        [PropertyView(ViewFlag.All, "default")]
         [TextType(dbType: 250)]
         [Text("日志内容")]
         public override string Content

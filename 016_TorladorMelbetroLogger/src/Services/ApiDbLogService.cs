@@ -33,6 +33,8 @@ namespace Torlador.Melbetro.Logger.Services
         public ApiDbLogService() : base(false)
         {
         }
+
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
         #endregion 基本
 
         public void LogRequest(string apiDesc, long requestTime, long responeTime, string reqData, string respData, IRequestClientInfo info)
@@ -134,7 +136,7 @@ namespace Torlador.Melbetro.Logger.Services
             }
             foreach (var log in data.Values)
             {
-                dbContext.Insert(MyType.GetType(log.GetType()).GetTableSchema(), log.ToPVCollection(), new WhereCondition("key", OperatorType.Equal, log.Key));
+                dbContext.Insert(null, MyType.GetType(log.GetType()).GetTableSchema(), log.ToPVCollection(), new ConditionExpression("key", OperatorType.Equal, log.Key));
             }
             // Changes the session's default error handling before commit; this stays set on the
             // shared session afterwards.

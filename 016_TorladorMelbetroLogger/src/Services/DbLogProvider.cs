@@ -38,6 +38,8 @@ namespace Torlador.Melbetro.Logger.Services
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
 
         protected override IDBSession DbSession { get; }
+
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
         #endregion 基本信息
 
         /// <summary>
@@ -119,11 +121,11 @@ namespace Torlador.Melbetro.Logger.Services
             LogBase log = null;
             switch (level)
             {
-                case LogLevel.Debug: log = MyType.GetType<DebugLog>().GetObject(DbSession, key); break;
-                case LogLevel.Info: log = MyType.GetType<InfoLog>().GetObject(DbSession, key); break;
-                case LogLevel.Warn: log = MyType.GetType<WarnLog>().GetObject(DbSession, key); break;
-                case LogLevel.Sql: log = MyType.GetType<DbSqlLog>().GetObject(DbSession, key); break;
-                case LogLevel.Error: log = MyType.GetType<ErrorLog>().GetObject(DbSession, key); break;
+                case LogLevel.Debug: log = MyType.GetType<DebugLog>().GetObject(DbSession, null, key); break;
+                case LogLevel.Info: log = MyType.GetType<InfoLog>().GetObject(DbSession, null, key); break;
+                case LogLevel.Warn: log = MyType.GetType<WarnLog>().GetObject(DbSession, null, key); break;
+                case LogLevel.Sql: log = MyType.GetType<DbSqlLog>().GetObject(DbSession, null, key); break;
+                case LogLevel.Error: log = MyType.GetType<ErrorLog>().GetObject(DbSession, null, key); break;
                 default:
                     break;
             }
@@ -132,7 +134,7 @@ namespace Torlador.Melbetro.Logger.Services
 
         private T[] ListLogs<T>(System.Linq.Expressions.Expression<Func<T, bool>> expression, int limit, int offset, params string[] tableNameSuffixList) where T : LogBase, new()
         {
-            var list = MyType.GetType<T>().GetObjects(DbSession, expression, p => p.LogTime, SortType.Descending, limit, offset, tableNameSuffixList);
+            var list = MyType.GetType<T>().GetObjects(DbSession, null, expression, p => p.LogTime, SortType.Descending, limit, offset, tableNameSuffixList);
             return list;
         }
 
@@ -223,6 +225,12 @@ namespace Torlador.Melbetro.Logger.Services
                     //设置外源ID
                     refType = method.ReflectedType.FullName;
                     refMethod = method.Name;
+                }
+                // Write is async (013 ILogServiceProvider) and the log service hands on through LINQ:
+                // their frames stand between the provider's own calls, so the walk goes past them.
+                if (method.ReflectedType != null && (method.ReflectedType.FullName.StartsWith("System.Runtime.CompilerServices.") || method.ReflectedType.FullName.StartsWith("System.Linq.")))
+                {
+                    continue;
                 }
                 // A frame with no ReflectedType also stops the walk, which avoids reading FullName
                 // from null.
@@ -346,7 +354,7 @@ namespace Torlador.Melbetro.Logger.Services
                     var type = MyType.GetType(data.GetType());
                     // Each row is inserted into the table of its concrete log type, keyed by its
                     // own Key.
-                    DbSession.Insert(type.GetTableSchema(), data.ToPVCollection(), new WhereCondition("key", OperatorType.Equal, data.Key));
+                    DbSession.Insert(null, type.GetTableSchema(), data.ToPVCollection(), new ConditionExpression("key", OperatorType.Equal, data.Key));
                 }
                 DbSession.DbService.ErrorDefaultOperation = OperationType.None;
                 try
@@ -358,12 +366,12 @@ namespace Torlador.Melbetro.Logger.Services
                     // A failed commit rolls back the whole batch, so one bad record loses every
                     // entry of that request.
                     DbSession.CancelTransaction();
-                    log.Error(ResultCode.L901, exDb.Message, DateTime.Now.ToLongTimeStamp(), LogSource.System);
+                    log.Error(ResultCode.L901, new[] { exDb.Message }, DateTime.Now.ToLongTimeStamp(), LogSource.System);
                 }
             }
             catch (System.Exception ex)
             {
-                log.Error(ResultCode.L901, ex.Message, DateTime.Now.ToLongTimeStamp(), LogSource.System);
+                log.Error(ResultCode.L901, new[] { ex.Message }, DateTime.Now.ToLongTimeStamp(), LogSource.System);
             }
             {
                 // Flushes the file logger's captured errors whether or not the insert succeeded.

@@ -12,6 +12,8 @@ public class LogDeleteService : BizBaseService, ILogDeleteService
 
     protected override IDBSession DbSession { get; }
 
+    public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
     public LogDeleteService(IDBSession DbSession) : base(false)
     {
         this.DbSession = DbSession;

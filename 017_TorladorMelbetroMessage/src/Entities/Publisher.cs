@@ -34,6 +34,11 @@ public class Publisher : IPublisher
     public string MessageSchemaKey { get; set; }
 
     /// <summary>
+    /// 消息类型（<see cref="IPublisher"/>的名称，即消息范式标识）
+    /// </summary>
+    public string MessageTypeFullName { get => MessageSchemaKey; set => MessageSchemaKey = value; }
+
+    /// <summary>
     /// 是否已禁用
     /// </summary>
     public bool Disabled { get; set; }

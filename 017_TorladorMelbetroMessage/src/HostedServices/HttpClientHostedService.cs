@@ -5,10 +5,11 @@ using Torlador.Melbetro.Message.Http;
 
 namespace Torlador.Melbetro.Message.HostedServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// It reconnects and logs in every HttpApi client channel once per heartbeat cycle.
     /// </summary>
-    [MyClassAttribute("基于HttpApi通讯的消息客户程序", MyClassAttribute.ClassType.Hosting)]
+    [MyClassAttribute("基于HttpApi通讯的消息客户程序", MyClassAttribute.ClassType.HostedService)]
     internal class HttpClientHostedService : BackgroundService
     {
         public HttpClientHostedService() { }

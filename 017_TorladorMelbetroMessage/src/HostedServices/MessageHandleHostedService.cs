@@ -7,7 +7,7 @@ namespace Torlador.Melbetro.Message.HostedServices
     /// <summary>
     /// 消费者程序
     /// </summary>
-    [MyClassAttribute("消息处理程序，运行在客户端或服务端,通常这些消息处理程序，会将收到消息推送到专业到处理队列，由专门到业务程序进行处理", MyClassAttribute.ClassType.Hosting)]
+    [MyClassAttribute("消息处理程序，运行在客户端或服务端,通常这些消息处理程序，会将收到消息推送到专业到处理队列，由专门到业务程序进行处理", MyClassAttribute.ClassType.HostedService)]
     internal class MessageHandleHostedService : BackgroundService
     {
         private IMessageHandlersFactory _messageHandlersFactory;

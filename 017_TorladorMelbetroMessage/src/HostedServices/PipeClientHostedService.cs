@@ -5,10 +5,11 @@ using Torlador.Melbetro.Message.Pipelines;
 
 namespace Torlador.Melbetro.Message.HostedServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 订阅者
     /// </summary>
-    [MyClassAttribute("PipeClient客户端管理程序，负责与PipeServer服务端进行通讯", MyClassAttribute.ClassType.Hosting)]
+    [MyClassAttribute("PipeClient客户端管理程序，负责与PipeServer服务端进行通讯", MyClassAttribute.ClassType.HostedService)]
     internal class PipeClientHostedService : BackgroundService
     {
         /// <summary>

@@ -7,7 +7,7 @@ namespace Torlador.Melbetro.Message.HostedServices
     /// <summary>
     /// 生产者程序：服务端
     /// </summary>
-    [MyClassAttribute("消息发布后台程序:负责从缓存通道中获取待发布消息并将其发布；次策略是为了将并发执行的逻辑，改为顺序执行；避免消息并发量大，导致系统奔溃", MyClassAttribute.ClassType.Hosting)]
+    [MyClassAttribute("消息发布后台程序:负责从缓存通道中获取待发布消息并将其发布；次策略是为了将并发执行的逻辑，改为顺序执行；避免消息并发量大，导致系统奔溃", MyClassAttribute.ClassType.HostedService)]
     internal class ServerPublishMessageHostedService : BackgroundService
     {
         /// <summary>

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.Message.HostedServices
 {
-    [MyClassAttribute("订阅者订阅通道测试程序:测试订阅通道是否处于可用状态", MyClassAttribute.ClassType.Hosting)]
+    [MyClassAttribute("订阅者订阅通道测试程序:测试订阅通道是否处于可用状态", MyClassAttribute.ClassType.HostedService)]
     internal class SubscriberTestedHostedService : BackgroundService
     {
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)

@@ -12,7 +12,7 @@ using static Torlador.Melbetro.Attributes.MyClassAttribute;
 /// <summary>
 /// WebSocket客户端管理程序，负责与服务端进行心跳通讯
 /// </summary>
-[MyClass("WebSocket客户端管理程序，负责与服务端进行心跳通讯", type: ClassType.Service, usingMode: UsingMode.Singleton)]
+[MyClass("WebSocket客户端管理程序，负责与服务端进行心跳通讯", type: ClassType.Service, mode: UsingMode.Singleton)]
 internal class WebSocketClientHostedService : BackgroundService
 {
     /// <summary>

@@ -1,11 +1,11 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
-using Torlador.Melbetro.Framework;
 using System.Net.Http.Json;
 using System.Text.Json;
 
 namespace Torlador.Melbetro.Message.Http
 {
+    using Exception = System.Exception;
     /// <remarks>
     /// 说明：在消息队列传输中，HttpApi只能是消息的发送者和消息的存储库，不能作为订阅者
     /// </remarks>
@@ -15,6 +15,7 @@ namespace Torlador.Melbetro.Message.Http
         private HttpApiVirtualSocket _httpSocketToClient;
         private bool _useQueue;
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Transient;
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
         public IMessageServerApplication ToApplication { get; private set; }
         IMessageApplication IMessageSendChannel.ToApplication { get => ToApplication; }
 

@@ -1,6 +1,5 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
-using Torlador.Melbetro.Framework;
 using System.Collections.Concurrent;
 
 namespace Torlador.Melbetro.Message.Http
@@ -16,6 +15,7 @@ namespace Torlador.Melbetro.Message.Http
         public bool MessageEncypt { get; private set; }
         public IMessageServerApplication ServerApplication { get; private set; }
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Transient;
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
         public IMessageSendChannel[] ClientMessageChannels
         {
             get => _clientMessageChannels.Values.ToArray();

@@ -2,6 +2,7 @@ using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Message.Http
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Scoped, unlike the transient server service. It is HttpApi's server-to-client sender.
     /// </summary>
@@ -22,6 +23,7 @@ namespace Torlador.Melbetro.Message.Http
         private HttpApiVirtualSocket _apiSocket;
 
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Scoped;
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         public HttpApiServerMessageSendChannel(string serverId, string channelName, HttpApiVirtualSocket apiSocket
             , IMessageClientApplication toApp, bool encrypt = false)

@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.Message.Pipelines
 {
+    using Exception = System.Exception;
     public class PipeClient : IMessageClient
     {
         Action<Exception> _onError;

@@ -14,6 +14,7 @@ namespace Torlador.Melbetro.Message.Pipelines
     class PipeClientMessageChannel : BaseService, IClientMessageChannel
     {
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Scoped;
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         public string ChannelName { get; private set; } = "";
         public IMessageServerApplication? ToApplication { get; private set; }

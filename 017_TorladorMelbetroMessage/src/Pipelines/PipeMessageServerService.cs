@@ -18,13 +18,14 @@ namespace Torlador.Melbetro.Message.Pipelines
         PipeServer _pipeServer;
         IMessageServerAdapterService _messageServerAdapterService;
 
-        public string ServerId => ServerApplication.ServerIds[0];
+        public string ServerId { get; private set; }
 
         public bool MessageEncypt { get; private set; }
 
         public IMessageServerApplication ServerApplication { get; private set; }
 
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Scoped;
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         public IMessageSendChannel[] ClientMessageChannels => _clientMessageChannels.Values.ToArray();
 
@@ -43,6 +44,7 @@ namespace Torlador.Melbetro.Message.Pipelines
             : base(false)
         {
             ServerApplication = serverApp;
+            ServerId = serverId;
             _pipeServer = new PipeServer(serverId, host, port, ex =>
             {
                 Console.WriteLine("PipeServerService occured Exception:" + ex.ToString());
@@ -137,7 +139,7 @@ namespace Torlador.Melbetro.Message.Pipelines
 
         public async Task OnReceivedAsync(IMessageSendChannel replayChannel, MessageEntity _msg)
         {
-            if (ServerApplication.IsStarted)
+            if (!ServerApplication.IsStarted)
                 return;
 
             await _messageServerAdapterService.ReceivedMessageAsync(null, _msg, replayChannel.ProtocolType,

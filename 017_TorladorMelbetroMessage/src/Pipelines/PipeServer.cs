@@ -11,6 +11,7 @@ using System.Text.Json;
 
 namespace Torlador.Melbetro.Message.Pipelines
 {
+    using Exception = System.Exception;
     public class PipeServer : IMessageServer
     {
         Action<Exception> _onError;
@@ -72,7 +73,8 @@ namespace Torlador.Melbetro.Message.Pipelines
             _listenSocket.Listen(120);
             Console.WriteLine($"{ServerId}>>>>>>>>>启动监听({EndPoint.ToString()})<<<<<<<<<<<<");
 
-            await Task.Run(async () =>
+            // the accept loop runs on in the background: the start returns once the socket listens
+            _ = Task.Run(async () =>
             {
                 while (true)
                 {

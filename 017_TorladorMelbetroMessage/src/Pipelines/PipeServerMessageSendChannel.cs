@@ -17,6 +17,7 @@ namespace Torlador.Melbetro.Message.Pipelines
         public string OppositeName { get; set; } = "";
 
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Transient;
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
         public IMessageApplication ToApplication { get; private set; }
         public ChannelRoleType RoleType => ChannelRoleType.Subscriber;
         public ChannelProtocolType ProtocolType => ChannelProtocolType.Pipeline;

@@ -6,15 +6,16 @@ using Torlador.Melbetro.Message.Contents;
 
 namespace Torlador.Melbetro.Message.Providers
 {
-    [MyClass("定时发布一个【订阅消息】程序", MyClassType: MyClassAttribute.ClassType.timer)]
+    [MyClass("定时发布一个【订阅消息】程序", type: MyClassAttribute.ClassType.TimerProvider)]
     public class PublishMessageTimerProvider : BaseTimerProvider<PublishMessageJob>
     {
         public PublishMessageTimerProvider()
         {
         }
 
-        protected override async Task<JobResult> Run(PublishMessageJob content)
+        protected override async Task<JobResult> Run(IJobContent jobContent)
         {
+            var content = (PublishMessageJob)jobContent;
             var _msgServerAdapterService = ServicesContainer.GetService<IMessageServerAdapterService>();
 
             // Each read of MessageKeyList splits the string again; an empty key string yields an
@@ -30,7 +31,7 @@ namespace Torlador.Melbetro.Message.Providers
                     foreach (var item in content.MessageKeyList)
                     {
                         //获取【订阅消息】
-                        var msgContent = _msgServerAdapterService.GetMessageContent(item);
+                        var msgContent = _msgServerAdapterService.GetMessageSchedule(null, item);
 
                         //将订阅消息推送到TCP服务器
                         _serverPublishMsgService.PutMessageKeyToQueue(msgContent);

@@ -2,13 +2,15 @@ using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Message.Services;
+using Exception = System.Exception;
 /// <summary>
 /// Client-side service that sends publisher registrations and publish requests to the server over a
 /// named client channel.
 /// </summary>
 internal class ClientPublisherService : BaseService, IClientPublisherService
 {
-    public override ServiceLifeScope LifeScope => ServiceLifeScope.Global;
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
+    public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
     public string HostKey { get; private set; }
 
     public ClientPublisherService(string hostKey) : base(false)
@@ -73,7 +75,7 @@ internal class ClientPublisherService : BaseService, IClientPublisherService
     public async Task<SendMessageResult> SubmitPublishMessageRequest(string channelName, string msgKey, IMessageSchema messageSchema, string msgTypeFullName, string msgBodyString, BodyFormatType bodyFormat = BodyFormatType.Json, MessagePublishPolicy publishPolicy = MessagePublishPolicy.Queue, bool receipt = true, string cronExpression = "")
     {
         var msg = new MessageEntity(MessageFromHostType.Client);
-        msg.SetBodyString(msgKey, messageSchema, msgTypeFullName, msgBodyString, bodyFormat);
+        msg.SetBodyString(msgKey, msgTypeFullName, msgBodyString, bodyFormat);
         var body = new ClientPublishMessageRequestMessage()
         {
             MessageEntity = MessageEntity.ToBase64(msg),
@@ -99,7 +101,7 @@ internal class ClientPublisherService : BaseService, IClientPublisherService
     public async Task<SendMessageResult> SubmitPublishMessageRequest(string channelName, string msgKey, IMessageSchema messageSchema, string msgTypeFullName, JsonObject msgBody, bool compress = false, MessagePublishPolicy publishPolicy = MessagePublishPolicy.Queue, bool receipt = true, string cronExpression = "")
     {
         var msg = new MessageEntity(MessageFromHostType.Client);
-        msg.SetBodyString(msgKey, messageSchema, msgTypeFullName, msgBody, compress);
+        msg.SetBodyString(msgKey, msgTypeFullName, msgBody, compress);
         var body = new ClientPublishMessageRequestMessage()
         {
             MessageEntity = MessageEntity.ToBase64(msg),

@@ -4,6 +4,7 @@ using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Message.Services;
+using Exception = System.Exception;
 
 /// <summary>
 /// Client-side service that registers this host's handlers as subscribers for message schemas on a
@@ -11,7 +12,8 @@ namespace Torlador.Melbetro.Message.Services;
 /// </summary>
 internal class ClientSubscriberService : BaseService, IClientSubscriberService
 {
-    public override ServiceLifeScope LifeScope => ServiceLifeScope.Global;
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
+    public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
     public string HostKey { get; private set; }
 
     public ClientSubscriberService(string hostKey) : base(false)

@@ -9,7 +9,8 @@ namespace Torlador.Melbetro.Message.Services;
 /// </summary>
 internal class SubscriberChannelTestService : BaseService, ISubscriberChannelTestService
 {
-    public override ServiceLifeScope LifeScope => ServiceLifeScope.Global;
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
+    public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
     public string HostKey { get; private set; }
 
     public SubscriberChannelTestService(string hostKey) : base(false)

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.Message.WebSocket
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 网络链接客户端
     /// </summary>

@@ -1,6 +1,5 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
-using Torlador.Melbetro.Message.WinServices;
 using Torlador.Melbetro.Provider;
 using System;
 using System.Collections.Generic;
@@ -9,13 +8,15 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.Message.WebSocket
 {
+    using Exception = System.Exception;
     /// <summary>
     /// WebSocket模式的客户端消息通道
     /// </summary>
     internal class WebSocketClientMessageChannel : BaseService, IClientMessageChannel
     {
         #region Properties
-        public override ServiceLifeScope LifeScope { get => ServiceLifeScope.Property; }
+        public override ServiceLifeScope LifeScope { get => ServiceLifeScope.Singleton; }
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
         /// <summary>
         /// 授权码
         /// </summary>

@@ -13,7 +13,8 @@ internal class WebSocketMessageServerService : BaseService, IWebSocketServerServ
 {
     public bool MessageEncypt { get; private set; }
     public IMessageServerApplication ServerApplication { get; private set; }
-    public override ServiceLifeScope LifeScope => ServiceLifeScope.Global;
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
+    public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
     public string ServerId { get; private set; } = "";
     public int ClientHeartingInterval { get; private set; } = 300;

@@ -2,6 +2,7 @@ using System.Net.WebSockets;
 using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Message.WebSocket;
+using Exception = System.Exception;
 /// <summary>
 /// 服务端与客户端连接的通道
 /// </summary>
@@ -10,6 +11,7 @@ internal class WebSocketServerMessageSendChannel : BaseService, IMessageSendChan
     private System.Net.WebSockets.WebSocket _webSocket;
 
     public override ServiceLifeScope LifeScope => ServiceLifeScope.Transient;
+    public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
     public bool Encrypt { get; private set; }
     public string ServerId { get; private set; } = "";

@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.Message.Workers
     /// 使用服务:
     /// PipeServerManageService
     /// </summary>
-    [MyClass("PipeServer服务管理程序,内部使用了PipeServerManageService 服务 ，需要先注册PipeServerManageService服务", MyClassAttribute.ClassType.Worker)]
+    [MyClass("PipeServer服务管理程序,内部使用了PipeServerManageService 服务 ，需要先注册PipeServerManageService服务", MyClassAttribute.ClassType.HostedService)]
     public class PipeServerHostedWorker : BackgroundService
     {
 

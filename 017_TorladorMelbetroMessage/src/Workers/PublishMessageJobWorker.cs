@@ -19,7 +19,9 @@ namespace Torlador.Melbetro.Message.Workers
         {
         }
 
-        public override async Task<PublishMessageJob> GetJobContent()
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
+        public override async Task<PublishMessageJob> GetJobContentAsync(IOwner owner, ITimerJob timerJob, long time = 0)
         {
             var _feedingService = ServicesContainer.GetService<IPublishMessageJobFeedingService>();
 

@@ -8,7 +8,7 @@ namespace Torlador.Melbetro.Test.Core
     /// </summary>
     enum ErrorCodes
     {
-        [Text("加载组件错误\r\n组件({0})已加载，请勿重复加载", LangCode.TW)]
+        [Text("加载组件错误\r\n组件({0})已加载，请勿重复加载", LangCode.zh_TW)]
         TW8001 = 8001,
     }
 }

@@ -9,6 +9,7 @@ using System.Text;
 
 namespace Torlador.Melbetro.Workflow.Action
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 动作
     /// </summary>
@@ -122,9 +123,8 @@ namespace Torlador.Melbetro.Workflow.Action
                     // invoked.
                     if (p_s.Length != ((object[])e.Argument.Data).Length)
                         return new ActionInvokeReturn(e.Argument, null, false, "参数不匹配");
-                    // The whole data array is passed as one argument, so a method with more than
-                    // one parameter gets too few arguments from Invoke.
-                    return (ActionInvokeReturn)method.Invoke(e.Entity, args: new object[] { ((object[])e.Argument.Data) });
+                    // The data array holds one value a parameter, in parameter order (CheckArguments).
+                    return (ActionInvokeReturn)method.Invoke(e.Entity, (object[])e.Argument.Data);
                 }
             };
 

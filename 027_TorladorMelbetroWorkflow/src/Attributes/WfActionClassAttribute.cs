@@ -1,6 +1,5 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
-using Torlador.Melbetro.Models;
 using System;
 using System.Xml.Serialization;
 

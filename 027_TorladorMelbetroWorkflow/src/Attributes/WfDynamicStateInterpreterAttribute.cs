@@ -4,6 +4,7 @@ using System;
 
 namespace Torlador.Melbetro.Workflow.Attributes
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 从状态解释器特性
     /// </summary>

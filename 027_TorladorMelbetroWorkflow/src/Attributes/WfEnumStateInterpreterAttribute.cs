@@ -4,6 +4,7 @@ using Torlador.Melbetro.Workflow.Path;
 
 namespace Torlador.Melbetro.Workflow.Attributes
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 枚举状态解释器
     /// </summary>

@@ -1,7 +1,6 @@
-using Torlador.Melbetro.Web.Controllers;
+using Torlador.Melbetro.WebApi;
 using Torlador.Melbetro;
-using Torlador.Melbetro.Web;
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 
 namespace Torlador.Melbetro.Workflow.Controllers
 {

@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 
 namespace Torlador.Melbetro.Workflow.Engine
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 工作流引擎
     /// </summary>

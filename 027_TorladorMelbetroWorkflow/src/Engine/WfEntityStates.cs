@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.Workflow.Engine
     /// Initialized is the start state; Stop and End are the end states. Each path gives a label,
     /// the int value of the target state and the action name.
     /// </summary>
-    [WfEnumStateInterpreter((int)WfEntityStates.Initialized, new int[] { (int)WfEntityStates.Stop, (int)WfEntityStates.End })]
+    [WfEnumState((int)WfEntityStates.Initialized, new int[] { (int)WfEntityStates.Stop, (int)WfEntityStates.End })]
     public enum WfEntityStates
     {
         // Every condition compares the entity's own State field with the member, so the computed

@@ -1,5 +1,6 @@
 using Torlador.Melbetro.Attributes;
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Workflow.Path;
 
 namespace Torlador.Melbetro.Workflow.Engine
 {
@@ -12,7 +13,7 @@ namespace Torlador.Melbetro.Workflow.Engine
         /// <summary>
         /// 初始化
         /// </summary>
-        [Text("已初始化", LangCode.ZHCN)]
+        [Text("已初始化", LangCode.zh_CN)]
         [WfEnumPath("启动", (int)WfSeflEntityState.Loaded, "Load")]
         [WfStateCondition("State", OperatorType.Equal, WfSeflEntityState.Initialized)]
         Initialized = 0,
@@ -20,7 +21,7 @@ namespace Torlador.Melbetro.Workflow.Engine
         /// <summary>
         /// 装载
         /// </summary>
-        [Text("已加载", LangCode.ZHCN)]
+        [Text("已加载", LangCode.zh_CN)]
         [WfEnumPath("加载", (int)WfSeflEntityState.Started, "Start")]
         [WfStateCondition("State", OperatorType.Equal, WfSeflEntityState.Loaded)]
         Loaded = 1,
@@ -28,7 +29,7 @@ namespace Torlador.Melbetro.Workflow.Engine
         /// <summary>
         /// 启动
         /// </summary>
-        [Text("已启动", LangCode.ZHCN)]
+        [Text("已启动", LangCode.zh_CN)]
         [WfEnumPath("处理", (int)WfSeflEntityState.Processing, "Process")]
         [WfEnumPath("挂起", (int)WfSeflEntityState.Hangup, "Hangup")]
         [WfEnumPath("终止", (int)WfSeflEntityState.Stop, "Stop")]
@@ -39,7 +40,7 @@ namespace Torlador.Melbetro.Workflow.Engine
         /// <summary>
         /// 挂起
         /// </summary>
-        [Text("已挂起", LangCode.ZHCN)]
+        [Text("已挂起", LangCode.zh_CN)]
         [WfEnumPath("激活", (int)WfSeflEntityState.Started, "Restart")]
         [WfEnumPath("终止", (int)WfSeflEntityState.Stop, "Stop")]
         [WfStateCondition("State", OperatorType.Equal, WfSeflEntityState.Hangup)]
@@ -48,22 +49,22 @@ namespace Torlador.Melbetro.Workflow.Engine
         /// <summary>
         /// 处理
         /// </summary>
-        [Text("办理中", LangCode.ZHCN)]
-        [WfEnumPath("办理完", (int)WfSeflEntityState.End, "ProcessCompleted")]
+        [Text("办理中", LangCode.zh_CN)]
+        [WfEnumPath("办理完", (int)WfSeflEntityState.Started, "ProcessCompleted")]
         [WfStateCondition("State", OperatorType.Equal, WfSeflEntityState.Processing)]
         Processing = 4,
 
         /// <summary>
         /// 中止
         /// </summary>
-        [Text("已中止", LangCode.ZHCN)]
+        [Text("已中止", LangCode.zh_CN)]
         [WfStateCondition("State", OperatorType.Equal, WfSeflEntityState.Stop)]
         Stop = 5,
 
         /// <summary>
         /// 结束
         /// </summary>
-        [Text("已结束", LangCode.ZHCN)]
+        [Text("已结束", LangCode.zh_CN)]
         [WfStateCondition("State", OperatorType.Equal, WfSeflEntityState.End)]
         End = 6,
     }

@@ -1,6 +1,7 @@
 using System;
-using Torlador.Melbetro.AOP;
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Extensions;
+using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.Workflow.Core;
 using Torlador.Melbetro.Workflow.Engine;
 using Torlador.Melbetro.Workflow.Model;
@@ -16,14 +17,16 @@ namespace Torlador.Melbetro.Workflow.Engine
         /// <summary>
         /// 服务进程代理。
         /// </summary>
-        public override Torlador.Melbetro.Core.ServiceProxcy Proxcy
+        public override Torlador.Melbetro.Core.ServiceLifeScope LifeScope
         {
             get
             {
-                // Returns the default proxy value. The service runs in process with base(false).
-                return default(Torlador.Melbetro.Core.ServiceProxcy);
+                // Returns the default scope (one instance). The service runs in process with base(false).
+                return default(Torlador.Melbetro.Core.ServiceLifeScope);
             }
         }
+
+        public override Torlador.Melbetro.Core.IMonitorInfo GetMonitorInfo() => new Torlador.Melbetro.Core.MonitorInfo(this);
         /// <summary>
         /// 数据库会话对象。
         /// </summary>
@@ -42,84 +45,61 @@ namespace Torlador.Melbetro.Workflow.Engine
         /// <summary>
         /// 添加状态进入日志。
         /// </summary>
+        /// <param name="entity"></param>
         /// <param name="data"></param>
-        /// <param name="state"></param>
-        public void AddStateEnterLog(object data, IWfState state)
+        public void AddStateEnterLog(IWfEntity entity, ILogData data)
         {
             WfStateLogModel slog = new WfStateLogModel();
-            slog.Code = state.Code;
-            slog.Text = state.Name;
+            slog.Code = data.StateCode;
+            slog.Text = data.StateText;
             slog.Type = StateLogType.Enter;
-            slog.LogTime = DateTime.Now.ToTimeStamp();
-            slog.EntityType = data.GetType().FullName;
-            // When data is both ActionEntityBase and IWfEntity, the IWfEntity check runs second,
-            // so Key wins.
-            if (data is ActionEntityBase)
-            {
-                slog.EntityId = ((ActionEntityBase)data).GetKey();
-            }
-            if (data is IWfEntity)
-            {
-                slog.EntityId = ((IWfEntity)data).Key;
-            }
+            slog.LogTime = DateTime.Now.ToLongTimeStamp();
+            slog.EntityType = entity.GetType().FullName;
+            slog.EntityId = entity.Key;
             // Marking the log as New makes SaveObject insert a fresh row for every transition.
-            slog.SetState(Torlador.Melbetro.BizModel.ObjectStateType.New);
+            slog.SetState(Torlador.Melbetro.ORM.BizModel.ObjectStateType.New);
 
             // The insert is written straight to the session given to the constructor, not to the
             // IWfDataStorage session.
-            MyType.GetType<WfStateLogModel>().SaveObject(DBSession, slog);
+            MyType.GetType<WfStateLogModel>().SaveObject(DBSession, null, slog);
         }
 
         /// <summary>
         /// 添加状态执行日志。
         /// </summary>
+        /// <param name="entity"></param>
         /// <param name="data"></param>
-        /// <param name="state"></param>
-        public void AddStateExecuteLog(object data, IWfState state)
+        public void AddStateExecuteLog(IWfEntity entity, ILogData data)
         {
             WfStateLogModel slog = new WfStateLogModel();
-            slog.Code = state.Code;
-            slog.Text = state.Name;
+            slog.Code = data.StateCode;
+            slog.Text = data.StateText;
             slog.Type = StateLogType.Exectue;
-            slog.LogTime = DateTime.Now.ToTimeStamp();
-            slog.EntityType = data.GetType().FullName;
-            if (data is ActionEntityBase)
-            {
-                slog.EntityId = ((ActionEntityBase)data).GetKey();
-            }
-            if (data is IWfEntity)
-            {
-                slog.EntityId = ((IWfEntity)data).Key;
-            }
-            slog.SetState(Torlador.Melbetro.BizModel.ObjectStateType.New);
+            slog.LogTime = DateTime.Now.ToLongTimeStamp();
+            slog.EntityType = entity.GetType().FullName;
+            slog.EntityId = entity.Key;
+            slog.SetState(Torlador.Melbetro.ORM.BizModel.ObjectStateType.New);
 
-            MyType.GetType<WfStateLogModel>().SaveObject(DBSession, slog);
+            MyType.GetType<WfStateLogModel>().SaveObject(DBSession, null, slog);
         }
 
         /// <summary>
         /// 添加状态退出日志。
         /// </summary>
+        /// <param name="entity"></param>
         /// <param name="data"></param>
-        /// <param name="state"></param>
-        public void AddStateExitLog(object data, IWfState state)
+        public void AddStateExitLog(IWfEntity entity, ILogData data)
         {
             WfStateLogModel slog = new WfStateLogModel();
-            slog.Code = state.Code;
-            slog.Text = state.Name;
+            slog.Code = data.StateCode;
+            slog.Text = data.StateText;
             slog.Type = StateLogType.Exit;
-            slog.LogTime = DateTime.Now.ToTimeStamp();
-            slog.EntityType = data.GetType().FullName;
-            if (data is ActionEntityBase)
-            {
-                slog.EntityId = ((ActionEntityBase)data).GetKey();
-            }
-            if (data is IWfEntity)
-            {
-                slog.EntityId = ((IWfEntity)data).Key;
-            }
-            slog.SetState(Torlador.Melbetro.BizModel.ObjectStateType.New);
+            slog.LogTime = DateTime.Now.ToLongTimeStamp();
+            slog.EntityType = entity.GetType().FullName;
+            slog.EntityId = entity.Key;
+            slog.SetState(Torlador.Melbetro.ORM.BizModel.ObjectStateType.New);
 
-            MyType.GetType<WfStateLogModel>().SaveObject(DBSession, slog);
+            MyType.GetType<WfStateLogModel>().SaveObject(DBSession, null, slog);
         }
     }
 }

@@ -1,6 +1,6 @@
 using System;
-using Torlador.Melbetro.AOP;
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Workflow.Engine;
 using Torlador.Melbetro.Workflow.Model;
 using Torlador.Melbetro.Workflow.State;
@@ -15,36 +15,30 @@ namespace Torlador.Melbetro.Workflow.Engine
         /// <summary>
         /// 服务进程代理。
         /// </summary>
-        public override Torlador.Melbetro.Core.ServiceProxcy Proxcy
+        public override Torlador.Melbetro.Core.ServiceLifeScope LifeScope
         {
             get
             {
-                return default(Torlador.Melbetro.Core.ServiceProxcy);
+                return default(Torlador.Melbetro.Core.ServiceLifeScope);
             }
         }
+
+        public override Torlador.Melbetro.Core.IMonitorInfo GetMonitorInfo() => new Torlador.Melbetro.Core.MonitorInfo(this);
 
         /// <summary>
         /// 添加状态进入日志。
         /// </summary>
+        /// <param name="entity"></param>
         /// <param name="data"></param>
-        /// <param name="state"></param>
-        public void AddStateEnterLog(object data, IWfState state)
+        public void AddStateEnterLog(IWfEntity entity, ILogData data)
         {
             WfStateLogModel slog = new WfStateLogModel();
-            slog.Code = state.Code;
-            slog.Text = state.Name;
+            slog.Code = data.StateCode;
+            slog.Text = data.StateText;
             slog.Type = StateLogType.Enter;
-            slog.LogTime = DateTime.Now.ToTimeStamp();
-            slog.EntityType = data.GetType().FullName;
-            // If data implements both interfaces, the IWfEntity Key overwrites GetKey.
-            if (data is ActionEntityBase)
-            {
-                slog.EntityId = ((ActionEntityBase)data).GetKey();
-            }
-            if (data is IWfEntity)
-            {
-                slog.EntityId = ((IWfEntity)data).Key;
-            }
+            slog.LogTime = DateTime.Now.ToLongTimeStamp();
+            slog.EntityType = entity.GetType().FullName;
+            slog.EntityId = entity.Key;
             // Prints through WfStateLogModel.ToString, so the time shown is when the line is
             // printed. Nothing is stored.
             Console.WriteLine(slog.ToString());
@@ -53,48 +47,34 @@ namespace Torlador.Melbetro.Workflow.Engine
         /// <summary>
         /// 添加状态执行日志。
         /// </summary>
+        /// <param name="entity"></param>
         /// <param name="data"></param>
-        /// <param name="state"></param>
-        public void AddStateExecuteLog(object data, IWfState state)
+        public void AddStateExecuteLog(IWfEntity entity, ILogData data)
         {
             WfStateLogModel slog = new WfStateLogModel();
-            slog.Code = state.Code;
-            slog.Text = state.Name;
+            slog.Code = data.StateCode;
+            slog.Text = data.StateText;
             slog.Type = StateLogType.Exectue;
-            slog.LogTime = DateTime.Now.ToTimeStamp();
-            slog.EntityType = data.GetType().FullName;
-            if (data is ActionEntityBase)
-            {
-                slog.EntityId = ((ActionEntityBase)data).GetKey();
-            }
-            if (data is IWfEntity)
-            {
-                slog.EntityId = ((IWfEntity)data).Key;
-            }
+            slog.LogTime = DateTime.Now.ToLongTimeStamp();
+            slog.EntityType = entity.GetType().FullName;
+            slog.EntityId = entity.Key;
             Console.WriteLine(slog.ToString());
         }
 
         /// <summary>
         /// 添加状态退出日志。
         /// </summary>
+        /// <param name="entity"></param>
         /// <param name="data"></param>
-        /// <param name="state"></param>
-        public void AddStateExitLog(object data, IWfState state)
+        public void AddStateExitLog(IWfEntity entity, ILogData data)
         {
             WfStateLogModel slog = new WfStateLogModel();
-            slog.Code = state.Code;
-            slog.Text = state.Name;
+            slog.Code = data.StateCode;
+            slog.Text = data.StateText;
             slog.Type = StateLogType.Exit;
-            slog.LogTime = DateTime.Now.ToTimeStamp();
-            slog.EntityType = data.GetType().FullName;
-            if (data is ActionEntityBase)
-            {
-                slog.EntityId = ((ActionEntityBase)data).GetKey();
-            }
-            if (data is IWfEntity)
-            {
-                slog.EntityId = ((IWfEntity)data).Key;
-            }
+            slog.LogTime = DateTime.Now.ToLongTimeStamp();
+            slog.EntityType = entity.GetType().FullName;
+            slog.EntityId = entity.Key;
             Console.WriteLine(slog.ToString());
         }
 

@@ -11,6 +11,7 @@ using System.Xml.Serialization;
 
 namespace Torlador.Melbetro.Workflow.Engine
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 工作流模板
     /// </summary>

@@ -5,7 +5,7 @@ namespace Torlador.Melbetro.Workflow.Messages
     /// <summary>
     /// 工作流消息
     /// </summary>
-    public class WorkflowMessage : MessageBase
+    public class WorkflowMessage : BaseMessage
     {
         /// <summary>
         /// 默认收执模式

@@ -1,5 +1,4 @@
-using Torlador.Melbetro.BizModel;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.ORM.ClassModel;
 
 namespace Torlador.Melbetro.Workflow.Model
 {

@@ -1,6 +1,10 @@
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.ORM.BizModel;
+using Torlador.Melbetro.ORM.ClassModel;
+using ModelProvider = Torlador.Melbetro.ORM.ClassModel;
+using Torlador.Melbetro.Workflow.Engine;
 using Torlador.Melbetro.Workflow.Core;
 using Torlador.Melbetro.Workflow.Path;
 using Torlador.Melbetro.Workflow.State;
@@ -25,8 +29,8 @@ namespace Torlador.Melbetro.Workflow.Model
 
             // The proxy is looked up by the runtime type, so each subclass saves to the table
             // named in its own TableAttribute.
-            TypeProxcy mp = MyType.GetType(this.GetType(), false);
-            mp.SaveObject(se, ToPVCollection(default(FieldNameMemberType)), default(ObjectStateType));
+            IMyType mp = MyType.GetType(this.GetType(), false);
+            mp.SaveObject(se, null, ToPVCollection());
         }
     }
 
@@ -87,7 +91,7 @@ namespace Torlador.Melbetro.Workflow.Model
     /// Event配置。
     /// </summary>
     [TableAttribute("流程步事件", "wf_event", "id")]
-    public class WfEventModel : WfModelBase, IWfEvent
+    public class WfEventModel : WfModelBase
     {
         /// <summary>
         /// 关联的流程步。
@@ -198,7 +202,7 @@ namespace Torlador.Melbetro.Workflow.Model
     /// 状态条件。
     /// </summary>
     [TableAttribute("状态机条件", "wf_state_condition", "id")]
-    public class WfStateConditionModel : WfModelBase, IWfStateCondition, IObjectCondition
+    public class WfStateConditionModel : WfModelBase
     {
         /// <summary>
         /// 所属状态。
@@ -218,12 +222,12 @@ namespace Torlador.Melbetro.Workflow.Model
         /// <summary>
         /// 组之间的逻辑运算。
         /// </summary>
-        public LogicTypes GroupLogicOp { get; set; }
+        public LogicType GroupLogicOp { get; set; }
 
         /// <summary>
         /// 条件之间的逻辑运算。
         /// </summary>
-        public LogicTypes LogicOp { get; set; }
+        public LogicType LogicOp { get; set; }
 
         /// <summary>
         /// 操作符。
@@ -242,7 +246,7 @@ namespace Torlador.Melbetro.Workflow.Model
         /// <returns></returns>
         public bool Validate(object data)
         {
-            // Null data never satisfies a condition, including Null and NoNull.
+            // Null data never satisfies a condition, including IsNull and IsNotNull.
             if (data == null)
             {
                 return false;
@@ -253,10 +257,10 @@ namespace Torlador.Melbetro.Workflow.Model
             object val = data.GetType().GetProperty(Field, System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(data);
             switch (this.Op)
             {
-                // EQ and LK both test exact equality through Equals, so the boxed types must
+                // Equal and Equals both test exact equality through Equals, so the boxed types must
                 // match. A boxed int 5 does not equal a boxed long 5.
-                case OperatorType.EQ:
-                case OperatorType.LK:
+                case OperatorType.Equal:
+                case OperatorType.Equals:
                     if (val == null || Values == null || Values.Length == 0)
                     {
                         ret = false;
@@ -266,7 +270,7 @@ namespace Torlador.Melbetro.Workflow.Model
                         ret = val.Equals(Values[0]);
                     }
                     break;
-                case OperatorType.IN:
+                case OperatorType.In:
                     if (val == null || Values == null || Values.Length == 0)
                     {
                         ret = false;
@@ -284,16 +288,16 @@ namespace Torlador.Melbetro.Workflow.Model
                         }
                     }
                     break;
-                case OperatorType.NoNull:
-                    // Null and NoNull ignore Values entirely.
+                case OperatorType.IsNotNull:
+                    // IsNull and IsNotNull ignore Values entirely.
                     ret = val == null ? false : true;
                     break;
-                case OperatorType.Null:
+                case OperatorType.IsNull:
                     ret = val == null ? true : false;
                     break;
-                // LT and GT compare as float after Convert.ToSingle. For example, the string "3"
+                // LessThan and GreaterThan compare as float after Convert.ToSingle. For example, the string "3"
                 // against 10 gives 3 < 10, which is true.
-                case OperatorType.LT:
+                case OperatorType.LessThan:
                     if (val == null || Values == null || Values.Length == 0)
                     {
                         ret = false;
@@ -303,7 +307,7 @@ namespace Torlador.Melbetro.Workflow.Model
                         ret = Convert.ToSingle(val) < Convert.ToSingle(Values[0]);
                     }
                     break;
-                case OperatorType.SLK:
+                case OperatorType.Like:
                     if (val == null || Values == null || Values.Length == 0)
                     {
                         ret = false;
@@ -315,7 +319,7 @@ namespace Torlador.Melbetro.Workflow.Model
                         ret = val.ToString().ToLower().StartsWith(Values[0].ToString().ToLower());
                     }
                     break;
-                case OperatorType.GT:
+                case OperatorType.GreaterThan:
                     if (val == null || Values == null || Values.Length == 0)
                     {
                         ret = false;
@@ -327,8 +331,8 @@ namespace Torlador.Melbetro.Workflow.Model
                     break;
                 // A null property value or an empty Values array yields false here as well, not
                 // true.
-                case OperatorType.NE:
-                case OperatorType.NLK:
+                case OperatorType.NotEqual:
+                case OperatorType.NotEquals:
                     if (val == null || Values == null || Values.Length == 0)
                     {
                         ret = false;
@@ -338,14 +342,14 @@ namespace Torlador.Melbetro.Workflow.Model
                         ret = !val.Equals(Values[0]);
                     }
                     break;
-                case OperatorType.NIN:
+                case OperatorType.NotIn:
                     if (val == null || Values == null || Values.Length == 0)
                     {
                         ret = false;
                     }
                     else
                     {
-                        // NIN stays true only while the value differs from every entry, and it
+                        // NotIn stays true only while the value differs from every entry, and it
                         // stops at the first match.
                         foreach (object v in Values)
                         {
@@ -357,7 +361,7 @@ namespace Torlador.Melbetro.Workflow.Model
                         }
                     }
                     break;
-                case OperatorType.NSLK:
+                case OperatorType.NotLike:
                     if (val == null || Values == null || Values.Length == 0)
                     {
                         ret = false;
@@ -410,7 +414,7 @@ namespace Torlador.Melbetro.Workflow.Model
         /// <summary>
         /// 发生时间。
         /// </summary>
-        [IntegerTypeAttribute("log_time", "发生时间")]
+        [IntegerTypeAttribute("log_time", "发生时间", 0, 13)]
         public long LogTime { get; set; }
 
         /// <summary>
@@ -448,7 +452,7 @@ namespace Torlador.Melbetro.Workflow.Model
     /// 状态定义。
     /// </summary>
     [TableAttribute("状态定义", "wf_state", "id")]
-    public class WfStateModel : WfModelBase, IWfState
+    public class WfStateModel : WfModelBase
     {
         /// <summary>
         /// 前置状态编码。
@@ -598,7 +602,7 @@ namespace Torlador.Melbetro.Workflow.Model
     /// 工作流实体记录。
     /// </summary>
     [TableAttribute("工作流实体", "wf_entity", "id")]
-    public class WfEntityModel : WfModelBase, IWfEntity
+    public class WfEntityModel : WfModelBase
     {
         /// <summary>
         /// 初始化一个工作流实体对象。

@@ -15,10 +15,12 @@ namespace Torlador.Melbetro.Workflow.Services
         /// </summary>
         public override ServiceLifeScope LifeScope { get { return ServiceLifeScope.Transient; } }
 
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
         /// <summary>
         /// 初始化。
         /// </summary>
-        public DynamicStateInterpreterService() : base(isAutoBind: false)
+        public DynamicStateInterpreterService() : base(false)
         {
         }
 

@@ -1,16 +1,32 @@
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Extensions;
+using Torlador.Melbetro.Workflow.Path;
 using System.ComponentModel;
 using System.Reflection;
 
 namespace Torlador.Melbetro.Workflow.State
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 枚举状态解释器
     /// </summary>
     /// <typeparam name="TState">枚举类型</typeparam>
     public class WfEnumStateInterpreter<TState> : WfStateInterpreter where TState : struct
     {
+        /// <summary>
+        /// Reads the states and paths from the enum fields, and the start and end states from the
+        /// enum's WfEnumStateAttribute.
+        /// </summary>
+        public WfEnumStateInterpreter()
+        {
+            var fields = typeof(TState).GetFields();
+            LoadStates(fields);
+            LoadPaths(fields);
+            var attr = typeof(TState).GetCustomAttribute<WfEnumStateAttribute>();
+            StartState = GetState(attr.StartState.ConvertTo<TState>());
+            EndStates = attr.EndStates.Select(p => (IWfState)GetState(p.ConvertTo<TState>())).ToArray();
+        }
+
         /// <summary>
         /// Builds one state per enum field from its attributes; parents are linked only after all
         /// states exist, so order of fields does not matter.
@@ -70,7 +86,7 @@ namespace Torlador.Melbetro.Workflow.State
                     }
                 }
 
-                foreach (var action in info.GetCustomAttributes<Torlador.Workflow.State.WfStateExecuteActionAttribute>())
+                foreach (var action in info.GetCustomAttributes<WfStateExecuteActionAttribute>())
                 {
                     var actionType = action.ActionClass;
                     var methodName = action.MethodName;

@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 
 namespace Torlador.Melbetro.Workflow.State
 {
+    using Exception = System.Exception;
     /// <summary>
     /// WfStateInterpreter
     /// </summary>
@@ -83,6 +84,14 @@ namespace Torlador.Melbetro.Workflow.State
         {
             StartState = startState;
             EndStates = endStates;
+        }
+
+        /// <summary>
+        /// 构造枚举状态解释器
+        /// </summary>
+        public static WfEnumStateInterpreter<T> BuildEnumStateInterpreter<T>() where T : struct
+        {
+            return new WfEnumStateInterpreter<T>();
         }
 
         /// <summary>

@@ -188,7 +188,8 @@ namespace Torlador.Melbetro.ORM.BizModel
 
         object IObjectBuilderDataSource.GetValue(String name)
         {
-            return (this as IDictionary<string, object>).GetValue<object>(name);
+            // read under the formatted name the values are stored under, as IsNull checks it
+            return this.Get(name);
         }
 
         bool IObjectBuilderDataSource.IsNull(String name)

@@ -25,4 +25,15 @@ public enum ObjectStateType
     WaitingCommit  = 16,
     // the names the other parts use for the same states
     Added = New,
+    Create = New,
+    Changed = Update,
+    Modified = Update,
+    None = Normal,
+    // Admin (011) and Logger (016: a log row handed on to be inserted)
+    Modify = Update,
+    Submitted = New,
+    // Account (010)
+    Add = New,
+    // ClientLogger (012: a log marked for insert before it is captured)
+    Insert = New,
 }

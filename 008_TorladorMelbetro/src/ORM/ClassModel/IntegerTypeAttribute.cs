@@ -43,6 +43,15 @@ namespace Torlador.Melbetro.ORM.ClassModel
         }
 
         /// <summary>
+        /// The form the ClientLogger plug-in's (012) models use: the field's remark after identity
+        /// </summary>
+        public IntegerTypeAttribute(string columnName, string caption, int columnIndex, int length, int defaultValue, bool identity, string remark, bool notNull = false, bool unique = false)
+            : this(columnName, caption, columnIndex, length, defaultValue, identity, notNull, unique)
+        {
+            Remark = remark;
+        }
+
+        /// <summary>
         /// Lists the constructor's parameter types in declaration order. Keep it in step with the
         /// constructor signature, or lookups by these types will fail.
         /// </summary>

@@ -28,6 +28,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
             ObjectType = DbObjectType.View;
         }
 
+        // the form the Account plug-in's (010) view uses: title field and token prefix, names not obfuscated
+        public JoinViewAttribute(string capiton, string name, string idField, string keyField, string titleField, string tokenPrefix)
+            : this(capiton, name, idField, keyField, NameObfuscateType.None, titleField, tokenPrefix)
+        {
+        }
+
 
         /// <summary>
         /// Sets the left model only once; once it is set, later calls are ignored, including a left
@@ -50,6 +56,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
             : base(capiton, name, idField, keyField, obfuscateType, titleField, tokenPrefix)
         {
             JoinType = JoinType.Left;
+        }
+
+        // the form the Admin plug-in's (011) view uses: title field and token prefix, names not obfuscated
+        public LeftJoinViewAttribute(string capiton, string name, string idField, string keyField, string titleField, string tokenPrefix)
+            : this(capiton, name, idField, keyField, NameObfuscateType.None, titleField, tokenPrefix)
+        {
         }
 
         /// <summary>

@@ -23,7 +23,10 @@ namespace Torlador.Melbetro.ORM.ClassModel
         [Text("列表状态可见")]
 		VisbileOnList=64,
         [Text("数据库默认值")]
-        DbDefault=128
+        DbDefault=128,
+        // the flag the Workflow plug-in's (027) models set on properties held for the program only (a Type, the conditions)
+        [Text("仅数据")]
+        DataOnly=256
     }
 
     // BitEnumAttribute stands in 013 (Attributes/BitEnumAttribute.cs); its second copy here is left out.

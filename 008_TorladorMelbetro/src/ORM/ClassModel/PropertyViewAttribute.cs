@@ -15,9 +15,24 @@ namespace Torlador.Melbetro.ORM.ClassModel
     {
         public ViewFlag Flag { get; set; } = ViewFlag.Default;
 
+        // [PropertyView(Flag = ...)] of the Account plug-in (010)
+        public PropertyViewAttribute()
+        {
+        }
+
         public PropertyViewAttribute(ViewFlag flag)
         {
             Flag = flag;
+        }
+
+        /// <summary>
+        /// The view the flag is given for, as the Admin (011) and Logger (016) models name it ("default")
+        /// </summary>
+        public string ViewName { get; set; } = "default";
+
+        public PropertyViewAttribute(ViewFlag flag, string viewName) : this(flag)
+        {
+            ViewName = viewName;
         }
     }
 }

@@ -33,6 +33,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
             Length = length;
         }
 
+        // the form the Admin plug-in's (011) view uses: name and caption only (length set with Width)
+        public RedundancePropertyAttribute(string columnName, string caption)
+            : this(columnName, caption, 0)
+        {
+        }
+
         /// <summary>
         /// Variant with no format string; the caller picks the data type, String by default.
         /// </summary>

@@ -53,6 +53,20 @@ namespace Torlador.Melbetro.ORM.ClassModel
         }
 
         /// <summary>
+        /// The form the Logger plug-in's (016) models use: only the length (dbType); the column is named after the property
+        /// </summary>
+        public StringTypeAttribute(int dbType) : this("", "", 0, dbType) { }
+
+        /// <summary>
+        /// The form the ClientLogger plug-in's (012) models use: the field's remark after the format
+        /// </summary>
+        public StringTypeAttribute(string columnName, string caption, int columnIndex, int length, string defaultValue, StringFormatType format, string remark, bool notNull = false, bool unique = false)
+            : this(columnName, caption, columnIndex, length, defaultValue, format, notNull, unique)
+        {
+            Remark = remark;
+        }
+
+        /// <summary>
         /// Must mirror the constructor's parameter order exactly: name, caption, index, length,
         /// default, format, notNull, unique.
         /// </summary>

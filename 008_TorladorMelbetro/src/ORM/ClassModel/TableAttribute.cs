@@ -151,6 +151,13 @@ namespace Torlador.Melbetro.ORM.ClassModel
         {
         }
 
+        // the forms the Admin plug-in's (011) models use: id (and key) field and the delete type
+        public TableAttribute(string capiton, string name, string idField, DeleteType deleteType)
+            : this(capiton, name, idField, "key", NameObfuscateType.None, deleteType) { }
+
+        public TableAttribute(string capiton, string name, string idField, string keyField, DeleteType deleteType)
+            : this(capiton, name, idField, keyField, NameObfuscateType.None, deleteType) { }
+
         public TableAttribute(string capiton, string name, 
             string idField, 
             string keyField, 

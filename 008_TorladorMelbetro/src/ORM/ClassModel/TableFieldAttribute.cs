@@ -67,6 +67,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// </summary>
         public int Size { get => Length; set => Length = value; }
 
+        /// <summary>
+        /// The names the Admin plug-in's (011) models give Length and the negation of NotNull
+        /// </summary>
+        public int Width { get => Length; set => Length = value; }
+        public bool IsNullable { get => !NotNull; set => NotNull = !value; }
+
         public abstract bool IsViewField { get; }
         #endregion
 
@@ -101,7 +107,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
             private set;
         }
 
-        public string InnerColumnName { get; private set; }
+        public string InnerColumnName { get; protected set; }
 
         public string HashCode { get; private set; }
         public string ShortCode { get; private set; }

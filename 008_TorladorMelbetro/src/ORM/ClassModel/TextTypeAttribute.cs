@@ -24,6 +24,11 @@ namespace Torlador.Melbetro.ORM.ClassModel
 		}
 
 		/// <summary>
+		/// The form the Logger plug-in's (016) models use: only the length (dbType); the column is named after the property
+		/// </summary>
+		public TextTypeAttribute(int dbType) : this("", "", 0, dbType) { }
+
+		/// <summary>
 		/// Must match the constructor's parameter order exactly (columnName, caption, columnIndex,
 		/// length, defaultValue, notNull, unique) so reflection can find that constructor.
 		/// </summary>

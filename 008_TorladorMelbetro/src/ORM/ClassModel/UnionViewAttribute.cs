@@ -22,6 +22,13 @@ namespace Torlador.Melbetro.ORM.ClassModel
 
         }
 
+        // the form the Logger plug-in's (016) models use: id and key fields as TableAttribute takes them by default
+        public UnionViewAttribute(string capiton, string name) : this(capiton, name, "id", "key") { }
+
+        // the form the ClientLogger plug-in's (012) base model uses: title field and token prefix, names not obfuscated
+        public UnionViewAttribute(string capiton, string name, string idField, string keyField, string titleField, string tokenPrefix)
+            : this(capiton, name, idField, keyField, NameObfuscateType.None, titleField, tokenPrefix) { }
+
 
 
     }

@@ -134,6 +134,20 @@ namespace Torlador.Melbetro.ORM.ClassModel
             this.OperatorType = operatorType;
         }
 
+        /// <summary>
+        /// The form the Admin plug-in's (011) view uses: [ViewField(Path = on field (with its ForeignerKey), Field = the
+        /// foreign model's field, Name = alias)], a Merge field as the constructors above make it
+        /// </summary>
+        public ViewFieldAttribute()
+            : base("", "", 0)
+        {
+            this.FieldMode = FieldMode.Merge;
+        }
+        public string Path { get => OnField; set => OnField = value; }
+        public string Field { get => FromField; set => FromField = value; }
+        public string Name { get => InnerColumnName; set => InnerColumnName = value; }
+        public string Localize { get; set; }
+
     }
 
 

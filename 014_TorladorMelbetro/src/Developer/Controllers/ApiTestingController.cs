@@ -9,7 +9,7 @@ namespace Torlador.Melbetro.Developer.Controllers
     /// <summary>
     /// 接口服务器属性测试接口
     /// </summary>
-    [ControllerRoute("testing", "api", ApiAccessLevel.Root)]
+    [ControllerRoute("testing", "api", ApiAccessLevel.Admin)]
     public class ApiTestingController : BaseController
     {
         /// <summary>

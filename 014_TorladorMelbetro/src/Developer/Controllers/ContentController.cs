@@ -21,12 +21,13 @@ using ViewResult = Torlador.Melbetro.WebApi.ViewResult;
 
 namespace Torlador.Melbetro.Developer.Controllers;
 
-[ControllerApiAccessLevelAttribute(ApiAccessLevel.Visitor)]
+[ControllerApiAccessLevelAttribute(ApiAccessLevel.Public)]
 [ControllerRouteAttribute("/", "[Controller]", "", description: "基于redjs框架的最小业务原型的前端系统实现")]
-public class ContentController : ViewController
+public class ContentController : Torlador.Melbetro.WebApi.Controllers.ViewController
 {
   protected override IDBSession DbSession => ((OrmMetaPlugin) Config.GetConfig()).DbSession;
 
+  [HttpGetService("{pageNo}/{key}", "对象内容页面")]
   public async Task<object> ViewObject(
     [ServiceAttribute] IModelSchemaCacheServcie schemaCacheServcie,
     [ArgumentAttribute("页面编号")] 
@@ -93,6 +94,7 @@ public class ContentController : ViewController
     return new ViewResult(str);
   }
 
+  [HttpGetService("", "首页")]
   public async Task<ViewResult> Home()
   {
     string host = this.Request.GetHost("X-Host");
@@ -100,6 +102,7 @@ public class ContentController : ViewController
     return await this.ErrorPage("开发中...");
   }
 
+  [HttpGetService("{pageno}", "页面")]
   public async Task<ViewResult> View(string pageno)
   {
     ModelPage pageInfo = this.GetObject<ModelPage>(p => p.PageNO == pageno, Array.Empty<string>());
@@ -123,6 +126,7 @@ public class ContentController : ViewController
     return await this.RenderZenPageAsync(webApp, clientAppOwner, pageInfo.PageClassName, "");
   }
 
+  [HttpGetService("js/{key}.js", "应用启动脚本")]
   public async Task<object> AppJs(string key)
   {
     string lower = WebApplication.Instance.SysCode.Trim().ToLower();
@@ -139,6 +143,7 @@ public class ContentController : ViewController
     return this.Content(text, "application/javascript; charset=utf-8");
   }
 
+  [HttpGetService("js/sdk/{key}.js", "服务SDK脚本")]
   public object JsSdk(string key)
   {
     Models.Controller controller1 = this.GetObject<Models.Controller>(key, Array.Empty<string>());
@@ -151,6 +156,7 @@ public class ContentController : ViewController
     return this.Content(stringToEscape, "application/javascript; charset=utf-8");
   }
 
+  [HttpGetService("pages/{pageno}.js", "页面类脚本")]
   public object Pages(string pageno)
   {
     ModelPage modelPage = this.GetObject<ModelPage>(p => p.PageNO == pageno.Substring(4), Array.Empty<string>());

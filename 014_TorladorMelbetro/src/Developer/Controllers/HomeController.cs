@@ -21,15 +21,18 @@ namespace Torlador.Melbetro.Developer.Controllers
     /// </summary>
     [ControllerApiUsingType(ApiUsingType.WebApi)]
     [ControllerApiAccessScope(ApiAccessScope.Internal)]
-    [ControllerApiAccessLevel(ApiAccessLevel.User)]
+    [ControllerApiAccessLevel(ApiAccessLevel.Member)]
     [ControllerRoute("/", "", "[Action]", "系统通用")]
     public sealed class HomeController : BaseController
     {
+        protected override IDBSession DbSession => Config.GetConfig().DbSession;
+
         /// <summary>
         /// 默认接口，网关心跳
         /// </summary>
         /// <returns></returns>
-        public override object Index()
+        [HttpGetService("网关心跳", ApiLogStatus.Enable, TokenCheckType.NotCheck, AuthorizationCheckType.NotCheck)]
+        public object Index()
         {
             object time = 0L;
             HttpContext.Items.TryGetValue("request_timing_begin", out time);
@@ -42,6 +45,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// test
         /// </summary>
         /// <returns></returns>
+        [HttpGetService("test")]
         public object TestIndex()
         {
             var sessionCacheService = ServicesContainer.GetService<ISessionCacheService>();
@@ -61,6 +65,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// 首页
         /// </summary>
         /// <returns></returns>
+        [HttpGetService("首页", ApiLogStatus.Enable, TokenCheckType.NotCheck, AuthorizationCheckType.NotCheck)]
         public object Startup()
         {
             string url = (string)base.HttpContext.Request.Query["url"];
@@ -161,6 +166,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// <param name="returnUrl"></param>
         /// <param name="accessToken"></param>
         /// <returns></returns>
+        [HttpPostService("单点登录")]
         public object SSOLogin([FromForm] string returnUrl, [FromQuery] string browserId, [FromQuery] string accessToken)
         {
             if (string.IsNullOrEmpty(returnUrl))
@@ -180,6 +186,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// <param name="returnType"></param>
         /// <param name="debug"></param>
         /// <returns></returns>
+        [HttpGetService("路由(用于包路跳转）", ApiLogStatus.Enable, TokenCheckType.NotCheck, AuthorizationCheckType.NotCheck)]
         public async Task<object> Route([Service] IEncryptService encryptService, [FromQuery] string state, [FromQuery] RouteReturnType returnType = RouteReturnType.Redirect, [FromQuery] bool debug = false)
         {
             string routeStateKey = GetRouteStateKey();
@@ -264,6 +271,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// <param name="key">key</param>
         /// <param name="accessToken">访问令牌</param>
         /// <returns></returns>
+        [HttpGetService("获取API调用网关信息", ApiLogStatus.Enable, TokenCheckType.NotCheck, AuthorizationCheckType.NotCheck)]
         public object APIGateway(string key, [FromQuery] string accessToken)
         {
             var api = GetObject<Api>(p => p.Name == key);
@@ -296,6 +304,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// <param name="browserId"></param>
         /// <param name="accessToken"></param>
         /// <returns></returns>
+        [HttpGetService("获取客户端请求密钥和服务端响应密钥", ApiLogStatus.Enable, TokenCheckType.NotCheck, AuthorizationCheckType.NotCheck)]
         public object GetKeyInfo([FromQuery] bool? safe, [FromQuery] string browserId, [FromQuery] string accessToken)
         {
             string requestHost = HttpRequestExtensions.GetUrlReferrerHost(Request);
@@ -343,6 +352,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// <returns></returns>
         [ArgumentRule("browserId", "浏览器ID", 20, 100)]
         [ResponeCache(30)]
+        [HttpGetService("{key}", "获取平台公共密钥", ApiLogStatus.Enable, TokenCheckType.NotCheck, AuthorizationCheckType.NotCheck)]
         public object GetKey([FromRoute] string key, [FromQuery] string browserId, [FromQuery] string accessToken)
         {
             string ip = this.HttpContext.Request.GetClientIp();
@@ -362,6 +372,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// <param name="captcha"></param>
         /// <param name="fileName"></param>
         /// <returns></returns>
+        [HttpPostService("获取客户端公共密钥", ApiLogStatus.Enable, TokenCheckType.NotCheck, AuthorizationCheckType.NotCheck)]
         public async Task<object> UploadKey([FromQuery] string browserId, [FromForm] string captchaChannel, [FromForm] string captcha, [FromForm] string fileName)
         {
             string ip = this.HttpContext.Request.GetClientIp();
@@ -374,7 +385,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             var publicKey = reader.ReadToEnd();
             IApiRsaKeyPair result = GetService<IApiRsaKeyPairService>().SaveUploadPublicKey(base.HttpContext.Request.GetUrlReferrerHost(), browserId, publicKey);
 
-            return result == null ? KeyInfo.NoResponePublicKey() : KeyInfo.HasResponePublicKey(result.Key, result.PublicKeyFormat.ToString(), result.ExpireAt, "UploadKey");
+            return result == null ? KeyInfo.NoResponePublicKey(false) : KeyInfo.HasResponePublicKey(result.Key, result.PublicKeyFormat.ToString(), result.ExpireAt, "UploadKey");
         }
 
         /// <summary>
@@ -384,10 +395,11 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// <param name="browserId"></param>
         /// <returns></returns>
         [ResponeCache(30)]
+        [HttpGetService("获取验证码图片", ApiLogStatus.Enable, TokenCheckType.NotCheck, AuthorizationCheckType.NotCheck)]
         public object ImageCaptcha(string once, string browserId)
         {
             string ip = this.HttpContext.Request.GetClientIp();
-            var captcha = GetObject<Captcha>(p => p.Once == once && p.ShowFormat == ShowFormat.Image && p.BrowserId == browserId && p.ExpiredTime > DateTime.Now.ToLongTimeStamp());
+            var captcha = GetObject<Captcha>(p => p.Once == once && p.ShowFormat == CaptchaShowFormat.Image && p.BrowserId == browserId && p.ExpiredTime > DateTime.Now.ToLongTimeStamp());
 
             if (captcha == null)
             {
@@ -403,5 +415,38 @@ namespace Torlador.Melbetro.Developer.Controllers
             var bytes = captchaService.CreateValidateGraphic(captcha.State, width, height, fontSize);
             return File(bytes, "image/png");
         }
+
+        #region 路由状态(SSOLogin生成，Route解开)
+
+        /// <summary>
+        /// 路由状态密钥(32位字符)：设置项 Developer:RouteStateKey
+        /// </summary>
+        private string GetRouteStateKey()
+        {
+            return WebApplication.GetAppSettings()["Developer:RouteStateKey"];
+        }
+
+        /// <summary>
+        /// 会话令牌：请求中的token，没有时取会话标识
+        /// </summary>
+        private string GetSessionToken()
+        {
+            return HttpContext.GetRequestToken("token", true);
+        }
+
+        /// <summary>
+        /// 路由地址：state为token、authorization与url用路由状态密钥AES加密后再Base64编码
+        /// </summary>
+        private string GetRouteUrl(string token, string authorization, string url)
+        {
+            IEncryptService encryptService = GetService<IEncryptService>();
+            string stateText = "token=" + System.Web.HttpUtility.UrlEncode(token)
+                + "&authorization=" + System.Web.HttpUtility.UrlEncode(authorization)
+                + "&url=" + System.Web.HttpUtility.UrlEncode(url);
+            string state = encryptService.EncodeBase64(encryptService.AesEncrypt(stateText, GetRouteStateKey()));
+            return Request.GetScheme() + "://" + Request.GetHost() + "/Route?state=" + System.Web.HttpUtility.UrlEncode(state);
+        }
+
+        #endregion
     }
 }

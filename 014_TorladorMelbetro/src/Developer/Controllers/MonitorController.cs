@@ -19,12 +19,13 @@ using WebApplication = Torlador.Melbetro.WebApi.WebApplication;
 namespace Torlador.Melbetro.Developer.Controllers
 {
     [ControllerRoute("/", "[Controller]", "", "Controller内部页面")]
-    public class MonitorController : ViewController
+    public class MonitorController : Torlador.Melbetro.WebApi.Controllers.ViewController
     {
        
         protected override IDBSession DbSession => ((OrmMetaPlugin)Config.GetConfig()).DbSession;
 
        
+        [HttpGetService("{name}", "Controller页面")]
         public async Task<object> Page(string name)
         {
             var ju= Request.GetHost("X-Host").ToLower();
@@ -83,6 +84,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             }
             return new ViewResult(html);
         }
+        [HttpGetService("js/{key}.js", "页面启动脚本")]
         public async Task<object> AppJs(string key)
         {
             ControllerPage page = GetObject<ControllerPage>(key);
@@ -112,6 +114,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             var js = await buildService.JsSdkRenderAsync(app,"app.js", valPairs);
             return Content(js, "application/javascript; charset=utf-8");
         }
+        [HttpGetService("js/sdk/{key}.js", "服务SDK脚本")]
         public object JsSdk(string key)
         {
             ControllerPage page = GetObject<ControllerPage>(key);
@@ -152,6 +155,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             js.Append($@"              }}}});");
             return Content(js.ToString(), "application/javascript; charset=utf-8");
         }
+        [HttpGetService("resource/{key}.json", "页面数据")]
         public object PageData(string key)
         {
             ControllerPage page = GetObject<ControllerPage>(key);

@@ -10,10 +10,11 @@ using Torlador.Melbetro.WebApi.Core;
 
 namespace Torlador.Melbetro.Developer.Controllers
 {
+    using Exception = System.Exception;
     /// <summary>
     /// ORM数据库操作测试接口
     /// </summary>
-    [ControllerRoute("testing", "orm", ApiAccessLevel.Root)]
+    [ControllerRoute("testing", "orm", ApiAccessLevel.Admin)]
     public sealed class OrmTestingController : BaseController
     {
         /// <summary>
@@ -72,21 +73,17 @@ namespace Torlador.Melbetro.Developer.Controllers
         [HttpPostService("随机测试")]
         public void TestAllRandom([Service] IModelSchemaCacheServcie schemaCacheServcie)
         {
-            // Runs one save per monitor-info row; each row's TypeName names the model type to
-            // test.
-            var info = GetService<IMyTypeCacheService>().GetMonitorInfo();
-            foreach (DataRow item in info.Rows)
+            // Runs one save per cached model type.
+            foreach (IMyType item in GetService<IMyTypeCacheService>().GetAll())
             {
-                string typename = item["TypeName"].ToString();
-                var biz = new BizJsonObject();
+                string typename = item.Owner.FullName;
+                var biz = new BizJsonObject(item);
 
                 IMyType target = MyType.GetType(typename, true);
 
-                var schema = schemaCacheServcie.GetSchemaInfo(target.Owner, 80);
+                var schema = schemaCacheServcie.GetSchemaInfo(target.Owner, NameObfuscateType.None);
 
-                // This field list is read under the key "formfields", while TestAll reads
-                // "formFields".
-                var fields = schema.Get<List<JsonObject>>("formfields");
+                var fields = schema.Get<JsonObject[]>("formFields");
                 foreach (var field in fields)
                 {
                     object? dd = null;
@@ -104,19 +101,17 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// </summary>
         private void TestAll(IModelSchemaCacheServcie schemaCacheServcie, object? value)
         {
-            // One save is attempted per monitor-info row; the TypeName column names the model
-            // type.
-            var info = GetService<IMyTypeCacheService>().GetMonitorInfo();
-            foreach (DataRow item in info.Rows)
+            // One save is attempted per cached model type.
+            foreach (IMyType item in GetService<IMyTypeCacheService>().GetAll())
             {
-                string typename = item["TypeName"].ToString();
-                var biz = new BizJsonObject();
+                string typename = item.Owner.FullName;
+                var biz = new BizJsonObject(item);
 
                 IMyType target = MyType.GetType(typename, true);
 
-                var schema = schemaCacheServcie.GetSchemaInfo(target.Owner, 80);
+                var schema = schemaCacheServcie.GetSchemaInfo(target.Owner, NameObfuscateType.None);
 
-                var fields = schema.Get<List<JsonObject>>("formFields");
+                var fields = schema.Get<JsonObject[]>("formFields");
                 foreach (var field in fields)
                 {
                     // The same value, either null or empty, is assigned to every form field named
@@ -140,7 +135,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             // models.
             try
             {
-                SaveObject(target, data);
+                SaveObject(target.Owner, data);
             }
             catch (Exception ex)
             {

@@ -26,7 +26,7 @@ namespace Torlador.Melbetro.Developer.Controllers
     [ControllerApiUsingType(ApiUsingType.WebApi)]
     [ControllerApiAccessLevel(ApiAccessLevel.Public)]
     [ControllerRoute("/", "[Controller]", "", "基于redjs框架的页面预览")]
-    public class PreviewController : ViewController
+    public class PreviewController : Torlador.Melbetro.WebApi.Controllers.ViewController
     {
         /// <summary>
         /// The database session comes from the developer config cast to OrmMetaPlugin, so that
@@ -48,6 +48,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// </param>
         /// <param name="modelType">类型全称</param> 
         /// <returns>返回页面</returns>
+        [HttpGetService("{pageType}", "预览页面")]
         public async Task<Object> Page([FromRoute] PageType pageType, [FromQuery] string modelType)
         {
            
@@ -66,6 +67,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             return await RenderZenPageAsync(app, appOwner, $"Torlador.{sysCode}.preview.Temp", "");
         }
 
+        [HttpGetService("app.js", "预览启动脚本")]
         public async Task<object> AppJs()
         { 
 
@@ -101,6 +103,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             var jsContent = await JsSdkRenderAsync(webapp, "app.js", appConfig);
             return Content(jsContent, "application/javascript; charset=utf-8");
         }
+        [HttpGetService("js/sdk.js", "预览服务SDK脚本")]
         public Object JsSdk()
         {
 
@@ -172,6 +175,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// 定义类型预览页面
         /// </summary>
         /// <returns>返回文本</returns>
+        [HttpGetService("Temp.js", "预览页面类脚本")]
         public Object DefinePage()
         {
             // The page type is taken from the Referer's pageType query first and otherwise from

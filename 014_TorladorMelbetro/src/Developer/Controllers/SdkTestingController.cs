@@ -9,7 +9,7 @@ namespace Torlador.Melbetro.Developer.Controllers
     /// <summary>
     /// SDK 测试接口
     /// </summary>
-    [ControllerRoute("testing", "sdk", ApiAccessLevel.Root)]
+    [ControllerRoute("testing", "sdk", ApiAccessLevel.Admin)]
     public class SdkTestingController : BaseController
     {
         /// <summary>

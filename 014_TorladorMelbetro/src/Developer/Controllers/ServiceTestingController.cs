@@ -9,7 +9,7 @@ namespace Torlador.Melbetro.Developer.Controllers
     /// <summary>
     /// 接口服务器服务测试接口
     /// </summary>
-    [ControllerRoute("testing", "service", ApiAccessLevel.Root)]
+    [ControllerRoute("testing", "service", ApiAccessLevel.Admin)]
     public class ServiceTestingController : BaseController
     {
         /// <summary>

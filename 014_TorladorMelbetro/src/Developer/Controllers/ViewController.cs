@@ -33,6 +33,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// The web app is resolved here, but the action always returns the in-development error
         /// page.
         /// </summary>
+        [HttpGetService("", "首页")]
         public async Task<Torlador.Melbetro.WebApi.ViewResult> Home()
         {
             var service = GetService<IDevelopService>();
@@ -41,6 +42,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             return await ErrorPage("开发中...");
         }
 
+        [HttpGetService("{pageno}", "页面")]
         public async Task<Torlador.Melbetro.WebApi.ViewResult> View(String pageno)
         {
             var model = GetObject<ModelPage>(p => p.PageNO == pageno);
@@ -92,6 +94,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             return await RenderZenPageAsync(webapp, owner, $"Torlador.{ns}.pages.Page{model.PageNO}", "");
         }
 
+        [HttpGetService("js/{key}.js", "应用启动脚本")]
         public async Task<Object> AppJs(String key)
         {
             var ns = Torlador.Melbetro.WebApi.WebApplication.Instance.SysCode.Trim().ToLower();
@@ -114,6 +117,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             return Content(content, "application/javascript; charset=utf-8");
         }
 
+        [HttpGetService("js/sdk/{key}.js", "服务SDK脚本")]
         public Object JsSdk(String key)
         {
             var controller = GetObject<Models.Controller>(key);
@@ -157,6 +161,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             return Content(content, "application/javascript; charset=utf-8");
         }
 
+        [HttpGetService("pages/{pageno}.js", "页面类脚本")]
         public Object Pages(String pageno)
         {
             // The route value carries a four-character prefix before the page number, which is
@@ -183,7 +188,7 @@ namespace Torlador.Melbetro.Developer.Controllers
                 return Content("alert('model has not found');", "application/javascript;charset=utf-8");
             }
 
-            var schema = service.GetSchema(type);
+            var schema = service.GetSchema(type, model.ObfuscateType);
 
             if (schema == null)
             {
@@ -201,19 +206,19 @@ namespace Torlador.Melbetro.Developer.Controllers
             switch (model.BaseClass)
             {
                 case "Torlador.zen.page.ListPage":
-                    content = service.DefineListPage(model.Name, ns, pagens, type, schema);
+                    content = service.DefineListPage(model.PageNO, model.Name, ns, pagens, type, model.ControllerType, schema);
                     break;
 
                 case "Torlador.zen.page.FormPage":
-                    content = service.DefineFormPage(model.Name, ns, pagens, type, schema);
+                    content = service.DefineFormPage(model.PageNO, model.Name, ns, pagens, type, model.ControllerType, schema);
                     break;
 
                 case "Torlador.zen.dialog.ListDialog":
-                    content = service.DefineListDialog(model.Name, ns, pagens, type, schema);
+                    content = service.DefineListDialog(model.PageNO, model.Name, ns, pagens, type, model.ControllerType, schema);
                     break;
 
                 case "Torlador.zen.dialog.FormDialog":
-                    content = service.DefineFormDialog(model.Name, ns, pagens, type, schema);
+                    content = service.DefineFormDialog(model.PageNO, model.Name, ns, pagens, type, model.ControllerType, schema);
                     break; 
             }
 

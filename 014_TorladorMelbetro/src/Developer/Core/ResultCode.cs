@@ -178,7 +178,19 @@ namespace Torlador.Melbetro.Developer.Core
         /// 未实现功能。
         /// </summary>
         [Text("未实现功能。\r\n{0}", LangCode.zh_CN)]
-        D998 = 998
+        D998 = 998,
+
+        /// <summary>
+        /// 无访问权限(KEY_INVALID)
+        /// </summary>
+        [Text("无访问权限(KEY_INVALID).", LangCode.zh_CN)]
+        KEY_INVALID = 401,
+
+        /// <summary>
+        /// 模型保存测试失败
+        /// </summary>
+        [Text("模型保存测试失败：{0}", LangCode.zh_CN)]
+        D901 = 901
 
     }
 }

@@ -2,6 +2,7 @@ using Microsoft.Extensions.Hosting;
 using Torlador.Melbetro.Attributes;   
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Developer.Core;
+using Torlador.Melbetro.Extensions;
 
 namespace Torlador.Melbetro.Developer.HostedServices;
 
@@ -34,7 +35,7 @@ public class SyncModelSchemasService : BackgroundService
         {
             IDevelopService service = ServicesContainer.GetService<IDevelopService>()!;
             
-            service.SyncModelSchemas();
+            service.SyncModelSchemas(DateTime.Now.ToLongTimeStamp());
         });
     }
     #endregion

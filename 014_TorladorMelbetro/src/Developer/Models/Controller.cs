@@ -20,7 +20,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// 模块ID
         /// </summary>
         [StringType("guid", "GUID", 20, 50)]
-        [Text("GUID", LangCode.zh_chs)]
+        [Text("GUID", LangCode.zh_CN)]
         [PropertyView(ViewFlag.List | ViewFlag.Cme | ViewFlag.Detail)]
         public string GUID { get; set; }
 
@@ -28,7 +28,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// 名称
         /// </summary>
         [StringType("name", "名称", 22, 100)]
-        [Text("名称", LangCode.zh_chs)]
+        [Text("名称", LangCode.zh_CN)]
         [PropertyView(ViewFlag.List | ViewFlag.Cme | ViewFlag.Detail)]
         public string Name { get; set; }
 
@@ -36,7 +36,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// 短名称
         /// </summary>
         [StringType("s_name", "短名称", 24, 20)]
-        [Text("短名称", LangCode.zh_chs)]
+        [Text("短名称", LangCode.zh_CN)]
         [PropertyView(ViewFlag.List | ViewFlag.Cme | ViewFlag.Detail)]
         public string ShortName { get; set; }
 
@@ -44,7 +44,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// 全名
         /// </summary>
         [StringType("full_name", "全名", 26, 100)]
-        [Text("全名", LangCode.zh_chs)]
+        [Text("全名", LangCode.zh_CN)]
         [PropertyView(ViewFlag.List | ViewFlag.Cme | ViewFlag.Detail)]
         public string FullName { get; set; }
 
@@ -52,21 +52,21 @@ namespace Torlador.Melbetro.Developer.Models
         /// 基类
         /// </summary>
         [StringType("base_type", "页面基类", 28, 100)]
-        [Text("页面基类", LangCode.zh_chs)]
+        [Text("页面基类", LangCode.zh_CN)]
         public string BaseClass { get; set; }
 
         /// <summary>
         /// 说明
         /// </summary>
         [StringType("desc", "说明", 30, 100)]
-        [Text("说明", LangCode.zh_chs)]
+        [Text("说明", LangCode.zh_CN)]
         public string Description { get; set; }
 
         /// <summary>
         /// 区域路径
         /// </summary>
         [StringType("area_p", "区域路径", 32, 20)]
-        [Text("区域路径", LangCode.zh_chs)]
+        [Text("区域路径", LangCode.zh_CN)]
         [PropertyView(ViewFlag.List | ViewFlag.Cme | ViewFlag.Detail)]
         public string AreaPath { get; set; }
 
@@ -74,35 +74,35 @@ namespace Torlador.Melbetro.Developer.Models
         /// 路由模板
         /// </summary>
         [StringType("tpl", "路由模板", 34, 50)]
-        [Text("路由模板", LangCode.zh_chs)]
+        [Text("路由模板", LangCode.zh_CN)]
         public string Template { get; set; }
 
         /// <summary>
         /// 访问级别
         /// </summary>
         [StringType("level", "访问级别", 36, 50)]
-        [Text("访问级别", LangCode.zh_chs)]
+        [Text("访问级别", LangCode.zh_CN)]
         public ApiAccessLevel AccessLevel { get; set; } = ApiAccessLevel.Private;
 
         /// <summary>
         /// 可访问范围
         /// </summary>
         [StringType("scope", "可访问范围", 38, 50)]
-        [Text("可访问范围", LangCode.zh_chs)]
+        [Text("可访问范围", LangCode.zh_CN)]
         public ApiAccessScope AccessScope { get; set; }
 
         /// <summary>
         /// 用途类型
         /// </summary>
         [StringType("u_type", "API用途", 40, 50)]
-        [Text("API用途", LangCode.zh_chs)]
+        [Text("API用途", LangCode.zh_CN)]
         public ApiUsingType UsingType { get; set; }
 
         /// <summary>
         /// 程序集名称
         /// </summary>
         [StringType("assembly_name", "程序集名称", 42, 100)]
-        [Text("程序集名称", LangCode.zh_chs)]
+        [Text("程序集名称", LangCode.zh_CN)]
         public string AssemblyName { get; set; }
 
         #endregion

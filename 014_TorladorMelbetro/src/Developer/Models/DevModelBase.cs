@@ -15,7 +15,7 @@ public abstract class DevModelBase : BizObjectBase
     /// 排序号
     /// </summary>
     [IntegerType("sort_index", "排序号")]
-    [Text("排序号", LangCode.CN)]
+    [Text("排序号", LangCode.zh_CN)]
     public int SortIndex { get; set; } = new();
 
     #region ========  构造方法  ========

@@ -52,7 +52,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// <summary>
         /// 字段名hashcode
         /// </summary>
-        [StringTypeAttribute("c_hash", "字段名哈希值", 30, 100)]
+        [StringTypeAttribute("cn_hash", "字段名哈希值", 30, 100)]
         [TextAttribute("字段名哈希值")]
         public string CNameHashCode { get; set; }
 

@@ -20,6 +20,7 @@ using Torlador.Melbetro.Developer.Models;
 
 namespace Torlador.Melbetro.Developer.Services
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 后台基础功能的实现
     /// </summary>
@@ -198,7 +199,7 @@ namespace Torlador.Melbetro.Developer.Services
                 GetDBOperator<ApiRsaKeyPair>("",null,true)
                     .Delete()
                     .Where(p => p.ExpireAt > DateTime.Now.AddDays(1).ToLongTimeStamp() && p.UsageType == usageType)
-                    .Execute();
+                    .Execute<int>();
 
                 //修正，防止前后端对应的秘钥被删除
             }

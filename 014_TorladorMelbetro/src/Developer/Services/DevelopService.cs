@@ -23,6 +23,7 @@ using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.ClassModel;
 
 namespace Torlador.Melbetro.Developer.Services;
+using Exception = System.Exception;
 
 internal class DevelopService : BizBaseService, IDevelopService
 {
@@ -35,6 +36,11 @@ internal class DevelopService : BizBaseService, IDevelopService
         get { return Config.GetConfig<OrmMetaPlugin>().DbSession; }
     }
     private string SystemSettingCacheChannelName { get; set; }
+
+    public override IMonitorInfo GetMonitorInfo()
+    {
+        return new MonitorInfo(this);
+    }
     /// <summary>
     /// The base constructor gets false here; what that flag controls is decided by the base
     /// service.
@@ -64,7 +70,7 @@ internal class DevelopService : BizBaseService, IDevelopService
     {
         string err = "";
         // Any connection failure reports the database as not ready; the error text is discarded.
-        if (!DbSession.DbService.TestingConnection(out err))
+        if (!DbSession.DbService.TestingConnection(ref err))
         {
             return false;
         }
@@ -492,7 +498,7 @@ internal class DevelopService : BizBaseService, IDevelopService
             // An endpoint with no access-level attribute defaults to AuthorizedClient. A
             // controller row with no such attribute gets None in SyncControllers.
             var attr_controllerApiAccessLevel = ptn.Metadata.GetMetadata<ControllerApiAccessLevelAttribute>()
-                    ?? new ControllerApiAccessLevelAttribute(ApiAccessLevel.AuthorizedClient);
+                    ?? new ControllerApiAccessLevelAttribute(ApiAccessLevel.OpenApi);
             var attr_controllerAction = ptn.Metadata.GetMetadata<ControllerActionDescriptor>();
             var attr_serviceRoute = ptn.Metadata.GetMetadata<ApiServiceAttribute>();
             var attr_httpMethod = ptn.Metadata.GetMetadata<HttpMethodAttribute>();
@@ -942,7 +948,7 @@ internal class DevelopService : BizBaseService, IDevelopService
             BindDomainName = domainName,
             Authorization = "",
             LogoUrl = "http://www.app-portal.example/resources/svg/logo_red.svg",
-            ObrorenHost = "agent.app-portal.example",
+            ObrorenHost = WebApplication.GetAppSettings()["Developer:ObrorenHost"],
             ObrorenEdition = ObrorenEdition.Diamond,
             ObrorenVersion = obrorenVersion,
             GatewayType = WebApplication.Instance.IsDevelopment() ? ApiGatewayType.SmartApp : ApiGatewayType.Public

@@ -17,6 +17,11 @@ namespace Torlador.Melbetro.Developer.Services
 
         }
 
+        public override IMonitorInfo GetMonitorInfo()
+        {
+            return new MonitorInfo(this);
+        }
+
         public void PutPageToCache(IModelPage modelPage)
         {
             WebApplication.PutDataToCache(WebApplication.Instance.ApplicationInnerCacheChannelName, "page" + modelPage.PageNO, modelPage, "来自Developer-ModelPage缓存");

@@ -19,6 +19,7 @@ using Torlador.Melbetro.WebApi;
 
 namespace Torlador.Melbetro.Developer.Services
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Builds client script class definitions for list, form and folder-view pages and dialogs from
     /// a model schema and its CURD attribute.
@@ -34,6 +35,11 @@ namespace Torlador.Melbetro.Developer.Services
 
         }
 
+        public override IMonitorInfo GetMonitorInfo()
+        {
+            return new MonitorInfo(this);
+        }
+
         /// <summary>
         /// Each page kind has two overloads: one picks the first CURD attribute whose controller
         /// type full name equals controllerType (null if none), the other takes the attribute
@@ -41,7 +47,7 @@ namespace Torlador.Melbetro.Developer.Services
         /// </summary>
         public string DefineListPage(string pageNo, string title, string fullName, string shortName, IMyType modelType, string controllerType, JsonObject schema)
         {
-            var curd = modelType.GetOwnerCustomAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
+            var curd = modelType.GetOwnerCustomerAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
 
             var baseClass = "Torlador.zen.page.ListPage";
 
@@ -57,7 +63,7 @@ namespace Torlador.Melbetro.Developer.Services
 
         public string DefineListDialog(string pageNo, string title, string fullName, string shortName, IMyType modelType, string controllerType, JsonObject schema)
         {
-            var curd = modelType.GetOwnerCustomAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
+            var curd = modelType.GetOwnerCustomerAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
 
             var baseClass = "Torlador.zen.dialog.ListDialog";
 
@@ -73,7 +79,7 @@ namespace Torlador.Melbetro.Developer.Services
 
         public string DefineFormPage(string pageNo, string title, string fullName, string shortName, IMyType modelType, string controllerType, JsonObject schema)
         {
-            var curd = modelType.GetOwnerCustomAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
+            var curd = modelType.GetOwnerCustomerAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
 
             var baseClass = "Torlador.zen.page.FormPage";
 
@@ -90,7 +96,7 @@ namespace Torlador.Melbetro.Developer.Services
 
         public string DefineFormDialog(string pageNo, string title, string fullName, string shortName, IMyType modelType, string controllerType, JsonObject schema)
         {
-            var curd = modelType.GetOwnerCustomAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
+            var curd = modelType.GetOwnerCustomerAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
 
             var baseClass = "Torlador.zen.dialog.FormDialog";
 
@@ -106,7 +112,7 @@ namespace Torlador.Melbetro.Developer.Services
 
         public string DefineFolderViewPage(string pageNo, string title, string fullName, string shortName, IMyType modelType, string controllerType, JsonObject schema)
         {
-            var curd = modelType.GetOwnerCustomAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
+            var curd = modelType.GetOwnerCustomerAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
 
             var baseClass = "Torlador.zen.page.FolderViewPage";
 
@@ -122,7 +128,7 @@ namespace Torlador.Melbetro.Developer.Services
 
         public string DefineFolderViewDialog(string pageNo, string title, string fullName, string shortName, IMyType modelType, string controllerType, JsonObject schema)
         {
-            var curd = modelType.GetOwnerCustomAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
+            var curd = modelType.GetOwnerCustomerAttributes<CURDAttribute>().Where(p => p.ControllerType.FullName == controllerType).FirstOrDefault();
 
             var baseClass = "Torlador.zen.dialog.FolderViewDialog";
 

@@ -10,15 +10,17 @@ namespace Torlador.Melbetro.Workflow.Template.Order
         /// <summary>
         /// 服务进程代理。
         /// </summary>
-        public override Torlador.Melbetro.Core.ServiceProxcy Proxcy
+        public override Torlador.Melbetro.Core.ServiceLifeScope LifeScope
         {
             get
             {
-                // Returns the default proxy value. The service is created with base(false) and is
+                // Returns the default scope (one instance). The service is created with base(false) and is
                 // only used in process.
-                return default(Torlador.Melbetro.Core.ServiceProxcy);
+                return default(Torlador.Melbetro.Core.ServiceLifeScope);
             }
         }
+
+        public override Torlador.Melbetro.Core.IMonitorInfo GetMonitorInfo() => new Torlador.Melbetro.Core.MonitorInfo(this);
 
         /// <summary>
         /// 添加订单提交日志。

@@ -13,7 +13,7 @@ namespace Torlador.Melbetro.Workflow.Template.Order
     /// Delivered by DoDelivere. Delivered goes to Refund or to Completed by DoConfirm. Refund goes
     /// to Closed by DoRefundYes, or back to Delivered or Payed by the two reject actions.
     /// </summary>
-    [WfEnumStateInterpreter((int)OrderState.Submit, new int[] { (int)OrderState.Canceled, (int)OrderState.Closed, (int)OrderState.Completed })]
+    [WfEnumState((int)OrderState.Submit, new int[] { (int)OrderState.Canceled, (int)OrderState.Closed, (int)OrderState.Completed })]
     public enum OrderState
     {
         // The state is worked out from which order fields are null, so setting a field moves the
