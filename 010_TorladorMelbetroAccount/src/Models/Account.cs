@@ -37,14 +37,14 @@ namespace Torlador.Melbetro.Account.Models {
         /// <summary>
         /// 密码(散列值)
         /// </summary>
-        [PropertyView(ViewFlag.NotList, "default")]
+        [PropertyView(ViewFlag.HiddenOnList, "default")]
         [StringType("pwd", "密码", 25, 128)]
         public string Password { get; set; } = "";
 
         /// <summary>
         /// 密码盐
         /// </summary>
-        [PropertyView(ViewFlag.NotList, "default")]
+        [PropertyView(ViewFlag.HiddenOnList, "default")]
         [StringType("salt", "密码盐", 26, 40)]
         public string Salt { get; set; } = "";
 

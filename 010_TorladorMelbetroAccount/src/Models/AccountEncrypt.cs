@@ -31,7 +31,7 @@ namespace Torlador.Melbetro.Account.Models {
         /// <summary>
         /// 私钥
         /// </summary>
-        [PropertyView(ViewFlag.NotList, "default")]
+        [PropertyView(ViewFlag.HiddenOnList, "default")]
         [TextType("priv_key", "私钥", 26, 1000)]
         [Text("私钥", LangCode.zh_CN)]
         public string PrivateKey { get; set; } = "";
@@ -45,7 +45,7 @@ namespace Torlador.Melbetro.Account.Models {
         /// <summary>
         /// 私钥文件密码
         /// </summary>
-        [PropertyView(ViewFlag.NotList, "default")]
+        [PropertyView(ViewFlag.HiddenOnList, "default")]
         [StringType("priv_key_pwd", "私钥密码", 28, 50)]
         public string KeyPassword { get; set; } = "";
 

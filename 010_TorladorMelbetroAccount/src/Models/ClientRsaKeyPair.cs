@@ -5,7 +5,7 @@ namespace Torlador.Melbetro.Account.Models
     /// <summary>
     /// 通信安全客户端配置
     /// </summary>
-    [WebApi.Attributes.CURD(Melbetro.Core.ModelCURDFlag.Query | Melbetro.Core.ModelCURDFlag.Update)]
+    [WebApi.Attributes.CURD(Melbetro.Core.ModelCURDFlag.Read | Melbetro.Core.ModelCURDFlag.Update)]
     [Serializable()]
     [Table("API通讯安全密钥配置", "account_rsa_key_pair", "id", "key",ORM.BizModel.DeleteType.Default)]
     class ClientRsaKeyPair : ORM.BizModel.BizObjectBase

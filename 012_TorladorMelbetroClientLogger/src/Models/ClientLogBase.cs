@@ -26,12 +26,12 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     /// </summary>
     public abstract string GetIndex();
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("url", "URL", 24, 500, "", StringFormatType.Text, "", false, false)]
     [Text("URL", LangCode.zh_CN)]
     public string URL { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("title", "标题", 26, 300, "", StringFormatType.Text, "", false, false)]
     [Text("标题", LangCode.zh_CN)]
     public string Title { get; set; }
@@ -40,26 +40,26 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     /// Time reported by the browser, stored as an integer column with 13 digits.
     /// </summary>
     [ColumnViewXtype("date", "yyyy-MM-dd HH:mm:ss fff", TextAlign.Center, null)]
-    [PropertyView(ViewFlag.Search | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [IntegerType("c_log_time", "客户端记录时间", 28, 13, 0, false, "", false, false)]
     public DateTime LogTime { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("origin", "Origin", 32, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Origin", LangCode.zh_CN)]
     public string Origin { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("referer", "Referrer", 34, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Referrer", LangCode.zh_CN)]
     public string Referrer { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("referr", "渠道", 35, 30, "", StringFormatType.Text, "", false, false)]
     [Text("渠道", LangCode.zh_CN)]
     public string ReferrChannel { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("user_agent", "UserAgent", 36, 1000, "", StringFormatType.Text, "", false, false)]
     [Text("UserAgent", LangCode.zh_CN)]
     public string UserAgent { get; set; }
@@ -84,12 +84,12 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     [Text("分辨率:高", LangCode.zh_CN)]
     public int AvailHeight { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("client_ip", "客户端IP", 44, 50, "", StringFormatType.Text, "", false, false)]
     [Text("客户端IP", LangCode.zh_CN)]
     public string ClientIp { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column, "default")]
     [StringType("log_api", "LogApi", 70, 2000, "", StringFormatType.Text, "", false, false)]
     [Text("LogApi", LangCode.zh_CN)]
     public string LogApi { get; set; }
@@ -97,67 +97,67 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     /// <summary>
     /// Declared as a string column but held as an int.
     /// </summary>
-    [PropertyView(ViewFlag.Set | ViewFlag.Column, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column, "default")]
     [StringType("dnt", "DNT", 71, 2000, "", StringFormatType.Text, "", false, false)]
     [Text("DNT", LangCode.zh_CN)]
     public int DNT { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("cookies", "cookies", 72, 1000, "", StringFormatType.Text, "", false, false)]
     [Text("cookies", LangCode.zh_CN)]
     public string Cookies { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column, "default")]
     [StringType("session_id", "会话ID", 73, 100, "", StringFormatType.Text, "", false, false)]
     [Text("会话ID", LangCode.zh_CN)]
     public string SessionId { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("op_user", "操作人", 74, 40, "", StringFormatType.Text, "", false, false)]
     [Text("操作人", LangCode.zh_CN)]
     public string User { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column, "default")]
     [StringType("auth", "Authorization", 76, 250, "", StringFormatType.Text, "", false, false)]
     [Text("Authorization", LangCode.zh_CN)]
     public string Authorization { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column, "default")]
     [StringType("method", "Method", 160, 10, "", StringFormatType.Text, "", false, false)]
     [Text("Method", LangCode.zh_CN)]
     public string Method { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column, "default")]
     [StringType("accept", "Accept", 162, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Accept", LangCode.zh_CN)]
     public string Accept { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column, "default")]
     [StringType("accept_encoding", "Accept-Encoding", 164, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Accept-Encoding", LangCode.zh_CN)]
     public string AcceptEncoding { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column, "default")]
     [IntegerType("content_length", "Content-Length", 165, 13, 0, false, "", false, false)]
     [Text("Content-Length", LangCode.zh_CN)]
     public long ContentLength { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("content_type", "Content-Type", 166, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Content-Type", LangCode.zh_CN)]
     public string ContentType { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("remote_host", "Remote Host", 167, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Host", LangCode.zh_CN)]
     public string RemoteHost { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("from_unapp_id", "终端应用", 168, 100, "", StringFormatType.Text, "", false, false)]
     [Text("终端应用", LangCode.zh_CN)]
     public string FromUnionAppId { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("host_ip", "主机IP", 180, 30, "", StringFormatType.Text, "", false, false)]
     [Text("主机IP", LangCode.zh_CN)]
     public string HostIp { get; set; }
@@ -167,7 +167,7 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
     /// LogTime.
     /// </summary>
     [ColumnViewXtype("date", "yyyy-MM-dd HH:mm:ss fff", TextAlign.Center, null)]
-    [PropertyView(ViewFlag.Search | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanRead | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [IntegerType("s_log_time", "服务端记录时间", 30, 13, 0, false, "", false, false)]
     public DateTime ServerLogTime { get; set; } = DateTime.Now;
 

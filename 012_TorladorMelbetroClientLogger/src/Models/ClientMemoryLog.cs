@@ -11,14 +11,14 @@ namespace Torlador.Melbetro.ClientLogger.Models;
 /// <summary>
 /// Browser memory snapshot; rows are physically deleted when purged.
 /// </summary>
-[CURD(ModelCURDFlag.List)]
+[CURD(ModelCURDFlag.Read)]
 [Table("浏览器内存日志", "log_p_mem", "id", "key", DeleteType.Physical)]
 [Serializable]
 public class ClientMemoryLog : ClientLogBase
 {
     private static long index;
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("log_level", "日志等级", 31, 20, "", StringFormatType.Text, "", false, false)]
     [Text("日志等级", LangCode.zh_CN)]
     public override ClientLogType LogType
@@ -32,17 +32,17 @@ public class ClientMemoryLog : ClientLogBase
         }
     }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("size_limit", "内存大小限制", 40, 20, "", StringFormatType.Text, "", false, false)]
     [Text("内存大小限制", LangCode.zh_CN)]
     public long JsHeapSizeLimit { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("total_size", "可使用的内存", 41, 21, "", StringFormatType.Text, "", false, false)]
     [Text("可使用的内存", LangCode.zh_CN)]
     public long TotalJSHeapSize { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("used_size", "占用的内存", 42, 22, "", StringFormatType.Text, "", false, false)]
     [Text("占用的内存", LangCode.zh_CN)]
     public long UsedJSHeapSize { get; set; }
@@ -78,7 +78,7 @@ public class ClientMemoryLog : ClientLogBase
         }
     }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("origin_data", "原始数据", 77, 2500, "", StringFormatType.Text, "", false, false)]
     [Text("原始数据", LangCode.zh_CN)]
     public string OriginData { get; set; }

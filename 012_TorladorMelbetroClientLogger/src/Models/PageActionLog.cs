@@ -11,7 +11,7 @@ namespace Torlador.Melbetro.ClientLogger.Models;
 /// <summary>
 /// Page tracking event log; rows are physically deleted when purged.
 /// </summary>
-[CURD(ModelCURDFlag.List)]
+[CURD(ModelCURDFlag.Read)]
 [Table("页面埋点日志", "log_p_action", "id", "key", DeleteType.Physical)]
 [Serializable]
 public class PageActionLog : ClientLogBase
@@ -23,7 +23,7 @@ public class PageActionLog : ClientLogBase
     /// </summary>
     private PageActionType _logType = PageActionType.Info;
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("log_type", "日志类型", 34, 20, "", StringFormatType.Text, "", false, false)]
     [Text("日志类型", LangCode.zh_CN)]
     public PageActionType Type
@@ -38,22 +38,22 @@ public class PageActionLog : ClientLogBase
         }
     }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("message", "Message", 41, 200, "", StringFormatType.Text, "", false, false)]
     [Text("Message", LangCode.zh_CN)]
     public string Message { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("data", "数据", 50, 500, "", StringFormatType.Text, "", false, false)]
     [Text("数据", LangCode.zh_CN)]
     public string Data { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("origin_data", "原始数据", 77, 2500, "", StringFormatType.Text, "", false, false)]
     [Text("原始数据", LangCode.zh_CN)]
     public string OriginData { get; set; }
 
-    [PropertyView(ViewFlag.Set | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
+    [PropertyView(ViewFlag.CanWrite | ViewFlag.Column | ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
     [StringType("log_level", "日志等级", 31, 20, "", StringFormatType.Text, "", false, false)]
     [Text("日志等级", LangCode.zh_CN)]
     public override ClientLogType LogType { get; set; } = ClientLogType.PageAction;

@@ -13,7 +13,7 @@ namespace Torlador.Melbetro.ClientLogger.Models;
 /// </summary>
 [Serializable]
 [Table("页面事件日志", "log_p_event", "id", "key", DeleteType.物理删除)]
-[CURD(ModelCURDFlag.获取详情)]
+[CURD(ModelCURDFlag.Read)]
 public class PageEventLog : ClientLogBase
 {
     /// <summary>
@@ -25,7 +25,7 @@ public class PageEventLog : ClientLogBase
     /// <summary>
     /// 日志类型
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("log_level", "日志等级", 31, 20)]
     [Text("日志等级")]
     public override ClientLogType LogType
@@ -41,7 +41,7 @@ public class PageEventLog : ClientLogBase
     /// <summary>
     /// 当前位置 从页面打开到事件发生或取值时的时间戳毫秒数
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("element_now", "距离页面打开时间", 125, 20)]
     [Text("距离页面打开时间")]
     public long ElementNow { get; set; }
@@ -49,7 +49,7 @@ public class PageEventLog : ClientLogBase
     /// <summary>
     /// 事件名称
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("element_name", "ElementName", 126, 20)]
     [Text("ElementName")]
     public string? ElementName { get; set; }
@@ -57,7 +57,7 @@ public class PageEventLog : ClientLogBase
     /// <summary>
     /// 当前事件文本
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("element_text", "ElementText", 127, 20)]
     [Text("ElementText")]
     public string? ElementText { get; set; }
@@ -65,7 +65,7 @@ public class PageEventLog : ClientLogBase
     /// <summary>
     /// 原始数据
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("origin_data", "原始数据", 77, 2500)]
     [Text("原始数据")]
     public string? OriginData { get; set; }

@@ -13,7 +13,7 @@ namespace Torlador.Melbetro.ClientLogger.Models;
 /// </summary>
 [Serializable]
 [Table("页面性能日志", "log_p_timing", "id", "key", DeleteType.物理删除)]
-[CURD(ModelCURDFlag.获取详情)]
+[CURD(ModelCURDFlag.Read)]
 public class PageTimingLog : ClientLogBase
 {
     /// <summary>
@@ -25,7 +25,7 @@ public class PageTimingLog : ClientLogBase
     /// <summary>
     /// 日志类型
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("log_level", "日志等级", 31, 20)]
     [Text("日志等级")]
     public override ClientLogType LogType
@@ -41,7 +41,7 @@ public class PageTimingLog : ClientLogBase
     /// <summary>
     /// 原始数据
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("origin_data", "原始数据", 77, 2500)]
     [Text("原始数据")]
     public string? OriginData { get; set; }
@@ -49,7 +49,7 @@ public class PageTimingLog : ClientLogBase
     /// <summary>
     /// 页面导航类型
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("nav_type", "页面导航类型", 120, 40)]
     [Text("页面导航类型")]
     public NavigationTypes NavType { get; set; }
@@ -57,7 +57,7 @@ public class PageTimingLog : ClientLogBase
     /// <summary>
     /// 连接跳转次数
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("nav_re_count", "定向次数", 121, 40)]
     [Text("定向次数")]
     public int NavRedirectCount { get; set; }
@@ -65,7 +65,7 @@ public class PageTimingLog : ClientLogBase
     /// <summary>
     /// 导航开始时间
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_nav_start", "navigationStart", 122, 40)]
     [Text("NavigationStart")]
     public long NavigationStart { get; set; }
@@ -73,7 +73,7 @@ public class PageTimingLog : ClientLogBase
     /// <summary>
     /// 前一个页面销毁开始时间 次数是否一定大于导航开始 + redirect时间
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_unload_e_start", "UnloadEventStart", 123, 40)]
     [Text("UnloadEventStart")]
     public long UnloadEventStart { get; set; }
@@ -81,7 +81,7 @@ public class PageTimingLog : ClientLogBase
     /// <summary>
     /// 前一个页面销毁结束时间
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_unload_e_end", "UnloadEventEnd", 124, 40)]
     [Text("UnloadEventEnd")]
     public long UnloadEventEnd { get; set; }
@@ -89,7 +89,7 @@ public class PageTimingLog : ClientLogBase
     /// <summary>
     /// 重定向耗时 如果有多个则统计最早和最近的时间
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_re_start", "RedirectStart", 125, 40)]
     [Text("RedirectStart")]
     public long RedirectStart { get; set; }
@@ -97,7 +97,7 @@ public class PageTimingLog : ClientLogBase
     /// <summary>
     /// 重定向耗时 如果有多个则统计最早和最近的时间
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_re_end", "RedirectEnd", 126, 40)]
     [Text("RedirectEnd")]
     public long RedirectEnd { get; set; }
@@ -105,7 +105,7 @@ public class PageTimingLog : ClientLogBase
     /// <summary>
     /// 开始获取数据的时间 无连接数据的时候表示 响应结束时间
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_fetch_start", "FetchStart", 127, 40)]
     [Text("FetchStart")]
     public long FetchStart { get; set; }
@@ -114,77 +114,77 @@ public class PageTimingLog : ClientLogBase
     /// The raw timing fields below are stored as sent, and the durations further down are plain
     /// differences of them, with no check that the end time is at or after the start time.
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_dns_start", "DomainLookupStart", 128, 40)]
     [Text("DomainLookupStart")]
     public long DomainLookupStart { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_dns_end", "DomainLookupEnd", 129, 40)]
     [Text("DomainLookupEnd")]
     public long DomainLookupEnd { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_tcp_start", "ConnectStart", 130, 40)]
     [Text("ConnectStart")]
     public long ConnectStart { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_tcp_end", "ConnectEnd", 131, 40)]
     [Text("ConnectEnd")]
     public long ConnectEnd { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_https_start", "SecureConnectionStart", 132, 40)]
     [Text("SecureConnectionStart")]
     public long SecureConnectionStart { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_req_start", "RequestStart", 133, 40)]
     [Text("RequestStart")]
     public long RequestStart { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_res_start", "ResponseStart", 134, 40)]
     [Text("ResponseStart")]
     public long ResponseStart { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_res_end", "ResponseEnd", 135, 40)]
     [Text("ResponseEnd")]
     public long ResponseEnd { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_dom_loading", "DomLoading", 136, 40)]
     [Text("DomLoading")]
     public long DomLoading { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_dom_interactive", "DomInteractive", 137, 40)]
     [Text("DomInteractive")]
     public long DomInteractive { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_dom_c_e_start", "domContentLoadedEventStart", 138, 40)]
     [Text("DomContentLoadedEventStart")]
     public long DomContentLoadedEventStart { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_dom_c_e_end", "DomContentLoadedEventEnd", 139, 40)]
     [Text("DomContentLoadedEventEnd")]
     public long DomContentLoadedEventEnd { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_dom_complete", "DomComplete", 140, 40)]
     [Text("DomComplete")]
     public long DomComplete { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_load_e_start", "LoadEventStart", 141, 40)]
     [Text("LoadEventStart")]
     public long LoadEventStart { get; set; }
 
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("t_load_e_end", "LoadEventEnd", 142, 40)]
     [Text("LoadEventEnd")]
     public long LoadEventEnd { get; set; }

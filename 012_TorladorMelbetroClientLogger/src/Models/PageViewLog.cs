@@ -13,7 +13,7 @@ namespace Torlador.Melbetro.ClientLogger.Models;
 /// </summary>
 [Serializable]
 [Table("PV日志", "log_p_view", "id", "key", DeleteType.物理删除)]
-[CURD(ModelCURDFlag.获取详情)]
+[CURD(ModelCURDFlag.Read)]
 public class PageViewLog : ClientLogBase
 {
     /// <summary>
@@ -25,7 +25,7 @@ public class PageViewLog : ClientLogBase
     /// <summary>
     /// 日志类型
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("log_level", "日志等级", 31, 20)]
     [Text("日志等级")]
     public override ClientLogType LogType
@@ -41,7 +41,7 @@ public class PageViewLog : ClientLogBase
     /// <summary>
     /// 访问路径
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("page", "页面", 50, 300)]
     [Text("页面")]
     public string? Page { get; set; }
@@ -49,7 +49,7 @@ public class PageViewLog : ClientLogBase
     /// <summary>
     /// 说明
     /// </summary>
-    [PropertyView(ViewFlag.默认视图, "default")]
+    [PropertyView(ViewFlag.Default, "default")]
     [StringType("text", "说明", 52, 50)]
     [Text("说明")]
     public string? Text { get; set; }

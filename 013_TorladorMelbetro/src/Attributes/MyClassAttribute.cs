@@ -45,8 +45,6 @@ public class MyClassAttribute : Attribute
         /// </summary>
         [Text("对象模型", LangCode.zh_CN)]
         Model,
-        // the name the Developer plug-in (014) uses
-        MODEL = Model,
         /// <summary>
         /// 服务
         /// </summary>
@@ -96,9 +94,7 @@ public class MyClassAttribute : Attribute
         /// 返回值编码
         /// </summary>
         [Text("返回值编码", LangCode.zh_CN)]
-        ReturnCode,
-        // the names the Job part (015) uses: a timer provider is a job driver; MessageHandler is MessageHnadler spelt right
-        TimerProvider = JobProvider, MessageHandler = MessageHnadler
+        ReturnCode
     }
     /// <summary>
     /// 自定义描述

@@ -24,16 +24,7 @@ namespace Torlador.Melbetro.Core
 
         All = Create | Update | Read | Delete,
 
-        // the names the Developer plug-in (014) uses: reading (a list, a view), a form writes, pages do all
-        NONE = None,
-        Retrieve = Read,
-        View = Read,
-        ListPage = Read,
-        FormPage = Create | Update,
-        PageCURD = All,
-        // the name the Account plug-in (010) uses for reading
-        Query = Read,
-        // the names the ClientLogger plug-in (012) uses: its logs are listed and read in detail; the browser puts them
-        List = Read, 获取详情 = Read, Put = Create | Update
+        // the names the Developer (014) and ClientLogger (012) plug-ins use for a form's writes
+        FormPage = Create | Update, Put = Create | Update
     }
 }

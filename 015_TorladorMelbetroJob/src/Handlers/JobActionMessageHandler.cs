@@ -7,7 +7,7 @@ using Torlador.Melbetro.Message;
 
 namespace Torlador.Melbetro.Job.Handlers
 {
-    [MyClass(description: "JobActionMessage消息调度处理服务", type: MyClassAttribute.ClassType.MessageHandler)]
+    [MyClass(description: "JobActionMessage消息调度处理服务", type: MyClassAttribute.ClassType.MessageHnadler)]
     public class JobActionMessageHandler : BaseMessageHandlerService<JobActionMessage>
     {
         public override HostType HostType => HostType.JobHost;

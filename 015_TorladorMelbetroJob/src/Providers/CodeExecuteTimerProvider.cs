@@ -11,7 +11,7 @@ namespace Torlador.Melbetro.Job.Providers
     /// <summary>
     /// 代码执行器~Job任务驱动
     /// </summary>
-    [MyClass("code定时执行程序", MyClassAttribute.ClassType.TimerProvider | MyClassAttribute.ClassType.JobProvider)]
+    [MyClass("code定时执行程序", MyClassAttribute.ClassType.JobProvider | MyClassAttribute.ClassType.JobProvider)]
     public class CodeExecuteTimerProvider : BaseTimerProvider<CodeExecuteJob>
     {
         /// <summary>

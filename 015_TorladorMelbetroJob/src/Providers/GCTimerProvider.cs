@@ -7,7 +7,7 @@ namespace Torlador.Melbetro.Job.Providers
     /// <summary>
     /// 内存清理执行器
     /// </summary>
-    [MyClass("清理本机内存清理程序", MyClassAttribute.ClassType.TimerProvider | MyClassAttribute.ClassType.JobProvider)]
+    [MyClass("清理本机内存清理程序", MyClassAttribute.ClassType.JobProvider | MyClassAttribute.ClassType.JobProvider)]
     public class GCTimerProvider : BaseTimerProvider<GCJob>
     {
         [DllImport("psapi.dll")]

@@ -9,7 +9,7 @@ using Torlador.Melbetro.Job.Contents;
 namespace Torlador.Melbetro.Job.Providers
 {
     using Exception = System.Exception;
-    [MyClass(description: "API请求程序", type: MyClassAttribute.ClassType.TimerProvider, mode: MyClassAttribute.UsingMode.NotSetting)]
+    [MyClass(description: "API请求程序", type: MyClassAttribute.ClassType.JobProvider, mode: MyClassAttribute.UsingMode.NotSetting)]
     public class HttpRequestTimerProvider : BaseTimerProvider<HttpRequestJob>
     {
         public HttpRequestTimerProvider()

@@ -188,21 +188,21 @@ public class ApiLog:BizObjectBase
     #endregion property
 
     #region table type 12 req_id:---
-    [PropertyView(ViewFlag.List)]
+    [PropertyView(ViewFlag.VisbileOnList)]
     [TextType("req_id", "请求ID", 50,50)]
     [Text("请求ID",LangCode.zh)]
     public string? RequestId {get;set;}
     #endregion ---
 
     #region table type 12 req_data:---
-    [PropertyView(ViewFlag.List)]
+    [PropertyView(ViewFlag.VisbileOnList)]
     [TextType("req_data", "请求数据", 52, 5000)]
     [Text("请求数据",LangCode.zh)]
     public string? RequestData {get;set;}
     #endregion ---
 
     #region table type 12 rep_data:---
-    [PropertyView(ViewFlag.List)]
+    [PropertyView(ViewFlag.VisbileOnList)]
     [TextType("rep_data", "返回数据", 54, 5000)]
     [Text("返回数据",LangCode.zh)]
     public string? ResponseData {get;set;}

@@ -6,7 +6,7 @@ using static Torlador.Melbetro.Attributes.MyClassAttribute;
 /// <summary>
 /// 客户端订阅的消息类型注册消息,消息由客户端发送给服务端
 /// </summary>
-[MyClass("客户端订阅的消息类型注册消息,消息由客户端发送给服务端", type: ClassType.MessageHandler, mode: UsingMode.Singleton)]
+[MyClass("客户端订阅的消息类型注册消息,消息由客户端发送给服务端", type: ClassType.MessageHnadler, mode: UsingMode.Singleton)]
 internal class ClientMessageTypeRegisterMessageHandler : MessageHandlerInnerService<ClientMessageTypeRegisterMessage>
 {
     /// <summary>

@@ -7,7 +7,7 @@ using static Torlador.Melbetro.Attributes.MyClassAttribute;
 /// <summary>
 /// 客户端http请求连接消息处理,消息由客户端发送给服务端
 /// </summary>
-[MyClass($"客户端http请求连接消息处理,消息由客户端发送给服务端", type: ClassType.MessageHandler, mode: UsingMode.Singleton)]
+[MyClass($"客户端http请求连接消息处理,消息由客户端发送给服务端", type: ClassType.MessageHnadler, mode: UsingMode.Singleton)]
 internal class HttpApiClientConnectMessageHnadler : MessageHandlerInnerService<HttpApiClientConnectMessage>
 {
     /// <summary>

@@ -6,7 +6,7 @@ using static Torlador.Melbetro.Attributes.MyClassAttribute;
 /// <summary>
 /// 服务端处理来自客户端的【消息处理结果】消息
 /// </summary>
-[MyClass("服务端处理来自客户端的【消息处理结果】消息", type: ClassType.MessageHandler, mode: UsingMode.Singleton)]
+[MyClass("服务端处理来自客户端的【消息处理结果】消息", type: ClassType.MessageHnadler, mode: UsingMode.Singleton)]
 internal class MessageHandleResultFromClientMessageHandler : MessageHandlerInnerService<MessageHandleResultMessage>
 {
     /// <summary>

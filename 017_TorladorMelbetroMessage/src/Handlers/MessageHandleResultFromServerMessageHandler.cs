@@ -6,7 +6,7 @@ using static Torlador.Melbetro.Attributes.MyClassAttribute;
 /// <summary>
 /// 客户端处理来自服务端的【消息处理结果】消息
 /// </summary>
-[MyClass("客户端处理来自服务端的【消息处理结果】消息", type: ClassType.MessageHandler, mode: UsingMode.Singleton)]
+[MyClass("客户端处理来自服务端的【消息处理结果】消息", type: ClassType.MessageHnadler, mode: UsingMode.Singleton)]
 internal class MessageHandleResultFromServerMessageHandler : MessageHandlerInnerService<MessageHandleResultMessage>
 {
     /// <summary>

@@ -6,7 +6,7 @@ using Torlador.Melbetro.Message.Contents;
 
 namespace Torlador.Melbetro.Message.Providers
 {
-    [MyClass("定时发布一个【订阅消息】程序", type: MyClassAttribute.ClassType.TimerProvider)]
+    [MyClass("定时发布一个【订阅消息】程序", type: MyClassAttribute.ClassType.JobProvider)]
     public class PublishMessageTimerProvider : BaseTimerProvider<PublishMessageJob>
     {
         public PublishMessageTimerProvider()

@@ -50,12 +50,6 @@ public enum ViewFlag
     /// </summary>
     [Text("全部", LangCode.zh_CN)]
     All                 =  0x000007FF,
-    // the names the Developer plug-in's (014) models use: shown in lists, in details, written in create/modify/edit forms
-    List                =  VisbileOnList,
-    Detail              =  VisbileOnDetail,
-    Cme                 =  CanWrite,
-    // the names the Account plug-in's (010) models use: not in lists; a key only its owner reads, one shared with clients
-    NotList             =  HiddenOnList,
     [Text("仅所有者可见", LangCode.zh_CN)]
     Owner               =  0x00000800,
     [Text("共享", LangCode.zh_CN)]
@@ -63,9 +57,6 @@ public enum ViewFlag
     // the names the ClientLogger plug-in's (012) models use: a list column, written in forms, searched on; the
     // default/list/detail views; the admin list reads the default view and the saved fields
     Column              =  CanRead | VisbileOnList,
-    Set                 =  CanWrite,
-    Search              =  CanRead,
-    默认视图            =  Default,
     列表视图            =  CanRead | VisbileOnList,
     详情视图            =  CanRead | VisbileOnDetail,
     DefaultViewAndDefaultSaveLoad = Default | CanWrite,

@@ -83,7 +83,7 @@ public class ContentController : Torlador.Melbetro.WebApi.Controllers.ViewContro
       }
       if (curdAttribute == null)
         return this.ErrorResult(ResultCode.D200);
-      if ((curdAttribute.CURDFlag & ModelCURDFlag.View) == 0)
+      if ((curdAttribute.CURDFlag & ModelCURDFlag.Read) == 0)
         return this.ErrorResult(ResultCode.D200);
     }
     IOperation operation = this.GetObject(myType.Owner, key, suffix);

@@ -214,7 +214,7 @@ namespace Torlador.Melbetro.Developer.Controllers
 
             // A CURD attribute with no flags is passed, so the preview is rendered with no create,
             // update or delete operations.
-            var curdAttr = new CURDAttribute(ModelCURDFlag.NONE);
+            var curdAttr = new CURDAttribute(ModelCURDFlag.None);
             string content = "";
             // An unrecognised page type falls back to ListPage; TemplatePage matches no case and
             // returns empty content.

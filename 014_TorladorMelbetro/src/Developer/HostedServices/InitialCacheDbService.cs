@@ -11,7 +11,7 @@ namespace Torlador.Melbetro.Developer.HostedServices;
 /// <summary>
 /// 初始化缓存数据库程序
 /// </summary>
-[MyClass("初始化缓存数据库程序", MyClassAttribute.ClassType.MODEL)]
+[MyClass("初始化缓存数据库程序", MyClassAttribute.ClassType.Model)]
 public class InitialCacheDbService : BackgroundService
 {
     #region ========  属性  ========

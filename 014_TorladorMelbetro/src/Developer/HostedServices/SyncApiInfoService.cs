@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.Developer.HostedServices;
 /// <summary>
 /// 同步API信息到数据表，启动时一次性执行
 /// </summary>
-[MyClass("同步API信息到数据表，启动时一次性执行", MyClassAttribute.ClassType.MODEL)]
+[MyClass("同步API信息到数据表，启动时一次性执行", MyClassAttribute.ClassType.Model)]
 public class SyncApiInfoService : BackgroundService
 {
     #region ========  属性  ========

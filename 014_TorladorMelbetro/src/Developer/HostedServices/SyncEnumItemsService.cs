@@ -9,7 +9,7 @@ namespace Torlador.Melbetro.Developer.HostedServices;
 /// <summary>
 /// 同步枚举信息到数据表，启动时一次性执行
 /// </summary>
-[MyClass("同步枚举信息到数据表，启动时一次性执行", MyClassAttribute.ClassType.MODEL)]
+[MyClass("同步枚举信息到数据表，启动时一次性执行", MyClassAttribute.ClassType.Model)]
 public class SyncEnumItemsService : BackgroundService
 {
     #region ========  属性  ========

@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.Developer.HostedServices;
 /// <summary>
 /// 同步对象模型信息程序，启动时一次性执行
 /// </summary>
-[MyClass("同步对象模型信息程序，启动时一次性执行", MyClassAttribute.ClassType.MODEL)]
+[MyClass("同步对象模型信息程序，启动时一次性执行", MyClassAttribute.ClassType.Model)]
 public class SyncModelSchemasService : BackgroundService
 {
     #region ========  属性  ========

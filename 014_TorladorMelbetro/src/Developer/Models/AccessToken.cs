@@ -12,7 +12,7 @@ namespace Torlador.Melbetro.Developer.Models
     /// Temporary access tokens, with list and form pages served through DevopsController.
     /// </summary>
     [Table("临时授权访问AccessToken", "dev_access_token","id")]
-    [CURD(ModelCURDFlag.FormPage|ModelCURDFlag.ListPage, typeof(DevopsController))]
+    [CURD(ModelCURDFlag.FormPage|ModelCURDFlag.Read, typeof(DevopsController))]
     [Serializable]
     [ModelPage("授权访问令牌", "Torlador.zen.page.ListPage", typeof(DevopsController))]
     [ModelPage("授权访问令牌", "Torlador.zen.page.FormPage", typeof(DevopsController))]

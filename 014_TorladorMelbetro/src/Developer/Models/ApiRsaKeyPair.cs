@@ -83,7 +83,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// <summary>
         /// 公钥
         /// </summary>
-        [PropertyView(ViewFlag.Cme)]
+        [PropertyView(ViewFlag.CanWrite)]
         [TextType("pub_key", "公钥", 38, 1000)]
         [Text("公钥", LangCode.zh_CN)]
         public string PublicKey { get; set; } = "";

@@ -21,7 +21,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// </summary>
         [StringType("guid", "GUID", 20, 50)]
         [Text("GUID", LangCode.zh_CN)]
-        [PropertyView(ViewFlag.List | ViewFlag.Cme | ViewFlag.Detail)]
+        [PropertyView(ViewFlag.VisbileOnList | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail)]
         public string GUID { get; set; }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// </summary>
         [StringType("name", "名称", 22, 100)]
         [Text("名称", LangCode.zh_CN)]
-        [PropertyView(ViewFlag.List | ViewFlag.Cme | ViewFlag.Detail)]
+        [PropertyView(ViewFlag.VisbileOnList | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail)]
         public string Name { get; set; }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// </summary>
         [StringType("s_name", "短名称", 24, 20)]
         [Text("短名称", LangCode.zh_CN)]
-        [PropertyView(ViewFlag.List | ViewFlag.Cme | ViewFlag.Detail)]
+        [PropertyView(ViewFlag.VisbileOnList | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail)]
         public string ShortName { get; set; }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// </summary>
         [StringType("full_name", "全名", 26, 100)]
         [Text("全名", LangCode.zh_CN)]
-        [PropertyView(ViewFlag.List | ViewFlag.Cme | ViewFlag.Detail)]
+        [PropertyView(ViewFlag.VisbileOnList | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail)]
         public string FullName { get; set; }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// </summary>
         [StringType("area_p", "区域路径", 32, 20)]
         [Text("区域路径", LangCode.zh_CN)]
-        [PropertyView(ViewFlag.List | ViewFlag.Cme | ViewFlag.Detail)]
+        [PropertyView(ViewFlag.VisbileOnList | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail)]
         public string AreaPath { get; set; }
 
         /// <summary>

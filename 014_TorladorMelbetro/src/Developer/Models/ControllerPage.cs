@@ -15,7 +15,7 @@ namespace Torlador.Melbetro.Developer.Models
     [Serializable]
     [TableAttribute("控制类页面方案配置", "dev_page_c")]
     #region 接口声明
-    [WebApi.Attributes.CURDAttribute(ModelCURDFlag.Retrieve, typeof(DevopsController))]
+    [WebApi.Attributes.CURDAttribute(ModelCURDFlag.Read, typeof(DevopsController))]
     #endregion
     class ControllerPage : DevModelBase, WebApi.Obroren.IObrorenPage, WebApi.Core.IMetaProperty
     {

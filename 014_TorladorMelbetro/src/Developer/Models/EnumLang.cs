@@ -13,7 +13,7 @@ namespace Torlador.Melbetro.Developer.Models
     /// </summary>
     [TableAttribute("枚举语言配置", "dev_enum_lang")]
     #region 接口声明
-    [WebApi.Attributes.CURDAttribute(ModelCURDFlag.Retrieve, typeof(DevopsController))]
+    [WebApi.Attributes.CURDAttribute(ModelCURDFlag.Read, typeof(DevopsController))]
     #endregion
     class EnumLang : DevModelBase
     {

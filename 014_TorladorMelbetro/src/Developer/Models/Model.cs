@@ -17,7 +17,7 @@ namespace Torlador.Melbetro.Developer.Models
     [Serializable]
     [TableAttribute("持久化对象模型", "dev_model")]
     #region 接口声明
-    [WebApi.Attributes.CURDAttribute(ModelCURDFlag.Retrieve, typeof(DevopsController))]
+    [WebApi.Attributes.CURDAttribute(ModelCURDFlag.Read, typeof(DevopsController))]
     #endregion
     class Model : DevModelBase
     {

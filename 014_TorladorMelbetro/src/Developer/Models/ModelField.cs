@@ -16,7 +16,7 @@ namespace Torlador.Melbetro.Developer.Models
     [Serializable]
     [TableAttribute("持久化对象模型字段", "dev_model_field")]
     #region 接口声明
-    [WebApi.Attributes.CURDAttribute(ModelCURDFlag.Retrieve, typeof(DevopsController))]
+    [WebApi.Attributes.CURDAttribute(ModelCURDFlag.Read, typeof(DevopsController))]
     #endregion
     class ModelField : DevModelBase
     {

@@ -19,7 +19,7 @@ namespace Torlador.Melbetro.Developer.Models
     [Table("【控制台应用】快速生成一个Model页面（zen套件页面）", "dev_page_m", "id", NameObfuscateType.None)]
     [UsingModelAop(typeof(PageAopService))]
     [ModelPage("Model页面", "Torlador.zen.page.ListPage", typeof(DevopsController))]
-    [CURD(ModelCURDFlag.PageCURD, typeof(DevopsController))]
+    [CURD(ModelCURDFlag.All, typeof(DevopsController))]
     internal class ModelPage : DevModelBase, IModelPage
     {
         /// <summary>

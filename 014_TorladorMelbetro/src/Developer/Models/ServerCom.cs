@@ -14,7 +14,7 @@ namespace Torlador.Melbetro.Developer.Models
     /// </summary>
     [Serializable]
     [Table("服务端扩展组件", "dev_com", "id", "key", NameObfuscateType.None)]
-    [CURD(ModelCURDFlag.PageCURD, typeof(DevopsController))]
+    [CURD(ModelCURDFlag.All, typeof(DevopsController))]
     internal class ServerCom : DevModelBase
     {
         /// <summary>
