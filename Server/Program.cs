@@ -6,9 +6,11 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Torlador.Melbetro;
 using Torlador.Melbetro.Cache;
+using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.Developer.HostedServices;
+using Torlador.Melbetro.Log;
 using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.Provider;
 using Torlador.Melbetro.WebApi;
@@ -61,6 +63,9 @@ namespace Server
                 // the Workflow plug-in: its wf_* tables and the DB state logger its engines write their lifecycle steps to
                 Torlador.Melbetro.Workflow.Config.GetConfig(dbSession));
 
+            // the Obroren template services (022): its V8 engine, file static and template services, and the template log table
+            Torlador.Melbetro.Obroren.Config.Initial(dbSession).InitialTablesAndViewsAsync().Wait();
+
             // the plug-ins' model tables, made (or altered) before the start jobs below write to them
             foreach (var plugin in app.Plugins)
             {
@@ -101,8 +106,17 @@ namespace Server
         /// </summary>
         private static IDBSession CreateDbSession(IConfigurationSection database)
         {
+            var log = ServicesContainer.GetService<ILogService>();
             switch (database["Service"])
             {
+                // "Sqlite": 024's SqliteService over the file that Database:ConnectionString names
+                case "Sqlite":
+                    if (!File.Exists(database["ConnectionString"]))
+                        SqliteService.CreateFile(database["ConnectionString"]);
+                    return new DefaultDBSession(new SqliteService(database["ConnectionString"], log), database["TablePrefix"]);
+                // "MsSqlServer": 025's MsSqlServerService over Database:ConnectionString (SQL Server 2012 or later)
+                case "MsSqlServer":
+                    return new DefaultDBSession(new MsSqlServerService(database["ConnectionString"], MsSqlServerService.VersionType.V2012, log), database["TablePrefix"]);
                 // "MySql" (MariaDB, the default): 019's MySqlService over Database:ConnectionString
                 default:
                     var connection = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = database["ConnectionString"] };

@@ -1,27 +1,24 @@
-using System.IO;
 using System.Threading.Tasks;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.DBServices;
-using Torlador.Melbetro.Log;
 using Torlador.Melbetro.Obroren;
 using Torlador.Melbetro.Obroren.Core;
 using Torlador.Melbetro.Obroren.Models;
 using Torlador.Melbetro.ORM;
+using Tests.P009;
 using Tests.P013;
 using Xunit;
 
 namespace Tests.P022;
 
 [Collection(P013App.Name)]
-public class ObrorenLogTests
+public class ObrorenLogTests : IClassFixture<P009Server>
 {
     [Fact]
     public async Task TheTemplateLogRowIsSavedThroughTheOrmSessionOfTheConfig()
     {
-        var file = Path.GetTempFileName();
-        SqliteService.CreateFile(file);
-        var session = new DefaultDBSession(new SqliteService(file, ServicesContainer.GetService<ILogService>()));
-        Assert.Same(session, Config.Initial(session).DbSession);
+        // the start program joins the Obroren services with its DB session
+        var session = Config.GetConfig().DbSession;
         await MyType.InitialTableOrViewAsync<ObrorenLog>(session, TableExistOperationType.Drop);
 
         ServicesContainer.GetService<ITemplateService>().AddLog("tpl/list.html", "rendered");
