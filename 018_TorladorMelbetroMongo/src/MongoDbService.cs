@@ -37,8 +37,6 @@ public class MongoDbService:BaseService,IMongoDbService
 
     public MongoDbService(bool safe = true, int w = 2, int wtimeoutMS = 2000, params string[] host):base(false)
     {
-        // the hosts of a replica set; safe=false is the unacknowledged write concern (w=0)
-        Url = $"mongodb://{string.Join(",", host)}/?w={(safe ? w : 0)}&wtimeoutMS={wtimeoutMS}";
     }
 
     public override IMonitorInfo GetMonitorInfo()

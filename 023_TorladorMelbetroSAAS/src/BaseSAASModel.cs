@@ -24,12 +24,12 @@ namespace Torlador.Melbetro.SAAS {
         /// </summary>
         [IntegerType("merch_id", "所属商户id", 202, 13, 0, false)]
         [Text("所属商户id", LangCode.en_US )]
-        [PropertyView(ViewFlag.Hide)]
+        [PropertyView(ViewFlag.HiddenOnList | ViewFlag.HiddenOnDetail)]
         public long MerchId { get; set; }
         /// <summary>
         /// 商户编号
         /// </summary>
-        [PropertyView(ViewFlag.List | ViewFlag.Query, "mission")]
+        [PropertyView(ViewFlag.VisbileOnList | ViewFlag.CanRead, "mission")]
         [RedundanceProperty("merch_v_no", "商户编号", 203, "IIF(merch_id<=0,'0000000000',IIF(merch_id<1000,6597820563,IIF(merch_id<10000,8264305871,IIF(merch_id<100000,9681075436,IIF(merch_id<1000000,5860217243,IIF(merch_id<10000000,7901893146,1075463429))))))+merch_id", 10)]
         [Text("商户编号", LangCode.en_US )]
         public virtual string MerchVNO { get; set; } = "0000000000";
@@ -56,42 +56,42 @@ namespace Torlador.Melbetro.SAAS {
         /// </summary>
         [StringType("tags_meb", "标签", 302, 250)]
         [Text("标签", LangCode.en_US)]
-        [PropertyView(ViewFlag.Hide)]
+        [PropertyView(ViewFlag.HiddenOnList | ViewFlag.HiddenOnDetail)]
         public string TagsForMember { get; set; }
         /// <summary>
         /// 标签, 用于数据查询过滤
         /// </summary>
         [StringType("tags_merch", "标签", 304, 250)]
         [Text("标签", LangCode.en_US)]
-        [PropertyView(ViewFlag.Hide)]
+        [PropertyView(ViewFlag.HiddenOnList | ViewFlag.HiddenOnDetail)]
         public string TagsForMerchant { get; set; }
         /// <summary>
         /// 数据创建来源的执行主机
         /// </summary>
         [StringType("from_host", "执行主机", 494, 50)]
         [Text("执行主机", LangCode.en_US)]
-        [PropertyView(ViewFlag.Hide)]
+        [PropertyView(ViewFlag.HiddenOnList | ViewFlag.HiddenOnDetail)]
         public string FromHost { get; set; }
         /// <summary>
         /// 数据来源地址
         /// </summary>
         [StringType("from_app_ip", "来源IP", 496, 50)]
         [Text("来源IP", LangCode.en_US)]
-        [PropertyView(ViewFlag.Hide)]
+        [PropertyView(ViewFlag.HiddenOnList | ViewFlag.HiddenOnDetail)]
         public string FromIp { get; set; }
         /// <summary>
         /// 数据来源应用归属商户ID
         /// </summary>
         [IntegerType("from_merch_id", "数据来源应用归属商户ID", 498, 13, 0, false)]
         [Text("数据来源应用归属商户ID", LangCode.en_US)]
-        [PropertyView(ViewFlag.Hide)]
+        [PropertyView(ViewFlag.HiddenOnList | ViewFlag.HiddenOnDetail)]
         public long FromMerchId { get; set; }
         /// <summary>
         /// 数据来源应用
         /// </summary>
         [StringType("from_app_id", "数据来源应用", 500, 50)]
         [Text("数据来源应用", LangCode.en_US)]
-        [PropertyView(ViewFlag.Hide)]
+        [PropertyView(ViewFlag.HiddenOnList | ViewFlag.HiddenOnDetail)]
         public string FromAppId { get; set; }
         /// <summary>
         /// 初始化一个<see cref="BaseSAASModel"/>类型的新实例

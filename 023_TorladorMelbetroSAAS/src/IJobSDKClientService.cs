@@ -1,4 +1,3 @@
-using Torlador.Melbetro.Client;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Job;
 using Torlador.Melbetro.ORM;

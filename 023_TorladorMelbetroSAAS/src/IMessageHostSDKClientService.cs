@@ -52,7 +52,7 @@ namespace Torlador.Melbetro.SAAS
         /// <param name="description"></param>
         /// <typeparam name="TMessage"></typeparam>
         /// <returns></returns>
-        Task<ApiRequestResult> PublishAsync<TMessage>(string hostKey, TMessage msg, MessagePublishPolicy publishPolicy = MessagePublishPolicy.WhenSubscribed, bool receipt = true, string cronExpression = "", string description = "") where TMessage : SubscribeMessage;
+        Task<ApiRequestResult> PublishAsync<TMessage>(string hostKey, TMessage msg, MessagePublishPolicy publishPolicy = MessagePublishPolicy.All, bool receipt = true, string cronExpression = "", string description = "") where TMessage : SubscribeMessage;
 
         /// <summary>
         /// 发布报文
@@ -69,6 +69,6 @@ namespace Torlador.Melbetro.SAAS
         /// <returns></returns>
         Task<ApiRequestResult> PublishAsync(string hostKey,
             string msgKey, string messageType, string msgBodyString, BodyFormatType formatType,
-            MessagePublishPolicy publishPolicy = MessagePublishPolicy.WhenSubscribed, bool receipt = true, string cronExpression = "", string description = "");
+            MessagePublishPolicy publishPolicy = MessagePublishPolicy.All, bool receipt = true, string cronExpression = "", string description = "");
     }
 }

@@ -11,15 +11,15 @@ namespace Torlador.Melbetro.SAAS
         /// <summary>
         /// Zero is the default, so an unset provider code routes to Aliyun.
         /// </summary>
-        [Text("阿里云", LangCode.Cn)]
+        [Text("阿里云", LangCode.zh_CN)]
         Aliyun = 0,
-        [Text("亚马逊AWS", LangCode.Cn)]
+        [Text("亚马逊AWS", LangCode.zh_CN)]
         AWS = 1,
-        [Text("微软Azure", LangCode.Cn)]
+        [Text("微软Azure", LangCode.zh_CN)]
         Azure = 2,
-        [Text("腾讯云", LangCode.Cn)]
+        [Text("腾讯云", LangCode.zh_CN)]
         Tencent = 3,
-        [Text("华为云", LangCode.Cn)]
+        [Text("华为云", LangCode.zh_CN)]
         HuaWei = 4,
     }
 }

@@ -15,12 +15,12 @@ namespace Torlador.Melbetro.SAAS
         /// <summary>
         /// 拒绝访问
         /// </summary>
-        [Text("拒绝访问", LangCode.ZH)]
+        [Text("拒绝访问", LangCode.zh_CN)]
         Denied = 0,
         /// <summary>
         /// 允许访问
         /// </summary>
-        [Text("允许访问", LangCode.ZH)]
+        [Text("允许访问", LangCode.zh_CN)]
         Allowed,
     }
 
@@ -99,85 +99,85 @@ namespace Torlador.Melbetro.SAAS
         /// <summary>
         /// *未设置
         /// </summary>
-        [Text("未设置", LangCode.ZH)]
+        [Text("未设置", LangCode.zh_CN)]
         None = 0, // 可选，表示未设置
 
         /// <summary>
         /// 人民币
         /// </summary>
-        [Text("人民币", LangCode.ZH)]
+        [Text("人民币", LangCode.zh_CN)]
         CNY, // Chinese Yuan
 
         /// <summary>
         /// 美元
         /// </summary>
-        [Text("美元", LangCode.ZH)]
+        [Text("美元", LangCode.zh_CN)]
         USD, // United States Dollar
 
         /// <summary>
         /// 欧元
         /// </summary>
-        [Text("欧元", LangCode.ZH)]
+        [Text("欧元", LangCode.zh_CN)]
         EUR, // European Euro
 
         /// <summary>
         /// 英镑
         /// </summary>
-        [Text("英镑", LangCode.ZH)]
+        [Text("英镑", LangCode.zh_CN)]
         GBP, // British Pound
 
         /// <summary>
         /// 德国马克
         /// </summary>
-        [Text("德国马克", LangCode.ZH)]
+        [Text("德国马克", LangCode.zh_CN)]
         DEM, // German Deutsche Mark
 
         /// <summary>
         /// 港币
         /// </summary>
-        [Text("港币", LangCode.ZH)]
+        [Text("港币", LangCode.zh_CN)]
         HKD, // Hong Kong Dollar
 
         /// <summary>
         /// 日元
         /// </summary>
-        [Text("日元", LangCode.ZH)]
+        [Text("日元", LangCode.zh_CN)]
         JPY, // Japanese Yen
 
         /// <summary>
         /// 瑞士法郎
         /// </summary>
-        [Text("瑞士法郎", LangCode.ZH)]
+        [Text("瑞士法郎", LangCode.zh_CN)]
         CHF, // Swiss Franc
 
         /// <summary>
         /// 法国法郎
         /// </summary>
-        [Text("法国法郎", LangCode.ZH)]
+        [Text("法国法郎", LangCode.zh_CN)]
         FRF, // French Franc
 
         /// <summary>
         /// 加拿大元
         /// </summary>
-        [Text("加拿大元", LangCode.ZH)]
+        [Text("加拿大元", LangCode.zh_CN)]
         CAD, // Canadian Dollar
 
         /// <summary>
         /// 澳大利亚元
         /// </summary>
-        [Text("澳大利亚元", LangCode.ZH)]
+        [Text("澳大利亚元", LangCode.zh_CN)]
         AUD, // Australian Dollar
 
         /// <summary>
         /// 阿富汗尼	Afghani	AFN	971
         /// </summary>
-        [Text("阿富汗尼", LangCode.ZH)]
+        [Text("阿富汗尼", LangCode.zh_CN)]
         AFN, // 阿富汗尼
 
         /// <summary>
         /// 第纳尔 Algerian Dinar	DZD	12
         /// </summary>
-        [Text("第纳尔", LangCode.ZH)]
+        [Text("第纳尔", LangCode.zh_CN)]
         DZD, // 第纳尔
 
         /// <summary>
@@ -1066,42 +1066,42 @@ namespace Torlador.Melbetro.SAAS
         /// <summary>
         /// 未标识
         /// </summary>
-        [Text("未标识", LangCode.ZH)]
+        [Text("未标识", LangCode.zh_CN)]
         Unset = 0,
         /// <summary>
         /// 公开
         /// </summary>
-        [Text("公开", LangCode.ZH)]
+        [Text("公开", LangCode.zh_CN)]
         Public,
         /// <summary>
         /// 有限制公开
         /// </summary>
-        [Text("有限制公开", LangCode.ZH)]
+        [Text("有限制公开", LangCode.zh_CN)]
         LimitPublic,
         /// <summary>
         /// 内部一般数据
         /// </summary>
-        [Text("内部一般数据", LangCode.ZH)]
+        [Text("内部一般数据", LangCode.zh_CN)]
         Inner,
         /// <summary>
         /// 敏感数据
         /// </summary>
-        [Text("敏感数据", LangCode.ZH)]
+        [Text("敏感数据", LangCode.zh_CN)]
         Sensitive,
         /// <summary>
         /// 涉密数据
         /// </summary>
-        [Text("涉密数据", LangCode.ZH)]
+        [Text("涉密数据", LangCode.zh_CN)]
         Secret,
         /// <summary>
         /// 机密数据
         /// </summary>
-        [Text("机密数据", LangCode.ZH)]
+        [Text("机密数据", LangCode.zh_CN)]
         Confidential,
         /// <summary>
         /// 绝密数据
         /// </summary>
-        [Text("绝密数据", LangCode.ZH)]
+        [Text("绝密数据", LangCode.zh_CN)]
         TopSecret,
     }
 
@@ -1133,32 +1133,32 @@ namespace Torlador.Melbetro.SAAS
         /// <summary>
         /// *未选择
         /// </summary>
-        [Text("未设置", LangCode.ZH)]
+        [Text("未设置", LangCode.zh_CN)]
         None = 0,
         /// <summary>
         /// *毫米
         /// </summary>
-        [Text("毫米", LangCode.ZH)]
+        [Text("毫米", LangCode.zh_CN)]
         MM = 1, // 毫米
                        /// <summary>
                        /// *厘米
                        /// </summary>
-        [Text("厘米", LangCode.ZH)]
+        [Text("厘米", LangCode.zh_CN)]
         CM, // 厘米
             /// <summary>
             /// *英寸
             /// </summary>
-        [Text("英寸", LangCode.ZH)]
+        [Text("英寸", LangCode.zh_CN)]
         Inch, // 英寸
               /// <summary>
               /// *米
               /// </summary>
-        [Text("米", LangCode.ZH)]
+        [Text("米", LangCode.zh_CN)]
         M, // 米
            /// <summary>
            /// *千米
            /// </summary>
-        [Text("千米", LangCode.ZH)]
+        [Text("千米", LangCode.zh_CN)]
         KM,// 千米	
     }
 

@@ -13,11 +13,11 @@ namespace Torlador.Melbetro.SAAS
         /// <summary>
         /// Negative value marks a refusal.
         /// </summary>
-        [Text("已拒绝", LangCode.Cn)]
+        [Text("已拒绝", LangCode.zh_CN)]
         Denied = -1,
-        [Text("审核中", LangCode.Cn)]
+        [Text("审核中", LangCode.zh_CN)]
         Authorizing = 0,
-        [Text("已授权", LangCode.Cn)]
+        [Text("已授权", LangCode.zh_CN)]
         Authorized = 1,
     }
 }

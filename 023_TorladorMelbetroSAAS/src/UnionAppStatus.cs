@@ -10,20 +10,20 @@ namespace Torlador.Melbetro.SAAS
     [JsonConverter(typeof(JsonStringEnumConverter))]
     public enum UnionAppStatus
     {
-        [Text("系统异常", LangCode.Cn)]
+        [Text("系统异常", LangCode.zh_CN)]
         Abnormal = -3,
-        [Text("授权过期", LangCode.Cn)]
+        [Text("授权过期", LangCode.zh_CN)]
         Expired = -2,
-        [Text("已拒绝", LangCode.Cn)]
+        [Text("已拒绝", LangCode.zh_CN)]
         Denied = -1,
         /// <summary>
         /// Zero is the default, so an unset status reads as not yet authorised.
         /// </summary>
-        [Text("待授权", LangCode.Cn)]
+        [Text("待授权", LangCode.zh_CN)]
         NoAuthorization = 0,
-        [Text("授权审核中", LangCode.Cn)]
+        [Text("授权审核中", LangCode.zh_CN)]
         Authorizing = 1,
-        [Text("已授权", LangCode.Cn)]
+        [Text("已授权", LangCode.zh_CN)]
         Available = 2,
     }
 }

@@ -23,6 +23,11 @@ namespace Torlador.Melbetro.Workflow
         public bool IsStarted { get; private set; }
 
         /// <summary>
+        /// 工作流主机Key（同 Job/Message 的 HostedApp：config 的 compName，否则主机名）。
+        /// </summary>
+        public string HostKey { get; } = SysMonitor.GetHostKey();
+
+        /// <summary>
         /// 构造工作流服务。
         /// </summary>
         private HostedApp()

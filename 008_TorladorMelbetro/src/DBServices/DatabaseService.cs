@@ -95,7 +95,7 @@ namespace Torlador.Melbetro.DBServices {
         }
 
         /// <summary>
-        /// Each resolution gets a new instance. The connection dictionaries below are static, so
+        /// One instance serves every resolution. The connection dictionaries below are static, so
         /// they are shared by every instance and every provider subclass.
         /// </summary>
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;

@@ -1167,7 +1167,7 @@ namespace Torlador.Melbetro.ORM
                 foreach (var obj in objs)
                 {
                     // An object in neither state gets here the state the write below gives it, so it
-                    // passes the checks instead of being left out.
+                    // goes through the checks of that state.
                     if (!obj.HasState(ObjectStateType.Update) && !obj.HasState(ObjectStateType.New))
                         obj.SetState(obj.HasState(ObjectStateType.Exist) ? ObjectStateType.Update : ObjectStateType.New);
                     // The table-name suffix is computed here, again in the write loop and again in

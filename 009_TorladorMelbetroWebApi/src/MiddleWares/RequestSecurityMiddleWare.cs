@@ -112,7 +112,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
                                                        context.Request.Url()).Submit(OperationType.CommitAndError,
                                                                                      LogSource.System);
                     } else {
-                        // The IP change is logged once (W2114_CLIENT_IP_CHANGED); the request
+                        // The IP change is logged once per process; the request
                         // itself is not stopped.
                         if (Interlocked.Exchange(ref _clientIpChangedLogged, 1) == 0)
                         new ExceptionHook<MetaCodes>(MetaCodes.W2114,

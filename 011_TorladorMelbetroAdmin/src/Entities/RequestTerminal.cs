@@ -24,7 +24,7 @@ namespace Torlador.Melbetro.Admin.Entities
             this.ClientInfo = clientInfo;
             this.FromIp = fromIp;
             // the first Accept-Language entry, e.g. "en-US" becomes en_US; anything else keeps zh_CN
-            if (clientInfo != null && clientInfo.AcceptLanguage != null && clientInfo.AcceptLanguage.Length > 0)
+            if (clientInfo != null && clientInfo.AcceptLanguage.Length > 0)
             {
                 DefaultLang = clientInfo.AcceptLanguage[0].Replace('-', '_').ConvertTo<LangCode>(LangCode.zh_CN);
             }

@@ -160,7 +160,7 @@ namespace Torlador.Melbetro.ClientLogger.Services
                 this.RedisListCache.PushToBeginning(this.KeyPrefix + projectId.Replace("-", "_"), cache[projectId].ToArray());
             }
 
-            // The pushed batch ends here, so a second commit does not push the same logs again.
+            // Clears the pushed batch from the thread's data.
             this.ClearData(localKey, ServiceLifeScope.OperationProxy);
         }
 

@@ -13,5 +13,8 @@ namespace Torlador.Melbetro.Job
         /// 终端服务器
         /// </summary>
         ComputeServer = 1,
+        // the hosts the SAAS job contracts (023 IJobSDKService/IJobSDKMerchClientService, 028 IJobSDKMerchClientService) default to:
+        // one single host, a merchant's host, any host
+        SINGLE = 2, Merch = 3, Any = 4,
     }
 }

@@ -1,4 +1,5 @@
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.WebApi;
 using Torlador.Melbetro.WebApi.Action;
 using Torlador.Melbetro.WebApi.Core;
 using Microsoft.AspNetCore.Http;

@@ -4,7 +4,6 @@ using System.Reflection;
 
 namespace Torlador.Melbetro.SAAS.Entities
 {
-    using Torlador.Melbetro.SAAS.Dto.Merchants;
 
     /// <summary>
     /// Staff account of a merchant, owned through OwnerMerchKey and linked to a member by MemberId.

@@ -1,11 +1,12 @@
 using System;
+using Torlador.Melbetro.Message;
 
 namespace Torlador.Melbetro.SAAS.Entities
 {
     /// <summary>
     /// Settings for the HTTP client that talks to the message server.
     /// </summary>
-    public class MessageHttpClientConfig
+    public class MessageHttpClientConfig : MessageClientConfig, IMessageHttpClientConfig
     {
         /// <summary>
         /// 通知渠道名称
@@ -31,6 +32,8 @@ namespace Torlador.Melbetro.SAAS.Entities
         /// 服务端消息主动推送时的通知地址
         /// </summary>
         public string ClientCallbackUrl { get; set; } = "http://msg-server.example/notifymessage/{messageType}";
+
+        public string ClientNotifyUrl { get => ClientCallbackUrl; set => ClientCallbackUrl = value; }
 
         /// <summary>
         /// 与消息服务器进行数据交口时使用的通讯秘钥

@@ -1,9 +1,11 @@
+using Torlador.Melbetro.Message;
+
 namespace Torlador.Melbetro.SAAS.Entities
 {
     /// <summary>
     /// Settings for the WebSocket client that connects to the message server.
     /// </summary>
-    public class MessageWebSocketClientConfig
+    public class MessageWebSocketClientConfig : MessageClientConfig, IMessageWebSocketClientConfig
     {
         /// <summary>
         /// 定时发送一次心跳包(毫秒 0禁用)

@@ -5,7 +5,7 @@ namespace Torlador.Melbetro.SAAS.Entities
     /// <summary>
     /// Outcome of an upload: the object key, storage key, MD5 and size of the stored file.
     /// </summary>
-    class OssObjectPutResponse : IOssObjectPutResponse
+    public class OssObjectPutResponse : IOssObjectPutResponse
     {
         public string ObjKey { get; set; }
         public string OssKey { get; set; }

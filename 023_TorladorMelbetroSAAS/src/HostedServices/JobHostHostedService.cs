@@ -13,7 +13,7 @@ namespace Torlador.Melbetro.SAAS.HostedServices
 	/// <summary>
     /// SAAS平台子系统集成定时任务客户端程序宿主服务
 	/// </summary>
-	[MyClassAttribute("SAAS平台定时任务客户端程序能力集成", MyClassAttribute.ClassType.CompanyDefine)]
+	[MyClassAttribute("SAAS平台定时任务客户端程序能力集成", MyClassAttribute.ClassType.HostedService)]
 	public class JobHostHostedService : BackgroundService
 	{
 		private IJobClientHostService _jobHostService;
@@ -25,7 +25,7 @@ namespace Torlador.Melbetro.SAAS.HostedServices
 		{
 			await Task.Run(async () =>
 			{
-				await HostedApp.Instance.StartAsync(new JobHostAdapterService(HostedApp.Instance.HostKey), stoppingToken);
+				await HostedApp.Instance.StartAsync(new JobHostAdapterBySDKService(HostedApp.Instance.HostKey), stoppingToken);
 				await _jobHostService.InitialJobHost();
 			});
 		}

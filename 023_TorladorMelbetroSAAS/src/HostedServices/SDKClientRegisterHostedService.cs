@@ -7,11 +7,12 @@ using Torlador.Melbetro.Log;
 using Torlador.Melbetro.SDK;
 
 namespace Torlador.Melbetro.SAAS.HostedServices;
+using Exception = System.Exception;
 
 /// <summary>
 /// 向管理端注册SDK
 /// </summary>
-[MyClass("向管理端注册SDK，并在获得完整reference信息后尝试登录，当SDK未注册成功时，自动延时注册", MyClassAttribute.ClassType.Feature, MyClassAttribute.UsingMode.Default)]
+[MyClass("向管理端注册SDK，并在获得完整reference信息后尝试登录，当SDK未注册成功时，自动延时注册", MyClassAttribute.ClassType.HostedService, MyClassAttribute.UsingMode.Manual)]
 public class SDKClientRegisterHostedService : BackgroundService, IHostedService
 {
     public SDKClientRegisterHostedService()

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.SAAS.HostedServices
 {
-    [MyClass("SAAS平台工作流客户端程序能力集成", MyClassAttribute.ClassType.SAAS, MyClassAttribute.UsingMode.Default)]
+    [MyClass("SAAS平台工作流客户端程序能力集成", MyClassAttribute.ClassType.HostedService, MyClassAttribute.UsingMode.Manual)]
     public class WorkflowHostHostedService : BackgroundService
     {
         public WorkflowHostHostedService() : base()

@@ -32,6 +32,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
         {//重写禁止心跳
 
         }
+        public override IMonitorInfo GetMonitorInfo() => null;
         /// <summary>
         /// 添加调度提供器
         /// </summary>
@@ -60,7 +61,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// <returns></returns>
         public async Task RegisterJobProvider<T>() where T : ITimerProvider, new()
         {
-            await HostedApp.Instance.RegisterJobProvider<T>();
+            HostedApp.Instance.AddJobProvider<T>(); await Task.CompletedTask;
         }
         /// <summary>
         /// 作业主机初始化

@@ -19,7 +19,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// <summary>
         /// 服务生命周期
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Runtime;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
 
         /// <summary>
         /// 构造函数
@@ -60,7 +60,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
         {
             // Unlike AddJobProvider, this needs new() and is awaited because it registers the
             // provider with the job service.
-            await HostedApp.Instance.RegisterJobProvider<T>();
+            HostedApp.Instance.AddJobProvider<T>(); await Task.CompletedTask;
         }
 
 

@@ -15,17 +15,18 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// call below is scoped to that single host.
         /// </summary>
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
-        private IJobHostSDKClientService _client;
+        private IJobSDKClientService _client;
 
-        public JobHostAdapterBySDKService(string hostKey) : base()
+        public JobHostAdapterBySDKService(string hostKey) : base(false)
         {
             HostKey = hostKey;
             // The SDK client is resolved once at construction, so it must already be registered in
             // the container before this adapter is created.
-            _client = GetService<IJobHostSDKClientService>();
+            _client = GetService<IJobSDKClientService>();
         }
 
         public string HostKey { get; private set; } = "";
+        public override IMonitorInfo GetMonitorInfo() => null;
 
         /// <summary>
         /// 任务主机注册
@@ -110,7 +111,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
             // types, so callers must handle a missing result.
             if (!string.IsNullOrEmpty(serializedJobContent))
             {
-                var jobContent = Utilty.DeserializeContent<TJobContent>(serializedJobContent);
+                var jobContent = Helpers.JsonHelper.FormatJsonString<TJobContent>(serializedJobContent);
                 return jobContent;
             }
             return default;

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.SAAS.Hosts
 {
+    using Exception = System.Exception;
     internal class MessageHostAdapterBySDKService : BaseService, IMessageHostAdapterService
     {
         private readonly IMessageHostSDKClientService _msgSdkService;
@@ -29,7 +30,8 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// The SDK client is resolved once here, so it must be registered before this adapter is
         /// constructed.
         /// </summary>
-        public MessageHostAdapterBySDKService(string hostKey) : base() { _hostKey = hostKey; _msgSdkService = GetService<IMessageHostSDKClientService>(); }
+        public MessageHostAdapterBySDKService(string hostKey) : base(false) { _hostKey = hostKey; _msgSdkService = GetService<IMessageHostSDKClientService>(); }
+        public override IMonitorInfo GetMonitorInfo() => null;
 
         public IMessageHttpClientConfig GetMessageHttpClientConfig()
         {
@@ -75,18 +77,18 @@ namespace Torlador.Melbetro.SAAS.Hosts
             // No pipe channel is provided; callers receive null.
             return null;
         }
-        public async Task<ActionExecuteResult> MessageTypeRegisterAsync<TMessage>(string channelName, AuthorizationScope scope = AuthorizationScope.Channel) where TMessage : SubscribeMessage
+        public async Task<ActionExecuteResult> MessageTypeRegisterAsync<TMessage>(string channelName, AuthorizationScope scope = AuthorizationScope.Public) where TMessage : SubscribeMessage
         {
             if (string.IsNullOrEmpty(channelName)) throw new ArgumentNullException("channelName");
             var msgType = typeof(TMessage);
             return await this.MessageTypeRegisterAsync(channelName, msgType, scope);
         }
-        public async Task<ActionExecuteResult> MessageTypeRegisterAsync(string channelName, Type msgType, AuthorizationScope scope = AuthorizationScope.Channel)
+        public async Task<ActionExecuteResult> MessageTypeRegisterAsync(string channelName, Type msgType, AuthorizationScope scope = AuthorizationScope.Public)
         {
             if (string.IsNullOrEmpty(channelName)) throw new ArgumentNullException("channelName");
             // The schema demo JSON and the type GUID are sent together with the full type name to
             // identify the message type remotely.
-            var msgSchemeJson = MessageEntity.GetMessageSchemaDemoJson(msgType);
+            var msgSchemeJson = MessageEntity.GetMessageSchema(msgType);
             var attr = msgType.GetCustomAttribute<MyClassAttribute>();
             var desc = attr?.Description;
             // A missing attribute or an empty description is not an error; placeholder text is
@@ -193,7 +195,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
             await WriteLogAsync(channelName, rs.Message, rs.Success);
             return rs;
         }
-        public async Task<ActionExecuteResult> SubscribeAsync<THandler>(string channelName, AuthorizationScope scope = AuthorizationScope.Channel) where THandler : class, IMessageHandlerService, new()
+        public async Task<ActionExecuteResult> SubscribeAsync<THandler>(string channelName, AuthorizationScope scope = AuthorizationScope.Private) where THandler : class, IMessageHandlerService, new()
         {
             if (string.IsNullOrEmpty(channelName)) throw new ArgumentNullException("channelName");
             var handlerInstance = new THandler();

@@ -17,9 +17,10 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// </summary>
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
 
-        public WorkflowClientHostService() : base()
+        public WorkflowClientHostService() : base(false)
         {
         }
+        public override IMonitorInfo GetMonitorInfo() => null;
         public void LoadLocalTemplate<TData>() where TData : class, IWfData
         {
             // Templates are loaded through the static HostedApp member, not through an instance.

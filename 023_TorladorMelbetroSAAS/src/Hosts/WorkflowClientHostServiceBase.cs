@@ -18,7 +18,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// <summary>
         /// 服务生命周期
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.Runtime;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
 
         /// <summary>
         /// 构造函数

@@ -1,5 +1,6 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Workflow;
+using Torlador.Melbetro.Workflow.Core;
 using System;
 using System.Threading.Tasks;
 
@@ -17,13 +18,14 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// The client is resolved at construction, so WorkflowSDKClientService must be added to the
         /// container before this adapter is created, as the hosted service does.
         /// </summary>
-        public WorkflowHostAdapterBySDKService(string hostKey) : base()
+        public WorkflowHostAdapterBySDKService(string hostKey) : base(false)
         {
             HostKey = hostKey;
             _client = GetService<SAAS.Core.IWorkflowHostSDKClientService>();
         }
 
         public string HostKey { get; private set; } = "";
+        public override IMonitorInfo GetMonitorInfo() => null;
 
         /// <summary>
         /// Template calls do not pass HostKey to the client.

@@ -15,31 +15,31 @@ namespace Torlador.Melbetro.SAAS.Oss
         /// 阿里云通用 Range GET 请求支持从响应结果的顶部（向上不超过200 KB）获取自定义元数据。
         /// </summary>
         [EnumMember(Value = "Aliyun")]
-        [Text("阿里云", LangCode.zh_hans)]
+        [Text("阿里云", LangCode.zh_CN)]
         Aliyun,
         /// <summary>
         /// AWS的S3
         /// </summary>
         [EnumMember(Value = "AWS")]
-        [Text("亚马逊AWS", LangCode.zh_hans)]
+        [Text("亚马逊AWS", LangCode.zh_CN)]
         AWS,
         /// <summary>
         /// Azure的
         /// </summary>
         [EnumMember(Value = "Azure")]
-        [Text("微软Azure", LangCode.zh_hans)]
+        [Text("微软Azure", LangCode.zh_CN)]
         Azure,
         /// <summary>
         /// 腾讯云
         /// </summary>
         [EnumMember(Value = "Tencent")]
-        [Text("腾讯云", LangCode.zh_hans)]
+        [Text("腾讯云", LangCode.zh_CN)]
         Tencent,
         /// <summary>
         /// 华为云 
         /// </summary>
         [EnumMember(Value = "HuaWei")]
-        [Text("华为云", LangCode.zh_hans)]
+        [Text("华为云", LangCode.zh_CN)]
         HuaWei
     }
 

@@ -1,9 +1,7 @@
-using Torlador.Melbetro.Buffer.Bucket;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.SAAS.UnionApp;
 using Torlador.Melbetro.Factory;
-using Torlador.Melbetro.Generator;
 using System;
 using System.IO;
 using System.Runtime.Serialization;
@@ -142,7 +140,7 @@ namespace Torlador.Melbetro.SAAS.OSS
         [Value( "TextMember", "{{=Name}}({{=Description}})" )]
         [Value( "ObjectType", "Torlador.Aliyun.OSS.Models.OssBucket" )]
         [EnumMember( Value = "Aliyun" )]
-        [Text( "阿里云", LangCode.ZHCN )]
+        [Text( "阿里云", LangCode.zh_CN )]
         Aliyun,
 
         /// <summary>
@@ -150,14 +148,14 @@ namespace Torlador.Melbetro.SAAS.OSS
         /// </summary>
         [Value( "objectType" )]
         [EnumMember( Value = "AWS" )]
-        [Text( "亚马逊AWS", LangCode.ZHCN )]
+        [Text( "亚马逊AWS", LangCode.zh_CN )]
         AWS,
 
         /// <summary>
         /// 微软 Azure
         /// </summary>
         [EnumMember( Value = "Azure" )]
-        [Text( "微软Azure", LangCode.ZHCN )]
+        [Text( "微软Azure", LangCode.zh_CN )]
         Azure,
 
         /// <summary>
@@ -170,7 +168,7 @@ namespace Torlador.Melbetro.SAAS.OSS
         /// attributes, so nothing here supplies an object type or a text template for it.
         /// </summary>
         [EnumMember( Value = "Tencent" )]
-        [Text( "腾讯云", LangCode.ZHCN )]
+        [Text( "腾讯云", LangCode.zh_CN )]
         Tencent,
 
         /// <summary>
@@ -179,25 +177,25 @@ namespace Torlador.Melbetro.SAAS.OSS
         /// and renaming those identifiers changes their serialized form.
         /// </summary>
         [EnumMember( Value = "HuaWei" )]
-        [Text( "华为云", LangCode.ZHCN )]
+        [Text( "华为云", LangCode.zh_CN )]
         HuaWei,
 
         /// <summary>
         /// FTP 服务器
         /// </summary>
-        [Text( "FTP文件服务器", LangCode.ZHCN )]
+        [Text( "FTP文件服务器", LangCode.zh_CN )]
         FTP,
 
         /// <summary>
         /// SFTP 服务器
         /// </summary>
-        [Text( "SFTP文件服务器", LangCode.ZHCN )]
+        [Text( "SFTP文件服务器", LangCode.zh_CN )]
         SFTP,
 
         /// <summary>
         /// 网盘
         /// </summary>
-        [Text( "网盘", LangCode.ZHCN )]
+        [Text( "网盘", LangCode.zh_CN )]
         NetDisk
     }
 

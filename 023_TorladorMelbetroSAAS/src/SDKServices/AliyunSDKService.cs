@@ -6,6 +6,7 @@ using Torlador.Melbetro.SDK;
 
 namespace Torlador.Melbetro.SAAS.SDKServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 阿里云服务
     /// </summary>

@@ -6,9 +6,12 @@ using Torlador.Melbetro.Job;
 using Torlador.Melbetro.SAAS;
 using Torlador.Melbetro.SAAS.Entities;
 using Torlador.Melbetro.SDK;
+using JobHost = Torlador.Melbetro.Job.Entities.TimerHost;
+using JobInfo = Torlador.Melbetro.Job.Entities.TimerJob;
 
 namespace Torlador.Melbetro.SAAS.SDKServices
 {
+    using Exception = System.Exception;
 
     /// <summary>
     ///     任务调度服务

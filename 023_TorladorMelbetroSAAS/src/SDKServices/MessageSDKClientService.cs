@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.SAAS.SDKServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// MessageSDKClientService
     /// </summary>
@@ -205,7 +206,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <param name="cronExpression">消息定时发送时设置的定时按Cron表达式执行</param>
         /// <param name="description">描述</param>
         /// <returns></returns>
-        public async Task<ApiRequestResult> PublishAsync<TMessage>(string hostKey, TMessage msg, MessagePublishPolicy publishPolicy = MessagePublishPolicy.Asynchronous, bool receipt =true,
+        public async Task<ApiRequestResult> PublishAsync<TMessage>(string hostKey, TMessage msg, MessagePublishPolicy publishPolicy = MessagePublishPolicy.All, bool receipt =true,
             string cronExpression = "", string description = null) where TMessage : SubscribeMessage
         {
             // msg is checked first; a null message throws even when hostKey is also missing.
@@ -246,7 +247,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <param name="cronExpression">消息定时发送时设置的定时按Cron表达式执行</param>
         /// <param name="description">描述</param>
         /// <returns></returns>
-        public async Task<ApiRequestResult> PublishAsync(string hostKey, string msgKey, string messageType, string msgBodyString, BodyFormatType formatType, MessagePublishPolicy publishPolicy = MessagePublishPolicy.Asynchronous, bool receipt = true,
+        public async Task<ApiRequestResult> PublishAsync(string hostKey, string msgKey, string messageType, string msgBodyString, BodyFormatType formatType, MessagePublishPolicy publishPolicy = MessagePublishPolicy.All, bool receipt = true,
             string cronExpression = "", string description = "")
         {
             if (string.IsNullOrEmpty(hostKey))

@@ -8,6 +8,7 @@ using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.SDK;
 namespace Torlador.Melbetro.SAAS.SDKServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// SDK客户端服务，继承于BaseService类，实现IService接口
     /// </summary>
@@ -19,6 +20,10 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         public SDKBaseService() : base(false)
         {
         }
+        /// <summary>
+        /// SDK客户端服务没有监控信息
+        /// </summary>
+        public override IMonitorInfo GetMonitorInfo() => null;
         /// <summary>
         /// SDK登陆检查
         /// </summary>
@@ -131,7 +136,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 LogError(ResultCode.SDKClientMethodNotEixsts, clientType.FullName, fullName, new System.Diagnostics.StackTrace().ToString());
                 // The stack trace is captured again here, so the logged text and the returned
                 // message can differ slightly in their top frames.
-                return new SDKMethodExecutedResult<TResult>(false, ResultCode.SDKClientMethodNotEixsts.GetText(clientType.FullName, fullName, new System.Diagnostics.StackTrace().ToString()), default(TResult));
+                return new SDKMethodExecutedResult<TResult>(false, ResultCode.SDKClientMethodNotEixsts.GetText(LangCode.zh_CN, clientType.FullName, fullName, new System.Diagnostics.StackTrace().ToString()), default(TResult));
             }
             return InvokeSDKMethod<TResult>(clientType, method, args);
         }
@@ -243,7 +248,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             {
                 string fullName = methodName + "(" + string.Join(',', argTypes.Select(item => item.FullName).ToArray()) + ")";
                 LogError(ResultCode.SDKClientMethodNotEixsts, clientType.FullName, fullName, new System.Diagnostics.StackTrace().ToString());
-                return new SDKMethodExecutedResult<TResult>(false, ResultCode.SDKClientMethodNotEixsts.GetText(clientType.FullName, fullName, new System.Diagnostics.StackTrace().ToString()), default(TResult));
+                return new SDKMethodExecutedResult<TResult>(false, ResultCode.SDKClientMethodNotEixsts.GetText(LangCode.zh_CN, clientType.FullName, fullName, new System.Diagnostics.StackTrace().ToString()), default(TResult));
             }
             return await InvokeSDKMethodAsync<TResult>(clientType, method, args);
         }
@@ -278,7 +283,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             {
                 string fullName = methodName + "(" + string.Join(',', argTypes.Select(item => item.FullName).ToArray()) + ")";
                 LogError(ResultCode.SDKClientMethodNotEixsts, clientType.FullName, fullName, new System.Diagnostics.StackTrace().ToString());
-                return new SDKMethodExecutedResult<object>(false, ResultCode.SDKClientMethodNotEixsts.GetText(clientType.FullName, fullName, new System.Diagnostics.StackTrace().ToString()), null);
+                return new SDKMethodExecutedResult<object>(false, ResultCode.SDKClientMethodNotEixsts.GetText(LangCode.zh_CN, clientType.FullName, fullName, new System.Diagnostics.StackTrace().ToString()), null);
             }
             return await InvokeSDKMethodAsync(clientType, method, args);
         }

@@ -13,7 +13,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// One shared instance; the base class holds no per-call state, so concurrent calls do not
         /// interfere.
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.SingleInstance;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
 
     }
 }

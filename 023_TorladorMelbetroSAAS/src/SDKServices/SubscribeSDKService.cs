@@ -1,16 +1,14 @@
 using System;
-using Torlador.Melbetro.DBContext;
 using Torlador.Melbetro.Message;
 using Torlador.Melbetro.ORM;
-using Torlador.Melbetro.ORM.Fields;
 using Torlador.Melbetro.SAAS;
-using Torlador.Melbetro.SAAS.Common;
 using Torlador.Melbetro.SAAS.Core;
 using Torlador.Melbetro.SAAS.Entities;
 using Torlador.Melbetro.SDK;
 
 namespace Torlador.Melbetro.SAAS.SDKServices
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 主题订阅SDK服务
     /// </summary>

@@ -14,6 +14,6 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <summary>
         /// One shared instance, as for the other SDK services.
         /// </summary>
-        public override ServiceLifeScope LifeScope => ServiceLifeScope.SingleInstance;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
     }
 }

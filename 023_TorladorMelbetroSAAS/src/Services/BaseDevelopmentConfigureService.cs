@@ -5,7 +5,6 @@ using Torlador.Melbetro.WebApi.Action;
 using Torlador.Melbetro.WebApi.Core;
 using Torlador.Melbetro.WebApi.Extensions;
 using Torlador.Melbetro.WebApi.Session;
-using Torlador.Melbetro.WebApi.Validator;
 using System.Collections.Generic;
 using System.Linq;
 

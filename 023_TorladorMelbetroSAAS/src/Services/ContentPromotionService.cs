@@ -1,9 +1,6 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM.BizModel;
-using Torlador.Melbetro.SAAS.Lang;
 using Torlador.Melbetro.SAAS.Terminals;
-using Torlador.Melbetro.SAAS.Utility;
-using Torlador.Melbetro.Utility;
 using System;
 
 namespace Torlador.Melbetro.SAAS.Services

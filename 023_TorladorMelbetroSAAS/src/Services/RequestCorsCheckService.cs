@@ -25,6 +25,7 @@ namespace Torlador.Melbetro.SAAS.Services
         /// 构造方法
         /// </summary>
         public RequestCorsCheckService():base(false) { }
+        public override IMonitorInfo GetMonitorInfo() => null;
 
         /// <summary>
         /// 检查Cors，Sass应用中默认为允许所有域名请求
@@ -34,7 +35,7 @@ namespace Torlador.Melbetro.SAAS.Services
         public RequestCorsCheckedResult Check(HttpContext context)
         {
             string? reqReferer = context.Request.GetUrlReferrer();
-            return new RequestCorsCheckedResult(true, new SuccessResult());
+            return new RequestCorsCheckedResult(true, new SuccessResult(null));
         }
     }
 }

@@ -27,6 +27,7 @@ namespace Torlador.Melbetro.SAAS.Services
         /// 构造方法
         /// </summary>
         public RequestSourceIpCheckService():base(false) { }
+        public override IMonitorInfo GetMonitorInfo() => null;
 
         /// <summary>
         /// 获取某接口操作有权限访问的源IP列表

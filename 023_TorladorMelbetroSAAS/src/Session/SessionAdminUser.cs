@@ -33,6 +33,7 @@ namespace Torlador.Melbetro.SAAS.Session
         /// 用户昵称
         /// </summary>
         public string NickName { get; set; }
+        string ISessionData.Nickname => NickName;
 
         /// <summary>
         /// 角色Id

@@ -34,6 +34,7 @@ namespace Torlador.Melbetro.SAAS.Session
         /// 终端用户昵称
         /// </summary>
         public string NickName { get; set; }
+        string ISessionData.Nickname => NickName;
 
         /// <summary>
         /// 商家Key

@@ -2,7 +2,6 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.SAAS.UnionApp;
 using Torlador.Melbetro.WebApi.Action;
 using Torlador.Melbetro.WebApi.Core;
-using Torlador.Melbetro.WebApi.Core.Interceptors;
 
 namespace Torlador.Melbetro.SAAS.Terminals
 {

@@ -1,3 +1,5 @@
+using Torlador.Melbetro.SAAS;
+
 namespace Torlador.PelroLix.Core
 {
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using Torlador.Melbetro.SAAS;
 
 namespace Torlador.PelroLix.Core
 {

@@ -1,3 +1,5 @@
+using UnionAppStatus = Torlador.PelroLix.UnionApp.UnionAppStatus;
+using IUnionApp = Torlador.PelroLix.UnionApp.IUnionApp;
 using System.Runtime.Serialization;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.SAAS;
@@ -24,7 +26,7 @@ internal class SDKAppInfo : ISDKApp, IUnionApp, IClientApp
 	/// <summary>
 	/// 接入类型
 	/// </summary>
-	public ClientAppType AppType => ClientAppType.JsSDK;
+	public ClientAppType AppType => ClientAppType.SDKApp;
 	/// <summary>
 	/// 主键号
 	/// </summary>

@@ -1,3 +1,5 @@
+using UnionAppStatus = Torlador.PelroLix.UnionApp.UnionAppStatus;
+using IUnionApp = Torlador.PelroLix.UnionApp.IUnionApp;
 using System.Runtime.Serialization;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.SAAS;
@@ -27,7 +29,7 @@ internal class WebAppInfo : IWebApp, IUnionApp, IClientApp
 	/// Fixed to WebApp for this type. It is public, so it is also part of the reflected property
 	/// list.
 	/// </summary>
-	public ClientAppType AppType => ClientAppType.WebApp;
+	public ClientAppType AppType => ClientAppType.Web;
 	/// <summary>
 	/// 主键号
 	/// </summary>

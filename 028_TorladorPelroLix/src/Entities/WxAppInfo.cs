@@ -1,3 +1,5 @@
+using UnionAppStatus = Torlador.PelroLix.UnionApp.UnionAppStatus;
+using IUnionApp = Torlador.PelroLix.UnionApp.IUnionApp;
 using System.Runtime.Serialization;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.SAAS;

@@ -1,13 +1,10 @@
 using System.Text.Json;
 using System.Net.Http;
 using Melbetro=Torlador.Melbetro;
-using MelbetroDB=Torlador.Melbetro.DB;
 using MelbetroORM=Torlador.Melbetro.ORM;
 using MelbetroCore=Torlador.Melbetro.Core;
 using Torlador.Melbetro.SDK;
 using Torlador.Melbetro.SAAS;
-using Torlador.Melbetro.Common;
-using Torlador.Melbetro.Components;
 using Torlador.PelroLix;
 using Torlador.PelroLix.Entities;
 

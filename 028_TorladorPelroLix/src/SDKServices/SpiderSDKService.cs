@@ -1,9 +1,7 @@
 using Melbetro=Torlador.Melbetro;
 using MelbetroCore=Torlador.Melbetro.Core;
-using MelbetroDB=Torlador.Melbetro.DB;
 using MelbetroORM=Torlador.Melbetro.ORM;
 using System.Text.Json;
-using Torlador.Melbetro.Common;
 using Torlador.Melbetro.SAAS;
 using Torlador.Melbetro.Job;
 using Torlador.Melbetro.SDK;

@@ -1,3 +1,4 @@
+using IUnionApp = Torlador.PelroLix.UnionApp.IUnionApp;
 using System;
 using System.Text.Json;
 using Melbetro=Torlador.Melbetro;

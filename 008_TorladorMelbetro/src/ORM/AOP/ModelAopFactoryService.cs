@@ -26,7 +26,7 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     private readonly ConcurrentDictionary<string, ConcurrentQueue<Action<IDataOwner, IOperation>>> _updatedAop = new ConcurrentDictionary<string, ConcurrentQueue<Action<IDataOwner, IOperation>>>();
     private readonly ConcurrentDictionary<string, ConcurrentQueue<Action<IDataOwner, IOperation>>> _deletedAop = new ConcurrentDictionary<string, ConcurrentQueue<Action<IDataOwner, IOperation>>>();
 
-    public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
 
     /// <summary>
     /// 监控信息

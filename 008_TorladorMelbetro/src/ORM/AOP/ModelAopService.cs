@@ -20,7 +20,7 @@ public abstract class ModelAopService<T> : BizBaseService, IModelAopService, IFa
    
     public bool IsEnable { get; set; } = true;
 
-    public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
     public ModelAopService() : base(false)
     {
         // The priority of 100 applies to every hook service unless a subclass changes it.

@@ -33,6 +33,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
             Length = length;
         }
 
+        // the form the SAAS part's (023) models use: a format string and its length
+        public RedundancePropertyAttribute(string columnName, string caption, int columnIndex, string formatString, int length)
+            : this(columnName, caption, columnIndex, formatString, false, length)
+        {
+        }
+
         // the form the Admin plug-in's (011) view uses: name and caption only (length set with Width)
         public RedundancePropertyAttribute(string columnName, string caption)
             : this(columnName, caption, 0)

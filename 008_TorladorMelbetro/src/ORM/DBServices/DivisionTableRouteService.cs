@@ -12,7 +12,7 @@ namespace Torlador.Melbetro.ORM.DBServices;
 /// </summary>
 public class DivisionTableRouteService : BaseService, IDivisionTableRouteService
 {
-    public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
 
     public string DbSessionRoutePropertyName { get; private set; }
 
