@@ -318,7 +318,7 @@ namespace Torlador.Melbetro.WebApi
                                             var exArg = ruleAttributes.Where(o => o.ArgumentName.ToLower() == pii.Name.ToLower()).FirstOrDefault();
                                             if (exArg == null)
                                             {
-                                                ruleAttributes.Add(new ArgumentAttribute(pi.Name, pi.ParameterType, false) { ArgumentName = pi.Name, ValueFrom = valueFrom, HasDeclared = true });
+                                                ruleAttributes.Add(new ArgumentAttribute(pii.Name, pii.PropertyType, false) { ArgumentName = pii.Name, ValueFrom = valueFrom, HasDeclared = true });
                                             }
                                             else
                                             {

@@ -597,9 +597,9 @@ internal class DevelopService : BizBaseService, IDevelopService
                             IArgumentRule rule = argItems.Where(o => o.ArgumentName.ToLower() == p.Name.ToLower()).FirstOrDefault();
                             if (rule == null)
                             {
-                                argItems.Add(new ArgumentAttribute(param.Name, param.ParameterType, false)
+                                argItems.Add(new ArgumentAttribute(p.Name, p.PropertyType, false)
                                 {
-                                    ArgumentName = param.Name,
+                                    ArgumentName = p.Name,
                                     ValueFrom = from,
                                     HasDeclared = true
                                 });
