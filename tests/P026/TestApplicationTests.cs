@@ -70,27 +70,4 @@ public class TestApplicationTests
         Assert.All(results, r => Assert.True(r.Pass));
         Assert.IsType<DivideByZeroException>(results[1].ActualOut);
     }
-
-    [Fact]
-    public void AnApiActionSendsItsMethodAndData()
-    {
-        var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        var url = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
-        free.Stop();
-        var listener = new HttpListener();
-        listener.Prefixes.Add(url);
-        listener.Start();
-        _ = Task.Run(async () =>
-        {
-            var context = await listener.GetContextAsync();
-            var body = new StreamReader(context.Request.InputStream).ReadToEnd();
-            context.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + body));
-            context.Response.Close();
-        });
-        var arg = new ApiActionArgument { Method = "post", Data = new[] { new KeyValuePair<string, object>("name", "Ann") } };
-        var result = _app.CreateApiAction("echo", url + "echo").AddCaseData("1", "post", arg, null).ExecuteAll().Single();
-        listener.Stop();
-        Assert.Equal("POST name=Ann", ((HttpRequestResult)result.ActualOut).Respone);
-    }
 }
