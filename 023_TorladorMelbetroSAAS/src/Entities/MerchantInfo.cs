@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.SAAS.Entities
     /// Merchant entity that serializes every public property by name through reflection.
     /// </summary>
     [Serializable]
-    class MerchantInfo : IMerchant
+    public class MerchantInfo : IMerchant
     {
         public long Id { get; set; }
         public string Key { get; set; }

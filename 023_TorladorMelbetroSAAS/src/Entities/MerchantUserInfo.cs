@@ -9,7 +9,7 @@ namespace Torlador.Melbetro.SAAS.Entities
     /// Staff account of a merchant, owned through OwnerMerchKey and linked to a member by MemberId.
     /// </summary>
     [Serializable]
-    class MerchantUserInfo : IMerchantUser
+    public class MerchantUserInfo : IMerchantUser
     {
         public long Id { get; set; }
         public string Key { get; set; }

@@ -65,15 +65,17 @@ namespace Torlador.Melbetro.SAAS.Services
             var ats = this.GetService<IAccessTokenService>();
             if (ats == null)
             {
-                new LogHook<ResultCode>(ResultCode.DevelopServiceNotExists, "IAccessTokenService").Error();
-                return new AuthorizationCheckResult(false);
+                new LogHook<ResultCode>(ResultCode.ServiceNotExists, "IAccessTokenService").Error();
+                return new AuthorizationCheckResult(false, null);
             }
 
             // The token is judged together with the request url, client id, client ip and host id,
             // so the same token can pass for one caller and fail for another.
             bool result = ats.CheckAccessToken(accessToken, url, clientId, clientIp, hostId);
 
-            return new AuthorizationCheckResult(result);
+            return new AuthorizationCheckResult(result, null);
         }
+
+        public override IMonitorInfo GetMonitorInfo() => null;
     }
 }

@@ -1,4 +1,3 @@
-using UnionAppStatus = Torlador.PelroLix.UnionApp.UnionAppStatus;
 using IUnionApp = Torlador.PelroLix.UnionApp.IUnionApp;
 using System.Runtime.Serialization;
 using Torlador.Melbetro.Core;

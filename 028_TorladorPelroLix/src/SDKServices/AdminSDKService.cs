@@ -1,5 +1,6 @@
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.SAAS;
+using Torlador.Melbetro.SAAS.Entities;
 using Torlador.PelroLix.Core;
 using Torlador.PelroLix.Entities;
 using System;

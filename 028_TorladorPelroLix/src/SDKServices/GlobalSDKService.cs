@@ -1,3 +1,4 @@
+using IUnionApp = Torlador.PelroLix.UnionApp.IUnionApp;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.SAAS;
 using Torlador.Melbetro.SAAS.Entities;

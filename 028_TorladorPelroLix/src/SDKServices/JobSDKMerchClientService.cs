@@ -4,13 +4,12 @@ using System.Linq;
 using System.Text.Json;
 using System.Net.Http;
 using Melbetro=Torlador.Melbetro;
-using MelbetroDB=Torlador.Melbetro.DB;
 using MelbetroORM=Torlador.Melbetro.ORM;
 using MelbetroCore=Torlador.Melbetro.Core;
 using Torlador.Melbetro.SDK;
 using Torlador.Melbetro.SAAS;
-using Torlador.Melbetro.Common;
 using Torlador.Melbetro.Job;
+using JobInfo = Torlador.Melbetro.Job.Entities.TimerJob;
 using Torlador.PelroLix;
 using Torlador.PelroLix.Entities;
 
@@ -52,7 +51,7 @@ namespace Torlador.PelroLix.SDKServices
         public virtual ITimerJob NewJob<T>(string key, string title, string group, T content, ITimerSchedule schedule
                                         , IClientApp fromUnApp, string fromIp
                                         , bool manualEnabled = false
-                                        , RunHostType hostType = RunHostType.Public) where T : IJobContent
+                                        , RunHostType hostType = RunHostType.Any) where T : IJobContent
         {
             // Uses the merchant client type, which is separate from the client type used for host
             // and job calls.
@@ -78,7 +77,7 @@ namespace Torlador.PelroLix.SDKServices
 
             // schedule is read without a null check, so a null schedule throws after the job has
             // already been created.
-            if (schedule.Type == ScheduleType.EveryTime)
+            if (schedule.Type == ScheduleType.Interval)
             {
                 // The SetJobSchedule overload is chosen by exact parameter types; if the SDK
                 // changes a signature, GetMethod returns null.
@@ -88,7 +87,7 @@ namespace Torlador.PelroLix.SDKServices
             }
             // The results of the schedule calls are ignored, so the job is still returned when
             // setting its schedule fails.
-            if (schedule.Type == ScheduleType.Datetime)
+            if (schedule.Type == ScheduleType.Day)
             {
                 var methodDatetime = sdkClientType.GetMethod("SetJobSchedule", new Type[] { typeof(string),
                                                                         typeof(int[]), typeof(int[]), typeof(int[]),
@@ -99,7 +98,7 @@ namespace Torlador.PelroLix.SDKServices
                                                         schedule.Hours, schedule.Minutes, schedule.Seconds,
                                                         schedule.StartTime, schedule.EndTime);
             }
-            if (schedule.Type == ScheduleType.Weektime)
+            if (schedule.Type == ScheduleType.Week)
             {
                 var methodWeektime = sdkClientType.GetMethod("SetJobSchedule", new Type[] { typeof(string),
                                                                         typeof(int[]), typeof(int[]), typeof(DayOfWeek[]),

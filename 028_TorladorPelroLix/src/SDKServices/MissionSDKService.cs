@@ -5,6 +5,7 @@ using Melbetro=Torlador.Melbetro;
 using MelbetroCore=Torlador.Melbetro.Core;
 using Torlador.Melbetro.SDK;
 using Torlador.Melbetro.SAAS;
+using Torlador.Melbetro.SAAS.Entities;
 using Torlador.PelroLix;
 using Torlador.PelroLix.Core;
 using Torlador.PelroLix.Entities;
