@@ -4,20 +4,20 @@ using Torlador.Melbetro.Ladder.Core;
 namespace Torlador.Melbetro.Ladder.Alipay
 {
     /// <summary>
-    /// Always reports the Alipay channel. Proxcy returns the shared StaticProxcy, and
+    /// Always reports the Alipay channel. LifeScope is Sington (one shared instance), and
     /// GetMonitorInfo returns null.
     /// </summary>
-    public class PayService : BaseService, IPayService
+    public class PayService : BaseService, IPayServiceBase
     {
         public PayService() : base(false)
         {
         }
 
-        public override Torlador.Melbetro.Core.ServiceProxcy Proxcy
+        public override ServiceLifeScope LifeScope
         {
             get
             {
-                return Torlador.Melbetro.Core.ServiceProxcy.StaticProxcy;
+                return ServiceLifeScope.Sington;
             }
         }
 
@@ -29,7 +29,7 @@ namespace Torlador.Melbetro.Ladder.Alipay
             }
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

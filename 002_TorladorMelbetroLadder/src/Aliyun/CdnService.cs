@@ -1,6 +1,6 @@
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.Ladder.Core;
 using System;
 using System.Collections.Generic;
@@ -51,7 +51,7 @@ namespace Torlador.Melbetro.Ladder.Aliyun
         /// </summary>  
         public string SignatureVersion { get; set; } = "1.0";
 
-        public override ServiceProxcy Proxcy => ServiceProxcy.StanderdApi;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Session;
 
         /// <summary>
         /// UTC in ISO 8601 form, for example 2019-01-02T03:04:05Z. A new value is produced on every
@@ -110,7 +110,7 @@ namespace Torlador.Melbetro.Ladder.Aliyun
             // String to sign is METHOD&%2F&encoded-query; the whole query is encoded a second
             // time, so '=' becomes %3D.
             string str2 = $"{method.ToString().ToUpper()}&{PercentEncode("/")}&{PercentEncode(str1)}";
-            var encodedKey = HMACSHA1.Create();
+            var encodedKey = new HMACSHA1();
             // The HMAC key is the secret followed by '&'. A secret "abc" gives the key "abc&".
             encodedKey.Key = System.Text.Encoding.UTF8.GetBytes(AccessKeySecret + "&");
             var hmacsha1Str = Convert.ToBase64String(encodedKey.ComputeHash(System.Text.Encoding.UTF8.GetBytes(str2)));
@@ -172,7 +172,7 @@ namespace Torlador.Melbetro.Ladder.Aliyun
         {
             // Always sent as GET, even though method only affects the signed string. A signature
             // made for POST will therefore not match what the server receives.
-            return new ApiResult(HttpGet(GetUrl(GetSignature(data, method)), 60, "application/x-www-form-urlencoded"), true);
+            return new ApiResult(HttpGetAsync(GetUrl(GetSignature(data, method)), 60).Result.Respone, true);
         }
 
         /// <summary>  
@@ -183,7 +183,7 @@ namespace Torlador.Melbetro.Ladder.Aliyun
         public ApiResult RequestAction(Dictionary<string, string> data)
         {
             // Signs for GET and sends with a 60-second timeout.
-            return new ApiResult(HttpGet(GetUrl(GetSignature(data, HttpMethod.Get)), 60, "application/x-www-form-urlencoded"), true);
+            return new ApiResult(HttpGetAsync(GetUrl(GetSignature(data, HttpMethod.Get)), 60).Result.Respone, true);
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace Torlador.Melbetro.Ladder.Aliyun
             return RequestAction(data);
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

@@ -1,6 +1,6 @@
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.ORM.ClassModel;
 using System;
 using System.IO;
 using System.Linq;
@@ -21,7 +21,7 @@ namespace Torlador.Melbetro.Ladder.AliyunMarket
         /// </summary>
         public string AppCode { get; set; }
 
-        public override ServiceProxcy Proxcy => ServiceProxcy.StanderdApi;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Session;
 
         public ExpressService() : base(false)
         {
@@ -165,7 +165,7 @@ namespace Torlador.Melbetro.Ladder.AliyunMarket
             return errors == System.Net.Security.SslPolicyErrors.None; //仅接受有效证书
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

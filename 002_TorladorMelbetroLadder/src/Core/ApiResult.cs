@@ -1,4 +1,4 @@
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Ladder.Core
 {

@@ -1,4 +1,4 @@
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.Log;
@@ -15,7 +15,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
     {
         public const string FormatUrlJscode2Session = "https://api.weixin.qq.com/sns/jscode2session?appid={0}&secret={1}&js_code={2}&grant_type=authorization_code";
 
-        public override ServiceProxcy Proxcy => ServiceProxcy.Local;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Session;
 
         public string AppId { get; private set; }
         public string AppKey { get; private set; }
@@ -41,7 +41,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
         public Session GetSessionFromJsCode(string appId, string appKey, string code)
         {
             string url = string.Format(FormatUrlJscode2Session, appId, appKey, code);
-            var res = HttpGet(url);
+            var res = HttpGetAsync(url).Result.Respone;
             JsonObject obj = JsonHelper.FormatJsonString(res);
 
             return new Session()
@@ -75,7 +75,6 @@ namespace Torlador.Melbetro.Ladder.Wechat
 
             // Decrypt errors are logged and leave result empty; that empty result is what produces
             // the null return below.
-            InvokeInLog(logService =>
             {
                 try
                 {
@@ -92,11 +91,9 @@ namespace Torlador.Melbetro.Ladder.Wechat
                 }
                 catch (System.Exception ex)
                 {
-                    logService.Error("微信小程序授权解密失败：" + ex.Message, "System", "999", System.DateTime.Now.ToTimeStamp(), OperationType: Melbetro.Exception.OperationType.Post, SourceType: LogSourceType.CloudPlatform);
+                    LogError(Log.LogLevel.Error, "微信小程序授权解密失败：" + ex.Message);
                 }
-
-                return null;
-            });
+            }
 
             if (string.IsNullOrEmpty(result))
             {
@@ -126,7 +123,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
             return userInfo;
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

@@ -1,6 +1,6 @@
 using System.Drawing;
 using System.IO;
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Ladder.Core;
 

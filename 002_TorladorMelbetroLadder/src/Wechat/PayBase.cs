@@ -1,4 +1,4 @@
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Ladder.Core;
 using System;
 using System.Collections;

@@ -1,6 +1,9 @@
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.Security;
+using Torlador.Melbetro.ORM.ClassModel;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -70,7 +73,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
         /// The timestamp is fixed when the object is created, and the app pay signature below uses
         /// this same value.
         /// </summary>
-        private string _timeStamp = DateTime.Now.ToTimeStamp().ToString();
+        private string _timeStamp = DateTime.Now.ToShortTimeStamp().ToString();
         private string tradeType = "JSAPI";
         private string signType = "MD5";
 

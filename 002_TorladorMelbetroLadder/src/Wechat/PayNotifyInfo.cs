@@ -1,4 +1,7 @@
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Security;
+using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
 
 namespace Torlador.Melbetro.Ladder.Wechat

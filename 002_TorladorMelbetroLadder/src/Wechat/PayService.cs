@@ -1,11 +1,14 @@
 using System;
 using Torlador.Melbetro.Ladder.Core;
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Torlador.Melbetro.Ladder.Wechat
 {
+    using Exception = System.Exception;
     /// <summary>
     /// Wraps the WeChat Pay flow: prepay orders, signed payment parameters, refunds with the
     /// merchant certificate, and payment and refund callbacks, with each step persisted through
@@ -13,13 +16,15 @@ namespace Torlador.Melbetro.Ladder.Wechat
     /// </summary>
     public class PayService : BaseService, IPayService, IPayServiceBase
     {
-        public override ServiceProxcy Proxcy
+        public override ServiceLifeScope LifeScope
         {
             get
             {
-                return default(ServiceProxcy);
+                return default(ServiceLifeScope);
             }
         }
+
+        public override IMonitorInfo GetMonitorInfo() => null;
 
         /// <summary>
         /// 支付渠道
@@ -201,7 +206,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
             //第一次取得预支付id
             string strPost = info.GetPrepayPostData();
             //发送请求
-            string strReturnXml = HttpPost(info.OrderUrl, strPost);
+            string strReturnXml = HttpPostAsync(info.OrderUrl, strPost).Result.Respone;
             //解析预支付数据
             info.SetPrepayXml(strReturnXml);
 
@@ -322,7 +327,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
             // account that has no user profile.
             X509Certificate2 cert = new X509Certificate2(certFile, password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet);
             //发送请求
-            string strReturnXml = HttpPost(refundinfo.RefundUrl, strPost, cert);
+            string strReturnXml = HttpPostAsync(refundinfo.RefundUrl, strPost, cert).Result.Respone;
             //解析
             string msg = "";
             bool result = refundinfo.SetRefundReturnInfo(strReturnXml, out msg);
@@ -362,7 +367,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
                     refundinfo.RefundStatus = RefundStatusType.Success;
                     // The record is marked successful whenever the notice decrypts. The
                     // refund_status value in the notice is not checked.
-                    refundinfo.RefundNotifyTime = DateTime.Now.ToTimeStamp();
+                    refundinfo.RefundNotifyTime = DateTime.Now.ToShortTimeStamp();
                     refundinfo.RefundNotifyXml = notifyXml;
                     refundinfo.RefundSuccessTime = result.SuccessTime;
                     ladderDbSessioin.UpdateRefundInfo(refundinfo);

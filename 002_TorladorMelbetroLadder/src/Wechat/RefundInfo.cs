@@ -8,14 +8,18 @@ using System.Xml;
 
 using Torlador.Melbetro.Ladder.Core;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Extensions;
+using Torlador.Melbetro.ORM.ClassModel;
 using System.Xml.Serialization;
 using Torlador.Melbetro.Helpers;
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.Security;
+using Torlador.Melbetro.ORM.BizModel;
 
 
 namespace Torlador.Melbetro.Ladder.Wechat
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 退款信息
     /// </summary>
@@ -110,7 +114,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
         /// <summary>
         /// 退款通知信息
         /// </summary>
-        [TextType("refundnotifyxml", "RefundNotifyXml",0,256,"","",false,false)]
+        [TextType("refundnotifyxml", "RefundNotifyXml",0,256,"",false,false)]
         public string RefundNotifyXml { get; set; }
         /// <summary>
         /// 签名类型
@@ -128,7 +132,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
         public RefundInfo()
         {
             //退款记录时间
-            RefundTime = DateTime.Now.ToTimeStamp();
+            RefundTime = DateTime.Now.ToShortTimeStamp();
             //这个参数解决(ERROR_CODE:INVALID_REQUEST   ERROR_MSG:Duplicate_REQUEST
             //)是在一分钟内想付款的客户重复值同一个32位字符串
             RefundNonceStr = GetRandomString(15).ToLower();
@@ -239,7 +243,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
                     // Submit means WeChat has only accepted the refund. Success is set later by
                     // SetRefundNotifyInfo when the notice arrives.
                     RefundStatus = RefundStatusType.Submit;
-                    RefundTime = DateTime.Now.ToTimeStamp();
+                    RefundTime = DateTime.Now.ToShortTimeStamp();
                     msg = "退款提交成功,等待微信退款";
                     result = true;
                 }

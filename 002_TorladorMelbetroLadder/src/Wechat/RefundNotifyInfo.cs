@@ -1,10 +1,14 @@
 using System;
 using System.Xml;
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Security;
+using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
 
 namespace Torlador.Melbetro.Ladder.Wechat
 {
+    using Exception = System.Exception;
     public class RefundNotifyInfo:PayBase
     {
         public string TransactionId { get; set; }
@@ -51,7 +55,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
                     string req_info = GetXmlValue(xmlDoc, "req_info");
                         bool isbase64 = StringHelper.IsBase64(req_info);
                     //加密钥匙MD5
-                    string key =encryptService.MD5( PayKey ).ToLower();
+                    key =encryptService.MD5( PayKey ).ToLower();
                         req_info = encryptService.AesDecrypt(req_info, key);
                         if (!string.IsNullOrWhiteSpace(req_info) && !string.IsNullOrEmpty(req_info))
                         {

@@ -1,7 +1,7 @@
 using System;
 using System.Web;
 using Torlador.Melbetro.Helpers;
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 
 namespace Torlador.Melbetro.Ladder.Wechat
 {

@@ -2,9 +2,9 @@ using System.Web;
 using Torlador.Melbetro.Ladder.Core;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Helpers;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.ORM.ClassModel;
 
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 
 namespace Torlador.Melbetro.Ladder.Wechat
 {
@@ -23,7 +23,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
 
         public string NickName { get; set; }
 
-        [PropertyFlag(PropertyFlag.ShowInQueryView)]
+        [PropertyFlag(PropertyFlag.VisbileOnList)]
         public string Mobile
         {
             get

@@ -4,9 +4,9 @@ using Torlador.Melbetro.Core;
 using System.Web;
 using System.ComponentModel;
 
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.ORM.ClassModel;
 
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 
 namespace Torlador.Melbetro.Ladder.Wechat
 {

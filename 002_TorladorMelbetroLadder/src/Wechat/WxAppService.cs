@@ -1,9 +1,9 @@
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.Ladder.AliyunMarket;
 using Torlador.Melbetro.Ladder.Core;
-using Torlador.Melbetro.Orm.MySql;
+using Torlador.Melbetro.ORM;
 using System;
 using System.Drawing;
 using System.IO;
@@ -13,6 +13,7 @@ using System.Text;
 
 namespace Torlador.Melbetro.Ladder.Wechat
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 微信小程序服务
     /// </summary>
@@ -21,7 +22,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
         /// <summary>
         /// 服务访问代理
         /// </summary>
-        public override ServiceProxcy Proxcy => ServiceProxcy.StanderdApi;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
         public WxAppService() : base(false)
         {
@@ -45,7 +46,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
 
             // appID and secret are placed into the query string as given, without URL encoding.
             var longUrl = $"https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid={appID}&secret={secret}";
-            var jobj = JsonHelper.FormatJsonString(HttpGet(longUrl));
+            var jobj = JsonHelper.FormatJsonString(HttpGetAsync(longUrl).Result.Respone);
             // The result is marked successful whenever the call returns; an error reply still
             // lands in ReturnJson, with Token and ExpiresIn at whatever Get yields for absent
             // keys.
@@ -228,7 +229,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
             bodyObj.Add("auto_color", autoColor);
             bodyObj.Add("is_hyaline", isHyaline);
 
-            Debug("小程序码生成，参数：" + bodyObj.ToString());
+            LogDebug(Log.LogLevel.Debug, "小程序码生成，参数：" + bodyObj.ToString());
 
             WebRequest WebReq = WebRequest.Create("https://api.weixin.qq.com/wxa/getwxacodeunlimit?access_token=" + token);
             WebReq.Method = "post";
@@ -273,7 +274,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
             mpObj.Add("emphasis_keyword", keyword);
             reqBody.Add("weapp_template_msg", mpObj);
 
-            return JsonHelper.FormatJsonString(HttpPost(reqUrl, reqBody.ToString()));
+            return JsonHelper.FormatJsonString(HttpPostAsync(reqUrl, reqBody.ToString()).Result.Respone);
         }
 
         /// <summary>
@@ -306,7 +307,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
             mpObj.Add("data", data);
             reqBody.Add("mp_template_msg", mpObj);
 
-            return JsonHelper.FormatJsonString(HttpPost(reqUrl, reqBody.ToString()));
+            return JsonHelper.FormatJsonString(HttpPostAsync(reqUrl, reqBody.ToString()).Result.Respone);
         }
 
         /// <summary>
@@ -323,7 +324,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
             reqBody.Add("keyword", keyword);
             reqBody.Add("next_page_info", nextPageInfo);
 
-            return JsonHelper.FormatJsonString(HttpPost(reqUrl, reqBody.ToString()));
+            return JsonHelper.FormatJsonString(HttpPostAsync(reqUrl, reqBody.ToString()).Result.Respone);
         }
 
         /// <summary>
@@ -341,7 +342,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
             //pages=[{\"path\":\"pages\/page1\",\"query\":\"id=1\"}]
             reqBody.Add("pages", new[] { new { path, query } });
 
-            return JsonHelper.FormatJsonString(HttpPost(reqUrl, reqBody.ToString()));
+            return JsonHelper.FormatJsonString(HttpPostAsync(reqUrl, reqBody.ToString()).Result.Respone);
         }
 
         public object GetPaidUnionId()
@@ -395,7 +396,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
             return true;
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

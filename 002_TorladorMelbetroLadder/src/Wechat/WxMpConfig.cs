@@ -1,8 +1,8 @@
-using Torlador.Melbetro.BizModel;
-using Torlador.Melbetro.Core.Configuration.Xml;
+using Torlador.Melbetro.ORM.BizModel;
+using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.Ladder.Core;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.ORM.ClassModel;
 using System;
 using System.ComponentModel;
 

@@ -1,9 +1,9 @@
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Ladder.AliyunMarket;
 using Torlador.Melbetro.Ladder.Core;
-using Torlador.Melbetro.ModelProvider;
-using Torlador.Melbetro.Orm.MySql;
+using Torlador.Melbetro.ORM.ClassModel;
+using Torlador.Melbetro.ORM;
 
 namespace Torlador.Melbetro.Ladder.Wechat
 {
@@ -16,7 +16,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
         /// <summary>
         /// Routed through the standard API proxy, like the other services here.
         /// </summary>
-        public override ServiceProxcy Proxcy => ServiceProxcy.StanderdApi;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
         public WxMpService() : base(false)
         {
@@ -25,7 +25,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
         /// <summary>
         /// Provides no monitoring data.
         /// </summary>
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

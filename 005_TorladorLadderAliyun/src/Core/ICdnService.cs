@@ -1,4 +1,4 @@
-using Torlador.Melbetro.Ladder;
+using Torlador.Melbetro.Ladder.Core;
 using System.Collections.Generic;
 
 namespace Torlador.Ladder.Aliyun.Core

@@ -16,7 +16,7 @@ namespace Torlador.Ladder.Aliyun.Services
         /// <summary>
         /// 方式
         /// </summary>
-        public override Melbetro.Core.ServiceProxcy Proxcy => Melbetro.Core.ServiceProxcy.None;
+        public override Melbetro.Core.ServiceLifeScope LifeScope => Melbetro.Core.ServiceLifeScope.Session;
 
         /// <summary>
         /// 构函
@@ -175,7 +175,7 @@ namespace Torlador.Ladder.Aliyun.Services
         /// 获取监控信息
         /// </summary>
         /// <returns></returns>
-        public override object GetMonitorInfo()
+        public override Melbetro.Core.IMonitorInfo GetMonitorInfo()
         {
             return null;
         }
