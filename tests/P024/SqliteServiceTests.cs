@@ -7,24 +7,10 @@ using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.ClassModel;
 using Tests.P013;
+using Tests.P019;
 using Xunit;
 
 namespace Tests.P024;
-
-[Table("P024 item", "p024_item")]
-public class P024Item : BizObjectBase
-{
-    [StringType("name", "name", 1, 50)]
-    public string Name { get; set; }
-
-    [IntegerType("qty", "qty", 2, 10)]
-    public int Qty { get; set; }
-
-    [NumericType("price", "price", 3, 10, 2)]
-    public decimal Price { get; set; }
-
-    public override void LogicDelete() => Flag = 1;
-}
 
 /// <summary>
 /// The SQLite service (024) under the ORM (008), on a database file and in memory.
@@ -36,10 +22,10 @@ public class SqliteServiceTests
     {
     }
 
-    private static P024Item[] NewTable(IDBSession session)
+    private static P019Item[] NewTable(IDBSession session)
     {
-        MyType.InitialTableOrViewAsync<P024Item>(session, TableExistOperationType.Drop).GetAwaiter().GetResult();
-        var items = Enumerable.Range(1, 5).Select(i => new P024Item { Name = "n" + i, Qty = i, Price = i * 1.5m }).ToArray();
+        MyType.InitialTableOrViewAsync<P019Item>(session, TableExistOperationType.Drop).GetAwaiter().GetResult();
+        var items = Enumerable.Range(1, 5).Select(i => new P019Item { Name = "n" + i, Qty = i, Price = i * 1.5m }).ToArray();
         foreach (var item in items)
             item.SetState(ObjectStateType.New);
         return MyType.SaveObjects(session, null, items);
@@ -56,19 +42,19 @@ public class SqliteServiceTests
         var session = new DefaultDBSession(inMemory ? new SqliteService(null) : new SqliteService(file, null));
         var items = NewTable(session);
 
-        Assert.Equal(new[] { "n3", "n4", "n5" }, MyType.GetObjects<P024Item>(session, null, x => x.Qty > 2).Select(p => p.Name).OrderBy(n => n));
-        var page2 = MyType.GetObjects<P024Item, int>(session, null, x => x.Qty > 0, x => x.Qty, SortType.ASC, 2, 2);
+        Assert.Equal(new[] { "n3", "n4", "n5" }, MyType.GetObjects<P019Item>(session, null, x => x.Qty > 2).Select(p => p.Name).OrderBy(n => n));
+        var page2 = MyType.GetObjects<P019Item, int>(session, null, x => x.Qty > 0, x => x.Qty, SortType.ASC, 2, 2);
         Assert.Equal(new[] { "n3", "n4" }, page2.Select(p => p.Name));
 
-        var one = MyType.GetObject<P024Item>(session, null, items[0].Key);
+        var one = MyType.GetObject<P019Item>(session, null, items[0].Key);
         one.Qty = 100;
         one.SetState(ObjectStateType.Update);
         MyType.SaveObject(session, null, one);
-        Assert.Equal(100, MyType.GetObject<P024Item>(session, null, items[0].Key).Qty);
+        Assert.Equal(100, MyType.GetObject<P019Item>(session, null, items[0].Key).Qty);
 
         MyType.DeleteObject(session, null, items[1], DeleteType.Shift);
-        Assert.Null(MyType.GetObject<P024Item>(session, null, items[1].Key));
-        Assert.Equal(4, MyType.GetObjects<P024Item>(session, null, x => x.Qty > 0).Length);
+        Assert.Null(MyType.GetObject<P019Item>(session, null, items[1].Key));
+        Assert.Equal(4, MyType.GetObjects<P019Item>(session, null, x => x.Qty > 0).Length);
         if (!inMemory)
             File.Delete(file);
     }
@@ -79,15 +65,15 @@ public class SqliteServiceTests
         var service = new SqliteService(null);
         var session = new DefaultDBSession(service);
         var items = NewTable(session);
-        var id = MyType.GetObject<P024Item>(session, null, items[0].Key).Id;
+        var id = MyType.GetObject<P019Item>(session, null, items[0].Key).Id;
 
         DbExceptionMessage error = null;
-        Assert.Null(service.GetDataTable(m => error = m, "select nosuch from p024_item"));
+        Assert.Null(service.GetDataTable(m => error = m, "select nosuch from p019_item"));
         Assert.Equal(DbExceptionType.Unknown, error.ExceptionType);
         Assert.Contains("no such column: nosuch", error.Message);
 
-        Assert.Equal(0, service.ExecuteByTransaction(m => error = m, "insert into p024_item (id) values (@id)", service.CreateParameter("@id", id)));
-        Assert.Contains("UNIQUE constraint failed: p024_item.id", error.Message);
+        Assert.Equal(0, service.ExecuteByTransaction(m => error = m, "insert into p019_item (id) values (@id)", service.CreateParameter("@id", id)));
+        Assert.Contains("UNIQUE constraint failed: p019_item.id", error.Message);
     }
 
     [Fact]
@@ -95,7 +81,7 @@ public class SqliteServiceTests
     {
         var service = new SqliteService(null);
         NewTable(new DefaultDBSession(service));
-        var columns = service.GetDbTableSchemas("p024_item")[0].Columns.Where(c => c != null).ToDictionary(c => c.ColumnName, c => c.DataType);
+        var columns = service.GetDbTableSchemas("p019_item")[0].Columns.Where(c => c != null).ToDictionary(c => c.ColumnName, c => c.DataType);
         Assert.Equal(BaseDataType.Int, columns["id"]);
         Assert.Equal(BaseDataType.String, columns["name"]);
         Assert.Equal(BaseDataType.Int, columns["qty"]);
@@ -108,7 +94,7 @@ public class SqliteServiceTests
     {
         var session = new DefaultDBSession(new SqliteService(null));
         NewTable(session);
-        MyType.GetType<P024Item>().DeleteObjects(session, null, x => x.Qty > 0, 2);
-        Assert.Equal(3, MyType.GetObjects<P024Item>(session, null, x => x.Qty > 0).Length);
+        MyType.GetType<P019Item>().DeleteObjects(session, null, x => x.Qty > 0, 2);
+        Assert.Equal(3, MyType.GetObjects<P019Item>(session, null, x => x.Qty > 0).Length);
     }
 }
