@@ -114,7 +114,7 @@ namespace Torlador.Melbetro.ORM
         /// </summary>
         public string Token
         {
-            get { return Owner.GUID.ToString(); }
+            get { return Owner.TypeGuid().ToString(); }
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace Torlador.Melbetro.ORM
         /// </summary>
         public string Key
         {
-            get { return Owner.GUID.ToString(); }
+            get { return Owner.TypeGuid().ToString(); }
         }
 
         /// <summary>

@@ -337,7 +337,7 @@ namespace Torlador.Melbetro.ORM
                         // construction can log too.
                         myType = (IMyType) Activator.CreateInstance(typeof(MyType<>).MakeGenericType(owner), isDebug);
                         // 添加到系统缓存
-                        iCacheSrevice.Add(owner.GUID.ToString(), owner.FullName, myType);
+                        iCacheSrevice.Add(owner.TypeGuid().ToString(), owner.FullName, myType);
                         _hashtable_biz_mytype.TryAdd(((ITypeOperation) myType).Code, myType);
                     }
                     catch (System.Exception e)

@@ -85,7 +85,7 @@ namespace Torlador.Melbetro.Containers
             // per process. The check and the add are separate steps, so two threads may both scan
             // the same type. AddResultCodeLang keeps the first text, so a second scan adds
             // nothing.
-            var fullName = type.GUID.ToString();
+            var fullName = type.TypeGuid().ToString();
             if (_hasCache.ContainsKey(fullName))
                 return;
 

@@ -77,7 +77,7 @@ namespace Torlador.Melbetro.Containers
             }
 
             //----2021-08-13 使用 Guid 来判断是否已经初始化
-            string guidKey = type.GUID.ToString();
+            string guidKey = type.TypeGuid().ToString();
             // Check and add are two steps, so two threads can both pass and scan the same enum;
             // AddResultCodeLang keeps the first text per key, so a repeat scan changes nothing.
             if (_hasCache.ContainsKey(guidKey))

@@ -200,7 +200,7 @@ namespace Torlador.Melbetro.Containers
                         {
                             // Mapping failures are swallowed so that one bad interface does not
                             // stop the other services in the array.
-                            ServicesContainer.AddGlobalServiceMapping(item.Token, type.FullName!, type.GUID.ToString(), true, item.LifeScope);
+                            ServicesContainer.AddGlobalServiceMapping(item.Token, type.FullName!, type.TypeGuid().ToString(), true, item.LifeScope);
                         }
                         catch { }
                     }
@@ -215,7 +215,7 @@ namespace Torlador.Melbetro.Containers
             {
                 _globalEntryContainer.Add(service.Token, service);
                 string name = service.GetType().FullName!;
-                string serviceId = service.GetType().GUID.ToString();
+                string serviceId = service.GetType().TypeGuid().ToString();
                 ServicesContainer.AddGlobalServiceMapping(service.Token, name, serviceId, false, service.LifeScope);
                 if (AfterAddService != null)
                 {
@@ -354,8 +354,8 @@ namespace Torlador.Melbetro.Containers
                 result = (T)(object)t;
             if (t != null && !(t is T))
             {
-                string targetType = typeof(T).GUID!.ToString().ToLower();
-                string factType = t.GetType().GUID!.ToString().ToLower();
+                string targetType = typeof(T).TypeGuid()!.ToString().ToLower();
+                string factType = t.GetType().TypeGuid()!.ToString().ToLower();
                 Task.Factory.StartNew(() =>
                 {
                     var log = ServicesContainer.GetService<ILogService>(null);
@@ -414,7 +414,7 @@ namespace Torlador.Melbetro.Containers
                     }
                     else//查找全局/池
                     {
-                        result = ServicesContainer.GetServiceEntryByTypeGuid(service.GUID.ToString());
+                        result = ServicesContainer.GetServiceEntryByTypeGuid(service.TypeGuid().ToString());
                         // A session-scoped global found here is attached to the session container,
                         // so later calls find it there.
                         if (result != null && result.LifeScope == ServiceLifeScope.Session)
@@ -425,7 +425,7 @@ namespace Torlador.Melbetro.Containers
             if (result == null)
             {
                 //未注册session级服务，直接查找Global
-                result = ServicesContainer.GetServiceEntryByTypeGuid(service.GUID.ToString());
+                result = ServicesContainer.GetServiceEntryByTypeGuid(service.TypeGuid().ToString());
             }
             // A scoped service whose SessionId equals the project id is reported only once,
             // because IsProxcyError is then set on that instance.
@@ -1013,7 +1013,7 @@ namespace Torlador.Melbetro.Containers
                 {
                     // Interface rows reuse the implementation's name, so the uniqueness rule in
                     // AddServiceMapping keeps only the last row written for that name.
-                    AddServiceMapping(service.GetType().FullName!, service.Token, type!.GUID.ToString(), 1, service.LifeScope.ToString(), SessionId!, User!);
+                    AddServiceMapping(service.GetType().FullName!, service.Token, type!.TypeGuid().ToString(), 1, service.LifeScope.ToString(), SessionId!, User!);
                 }
             }
         }
@@ -1027,7 +1027,7 @@ namespace Torlador.Melbetro.Containers
             // AddServiceMapping.
             lock (_session!)
             {
-                string serviceId = serviceType.GUID.ToString();
+                string serviceId = serviceType.TypeGuid().ToString();
                 DataRow[] serviceMappingArray = _session!.Select(string.Format("serviceid like '{0}' and sessionid like '{1}'", EscapeFilterValue(serviceId), EscapeFilterValue(SessionId)));
                 foreach (DataRow dr in serviceMappingArray)
                 {
@@ -1069,7 +1069,7 @@ namespace Torlador.Melbetro.Containers
             {
                 new ExceptionHook<MetaCodes>(MetaCodes.TYPE_IS_NOT_BASE_INTERFACE_ISERVICE, "type").Submit(OperationType.Throw, LogSource.Operation);
             }
-            string serviceId = type.GUID.ToString();
+            string serviceId = type.TypeGuid().ToString();
             // Results are cached per container by type GUID, so later calls skip the table and
             // expiry checks.
             if (_cache.ContainsKey(serviceId))
@@ -1152,7 +1152,7 @@ namespace Torlador.Melbetro.Containers
                 {
                     _sessionEntryContainer.Add(service.Token, service);
                     string name = service.GetType().FullName!;
-                    string serviceId = service.GetType().GUID.ToString();
+                    string serviceId = service.GetType().TypeGuid().ToString();
                     AddServiceMapping(name, service.Token, serviceId, 0, service.LifeScope.ToString(), SessionId!, User!);
                 }
             }

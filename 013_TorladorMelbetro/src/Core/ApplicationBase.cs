@@ -37,7 +37,7 @@ public abstract class ApplicationBase
             if (string.IsNullOrEmpty(_appEntryId))
             {
                 var entryAssembly = Assembly.GetEntryAssembly()!;
-                _appEntryId = "EntryAssembly=" + entryAssembly.FullName + ",EntryPointClass=" + entryAssembly.EntryPoint!.DeclaringType!.FullName + ",EntryPointClassGUID=" + entryAssembly.EntryPoint.DeclaringType.GUID.ToString();
+                _appEntryId = "EntryAssembly=" + entryAssembly.FullName + ",EntryPointClass=" + entryAssembly.EntryPoint!.DeclaringType!.FullName + ",EntryPointClassGUID=" + entryAssembly.EntryPoint.DeclaringType.TypeGuid().ToString();
             }
             return _appEntryId;
         }

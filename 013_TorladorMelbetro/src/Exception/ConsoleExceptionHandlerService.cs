@@ -16,7 +16,7 @@ namespace Torlador.Melbetro.Exception
         /// <summary>
         /// The key is derived from the type's GUID, so every instance shares the same key.
         /// </summary>
-        public string Key => typeof(ConsoleExceptionHandlerService).GUID.ToString();
+        public string Key => typeof(ConsoleExceptionHandlerService).TypeGuid().ToString();
 
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 

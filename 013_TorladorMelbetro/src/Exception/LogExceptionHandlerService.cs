@@ -23,7 +23,7 @@ public class LogExceptionHandlerService : BaseService, IExceptionHandlerService
     /// <summary>
     /// 获取服务键
     /// </summary>
-    public string Key => typeof(LogExceptionHandlerService).GUID.ToString();
+    public string Key => typeof(LogExceptionHandlerService).TypeGuid().ToString();
 
     /// <summary>
     /// 获取或设置是否启用

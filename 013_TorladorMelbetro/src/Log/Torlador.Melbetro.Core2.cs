@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.Log {
         }
         public string Key {
             get {
-                return typeof(ConsoleLogProvider).GUID.ToString();
+                return typeof(ConsoleLogProvider).TypeGuid().ToString();
             }
         }
 
@@ -102,7 +102,7 @@ namespace Torlador.Melbetro.Log {
         }
         public string Key {
             get {
-                return typeof(FileLogProvider).GUID.ToString();
+                return typeof(FileLogProvider).TypeGuid().ToString();
             }
         }
 

@@ -33,7 +33,7 @@ namespace Torlador.Melbetro.Message
         {
             get
             {
-                return this.GetType().GUID.ToString();
+                return this.GetType().TypeGuid().ToString();
             }
         }
 

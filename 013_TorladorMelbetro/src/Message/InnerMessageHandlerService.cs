@@ -51,7 +51,7 @@ namespace Torlador.Melbetro.Message
         {
             // The key is the type GUID, so every instance of one handler class shares the same
             // key.
-            Key = this.GetType().GUID.ToString();
+            Key = this.GetType().TypeGuid().ToString();
             HostKey = SysMonitor.GetHostKey();
             MessageType = typeof(TMessage);
             MessageTypeFullName = typeof(TMessage).FullName;
@@ -61,7 +61,7 @@ namespace Torlador.Melbetro.Message
 
         public InnerMessageHandlerService(string hostKey):base(false)
         {
-            Key = this.GetType().GUID.ToString();
+            Key = this.GetType().TypeGuid().ToString();
             HostKey = hostKey;
             MessageType = typeof(TMessage);
             MessageTypeFullName = typeof(TMessage).FullName;

@@ -62,7 +62,7 @@ namespace Torlador.Melbetro.Message {
         public IMessageHandlerService GetHandler(System.Type handlerType) {
             // Handlers are keyed by the GUID of their type, so the same type always maps to the
             // same key.
-            return base.GetInnerService(handlerType.GUID.ToString(), isNew: false);
+            return base.GetInnerService(handlerType.TypeGuid().ToString(), isNew: false);
         }
 
         /// <summary>

@@ -80,32 +80,32 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     /// </summary>
     public Func<IDataOwner, IOperation, bool>[] GetInsertingActions(Type type)
     {
-        _insertingAop.TryGetValue(type.GUID.ToString(), out var item);
+        _insertingAop.TryGetValue(type.TypeGuid().ToString(), out var item);
         return item?.ToArray() ?? new Func<IDataOwner, IOperation, bool>[] { };
     }
     public Action<IDataOwner, IOperation>[] GetInsertedActions(Type type)
     {
-        _insertedAop.TryGetValue(type.GUID.ToString(), out var item);
+        _insertedAop.TryGetValue(type.TypeGuid().ToString(), out var item);
         return item?.ToArray() ?? new Action<IDataOwner, IOperation>[] { };
     }
     public Func<IDataOwner, IOperation, bool>[] GetUpdatingActions(Type type)
     {
-        _updatingAop.TryGetValue(type.GUID.ToString(), out var item);
+        _updatingAop.TryGetValue(type.TypeGuid().ToString(), out var item);
         return item?.ToArray() ?? new Func<IDataOwner, IOperation, bool>[] { };
     }
     public Action<IDataOwner, IOperation>[] GetUpdatedActions(Type type)
     {
-        _updatedAop.TryGetValue(type.GUID.ToString(), out var item);
+        _updatedAop.TryGetValue(type.TypeGuid().ToString(), out var item);
         return item?.ToArray() ?? new Action<IDataOwner, IOperation>[] { };
     }
     public Func<IDataOwner, IOperation, bool>[] GetDeletingActions(Type type)
     {
-        _deletingAop.TryGetValue(type.GUID.ToString(), out var item);
+        _deletingAop.TryGetValue(type.TypeGuid().ToString(), out var item);
         return item?.ToArray() ?? new Func<IDataOwner, IOperation, bool>[] { };
     }
     public Action<IDataOwner, IOperation>[] GetDeletedActions(Type type)
     {
-        _deletedAop.TryGetValue(type.GUID.ToString(), out var item);
+        _deletedAop.TryGetValue(type.TypeGuid().ToString(), out var item);
         return item?.ToArray() ?? new Action<IDataOwner, IOperation>[] { };
     }
     #endregion
@@ -118,7 +118,7 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     /// </summary>
     public void OnDeletingAction(Type type, Func<IDataOwner, IOperation, bool> action)
     {
-        var key = type.GUID.ToString();
+        var key = type.TypeGuid().ToString();
         ConcurrentQueue<Func<IDataOwner, IOperation, bool>> funcQueue;
         if (_deletingAop.ContainsKey(key))
         {
@@ -141,7 +141,7 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     }
     public void OnDeletedAction(Type type, Action<IDataOwner, IOperation> action)
     {
-        var key = type.GUID.ToString();
+        var key = type.TypeGuid().ToString();
         ConcurrentQueue<Action<IDataOwner, IOperation>> actionQueue;
         if (_deletedAop.ContainsKey(key))
         {
@@ -164,7 +164,7 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     /// </summary>
     public void OnInsertingAction(Type type, Func<IDataOwner, IOperation, bool> action)
     {
-        var key = type.GUID.ToString();
+        var key = type.TypeGuid().ToString();
         ConcurrentQueue<Func<IDataOwner, IOperation, bool>> funcQueue;
         if (_insertingAop.ContainsKey(key))
         {
@@ -183,7 +183,7 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     }
     public void OnInsertedAction(Type type, Action<IDataOwner, IOperation> action)
     {
-        var key = type.GUID.ToString();
+        var key = type.TypeGuid().ToString();
         ConcurrentQueue<Action<IDataOwner, IOperation>> actionQueue;
         if (_insertedAop.ContainsKey(key))
         {
@@ -202,7 +202,7 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     }
     public void OnUpdatingAction(Type type, Func<IDataOwner, IOperation, bool> action)
     {
-        var key = type.GUID.ToString();
+        var key = type.TypeGuid().ToString();
         ConcurrentQueue<Func<IDataOwner, IOperation, bool>> funcQueue;
         if (_updatingAop.ContainsKey(key))
         {
@@ -221,7 +221,7 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     }
     public void OnUpdatedAction(Type type, Action<IDataOwner, IOperation> action)
     {
-        var key = type.GUID.ToString();
+        var key = type.TypeGuid().ToString();
         ConcurrentQueue<Action<IDataOwner, IOperation>> actionQueue;
         if (_updatedAop.ContainsKey(key))
         {

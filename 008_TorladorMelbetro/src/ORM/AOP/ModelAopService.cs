@@ -15,7 +15,7 @@ public abstract class ModelAopService<T> : BizBaseService, IModelAopService, IFa
     /// <summary>
     /// The key is the GUID of the concrete service type, so each subclass has its own key.
     /// </summary>
-    public virtual string Key => GetType().GUID.ToString();
+    public virtual string Key => GetType().TypeGuid().ToString();
     public Type ModelType { get; private set; } = typeof(T);
    
     public bool IsEnable { get; set; } = true;

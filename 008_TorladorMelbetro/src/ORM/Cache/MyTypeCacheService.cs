@@ -199,7 +199,7 @@ namespace Torlador.Melbetro.ORM.Cache
                 var tab = it.GetITable();
                 // Missing table metadata yields empty id, key and title columns; the short
                 // assembly name is the text before the first comma.
-                dt.Rows.Add(it.Owner.GUID, it.Owner.Name, it.Owner.FullName,
+                dt.Rows.Add(it.Owner.TypeGuid(), it.Owner.Name, it.Owner.FullName,
                     it.HasNoParametersConstructor(), it.Owner.IsAbstract, it.Owner.BaseType,
                     tab == null ? "" : tab.IdColumn, tab == null ? "" : tab.KeyColumn, tab == null ? "" : tab.TitleColumn,
                     it.GetTableName(), it.GetTableCaption(), it.Owner.Assembly.FullName.Split(',')[0], it.Owner.Assembly.FullName);

@@ -199,7 +199,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
 
             // Two threads may both compile here; TryAdd keeps the first, and the read below always
             // returns the cached entry.
-            if (!_cache.ContainsKey(target.GUID.ToString()))
+            if (!_cache.ContainsKey(target.TypeGuid().ToString()))
             {
                 ObjectBuilder result = new ObjectBuilder(target);
 
@@ -212,25 +212,25 @@ namespace Torlador.Melbetro.ORM.ClassModel
 
                 // The GUID in the name only labels the dynamic method; the delegate itself is what
                 // is cached.
-                result._handler_dataRow = (LoadByDataRow)CreateDynamicMethod("LoadByDataRow" + target.GUID, target, rowType, getValueMethod, isDBNullMethod).CreateDelegate(typeof(LoadByDataRow));
+                result._handler_dataRow = (LoadByDataRow)CreateDynamicMethod("LoadByDataRow" + target.TypeGuid(), target, rowType, getValueMethod, isDBNullMethod).CreateDelegate(typeof(LoadByDataRow));
 
                 Type dsType = typeof(IObjectBuilderDataSource);
                 getValueMethod = dsType.GetMethod("GetValue", new Type[] { typeof(string) });
                 isDBNullMethod = dsType.GetMethod("IsNull", new Type[] { typeof(string) });
-                result._handler_collection = (LoadByCollection)CreateDynamicMethod("LoadByCollection" + target.GUID, target, dsType, getValueMethod, isDBNullMethod).CreateDelegate(typeof(LoadByCollection));
+                result._handler_collection = (LoadByCollection)CreateDynamicMethod("LoadByCollection" + target.TypeGuid(), target, dsType, getValueMethod, isDBNullMethod).CreateDelegate(typeof(LoadByCollection));
 
-                if (!_cache.ContainsKey(target.GUID.ToString()))
+                if (!_cache.ContainsKey(target.TypeGuid().ToString()))
                 {
                     try
                     {
-                        _cache.TryAdd(target.GUID.ToString(), result);
+                        _cache.TryAdd(target.TypeGuid().ToString(), result);
                     }
                     catch
                     { }
                 }
             }
 
-            return _cache[target.GUID.ToString()];
+            return _cache[target.TypeGuid().ToString()];
         }
 
 
