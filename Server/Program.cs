@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -11,6 +12,7 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.Developer.HostedServices;
 using Torlador.Melbetro.Log;
+using Torlador.Melbetro.Message;
 using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.Provider;
 using Torlador.Melbetro.WebApi;
@@ -23,6 +25,11 @@ namespace Server
     /// </summary>
     public static class Program
     {
+        /// <summary>
+        /// The id of the message server's HTTP end (issue 15).
+        /// </summary>
+        public const string MessageHttpServerId = "http";
+
         public static void Main(string[] args)
         {
             Create(args).Run<Startup>();
@@ -84,6 +91,21 @@ namespace Server
 
             // Controller.GetDes reads the API description channel, which the application never adds
             app.AddCacheChannel(app.ApiDescriptionCacheChannelName, new MemoryCacheProvider<CacheObject>(ExtendAbility.None), "API描述缓存通道");
+
+            // ---- issue 15 (3, 5): the message server (017 ServerApp) and the SAAS CORS / source-IP checks (023) ----
+            // the server adapter keeps the clients' registrations and publish schedules and feeds the publish job; the
+            // CORS and source-IP middlewares of Startup find their check services in ServicesContainer
+            var messageServerAdapter = new Torlador.Melbetro.SAAS.Services.MessageServerAdapterService();
+            ServicesContainer.AddServices(messageServerAdapter, new Torlador.Melbetro.SAAS.Services.RequestCorsCheckService(),
+                new Torlador.Melbetro.SAAS.Services.RequestSourceIpCheckService());
+            ServerApp.Instance.StartAsync(messageServerAdapter, CancellationToken.None).Wait();
+            // the HTTP server end (Startup maps message/{channel}/{messagetype} to it) and the WebSocket server (009's
+            // middleware takes the sockets) are looked up in ServicesContainer; the pipe server listens on Message:PipeHost/PipePort
+            ServerApp.Instance.UseHttpApiServer(MessageHttpServerId, true, false, server => ServicesContainer.AddServices(server)).Wait();
+            ServerApp.Instance.UseWebSocketsServer("websocket", true, false, server => ServicesContainer.AddServices(server)).Wait();
+            ServerApp.Instance.UsePipeServer("pipe", settings["Message:PipeHost"] ?? "127.0.0.1", int.Parse(settings["Message:PipePort"] ?? "5301"),
+                true, false, server => { }).Wait();
+            // ---- end of issue 15 (3, 5) ----
 
             app.Build(null);
             // the Developer plug-in's start jobs: DB cache tables, API info, model schemas, enum texts; the API info is

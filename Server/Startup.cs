@@ -2,6 +2,7 @@ using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.SAAS.Extensions;
 using Torlador.Melbetro.WebApi;
 using Torlador.Melbetro.WebApi.Extensions;
 using Torlador.Melbetro.WebApi.MiddleWares;
@@ -37,6 +38,15 @@ namespace Server
             app.UseRequestCors(ServicesContainer.GetService<IRequestCorsCheckService>(null));
             app.UseRequestSourceIp(ServicesContainer.GetService<IRequestSourceIpCheckService>(null));
             app.UseUserSession(ServicesContainer.GetService<IUserSessionCheckService>(null));
+            // ---- issue 15 (3): the message server's WebSocket server, its HTTP end and the message client's callback ----
+            app.UseWebSockets();
+            app.UseWebSocketsMessageServerService();
+            app.UseEndpoints(endpoints =>
+            {
+                endpoints.Map("message/{channel}/{messagetype}", context => context.HandleMessageInServerAsync(Program.MessageHttpServerId));
+                endpoints.Map("notifymessage/{channel}/{messagetype}", context => context.HandleMessageInHostAsync());
+            });
+            // ---- end of issue 15 (3) ----
             app.UseEndpoints(endpoints => endpoints.MapControllers());
         }
     }

@@ -58,18 +58,25 @@ public sealed class P009Server
 
     public HttpClient Client => _client;
 
+    /// <summary>
+    /// The port of the program's message pipe server (Message:PipePort).
+    /// </summary>
+    public static int MessagePipePort { get; private set; }
+
     public P009Server()
     {
         lock (typeof(P009Server))
         {
         if (_client != null) return;
         var port = FreePort();
+        MessagePipePort = FreePort();
         var app = Server.Program.Create(new[]
         {
             $"--Urls=http://127.0.0.1:{port}",
             $"--Torlador:ProjectId={P013App.ProjectId}",
             $"--Torlador:ProjectKey={P013App.ProjectKey}",
-            $"--Torlador:RegistData=http://127.0.0.1:{FreePort()}/project/regist"
+            $"--Torlador:RegistData=http://127.0.0.1:{FreePort()}/project/regist",
+            $"--Message:PipePort={MessagePipePort}"
         });
         // the plug-in only hands its assembly to MVC; its type walk skips the tests' namespaces
         app.LoadPlugins(new ApiMetaPlugin(typeof(P009TestController).Assembly, "P009") { IgnoreNamespaces = new[] { "Tests" } });

@@ -701,7 +701,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
                     Console.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss fff")+"-[MESSAGE_NO_DATA] 收到的消息数据为空");
                     return;
                 }
-                MessageEntity messageInfo = MessageEntity.Parse(uploadDataBytes, MessageFromHostType.Client);
+                MessageEntity messageInfo = MessageEntity.Parse(uploadDataBytes, MessageFromHostType.Server);
                 messageInfo.FromIp = clientIp;
                 var client = ServicesContainer.GetService<IClientMessageSendChannelHubService>();
                 var replyChannel = client.GetChannel<IClientMessageChannel>(messageInfo.ReplayChannelName);

@@ -69,8 +69,12 @@ internal class WebSocketClientHostedService : BackgroundService
                          {
                          });
 
-                         // Connect is not awaited, so the state is checked right away and a
-                         // connection still opening is retried on the next pass.
+                         // Connect returns at its first await: wait while the socket is still
+                         // connecting, so that an opened connection starts receiving here.
+                         while (messageChannel.State == System.Net.WebSockets.WebSocketState.Connecting)
+                         {
+                             await Task.Delay(100);
+                         }
                          if (messageChannel.State == System.Net.WebSockets.WebSocketState.Open)
                          {
                              // The receive is awaited so its exceptions land in this catch and are

@@ -1,5 +1,4 @@
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.DBContext;
 using Torlador.Melbetro.Message;
 using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.SAAS.Core;
@@ -20,6 +19,8 @@ namespace Torlador.Melbetro.SAAS.Services
         {
         }
 
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
         #endregion
 
         #region 公共方法
@@ -27,12 +28,12 @@ namespace Torlador.Melbetro.SAAS.Services
         /// <summary>
         /// 检查客户端配置
         /// </summary>
-        /// <param name="clientId"></param>
-        /// <param name="clientSecret"></param>
+        /// <param name="owner"></param>
         /// <param name="hostKey"></param>
+        /// <param name="authorizationCode"></param>
         /// <param name="description"></param>
         /// <returns></returns>
-        public bool CheckClientHost(string clientId, string clientSecret, string hostKey, string description)
+        public bool CheckClientHost(IOwner owner, string hostKey, string authorizationCode, string description)
         {
             return true;
         }
@@ -40,10 +41,13 @@ namespace Torlador.Melbetro.SAAS.Services
         /// <summary>
         /// 注册客户端端点配置
         /// </summary>
-        /// <param name="clientId"></param>
+        /// <param name="owner"></param>
         /// <param name="hostKey"></param>
-        /// <param name="description"></param>
-        public IMessageClientApplication RegisterClientHost(string clientId, string hostKey, int interval, string description)
+        /// <param name="authorizationCode"></param>
+        /// <param name="interval"></param>
+        /// <param name="hostProgram"></param>
+        /// <param name="fromIp"></param>
+        public IMessageClientApplication RegisterClientHost(IOwner owner, string hostKey, string authorizationCode, int interval, string hostProgram, string fromIp)
         {
             return null;
         }
@@ -51,10 +55,11 @@ namespace Torlador.Melbetro.SAAS.Services
         /// <summary>
         /// 更新端点状态
         /// </summary>
+        /// <param name="owner"></param>
         /// <param name="clientId"></param>
         /// <param name="hostKey"></param>
         /// <param name="status"></param>
-        public void UpdateClientHostStatus(string clientId, string hostKey, string status)
+        public void UpdateClientHostStatus(IOwner owner, string clientId, string hostKey, string status)
         {
         }
 
