@@ -97,8 +97,42 @@ namespace Server
                 services.AddHostedService<SyncModelSchemasService>();
                 services.AddHostedService<SyncEnumItemsService>();
             });
+            AddSaasHosts(app, settings);
             app.WebHostBuilder.UseUrls(settings["Urls"] ?? "http://127.0.0.1:5000");
             return app;
+        }
+
+        /// <summary>
+        /// The hosts of 015 (jobs), 017 (message client) and 027 (workflow), joined to the SAAS platform by 023's hosted
+        /// services through its SDK services: the SDK clients (Torlador.SDK, handed to 011, whose SDK reference service is
+        /// the ISDKClientService) log in with the settings Saas:LoginUrl, ClientId and Authorization; the job host initialises
+        /// with the program's JobHostService; the message client host starts when MessageClient:ServerEndpoint names a
+        /// message server (its HTTP channel's settings are read from the inner cache, where they are written here).
+        /// </summary>
+        private static void AddSaasHosts(WebApplication app, IConfiguration settings)
+        {
+            IConfigurationSection saas = settings.GetSection("Saas");
+            var sdkReferences = ServicesContainer.GetService<Torlador.Melbetro.SDK.ISDKReferenceService>();
+            sdkReferences.AddSDKReferences(typeof(Torlador.SDK.Job.Client).Assembly);
+            sdkReferences.SyncSDKReferences(Torlador.Melbetro.Extensions.DateTimeExtension.ToLongTimeStamp(DateTime.Now));
+            var sdkClients = ServicesContainer.GetService<Torlador.Melbetro.SDK.ISDKClientService>();
+            foreach (var clientType in sdkClients.GetClientTypes())
+            {
+                sdkClients.SetSDKReference(clientType, saas["LoginUrl"], saas["ClientId"], saas["Authorization"]);
+            }
+            ServicesContainer.AddServices(new Torlador.Melbetro.SAAS.SDKServices.JobSDKClientService(),
+                new Torlador.Melbetro.SAAS.SDKServices.MessageSDKClientService(), new Torlador.Melbetro.SAAS.Hosts.MessageClientHostService());
+            var jobHost = new Server.Hosts.JobHostService();
+            app.HostBuilder.ConfigureServices((context, services) => services.AddSingleton<Torlador.Melbetro.SAAS.Hosts.IJobClientHostService>(jobHost));
+            app.AddHostedService<Torlador.Melbetro.SAAS.HostedServices.SDKClientRegisterHostedService>();
+            app.AddHostedService<Torlador.Melbetro.SAAS.HostedServices.JobHostHostedService>();
+            app.AddHostedService<Torlador.Melbetro.SAAS.HostedServices.WorkflowHostHostedService>();
+            if (!string.IsNullOrEmpty(settings["MessageClient:ServerEndpoint"]))
+            {
+                WebApplication.PutDataToCache(app.ApplicationInnerCacheChannelName, "MessageClient:ServerEndpoint", settings["MessageClient:ServerEndpoint"], DateTime.MaxValue);
+                WebApplication.PutDataToCache(app.ApplicationInnerCacheChannelName, "MessageClient:ClientCallbackUrl", settings["MessageClient:ClientCallbackUrl"], DateTime.MaxValue);
+                app.AddHostedService<Torlador.Melbetro.SAAS.HostedServices.MessageHostWithHttpChannelHostedService>();
+            }
         }
 
         /// <summary>

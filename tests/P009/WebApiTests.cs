@@ -69,7 +69,9 @@ public sealed class P009Server
             $"--Urls=http://127.0.0.1:{port}",
             $"--Torlador:ProjectId={P013App.ProjectId}",
             $"--Torlador:ProjectKey={P013App.ProjectKey}",
-            $"--Torlador:RegistData=http://127.0.0.1:{FreePort()}/project/regist"
+            $"--Torlador:RegistData=http://127.0.0.1:{FreePort()}/project/regist",
+            // no message client host (023) in this process: 017's tests start its message HostedApp with their own channel
+            "--MessageClient:ServerEndpoint="
         });
         // the plug-in only hands its assembly to MVC; its type walk skips the tests' namespaces
         app.LoadPlugins(new ApiMetaPlugin(typeof(P009TestController).Assembly, "P009") { IgnoreNamespaces = new[] { "Tests" } });

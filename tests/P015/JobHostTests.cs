@@ -3,8 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json;
 using System.Threading.Tasks;
+using Tests.P009;
 using Tests.P013;
+using Tests.P023;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
@@ -12,7 +15,6 @@ using Torlador.Melbetro.Job;
 using Torlador.Melbetro.Job.Contents;
 using Torlador.Melbetro.Job.Handlers;
 using Torlador.Melbetro.Job.Messages;
-using Torlador.Melbetro.Job.Providers;
 using Torlador.Melbetro.Message;
 using Xunit;
 // 017 (Message) has a HostedApp too
@@ -24,21 +26,20 @@ namespace Tests.P015;
 /// A local job: the worker's schedule and content, the GC provider.
 /// </summary>
 [JobWorker("p015 gc", 2L)]
-public class P015GcWorker : JobWorker<GCTimerProvider, GCJob>
+public class P015GcWorker : JobWorker<Torlador.Melbetro.Job.Providers.GCTimerProvider, GCJob>
 {
     public override Task<GCJob> GetJobContentAsync(IOwner owner, ITimerJob job, long time = 0) => Task.FromResult(new GCJob());
     public override IMonitorInfo GetMonitorInfo() => null;
 }
 
+/// <summary>
+/// The job host of the started program (015's HostedApp, started by 023's JobHostHostedService with the program's
+/// providers) and the SAAS platform stand-in's job server, reached through the job SDK client.
+/// </summary>
 [Collection(P013App.Name)]
-public class JobHostTests
+public class JobHostTests : IClassFixture<P009Server>
 {
-    private readonly P013App _app;
-
-    public JobHostTests(P013App app)
-    {
-        _app = app;
-    }
+    private static string HostKey => HostedApp.Instance.HostKey;
 
     private static async Task Until(Func<bool> condition, int seconds = 30)
     {
@@ -50,74 +51,96 @@ public class JobHostTests
         Assert.True(condition());
     }
 
-    [Fact]
-    public async Task StartRegistersTheHostAndPullsTheRemoteJobs()
+    /// <summary>
+    /// A job of the platform's operators for this host, with its content.
+    /// </summary>
+    private static string AddJob(string name, IJobContent content, long interval, long endTime = 0, string runHostId = null)
     {
-        var server = await P015JobServer.StartAsync();
+        var key = name + "-" + Guid.NewGuid().ToString("N");
+        SaasPlatform.AddJob(new Torlador.SDK.Job.TimerJob
+        {
+            Key = key, Title = name, RunHostId = runHostId ?? HostKey, JobFrom = JobFromType.Remote, ManualEnabled = true,
+            ContentType = content.GetType().FullName, Content = JsonSerializer.Serialize(content, content.GetType()),
+            Type = ScheduleType.Interval, IsInterval = true, Interval = interval,
+            EndTime = endTime
+        });
+        return key;
+    }
 
-        await Until(() => HostedApp.Instance.IsRegister && server.RemoteJobsAsked > 0);
-        var host = ServicesContainer.GetService<ITimerHostService>();
-        Assert.Equal(120, host.IntervalForHearting);
-        Assert.Equal(600, host.IntervalForLoadJob);
+    private static Task<JsonElement> Notice(string key, JobClientNoticeType type) =>
+        SaasPlatform.WaitAsync("notices", n => n.Get("key") == key && n.Get("message") == type.ToString());
+
+    private static async Task StartedAsync()
+    {
+        await Until(() => HostedApp.Instance.IsRegister);
     }
 
     [Fact]
-    public async Task RemoteCodeJobRunsOnItsScheduleAndClosesAtItsEnd()
+    public async Task TheProgramRegistersItsHostWithTheJobServerAndTakesItsIntervals()
     {
-        var server = await P015JobServer.StartAsync();
-        server.AddJob("p015-code", new CodeExecuteJob { Language = CodeLanguage.CSharp, Code = "6 * 7" }, 1, DateTime.Now.ToLongTimeStamp() + 2500);
+        await StartedAsync();
 
+        await SaasPlatform.WaitAsync("hosts", h => h.Get("hostKey") == HostKey);
+        Assert.Equal(600, ServicesContainer.GetService<ITimerHostService>().IntervalForLoadJob);
+    }
+
+    [Fact]
+    public async Task ARemoteCodeJobRunsOnItsScheduleAndClosesAtItsEndAndItsLogsReachTheJobServer()
+    {
+        await StartedAsync();
+        var key = AddJob("p015-code", new CodeExecuteJob { Language = CodeLanguage.CSharp, Code = "6 * 7" }, 1, DateTime.Now.ToLongTimeStamp() + 2500);
+
+        // the host's next load of its jobs
         ServicesContainer.GetService<ITimerHostService>().LoadRemoteJobs();
 
-        var done = await server.WaitNoticeAsync("p015-code", JobClientNoticeType.RunSuccess);
-        Assert.EndsWith("42", done.Text);
-        await server.WaitNoticeAsync("p015-code", JobClientNoticeType.Closed);
+        Assert.EndsWith("42", (await Notice(key, JobClientNoticeType.RunSuccess)).Get("text"));
+        await Notice(key, JobClientNoticeType.Closed);
+        await SaasPlatform.WaitAsync("logs", l => l.Get("key") == key && l.Get("type") == "timer");
     }
 
     [Fact]
-    public async Task ExecuteMessageRunsTheHttpRequestJob()
+    public async Task TheJobServersExecuteNoticeRunsTheHttpRequestJob()
     {
-        var server = await P015JobServer.StartAsync();
+        await StartedAsync();
         using var listener = Listen(out var url);
-        server.AddJob("p015-http", new HttpRequestJob { Url = url, Method = "POST", FormData = "a=1" }, 3600);
+        var key = AddJob("p015-http", new HttpRequestJob { Url = url, Method = "POST", FormData = "a=1" }, 3600);
 
-        var message = new JobActionMessage { JobKey = "p015-http", Action = JobActionType.Execution, Text = "立即执行" };
+        var message = new JobActionMessage { JobKey = key, Action = JobActionType.Execution, Text = "立即执行" };
         var result = await new JobActionMessageHandler().HandleMessageAsync(null, new MessageEntity(message, MessageFromHostType.Server), null);
 
         Assert.True(result.Success, result.Message);
         var context = await listener.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(30));
         Assert.Equal("a=1", new StreamReader(context.Request.InputStream).ReadToEnd());
         Answer(listener, context);
-        await server.WaitNoticeAsync("p015-http", JobClientNoticeType.RunSuccess);
+        await Notice(key, JobClientNoticeType.RunSuccess);
     }
 
     [Fact]
-    public async Task JobWorkerIsRegisteredAndRunsOnItsSchedule()
+    public async Task AJobWorkerIsRegisteredWithTheJobServerAndRunsOnItsSchedule()
     {
-        var server = await P015JobServer.StartAsync();
+        await StartedAsync();
 
         HostedApp.Instance.AddJobWorker<P015GcWorker>();
 
         var key = ServicesContainer.GetService<ITimerHostService>().GetJobWorkerList().OfType<P015GcWorker>().Single().Job.JobKey;
-        Assert.Contains(server.Registered, job => job.JobKey == key);
-        await server.WaitNoticeAsync(key, JobClientNoticeType.RunSuccess);
+        await SaasPlatform.WaitAsync("jobs", job => job.Get("key") == key);
+        await Notice(key, JobClientNoticeType.RunSuccess);
     }
 
     [Fact]
     public async Task JobsOfAnotherHostAreNotLoadedAndABadUrlFails()
     {
-        var server = await P015JobServer.StartAsync();
+        await StartedAsync();
         var actions = ServicesContainer.GetService<ITimerJobActionService>();
-        server.AddJob("p015-other", new CodeExecuteJob { Language = CodeLanguage.CSharp, Code = "1" }, 1, runHostId: "another-host");
-        server.AddJob("p015-badurl", new HttpRequestJob { Url = "ftp://127.0.0.1/x" }, 3600);
+        var other = AddJob("p015-other", new CodeExecuteJob { Language = CodeLanguage.CSharp, Code = "1" }, 1, runHostId: "another-host");
+        var badUrl = AddJob("p015-badurl", new HttpRequestJob { Url = "ftp://127.0.0.1/x" }, 3600);
 
-        actions.PutJobToQueue("p015-other", JobActionType.Load, "按计划加载");
-        actions.PutJobToQueue("p015-badurl", JobActionType.Execution, "立即执行");
+        actions.PutJobToQueue(other, JobActionType.Load, "按计划加载");
+        actions.PutJobToQueue(badUrl, JobActionType.Execution, "立即执行");
 
-        await server.WaitNoticeAsync("p015-other", JobClientNoticeType.Other);
-        Assert.DoesNotContain(server.Notices, n => n.Key == "p015-other" && n.Type == JobClientNoticeType.Load);
-        var failed = await server.WaitNoticeAsync("p015-badurl", JobClientNoticeType.RunFailure);
-        Assert.Contains("不是有效的Uri地址", failed.Text);
+        await Notice(other, JobClientNoticeType.Other);
+        Assert.DoesNotContain(SaasPlatform.List("notices"), n => n.Get("key") == other && n.Get("message") == nameof(JobClientNoticeType.Load));
+        Assert.Contains("不是有效的Uri地址", (await Notice(badUrl, JobClientNoticeType.RunFailure)).Get("text"));
     }
 
     /// <summary>

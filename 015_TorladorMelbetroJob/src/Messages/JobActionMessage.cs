@@ -5,6 +5,7 @@ namespace Torlador.Melbetro.Job.Messages
     /// <summary>
     /// 任务活动消息：管理端通知任务主机对指定任务执行动作（加载、卸载、立即执行）
     /// </summary>
+    [MessageSchemaBound(typeof(IJobActionMessage))]
     public class JobActionMessage : SubscribeMessage, IJobActionMessage
     {
         public override bool DefaultReceipt { get; set; }

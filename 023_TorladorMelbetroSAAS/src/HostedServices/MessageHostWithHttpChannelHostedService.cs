@@ -34,9 +34,10 @@ namespace Torlador.Melbetro.SAAS.HostedServices
 			await Task.Run(async () =>
 			{
 
-				await HostedApp.Instance.StartAsync(
-					 new MessageHostAdapterBySDKService(HostedApp.Instance.HostKey),
-					 stoppingToken);
+				var hostAdapter = new MessageHostAdapterBySDKService(HostedApp.Instance.HostKey);
+				// registered: the client host service gives its channel settings
+				ServicesContainer.AddServices(hostAdapter);
+				await HostedApp.Instance.StartAsync(hostAdapter, stoppingToken);
 				await HostedApp.Instance.SubscribeAsync<JobActionMessageHandler>();
 				await HostedApp.Instance.PublisherRegisterAsync<JobActionMessage>();
 				await adapterService.InitialMessageHost();

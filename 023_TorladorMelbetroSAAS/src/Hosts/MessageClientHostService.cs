@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Torlador.Melbetro.Attributes;
 using Torlador.Melbetro.Core;
@@ -8,6 +10,7 @@ using Torlador.Melbetro.Message.Handlers;
 
 namespace Torlador.Melbetro.SAAS.Hosts
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 消息客户端的SAAS主机功能
     /// </summary>
@@ -18,9 +21,17 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// process.
         /// </summary>
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
-        public MessageClientHostService() : base()
+        public MessageClientHostService() : base(false)
         {
         }
+        public override IMonitorInfo GetMonitorInfo() => null;
+
+        /// <summary>
+        /// The channel settings are the message host adapter's (the one HostedApp started with).
+        /// </summary>
+        public IMessageHttpClientConfig GetMessageHttpClientConfig() => GetService<IMessageHostAdapterService>()?.GetMessageHttpClientConfig();
+        public IMessageWebSocketClientConfig GetMessageWebSocketClientConfig() => GetService<IMessageHostAdapterService>()?.GetMessageWebSocketClientConfig();
+        public IMessagePipeClientConfig GetMessagePipeClientConfig() => GetService<IMessageHostAdapterService>()?.GetMessagePipeClientConfig();
 
         /// <summary>
         /// 验证AccessToken是否有效
@@ -57,6 +68,8 @@ namespace Torlador.Melbetro.SAAS.Hosts
             this.LogInfo(ResultCode.SubscriberRegister, key, typeof(THandler).FullName);
         }
 
+        public Task Subscribe<THandler>() where THandler : class, IMessageHandlerService, new() => SubscribeAsync<THandler>();
+
         /// <summary>
         /// 指定发布者信息
         /// </summary>
@@ -67,6 +80,17 @@ namespace Torlador.Melbetro.SAAS.Hosts
             // The public entry narrows TMessage to PublishMessage, while the private method
             // accepts any IMessage so that initialisation can register other message types.
             await PublisherRegisterInnerAsync<TMessage>();
+        }
+
+        public Task PublisherRegister<TMessage>() where TMessage : IMessage => PublisherRegisterInnerAsync<TMessage>();
+
+        /// <summary>
+        /// 指定发布者信息: the type named (017 HostedApp registers a publisher by its message type)
+        /// </summary>
+        public Task PublisherRegister(string messageType, string description = null)
+        {
+            var msgType = AppDomain.CurrentDomain.GetAssemblies().Select(item => item.GetType(messageType)).First(item => item != null);
+            return (Task)GetType().GetMethod(nameof(PublisherRegisterInnerAsync), BindingFlags.Instance | BindingFlags.NonPublic).MakeGenericMethod(msgType).Invoke(this, null);
         }
 
         /// <summary>
@@ -93,7 +117,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// 消息托管的初始化
         /// </summary>
         /// <returns></returns>
-        public virtual async Task InitialMessageHostAsync()
+        public virtual async Task InitialMessageHost()
         {
             // The built-in job action handler is subscribed first and its publisher registered
             // second, so that job messages flow in both directions.
@@ -111,7 +135,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// <param name="cronExpression">用于指示在将来的某个时间发布这个消息</param>
         /// <param name="desc">消息备注描述性信息</param>
         /// <returns>向消息通道提交消息发布的请求结果</returns>
-        public async Task SubmitPublishMessageRequestAsync(IMessage msg, MessagePublishPolicy publishPolicy = MessagePublishPolicy.OnlyOnce, bool receipt = true, string cronExpression = "", string desc = "")
+        public async Task SubmitPublishMessageRequest(IMessage msg, MessagePublishPolicy publishPolicy = MessagePublishPolicy.OnlyOnce, bool receipt = true, string cronExpression = "", string desc = "")
         {
             // This overload requires a started host, while the IPublishMessage overload below does
             // not check.
@@ -127,10 +151,19 @@ namespace Torlador.Melbetro.SAAS.Hosts
         /// 提交待发布的消息
         /// </summary>
         /// <returns></returns>
-        public async Task SubmitPublishMessageRequestAsync(IPublishMessage message)
+        public async Task SubmitPublishMessageRequest(IPublishMessage message)
         {
             var submitResult = await HostedApp.Instance.SubmitPublishMessageRequest(message);
             this.LogInfo(ResultCode.RequestPublishMessage, string.IsNullOrEmpty(message.Description) ? "空" : message.Description, message.GetType().FullName, message.Key, string.IsNullOrEmpty(message.CronExpression) ? "空" : message.CronExpression, submitResult.Success ? "成功" : "失败," + submitResult.Message);
+        }
+
+        /// <summary>
+        /// 提交待发布的消息, 返回提交结果
+        /// </summary>
+        public new async Task<SendMessageResult> SendMessageAsync(IPublishMessage message)
+        {
+            var submitResult = await HostedApp.Instance.SubmitPublishMessageRequest(message);
+            return new SendMessageResult(submitResult.Success, submitResult.Message, submitResult.Data);
         }
 
         public object[] GetAllHandlersInfo()

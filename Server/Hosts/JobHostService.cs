@@ -1,0 +1,24 @@
+using System.Threading.Tasks;
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Job.Providers;
+using Torlador.Melbetro.SAAS.Hosts;
+
+namespace Server.Hosts
+{
+    /// <summary>
+    /// The program's job host (023 JobHostHostedService starts 015's HostedApp and then initialises it through this service):
+    /// 015's providers run the jobs of their content type, the C# script, HTTP request and GC jobs the job server hands out.
+    /// </summary>
+    public class JobHostService : JobClientHostServiceBase
+    {
+        public override IMonitorInfo GetMonitorInfo() => null;
+
+        public override Task InitialJobHost()
+        {
+            AddJobProvider<CodeExecuteTimerProvider>();
+            AddJobProvider<HttpRequestTimerProvider>();
+            AddJobProvider<GCTimerProvider>();
+            return Task.CompletedTask;
+        }
+    }
+}
