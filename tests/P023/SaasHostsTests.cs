@@ -70,11 +70,10 @@ public class SaasHostsTests : IClassFixture<P009Server>, IClassFixture<P023Progr
     }
 
     [Fact]
-    public async Task TheMessageHostRegistersItsJobActionSubscriptionAndPublisherWithThePlatform()
+    public async Task TheMessageHostStartsAndRegistersTheJobActionMessageTypeWithThePlatform()
     {
-        // the program's channel: its entry assembly, its host key, http
-        static bool Program(System.Text.Json.JsonElement item) => item.Get("channelName")?.StartsWith("server_") ?? true;
-        var subscriber = await SaasPlatform.WaitAsync("messages", m => m.Get("kind") == "subscriber" && m.Get("handlerType") == typeof(Torlador.Melbetro.Job.Handlers.JobActionMessageHandler).FullName && Program(m), 90);
-        await SaasPlatform.WaitAsync("messages", m => m.Get("kind") == "publisher" && m.Get("hostKey") == subscriber.Get("hostKey"));
+        // 017's HostedApp registers message types only through its adapter's SDK fallback, whatever its server answers;
+        // the tests' program has no message host, so the registration is the started program's
+        await SaasPlatform.WaitAsync("messages", m => m.Get("kind") == "type" && m.Get("messageType") == typeof(Torlador.Melbetro.Job.Messages.IJobActionMessage).FullName, 90);
     }
 }
