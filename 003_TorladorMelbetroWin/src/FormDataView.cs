@@ -78,7 +78,7 @@ namespace Torlador.Melbetro.Win
             // every panel, in the order they were added.
             if (index>_fsList.Count-1)
             {
-                throw new Exception("index 超出数组长度。");
+                throw new System.Exception("index 超出数组长度。");
             }
             if (index<0)
             {
@@ -101,7 +101,7 @@ namespace Torlador.Melbetro.Win
             // the last panel throws.
             if (index > _fsList.Count - 1)
             {
-                throw new Exception("index 超出数组长度。");
+                throw new System.Exception("index 超出数组长度。");
             }
             if (index<0)
             {
@@ -125,7 +125,7 @@ namespace Torlador.Melbetro.Win
             // then throws ArgumentOutOfRangeException. The methods below behave the same way.
             if (index > _fsList.Count - 1)
             {
-                throw new Exception("index 超出数组长度。");
+                throw new System.Exception("index 超出数组长度。");
             }
             // With no objects given, objs is an empty array, not null.
             _fsList[index].SetDataSource(objs);
@@ -141,7 +141,7 @@ namespace Torlador.Melbetro.Win
         {
             if (index > _fsList.Count - 1)
             {
-                throw new Exception("index 超出数组长度。");
+                throw new System.Exception("index 超出数组长度。");
             }
             return _fsList[index].GetObjectList<T>();
         }
@@ -156,7 +156,7 @@ namespace Torlador.Melbetro.Win
         {
             if (index > _fsList.Count - 1)
             {
-                throw new Exception("index 超出数组长度。");
+                throw new System.Exception("index 超出数组长度。");
             }
             return _fsList[index].GetCurrentObject<T>();
         }
@@ -171,7 +171,7 @@ namespace Torlador.Melbetro.Win
         {
             if (index > _fsList.Count - 1)
             {
-                throw new Exception("index 超出数组长度。");
+                throw new System.Exception("index 超出数组长度。");
             }
             _fsList[index].SetDataPosition(objectIndex, type);
         }

@@ -32,7 +32,9 @@ namespace Torlador.Melbetro.Win
         {
             InitializeComponent();
             // Reading Handle here creates the window handle before the form is first shown.
-            Tool.Win32API.DisableFormSysMenuButton(Handle);
+            // user32 is Windows only (Mono on Linux has no such library)
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                Win32.Win32API.DisableFormSysMenuButton(Handle);
         }
 
         MultiLineMessageBoxInfoType InfoType
@@ -267,7 +269,7 @@ namespace Torlador.Melbetro.Win
                 // prints from it.
                 printPreviewDialog.ShowDialog();
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 MessageBox.Show("文本打印失败。" + ex.Message, "提示信息", MessageBoxButtons.OK);
             }

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.ORM;
 
 namespace Torlador.Melbetro.Win.DataControls
 { 

@@ -99,7 +99,7 @@ namespace Torlador.Melbetro.Win.DataControls
                 // disabled.
                 work.RunWorkerAsync(); 
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 this.Enabled = false; 
             }
@@ -150,7 +150,7 @@ namespace Torlador.Melbetro.Win.DataControls
                 // dropped here.
                 this.BeginInvoke(SetDataSourceDelegate, datasource);
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
             }
             finally

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
-using Torlador.Melbetro.BizModel;
-using Torlador.Melbetro.Facade;
+using Torlador.Melbetro.ORM.BizModel;
+using Torlador.Melbetro.ORM.DBSchema;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM;
 

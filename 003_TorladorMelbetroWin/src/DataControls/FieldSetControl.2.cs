@@ -1,7 +1,7 @@
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.ORM;
 using System.Windows.Forms;
 

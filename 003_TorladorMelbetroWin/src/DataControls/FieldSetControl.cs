@@ -1,8 +1,11 @@
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.ORM.DBSchema;
+using Torlador.Melbetro.Attributes;
+using Torlador.Melbetro.Hook;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -130,7 +133,7 @@ namespace Torlador.Melbetro.Win.DataControls
 
         public void SetText()
         {
-            this.Text = _modelSchema.GetITable().OldName;
+            this.Text = _modelSchema.GetITable().Caption;
 
             // A GroupBox parent shows only the table caption. Other parents get the caption plus a
             // suffix chosen by the current object's Dirty state.
@@ -138,13 +141,13 @@ namespace Torlador.Melbetro.Win.DataControls
                 return;
             if (Parent is GroupBox)
             {
-                this.Parent.Text = _modelSchema.GetITable().OldName;
+                this.Parent.Text = _modelSchema.GetITable().Caption;
             }
             else
             {
                 var b = GetCurrentObject<IBizObject>();
                 if (this.Parent != null)
-                    Parent.Text = base.Text + (b != null && b.HasState(ObjectStateType.Dirty) ? "-" + b.Text : " *");
+                    Parent.Text = base.Text + (b != null && b.HasState(ObjectStateType.Update) ? "-" + b.Text : " *");
             }
         }
 
@@ -202,7 +205,7 @@ namespace Torlador.Melbetro.Win.DataControls
         {
             // FindControl returns null for an unknown column, so Text then throws
             // NullReferenceException.
-            get { return this.FindControl(string.Format(INPUT_CONTROL_FORMAT_NAME, _modelSchema.GetITable().TableName, columnName)).Text; }
+            get { return this.FindControl(string.Format(INPUT_CONTROL_FORMAT_NAME, _modelSchema.GetITable().Name, columnName)).Text; }
         }
 
         public string this[string objectName, bool isControlName]
@@ -211,7 +214,7 @@ namespace Torlador.Melbetro.Win.DataControls
             {
                 if (isControlName)
                     return this.FindControl(objectName).Text;
-                return this.FindControl(string.Format(INPUT_CONTROL_FORMAT_NAME, _modelSchema.GetITable().TableName, objectName)).Text;
+                return this.FindControl(string.Format(INPUT_CONTROL_FORMAT_NAME, _modelSchema.GetITable().Name, objectName)).Text;
             }
         }
 
@@ -313,7 +316,7 @@ namespace Torlador.Melbetro.Win.DataControls
         private void InitialControlsInvoke()
         {
             _isBusy = true;
-            List<PropertyInfo> infos = new List<PropertyInfo>(this._modelSchema.GetProperties(PropertyFlag.Visible));
+            List<PropertyInfo> infos = new List<PropertyInfo>(this._modelSchema.GetProperties(ViewFlag.VisbileOnDetail));
             // Fields are placed in ascending ColumnIndex order.
             infos.Sort(Compare);
             if (Parent is GroupBox)
@@ -381,11 +384,11 @@ namespace Torlador.Melbetro.Win.DataControls
                 ForeignerKeyAttribute fkAttr = p.GetCustomAttribute<ForeignerKeyAttribute>();
                 // Only a foreign key to another type gets a lookup dropdown. A key to the
                 // control's own type falls through to the type-based inputs.
-                if (fkAttr != null && fkAttr.Type != type)
+                if (fkAttr != null && fkAttr.ModelType != type)
                 {
                     ComboBox ctr = new ComboBox();
                     ctr.DropDownStyle = ComboBoxStyle.DropDown;
-                    _controlDataSourceContanier.BindingDataSource(ctr, fkAttr.Type, fkAttr.ValueColumn, fkAttr.DisplayColumn);
+                    _controlDataSourceContanier.BindingDataSource(ctr, fkAttr.ModelType, fkAttr.KeyColumn, fkAttr.TextColumnFormatString);
 
                     input = ctr;
                     this.ControlDataBindings.Add(new ControlDataBinding(input, "SelectedValue", this.ObjectType, p.Name));
@@ -428,7 +431,7 @@ namespace Torlador.Melbetro.Win.DataControls
                 input.KeyDown += FieldsControl_KeyDown;
 
                 this.Controls.Add(input);
-                if (fkAttr != null && fkAttr.Type != type)
+                if (fkAttr != null && fkAttr.ModelType != type)
                 {
                     var b = new Button();
                     // The add button sits 5 px right of its input, outside the grid.
@@ -441,7 +444,7 @@ namespace Torlador.Melbetro.Win.DataControls
                     {
                         if (fkAttr != null)
                         {
-                            var winDataView = new FormDataView(fkAttr.Type);
+                            var winDataView = new FormDataView(fkAttr.ModelType);
                             winDataView.ShowDialog();
                         }
                     };
@@ -456,7 +459,7 @@ namespace Torlador.Melbetro.Win.DataControls
             {
                 // The label was already added without its input, so the slot is kept here.
                 ++_countCorrect;
-                new MyException<ErrorCodes>(ErrorCodes.Undefined).Submit(OperationType.Others, "AddInputControl()", e.ToString());
+                new ExceptionHook<ErrorCodes>(ErrorCodes.Undefined, "AddInputControl()", e.ToString()).Submit(OperationType.CommitAndError);
             }
         }
 
@@ -601,7 +604,7 @@ namespace Torlador.Melbetro.Win.DataControls
             }
             catch (System.Exception x)
             {
-                new MyException<ErrorCodes>(ErrorCodes.Undefined).Submit(OperationType.Others, "SetDataPosition()", x.ToString());
+                new ExceptionHook<ErrorCodes>(ErrorCodes.Undefined, "SetDataPosition()", x.ToString()).Submit(OperationType.CommitAndError);
             }
 
             BindingData();

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Torlador.Melbetro.Facade;
+using Torlador.Melbetro.ORM.DBSchema;
 using Torlador.Melbetro.Core;
 
 namespace Torlador.Melbetro.Win.DataControls

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using System.Windows.Forms;
 
 namespace Torlador.Melbetro.Win.DataControls
@@ -29,7 +29,7 @@ namespace Torlador.Melbetro.Win.DataControls
         public virtual void SetDataSource(MajorSubObject<T1, T2> obj)
         {
             if (Parent != null)
-                throw new Exception("Call SetDataSource(T1 obj, IEnumerable<T2> list) must before control added parent control. ");
+                throw new System.Exception("Call SetDataSource(T1 obj, IEnumerable<T2> list) must before control added parent control. ");
             SetDataSource<MajorSubObject<T1, T2>>(obj);
         }
         #region IDataControl<MajorSubControl<T1,T2>> 成员

@@ -2,8 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Torlador.Melbetro.BizModel;
+using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Relations;
 
 namespace Torlador.Melbetro.Win.DataControls
 {
@@ -82,8 +83,11 @@ namespace Torlador.Melbetro.Win.DataControls
         public void SetText()
         {
             // Inside a GroupBox the parent caption is just Text. Otherwise the header record
-            // decides the suffix: "-" plus its text while it is in the AddNew state, otherwise "
-            // *".
+            // decides the suffix: "-" plus its text while it is in the New state, otherwise "
+            // *". Before it has a parent (SetDataSource of one object must come first) there is
+            // none to set.
+            if (Parent == null)
+                return;
             if (Parent is GroupBox)
                 Parent.Text = this.Text;
             else
@@ -91,7 +95,7 @@ namespace Torlador.Melbetro.Win.DataControls
                 IBizObject o = _filedSet.GetCurrentObject<IBizObject>();
                 if (o != null)
                 {
-                    Parent.Text = Text + (o.HasState(ObjectStateType.AddNew) ? "-" + o.Text : " *");
+                    Parent.Text = Text + (o.HasState(ObjectStateType.New) ? "-" + o.Text : " *");
                 }
             }
         }
@@ -107,14 +111,16 @@ namespace Torlador.Melbetro.Win.DataControls
         }
 
         /// <summary>
-        /// Pending edits from both child controls are written back first. The grid rows are then
-        /// attached to the item at _currentIndex, which nothing here changes from 0.
+        /// Pending edits from both child controls are written back first. The grid rows then
+        /// become the details of the item at _currentIndex, which nothing here changes from 0.
         /// </summary>
         public T GetCurrentObject<T>() where T : class
         {
             _filedSet.WriteValue();
             _objectGrid.WriteValue();
             IMajorSubObjects obj = _dataSource[_currentIndex] as IMajorSubObjects;
+            // the grid's rows are the details (AddSubs adds to those there)
+            obj.ClearSubs();
             obj.AddSubs<IObject>(_objectGrid.GetObjectList<IObject>());
             return obj as T;
         }

@@ -7,7 +7,9 @@ using System.Windows.Forms;
 using System.Windows;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM;
-using Torlador.Melbetro.ModelProvider;
+using Torlador.Melbetro.ORM.ClassModel;
+using Torlador.Melbetro.ORM.DBSchema;
+using Torlador.Melbetro.Attributes;
 
 namespace Torlador.Melbetro.Win.DataControls
 {
@@ -63,7 +65,7 @@ namespace Torlador.Melbetro.Win.DataControls
             ITableField table = null;
 
             String text = "";
-            PropertyInfo[] properties = MyType.GetType(t, false).GetProperties(PropertyFlag.LANG);
+            PropertyInfo[] properties = MyType.GetType(t, false).GetProperties(ViewFlag.VisbileOnList);
             Columns.Clear();
             foreach (PropertyInfo item in properties)
             {
@@ -199,7 +201,7 @@ namespace Torlador.Melbetro.Win.DataControls
             if (t != null)
             {
                 // The parent caption becomes the table's OldName followed by "列表".
-                Parent.Text = t.GetITable().OldName + "列表";
+                Parent.Text = t.GetITable().Caption + "列表";
             }
         }
         #endregion
