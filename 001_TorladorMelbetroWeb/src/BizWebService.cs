@@ -33,7 +33,7 @@ namespace Torlador.Melbetro.Web
                 // GetService<IDBSession>.
                 rv = MyType.GetType(type).SaveObject(this.GetService<IDBSession>(), json);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2003, ex.ToString());
             }
@@ -60,7 +60,7 @@ namespace Torlador.Melbetro.Web
                 // Update state set above.
                 obj = MyType.GetType<T>().SaveObject(this.GetService<IDBSession>(),obj);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2003, ex.ToString());
             }
@@ -81,7 +81,7 @@ namespace Torlador.Melbetro.Web
             {
                 rv =(T) MyType.GetType<T>().SaveObject(this.GetService<IDBSession>(),json);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2003, ex.ToString());
             }
@@ -195,7 +195,7 @@ namespace Torlador.Melbetro.Web
                     rv=Torlador.Melbetro.ExtendMethods.ToJsonList(dt, type, fromBiz);
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // The error carries the type's full name, so the log shows which model's list
                 // failed.
@@ -278,7 +278,7 @@ namespace Torlador.Melbetro.Web
                     rows=dt.ToJsonList(type,fromBiz);
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
             }
@@ -374,7 +374,7 @@ namespace Torlador.Melbetro.Web
                         rows=dt.ToJsonList(type,fromBiz);
                     }
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
                 }

@@ -52,7 +52,7 @@ namespace Torlador.Melbetro.Web
                 rv = MyType.GetType(type)
                     .SaveObject(this.GetService<IDBSession>(), json);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2003, ex.ToString());
             }
@@ -79,7 +79,7 @@ namespace Torlador.Melbetro.Web
                 // Update state set above.
                 obj = MyType.GetType<T>().SaveObject(this.GetService<IDBSession>(),obj);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2003, ex.ToString());
             }
@@ -101,7 +101,7 @@ namespace Torlador.Melbetro.Web
                 rv =(T) MyType.GetType<T>()
                     .SaveObject(this.GetService<IDBSession>(),json);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2003, ex.ToString());
             }
@@ -214,7 +214,7 @@ namespace Torlador.Melbetro.Web
                     rv=Torlador.Melbetro.ExtendMethods.ToJsonList(dt, type, fromBiz);
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // The error includes the type's full name to identify the failing model.
                 ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
@@ -293,7 +293,7 @@ namespace Torlador.Melbetro.Web
                     rows=dt.ToJsonList(type,fromBiz);
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
             }
@@ -387,7 +387,7 @@ namespace Torlador.Melbetro.Web
                         rows=dt.ToJsonList(type,fromBiz);
                     }
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
                 }

@@ -18,7 +18,7 @@ namespace Torlador.Melbetro.Web
     /// </summary>
     /// <typeparam name="T"></typeparam>
     [DataContract(Name = "data")]
-    public class DataResult<T> : Torlador.Melbetro.BizModel.JsonObject, IResponseResult where T : class
+    public class DataResult<T> : Torlador.Melbetro.Core.JsonObject, IResponseResult where T : class
     {
         /// <summary>
         /// 接口返回码

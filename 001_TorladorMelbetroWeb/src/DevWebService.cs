@@ -63,7 +63,7 @@ namespace Torlador.Melbetro.Web
                 {
                     MyType.InitialDb(assemblyName, path);
                 }
-                catch(Exception ex)
+                catch (System.Exception ex)
                 {
                     // Failures are written to the response, not rethrown; the caller gets the full
                     // exception text.
@@ -89,7 +89,7 @@ namespace Torlador.Melbetro.Web
                 {
                     MyType.InitialDb(assemblyName, path, drop, "");
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     ResponseMsg(ex.ToString());
                 }
@@ -122,7 +122,7 @@ namespace Torlador.Melbetro.Web
                 {
                     mt = GetType(typeName);
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     ErrorCodes.W2006.SubmitError(typeName, ex.ToString());
                 }
@@ -142,7 +142,7 @@ namespace Torlador.Melbetro.Web
                         var schema = SchemasContainer.GetSchemaInfo(mt.Owner, 80);
                         _schema = schema;
                     }
-                    catch (Exception ex)
+                    catch (System.Exception ex)
                     {
                         ErrorCodes.W2007.SubmitError(typeName, ex.ToString());
                     }
@@ -223,10 +223,9 @@ namespace Torlador.Melbetro.Web
         /// </summary>
         public string GetMonitorInfo(SysMonitorDataType type = SysMonitorDataType.All)
         {
-            var mn = new SysMonitor();
             // Error codes are queried even when that section is not requested; the table variable
             // is then reused for the other sections.
-            var dt = mn.GetErrorCodesInfo();
+            var dt = SysMonitor.GetErrorCodesInfo();
             var sb = new System.Text.StringBuilder();
             if((type & SysMonitorDataType.ErrorCodes) == SysMonitorDataType.ErrorCodes)
             {
@@ -239,7 +238,7 @@ namespace Torlador.Melbetro.Web
             if ((type & SysMonitorDataType.Services) == SysMonitorDataType.Services)
             {
                 sb.Append("==========Services======<br>");
-                dt = mn.GetServicesInfo();
+                dt = SysMonitor.GetServicesInfo();
                 foreach (DataRow dr in dt.Rows)
                 {
                     sb.AppendFormat("type:{0}-key:{1}<br>", dr[0], dr[1]);
@@ -248,7 +247,7 @@ namespace Torlador.Melbetro.Web
             if ((type & SysMonitorDataType.Session) == SysMonitorDataType.Session)
             {
                 sb.Append("==========Session======<br>");
-                dt = SessionContainer.GetSessionInfo(mn);
+                dt = SessionContainer.GetSessionInfo();
                 foreach (DataRow dr in dt.Rows)
                 {
                     // Session rows are read by position and must have at least five columns.

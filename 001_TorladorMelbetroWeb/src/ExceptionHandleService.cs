@@ -15,7 +15,7 @@ namespace Torlador.Melbetro.Web
         /// <summary>
         /// 服务类型
         /// </summary>
-        public override ServiceProxcy Proxcy
+        public override ServiceProxcy LifeScope
         {
             get
             {
@@ -27,6 +27,8 @@ namespace Torlador.Melbetro.Web
         /// Debug mode decides whether system exception messages are shown to users or replaced by a
         /// pointer to the log.
         /// </summary>
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
         public ExceptionHandleService(bool isDebug = false) : base(false)
         {
             IsDebug = isDebug;

@@ -236,7 +236,7 @@ namespace Torlador.Melbetro.Web
         /// Builds one string row per session for the monitoring view; timeSpan is given in total
         /// seconds, e.g. 90.5 for a minute and a half.
         /// </summary>
-        public static DataTable GetSessionInfo(this SysMonitor monitor)
+        public static DataTable GetSessionInfo()
         {
             var tmpSessions = SessionContainer.GetMonitorInfo();
             DataTable tmpTable = new DataTable();

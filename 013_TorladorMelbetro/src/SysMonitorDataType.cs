@@ -24,6 +24,10 @@ namespace Torlador.Melbetro
         /// <summary>
         /// 系统服务内部运行监控情况
         /// </summary>
-        ServiceMonitor = 4
+        ServiceMonitor = 4,
+        // the System.Web layer (001) asks for every kind at once
+        Session = 8,
+        All = ErrorCode | Services | ServiceMonitor | Session,
+        ErrorCodes = ErrorCode
     }
 }

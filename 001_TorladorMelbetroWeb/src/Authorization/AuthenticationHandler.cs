@@ -63,7 +63,7 @@ namespace Torlador.Melbetro.Web.Authorization
 					httpResponse.Headers.Add("Digest", Header.UnauthorizedResponseHeader.ToString());
 				}
 			}
-			catch (Exception)
+			catch (System.Exception)
 			{
 				httpResponse.StatusCode = 401;
 				httpResponse.Headers.Add("AuthenticationHeaderValue", Header.UnauthorizedResponseHeader.ToString());

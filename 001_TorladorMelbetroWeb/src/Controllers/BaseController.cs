@@ -105,7 +105,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 var session = GetService<IDBSession>();
                 result = myType.SaveObject(session, json, objectState);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // Save errors are reported as W2003; the return value after this depends on what
                 // SubmitError does.
@@ -127,7 +127,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 var myType = MyType.GetType<T>();
                 myType.SaveObjects(GetService<IDBSession>(), objs);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ErrorCodes.W2003.SubmitError(ex.ToString());
             }
@@ -162,7 +162,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 // caller gets that instance rather than its own argument.
                 obj = myType.SaveObject(GetService<IDBSession>(), obj, null);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ErrorCodes.W2003.SubmitError(ex.ToString());
             }
@@ -183,7 +183,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 var myType = MyType.GetType<T>();
                 result = myType.SaveObject(GetService<IDBSession>(), json, objectState);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ErrorCodes.W2003.SubmitError(ex.ToString());
             }
@@ -343,7 +343,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 }
 
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // Query errors are reported as W2002 with the entity type name; rows is returned
                 // as null when the query fails or the table is null.
@@ -404,7 +404,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 }
 
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ErrorCodes.W2002.SubmitError(myType.Owner.FullName, ex.ToString());
             }
@@ -474,7 +474,7 @@ namespace Torlador.Melbetro.Web.Controllers
                     // total at 0 and rows null after the error is reported.
                     total = myType.GetDBOperator(session, tableNameSuffix: tableNameSuffix).Count().Where(myWhere.ToArray()).Execute<int>();
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     ErrorCodes.W2002.SubmitError(myType.Owner.FullName, ex.ToString());
                 }
@@ -553,7 +553,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 }
 
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // A conversion failure is reported as W2010 and the totals are still returned with
                 // the rows gathered so far.

@@ -79,7 +79,9 @@ namespace Torlador.Melbetro.Web.Controllers
 
         public virtual bool IsReusable => true;
 
-        public override ServiceProxcy Proxcy => ServiceProxcy.EmpyProxcy;
+        public override ServiceProxcy LifeScope => ServiceProxcy.EmpyProxcy;
+
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         public virtual void ProcessRequest(HttpContext context)
         {

@@ -105,7 +105,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 {
                     MyType.InitialDb(assemblyName, dllPath);
                 }
-                catch (Exception err)
+                catch (System.Exception err)
                 {
                     HttpContextExtend.ResponseMsg(Context, "初始化数据库", err.ToString());
                 }
@@ -130,7 +130,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 {
                     MyType.InitialDb(assemblyName, dllPath, operationType, "");
                 }
-                catch (Exception err)
+                catch (System.Exception err)
                 {
                     HttpContextExtend.ResponseMsg(Context, "更新数据库", err.ToString());
                 }
@@ -197,7 +197,7 @@ namespace Torlador.Melbetro.Web.Controllers
             {
                 type = MyType.GetType(modelType, true);
             }
-            catch (Exception err)
+            catch (System.Exception err)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2006, new string[] { modelType, err.ToString() });
             }
@@ -211,7 +211,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 {
                     value = SchemasContainer.GetSchemaInfo(type.Owner, 80);
                 }
-                catch (Exception err)
+                catch (System.Exception err)
                 {
                     ExtendMethods.SubmitError(ErrorCodes.W2007, new string[] { modelType, err.ToString() });
                 }
@@ -396,12 +396,11 @@ namespace Torlador.Melbetro.Web.Controllers
         {
             System.Data.DataTable d = null;
             var rlt = new JsonObject();
-            var monitor = new SysMonitor();
             switch (type)
             {
-                case SysMonitorDataType.ErrorCodes: d = monitor.GetErrorCodesInfo(); break;
-                case SysMonitorDataType.Services: d = monitor.GetServicesInfo(); break;
-                case SysMonitorDataType.Session: d = monitor.GetSessionInfo(); break;
+                case SysMonitorDataType.ErrorCodes: d = SysMonitor.GetErrorCodesInfo(); break;
+                case SysMonitorDataType.Services: d = SysMonitor.GetServicesInfo(); break;
+                case SysMonitorDataType.Session: d = SessionContainer.GetSessionInfo(); break;
             }
             if (d != null)
             {

@@ -60,7 +60,7 @@ namespace Torlador.Melbetro.Web.Controllers
 		{
 			try {
 				SaveObject(target, data, BizModel.ObjectStateType.Add);
-			} catch (Exception ex) {
+			} catch (System.Exception ex) {
 				ExtendMethods.SubmitError(ErrorCodes.W9101, ex.ToString());
 			}
 		}

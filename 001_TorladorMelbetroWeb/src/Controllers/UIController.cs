@@ -27,7 +27,7 @@ namespace Torlador.Melbetro.Web.Controllers
         /// <summary>
         /// 服务代理
         /// </summary>
-        public override ServiceProxcy Proxcy
+        public override ServiceProxcy LifeScope
         {
             get { return ServiceProxcy.WebUIService; }
         }

@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.Web.Core
 	/// </summary>
 	public class DBMemorySessionCacheService : DBMemoryCacheProvider<DBMemorySessionModel>, ISessionCacheService, IService
 	{
-		public override ServiceProxcy Proxcy => ServiceProxcy.Local;
+		public override ServiceProxcy LifeScope => ServiceProxcy.Local;
 		/// <summary>
 		/// Reports the runtime type, so a subclass reports itself rather than this class.
 		/// </summary>

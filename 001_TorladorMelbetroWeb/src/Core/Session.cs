@@ -8,7 +8,7 @@ namespace Torlador.Melbetro.Web.Core
     /// 会话信息
     /// </summary>
     [Serializable]
-    public class Session : IObject, IXmlNode, ISession, ICacheObject
+    public class Session : IObject, IXmlNode, ISession
     {
         public string Group { get; set; }
         public string Key { get; set; }

@@ -23,7 +23,7 @@ namespace Torlador.Melbetro.Web.Core
                 return this._cacheProvider.GetType();
             }
         }
-        public override ServiceProxcy Proxcy
+        public override ServiceProxcy LifeScope
         {
             get
             {
@@ -34,6 +34,8 @@ namespace Torlador.Melbetro.Web.Core
         /// <summary>
         /// The default store keeps sessions in the ASP.NET runtime cache of this process only.
         /// </summary>
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
         public SessionCacheService()
             : this(new HttpRuntimeCacheProvider<Session>("TORLADOR_SESSION"))
         {

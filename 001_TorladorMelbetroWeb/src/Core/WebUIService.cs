@@ -31,7 +31,7 @@ namespace Torlador.Melbetro.Web.Core
         /// <summary>
         /// 获取代理,Web框架服务不需提供代理服务
         /// </summary>
-        public override ServiceProxcy Proxcy
+        public override ServiceProxcy LifeScope
         {
             get {return default(ServiceProxcy); }
         }

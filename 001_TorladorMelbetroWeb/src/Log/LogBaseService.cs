@@ -18,7 +18,7 @@ namespace Torlador.Melbetro.Web.Log
         /// Per-thread proxy, so batches opened by BeginCapture are scoped to the calling thread and
         /// CaptureLog on another thread skips the buffer.
         /// </summary>
-        public override ServiceProxcy Proxcy => ServiceProxcy.Thread;
+        public override ServiceProxcy LifeScope => ServiceProxcy.Thread;
 
         /// <summary>
         /// Bit flags; a method writes its entry only when its own flag is set here, so a value of

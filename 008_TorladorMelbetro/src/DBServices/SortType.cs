@@ -18,6 +18,8 @@ namespace Torlador.Melbetro.DBServices
         [Value("asc")]
         ASC,
         // the name the Logger plug-in (016) uses
-        Descending = DESC
+        Descending = DESC,
+        // the name the System.Web layer (001) uses
+        Asc = ASC
     }
 }

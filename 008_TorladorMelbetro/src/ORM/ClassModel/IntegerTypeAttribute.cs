@@ -52,6 +52,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
         }
 
         /// <summary>
+        /// The form the System.Web layer's (001) models use: the older parameter names (a nullable column is one without NotNull)
+        /// </summary>
+        public IntegerTypeAttribute(string name, string title, int index, int size, int numericScale, bool isNullable, Type dataConverter)
+            : this(name, title, index, size, 0, false, !isNullable) { }
+
+        /// <summary>
         /// Lists the constructor's parameter types in declaration order. Keep it in step with the
         /// constructor signature, or lookups by these types will fail.
         /// </summary>

@@ -26,7 +26,32 @@ namespace Torlador.Melbetro.ORM.ClassModel
         DbDefault=128,
         // the flag the Workflow plug-in's (027) models set on properties held for the program only (a Type, the conditions)
         [Text("仅数据")]
-        DataOnly=256
+        DataOnly=256,
+        // the System.Web layer's (001) models: where a property shows (pages, forms, filters), what reads and writes it, and
+        // its older name for a property held for the program only
+        [Text("插入")]
+        IN_INSERT = 512,
+        [Text("更新")]
+        IN_UPDATE = 1024,
+        [Text("界面只读")]
+        IS_UI_READONLY = 2048,
+        [Text("筛选列表")]
+        IN_FILTER_LIST = 4096,
+        [Text("默认分页列")]
+        DefaultColumnsPage = 8192,
+        [Text("数据库读取")]
+        DbRead = 16384,
+        [Text("表单读取")]
+        FormRead = 32768,
+        [Text("非参数")]
+        NotParameter = 65536,
+        [Text("需要主键")]
+        PrimaryKeyRequired = 131072,
+        [Text("表字段")]
+        TableField = 262144,
+        [Text("公共")]
+        Public = 524288,
+        InnerProperty = DataOnly
     }
 
     // BitEnumAttribute stands in 013 (Attributes/BitEnumAttribute.cs); its second copy here is left out.

@@ -67,6 +67,15 @@ namespace Torlador.Melbetro.ORM.ClassModel
         }
 
         /// <summary>
+        /// The forms the System.Web layer's (001) models use: the column alone (caption, order and length set by name), and
+        /// the older parameter names (a nullable column is one without NotNull; the converter is not kept)
+        /// </summary>
+        public StringTypeAttribute(string columnName) : this(columnName, "") { }
+
+        public StringTypeAttribute(string name, string title, int index, int size, bool isNullable, Type dataConverter, StringFormatType formatType)
+            : this(name, title, index, size, "", formatType, !isNullable) { }
+
+        /// <summary>
         /// Must mirror the constructor's parameter order exactly: name, caption, index, length,
         /// default, format, notNull, unique.
         /// </summary>

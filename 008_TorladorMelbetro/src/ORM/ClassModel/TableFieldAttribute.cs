@@ -177,6 +177,13 @@ namespace Torlador.Melbetro.ORM.ClassModel
 
         #endregion
 
+        /// <summary>
+        /// The names the System.Web layer's (001) models set: the caption and the column's order
+        /// </summary>
+        public string Name { get => Caption; set => Caption = value; }
+
+        public int Ordinal { get => ColumnIndex; set => ColumnIndex = value; }
+
         public T GetDataTypeAttribute<T>() where T:TableFieldAttribute { 
 
             // Owner must be set first. The cast throws InvalidCastException if this instance is

@@ -29,6 +29,15 @@ namespace Torlador.Melbetro.ORM.ClassModel
 		public TextTypeAttribute(int dbType) : this("", "", 0, dbType) { }
 
 		/// <summary>
+		/// The form the System.Web layer's (001) models use: the field's remark after the default value
+		/// </summary>
+		public TextTypeAttribute(string columnName, string caption, int columnIndex, int length, string defaultValue, string remark, bool notNull = false, bool unique = false)
+			: this(columnName, caption, columnIndex, length, defaultValue, notNull, unique)
+		{
+			Remark = remark;
+		}
+
+		/// <summary>
 		/// Must match the constructor's parameter order exactly (columnName, caption, columnIndex,
 		/// length, defaultValue, notNull, unique) so reflection can find that constructor.
 		/// </summary>
