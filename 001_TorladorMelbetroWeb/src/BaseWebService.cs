@@ -763,7 +763,7 @@ namespace Torlador.Melbetro.Web
 
         protected IMyType GetType(string typeName)
         {
-            return Torlador.Melbetro.MyType.GetType(typeName, true);
+            return Torlador.Melbetro.ORM.MyType.GetType(typeName, true);
         }
 
         /// <summary>
@@ -848,8 +848,8 @@ namespace Torlador.Melbetro.Web
             this.GetService<Torlador.Melbetro.Log.ILogService>(null, null).BeginCapture("");
             try
             {
-                new Torlador.Melbetro.Redis.RedisListCacheService<Torlador.Melbetro.BizModel.JsonObject>(redis.GetListService(), keyPrefix)
-                    .Write(Context.Request.GetClientIP().Replace('.', '_'), new Torlador.Melbetro.BizModel.JsonObject[] { Context.Request.GetPramaJson(true) });
+                new Torlador.Melbetro.Redis.RedisListCacheService<Torlador.Melbetro.Core.JsonObject>(redis.GetListService(), keyPrefix)
+                    .Write(Context.Request.GetClientIP().Replace('.', '_'), new Torlador.Melbetro.Core.JsonObject[] { Context.Request.GetPramaJson(true) });
             }
             catch (System.Exception ee)
             {

@@ -167,7 +167,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var whe in where)
                 {
                     var field = type1.GetTableField(whe.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         wheres.Add(whe);
                 }
             }
@@ -178,7 +178,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var s in sort)
                 {
                     var field = type1.GetTableField(s.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         sorts.Add(s);
                 }
             }
@@ -250,7 +250,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var whe in where)
                 {
                     var field = type1.GetTableField(whe.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         wheres.Add(whe);
                 }
             }
@@ -260,7 +260,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var s in sort)
                 {
                     var field = type1.GetTableField(s.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         sorts.Add(s);
                 }
             }
@@ -348,7 +348,7 @@ namespace Torlador.Melbetro.Web
                     foreach (var whe in where)
                     {
                         var field = type1.GetTableField(whe.Field);
-                        if(field != null && field.ColumnExist)
+                        if(field != null && field.ColumnExist == ColumnExistState.Exists)
                             wheres.Add(whe);
                     }
                 }
@@ -358,7 +358,7 @@ namespace Torlador.Melbetro.Web
                     foreach (var s in sort)
                     {
                         var field = type1.GetTableField(s.Field);
-                        if(field != null && field.ColumnExist)
+                        if(field != null && field.ColumnExist == ColumnExistState.Exists)
                             sorts.Add(s);
                     }
                 }

@@ -187,7 +187,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var whe in where)
                 {
                     var field = type1.GetTableField(whe.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         wheres.Add(whe);
                 }
             }
@@ -198,7 +198,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var s in sort)
                 {
                     var field = type1.GetTableField(s.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         sorts.Add(s);
                 }
             }
@@ -267,7 +267,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var whe in where)
                 {
                     var field = type1.GetTableField(whe.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         wheres.Add(whe);
                 }
             }
@@ -277,7 +277,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var s in sort)
                 {
                     var field = type1.GetTableField(s.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         sorts.Add(s);
                 }
             }
@@ -361,7 +361,7 @@ namespace Torlador.Melbetro.Web
                     foreach (var whe in where)
                     {
                         var field = type1.GetTableField(whe.Field);
-                        if(field != null && field.ColumnExist)
+                        if(field != null && field.ColumnExist == ColumnExistState.Exists)
                             wheres.Add(whe);
                     }
                 }
@@ -371,7 +371,7 @@ namespace Torlador.Melbetro.Web
                     foreach (var s in sort)
                     {
                         var field = type1.GetTableField(s.Field);
-                        if(field != null && field.ColumnExist)
+                        if(field != null && field.ColumnExist == ColumnExistState.Exists)
                             sorts.Add(s);
                     }
                 }

@@ -29,9 +29,8 @@ namespace Torlador.Melbetro.Web
         /// </summary>
         public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
-        public ExceptionHandleService(bool isDebug = false) : base(false)
+        public ExceptionHandleService(bool isDebug = false) : base(isDebug)
         {
-            IsDebug = isDebug;
         }
 
         /// <summary>

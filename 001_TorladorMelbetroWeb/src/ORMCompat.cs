@@ -93,8 +93,32 @@ namespace Torlador.Melbetro.ORM
             public static IMyTypeCacheService Default => new MyTypeCacheService();
         }
 
+        public static IOperation[] SaveObjects(this IMyType type, IDBSession session, params IOperation[] objs) => type.SaveObjects(session, null, true, objs);
+
         /// <summary>
-        /// 数据表的一页（页码从0起）转为JSON列表；type 与 fromBiz 为按模型属性命名（名称保持为列名）。
+        /// 模型的公共属性（PropertyFlag.Public）
+        /// </summary>
+        public static PropertyInfo[] GetProperties(this IMyType type, PropertyFlag flag) => type.Owner.GetProperties(BindingFlags.Instance | BindingFlags.Public);
+
+        extension(ITableField tableField)
+        {
+            /// <summary>字段的标题</summary>
+            public string OldColumnName => tableField.Caption;
+        }
+
+        extension(BizObjectBase)
+        {
+            public static string GetInternalIP(bool containsIPv6 = false) => SysMonitor.GetInternalIp(containsIPv6)[0];
+        }
+    }
+}
+
+namespace Torlador.Melbetro
+{
+    public static class ExtendMethods
+    {
+        /// <summary>
+        /// 数据表的一页（页码从0起）转为JSON列表；名称保持为列名（type 与 fromBiz 不改变命名）。
         /// </summary>
         public static List<JsonObject> ToJsonList(this DataTable table, Type type = null, bool fromBiz = false, int pageIndex = 0, int pageSize = 0)
             => table.ToJsonList(StringFormatType.None, pageIndex * pageSize, pageSize);

@@ -36,7 +36,6 @@ namespace Torlador.Melbetro.Utility { }
 namespace Torlador.Melbetro.Config { }
 namespace Torlador.Melbetro.Core.Plugin { }
 namespace Torlador.Melbetro.Exception.ErrorCode { }
-namespace Torlador.Melbetro.ExtendMethods { }
 namespace Torlador.Melbetro.BaseModel { }
 namespace Torlador.Melbetro.Web.Utility { }
 namespace Torlador.Melbetro.Web.UI { }

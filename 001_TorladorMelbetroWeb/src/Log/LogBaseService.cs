@@ -1,6 +1,6 @@
 using Torlador.Melbetro.BizModel;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.ExtendMethods;
+using static Torlador.Melbetro.ExtendMethods;
 using Torlador.Melbetro.Log;
 using Torlador.Melbetro.Rpc;
 using Torlador.Melbetro.Web.Core;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Torlador.Melbetro.Helpers;
 
@@ -27,6 +28,8 @@ namespace Torlador.Melbetro.Net
             var result = HttpHelper.HttpRequestAsync(url, method, new MemoryStream(Encoding.UTF8.GetBytes(data ?? "")), 60, contentType, Encoding.UTF8, headers).Result;
             return result.Success ? result.Respone : result.Message;
         }
+
+        public string GoSearch(string url, string method, string contentType, KeyValuePair<string, object>[] data) => GoSearch(url, method, contentType, new Core.JsonObject(data.ToDictionary(x => x.Key, x => x.Value)).ToString());
 
         public string GoSearch(string url, string method, string contentType, byte[] data) => GoSearch(url, method, contentType, Encoding.UTF8.GetString(data ?? new byte[0]));
     }

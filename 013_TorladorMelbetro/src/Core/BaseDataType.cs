@@ -44,6 +44,8 @@ namespace Torlador.Melbetro.Core
         [Text("文本",LangCode.zh_CN)]
         Text,
         // the name the Admin plug-in (011) uses: a bool is stored in an integer column
-        Boolean = Int
+        Boolean = Int,
+        // the older kinds the System.Web layer (001) names beside them (its schema page lists them apart); no column has them now
+        Decimal = 10, Double = 11, LargeString = 12
     }
 }
