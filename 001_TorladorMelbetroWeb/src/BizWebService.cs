@@ -33,7 +33,7 @@ namespace Torlador.Melbetro.Web
                 // GetService<IDBSession>.
                 rv = MyType.GetType(type).SaveObject(this.GetService<IDBSession>(), json);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2003, ex.ToString());
             }
@@ -60,7 +60,7 @@ namespace Torlador.Melbetro.Web
                 // Update state set above.
                 obj = MyType.GetType<T>().SaveObject(this.GetService<IDBSession>(),obj);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2003, ex.ToString());
             }
@@ -81,7 +81,7 @@ namespace Torlador.Melbetro.Web
             {
                 rv =(T) MyType.GetType<T>().SaveObject(this.GetService<IDBSession>(),json);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2003, ex.ToString());
             }
@@ -167,7 +167,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var whe in where)
                 {
                     var field = type1.GetTableField(whe.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         wheres.Add(whe);
                 }
             }
@@ -178,7 +178,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var s in sort)
                 {
                     var field = type1.GetTableField(s.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         sorts.Add(s);
                 }
             }
@@ -195,7 +195,7 @@ namespace Torlador.Melbetro.Web
                     rv=Torlador.Melbetro.ExtendMethods.ToJsonList(dt, type, fromBiz);
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // The error carries the type's full name, so the log shows which model's list
                 // failed.
@@ -250,7 +250,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var whe in where)
                 {
                     var field = type1.GetTableField(whe.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         wheres.Add(whe);
                 }
             }
@@ -260,7 +260,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var s in sort)
                 {
                     var field = type1.GetTableField(s.Field);
-                    if(field != null && field.ColumnExist)
+                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
                         sorts.Add(s);
                 }
             }
@@ -278,7 +278,7 @@ namespace Torlador.Melbetro.Web
                     rows=dt.ToJsonList(type,fromBiz);
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
             }
@@ -348,7 +348,7 @@ namespace Torlador.Melbetro.Web
                     foreach (var whe in where)
                     {
                         var field = type1.GetTableField(whe.Field);
-                        if(field != null && field.ColumnExist)
+                        if(field != null && field.ColumnExist == ColumnExistState.Exists)
                             wheres.Add(whe);
                     }
                 }
@@ -358,7 +358,7 @@ namespace Torlador.Melbetro.Web
                     foreach (var s in sort)
                     {
                         var field = type1.GetTableField(s.Field);
-                        if(field != null && field.ColumnExist)
+                        if(field != null && field.ColumnExist == ColumnExistState.Exists)
                             sorts.Add(s);
                     }
                 }
@@ -374,7 +374,7 @@ namespace Torlador.Melbetro.Web
                         rows=dt.ToJsonList(type,fromBiz);
                     }
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
                 }
