@@ -153,7 +153,9 @@ namespace Server
             {
                 WebApplication.PutDataToCache(app.ApplicationInnerCacheChannelName, "MessageClient:ServerEndpoint", settings["MessageClient:ServerEndpoint"], DateTime.MaxValue);
                 WebApplication.PutDataToCache(app.ApplicationInnerCacheChannelName, "MessageClient:ClientCallbackUrl", settings["MessageClient:ClientCallbackUrl"], DateTime.MaxValue);
-                app.AddHostedService<Torlador.Melbetro.SAAS.HostedServices.MessageHostWithHttpChannelHostedService>();
+                // after the web host's service (as the start jobs above): its HTTP channel connects to a message end that may be
+                // this program's own, which then has to listen already
+                app.HostBuilder.ConfigureServices((context, services) => services.AddHostedService<Torlador.Melbetro.SAAS.HostedServices.MessageHostWithHttpChannelHostedService>());
             }
         }
 

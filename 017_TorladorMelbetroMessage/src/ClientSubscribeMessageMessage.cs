@@ -69,8 +69,7 @@ namespace Torlador.Melbetro.Message
             // FullName is null for generic parameters and some open generic types; the
             // null-forgiving operator only silences the warning and stores null.
             this.HandlerType = handlerType.FullName!;
-            // The schema key is stored in MessageTypeName, so GetText shows the schema key, not a
-            // type name.
+            // The handled message type's full name: the server keeps the subscriber under it.
             this.MessageTypeName = msgSchemaKey;
             this.ChannelName = channelName;
             this.Description = description;

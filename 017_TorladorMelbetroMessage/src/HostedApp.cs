@@ -676,8 +676,8 @@ public class HostedApp
     {
         string channelName = this.GetChannelName();
         string messageType = msg.GetType().FullName!;
-        //本地发布者检查，防止被他人冒用
-        if (!publishersCache.Contains(channelName, messageType.ToLower()))
+        //本地发布者检查，防止被他人冒用 (publishers are cached under their schema key)
+        if (!publishersCache.Contains(channelName, MessageEntity.GetMessageSchemaBound(msg.GetType())?.SchemaKey ?? messageType))
         {
             return new ActionExecuteResult(false, $"本机未注册为消息类型{messageType}的发布者");
         }

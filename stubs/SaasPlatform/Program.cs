@@ -4,7 +4,9 @@
 // - the job server: registers hosts (the intervals of their heartbeat and job loading) and jobs, hands a host its jobs and
 //   their content, and keeps the notices and logs the hosts send of their jobs;
 // - the message registrations (message types, publishers, subscribers, unsubscribes, publishes) the hosts' SDK fallback sends.
-// Jobs for a host are added by the platform's operators: POST /admin/jobs; GET /admin/{logins|hosts|jobs|notices|logs|messages}
+// Jobs for a host are added by the platform's operators: POST /admin/jobs; POST /admin/jobs/{key}/actions sends the job's host a
+// job action (015 JobActionType: Load, Execution, ...) as a job action message, published through a message server (MessageBus.cs;
+// its HTTP end: "messageServer" of the call, or the setting MessageServer); GET /admin/{logins|hosts|jobs|notices|logs|messages|actions}
 // lists what it holds. Everything is kept in memory.
 // Start: dotnet run --project stubs/SaasPlatform -- --urls http://127.0.0.1:5200
 using System.Collections.Concurrent;
@@ -12,6 +14,7 @@ using System.Text.Json.Nodes;
 
 var app = WebApplication.CreateBuilder(args).Build();
 var authorization = app.Configuration["Authorization"] ?? "Basic bWVsYmV0cm86c3RhbmQtaW4=";
+var messageServer = app.Configuration["MessageServer"] ?? "http://127.0.0.1:5000/message";
 var tokens = new ConcurrentDictionary<string, string>();
 var lists = new ConcurrentDictionary<string, ConcurrentQueue<JsonObject>>();
 var hosts = new ConcurrentDictionary<string, JsonObject>();
@@ -66,6 +69,15 @@ sdk.MapPost("/message/keys", (JsonObject body) => lists.GetOrAdd("messages", _ =
 
 // the platform's operators: jobs for a host, and what the platform holds
 app.MapPost("/admin/jobs", (JsonObject job) => jobs[job["key"].ToString()] = job);
+app.MapPost("/admin/jobs/{key}/actions", async (HttpRequest request, string key, JsonObject body) =>
+{
+    var action = Keep("actions", new JsonObject { ["key"] = key, ["action"] = body["action"]?.ToString(), ["text"] = body["text"]?.ToString() });
+    action["answer"] = await MessageBus.PublishAsync(body["messageServer"]?.ToString() ?? messageServer, $"{request.Scheme}://{request.Host}/notifymessage",
+        "Torlador.Melbetro.Job.Messages.JobActionMessage", new() { ["JobKey"] = key, ["Action"] = action["action"], ["Text"] = action["text"] });
+    return action;
+});
+// the message server's answers to the platform's channel
+app.MapPost("/notifymessage/{channel}/{messagetype}", () => new { success = true, msg = "" });
 app.MapGet("/admin/hosts", () => hosts.Values);
 app.MapGet("/admin/jobs", () => jobs.Values);
 app.MapGet("/admin/{list}", (string list) => lists.GetOrAdd(list, _ => new ConcurrentQueue<JsonObject>()));

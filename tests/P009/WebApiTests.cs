@@ -77,8 +77,9 @@ public sealed class P009Server
             $"--Torlador:ProjectKey={P013App.ProjectKey}",
             $"--Torlador:RegistData=http://127.0.0.1:{FreePort()}/project/regist",
             $"--Message:PipePort={MessagePipePort}",
-            // no message client host (023) in this process: 017's tests start its message HostedApp with their own channel
-            "--MessageClient:ServerEndpoint="
+            // the program's message client host (023) on its own message server
+            $"--MessageClient:ServerEndpoint=http://127.0.0.1:{port}/message/{{channel}}",
+            $"--MessageClient:ClientCallbackUrl=http://127.0.0.1:{port}/notifymessage/{{channel}}"
         });
         // the plug-in only hands its assembly to MVC; its type walk skips the tests' namespaces
         app.LoadPlugins(new ApiMetaPlugin(typeof(P009TestController).Assembly, "P009") { IgnoreNamespaces = new[] { "Tests" } });

@@ -13,7 +13,6 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Job;
 using Torlador.Melbetro.Job.Contents;
-using Torlador.Melbetro.Job.Handlers;
 using Torlador.Melbetro.Job.Messages;
 using Torlador.Melbetro.Message;
 using Xunit;
@@ -39,6 +38,13 @@ public class P015GcWorker : JobWorker<Torlador.Melbetro.Job.Providers.GCTimerPro
 [Collection(P013App.Name)]
 public class JobHostTests : IClassFixture<P009Server>
 {
+    private readonly P009Server _server;
+
+    public JobHostTests(P009Server server)
+    {
+        _server = server;
+    }
+
     private static string HostKey => HostedApp.Instance.HostKey;
 
     private static async Task Until(Func<bool> condition, int seconds = 30)
@@ -99,20 +105,26 @@ public class JobHostTests : IClassFixture<P009Server>
     }
 
     [Fact]
-    public async Task TheJobServersExecuteNoticeRunsTheHttpRequestJob()
+    public async Task TheJobServersNoticesRunACodeJobAndAnHttpRequestJobAndTheirLogsReachIt()
     {
         await StartedAsync();
         using var listener = Listen(out var url);
-        var key = AddJob("p015-http", new HttpRequestJob { Url = url, Method = "POST", FormData = "a=1" }, 3600);
+        var code = AddJob("p015-notice", new CodeExecuteJob { Language = CodeLanguage.CSharp, Code = "6 * 7" }, 3600);
+        var http = AddJob("p015-http", new HttpRequestJob { Url = url, Method = "POST", FormData = "a=1" }, 3600);
+        // the program's message client host takes the job action messages (015 JobActionMessageHandler)
+        await Until(() => ServerApp.Instance.GetAllSubscribers().Any(s => s.MessageTypeFullName == typeof(JobActionMessage).FullName));
 
-        var message = new JobActionMessage { JobKey = key, Action = JobActionType.Execution, Text = "立即执行" };
-        var result = await new JobActionMessageHandler().HandleMessageAsync(null, new MessageEntity(message, MessageFromHostType.Server), null);
+        // the platform publishes its notices through the program's message server
+        var messageServer = new Uri(_server.Client.BaseAddress, "message").ToString();
+        SaasPlatform.SendJobAction(code, nameof(JobActionType.Execution), messageServer);
+        SaasPlatform.SendJobAction(http, nameof(JobActionType.Execution), messageServer);
 
-        Assert.True(result.Success, result.Message);
+        Assert.EndsWith("42", (await Notice(code, JobClientNoticeType.RunSuccess)).Get("text"));
         var context = await listener.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(30));
         Assert.Equal("a=1", new StreamReader(context.Request.InputStream).ReadToEnd());
         Answer(listener, context);
-        await Notice(key, JobClientNoticeType.RunSuccess);
+        await Notice(http, JobClientNoticeType.RunSuccess);
+        await SaasPlatform.WaitAsync("logs", l => l.Get("key") == http && l.Get("type") == "timer");
     }
 
     [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
-using System.Net.WebSockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Tests.P009;
@@ -9,16 +8,20 @@ using Tests.P013;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Message;
-using Torlador.Melbetro.Message.Providers;
+using Torlador.Melbetro.Job;
+using Torlador.Melbetro.Job.Messages;
 using Torlador.Melbetro.Message.Workers;
 using Torlador.Melbetro.SAAS.Entities;
 using Xunit;
+// 015 (Job) has a HostedApp too
+using HostedApp = Torlador.Melbetro.Message.HostedApp;
 
 namespace Tests.P017;
 
-// The schema key is the message's full type name: the server keeps subscriptions by schema key and routes an
-// entity by its ContentType, the type name the client handlers match.
-[MessageSchema("Tests.P017.P017Note", "P017测试消息")]
+// A schema key that is not the type's name, as the code's own messages have (015 JobActionMessage: "ApiHostNodeMessage"):
+// the server keeps a subscriber under the message's full type name, the entity ContentType it routes by and the client
+// handlers match.
+[MessageSchema("P017Note", "P017测试消息")]
 public interface IP017Note : IMessage
 {
     string Text { get; set; }
@@ -32,22 +35,8 @@ public class P017Note : SubscribeMessage, IP017Note
     public override string GetText() => Text;
 }
 
-[MessageSchema("Tests.P017.P017WsNote", "P017测试消息(WebSocket)")]
-public interface IP017WsNote : IMessage
-{
-    string Text { get; set; }
-}
-
-[MessageSchemaBound(typeof(IP017WsNote))]
-public class P017WsNote : SubscribeMessage, IP017WsNote
-{
-    public override bool DefaultReceipt { get; set; }
-    public string Text { get; set; } = "";
-    public override string GetText() => Text;
-}
-
 /// <summary>
-/// What the handlers got: a note's text, and the protocol of the channel it came by.
+/// What the handler got: a note's text, and the protocol of the channel it came by.
 /// </summary>
 public static class P017Received
 {
@@ -67,21 +56,11 @@ public class P017NoteHandler : BaseMessageHandlerService<P017Note>
     }
 }
 
-public class P017WsNoteHandler : BaseMessageHandlerService<P017WsNote>
-{
-    public override HostType HostType => HostType.Client;
-    public override IMonitorInfo GetMonitorInfo() => null;
-    protected override Task<IMessageHandleResult> HandleMessageAsync(IMessageApplication application, P017WsNote message, IMessageSendChannel sendChannel)
-    {
-        P017Received.Set(message.Text, sendChannel);
-        return Task.FromResult<IMessageHandleResult>(new MessageHandleResult<P017WsNote>());
-    }
-}
-
 /// <summary>
-/// A message client (HostedApp, process-wide) on the message server of the started program (P009Server): P017NoteHandler
-/// subscribes over the pipe server, P017WsNoteHandler over the WebSocket server, and then the client, on the HTTP server end,
-/// registers as publisher of both notes (the client sends on its HTTP channel once it has one).
+/// The program's message client host (023 MessageClientHostService, started by P009Server over its HTTP channel to the
+/// program's own message server, 017's process-wide HostedApp) with P017NoteHandler subscribed and the publisher of P017Note
+/// registered. Beside that HTTP channel the client gets a WebSocket and a pipe channel on the program's server, which the tests
+/// send publish requests on.
 /// </summary>
 public sealed class P017Bus
 {
@@ -94,35 +73,27 @@ public sealed class P017Bus
     {
         var site = new P009Server().Client.BaseAddress!;
         var app = HostedApp.Instance;
-        await app.StartAsync(CancellationToken.None);
-
-        await app.UsePipeClientMessageChannel(new MessagePipeClientConfig
-        {
-            ChannelName = "p017_pipe", AuthorizationCode = "p017", ServerEndpointPort = P009Server.MessagePipePort
-        }, CancellationToken.None);
+        // the host is up once its job action handler (015) is subscribed on the program's server
+        await Until(() => ServerApp.Instance.GetAllSubscribers().Any(s => s.MessageTypeFullName == typeof(JobActionMessage).FullName));
         await app.SubscribeAsync<P017NoteHandler>();
+        await app.PublisherRegisterAsync<P017Note>();
+        await Until(() => ServerApp.Instance.GetAllSubscribers().Any(s => s.MessageTypeFullName == typeof(P017Note).FullName));
 
         await app.UseWebSocketClientMessageChannel(new MessageWebSocketClientConfig
         {
             ChannelName = "p017_ws", AuthorizationCode = "p017", ServerEndpoint = $"ws://{site.Authority}/"
         }, CancellationToken.None);
-        await Until(() => (ServicesContainer.GetService<IClientMessageSendChannelHubService>().GetChannel("p017_ws").Socket as ClientWebSocket)?.State == WebSocketState.Open);
-        await app.SubscribeAsync<P017WsNoteHandler>();
-
-        await app.UseHttpApiClientMessageChannel(new MessageHttpClientConfig
+        await app.UsePipeClientMessageChannel(new MessagePipeClientConfig
         {
-            ChannelName = "p017_http", AuthorizationCode = "p017",
-            ServerEndpoint = $"{site}message/p017_http", ClientCallbackUrl = $"{site}notifymessage/p017_http"
+            ChannelName = "p017_pipe", AuthorizationCode = "p017", ServerEndpointPort = P009Server.MessagePipePort
         }, CancellationToken.None);
-        await Until(() => ServerApp.Instance.GetServer(Server.Program.MessageHttpServerId).GetClientMessageChannel("p017_http") != null);
-        await Until(() => ServerApp.Instance.GetAllSubscribers().Count(s => s.MessageTypeFullName.StartsWith("Tests.P017.")) == 2);
-        await app.PublisherRegisterAsync<P017Note>();
-        await app.PublisherRegisterAsync<P017WsNote>();
+        var hub = ServicesContainer.GetService<IClientMessageSendChannelHubService>();
+        await Until(() => new[] { "p017_ws", "p017_pipe" }.All(channel => !string.IsNullOrEmpty(hub.GetChannel(channel)?.OppositeName)));
     }
 
-    private static async Task Until(Func<bool> done)
+    public static async Task Until(Func<bool> done)
     {
-        for (var i = 0; i < 100 && !done(); i++) await Task.Delay(100);
+        for (var i = 0; i < 300 && !done(); i++) await Task.Delay(100);
         Assert.True(done());
     }
 }
@@ -130,32 +101,47 @@ public sealed class P017Bus
 [Collection(P013App.Name)]
 public class MessageTests : IClassFixture<P017Bus>
 {
-    [Fact]
-    public async Task MessagePublishedOverHttpReachesItsPipeAndWebSocketSubscribers()
+    /// <summary>
+    /// A publish request (017's ClientPublishMessageRequestMessage, internal to it) sent on one of the client's channels.
+    /// </summary>
+    private static async Task PublishOn(string channel, P017Note note)
     {
-        var result = await HostedApp.Instance.SubmitPublishMessageRequest(new P017Note { Text = "by pipe" }, MessagePublishPolicy.All, true, "", "P017");
+        var request = new MessageEntity(MessageFromHostType.Client).SetBodyString(Guid.NewGuid().ToString(), "Torlador.Melbetro.Message.ClientPublishMessageRequestMessage",
+            new JsonObject { ["MessageEntity"] = MessageEntity.ToBase64(new MessageEntity(note, MessageFromHostType.Client)), ["PublishPolicy"] = MessagePublishPolicy.All });
+        var result = await ServicesContainer.GetService<IClientMessageSendChannelHubService>().GetChannel(channel).SendAsync(request);
         Assert.True(result.Success, result.Message);
-        result = await HostedApp.Instance.SubmitPublishMessageRequest(new P017WsNote { Text = "by websocket" }, MessagePublishPolicy.All, true, "", "P017");
-        Assert.True(result.Success, result.Message);
-
-        Assert.Equal(ChannelProtocolType.Pipeline, await P017Received.Wait("by pipe"));
-        Assert.Equal(ChannelProtocolType.WebSocket, await P017Received.Wait("by websocket"));
     }
 
     [Fact]
-    public async Task ScheduledMessageIsPublishedByThePublishJob()
+    public async Task AMessagePublishedOverHttpWebSocketOrPipeReachesItsSubscriberThroughTheClientCallback()
+    {
+        var result = await HostedApp.Instance.SubmitPublishMessageRequest(new P017Note { Text = "by http" }, MessagePublishPolicy.All, true, "", "P017");
+        Assert.True(result.Success, result.Message);
+        await PublishOn("p017_ws", new P017Note { Text = "by websocket" });
+        await PublishOn("p017_pipe", new P017Note { Text = "by pipe" });
+
+        // the subscriber's channel is the client host's HTTP channel: the server posts to its notifymessage callback
+        foreach (var text in new[] { "by http", "by websocket", "by pipe" })
+        {
+            Assert.Equal(ChannelProtocolType.HttpApi, await P017Received.Wait(text));
+        }
+    }
+
+    [Fact]
+    public async Task AScheduledMessageIsPublishedByTheProgramsPublishJob()
     {
         var note = new P017Note { Text = "scheduled" };
         await HostedApp.Instance.SubmitPublishMessageRequest(note, MessagePublishPolicy.All, true, "Daily 15:30", "P017");
         var adapter = ServicesContainer.GetService<IMessageServerAdapterService>();
-        for (var i = 0; i < 100 && adapter.GetMessageSchedule(null, note.Key) == null; i++) await Task.Delay(100);
+        await P017Bus.Until(() => adapter.GetMessageSchedule(null, note.Key) != null);
         Assert.Contains(note.Key, await ((IPublishMessageJobFeedingService)adapter).GetMessageKeyListAsync());
 
-        var worker = new PublishMessageJobWorker();
-        var provider = new PublishMessageTimerProvider();
-        provider.Bind(worker.GetTimerJob(), worker.GetSchedule());
-        Assert.True((await provider.ExecuteAsync(null)).Success);
+        // the program's job host runs its publish job (017 PublishMessageJobWorker) now rather than at the next quarter hour
+        var jobs = ServicesContainer.GetService<ITimerHostService>();
+        await P017Bus.Until(() => jobs.GetJobWorkerList().OfType<PublishMessageJobWorker>().Any());
+        var key = jobs.GetJobWorkerList().OfType<PublishMessageJobWorker>().Single().Job.JobKey;
+        ServicesContainer.GetService<ITimerJobActionService>().PutJobToQueue(key, JobActionType.Execution, "立即执行");
 
-        Assert.Equal(ChannelProtocolType.Pipeline, await P017Received.Wait("scheduled"));
+        Assert.Equal(ChannelProtocolType.HttpApi, await P017Received.Wait("scheduled"));
     }
 }

@@ -29,6 +29,13 @@ public static class SaasPlatform
     public static void AddJob(object job) => Client.PostAsJsonAsync("admin/jobs", job).Result.EnsureSuccessStatusCode();
 
     /// <summary>
+    /// A job action of the platform's operators for the job's host (015 JobActionType), which the platform publishes as a job
+    /// action message through the message server whose HTTP end is given.
+    /// </summary>
+    public static void SendJobAction(string key, string action, string messageServer) =>
+        Client.PostAsJsonAsync($"admin/jobs/{key}/actions", new { action, text = "平台操作", messageServer }).Result.EnsureSuccessStatusCode();
+
+    /// <summary>
     /// The first item of the list that matches, once the platform has it.
     /// </summary>
     public static async Task<JsonElement> WaitAsync(string list, Func<JsonElement, bool> match, int seconds = 30)

@@ -32,8 +32,8 @@ internal class ClientSubscriberService : BaseService, IClientSubscriberService
     /// <exception cref="Exception"></exception>
     public async Task<SendMessageResult> SubscriberRegister(string channelName, Type handlerType, Type messageType, string description)
     {
-        // The subscribed message type must carry MessageSchemaBoundAttribute; its schema key is
-        // what the server subscribes the handler to.
+        // The subscribed message type must carry MessageSchemaBoundAttribute; the server subscribes the
+        // handler to its full type name, the ContentType it routes published entities by.
         var schema = MessageEntity.GetMessageSchemaBound(messageType);
         if (schema == null)
         {
@@ -56,7 +56,7 @@ internal class ClientSubscriberService : BaseService, IClientSubscriberService
         {
             // The channel's opposite name is sent in the subscription so the server knows which of
             // its channels delivers to this subscriber.
-            return await channel.SendAsync(new ClientSubscribeMessageMessage(HostKey, handlerType, schema.SchemaKey, channel.OppositeName, description));
+            return await channel.SendAsync(new ClientSubscribeMessageMessage(HostKey, handlerType, messageType.FullName!, channel.OppositeName, description));
         }
         else
         {

@@ -78,7 +78,10 @@ public static partial class HttpContextExtensions
                                 MerchId = message.MerchId
                             },
                             false
-                            );
+                            )
+                    // the client's channel name, known from the connect message: the receipt of the connect (sent before
+                    // its handler runs) already names it as the reply channel
+                    { OppositeName = msg.ChannelNameInClient };
                     httpServer.AddClientMessageChannel(messageSendChannel);
                 }
                 message.ReplayChannelName = channel!;//设置应答通道，默认情况下都是收到消息的通道
