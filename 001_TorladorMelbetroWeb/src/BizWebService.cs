@@ -95,7 +95,7 @@ namespace Torlador.Melbetro.Web
         /// <param name="type">业务对像的类型。</param>
         /// <param name="key">业务对像的对像编号</param>
         /// <param name="delType">删除类型</param>
-        protected void DeleteObject(Type type, string key, DeleteType delType = DeleteType.DeleteAndMove)
+        protected void DeleteObject(Type type, string key, DeleteType delType = DeleteType.Shift)
         {
             // Unlike the save methods, the delete methods catch nothing, so database errors reach
             // the caller.
@@ -108,7 +108,7 @@ namespace Torlador.Melbetro.Web
         /// <typeparam name="T">要删除的业务对像的类型</typeparam>
         /// <param name="key">业务对像的对像编号</param>
         /// <param name="type">删除类型</param>
-        protected void DeleteObject<T>(string key, DeleteType type = DeleteType.DeleteAndMove) where T : IBizObject ,new()
+        protected void DeleteObject<T>(string key, DeleteType type = DeleteType.Shift) where T : IBizObject ,new()
         {
             // The object is loaded by key first and then passed to DeleteObject, so each delete
             // makes two calls on the session.
@@ -451,7 +451,7 @@ namespace Torlador.Melbetro.Web
         /// <param name="expression">条件</param>
         /// <param name="orderBy">排序表达式</param>
         /// <param name="type">排序类型</param>
-        protected T[] GetObjects<T,T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.Asc) where T : IOperation, new()
+        protected T[] GetObjects<T,T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC) where T : IOperation, new()
         {
             // Sorting is done by the orderBy expression with the given direction, ascending by
             // default.

@@ -115,7 +115,7 @@ namespace Torlador.Melbetro.Web
         /// <param name="type">业务对像的类型。</param>
         /// <param name="key">业务对像的对像编号</param>
         /// <param name="delType">删除类型</param>
-        protected void DeleteObject(Type type, string key, DeleteType delType = DeleteType.DeleteAndMove)
+        protected void DeleteObject(Type type, string key, DeleteType delType = DeleteType.Shift)
         {
             // The delete methods do not catch exceptions, so database errors reach the caller.
             MyType.GetType(type).DeleteObject(this.GetService<IDBSession>(), key, delType);
@@ -127,7 +127,7 @@ namespace Torlador.Melbetro.Web
         /// <typeparam name="T">要删除的业务对像的类型</typeparam>
         /// <param name="key">业务对像的对像编号</param>
         /// <param name="type">删除类型</param>
-        protected void DeleteObject<T>(string key, DeleteType type = DeleteType.DeleteAndMove) where T : IBizObject ,new()
+        protected void DeleteObject<T>(string key, DeleteType type = DeleteType.Shift) where T : IBizObject ,new()
         {
             // The object is loaded by key and then deleted, which makes two calls on the session.
             var mt = MyType.GetType<T>();
@@ -460,7 +460,7 @@ namespace Torlador.Melbetro.Web
         /// <param name="expression">条件</param>
         /// <param name="orderBy">排序表达式</param>
         /// <param name="type">排序类型</param>
-        protected T[] GetObjects<T,T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.Asc) where T : IOperation, new()
+        protected T[] GetObjects<T,T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC) where T : IOperation, new()
         {
             return MyType.GetType<T>().GetObjects<T1>(this.GetService<IDBSession>(), expression, orderBy,type);
         }

@@ -79,7 +79,7 @@ namespace Torlador.Melbetro.Web
         /// Unlike InitialDatabase, this passes the table-exists mode through, defaulting to
         /// updating existing tables.
         /// </summary>
-        protected void UpdateDatabase(string dllpath, string assemblyName,TableExistOperationType drop= TableExistOperationType.Update)
+        protected void UpdateDatabase(string dllpath, string assemblyName,TableExistOperationType drop= TableExistOperationType.Alter)
         {
             //1.获取dll存放路径
             var path = HttpContext.Current.Server.MapPath(dllpath);
@@ -227,7 +227,7 @@ namespace Torlador.Melbetro.Web
             // is then reused for the other sections.
             var dt = SysMonitor.GetErrorCodesInfo();
             var sb = new System.Text.StringBuilder();
-            if((type & SysMonitorDataType.ErrorCodes) == SysMonitorDataType.ErrorCodes)
+            if((type & SysMonitorDataType.ErrorCode) == SysMonitorDataType.ErrorCode)
             {
                 sb.Append("==========Error Codes======<br>");
                 foreach (DataRow dr in dt.Rows)

@@ -19,7 +19,7 @@ namespace Torlador.Melbetro.Web
         {
             get
             {
-                return ServiceProxcy.UI;
+                return ServiceProxcy.Sington;
             }
         }
 

@@ -96,7 +96,7 @@ namespace Torlador.Melbetro.Web
         /// </summary>
         public static JsonObject ToJson(this HttpCookieCollection cookies)
         {
-            JsonObject json = new JsonObject("cookies", StringFormatType.Json);
+            JsonObject json = new JsonObject("cookies", StringFormatType.None);
             foreach(string key in cookies.AllKeys)
             {
                 // Keys come from AllKeys, so each Get returns a cookie; when keys repeat only the

@@ -854,7 +854,7 @@ namespace Torlador.Melbetro.Web
         public static IApiDescription[] GetApiList(this HttpContext context, Type type)
         {
             List<IApiDescription> list = null;
-            var key = "Des_" + type.GUID.ToString();
+            var key = "Des_" + type.TypeGuid().ToString();
 
             if (context.Application[key] != null)
             {

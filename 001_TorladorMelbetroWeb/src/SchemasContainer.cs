@@ -45,14 +45,14 @@ namespace Torlador.Melbetro.Web
             Initial(type, width);
             // Entries are keyed by the type GUID, so the width passed on the first call sticks for
             // all later calls with the same type.
-            return _cache.Get(type.GUID.ToString());
+            return _cache.Get(type.TypeGuid().ToString());
         }
 
         private static void Initial(Type type, int width)
         {
             // Already built types return at once; two threads arriving together may both build and
             // add the same key.
-            if (_cache.ContainsKey(type.GUID.ToString()))
+            if (_cache.ContainsKey(type.TypeGuid().ToString()))
                 return;
             List<JsonObject> tmpFields = new List<JsonObject>();
             List<JsonObject> tmpFormFields = new List<JsonObject>();
@@ -287,7 +287,7 @@ namespace Torlador.Melbetro.Web
             tmpModel.Set("key", schema.KeyProperty == null ? "" : schema.KeyProperty.Name);
             tmpModel.Set("formFields", tmpFormFields);
             tmpModel.Set("gridColumns", tmpGridColumns);
-            _cache.Add(type.GUID.ToString(), tmpModel);
+            _cache.Add(type.TypeGuid().ToString(), tmpModel);
         }
 
         /// <summary>
@@ -330,10 +330,10 @@ namespace Torlador.Melbetro.Web
             string tmpKey = "ENUM_" + type.FullName.ToUpper();
             if (!_cache.ContainsKey(tmpKey))
             {
-                JsonObject[] tmpItemList = GetEnumItemJsonList(type, StringFormatType.Both);
+                JsonObject[] tmpItemList = GetEnumItemJsonList(type, StringFormatType.None);
                 // The enum entry holds its full name and one item per member with code, value and
                 // text.
-                JsonObject tmpOptions = new JsonObject(type.FullName, StringFormatType.Both);
+                JsonObject tmpOptions = new JsonObject(type.FullName, StringFormatType.None);
                 tmpOptions.Add("name", type.FullName);
                 tmpOptions.Add("items", tmpItemList);
                 _cache.Add(tmpKey, tmpOptions);
@@ -345,7 +345,7 @@ namespace Torlador.Melbetro.Web
         /// </summary>
         /// <param name="type"></param>
         /// <returns></returns>
-        private static JsonObject[] GetEnumItemJsonList(Type type, StringFormatType formatType = StringFormatType.Both)
+        private static JsonObject[] GetEnumItemJsonList(Type type, StringFormatType formatType = StringFormatType.None)
         {
             List<JsonObject> tmpList = new List<JsonObject>();
             EnumTypeItem[] tmpItems = MyType.GetEnumItems(type);

@@ -27,7 +27,6 @@ namespace Torlador.Melbetro
         ServiceMonitor = 4,
         // the System.Web layer (001) asks for every kind at once
         Session = 8,
-        All = ErrorCode | Services | ServiceMonitor | Session,
-        ErrorCodes = ErrorCode
+        All = ErrorCode | Services | ServiceMonitor | Session
     }
 }

@@ -244,7 +244,7 @@ namespace Torlador.Melbetro.Web.Controllers
 
         #region 获取列表以及字段
 
-        protected List<JsonObject> GetListJson<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.Asc, string tableNameSuffix = "") where T : IOperation, new()
+        protected List<JsonObject> GetListJson<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC, string tableNameSuffix = "") where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
 
@@ -252,7 +252,7 @@ namespace Torlador.Melbetro.Web.Controllers
             return table.ToJsonList(typeof(T));
         }
 
-        protected List<JsonObject> GetListJson<T, T1>(IDBSession dbSession, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.Asc, string tableNameSuffix = "") where T : IOperation, new()
+        protected List<JsonObject> GetListJson<T, T1>(IDBSession dbSession, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC, string tableNameSuffix = "") where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
 
@@ -513,7 +513,7 @@ namespace Torlador.Melbetro.Web.Controllers
         }
 
 
-        protected JsonObject GetPaggingJson<T, T1>(IDBSession dbSession, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, int pageIndex, int pageSize, SortType type = SortType.Asc, string tableNameSuffix = "") where T : IOperation, new()
+        protected JsonObject GetPaggingJson<T, T1>(IDBSession dbSession, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, int pageIndex, int pageSize, SortType type = SortType.ASC, string tableNameSuffix = "") where T : IOperation, new()
         {
             // Total is counted with the filter only, before the ordered and paged select, so it
             // reflects all matching rows.
@@ -522,7 +522,7 @@ namespace Torlador.Melbetro.Web.Controllers
             return GetPaggingJson<T>(pageIndex, pageSize, table, total);
         }
 
-        protected JsonObject GetPaggingJson<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, int pageIndex, int pageSize, SortType type = SortType.Asc, string tableNameSuffix = "") where T : IOperation, new()
+        protected JsonObject GetPaggingJson<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, int pageIndex, int pageSize, SortType type = SortType.ASC, string tableNameSuffix = "") where T : IOperation, new()
         {
             var session = GetService<IDBSession>();
             int total = MyType.GetDBOperator<T>(session, tableNameSuffix).Count().Where(expression).Execute<int>();
@@ -633,7 +633,7 @@ namespace Torlador.Melbetro.Web.Controllers
         /// <param name="orderBy">排序条件。</param>
         /// <param name="type">升序排序或者是降序排序。
         /// <returns>存储于数据库的业务对象。</returns>
-        protected T[] GetObjects<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.Asc, params string[] tableNameSuffixList) where T : IOperation, new()
+        protected T[] GetObjects<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC, params string[] tableNameSuffixList) where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
             return myType.GetObjects(GetService<IDBSession>(), expression, orderBy, type, tableNameSuffixList);
@@ -648,7 +648,7 @@ namespace Torlador.Melbetro.Web.Controllers
         /// <param name="pageSize">页大小。</param>
         /// <param name="type">排序方式：Asc正序，Desc倒序。</param>
         /// <returns>存储于数据库的业务对象。</returns>
-        protected T[] GetObjects<T, T1>(Expression<Func<T, bool>> expression, int pageIndex, int pageSize, Expression<Func<T, T1>> orderBy, SortType type = SortType.Asc, params string[] tableNameSuffixList) where T : IOperation, new()
+        protected T[] GetObjects<T, T1>(Expression<Func<T, bool>> expression, int pageIndex, int pageSize, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC, params string[] tableNameSuffixList) where T : IOperation, new()
         {
             // The result of this unpaged read is never returned; execution always falls through to
             // the paged read below.

@@ -79,7 +79,7 @@ namespace Torlador.Melbetro.Web.Controllers
 
         public virtual bool IsReusable => true;
 
-        public override ServiceProxcy LifeScope => ServiceProxcy.EmpyProxcy;
+        public override ServiceProxcy LifeScope => ServiceProxcy.Sington;
 
         public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 

@@ -121,7 +121,7 @@ namespace Torlador.Melbetro.Web.Controllers
         /// </summary>
         /// <param name="dllpath">动态链接库路径</param>
         /// <param name="assemblyName">动态链接库名称</param>
-        protected void UpdateDatabase(string dllpath, string assemblyName, TableExistOperationType operationType = TableExistOperationType.Backup)
+        protected void UpdateDatabase(string dllpath, string assemblyName, TableExistOperationType operationType = TableExistOperationType.Alter)
         {
             string dllPath = System.Web.HttpContext.Current.Server.MapPath(dllpath);
             if (System.IO.File.Exists(dllPath))
@@ -398,7 +398,7 @@ namespace Torlador.Melbetro.Web.Controllers
             var rlt = new JsonObject();
             switch (type)
             {
-                case SysMonitorDataType.ErrorCodes: d = SysMonitor.GetErrorCodesInfo(); break;
+                case SysMonitorDataType.ErrorCode: d = SysMonitor.GetErrorCodesInfo(); break;
                 case SysMonitorDataType.Services: d = SysMonitor.GetServicesInfo(); break;
                 case SysMonitorDataType.Session: d = SessionContainer.GetSessionInfo(); break;
             }

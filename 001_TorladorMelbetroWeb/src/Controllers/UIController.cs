@@ -29,7 +29,7 @@ namespace Torlador.Melbetro.Web.Controllers
         /// </summary>
         public override ServiceProxcy LifeScope
         {
-            get { return ServiceProxcy.WebUIService; }
+            get { return ServiceProxcy.Sington; }
         }
 
         /// <summary>

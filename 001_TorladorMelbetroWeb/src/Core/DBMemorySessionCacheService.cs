@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.Web.Core
 	/// </summary>
 	public class DBMemorySessionCacheService : DBMemoryCacheProvider<DBMemorySessionModel>, ISessionCacheService, IService
 	{
-		public override ServiceProxcy LifeScope => ServiceProxcy.Local;
+		public override ServiceProxcy LifeScope => ServiceProxcy.Sington;
 		/// <summary>
 		/// Reports the runtime type, so a subclass reports itself rather than this class.
 		/// </summary>

@@ -60,7 +60,7 @@ namespace Torlador.Melbetro.Web.Core
 		/// <summary>
 		/// 对象数据
 		/// </summary>
-		[PropertyFlag(PropertyFlag.InnerProperty)]
+		[PropertyFlag(PropertyFlag.DataOnly)]
 		public object Data { get; private set; }
 		/// <summary>
 		/// 数据流
@@ -80,7 +80,7 @@ namespace Torlador.Melbetro.Web.Core
 		/// <summary>
 		/// 过期时间
 		/// </summary>
-		[PropertyFlag(PropertyFlag.InnerProperty)]
+		[PropertyFlag(PropertyFlag.DataOnly)]
 		public TimeSpan TimeSpan
 		{
 			get
@@ -123,7 +123,7 @@ namespace Torlador.Melbetro.Web.Core
 		/// 显示文本
 		/// </summary>
 		[StringType("Text", "Text", 0, 256)]
-		[PropertyFlag(PropertyFlag.InnerProperty)]
+		[PropertyFlag(PropertyFlag.DataOnly)]
 		public string Text => "SESSION(" + UserId + ")";
 
 		public T GetData<T>()

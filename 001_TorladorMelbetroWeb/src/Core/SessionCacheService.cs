@@ -27,7 +27,7 @@ namespace Torlador.Melbetro.Web.Core
         {
             get
             {
-                return ServiceProxcy.Local;
+                return ServiceProxcy.Sington;
             }
         }
 

@@ -88,11 +88,11 @@ namespace Torlador.Melbetro.Web.Log
             log.MergeLogInfo(info);
             // With no key, the type GUID names the buffer, so all default captures of this service
             // type on one thread share a single buffer.
-            var name = this.GetType().GUID.ToString();
+            var name = this.GetType().TypeGuid().ToString();
             if (!string.IsNullOrEmpty(key))
                 name = key;
 
-            var ls = this.GetData<Dictionary<string, UILogBase>>(name, ServiceProxcy.ThreadData);
+            var ls = this.GetData<Dictionary<string, UILogBase>>(name, ServiceProxcy.Thread);
             if (ls == null)
             {
                log.Save(this.DbSession);
@@ -115,26 +115,26 @@ namespace Torlador.Melbetro.Web.Log
         /// </summary>
         public override void BeginCapture(string key = null)
         {
-            var name = this.GetType().GUID.ToString();
+            var name = this.GetType().TypeGuid().ToString();
             if (!string.IsNullOrEmpty(key))
                 name = key;
-            var ls = this.GetData<Dictionary<string, UILogBase>>(name, ServiceProxcy.ThreadData);
+            var ls = this.GetData<Dictionary<string, UILogBase>>(name, ServiceProxcy.Thread);
             if (ls == null)
             {
                 // Starts with room for 1000 entries; the dictionary grows past that as needed.
                 ls = new Dictionary<string, UILogBase>(1000);
-                this.SetData(name, ls, ServiceProxcy.ThreadData);
+                this.SetData(name, ls, ServiceProxcy.Thread);
             }
                 
         }
 
         public override void CancelCapture(string key = null)
         {
-            var name = this.GetType().GUID.ToString();
+            var name = this.GetType().TypeGuid().ToString();
             if (!string.IsNullOrEmpty(key))
                 name = key;
             // Discards the buffer, so later captures on this thread are again saved at once.
-            this.ClearData(name, ServiceProxcy.ThreadData); 
+            this.ClearData(name, ServiceProxcy.Thread); 
         }
         /// <summary>
         /// Inserts every buffered log into its own type's table within a single transaction, then
@@ -142,14 +142,14 @@ namespace Torlador.Melbetro.Web.Log
         /// </summary>
         public override void CommitCapture(int sleep =0,string key = null)
         {
-            var name = this.GetType().GUID.ToString();
+            var name = this.GetType().TypeGuid().ToString();
             if (!string.IsNullOrEmpty(key))
                 name = key;
             var session = this.DbSession;
             // The transaction is opened before the buffer is read, so the early return on an empty
             // buffer leaves the transaction open without a commit.
             session.BeginTransaction();
-            var ls = this.GetData<Dictionary<string, UILogBase>>(name, ServiceProxcy.ThreadData);
+            var ls = this.GetData<Dictionary<string, UILogBase>>(name, ServiceProxcy.Thread);
             if (ls.Count == 0)
                 return;
             // Each row's table comes from the runtime type of the log, so a single buffer can hold

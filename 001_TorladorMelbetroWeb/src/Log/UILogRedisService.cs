@@ -44,7 +44,7 @@ namespace Torlador.Melbetro.Web.Log
 
             // The default batch key comes from the runtime type GUID, so each service type shares
             // one default batch per thread.
-            var batchKey = this.GetType().GUID.ToString();
+            var batchKey = this.GetType().TypeGuid().ToString();
             if (!string.IsNullOrEmpty(key))
                 batchKey = key;
             var dict = GetData<Dictionary<string, List<UILogBase>>>(batchKey, ServiceProxcy.Thread);
@@ -68,7 +68,7 @@ namespace Torlador.Melbetro.Web.Log
         public override void BeginCapture(string key = null)
         {
             if (RedisListCache == null) throw new System.NullReferenceException("RedisListCache");
-            var batchKey = this.GetType().GUID.ToString();
+            var batchKey = this.GetType().TypeGuid().ToString();
             if (!string.IsNullOrEmpty(key))
                 batchKey = key;
 
@@ -83,7 +83,7 @@ namespace Torlador.Melbetro.Web.Log
 
         public override void CancelCapture(string key = null)
         {
-            var batchKey = this.GetType().GUID.ToString();
+            var batchKey = this.GetType().TypeGuid().ToString();
             if (!string.IsNullOrEmpty(key))
                 batchKey = key;
 
@@ -97,7 +97,7 @@ namespace Torlador.Melbetro.Web.Log
         /// </summary>
         public override void CommitCapture(int sleep = 0, string key = null)
         {            
-            var batchKey = this.GetType().GUID.ToString();
+            var batchKey = this.GetType().TypeGuid().ToString();
             if (!string.IsNullOrEmpty(key))
                 batchKey = key;
 

@@ -18,8 +18,6 @@ namespace Torlador.Melbetro.DBServices
         [Value("asc")]
         ASC,
         // the name the Logger plug-in (016) uses
-        Descending = DESC,
-        // the name the System.Web layer (001) uses
-        Asc = ASC
+        Descending = DESC
     }
 }

@@ -20,8 +20,6 @@ namespace Torlador.Melbetro.DBServices
         // the name the Logger plug-in (016) uses: create the table when it is missing, leave an existing one as it is
         CheckAndCreate = Return,
         // the name the Workflow plug-in (027) uses: drop and create again
-        Recreate = Drop,
-        // the names the System.Web layer (001) uses when it updates the tables of a plug-in's models (their data kept)
-        Update = Alter, Backup = Alter
+        Recreate = Drop
     }
 }

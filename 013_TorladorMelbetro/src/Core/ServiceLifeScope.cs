@@ -24,8 +24,6 @@ namespace Torlador.Melbetro.Core
         // Admin (011: one instance per process) and Logger (016: per-request buffers)
         AppDomain = Sington, Share = Sington, UserRequest = Session,
         // ClientLogger (012: a service locked per user; its log batch is kept on the thread that captures and commits it)
-        OperationProxy = Session,
-        // the System.Web layer (001): its older name of the scope is ServiceProxcy; per-thread data, services held once per process
-        ThreadData = Thread, Local = Sington, UI = Sington, WebUIService = Sington, EmpyProxcy = Sington
+        OperationProxy = Session
     }
 }

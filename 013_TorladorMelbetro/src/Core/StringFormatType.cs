@@ -43,9 +43,7 @@ namespace Torlador.Melbetro.Core
         // the name the ClientLogger plug-in's (012) models use for plain text (no conversion)
         Text = None,
         // the name the Admin plug-in (011) uses for names as they are (no conversion)
-        Standard = None,
-        // the names the System.Web layer (001) uses for JSON names kept as they are written
-        Both = None, Json = None
+        Standard = None
 
     }
 }

@@ -19,6 +19,4 @@ public enum DeleteType
     Default = Shift,
     // the name the ClientLogger plug-in (012) uses for the physical delete (Shift)
     物理删除 = Shift,
-    // the name the System.Web layer (001) uses for the physical delete (Shift)
-    DeleteAndMove = Shift,
 }

@@ -27,8 +27,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         // the flag the Workflow plug-in's (027) models set on properties held for the program only (a Type, the conditions)
         [Text("仅数据")]
         DataOnly=256,
-        // the System.Web layer's (001) models: where a property shows (pages, forms, filters), what reads and writes it, and
-        // its older name for a property held for the program only
+        // the System.Web layer's (001) models: where a property shows (pages, forms, filters), what reads and writes it
         [Text("插入")]
         IN_INSERT = 512,
         [Text("更新")]
@@ -50,8 +49,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         [Text("表字段")]
         TableField = 262144,
         [Text("公共")]
-        Public = 524288,
-        InnerProperty = DataOnly
+        Public = 524288
     }
 
     // BitEnumAttribute stands in 013 (Attributes/BitEnumAttribute.cs); its second copy here is left out.
