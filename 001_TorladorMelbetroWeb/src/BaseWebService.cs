@@ -130,7 +130,7 @@ namespace Torlador.Melbetro.Web
             {
                 string className = "";
                 string methodName = "";
-                ExtendMethods.GetReference(this, out className, out methodName, 3);
+                ObjectExtension.GetReference(this, out className, out methodName, 3);
                 ExtendMethods.SubmitError(ErrorCodes.W1004, className, methodName);
             }
             else

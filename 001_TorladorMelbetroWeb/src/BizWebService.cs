@@ -167,7 +167,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var whe in where)
                 {
                     var field = type1.GetTableField(whe.Field);
-                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                    if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         wheres.Add(whe);
                 }
             }
@@ -178,7 +178,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var s in sort)
                 {
                     var field = type1.GetTableField(s.Field);
-                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                    if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         sorts.Add(s);
                 }
             }
@@ -250,7 +250,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var whe in where)
                 {
                     var field = type1.GetTableField(whe.Field);
-                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                    if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         wheres.Add(whe);
                 }
             }
@@ -260,7 +260,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var s in sort)
                 {
                     var field = type1.GetTableField(s.Field);
-                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                    if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         sorts.Add(s);
                 }
             }
@@ -348,7 +348,7 @@ namespace Torlador.Melbetro.Web
                     foreach (var whe in where)
                     {
                         var field = type1.GetTableField(whe.Field);
-                        if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                        if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                             wheres.Add(whe);
                     }
                 }
@@ -358,7 +358,7 @@ namespace Torlador.Melbetro.Web
                     foreach (var s in sort)
                     {
                         var field = type1.GetTableField(s.Field);
-                        if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                        if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                             sorts.Add(s);
                     }
                 }
@@ -455,7 +455,7 @@ namespace Torlador.Melbetro.Web
         {
             // Sorting is done by the orderBy expression with the given direction, ascending by
             // default.
-            return MyType.GetType<T>().GetObjects<T1>(this.GetService<IDBSession>(), expression, orderBy,type);
+            return MyType.GetType<T>().GetObjects(this.GetService<IDBSession>(), expression, orderBy,type);
         }
         #endregion
         #endregion

@@ -187,7 +187,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var whe in where)
                 {
                     var field = type1.GetTableField(whe.Field);
-                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                    if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         wheres.Add(whe);
                 }
             }
@@ -198,7 +198,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var s in sort)
                 {
                     var field = type1.GetTableField(s.Field);
-                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                    if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         sorts.Add(s);
                 }
             }
@@ -267,7 +267,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var whe in where)
                 {
                     var field = type1.GetTableField(whe.Field);
-                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                    if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         wheres.Add(whe);
                 }
             }
@@ -277,7 +277,7 @@ namespace Torlador.Melbetro.Web
                 foreach (var s in sort)
                 {
                     var field = type1.GetTableField(s.Field);
-                    if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                    if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         sorts.Add(s);
                 }
             }
@@ -361,7 +361,7 @@ namespace Torlador.Melbetro.Web
                     foreach (var whe in where)
                     {
                         var field = type1.GetTableField(whe.Field);
-                        if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                        if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                             wheres.Add(whe);
                     }
                 }
@@ -371,7 +371,7 @@ namespace Torlador.Melbetro.Web
                     foreach (var s in sort)
                     {
                         var field = type1.GetTableField(s.Field);
-                        if(field != null && field.ColumnExist == ColumnExistState.Exists)
+                        if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                             sorts.Add(s);
                     }
                 }
@@ -462,7 +462,7 @@ namespace Torlador.Melbetro.Web
         /// <param name="type">排序类型</param>
         protected T[] GetObjects<T,T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC) where T : IOperation, new()
         {
-            return MyType.GetType<T>().GetObjects<T1>(this.GetService<IDBSession>(), expression, orderBy,type);
+            return MyType.GetType<T>().GetObjects(this.GetService<IDBSession>(), expression, orderBy,type);
         }
         #endregion
         #endregion

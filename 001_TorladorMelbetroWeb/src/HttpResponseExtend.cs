@@ -92,7 +92,7 @@ namespace Torlador.Melbetro.Web
             response.ContentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
             response.AppendHeader("content-disposition", "attachment; filename=" + filename);
 
-            ExcelBuilder excelbuilder = new ExcelBuilder();
+            ExcelBuilderService excelbuilder = new ExcelBuilderService();
 
             int i = 0;
             excelbuilder.BeginWrite();

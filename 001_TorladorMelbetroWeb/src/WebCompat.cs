@@ -19,14 +19,25 @@ namespace Torlador.Melbetro.Web
         public static void ResponseData(this HttpContext context, string bizFlag, IResponseResult data, bool apiLogEnable) => context.ResponseData(bizFlag, data, apiLogEnable, null, null);
 
         /// <summary>
-        /// 调用者的类名与方法名（向上第 deep 层调用栈）
+        /// 字符串（UTF-8）的MD5摘要，小写十六进制
         /// </summary>
-        public static void GetReference(object caller, out string className, out string methodName, int deep = 2)
+        public static string ToMD5Hash(this string text)
         {
-            var method = new StackTrace().GetFrame(deep)?.GetMethod();
-            className = method?.DeclaringType?.FullName ?? "";
-            methodName = method?.Name ?? "";
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return string.Concat(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(text ?? "")).Select(b => b.ToString("x2")));
+            }
         }
+
+        /// <summary>
+        /// 插入到列表头部（Redis LPUSH）
+        /// </summary>
+        public static void LPush<T>(this Redis.IRedisClientListService list, string key, params T[] values) => list.PushToBeginning(key, values);
+
+        /// <summary>
+        /// GridFS 文件：连接键为数据库名，条件为集合名
+        /// </summary>
+        public static byte[] GetFile(this Mongo.IMongoDbService service, string fileId, string connectionKey, string conditions) => service.GetFile(fileId, connectionKey, conditions);
 
         /// <summary>
         /// 在日志捕获中调用：开始捕获、调用、提交捕获
@@ -60,6 +71,19 @@ namespace Torlador.Melbetro.Web
 
 namespace Torlador.Melbetro.Log
 {
+    /// <summary>
+    /// 记录到数据库的日志服务：日志列表（LogController.GetSysLogList）从其数据库会话读取；写入由给定的日志提供者完成
+    /// </summary>
+    public class DbLogService : LogService
+    {
+        public IDBSession DbSession { get; private set; }
+
+        public DbLogService(IDBSession dbSession, LogLevel logLevel, params ILogServiceProvider[] providers) : base(logLevel, false, providers)
+        {
+            DbSession = dbSession;
+        }
+    }
+
     /// <summary>
     /// 写入文件的日志服务（logs 目录，文本文件）：会话中未注册日志服务时的默认值
     /// </summary>

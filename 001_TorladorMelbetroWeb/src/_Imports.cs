@@ -13,7 +13,6 @@ global using Torlador.Melbetro.ORM.Cache;
 global using Torlador.Melbetro.ORM.ClassModel;
 global using Torlador.Melbetro.ORM.DBSchema;
 global using Torlador.Melbetro.ORM.Extensions;
-global using Torlador.Melbetro.ORM.Provider;
 global using Torlador.Melbetro.Office.Excel;
 global using Torlador.Melbetro.ClientLogger.Models;
 global using Torlador.Melbetro.Web.Core;

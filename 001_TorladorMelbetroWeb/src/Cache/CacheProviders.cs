@@ -102,3 +102,60 @@ namespace Torlador.Melbetro.Cache
         string[] Keys() => HttpRuntime.Cache.Cast<System.Collections.DictionaryEntry>().Select(e => (string)e.Key).Where(k => k.StartsWith(Group + ":")).ToArray();
     }
 }
+
+namespace Torlador.Melbetro.Cache
+{
+    /// <summary>
+    /// 数据库内存表中的分组缓存：模型对象存于模型的表中（会话：memory_session），以组区分，过期的对象不再读出。
+    /// </summary>
+    public class DBMemoryCacheProvider<T> : BaseService where T : BizObjectBase, Web.Core.ISession, new()
+    {
+        private readonly IDBSession _dbSession;
+        private readonly IMyType<T> _myType;
+
+        public string Group { get; private set; }
+
+        public IDBSession DBSession => _dbSession;
+
+        /// <summary>
+        /// initial：创建模型的表（已有的表按模型更新）
+        /// </summary>
+        public DBMemoryCacheProvider(IDBSession dbSession, string group, bool initial = false) : base(false)
+        {
+            _dbSession = dbSession ?? throw new ArgumentNullException(nameof(dbSession));
+            Group = group;
+            _myType = MyType.GetType<T>();
+            if (initial)
+            {
+                MyType.InitialTableOrViewAsync(dbSession, _myType.GetTableSchema(false), DBServices.TableExistOperationType.Alter, "").Wait();
+            }
+        }
+
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
+
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
+        public void Put(T obj)
+        {
+            obj.Group = Group;
+            obj.ModifyTime = DateTime.Now;
+            _myType.SaveObject(_dbSession, null, obj, null);
+        }
+
+        public T Get(string key)
+        {
+            var obj = _myType.GetObject(_dbSession, null, p => p.Key == key && p.Group == Group);
+            return obj == null || obj.ExpireAt < DateTime.Now ? null : obj;
+        }
+
+        public T[] GetList()
+        {
+            var now = DateTime.Now;
+            return _myType.GetObjects(_dbSession, null, p => p.Group == Group && p.ExpireAt > now);
+        }
+
+        public void Remove(string key) => _myType.DeleteObjects(_dbSession, null, p => p.Key == key && p.Group == Group);
+
+        public void Clear(string group) => _myType.DeleteObjects(_dbSession, null, p => p.Group == group);
+    }
+}

@@ -76,7 +76,7 @@ namespace Torlador.Melbetro.Web.Controllers
                     // recursing into this one.
                     return SaveObject(myType, json, objectState);
                 default:
-                    throw new Exception("参数objectState必须为:New,Update");
+                    throw new System.Exception("参数objectState必须为:New,Update");
             }
         }
 
@@ -98,7 +98,7 @@ namespace Torlador.Melbetro.Web.Controllers
             // A non-null JSON object with no members throws, while a null one returns null without
             // touching the database.
             if (json.Count == 0)
-                throw new Exception("Json对象为空，没有可保存的数据。 ");
+                throw new System.Exception("Json对象为空，没有可保存的数据。 ");
 
             try
             {
@@ -154,7 +154,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 // explicitly marked objects are written.
                 if (!obj.HasState(ObjectStateType.Update) && !obj.HasState(ObjectStateType.New))
                 {
-                    obj.SetState(ObjectStateType.Ignore);
+                    obj.SetState(ObjectStateType.Normal);
                 }
 
                 var myType = MyType.GetType<T>();
@@ -317,7 +317,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 foreach (var c in where)
                 {
                     var field = myType.GetTableField(c.Field);
-                    if (field != null && field.ColumnExist)
+                    if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                         myWhere.Add(c);
                 }
             }
@@ -328,7 +328,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 foreach (var s in sort)
                 {
                     var field = myType.GetTableField(s.Field);
-                    if (field != null && field.ColumnExist)
+                    if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                         mySort.Add(s);
                 }
             }
@@ -376,7 +376,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 foreach (var c in where)
                 {
                     var field = myType.GetTableField(c.Field);
-                    if (field != null && field.ColumnExist)
+                    if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                         myWhere.Add(c);
                 }
             }
@@ -387,7 +387,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 foreach (var s in sort)
                 {
                     var field = myType.GetTableField(s.Field);
-                    if (field != null && field.ColumnExist)
+                    if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                         mySort.Add(s);
                 }
             }
@@ -445,7 +445,7 @@ namespace Torlador.Melbetro.Web.Controllers
                     foreach (var c in where)
                     {
                         var field = myType.GetTableField(c.Field);
-                        if (field != null && field.ColumnExist)
+                        if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                             myWhere.Add(c);
                     }
                 }
@@ -456,7 +456,7 @@ namespace Torlador.Melbetro.Web.Controllers
                     foreach (var s in sort)
                     {
                         var field = myType.GetTableField(s.Field);
-                        if (field != null && field.ColumnExist)
+                        if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                             mySort.Add(s);
                     }
                 }
@@ -682,7 +682,7 @@ namespace Torlador.Melbetro.Web.Controllers
             // data throws before this check.
             if (data.GetType().GetInterface(typeof(System.Runtime.Serialization.ISerializable).FullName,true) == null)
             {
-                throw new Exception("参数data必须是实现ISerializable的接口。");
+                throw new System.Exception("参数data必须是实现ISerializable的接口。");
             }
             // The returned string is the access token that identifies this session in later
             // requests.

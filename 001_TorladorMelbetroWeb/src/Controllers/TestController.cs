@@ -59,7 +59,7 @@ namespace Torlador.Melbetro.Web.Controllers
 		private void TestModel(IMyType target,JsonObject data)
 		{
 			try {
-				SaveObject(target, data, BizModel.ObjectStateType.Add);
+				SaveObject(target, data, ObjectStateType.Add);
 			} catch (System.Exception ex) {
 				ExtendMethods.SubmitError(ErrorCodes.W9101, ex.ToString());
 			}

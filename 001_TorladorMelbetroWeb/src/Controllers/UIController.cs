@@ -56,7 +56,7 @@ namespace Torlador.Melbetro.Web.Controllers
             var uiService = ServicesContainer.GetService<IWebUIService>();
             if (uiService == null)    //如果没有定义服务,无法处理
             {
-                throw new Exception("使用Rsd.Melbetro.Web.Controllers.UIController前必须先注册Rsd.Melbetro.Web.Core.IWebUIService服务或WebUIService服务。");
+                throw new System.Exception("使用Rsd.Melbetro.Web.Controllers.UIController前必须先注册Rsd.Melbetro.Web.Core.IWebUIService服务或WebUIService服务。");
             }
             ServicesContainer.GetService<ILogService>().BeginCapture("");
             var urlpath = GetRequestPath(uiService.PathPrefix, uiService.DefaultIndex);
@@ -123,7 +123,7 @@ namespace Torlador.Melbetro.Web.Controllers
             return this;
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

@@ -33,7 +33,7 @@ namespace Torlador.Melbetro.Web.Core
 				FromUserAgent = userAgent
 			};
 			// Marked New before Put so the record is stored as a new object.
-			session.SetState(Melbetro.BizModel.ObjectStateType.New);
+			session.SetState(ObjectStateType.New);
 			Put(session);
 			return session;
 		}
@@ -48,7 +48,7 @@ namespace Torlador.Melbetro.Web.Core
 				FromReferer = referer,
 				FromUserAgent = userAgent
 			};
-			session.SetState(Melbetro.BizModel.ObjectStateType.New);
+			session.SetState(ObjectStateType.New);
 			Put(session);
 			return session;
 		}
@@ -79,7 +79,7 @@ namespace Torlador.Melbetro.Web.Core
 			// Clears only this service's group; other groups in the same cache stay.
 			Clear(Group);
 		}
-		public override object GetMonitorInfo()
+		public new object GetMonitorInfo()
 		{
 			return GetList();
 		}

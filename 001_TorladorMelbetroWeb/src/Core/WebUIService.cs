@@ -36,6 +36,8 @@ namespace Torlador.Melbetro.Web.Core
             get {return default(ServiceProxcy); }
         }
 
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
         /// <summary>
         /// 框架来源
         /// </summary>

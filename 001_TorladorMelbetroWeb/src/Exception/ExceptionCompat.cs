@@ -116,3 +116,14 @@ namespace Torlador.Melbetro.Core
         }
     }
 }
+
+namespace Torlador.Melbetro.Exception
+{
+    /// <summary>
+    /// 以错误代码提交错误（Web层的 ExtendMethods.SubmitError）
+    /// </summary>
+    public static class ExtendMethods
+    {
+        public static void SubmitError(Web.ErrorCodes code, OperationType type, params string[] args) => Web.ExtendMethods.SubmitError(code, type, args);
+    }
+}

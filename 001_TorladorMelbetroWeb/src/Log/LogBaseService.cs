@@ -20,6 +20,8 @@ namespace Torlador.Melbetro.Web.Log
         /// </summary>
         public override ServiceProxcy LifeScope => ServiceProxcy.Thread;
 
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
         /// <summary>
         /// Bit flags; a method writes its entry only when its own flag is set here, so a value of
         /// zero drops every entry.
@@ -82,7 +84,7 @@ namespace Torlador.Melbetro.Web.Log
             log.LogType = LogSourceType.WebSite;
             log.LogLevel = UILogLevelTypes.Debug;
             if (string.IsNullOrEmpty(log.User)) log.User = user;
-            log.SetState(BizModel.ObjectStateType.CreateNew);
+            log.SetState(ObjectStateType.New);
 
             CaptureLog(log, info);
         }
@@ -99,7 +101,7 @@ namespace Torlador.Melbetro.Web.Log
             log.LogType = LogSourceType.WebSite;
             log.LogLevel = UILogLevelTypes.Info;
             if (string.IsNullOrEmpty(log.User)) log.User = user;
-            log.SetState(BizModel.ObjectStateType.CreateNew);
+            log.SetState(ObjectStateType.New);
 
             CaptureLog(log, info);
         }
@@ -116,7 +118,7 @@ namespace Torlador.Melbetro.Web.Log
             log.LogType = LogSourceType.WebSite;
             log.LogLevel = UILogLevelTypes.Warn;
             if (string.IsNullOrEmpty(log.User)) log.User = user;
-            log.SetState(BizModel.ObjectStateType.CreateNew);
+            log.SetState(ObjectStateType.New);
 
             CaptureLog(log, info);
         }
@@ -133,7 +135,7 @@ namespace Torlador.Melbetro.Web.Log
             log.LogType = LogSourceType.WebSite;
             log.LogLevel = UILogLevelTypes.Error;
             if (string.IsNullOrEmpty(log.User)) log.User = user;
-            log.SetState(BizModel.ObjectStateType.CreateNew);
+            log.SetState(ObjectStateType.New);
 
             CaptureLog(log, info);
         }
@@ -153,7 +155,7 @@ namespace Torlador.Melbetro.Web.Log
 
             log.LogType = LogSourceType.WebSite;
             if (string.IsNullOrEmpty(log.User)) log.User = user;
-            log.SetState(BizModel.ObjectStateType.CreateNew);
+            log.SetState(ObjectStateType.New);
 
             CaptureLog(log, info);
         }
@@ -169,7 +171,7 @@ namespace Torlador.Melbetro.Web.Log
 
             log.LogType = LogSourceType.WebSite;
             if (string.IsNullOrEmpty(log.User)) log.User = user;
-            log.SetState(BizModel.ObjectStateType.CreateNew);
+            log.SetState(ObjectStateType.New);
 
             CaptureLog(log, info);
         }
@@ -185,7 +187,7 @@ namespace Torlador.Melbetro.Web.Log
 
             log.LogType = LogSourceType.WebSite;
             if (string.IsNullOrEmpty(log.User)) log.User = user;
-            log.SetState(BizModel.ObjectStateType.CreateNew);
+            log.SetState(ObjectStateType.New);
 
             CaptureLog(log, info);
         }
@@ -202,7 +204,7 @@ namespace Torlador.Melbetro.Web.Log
 
             log.LogType = LogSourceType.WebSite;
             if (string.IsNullOrEmpty(log.User)) log.User = user;
-            log.SetState(BizModel.ObjectStateType.CreateNew);
+            log.SetState(ObjectStateType.New);
 
             CaptureLog(log, info);
         }
@@ -219,7 +221,7 @@ namespace Torlador.Melbetro.Web.Log
 
             log.LogType = LogSourceType.WebSite;
             if (string.IsNullOrEmpty(log.User)) log.User = user;
-            log.SetState(BizModel.ObjectStateType.CreateNew);
+            log.SetState(ObjectStateType.New);
 
             CaptureLog(log, info);
         }
@@ -245,7 +247,7 @@ namespace Torlador.Melbetro.Web.Log
             // Request data is stored without any length limit.
             log.RequestData = reqData == null ? "" : reqData;
             if (string.IsNullOrEmpty(log.User)) log.User = user;
-            log.SetState(BizModel.ObjectStateType.CreateNew);
+            log.SetState(ObjectStateType.New);
 
             CaptureLog(log, info);
         }
@@ -256,7 +258,7 @@ namespace Torlador.Melbetro.Web.Log
         /// </summary>
         public void Log<T>(T data, RequestClientInfo info) where T : UILogBase
         {
-            data.SetState(BizModel.ObjectStateType.CreateNew);
+            data.SetState(ObjectStateType.New);
             if (data.LogTime == 0) data.LogTime = DateTime.Now.ToShortTimeStamp();
             CaptureLog(data, info);
         }

@@ -156,7 +156,7 @@ namespace Torlador.Melbetro.Web.Log
             // logs of different types.
             foreach (var k in ls.Values)
             {
-                session.Insert(MyType.GetType(k.GetType(), false).GetTableSchema(false), k.ToPVCollection(FieldNameMemberType.Name),
+                session.Insert(MyType.GetType(k.GetType(), false).GetTableSchema(false), k.ToPVCollection(FieldNameMemberType.PropertyName),
                     new WhereCondition("key", OperatorType.Equal, k.Key));
             }
             session.DbService.ErrorDefaultOperation = OperationType.Hander;

@@ -108,7 +108,7 @@ namespace Torlador.Melbetro.Web.Log
                 RedisListCache.LPush(KeyPrefix + pk.Replace("-", "_"), dict[pk].ToArray());
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }

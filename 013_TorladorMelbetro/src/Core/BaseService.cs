@@ -179,7 +179,7 @@ namespace Torlador.Melbetro.Core
         /// <summary>
         /// 是否Debug模式
         /// </summary>
-        public bool IsDebug { get; private set; }
+        public bool IsDebug { get; protected set; }
 
         /// <summary>
         /// 设置数据

@@ -18,5 +18,8 @@ namespace Torlador.Melbetro.Exception
             HangUp = hangUp;
             ReusltData = data;
         }
+
+        // the form the System.Web layer (001) uses: no data
+        public ExceptionHandleResult(bool hangUp) : this(hangUp, null) { }
     }
 }

@@ -553,6 +553,9 @@ namespace Torlador.Melbetro.ORM.BizModel
         }
  
 
+        // the older name the System.Web layer's (001) models call
+        protected string GetInternalIP() => GetInternalIp();
+
         protected string GetInternalIp()
         {
             // Takes the first entry returned, so it throws when the lookup returns an empty array.
