@@ -76,7 +76,7 @@ namespace Torlador.Melbetro.Web.Controllers
                     // recursing into this one.
                     return SaveObject(myType, json, objectState);
                 default:
-                    throw new Exception("参数objectState必须为:New,Update");
+                    throw new System.Exception("参数objectState必须为:New,Update");
             }
         }
 
@@ -98,7 +98,7 @@ namespace Torlador.Melbetro.Web.Controllers
             // A non-null JSON object with no members throws, while a null one returns null without
             // touching the database.
             if (json.Count == 0)
-                throw new Exception("Json对象为空，没有可保存的数据。 ");
+                throw new System.Exception("Json对象为空，没有可保存的数据。 ");
 
             try
             {
@@ -154,7 +154,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 // explicitly marked objects are written.
                 if (!obj.HasState(ObjectStateType.Update) && !obj.HasState(ObjectStateType.New))
                 {
-                    obj.SetState(ObjectStateType.Ignore);
+                    obj.SetState(ObjectStateType.Normal);
                 }
 
                 var myType = MyType.GetType<T>();
@@ -244,7 +244,7 @@ namespace Torlador.Melbetro.Web.Controllers
 
         #region 获取列表以及字段
 
-        protected List<JsonObject> GetListJson<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.Asc, string tableNameSuffix = "") where T : IOperation, new()
+        protected List<JsonObject> GetListJson<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC, string tableNameSuffix = "") where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
 
@@ -252,7 +252,7 @@ namespace Torlador.Melbetro.Web.Controllers
             return table.ToJsonList(typeof(T));
         }
 
-        protected List<JsonObject> GetListJson<T, T1>(IDBSession dbSession, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.Asc, string tableNameSuffix = "") where T : IOperation, new()
+        protected List<JsonObject> GetListJson<T, T1>(IDBSession dbSession, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC, string tableNameSuffix = "") where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
 
@@ -317,7 +317,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 foreach (var c in where)
                 {
                     var field = myType.GetTableField(c.Field);
-                    if (field != null && field.ColumnExist)
+                    if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                         myWhere.Add(c);
                 }
             }
@@ -328,7 +328,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 foreach (var s in sort)
                 {
                     var field = myType.GetTableField(s.Field);
-                    if (field != null && field.ColumnExist)
+                    if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                         mySort.Add(s);
                 }
             }
@@ -376,7 +376,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 foreach (var c in where)
                 {
                     var field = myType.GetTableField(c.Field);
-                    if (field != null && field.ColumnExist)
+                    if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                         myWhere.Add(c);
                 }
             }
@@ -387,7 +387,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 foreach (var s in sort)
                 {
                     var field = myType.GetTableField(s.Field);
-                    if (field != null && field.ColumnExist)
+                    if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                         mySort.Add(s);
                 }
             }
@@ -445,7 +445,7 @@ namespace Torlador.Melbetro.Web.Controllers
                     foreach (var c in where)
                     {
                         var field = myType.GetTableField(c.Field);
-                        if (field != null && field.ColumnExist)
+                        if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                             myWhere.Add(c);
                     }
                 }
@@ -456,7 +456,7 @@ namespace Torlador.Melbetro.Web.Controllers
                     foreach (var s in sort)
                     {
                         var field = myType.GetTableField(s.Field);
-                        if (field != null && field.ColumnExist)
+                        if (field != null && field.ColumnExist != ColumnExistState.NotExists)
                             mySort.Add(s);
                     }
                 }
@@ -513,7 +513,7 @@ namespace Torlador.Melbetro.Web.Controllers
         }
 
 
-        protected JsonObject GetPaggingJson<T, T1>(IDBSession dbSession, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, int pageIndex, int pageSize, SortType type = SortType.Asc, string tableNameSuffix = "") where T : IOperation, new()
+        protected JsonObject GetPaggingJson<T, T1>(IDBSession dbSession, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, int pageIndex, int pageSize, SortType type = SortType.ASC, string tableNameSuffix = "") where T : IOperation, new()
         {
             // Total is counted with the filter only, before the ordered and paged select, so it
             // reflects all matching rows.
@@ -522,7 +522,7 @@ namespace Torlador.Melbetro.Web.Controllers
             return GetPaggingJson<T>(pageIndex, pageSize, table, total);
         }
 
-        protected JsonObject GetPaggingJson<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, int pageIndex, int pageSize, SortType type = SortType.Asc, string tableNameSuffix = "") where T : IOperation, new()
+        protected JsonObject GetPaggingJson<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, int pageIndex, int pageSize, SortType type = SortType.ASC, string tableNameSuffix = "") where T : IOperation, new()
         {
             var session = GetService<IDBSession>();
             int total = MyType.GetDBOperator<T>(session, tableNameSuffix).Count().Where(expression).Execute<int>();
@@ -633,7 +633,7 @@ namespace Torlador.Melbetro.Web.Controllers
         /// <param name="orderBy">排序条件。</param>
         /// <param name="type">升序排序或者是降序排序。
         /// <returns>存储于数据库的业务对象。</returns>
-        protected T[] GetObjects<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.Asc, params string[] tableNameSuffixList) where T : IOperation, new()
+        protected T[] GetObjects<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC, params string[] tableNameSuffixList) where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
             return myType.GetObjects(GetService<IDBSession>(), expression, orderBy, type, tableNameSuffixList);
@@ -648,7 +648,7 @@ namespace Torlador.Melbetro.Web.Controllers
         /// <param name="pageSize">页大小。</param>
         /// <param name="type">排序方式：Asc正序，Desc倒序。</param>
         /// <returns>存储于数据库的业务对象。</returns>
-        protected T[] GetObjects<T, T1>(Expression<Func<T, bool>> expression, int pageIndex, int pageSize, Expression<Func<T, T1>> orderBy, SortType type = SortType.Asc, params string[] tableNameSuffixList) where T : IOperation, new()
+        protected T[] GetObjects<T, T1>(Expression<Func<T, bool>> expression, int pageIndex, int pageSize, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC, params string[] tableNameSuffixList) where T : IOperation, new()
         {
             // The result of this unpaged read is never returned; execution always falls through to
             // the paged read below.
@@ -682,7 +682,7 @@ namespace Torlador.Melbetro.Web.Controllers
             // data throws before this check.
             if (data.GetType().GetInterface(typeof(System.Runtime.Serialization.ISerializable).FullName,true) == null)
             {
-                throw new Exception("参数data必须是实现ISerializable的接口。");
+                throw new System.Exception("参数data必须是实现ISerializable的接口。");
             }
             // The returned string is the access token that identifies this session in later
             // requests.

@@ -10,7 +10,7 @@ namespace Torlador.Melbetro.Web.Core
 	/// </summary>
 	public class DBMemorySessionCacheService : DBMemoryCacheProvider<DBMemorySessionModel>, ISessionCacheService, IService
 	{
-		public override ServiceProxcy LifeScope => ServiceProxcy.Local;
+		public override ServiceProxcy LifeScope => ServiceProxcy.Sington;
 		/// <summary>
 		/// Reports the runtime type, so a subclass reports itself rather than this class.
 		/// </summary>
@@ -33,7 +33,7 @@ namespace Torlador.Melbetro.Web.Core
 				FromUserAgent = userAgent
 			};
 			// Marked New before Put so the record is stored as a new object.
-			session.SetState(Melbetro.BizModel.ObjectStateType.New);
+			session.SetState(ObjectStateType.New);
 			Put(session);
 			return session;
 		}
@@ -48,7 +48,7 @@ namespace Torlador.Melbetro.Web.Core
 				FromReferer = referer,
 				FromUserAgent = userAgent
 			};
-			session.SetState(Melbetro.BizModel.ObjectStateType.New);
+			session.SetState(ObjectStateType.New);
 			Put(session);
 			return session;
 		}
@@ -79,7 +79,7 @@ namespace Torlador.Melbetro.Web.Core
 			// Clears only this service's group; other groups in the same cache stay.
 			Clear(Group);
 		}
-		public override object GetMonitorInfo()
+		public new object GetMonitorInfo()
 		{
 			return GetList();
 		}
