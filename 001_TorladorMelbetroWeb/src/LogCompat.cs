@@ -19,7 +19,8 @@ namespace Torlador.Melbetro.Log
         [Text(".NET")] NET,
         [Text("业务逻辑")] BLL,
         [Text("终端用户")] ENDUSER,
-        [Text("寄存器")] 寄存器
+        [Text("寄存器")] 寄存器,
+        [Text("界面")] UI
     }
 
     /// <summary>

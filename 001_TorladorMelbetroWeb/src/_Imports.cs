@@ -16,6 +16,8 @@ global using Torlador.Melbetro.ORM.Extensions;
 global using Torlador.Melbetro.Office.Excel;
 global using Torlador.Melbetro.ClientLogger.Models;
 global using Torlador.Melbetro.Web.Core;
+global using Torlador.Melbetro.UI.Models;
+global using Torlador.Melbetro.Web.Log;
 
 // Older names of core types that stand under other names now.
 global using ServiceProxcy = Torlador.Melbetro.Core.ServiceLifeScope;
@@ -38,3 +40,5 @@ namespace Torlador.Melbetro.Exception.ErrorCode { }
 namespace Torlador.Melbetro.BaseModel { }
 namespace Torlador.Melbetro.Web.Utility { }
 namespace Torlador.Melbetro.Web.UI { }
+namespace Torlador.Melbetro.Db.MySql { }
+namespace Torlador.Melbetro.UI.Core { }

@@ -32,7 +32,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 日志等级
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("log_level", "日志等级", 31, 20)]
         [DisplayName("日志等级")]
         public override UILogLevelTypes LogLevel
@@ -64,7 +64,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// Name
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("name", "Name", 121, 500)]
         [DisplayName("Name")]
         public string Name { set; get; }
@@ -72,7 +72,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// StartTime
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("start_time", "StartTime", 122, 20)]
         [DisplayName("start_time")]
         public long StartTime { set; get; }
@@ -80,7 +80,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// Duration
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("duration", "Duration", 123, 20)]
         [DisplayName("Duration")]
         public long Duration { set; get; }
@@ -88,7 +88,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// EntryType
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("entry_type", "EntryType", 124, 20)]
         [DisplayName("EntryType")]
         public EntryType EntryType { set; get; }
@@ -96,7 +96,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// InitiatorType
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("initiator_type", "InitiatorType", 125, 20)]
         [DisplayName("InitiatorType")]
         public InitiatorType InitiatorType { set; get; }
@@ -104,7 +104,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// RedirectStart
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("re_start", "RedirectStart", 153, 40)]
         [DisplayName("RedirectStart")]
         public long RedirectStart { set; get; }
@@ -112,7 +112,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// RedirectEnd
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("re_end", "RedirectEnd", 154, 40)]
         [DisplayName("RedirectEnd")]
         public long RedirectEnd { set; get; }
@@ -120,7 +120,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// FetchStart
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("fetch_start", "FetchStart", 155, 40)]
         [DisplayName("FetchStart")]
         public long FetchStart { set; get; }
@@ -128,7 +128,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// DomainLookupStart
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("dns_start", "DomainLookupStart", 156, 40)]
         [DisplayName("DomainLookupStart")]
         public long DomainLookupStart { set; get; }
@@ -136,7 +136,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// DomainLookupEnd
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("dns_end", "DomainLookupEnd", 157, 40)]
         [DisplayName("DomainLookupEnd")]
         public long DomainLookupEnd { set; get; }
@@ -144,7 +144,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// ConnectStart
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("tcp_start", "ConnectStart", 158, 40)]
         [DisplayName("ConnectStart")]
         public long ConnectStart { set; get; }
@@ -152,7 +152,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// ConnectEnd
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("tcp_end", "ConnectEnd", 159, 40)]
         [DisplayName("ConnectEnd")]
         public long ConnectEnd { set; get; }
@@ -160,7 +160,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// SecureConnectionStart
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("https_start", "SecureConnectionStart", 160, 40)]
         [DisplayName("SecureConnectionStart")]
         public long SecureConnectionStart { set; get; }
@@ -168,7 +168,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// RequestStart
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("req_start", "RequestStart", 161, 40)]
         [DisplayName("RequestStart")]
         public long RequestStart { set; get; }
@@ -176,7 +176,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// ResponseStart
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("res_start", "ResponseStart", 162, 40)]
         [DisplayName("ResponseStart")]
         public long ResponseStart { set; get; }
@@ -184,7 +184,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// ResponseEnd
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("res_end", "ResponseEnd", 163, 40)]
         [DisplayName("ResponseEnd")]
         public long ResponseEnd { set; get; }
@@ -192,7 +192,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// WorkStart
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("work_start", "WorkStart", 164, 40)]
         [DisplayName("WorkStart")]
         public long WorkStart { set; get; }

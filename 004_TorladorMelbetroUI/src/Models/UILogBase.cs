@@ -27,7 +27,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 日志等级
         /// </summary>
-        [PropertyFlag(PropertyFlag.BaseInfo | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnList | PropertyFlag.CanWrite)]
         [StringType("log_level", "日志级别", 31, 30)]
         [DisplayName("日志级别")]
         public abstract UILogLevelTypes LogLevel { get; set; }
@@ -42,7 +42,7 @@ namespace Torlador.Melbetro.UI.Models
         /// 记录时间
         /// </summary>
         [StringType("log_time", "记录时间", 30, 26)]
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         public long LogTime
         {
             get { return _logTime; }
@@ -52,7 +52,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 操作人
         /// </summary>
-        [PropertyFlag(PropertyFlag.ViewUpdate | PropertyFlag.Detail)]
+        [PropertyFlag(PropertyFlag.CanWrite | PropertyFlag.VisbileOnDetail)]
         [StringType("op_user", "操作人", 40, 40)]
         [DisplayName("操作人")]
         public string User { set; get; }
@@ -62,7 +62,7 @@ namespace Torlador.Melbetro.UI.Models
             /// <summary>
         /// 来源
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("from", "from", 50, 100)]
         [DisplayName("from")]
         public string From { set; get; }
@@ -70,7 +70,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 地址
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("url", "URL", 60, 500)]
         [DisplayName("URL")]
         public string URL { set; get; }
@@ -78,7 +78,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 请求方式
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("method", "Method", 62, 10)]
         [DisplayName("Method")]
         public string Method { set; get; }
@@ -87,7 +87,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// Accept
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("accept", "Accept", 63, 200)]
         [DisplayName("Accept")]
         public string Accept { get; set; }
@@ -95,7 +95,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 接受编码
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("accept_encoding", "Accept-Encoding", 64, 200)]
         [DisplayName("Accept-Encoding")]
         public string AcceptEncoding { get; set; }
@@ -103,7 +103,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 内容长度
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [IntegerType("content_length", "Content-Length", 65, 10)]
         [DisplayName("Content-Length")]
         public int ContentLength { get; set; }
@@ -111,7 +111,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 内容类型
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("content_type", "Content-Type", 66, 200)]
         [DisplayName("Content-Type")]
         public string ContentType { get; set; }
@@ -119,7 +119,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 远程地址
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("host", "Host", 67, 200)]
         [DisplayName("Host")]
         public string Host { get; set; }
@@ -127,7 +127,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// Origin
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("origin", "Origin", 68, 500)]
         [DisplayName("Origin")]
         public string Origin { get; set; }
@@ -135,7 +135,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// Refer
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("referer", "Refer", 69, 200)]
         [DisplayName("Refer")]
         public string Refer { get; set; }
@@ -143,7 +143,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// UA
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("user_agent", "UserAgent", 70, 1000)]
         [DisplayName("UserAgent")]
         public string UserAgent { get; set; }
@@ -151,7 +151,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// DNT
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("dnt", "DNT", 71, 2000)]
         [DisplayName("DNT")]
         public int DNT { get; set; }
@@ -160,7 +160,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         ///cookies
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("cookies", "cookies", 72, 1000)]
         [DisplayName("cookies")]
         public string Cookies { get; set; }
@@ -168,7 +168,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 会话ID
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("session_id", "会话ID", 73, 100)]
         [DisplayName("会话ID")]
         public string SessionId { get; set; }
@@ -177,7 +177,7 @@ namespace Torlador.Melbetro.UI.Models
         /// 日志类型
         /// </summary>
 
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("log_type", "日志类型", 74, 20)]
         [DisplayName("日志类型")]
         public LogSourceType LogType { get; set; }
@@ -185,7 +185,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// IP
         /// </summary>
-        [PropertyFlag(PropertyFlag.ViewUpdate | PropertyFlag.Detail)]
+        [PropertyFlag(PropertyFlag.CanWrite | PropertyFlag.VisbileOnDetail)]
         [StringType("client_ip", "客户端IP", 75, 150)]
         [DisplayName("客户端IP")]
         public string ClientIp { get; set; }
@@ -193,14 +193,14 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 浏览器ID
         /// </summary>
-        [StringType("browser_id", "browser_id", "浏览器ID", 202, 256)]
+        [StringType("browser_id", "浏览器ID", 202, 256)]
         [DisplayName("浏览器ID")]
         public string BrowserId { set; get; }
 
         /// <summary>
         /// 原始数据
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("origin_data","原始数据",76,2500)]
         [DisplayName("原始数据")]
         public string OriginData { get; set; }

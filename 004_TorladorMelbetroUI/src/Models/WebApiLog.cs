@@ -40,7 +40,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 日志等级
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("log_level", "日志等级", 31, 20)]
         [DisplayName("日志等级")]
         public override UILogLevelTypes LogLevel
@@ -66,7 +66,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// Message
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [StringType("message", "Message", 41, 200)]
         [DisplayName("Message")]
         public string Message { get; set; }
@@ -75,7 +75,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 请求开始时间
         /// </summary>
-        [PropertyFlag(PropertyFlag.InnerUpdate)]
+        [PropertyFlag(PropertyFlag.TableField)]
         [IntegerType("start_time", "请求开始时间", 42, 20)]
         public long StartTime
         {
@@ -92,7 +92,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 请求结束时间
         /// </summary>
-        [PropertyFlag(PropertyFlag.InnerUpdate)]
+        [PropertyFlag(PropertyFlag.TableField)]
 
         [IntegerType("end_time", "请求结束时间", 43, 20)]
         public long EndTime
@@ -111,7 +111,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 请求数据
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [TextType("req_data", "请求数据", 50, 5000)]
         [DisplayName("请求数据")]
         public string RequestData { get; set; }
@@ -119,7 +119,7 @@ namespace Torlador.Melbetro.UI.Models
         /// <summary>
         /// 返回数据
         /// </summary>
-        [PropertyFlag(PropertyFlag.Detail | PropertyFlag.ViewUpdate)]
+        [PropertyFlag(PropertyFlag.VisbileOnDetail | PropertyFlag.CanWrite)]
         [TextType("rep_data", "返回数据", 51, 5000)]
         [DisplayName("返回数据")]
         public string ResponseData { get; set; }

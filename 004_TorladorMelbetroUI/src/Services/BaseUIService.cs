@@ -10,13 +10,14 @@ using System.Text.RegularExpressions;
 using System.Web;
 namespace Torlador.Melbetro.UI.Services
 {
+    using Exception = System.Exception;
     public abstract class BaseUIService : BaseService
     {
         private CompressService compressService = new CompressService();
 
         private static string[] _fileFilter = ".jpeg|.gif|.jpg|.png|.bmp|.pic|.tiff|.ico|.iff|.lbm|.mag|.mac|.mpt|.opt|".Split('|');
 
-        public override ServiceProxcy Proxcy { get { return default(ServiceProxcy); } }
+        public override ServiceProxcy LifeScope { get { return default(ServiceProxcy); } }
 
         protected BaseUIService() : base(false)
         {

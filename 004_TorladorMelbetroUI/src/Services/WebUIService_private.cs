@@ -75,7 +75,7 @@ namespace Torlador.Melbetro.UI.Services
                 }
                 catch (System.Exception ex)
                 {
-                    this.Error(ResultCode.W5003, filePath, ex.ToString());
+                    this.LogError(ResultCode.W5003, filePath, ex.ToString());
                 }
 
             }
@@ -108,7 +108,7 @@ namespace Torlador.Melbetro.UI.Services
                 }
                 catch (System.Exception ex)
                 {
-                    this.Error(ResultCode.W5003, filePath, ex.ToString());
+                    this.LogError(ResultCode.W5003, filePath, ex.ToString());
                 }
             }
             // 处理本地文件
@@ -151,7 +151,7 @@ namespace Torlador.Melbetro.UI.Services
                 }
                 catch (System.Exception ex)
                 {
-                    this.Error(ResultCode.W5003, filePath, ex.ToString());
+                    this.LogError(ResultCode.W5003, filePath, ex.ToString());
                 }
             }
             else
@@ -186,7 +186,7 @@ namespace Torlador.Melbetro.UI.Services
                 }
                 catch (System.Exception ex)
                 {
-                    this.Error(ResultCode.W5003, filePath, ex.ToString());
+                    this.LogError(ResultCode.W5003, filePath, ex.ToString());
                 }
             }
             return stream;

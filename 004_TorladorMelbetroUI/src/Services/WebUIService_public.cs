@@ -18,7 +18,9 @@ namespace Torlador.Melbetro.UI.Services
         /// <summary>
         /// 获取服务代理对象
         /// </summary>
-        public override ServiceProxcy Proxcy { get { return ServiceProxcy.None; } }
+        public override ServiceProxcy LifeScope { get { return ServiceProxcy.Sington; } }
+
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         /// <summary>
         /// 获取或设置资源主机地址
@@ -88,7 +90,7 @@ namespace Torlador.Melbetro.UI.Services
             }
             catch (System.Exception ex)
             {
-                this.Error(ResultCode.W2020, ex.ToString(), css);
+                this.LogError(ResultCode.W2020, ex.ToString(), css);
             }
             return result;
         }
@@ -107,7 +109,7 @@ namespace Torlador.Melbetro.UI.Services
             }
             catch (System.Exception ex)
             {
-                this.Error(ResultCode.W2016, ex.ToString(), js);
+                this.LogError(ResultCode.W2016, ex.ToString(), js);
             }
             return result;
         }
