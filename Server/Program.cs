@@ -96,6 +96,7 @@ namespace Server
                 services.AddHostedService<SyncApiInfoService>();
                 services.AddHostedService<SyncModelSchemasService>();
                 services.AddHostedService<SyncEnumItemsService>();
+                services.AddHostedService<SyncPagesService>();
             });
             app.WebHostBuilder.UseUrls(settings["Urls"] ?? "http://127.0.0.1:5000");
             return app;

@@ -126,6 +126,10 @@ namespace Torlador.Melbetro.DBServices
             {
                 connection = new MySql.Data.MySqlClient.MySqlConnection();
                 connection.ConnectionString = GetConnectionString();
+                // The ORM leaves null and empty values out of an INSERT and has the server fill the NOT NULL columns
+                // (MySQL's non-strict mode); MariaDB 10.2 and MySQL 5.7 on are strict by default
+                var opened = (MySqlConnection)connection;
+                opened.StateChange += (s, e) => { if (e.CurrentState == ConnectionState.Open) new MySqlCommand("SET SESSION sql_mode = 'NO_ENGINE_SUBSTITUTION'", opened).ExecuteNonQuery(); };
             }
             else
             {

@@ -92,6 +92,21 @@ public class DeveloperTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void TheStartJobWritesPluginsControllersAndModelPagesThatThePageRoutesServe()
+    {
+        var pageNo = Tests.P009.BizControllerTests.ModelPagesPageNo();
+        long Count(string sql) => Convert.ToInt64(Scalar(sql, ("@p", ServicesContainer.ProjectId)));
+
+        Assert.Equal(1, Count("select count(*) from dev_com where project_id = @p and code = 'Torlador.Melbetro.Developer'"));
+        Assert.Equal(1, Count("select count(*) from dev_controller where project_id = @p and full_name = 'Torlador.Melbetro.Account.Controllers.AdminController'"));
+
+        Assert.Equal(1, Count($"select count(*) from dev_page_m where project_id = @p and page_no = '{pageNo}' and model_type = 'Torlador.Melbetro.Developer.Models.ModelPage'"));
+        var list = Json(HttpMethod.Get, $"dev/Devops/GetList/{pageNo}", SignIn()).GetProperty("data");
+        Assert.Equal("Torlador.Melbetro.Developer.Models.ModelPage", list.GetProperty("modeltype").GetString());
+        Assert.True(list.GetProperty("total").GetInt32() >= 3);
+    }
+
+    [Fact]
     public void TheRsaKeyExchangeGivesTheServerKeyAndTakesTheBrowserKey()
     {
         // a request key is handed out once some API of the table takes encrypted requests

@@ -890,6 +890,10 @@ internal class DevelopService : BizBaseService, IDevelopService
                     {
                         ModelPage page = new ModelPage()
                         {
+                            // the page number is the model's type code (BizController's pageNO, "类型代码"); the page
+                            // class is the one Content/pages/Page{PageNO}.js defines
+                            PageNO = type.Code,
+                            PageClassName = $"Torlador.{WebApplication.Instance.SysCode.Trim().ToLower()}.pages.Page{type.Code}",
                             Name = attr.Name,
                             ModelType = type.Owner.FullName,
                             ModelTypeNotFound = false,
