@@ -349,7 +349,7 @@ namespace Torlador.Melbetro.WebApi
         /// <param name="accessToken">访问凭证</param>
         /// <param name="browserId">浏览器Id</param>
         /// <param name="suffix">分表后缀</param>
-        [HttpGetService("{modelCode}/{key}", "获取对象", ApiLogStatus.Disable)]
+        [HttpGetService("{pageNO}/{key}", "获取对象", ApiLogStatus.Disable)]
         public virtual object GetObject(
             [Argument("类型代码")]
             [FromRoute]

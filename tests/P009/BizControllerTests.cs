@@ -53,6 +53,17 @@ public class BizControllerTests : IClassFixture<P009Server>
     private string NewPage(string description = "p009") => SavePage(_server, _token, ("pageNO", "b" + Random.Shared.Next(100000000, 999999999)), ("pageClassName", "P009"),
         ("name", "p009"), ("description", description), ("modelType", "Torlador.Melbetro.Admin.Models.Page"), ("enable", "true")).GetProperty("data").GetProperty("Key").GetString();
 
+    [Fact]
+    public void GetObjectAnswersTheObjectOfThePagesModel()
+    {
+        var key = NewPage();
+
+        var result = Send(_server, _token, HttpMethod.Get, $"dev/Devops/GetObject/{ModelPagesPageNo()}/{key}");
+
+        Assert.True(result.GetProperty("success").GetBoolean(), result.ToString());
+        Assert.Equal("Torlador.Melbetro.Admin.Models.Page", result.GetProperty("data").GetProperty("ModelType").GetString());
+    }
+
     /// <summary>
     /// The ORM leaves an empty value out of the INSERT and the server fills the NOT NULL column; a value that is no member
     /// of its enum is reported (S402) and the row committed with the enum's default, as CommitAndError asks.
