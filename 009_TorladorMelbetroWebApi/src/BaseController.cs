@@ -314,7 +314,10 @@ namespace Torlador.Melbetro.WebApi
             string text = new StreamReader(file.OpenReadStream()).ReadToEnd();
             PropertyValueCollection values = new PropertyValueCollection(type);
             values.Add(field, text);
-            return DbSession.Update(DataOwner, schema, suffix.FirstOrDefault() ?? "", values, key);
+            // the session's Update only queues the statement in a transaction: the commit runs it
+            DbSession.BeginTransaction("BaseController UpdateObjectFieldFile");
+            DbSession.Update(DataOwner, schema, suffix.FirstOrDefault() ?? "", values, key);
+            return DbSession.CommitTransaction();
         }
 
         /// <summary>

@@ -64,6 +64,18 @@ public class BizControllerTests : IClassFixture<P009Server>
         Assert.Equal("Torlador.Melbetro.Admin.Models.Page", result.GetProperty("data").GetProperty("ModelType").GetString());
     }
 
+    [Fact]
+    public void UploadWritesTheFileIntoTheField()
+    {
+        var key = NewPage();
+        var form = new MultipartFormDataContent { { new ByteArrayContent(Encoding.UTF8.GetBytes("uploaded text")), "file", "desc.txt" } };
+
+        var result = Send(_server, _token, HttpMethod.Post, $"dev/Devops/Upload/{ModelPagesPageNo()}/Description/{key}", form);
+
+        Assert.Equal(1, result.GetProperty("data").GetInt32());
+        Assert.Equal("uploaded text", Send(_server, _token, HttpMethod.Get, $"dev/Devops/GetObject/{ModelPagesPageNo()}/{key}").GetProperty("data").GetProperty("Description").GetString());
+    }
+
     /// <summary>
     /// The ORM leaves an empty value out of the INSERT and the server fills the NOT NULL column; a value that is no member
     /// of its enum is reported (S402) and the row committed with the enum's default, as CommitAndError asks.
