@@ -76,6 +76,15 @@ public class BizControllerTests : IClassFixture<P009Server>
         Assert.Equal("uploaded text", Send(_server, _token, HttpMethod.Get, $"dev/Devops/GetObject/{ModelPagesPageNo()}/{key}").GetProperty("data").GetProperty("Description").GetString());
     }
 
+    [Fact]
+    public void DeleteOfAnUnknownKeyAnswersItsErrorCode()
+    {
+        var result = Send(_server, _token, HttpMethod.Delete, $"dev/Devops/Delete/{ModelPagesPageNo()}/{Guid.NewGuid()}");
+
+        Assert.False(result.GetProperty("success").GetBoolean());
+        Assert.Contains("(S0210)", result.GetProperty("msg").GetString());
+    }
+
     /// <summary>
     /// The ORM leaves an empty value out of the INSERT and the server fills the NOT NULL column; a value that is no member
     /// of its enum is reported (S402) and the row committed with the enum's default, as CommitAndError asks.

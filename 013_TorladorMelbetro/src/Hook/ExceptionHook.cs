@@ -130,9 +130,11 @@ namespace Torlador.Melbetro.Hook
         /// <summary>
         /// 按代码的实际枚举类型提交
         /// </summary>
+        /// <remarks>Not through dynamic: it binds an enum internal to another assembly as System.Enum.</remarks>
         protected override string SubmitTo(IExceptionService service, OperationType exceptionType, LogSource source)
         {
-            return (string)service.Submit((dynamic)Code, exceptionType, source, Args);
+            var submit = typeof(IExceptionService).GetMethods().Single(m => m.Name == nameof(IExceptionService.Submit) && m.GetParameters().Length == 4);
+            return (string)submit.MakeGenericMethod(Code.GetType()).Invoke(service, System.Reflection.BindingFlags.DoNotWrapExceptions, null, new object[] { Code, exceptionType, source, Args }, null);
         }
     }
 }
