@@ -90,6 +90,33 @@ public class AccountTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void ModifyPasswordSetsAPasswordThatLoginTakes()
+    {
+        var name = Unique("u");
+        ServicesContainer.GetService<IAccountAdapterService>().NewAccount(App(), name, "old-password");
+        JsonElement Login(string pwd)
+        {
+            var browserId = Unique("browser-");
+            var once = Post("Account/GetCaptcha", new() { ["usageType"] = "MemberUserLogin", ["user"] = name, ["channelType"] = "Default", ["browserId"] = browserId })
+                .GetProperty("data").GetProperty("Code").GetString();
+            var captcha = MyType.GetObject<AccountCaptcha>(Config.GetConfig().DbSession, null, p => p.Once == once);
+            var result = Post($"Account/Login?browserId={browserId}", new() { ["___data"] = JsonSerializer.Serialize(new { userid = name, pwd, captcha = captcha.State }), ["captchaChannel"] = captcha.Channel });
+            // the user gets the next captcha once this one has expired
+            var db = Config.GetConfig().DbSession.DbService;
+            db.ExecuteByTransaction(m => { }, "update account_captcha set expired_time = 0 where once = @once", db.CreateParameter("@once", once));
+            return result;
+        }
+        var token = Login("old-password").GetProperty("data").GetProperty("token").GetString();
+
+        // the action's argument rule asks for the session's token among the arguments too
+        Assert.Equal("CheckAccountFailed", Post($"Account/ModifyPassword?oldPwd=wrong&newPwd=new-password&token={token}", token: token).GetProperty("code").GetString());
+        Assert.True(Post($"Account/ModifyPassword?oldPwd=old-password&newPwd=new-password&token={token}", token: token).GetProperty("success").GetBoolean());
+
+        Assert.Equal(name, Login("new-password").GetProperty("data").GetProperty("XingMing").GetString());
+        Assert.Equal("CheckAccountFailed", Login("old-password").GetProperty("code").GetString());
+    }
+
+    [Fact]
     public void ASessionIsCheckedAuthorisesAnotherAppAndEndsAtLogout()
     {
         var token = SignInByPhone(NewPhone());

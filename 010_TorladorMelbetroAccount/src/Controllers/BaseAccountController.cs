@@ -623,6 +623,14 @@ namespace Torlador.Melbetro.Account.Controllers
             }
 
             var appAuth = GetObject<AccountAppAuth>(session.OpenId);
+            if (appAuth == null || appAuth.UnionAppId != session.UnionAppId) return ClientAppNotExists();
+
+            // the old password checked and the new one set as Login checks it (AccountService)
+            var accountService = GetService<IAccountService>();
+            var account = GetObject<Models.Account>(appAuth.AccountId);
+            if (!accountService.CheckPassword(requestClientApp, account, oldPwd))
+                return LogError(ResultCode.CheckAccountFailed, HttpContext.Request.GetClientIp());
+            accountService.SetPassword(requestClientApp, account, newPwd);
 
             return new { };
         }
