@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
-using MySql.Data.MySqlClient;
 using Tests.P009;
 using Tests.P013;
 using Torlador.Melbetro.Admin.Models;
@@ -30,6 +29,8 @@ public class P011SdkClient
 [Collection(P013App.Name)]
 public class AdminTests : IClassFixture<P009Server>
 {
+    // the front-end app the requests carry as their clientId: the page configuration API looks its pages up by it
+    private const string AppId = "a1b2c3d4e5f60718293a4b5c6d7e8f90";
     private readonly P009Server _server;
     private readonly string _token;
 
@@ -41,7 +42,7 @@ public class AdminTests : IClassFixture<P009Server>
 
     private static IDBSession Session => Torlador.Melbetro.Admin.Config.GetConfig().DbSession;
 
-    private JsonElement Get(string url) => _server.Get(url, _token).GetProperty("data");
+    private JsonElement Get(string url) => BizControllerTests.Send(_server, _token, HttpMethod.Get, url, clientId: AppId).GetProperty("data");
 
     private JsonElement Post(string url, params (string Name, string Value)[] form)
     {
@@ -51,23 +52,23 @@ public class AdminTests : IClassFixture<P009Server>
         };
         request.Headers.Add("X-Requested-With", "XMLHttpRequest");
         request.Headers.Add("token", _token);
+        request.Headers.Add("clientId", AppId);
         return JsonDocument.Parse(_server.Client.Send(request).Content.ReadAsStringAsync().Result).RootElement;
     }
 
-    internal static Page NewPage()
+    /// <summary>
+    /// A page of the app made through the program: a model page of Admin's Page model for account/Admin (saved at
+    /// dev/Devops), then the page saved at account/Admin.
+    /// </summary>
+    private Page NewPage()
     {
-        var page = new Page { PageNO = Guid.NewGuid().ToString("N").Substring(0, 10), Name = "p011-" + Guid.NewGuid().ToString("N"), Enable = true };
-        page.SetState(ObjectStateType.New);
-        MyType.SaveObject(Session, null, page);
-        // the page of no front-end app: the API looks pages up by the app id "" (GetUnionAppId), the ORM writes "" as NULL
-        using (var connection = new MySqlConnection("Server=127.0.0.1;Port=3306;Database=backend;Uid=backend;Pwd=backend;"))
-        {
-            connection.Open();
-            var command = new MySqlCommand("update admin_page set union_app_id = '' where `key` = @key", connection);
-            command.Parameters.AddWithValue("@key", page.Key);
-            Assert.Equal(1, command.ExecuteNonQuery());
-        }
-        return MyType.GetObjects<Page>(Session, null, p => p.PageNO == page.PageNO).Single();
+        var modelPageNo = "a" + Random.Shared.Next(100000000, 999999999);
+        BizControllerTests.SavePage(_server, _token, ("pageNO", modelPageNo), ("pageClassName", "P011"), ("name", "p011"), ("modelType", "Torlador.Melbetro.Admin.Models.Page"),
+            ("controllerType", "Torlador.Melbetro.Account.Controllers.AdminController"), ("enable", "true"));
+        var pageNo = Guid.NewGuid().ToString("N").Substring(0, 10);
+        var record = new FormUrlEncodedContent(new Dictionary<string, string> { ["record[pageNO]"] = pageNo, ["record[name]"] = "p011-" + Guid.NewGuid().ToString("N"), ["record[unionAppId]"] = AppId, ["record[enable]"] = "true" });
+        Assert.True(BizControllerTests.Send(_server, _token, HttpMethod.Post, "account/Admin/Save/" + modelPageNo, record).GetProperty("success").GetBoolean());
+        return MyType.GetObjects<Page>(Session, null, p => p.PageNO == pageNo).Single();
     }
 
     [Fact]

@@ -239,7 +239,8 @@ namespace Torlador.Melbetro.Admin.Controllers
         /// <returns></returns>
         private string GetUnionAppId(string authorizationString)
         {
-            return "";
+            // a request carries its union app as its clientId: in its authorization data, else its clientId header or cookie
+            return GetClientId();
         }
 
         protected override IRequestTerminal InitialTerminal(IApiService apiService, bool checkToken, bool checkAuthorization)
