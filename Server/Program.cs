@@ -52,6 +52,12 @@ namespace Server
             // the DB session the plug-ins work on
             IDBSession dbSession = CreateDbSession(settings.GetSection("Database"));
 
+            // the Logger plug-in's tables, made before its Config.Initial sends the log to them: every plug-in writes its
+            // start messages there
+            var logTables = new ApiMetaPlugin(typeof(Torlador.Melbetro.Logger.Config).Assembly, "", dbSession, true);
+            logTables.Initial(type => { }, error => app.AddError(error));
+            logTables.InitialTablesAndViewsAsync().Wait();
+
             // plug-ins, each with its Config.InitialConfig(dbSession, ...) as its part comes into the build
             app.LoadPlugins(Torlador.Melbetro.Developer.Config.InitialConfig(dbSession, app.ApplicationInnerCacheChannelName),
                 Torlador.Melbetro.Logger.Config.Initial(dbSession),
@@ -64,7 +70,9 @@ namespace Server
                 Torlador.Melbetro.Workflow.Config.GetConfig(dbSession));
 
             // the Obroren template services (022): its V8 engine, file static and template services, and the template log table
-            Torlador.Melbetro.Obroren.Config.Initial(dbSession).InitialTablesAndViewsAsync().Wait();
+            var obroren = Torlador.Melbetro.Obroren.Config.Initial(dbSession);
+            obroren.Initial(type => { }, error => app.AddError(error));
+            obroren.InitialTablesAndViewsAsync().Wait();
 
             // the plug-ins' model tables, made (or altered) before the start jobs below write to them
             foreach (var plugin in app.Plugins)

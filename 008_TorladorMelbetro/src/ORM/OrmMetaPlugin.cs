@@ -94,6 +94,11 @@ namespace Torlador.Melbetro.ORM
                         // mixes missing schemas with per-table results.
                         rs++; continue;
                     }
+                    else if (ts.Table.IsView)
+                    {
+                        // views are made in the second pass, once every table of the plug-in is there
+                        _viewList.Add(ts);
+                    }
                     else
                     {
                         // Divided tables are logged by the model's full type name rather than by a
