@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading;
 using MySql.Data.MySqlClient;
 using Xunit;
@@ -110,4 +111,28 @@ public sealed class FreshStartTests : IDisposable
         Assert.True(Count("select count(*) from log_info where content like '%InitialTablesStart%'") > 0);
     }
 
+    [Fact]
+    public void OrmTestingSavesEveryModelAndTheNextStartGoesOn()
+    {
+        var output = Start();
+        var phone = "139" + Random.Shared.Next(10000000, 99999999);
+        Post("Account/GetCaptcha", $"usageType=MemberUserLogin&user={phone}&channelType=PhoneNumber&browserId=b1");
+        Thread.Sleep(500);
+        lock (_output) output = _output.ToString();
+        var captcha = Regex.Match(output, $"PhoneNumber {phone}: .* captcha (\\S+), valid").Groups[1].Value;
+        var token = Post("Account/LoginByCaptcha", $"captcha={captcha}&captchaChannel={phone}&browserId=b1").GetProperty("data").GetProperty("token").GetString();
+
+        foreach (var action in new[] { "TestAllNullValue", "TestAllEmptyValue" })
+        {
+            Assert.False(Post("testing/orm/" + action, "", token).TryGetProperty("success", out var success) && !success.GetBoolean(), action);
+        }
+        Assert.True(Count("select count(*) from dev_model where full_name is null") > 0);
+        Stop();
+        Start();
+        Until("select count(*) = 0 from dev_model where full_name is null");
+        lock (_output) output = _output.ToString();
+
+        Assert.True(Errors(output).Length == 0, string.Join("\n", Errors(output)));
+        Assert.Equal(0, Count("select count(*) from dev_model where full_name is null"));
+    }
 }

@@ -209,8 +209,8 @@ public class DeveloperTests : IClassFixture<P009Server>
     }
 
     /// <summary>
-    /// The ORM testing actions save a row of null or empty values into every model table; they are not run against the
-    /// shared test DB here (the start jobs of the next start fail on such rows), only their access rule is tried.
+    /// The ORM testing actions save a row of null or empty values into every model table; they run on a database of their
+    /// own (P009 FreshStartTests), here only their access rule is tried.
     /// </summary>
     [Fact]
     public void OrmTestingTakesNoRequestWithoutASession()

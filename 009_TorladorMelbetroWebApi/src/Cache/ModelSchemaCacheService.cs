@@ -1090,7 +1090,8 @@ namespace Torlador.Melbetro.WebApi.Cache
             }
             foreach (var p in curdConfigs)
             {
-                curd.Add("name", p.ControllerType.FullName);curd.Add("value", p.CURDFlag);
+                // an attribute with no controller type holds for every controller ("*", as above)
+                curd.Add("name", p.ControllerType?.FullName ?? "*");curd.Add("value", p.CURDFlag);
             }
 
 

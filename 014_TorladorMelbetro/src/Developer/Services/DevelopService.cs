@@ -179,7 +179,8 @@ internal class DevelopService : BizBaseService, IDevelopService
         Dictionary<string, Models.Controller> oldCodes = new Dictionary<string, Models.Controller>();
         foreach (Models.Controller item in oldItems)
         {
-            if (!oldCodes.ContainsKey(item.FullName))
+            // a row with no name (testing/orm saves rows of null values) matches no controller and is deleted below
+            if (item.FullName != null && !oldCodes.ContainsKey(item.FullName))
             {
                 oldCodes.Add(item.FullName, item);
             }
@@ -269,8 +270,8 @@ internal class DevelopService : BizBaseService, IDevelopService
 
         foreach (ControllerPage item in oldItems)
         {
-            // 页面名称不可重复
-            if (oldPages.ContainsKey(item.PageName.ToLower()) == false)
+            // 页面名称不可重复 (a row with no name, as testing/orm saves them, matches no page)
+            if (item.PageName != null && oldPages.ContainsKey(item.PageName.ToLower()) == false)
             {
                 oldPages.Add(item.PageName.ToLower(), item);
             }
@@ -720,7 +721,8 @@ internal class DevelopService : BizBaseService, IDevelopService
         // straight to deleteItems without a log entry.
         foreach (var item in oldItems)
         {
-            if (classes.ContainsKey(item.FullName))
+            // a row with no name (testing/orm saves rows of null values) matches no type: deleted with the duplicates
+            if (item.FullName == null || classes.ContainsKey(item.FullName))
             {
                 deleteItems.Add(item);
             }
@@ -785,7 +787,7 @@ internal class DevelopService : BizBaseService, IDevelopService
         // matched to the first row only.
         foreach (Models.Model item in oldItems)
         {
-            if (existClasses.ContainsKey(item.FullName) == false)
+            if (item.FullName != null && existClasses.ContainsKey(item.FullName) == false)
             {
                 deleteItems.Add(item);
                 VersionLog log = new VersionLog() { Content = "删除Model:" + item.FullName, PublishTime = publishTime };
