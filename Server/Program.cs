@@ -26,7 +26,7 @@ namespace Server
     public static class Program
     {
         /// <summary>
-        /// The id of the message server's HTTP end (issue 15).
+        /// The id of the message server's HTTP end.
         /// </summary>
         public const string MessageHttpServerId = "http";
 
@@ -100,7 +100,7 @@ namespace Server
             // Controller.GetDes reads the API description channel, which the application never adds
             app.AddCacheChannel(app.ApiDescriptionCacheChannelName, new MemoryCacheProvider<CacheObject>(ExtendAbility.None), "API描述缓存通道");
 
-            // ---- issue 15 (3, 5): the message server (017 ServerApp) and the SAAS CORS / source-IP checks (023) ----
+            // the message server (017 ServerApp) and the SAAS CORS / source-IP checks (023):
             // the server adapter keeps the clients' registrations and publish schedules and feeds the publish job; the
             // CORS and source-IP middlewares of Startup find their check services in ServicesContainer
             var messageServerAdapter = new Torlador.Melbetro.SAAS.Services.MessageServerAdapterService();
@@ -113,7 +113,6 @@ namespace Server
             ServerApp.Instance.UseWebSocketsServer("websocket", true, false, server => ServicesContainer.AddServices(server)).Wait();
             ServerApp.Instance.UsePipeServer("pipe", settings["Message:PipeHost"] ?? "127.0.0.1", int.Parse(settings["Message:PipePort"] ?? "5301"),
                 true, false, server => { }).Wait();
-            // ---- end of issue 15 (3, 5) ----
 
             app.Build(null);
             // the Developer plug-in's start jobs: DB cache tables, API info, model schemas, enum texts; the API info is

@@ -38,7 +38,7 @@ namespace Server
             app.UseRequestCors(ServicesContainer.GetService<IRequestCorsCheckService>(null));
             app.UseRequestSourceIp(ServicesContainer.GetService<IRequestSourceIpCheckService>(null));
             app.UseUserSession(ServicesContainer.GetService<IUserSessionCheckService>(null));
-            // ---- issue 15 (3): the message server's WebSocket server, its HTTP end and the message client's callback ----
+            // the message server's WebSocket server, its HTTP end and the message client's callback
             app.UseWebSockets();
             app.UseWebSocketsMessageServerService();
             app.UseEndpoints(endpoints =>
@@ -46,7 +46,6 @@ namespace Server
                 endpoints.Map("message/{channel}/{messagetype}", context => context.HandleMessageInServerAsync(Program.MessageHttpServerId));
                 endpoints.Map("notifymessage/{channel}/{messagetype}", context => context.HandleMessageInHostAsync());
             });
-            // ---- end of issue 15 (3) ----
             app.UseEndpoints(endpoints => endpoints.MapControllers());
         }
     }

@@ -72,6 +72,12 @@ namespace Torlador.Melbetro.Net48
             }
         }
 
+        extension(System.Reflection.BindingFlags)
+        {
+            // .NET Framework has no such flag and wraps what the invoked method throws in a TargetInvocationException
+            public static System.Reflection.BindingFlags DoNotWrapExceptions => System.Reflection.BindingFlags.Default;
+        }
+
         extension(SHA256)
         {
             public static byte[] HashData(byte[] source)

@@ -53,7 +53,8 @@ public sealed class FreshStartTests : IDisposable
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         var start = new ProcessStartInfo("dotnet", $"{Path.Combine(testsBin.Substring(testsBin.LastIndexOf(tests) + tests.Length), "Server.dll")} --Urls=http://127.0.0.1:{port} " +
-            $"--Database:ConnectionString=Server=127.0.0.1;Port=3306;Database={_database};Uid=backend;Pwd=backend;")
+            $"--Database:ConnectionString=Server=127.0.0.1;Port=3306;Database={_database};Uid=backend;Pwd=backend; --Message:PipePort={P009Server.FreePort()} " +
+            $"--MessageClient:ServerEndpoint=http://127.0.0.1:{port}/message/{{channel}} --MessageClient:ClientCallbackUrl=http://127.0.0.1:{port}/notifymessage/{{channel}}")
         { WorkingDirectory = serverDir, RedirectStandardOutput = true, RedirectStandardError = true };
         lock (_output) _output.Clear();
         _process = Process.Start(start);

@@ -111,7 +111,7 @@ public sealed class P009Server
         return JsonDocument.Parse(text).RootElement;
     }
 
-    private static int FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
