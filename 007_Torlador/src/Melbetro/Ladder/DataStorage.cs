@@ -5,6 +5,7 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.Exception;
 using Torlador.Melbetro.Log;
+using Torlador.Melbetro.Web;
 using System.Linq.Expressions;
 using Torlador.Melbetro;
 namespace Torlador.Melbetro.Ladder
@@ -19,7 +20,7 @@ namespace Torlador.Melbetro.Ladder
         /// </summary>
         public IDBSession DBSession { get; private set; }
 
-        public override ServiceProxcy Proxcy => ServiceProxcy.Local;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
         #region 初始化表
         /// <summary>
@@ -28,11 +29,11 @@ namespace Torlador.Melbetro.Ladder
         static DataStorage()
         {
             #region 本地缓存类型
-            Torlador.Melbetro.MyType.CacheInLocal<VxPayInfo>();
-            Torlador.Melbetro.MyType.CacheInLocal<VxRefundInfo>();
-            Torlador.Melbetro.MyType.CacheInLocal<VxUserInfo>();
+            MyType.CacheInLocal<VxPayInfo>();
+            MyType.CacheInLocal<VxRefundInfo>();
+            MyType.CacheInLocal<VxUserInfo>();
             // VxConfig is cached locally, but InitialTable never creates its table.
-            Torlador.Melbetro.MyType.CacheInLocal<VxConfig>();
+            MyType.CacheInLocal<VxConfig>();
             #endregion
 
         }
@@ -41,7 +42,7 @@ namespace Torlador.Melbetro.Ladder
         /// </summary>
         /// <param name="_dbSession"></param>
         /// <param name="drop"></param>
-        public static void InitialTable(IDBSession _dbSession, TableExistOperationType drop = TableExistOperationType.NeedDroped)
+        public static void InitialTable(IDBSession _dbSession, TableExistOperationType drop = TableExistOperationType.Drop)
         {
             _dbSession.CreateTable(MyType.GetType<VxPayInfo>().GetTableSchema(), drop);
             _dbSession.CreateTable(MyType.GetType<VxRefundInfo>().GetTableSchema(), drop);
@@ -52,7 +53,7 @@ namespace Torlador.Melbetro.Ladder
         /// 初始化表
         /// </summary>
         /// <param name="drop"></param>
-        public static void InitialTable<T>(IDBSession _dbSession, TableExistOperationType drop = TableExistOperationType.NeedDroped) where T : IWechatModel, new()
+        public static void InitialTable<T>(IDBSession _dbSession, TableExistOperationType drop = TableExistOperationType.Drop) where T : IWechatModel, new()
         {
             _dbSession.CreateTable(MyType.GetType<T>().GetTableSchema(), drop);
         }
@@ -61,7 +62,7 @@ namespace Torlador.Melbetro.Ladder
         /// 初始化表
         /// </summary>
         /// <param name="drop"></param>
-        public void InitialTable(TableExistOperationType drop = TableExistOperationType.NeedDroped)
+        public void InitialTable(TableExistOperationType drop = TableExistOperationType.Drop)
         {
             InitialTable(DBSession, drop);
         }
@@ -70,7 +71,7 @@ namespace Torlador.Melbetro.Ladder
         /// 初始化表
         /// </summary>
         /// <param name="drop"></param>
-        public void InitialTable<T>(TableExistOperationType drop = TableExistOperationType.NeedDroped) where T : IWechatModel, new()
+        public void InitialTable<T>(TableExistOperationType drop = TableExistOperationType.Drop) where T : IWechatModel, new()
         {
             InitialTable<T>(DBSession, drop);
         }
@@ -84,7 +85,7 @@ namespace Torlador.Melbetro.Ladder
         {
             DBSession = _dbSession;
         }
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             throw new NotImplementedException();
         }
@@ -95,7 +96,7 @@ namespace Torlador.Melbetro.Ladder
         /// <returns></returns>
         public IWechatConfig GetWechatConfig(string key)
         {
-            return MyType.GetObject<VxConfig>(DBSession, key);
+            return MyType.GetObject<VxConfig>(DBSession, null, key);
         }
         /// <summary>
         /// 获取微信公众号信息
@@ -105,7 +106,7 @@ namespace Torlador.Melbetro.Ladder
         public IWechatConfig GetWechatConfigByAppId(string appId)
         {
             // Only the first match is used if several configs share an appId.
-            return MyType.GetObject<VxConfig>(DBSession, obj => obj.AppId == appId);
+            return MyType.GetObject<VxConfig>(DBSession, null, obj => obj.AppId == appId);
         }
 
         #region 支付、订单
@@ -116,7 +117,7 @@ namespace Torlador.Melbetro.Ladder
         public void InsertPayInfo(IWxPayInfo info)
         {
             // Errors are logged and swallowed, so callers get no sign that the insert failed.
-            InvokeInLog((logger) =>
+            Logger.InvokeInLog((logger) =>
             {
                 try
                 {
@@ -127,7 +128,7 @@ namespace Torlador.Melbetro.Ladder
                 }
                 catch (System.Exception ex)
                 {
-                    logger.Error("新增支付信息失败：" + ex.Message, user: this.User, operauser: "", type: OperationType.DatabaseOperation, src: LogSourceType.WechatSDK);
+                    logger.Error("新增支付信息失败：" + ex.Message, this.User, "", OperationType.ModifyData, LogSourceType.System);
                 }
                 return null;
             });
@@ -139,7 +140,7 @@ namespace Torlador.Melbetro.Ladder
         public void UpdatePayInfo(IWxPayInfo info)
         {
             // As with insert, a failed update is only logged and never reported to the caller.
-            InvokeInLog((logger) =>
+            Logger.InvokeInLog((logger) =>
             {
                 try
                 {
@@ -148,7 +149,7 @@ namespace Torlador.Melbetro.Ladder
                 }
                 catch (System.Exception ex)
                 {
-                    logger.Error("更新支付信息失败：" + ex.Message, user: this.User, operauser: "", type: OperationType.DatabaseOperation, src: LogSourceType.WechatSDK);
+                    logger.Error("更新支付信息失败：" + ex.Message, this.User, "", OperationType.ModifyData, LogSourceType.System);
                 }
                 return null;
             });
@@ -163,7 +164,7 @@ namespace Torlador.Melbetro.Ladder
         {
             // Both openId and trade number must match, so a correct trade number with the wrong
             // user gives no record.
-            return MyType.GetObject<VxPayInfo>(DBSession, obj => obj.OpenId == openId && obj.OutTradeNo == out_trade_no);
+            return MyType.GetObject<VxPayInfo>(DBSession, null, obj => obj.OpenId == openId && obj.OutTradeNo == out_trade_no);
         }
         #endregion
 
@@ -175,7 +176,7 @@ namespace Torlador.Melbetro.Ladder
         public void InsertRefundInfo(IWxRefundInfo info)
         {
             // Failures are logged and swallowed, as with the pay records.
-            InvokeInLog((logger) =>
+            Logger.InvokeInLog((logger) =>
             {
                 try
                 {
@@ -184,7 +185,7 @@ namespace Torlador.Melbetro.Ladder
                 }
                 catch (System.Exception ex)
                 {
-                    logger.Error("新增退款信息失败：" + ex.Message, user: this.User, operauser: "", type: OperationType.DatabaseOperation, src: LogSourceType.WechatSDK);
+                    logger.Error("新增退款信息失败：" + ex.Message, this.User, "", OperationType.ModifyData, LogSourceType.System);
                 }
                 return null;
             });
@@ -195,7 +196,7 @@ namespace Torlador.Melbetro.Ladder
         /// <param name="info">支付信息</param>
         public void UpdateRefundInfo(IWxRefundInfo info)
         {
-            InvokeInLog((logger) =>
+            Logger.InvokeInLog((logger) =>
             {
                 try
                 {
@@ -204,7 +205,7 @@ namespace Torlador.Melbetro.Ladder
                 }
                 catch (System.Exception ex)
                 {
-                    logger.Error("更新退款信息失败：" + ex.Message, user: this.User, operauser: "", type: OperationType.DatabaseOperation, src: LogSourceType.WechatSDK);
+                    logger.Error("更新退款信息失败：" + ex.Message, this.User, "", OperationType.ModifyData, LogSourceType.System);
                 }
                 return null;
             });
@@ -216,7 +217,7 @@ namespace Torlador.Melbetro.Ladder
         /// <returns></returns>
         public IWxRefundInfo GetRefundInfo(string out_refund_no)
         {
-            return MyType.GetObject<VxRefundInfo>(DBSession, obj => obj.OutRefundNo == out_refund_no);
+            return MyType.GetObject<VxRefundInfo>(DBSession, null, obj => obj.OutRefundNo == out_refund_no);
         }
         /// <summary>
         /// 根据订单获取退款信息
@@ -227,7 +228,7 @@ namespace Torlador.Melbetro.Ladder
         {
             // Only one refund is returned per order, even if several refunds exist for the trade
             // number.
-            return MyType.GetObject<VxRefundInfo>(DBSession, obj => obj.OutTradeNo == out_trade_no);
+            return MyType.GetObject<VxRefundInfo>(DBSession, null, obj => obj.OutTradeNo == out_trade_no);
         }
         #endregion
     }

@@ -14,7 +14,7 @@ namespace Torlador.Hermes.Wechat.Services
 {
     public class WxAppService : Torlador.Melbetro.Core.BaseService, IWxAppService
     {
-        public override ServiceProxcy Proxcy => ServiceProxcy.Local;
+        public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
         public WxAppService() : base(false)
         {
@@ -30,8 +30,8 @@ namespace Torlador.Hermes.Wechat.Services
                 return result;
             }
             // The secret travels in the query string, so this URL must not be logged as-is.
-            string url = $"https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid={appID}&secret={secret}";
-            JsonObject json = Torlador.Melbetro.Helpers.JsonHelper.FormatJsonString(HttpGet(url));
+            string url = WechatHosts.Url($"https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid={appID}&secret={secret}");
+            JsonObject json = Torlador.Melbetro.Helpers.JsonHelper.FormatJsonString(HttpGetAsync(url).Result.Respone);
             // Success is set even when the reply is an error body; callers must check Token or
             // ReturnJson rather than Success alone.
             result.Success = true;
@@ -169,8 +169,8 @@ namespace Torlador.Hermes.Wechat.Services
             }
             param.Add("auto_color", autoColor);
             param.Add("is_hyaline", isHyaline);
-            this.Debug("小程序码生成，参数：" + param.ToString());
-            var req = WebRequest.Create($"https://api.weixin.qq.com/wxa/getwxacodeunlimit?access_token={token}");
+            Logger.Debug("小程序码生成，参数：" + param.ToString(), 0, LogSource.System);
+            var req = WebRequest.Create(WechatHosts.Url($"https://api.weixin.qq.com/wxa/getwxacodeunlimit?access_token={token}"));
             req.Method = "post";
             req.ContentType = "application/x-www-form-urlencoded";
             byte[] data = Encoding.UTF8.GetBytes(param.ToString());
@@ -192,7 +192,7 @@ namespace Torlador.Hermes.Wechat.Services
         /// </summary>
         public JsonObject SendWxAppMessage(string token, string openId, string templateId, string page, string formId, JsonObject data, string keyword)
         {
-            string uri = $"https://api.weixin.qq.com/cgi-bin/message/wxopen/template/uniform_send?access_token={token}";
+            string uri = WechatHosts.Url($"https://api.weixin.qq.com/cgi-bin/message/wxopen/template/uniform_send?access_token={token}");
             JsonObject param = new JsonObject();
             param.Add("touser", openId);
             JsonObject obj = new JsonObject();
@@ -202,7 +202,7 @@ namespace Torlador.Hermes.Wechat.Services
             obj.Add("data", data);
             obj.Add("emphasis_keyword", keyword);
             param.Add("weapp_template_msg", obj);
-            string ret = HttpPost(uri, param.ToString(), Type: "application/x-www-form-urlencoded");
+            string ret = HttpPostAsync(uri, param.ToString(), contentType: "application/x-www-form-urlencoded").Result.Respone;
             return Torlador.Melbetro.Helpers.JsonHelper.FormatJsonString(ret);
         }
         /// <summary>
@@ -211,7 +211,7 @@ namespace Torlador.Hermes.Wechat.Services
         /// </summary>
         public JsonObject SendWxMpMessage(string token, string openId, string mpAppid, string templateId, string url, string wxAppId, string wxAppPage, JsonObject data)
         {
-            string uri = $"https://api.weixin.qq.com/cgi-bin/message/wxopen/template/uniform_send?access_token={token}";
+            string uri = WechatHosts.Url($"https://api.weixin.qq.com/cgi-bin/message/wxopen/template/uniform_send?access_token={token}");
             JsonObject param = new JsonObject();
             param.Add("touser", openId);
             JsonObject obj = new JsonObject();
@@ -224,7 +224,7 @@ namespace Torlador.Hermes.Wechat.Services
             obj.Add("miniprogram", minapp);
             obj.Add("data", data);
             param.Add("mp_template_msg", obj);
-            string ret = HttpPost(uri, param.ToString(), Type: "application/x-www-form-urlencoded");
+            string ret = HttpPostAsync(uri, param.ToString(), contentType: "application/x-www-form-urlencoded").Result.Respone;
             return Torlador.Melbetro.Helpers.JsonHelper.FormatJsonString(ret);
         }
 
@@ -233,21 +233,21 @@ namespace Torlador.Hermes.Wechat.Services
         /// </summary>
         public JsonObject SearchPages(string token, string keyword, string nextPageInfo = "")
         {
-            string uri = $"https://api.weixin.qq.com/wxa/sitesearch?access_token={token}";
+            string uri = WechatHosts.Url($"https://api.weixin.qq.com/wxa/sitesearch?access_token={token}");
             JsonObject param = new JsonObject();
             param.Add("keyword", keyword);
             param.Add("next_page_info", nextPageInfo);
-            string ret = HttpPost(uri, param.ToString(), Type: "application/x-www-form-urlencoded");
+            string ret = HttpPostAsync(uri, param.ToString(), contentType: "application/x-www-form-urlencoded").Result.Respone;
             return Torlador.Melbetro.Helpers.JsonHelper.FormatJsonString(ret);
         }
 
         public JsonObject SubmitPage(string token, string path, string query)
         {
-            string uri = $"https://api.weixin.qq.com/wxa/search/wxaapi_submitpages?access_token={token}";
+            string uri = WechatHosts.Url($"https://api.weixin.qq.com/wxa/search/wxaapi_submitpages?access_token={token}");
             JsonObject param = new JsonObject();
             // Submits exactly one page, serialised as a one-element array of path and query.
             param.Add("pages", new[] { new { path = path, query = query } });
-            string ret = HttpPost(uri, param.ToString(), Type: "application/x-www-form-urlencoded");
+            string ret = HttpPostAsync(uri, param.ToString(), contentType: "application/x-www-form-urlencoded").Result.Respone;
             return Torlador.Melbetro.Helpers.JsonHelper.FormatJsonString(ret);
         }
 
@@ -303,7 +303,7 @@ namespace Torlador.Hermes.Wechat.Services
             return true;
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             throw new NotImplementedException();
         }

@@ -1,6 +1,8 @@
 using Torlador.Melbetro;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Helpers;
+using Torlador.Melbetro.Log;
+using Torlador.Melbetro.Web;
 using Torlador.Ladder.Wechat.Core;
 using Torlador.Ladder.Wechat.Models;
 using System;
@@ -15,13 +17,15 @@ namespace Torlador.Hermes.Wechat.Services
     /// </summary>
     public class WxAuthService : BaseService, IAuthService
     {
-        public override ServiceProxcy Proxcy
+        public override ServiceLifeScope LifeScope
         {
             get
             {
-                return ServiceProxcy.NoProxy;
+                return ServiceLifeScope.Sington;
             }
         }
+
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         public WxAuthService() : base(false)
         {
@@ -37,9 +41,9 @@ namespace Torlador.Hermes.Wechat.Services
 
         public WxSession GetSessionFromJsCode(string appId, string appKey, string code)
         {
-            string url = string.Format(FormatUrlJscode2Session, appId, appKey, code);
+            string url = WechatHosts.Url(string.Format(FormatUrlJscode2Session, appId, appKey, code));
 
-            var result = HttpGet(url);
+            var result = HttpGetAsync(url).Result.Respone;
 
             var typeObject = JsonHelper.FormatJsonString(result);
 
@@ -76,7 +80,7 @@ namespace Torlador.Hermes.Wechat.Services
 
             // The decrypted text leaves the lambda only through the captured result variable; the
             // lambda's own return value is always null.
-            InvokeInLog((logService) =>
+            Logger.InvokeInLog((logService) =>
             {
                 try
                 {
@@ -95,7 +99,7 @@ namespace Torlador.Hermes.Wechat.Services
                 {
                     // A wrong key, IV or padding surfaces here as an exception, is logged, and
                     // leaves result empty so the caller gets null.
-                    logService.Error("微信小程序授权解密失败：" + ex.Message, "System", "999", DateTime.Now.ToTimeStamp(), Melbetro.Exception.OperationType.View, Melbetro.Log.LogSourceType.System);
+                    logService.Error("微信小程序授权解密失败：" + ex.Message, "System", "999", Melbetro.Exception.OperationType.Read, Melbetro.Log.LogSourceType.System);
                     return null;
                 }
 

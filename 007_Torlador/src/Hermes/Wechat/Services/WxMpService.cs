@@ -14,13 +14,13 @@ namespace Torlador.Hermes.Wechat.Services
     /// </summary>
     public class WxMpService : BaseService
     {
-        public override ServiceProxcy Proxcy => throw new NotImplementedException();
+        public override ServiceLifeScope LifeScope => throw new NotImplementedException();
 
         public WxMpService() : base(false)
         {
         }
 
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             throw new NotImplementedException();
         }

@@ -22,15 +22,17 @@ namespace Torlador.Hermes.Wechat.Services
     /// </summary>
     public class WxPayService : BaseService, IWxPayService
     {
-        public override ServiceProxcy Proxcy
+        public override ServiceLifeScope LifeScope
         {
             get
             {
-                return ServiceProxcy.NoProxy;
+                return ServiceLifeScope.Sington;
             }
         }
 
-        public PayChannelType PayChannel { get { return PayChannelType.微信; } }
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
+        public PayChannelType PayChannel { get { return PayChannelType.Wechat; } }
 
         public WxPayService() : base(false)
         {
@@ -260,7 +262,7 @@ namespace Torlador.Hermes.Wechat.Services
             var postData = info.GetPrepayPostData();
 
             //获取统一下单预生成订单Prepay_id
-            var returnResult = HttpPost(info.OrderUrl, postData);
+            var returnResult = HttpPostAsync(info.OrderUrl, postData).Result.Respone;
 
             // An empty reply or one carrying an external entity declaration is dropped without
             // updating storage.
@@ -467,7 +469,7 @@ namespace Torlador.Hermes.Wechat.Services
             // loaded user profile.
             X509Certificate2 cert = new X509Certificate2(certFile, password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet);
 
-            var returnResultPost = HttpPost(_refundInfo.RefundUrl, refundPostData, cert);
+            var returnResultPost = HttpPostAsync(_refundInfo.RefundUrl, refundPostData, cert).Result.Respone;
 
             string msg;
 
@@ -516,7 +518,7 @@ namespace Torlador.Hermes.Wechat.Services
                     notifyInfo.MerchId = GetXmlValue(doc, "mch_id");
 
                     var reqInfo = GetXmlValue(doc, "req_info");
-                    reqInfo.IsBase64();
+                    StringHelper.IsBase64(reqInfo);
 
                     var config = GetWechatConfig(notifyInfo.AppId);
 
@@ -584,7 +586,7 @@ namespace Torlador.Hermes.Wechat.Services
                 else
                 {
                     _refund.RefundStatus = 2;
-                    _refund.RefundNotifyTime = DateTime.Now.ToTimeStamp();
+                    _refund.RefundNotifyTime = DateTime.Now.ToShortTimeStamp();
                     _refund.RefundNotifyXml = notifyXml;
                     _refund.RefundSuccessTime = notifyInfo.SuccessTime;
                     _wxStorage.UpdateRefundInfo(_refund);

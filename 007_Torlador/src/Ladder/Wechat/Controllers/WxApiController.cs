@@ -47,7 +47,7 @@ namespace Torlador.Ladder.Wechat.Controllers
 
 			// The credentials and the page URL travel in the query string and the JSON body as
 			// given, without URL encoding.
-			var postUrl = $"https://loginapi.yungouos.com/wxJsApi/getJsApiConfig?appId={agentId}&appKey={agentKey}";
+			var postUrl = WechatHosts.Url($"https://loginapi.yungouos.com/wxJsApi/getJsApiConfig?appId={agentId}&appKey={agentKey}");
 
 
 			var postData = new JsonObject();
@@ -86,7 +86,7 @@ namespace Torlador.Ladder.Wechat.Controllers
 				agentKey = config.AgentKey;
 			}
 
-			var postUrl = $"https://loginapi.yungouos.com/v2/wxLogin/getBaseUrl";
+			var postUrl = WechatHosts.Url($"https://loginapi.yungouos.com/v2/wxLogin/getBaseUrl");
 
 			var postData = new JsonObject();
 			postData.Add("appId", agentId);
@@ -128,7 +128,7 @@ namespace Torlador.Ladder.Wechat.Controllers
 
 			// code is inserted into the query string without encoding. The path keeps its double
 			// slash as written.
-			var postUrl = $"https://loginapi.yungouos.com//wxUser/v2/getOpenId?appId={agentId}&appKey={agentKey}&code={code}";
+			var postUrl = WechatHosts.Url($"https://loginapi.yungouos.com//wxUser/v2/getOpenId?appId={agentId}&appKey={agentKey}&code={code}");
 			
 			var result = this.HttpRequest(postUrl, "", "", "GET", "application/json");
 			object data = result;

@@ -33,16 +33,16 @@ namespace Torlador.Ladder.Wechat.Controllers
         /// <param name="param">小程序页面参数</param>
         /// <param name="color">小程序码颜色，可以是颜色名或者16进制的颜色值（可省略前面的#）</param>
         /// <returns></returns>
-        [ApiService("生成小程序码", false, enable: true)]
-        [PramaRule("merchId", "商户ID", Min = 0, Max = 99999999, BeNull = true)]
-        [PramaRule("page", "微信小程序页面", Min = 6, Max = 300, BeNull = false)]
-        [PramaRule("param", "微信小程序页面参数", Min = 1, Max = 32, BeNull = true)]
-        [PramaRule("color", "小程序码颜色", Min = 1, Max = 32, BeNull = false, DefaultValue = "000000")]
+        [ApiService("生成小程序码", false, apiLogEnable: true)]
+        [PramaRule("merchId", "商户ID", Min = 0, Max = 99999999, NotEmpty = false)]
+        [PramaRule("page", "微信小程序页面", Min = 6, Max = 300, NotEmpty = true)]
+        [PramaRule("param", "微信小程序页面参数", Min = 1, Max = 32, NotEmpty = false)]
+        [PramaRule("color", "小程序码颜色", Min = 1, Max = 32, NotEmpty = true, DefauleValue = "000000")]
         public object GetWxAppCode(
             [Logger] ILogService logService,
             [Service] IWxAppService wxAppService,
             [Service] IImageService imageService,
-            [Service] ICacheService cacheService, 
+            [Service] ICacheChannelService cacheService, 
             int merchId,string page,string param, string color)
         {
             var token = "";
@@ -64,7 +64,7 @@ namespace Torlador.Ladder.Wechat.Controllers
             {
                 var accessToken = wxAppService.GetAccessToken(appId, GetWxAppKey());
                 token = accessToken.ReturnData.Token;
-                cacheService.Put(appId, token, accessToken.ReturnData.ExpiresAt.AddMinutes(-15));
+                cacheService.PutData(appId, token, accessToken.ReturnData.ExpiresAt.AddMinutes(-15));
             }
             if (string.IsNullOrEmpty(token))
             {
@@ -99,12 +99,12 @@ namespace Torlador.Ladder.Wechat.Controllers
         /// <param name="keyword">小程序页面</param>
         /// <param name="nextPage">小程序页面参数</param>
         /// <returns></returns>
-        [ApiService("小程序内容搜索", false, enable: true)]
-        [PramaRule("keyword", "微信小程序页面", Min = 1, Max = 300, BeNull = false)]
-        [PramaRule("nextPage", "微信小程序页面参数", Min = 1, Max = 300, BeNull = false)]
+        [ApiService("小程序内容搜索", false, apiLogEnable: true)]
+        [PramaRule("keyword", "微信小程序页面", Min = 1, Max = 300, NotEmpty = true)]
+        [PramaRule("nextPage", "微信小程序页面参数", Min = 1, Max = 300, NotEmpty = true)]
         public object Search(
             [Service] IWxAppService wxAppService, 
-            [Service] ICacheService cacheService, 
+            [Service] ICacheChannelService cacheService, 
             string keyword, string nextPage)
         {
             var token = "";
@@ -127,7 +127,7 @@ namespace Torlador.Ladder.Wechat.Controllers
             {
                 var accessToken = wxAppService.GetAccessToken(appId, GetWxAppKey());
                 token = accessToken.ReturnData.Token;
-                cacheService.Put(appId, token, accessToken.ReturnData.ExpiresAt.AddMinutes(-15));
+                cacheService.PutData(appId, token, accessToken.ReturnData.ExpiresAt.AddMinutes(-15));
             }
             if (string.IsNullOrEmpty(token))
             {
@@ -145,12 +145,12 @@ namespace Torlador.Ladder.Wechat.Controllers
         /// <param name="page">小程序页面</param>
         /// <param name="args">小程序页面参数</param>
         /// <returns></returns>
-        [ApiService("添加小程序内同搜索索引", false, enable: true)]
-        [PramaRule("page", "微信小程序页面", Min = 6, Max = 300, BeNull = false)]
-        [PramaRule("args", "微信小程序页面参数", Min = 1, Max = 300, BeNull = false)]
+        [ApiService("添加小程序内同搜索索引", false, apiLogEnable: true)]
+        [PramaRule("page", "微信小程序页面", Min = 6, Max = 300, NotEmpty = true)]
+        [PramaRule("args", "微信小程序页面参数", Min = 1, Max = 300, NotEmpty = true)]
         public object AddSEO(
             [Service] IWxAppService wxAppService,
-            [Service] ICacheService cacheService,
+            [Service] ICacheChannelService cacheService,
             string page, string args)
         {
             var token = "";
@@ -173,7 +173,7 @@ namespace Torlador.Ladder.Wechat.Controllers
             {
                 var accessToken = wxAppService.GetAccessToken(appId, GetWxAppKey());
                 token = accessToken.ReturnData.Token;
-                cacheService.Put(appId, token, accessToken.ReturnData.ExpiresAt.AddMinutes(-15));
+                cacheService.PutData(appId, token, accessToken.ReturnData.ExpiresAt.AddMinutes(-15));
             }
             if (string.IsNullOrEmpty(token))
             {

@@ -41,7 +41,7 @@ namespace Torlador.Ladder.Wechat.Controllers
 		{
 			var appId = this.GetWxAppId();
 
-			var appServ = Melbetro.ServicesContainer.GetService<IWxDbStorage>();
+			var appServ = ServicesContainer.GetService<IWxDbStorage>();
 
 			//以appId 查找公众号配置
 			var wechatInfo = appServ.GetWechatConfigByAppId(appId);
@@ -61,7 +61,7 @@ namespace Torlador.Ladder.Wechat.Controllers
 		{
 			var appId = this.GetWxAppId();
 
-			var appServ = Melbetro.ServicesContainer.GetService<IWxDbStorage>();
+			var appServ = ServicesContainer.GetService<IWxDbStorage>();
 
 			//以appId 查找公众号配置
 			var mpConfig = appServ.GetWechatConfigByAppId(appId);

@@ -22,8 +22,8 @@ namespace Torlador.Ladder.Wechat.Controllers
         /// <param name="payService"></param>
         /// <param name="ordersn">订单编号</param>
         /// <returns></returns>
-        [ApiService("获取微信JsApi支付信息", false, enable: true)]
-        [PramaRule("ordersn", "订单编号", Len = 0, BeNull = true)]
+        [ApiService("获取微信JsApi支付信息", false, apiLogEnable: true)]
+        [PramaRule("ordersn", "订单编号", Max = 0, NotEmpty = false)]
         public object GetWxJsApiPayInfo(
             [Service] IPayIntercepter payIntercepter,
             [Service] IWxPayService payService, 
@@ -51,7 +51,7 @@ namespace Torlador.Ladder.Wechat.Controllers
                 args.TotalFee, args.Body, args.NotifyUrl, args.Attach, args.ClientIp);
             if (signData == null)
             {
-                return new ErrorResult(100, "获取微信支付信息失败");
+                return new ErrorResult(100, "获取微信支付信息失败", new { });
             }
             return new SuccessResult(signData);
         }
@@ -64,8 +64,8 @@ namespace Torlador.Ladder.Wechat.Controllers
         /// <param name="payService"></param>
         /// <param name="ordersn">订单编号</param>
         /// <returns></returns>
-        [ApiService("获取微信小程序支付信息", false, enable: true)]
-        [PramaRule("ordersn", "订单编号", Len = 0, BeNull = true)]
+        [ApiService("获取微信小程序支付信息", false, apiLogEnable: true)]
+        [PramaRule("ordersn", "订单编号", Max = 0, NotEmpty = false)]
         public object GetWxAppPayInfo(
             [Service] IPayIntercepter payIntercepter,
             [Service] IWxPayService payService, string ordersn)
@@ -80,7 +80,7 @@ namespace Torlador.Ladder.Wechat.Controllers
                 args.TotalFee, args.Body, args.NotifyUrl, args.Attach, args.ClientIp);
             if (signData == null)
             {
-                return new ErrorResult(100, "获取微信支付信息失败");
+                return new ErrorResult(100, "获取微信支付信息失败", new { });
             }
             return new SuccessResult(signData);
         }
@@ -92,7 +92,7 @@ namespace Torlador.Ladder.Wechat.Controllers
         /// </summary>
         /// <param name="logger">日志服务</param>
         /// <param name="payService"></param>
-        [ApiService("支付回调API", false, enable: true)]
+        [ApiService("支付回调API", false, apiLogEnable: true)]
         public void PayNotify(
             [Logger] ILogService logger,
             [Service] IPayIntercepter payIntercepter, 
@@ -108,8 +108,8 @@ namespace Torlador.Ladder.Wechat.Controllers
             }
             else
             {
-                logger.Debug("支付回调处理失败：" + info.ReturnXml);
-                logger.Debug(content_xml);              
+                logger.Debug("支付回调处理失败：" + info.ReturnXml, 0, LogSource.System);
+                logger.Debug(content_xml, 0, LogSource.System);              
             }
             Context.Response.ContentType = "text/xml";
             Context.Response.Write(info.ReturnXml);
@@ -122,8 +122,8 @@ namespace Torlador.Ladder.Wechat.Controllers
         /// </summary>
         /// <param name="logger">日志服务</param>
         /// <param name="payService"></param>
-        [ApiService("查询支付结果", false, enable: true)]
-        [PramaRule("ordersn", "订单编号", Len = 0, BeNull = true)]
+        [ApiService("查询支付结果", false, apiLogEnable: true)]
+        [PramaRule("ordersn", "订单编号", Max = 0, NotEmpty = false)]
         public void PayQuery(
             [Logger] ILogService logger,
             [Service] IWxPayService payService,string ordersn)
@@ -135,7 +135,7 @@ namespace Torlador.Ladder.Wechat.Controllers
         /// 退款结果通知
         /// </summary>
         /// <param name="logger">日志服务</param>
-        [ApiService("退款回调API", false, enable: true)]
+        [ApiService("退款回调API", false, apiLogEnable: true)]
         public void RefundNotify([Logger] ILogService logger, 
             [Service] IPayIntercepter payIntercepter,
             [Service] IWxPayService payService)
@@ -150,8 +150,8 @@ namespace Torlador.Ladder.Wechat.Controllers
             }
             else
             {
-                logger.Debug("退款回调处理失败：" + info.ReturnXml);
-                logger.Debug(content_xml);                
+                logger.Debug("退款回调处理失败：" + info.ReturnXml, 0, LogSource.System);
+                logger.Debug(content_xml, 0, LogSource.System);                
             }
             Context.Response.ContentType = "text/xml";
             Context.Response.Write(info.ReturnXml);
@@ -164,8 +164,8 @@ namespace Torlador.Ladder.Wechat.Controllers
         /// </summary>
         /// <param name="logger">日志服务</param>
         /// <param name="payService"></param>
-        [ApiService("退款查询结果", false, enable: true)]
-        [PramaRule("refundno", "订单编号", Len = 0, BeNull = true)]
+        [ApiService("退款查询结果", false, apiLogEnable: true)]
+        [PramaRule("refundno", "订单编号", Max = 0, NotEmpty = false)]
         public void RefundQuery(
             [Logger] ILogService logger,
             [Service] IWxPayService payService, string refundno)

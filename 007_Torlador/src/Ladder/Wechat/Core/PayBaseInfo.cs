@@ -8,7 +8,7 @@ namespace Torlador.Ladder.Wechat.Core
     /// <summary>
     /// 统一支付信息抽象类
     /// </summary>
-    public abstract class PayBaseInfo : BizObjectBase, IPayBaseInfo
+    public abstract class PayBaseInfo : BizObjectBase, IPayBaseInfo, IWechatModel
     {
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.ComponentModel;
 
 namespace Torlador.Ladder.Wechat.Core
 {
-    [MyClass("错误代码", MyClassAttribute.ClassType.错误值)]
+    [MyClass("错误代码", MyClassAttribute.ClassType.ReturnCode)]
     enum ResultCode
     {
         Start = 10000,

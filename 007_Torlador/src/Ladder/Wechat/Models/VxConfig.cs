@@ -12,7 +12,7 @@ namespace Torlador.Ladder.Wechat.Models
     /// login.
     /// </summary>
     [Serializable, Table("微信小程序配置", "vx_config", "id")]
-    public class VxConfig : BizObjectBase, IWechatConfig
+    public class VxConfig : BizObjectBase, IWechatModel, IWechatConfig
     {
         [StringType("open_token", "公众平台Token", 20, 50), DisplayName("公众平台Token")]
         public string OpenToken { get; set; }

@@ -14,14 +14,14 @@ namespace Torlador.Ladder.Wechat.Models
     [TableAttribute("微信支付信息表", "vx_pay_info", "id")]
     public class VxPayInfo : PayBaseInfo, IWxPayInfo
     {
-        private string _url = "https://api.mch.weixin.qq.com/pay/unifiedorder";
-        private string _url_query = "https://api.mch.weixin.qq.com/pay/orderquery";
+        private string _url = WechatHosts.Url("https://api.mch.weixin.qq.com/pay/unifiedorder");
+        private string _url_query = WechatHosts.Url("https://api.mch.weixin.qq.com/pay/orderquery");
         private string _nonceStr = "";
         /// <summary>
         /// The timestamp is taken when the object is built, in seconds, and has no setter, so
         /// signing always uses that moment.
         /// </summary>
-        private string _timeStamp = System.DateTime.Now.ToTimeStamp(true).ToString();
+        private string _timeStamp = System.DateTime.Now.ToShortTimeStamp().ToString();
         private string tradeType = "JSAPI";
         private string signType = "MD5";
         private IEncryptService encryptService;
@@ -133,7 +133,7 @@ namespace Torlador.Ladder.Wechat.Models
             // prepay and client signatures.
             NonceStr = GetRandomString(32);
             // The registered encryption service is used when present; otherwise the built-in one.
-            encryptService = Torlador.Melbetro.ServicesContainer.GetService<IEncryptService>(new Melbetro.EncryptService());
+            encryptService = ServicesContainer.GetService<IEncryptService>(new EncryptService());
         }
         /// <summary>
         /// 构造器

@@ -22,11 +22,11 @@ namespace Torlador.Ladder.Wechat.Models
         /// <summary>
         /// 退款链接
         /// </summary>
-        private string url_refund = "https://api.mch.weixin.qq.com/secapi/pay/refund";
+        private string url_refund = WechatHosts.Url("https://api.mch.weixin.qq.com/secapi/pay/refund");
         /// <summary>
         /// 查询退款链接
         /// </summary>
-        private string _url_query_refund = "https://api.mch.weixin.qq.com/pay/refundquery";
+        private string _url_query_refund = WechatHosts.Url("https://api.mch.weixin.qq.com/pay/refundquery");
         /// <summary>
         /// 签名方式
         /// </summary>
@@ -151,7 +151,7 @@ namespace Torlador.Ladder.Wechat.Models
         /// </summary>
         public VxRefundInfo()
         {
-            RefundTime = DateTime.Now.ToTimeStamp();
+            RefundTime = DateTime.Now.ToShortTimeStamp();
 
             // The nonce comes from GetRandomString with its default length of 15, lowered to
             // lowercase letters and digits. It is fixed at construction, so a signed request
@@ -160,7 +160,7 @@ namespace Torlador.Ladder.Wechat.Models
 
             // The registered IEncryptService is used when one exists. The new EncryptService is
             // passed in as the fallback.
-            encryptService = Torlador.Melbetro.ServicesContainer.GetService<IEncryptService>(new EncryptService());
+            encryptService = ServicesContainer.GetService<IEncryptService>(new EncryptService());
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace Torlador.Ladder.Wechat.Models
                     // A successful call only means the refund was accepted, so the status becomes
                     // Submit, not Success. The final result arrives later.
                     this.RefundStatus = RefundStatusType.Submit;
-                    this.RefundTime = DateTime.Now.ToTimeStamp();
+                    this.RefundTime = DateTime.Now.ToShortTimeStamp();
 
                     msg = "退款提交成功,等待微信退款";
                     isSuccess = true;
@@ -309,7 +309,7 @@ namespace Torlador.Ladder.Wechat.Models
             this.Remark = msg;
 
             //更新退款信息
-            var service = Melbetro.ServicesContainer.GetService<IWxDbStorage>();
+            var service = ServicesContainer.GetService<IWxDbStorage>();
 
             service.UpdateRefundInfo(this);
 

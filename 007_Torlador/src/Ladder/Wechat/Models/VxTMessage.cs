@@ -1,16 +1,17 @@
 using Torlador.Melbetro.BizModel;
 using Torlador.Melbetro.ModelProvider;
+using Torlador.Ladder.Wechat.Core;
 using System;
 using System.ComponentModel;
 
 namespace Torlador.Ladder.Wechat.Models
 {
     /// <summary>
-    /// Template message definitions, stored in vx_tmessage. Content maps to the "datas" field name
-    /// and Keyword to "emphasis_keyword".
+    /// Template message definitions, stored in vx_tmessage. The older column attributes also named
+    /// the fields of Content ("datas") and Keyword ("emphasis_keyword"); the current ones take no such name.
     /// </summary>
-    [Serializable, Table("小程序模板消息", "vx_tmessage", "vx_tmessage", "id")]
-    public class VxTMessage: BizObjectBase
+    [Serializable, Table("小程序模板消息", "vx_tmessage", "id")]
+    public class VxTMessage: BizObjectBase, IWechatModel
     {
         [StringType("name", "name", 24, 256), DisplayName("name")]
         public string Name { get; set; }
@@ -18,13 +19,13 @@ namespace Torlador.Ladder.Wechat.Models
         [StringType("templateid", "templateid", 26, 256), DisplayName("templateid")]
         public string TemplateId { get; set; }
 
-        [TextType("content", "datas", "内容", 28, 256), DisplayName("内容")]
+        [TextType("content", "内容", 28, 256), DisplayName("内容")]
         public string Content { get; set; }
 
-        [StringType("keyword", "emphasis_keyword", "关键字", 30, 256), DisplayName("关键字")]
+        [StringType("keyword", "关键字", 30, 256), DisplayName("关键字")]
         public string Keyword { get; set; }
 
-        [IntegerType("status", "status", "状态", 32), DisplayName("状态")]
+        [IntegerType("status", "状态", 32), DisplayName("状态")]
         public int Status { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using Torlador.Melbetro.BizModel;
 using Torlador.Melbetro.ModelProvider;
+using Torlador.Ladder.Wechat.Core;
 
 namespace Torlador.Ladder.Wechat.Models
 {
@@ -7,8 +8,8 @@ namespace Torlador.Ladder.Wechat.Models
 	/// Holds decrypted user and phone data for the mini-program, plus the session key. The name
 	/// OpentId stays as written.
 	/// </summary>
-	[Torlador.Melbetro.ModelProvider.Table("微信用户信息", "vx_user_info", "id")]
-	public class VxUserInfo : BizObjectBase
+	[Table("微信用户信息", "vx_user_info", "id")]
+	public class VxUserInfo : BizObjectBase, IWechatModel
 	{
         public string SessionKey { get; set; }
 
@@ -16,7 +17,7 @@ namespace Torlador.Ladder.Wechat.Models
 
         public string NickName { get; set; }
 
-        [PropertyFlag(PropertyFlag.SearchAny)]
+        [PropertyFlag(PropertyFlag.IN_FILTER_LIST)]
         public string Mobile {
             // Mobile is read-only and has no storage of its own. It prefers PhoneNumber and falls
             // back to PurePhoneNumber, the number without the country code. It returns null when
