@@ -105,6 +105,8 @@ namespace Torlador.Hermes.Wechat.Services
 
                 _info = new VxPayInfo(merchId, payKey, appId, openId, outTradeNo, totalFee, body, notifyUrl, attach, clientIp);
                 _storage.InsertPayInfo(_info);
+                // read back as stored: the ORM leaves the inserted object without its row id, and updating it would write id 0
+                _info = _storage.GetPayInfo(openId, outTradeNo) ?? _info;
             }
 
             // A prepay id is requested only once per record; a record that already has one goes
@@ -207,6 +209,8 @@ namespace Torlador.Hermes.Wechat.Services
 
                 _info = new VxPayInfo(merchId, payKey, appId, openId, outTradeNo, totalFee, body, notifyUrl, attach, clientIp);
                 _storage.InsertPayInfo(_info);
+                // read back as stored: the ORM leaves the inserted object without its row id, and updating it would write id 0
+                _info = _storage.GetPayInfo(openId, outTradeNo) ?? _info;
             }
 
             if (string.IsNullOrEmpty(_info.PrepayId))

@@ -43,6 +43,11 @@ namespace Torlador.Ladder.Wechat.Core
 		public bool Success { get; set; }
 
 		/// <summary>
+		/// The ORM builds a model's type information through its public parameterless constructor.
+		/// </summary>
+		public PayNotifyInfo() { }
+
+		/// <summary>
 		/// 构造函数
 		/// </summary>
 		internal PayNotifyInfo(string notifyXml)

@@ -59,6 +59,11 @@ namespace Torlador.Ladder.Wechat.Core
 
 
 		/// <summary>
+		/// The ORM builds a model's type information through its public parameterless constructor.
+		/// </summary>
+		public RefundNotifyInfo() { }
+
+		/// <summary>
 		/// 构造函数
 		/// </summary>
 		/// <param name="notifyXML"></param>
