@@ -349,10 +349,10 @@ namespace Torlador.Melbetro.Web
                 // A value that does not match any level is expected to convert to Undefined. The
                 // next check depends on that.
                 var apipath = this["___api"].ConvertTo<Web.Log.UILogLevelTypes>();
-                if (apipath == Web.Log.UILogLevelTypes.Undefined) apipath = this["type"].ConvertTo<Web.Log.UILogLevelTypes>();
+                if (apipath == Web.Log.UILogLevelTypes.Unknown) apipath = this["type"].ConvertTo<Web.Log.UILogLevelTypes>();
                 // With no usable level an error is reported and no thread is started, yet EndBiz
                 // below still replies that the log was submitted.
-                if (apipath == Web.Log.UILogLevelTypes.Undefined)
+                if (apipath == Web.Log.UILogLevelTypes.Unknown)
                 {
                     ExtendMethods.SubmitError(ErrorCodes.W5001, "UILogLevelTypes", Context.Request.GetPramaJson(true).ToString(), reqClient.URL);
                     return null;

@@ -230,7 +230,7 @@ namespace Torlador.Melbetro.Web
             IsBusying = false;
             BusyingMsg = "";
 
-            _application.RequestCompleted += Application_RequestCompleted;
+            _application.EndRequest += Application_RequestCompleted;
             _application.Error += Application_Error;
         }
 

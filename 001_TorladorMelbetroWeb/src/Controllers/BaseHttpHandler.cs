@@ -90,8 +90,8 @@ namespace Torlador.Melbetro.Web.Controllers
             // ProcessRequest is called once per request and IsReusable is true, so the same
             // handler can be attached to the application many times. Removing it before adding
             // keeps a single subscription, which means RequestCompleted cleanup runs only once.
-            app.RequestCompleted -= new EventHandler(this.Application_RequestCompleted);
-            app.RequestCompleted += new EventHandler(this.Application_RequestCompleted);
+            app.EndRequest -= new EventHandler(this.Application_RequestCompleted);
+            app.EndRequest += new EventHandler(this.Application_RequestCompleted);
 
             app.Error -= new EventHandler(this.Application_Error);
             app.Error += new EventHandler(this.Application_Error);

@@ -15,10 +15,10 @@ namespace Torlador.Melbetro.Web.Log
     public abstract class LogBaseService : BaseService, IUILogService
     {
         /// <summary>
-        /// Per-thread proxy, so batches opened by BeginCapture are scoped to the calling thread and
-        /// CaptureLog on another thread skips the buffer.
+        /// One instance for the process (the registry refuses a thread-scoped global service); batches opened by
+        /// BeginCapture are kept per calling thread (data of the Thread scope), so CaptureLog on another thread skips the buffer.
         /// </summary>
-        public override ServiceProxcy LifeScope => ServiceProxcy.Thread;
+        public override ServiceProxcy LifeScope => ServiceProxcy.Sington;
 
         public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 

@@ -21,8 +21,7 @@ namespace Torlador.Melbetro.Web.Log
         [Text("页面计时")] PageTiming = 128,
         [Text("客户端内存")] ClientMemory = 256,
         [Text("性能条目")] PerformanceEntry = 512,
-        [Text("全部")] AllLog = Debug | Info | Warn | Error | API | PageView | PageEvent | PageTiming | ClientMemory | PerformanceEntry,
-        Undefined = Unknown
+        [Text("全部")] AllLog = Debug | Info | Warn | Error | API | PageView | PageEvent | PageTiming | ClientMemory | PerformanceEntry
     }
 
     /// <summary>

@@ -36,8 +36,10 @@ public abstract class ApplicationBase
         {
             if (string.IsNullOrEmpty(_appEntryId))
             {
-                var entryAssembly = Assembly.GetEntryAssembly()!;
-                _appEntryId = "EntryAssembly=" + entryAssembly.FullName + ",EntryPointClass=" + entryAssembly.EntryPoint!.DeclaringType!.FullName + ",EntryPointClassGUID=" + entryAssembly.EntryPoint.DeclaringType.TypeGuid().ToString();
+                // an application hosted in an application domain of its own (a System.Web site) has no entry assembly:
+                // the application's own type stands for the entry point there
+                var entryType = Assembly.GetEntryAssembly()?.EntryPoint?.DeclaringType ?? GetType();
+                _appEntryId = "EntryAssembly=" + entryType.Assembly.FullName + ",EntryPointClass=" + entryType.FullName + ",EntryPointClassGUID=" + entryType.TypeGuid().ToString();
             }
             return _appEntryId;
         }

@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="Torlador.Melbetro.Web.Site.Global" %>

@@ -1,0 +1,96 @@
+using System;
+using System.Configuration;
+using System.Data.Common;
+using System.Linq;
+using System.Web;
+using System.Web.Routing;
+using Torlador.Melbetro.Cache;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.DBServices;
+using Torlador.Melbetro.Log;
+using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.ORM.Cache;
+using Torlador.Melbetro.ORM.Extensions;
+using Torlador.Melbetro.Redis;
+using Torlador.Melbetro.Web.Authorization;
+using Torlador.Melbetro.Web.Controllers;
+using Torlador.Melbetro.Web.Core;
+using Torlador.Melbetro.Web.Log;
+
+namespace Torlador.Melbetro.Web.Site
+{
+    /// <summary>
+    /// The site's application: registers the project with the core (the licence registration of RegistData), then
+    /// WebApplication.Initial; its start callback makes the DB session, the session store, the UI log store and the UI
+    /// service from the settings and loads this layer's handlers, the site's own and those of the Plugins setting as
+    /// plug-ins. A setting is the appSettings entry of Web.config, or the self-host's --Key=value.
+    /// </summary>
+    public class Global : HttpApplication
+    {
+        public static string Setting(string key) => AppDomain.CurrentDomain.GetData("site:" + key) as string ?? ConfigurationManager.AppSettings[key];
+
+        protected void Application_Start(object sender, EventArgs e)
+        {
+            ConsoleApplication.Create(new ApplicationOption(Setting("Torlador:ProjectId"), Setting("Torlador:ProjectKey"), Setting("Torlador:RegistData"),
+                RegistMethodType.RemoteHost, SystemEnvironment.Production, LogLevel.Error | LogLevel.Warn));
+            ServicesContainer.GetService<ICacheChannelHubService>().AddCacheChannel("FOR_MYTYPE", MyTypeCacheService.DefaultProvider, "MyType缓存通道");
+            ServicesContainer.AddServices(new MyTypeCacheService("FOR_MYTYPE"));
+            WebApplication.Initial(this, Start, Setting("Torlador:Title"), Setting("Torlador:LoginUrl"));
+            RouteTable.Routes.Add(new Route("UI/{*path}", new UIController()));
+        }
+
+        static void Start()
+        {
+            var connection = new DbConnectionStringBuilder { ConnectionString = Setting("Database:ConnectionString") };
+            IDBSession db = new DefaultDBSession(new MySqlService((string)connection["Server"], (string)connection["Port"], (string)connection["Database"],
+                (string)connection["Uid"], (string)connection["Pwd"]), Setting("Database:TablePrefix"));
+            ServicesContainer.AddServices(db);
+
+            // sessions: the HttpRuntime cache of this process (Runtime) or the DB memory table memory_session (Db)
+            ISessionCacheService sessions = Setting("Session:Store") == "Db" ? new DBMemorySessionCacheService(db, initial: true) : (ISessionCacheService)new SessionCacheService();
+            // UI logs: the log_* tables (Db) or Redis lists TORLADOR_UILOG_<project> (Redis)
+            LogBaseService uiLog;
+            if (Setting("UILog:Store") == "Redis")
+            {
+                var redis = Setting("Redis:Host").Split(':');
+                uiLog = new UILogRedisService(new RedisClientService(redis[0], int.Parse(redis[1])).GetListService(), level: UILogLevelTypes.AllLog);
+            }
+            else
+            {
+                UILogDbService.InitialTable(db, UILogLevelTypes.AllLog, TableExistOperationType.Alter);
+                uiLog = new UILogDbService(db);
+            }
+            ServicesContainer.AddServices(sessions, uiLog, new WebUIService(Setting("UI:SourceHost"), "UI/", "index.html"));
+
+            var web = new PluginConfig(typeof(WebApplication).Assembly, "", "Web", db)
+            {
+                Controllers = new[] { typeof(DeveloperController), typeof(LogController), typeof(TestController) }
+            };
+            var site = new PluginConfig(typeof(Global).Assembly, "", "Site", db)
+            {
+                Controllers = new[] { typeof(UserController), typeof(MemberController) }
+            };
+            // more plug-ins: "Namespace.Config, Assembly" names whose static GetConfig(IDBSession, ...) gives their PluginConfig
+            var plugins = (Setting("Plugins") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(name =>
+            {
+                var method = Type.GetType(name.Trim(), true).GetMethods().First(m => m.Name == "GetConfig" && m.GetParameters().FirstOrDefault()?.ParameterType == typeof(IDBSession));
+                return (PluginConfig)method.Invoke(null, new object[] { db }.Concat(method.GetParameters().Skip(1).Select(p => p.DefaultValue)).ToArray());
+            });
+            WebApplication.LoadPlugins(new[] { web, site }.Concat(plugins).ToArray());
+        }
+
+        /// <summary>
+        /// The forms-authentication filter: a handler class marked with it answers only a request with a valid forms ticket.
+        /// </summary>
+        protected void Application_PostMapRequestHandler(object sender, EventArgs e)
+        {
+            if (Context.Handler == null || !Context.Handler.GetType().IsDefined(typeof(FormAuthenticationFilterAttribute), true)) return;
+            var denied = new FormAuthenticationFilterAttribute().Authorization();
+            if (denied == null) return;
+            Response.StatusCode = (int)denied.StatusCode;
+            Response.Write(denied.Content.ReadAsStringAsync().Result);
+            CompleteRequest();
+        }
+    }
+}
