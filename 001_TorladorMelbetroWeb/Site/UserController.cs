@@ -13,6 +13,7 @@ namespace Torlador.Melbetro.Web.Site
     [ServiceCrossDomain(true, "127.0.0.1", "localhost")]
     public class UserController : BaseController
     {
+        [PramaRule("name", "用户名", 1, 50, true)]
         [ApiService("登录", false, ServiceAccessLevel.Public, false)]
         public object Login(string name)
         {

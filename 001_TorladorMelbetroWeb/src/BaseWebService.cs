@@ -623,8 +623,7 @@ namespace Torlador.Melbetro.Web
             if (success)
                 ValidateCodeStructure();
 
-            Context.Request.Headers.Set("ContentType", "text/html;charset=utf-8");
-            Context.Response.Headers.Add("ContentType", "text/html;charset=utf-8");
+            Context.Response.AppendHeader("ContentType", "text/html;charset=utf-8");
 
             string retVal = new DataResult(code, success, msg, data).ToString();
 
@@ -658,8 +657,7 @@ namespace Torlador.Melbetro.Web
             if (success)
                 ValidateCodeStructure();
 
-            Context.Request.Headers.Set("ContentType", "text/html;charset=utf-8");
-            Context.Response.Headers.Add("ContentType", "text/html;charset=utf-8");
+            Context.Response.AppendHeader("ContentType", "text/html;charset=utf-8");
 
             string retVal = new DataResult(code, success, msg, data).ToString();
 
@@ -838,7 +836,7 @@ namespace Torlador.Melbetro.Web
         
         protected void ResponseMsg(string returnMsg, string returnHtml = null, string returnUrl = null)
         {
-            Context.ResponseMsg(returnMsg, returnHtml, returnUrl, null, true);
+            Context.ResponseMsg("", returnMsg, returnHtml, returnUrl, true);
             // Set after writing, so later steps in the pipeline skip their own output.
             this.HasResponsed = true;
         }

@@ -490,7 +490,7 @@ namespace Torlador.Melbetro.Web
 
                 message = str.ToString();
 
-                context.Response.Headers.Add("ContentType", "text/html;charset=utf-8");
+                context.Response.AppendHeader("ContentType", "text/html;charset=utf-8");
                 context.Response.Write(message);
                 context.ApplicationInstance.CompleteRequest();
             }
@@ -541,7 +541,7 @@ namespace Torlador.Melbetro.Web
         /// <param name="encryptHandler">加密句柄。</param>
         public static void ResponseData(this HttpContext context, string bizFlag, IResponseResult data, bool apiLogEnable, string encryptKey, string encryptHandler)
         {
-            context.Response.Headers.Add("ContentType", "text/html;charset=utf-8");
+            context.Response.AppendHeader("ContentType", "text/html;charset=utf-8");
             var resTxt = data.ToString();
 
             if (apiLogEnable)
@@ -589,7 +589,7 @@ namespace Torlador.Melbetro.Web
         /// <param name="apiLogEnable">是否启用Api日志。</param>
         public static void ResponseXml(this HttpContext context, string bizFlag, object data, bool apiLogEnable)
         {
-            context.Response.Headers.Add("ContentType", "text/html;charset=utf-8");
+            context.Response.AppendHeader("ContentType", "text/html;charset=utf-8");
             var resTxt = data.ToString();
 
             if (apiLogEnable)

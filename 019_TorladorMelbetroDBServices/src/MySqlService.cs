@@ -467,7 +467,8 @@ namespace Torlador.Melbetro.DBServices
                         reVal.Append("varchar(");
                         reVal.Append(attr.Length);
                         reVal.Append(") CHARACTER SET utf8mb4 ");
-                        if (attr.DefaultValue != null && !string.IsNullOrEmpty(attr.DefaultValue.ToString()))
+                        // an empty default is kept on a NOT NULL column: a row saved without the value gets the empty string
+                        if (attr.DefaultValue != null && (field.NotNull || !string.IsNullOrEmpty(attr.DefaultValue.ToString())))
                         {
                             reVal.Append(" DEFAULT '" + (attr.DefaultValue.GetType().IsValueType ? (int)attr.DefaultValue : attr.DefaultValue) + "'");
                         }

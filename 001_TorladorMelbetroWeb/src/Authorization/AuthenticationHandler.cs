@@ -60,13 +60,13 @@ namespace Torlador.Melbetro.Web.Authorization
 
 				if (httpResponse.StatusCode == 401)
 				{
-					httpResponse.Headers.Add("Digest", Header.UnauthorizedResponseHeader.ToString());
+					httpResponse.AppendHeader("Digest", Header.UnauthorizedResponseHeader.ToString());
 				}
 			}
 			catch (System.Exception)
 			{
 				httpResponse.StatusCode = 401;
-				httpResponse.Headers.Add("AuthenticationHeaderValue", Header.UnauthorizedResponseHeader.ToString());
+				httpResponse.AppendHeader("AuthenticationHeaderValue", Header.UnauthorizedResponseHeader.ToString());
 			}
 		}
 	}

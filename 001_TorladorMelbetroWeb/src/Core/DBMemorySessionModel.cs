@@ -55,12 +55,12 @@ namespace Torlador.Melbetro.Web.Core
 		/// <summary>
 		/// 数据类型
 		/// </summary>
-		[StringType("data_type", "数据类型", 18, 256)]
+		[StringType("data_type", "数据类型", 19, 256)]
 		public string DataType { get; set; }
 		/// <summary>
 		/// 对象数据
 		/// </summary>
-		[PropertyFlag(PropertyFlag.DataOnly)]
+		[RedundanceProperty("ObjectData", "对象数据", 40)]
 		public object Data { get; private set; }
 		/// <summary>
 		/// 数据流
@@ -75,12 +75,12 @@ namespace Torlador.Melbetro.Web.Core
 		/// <summary>
 		/// 缓存时长，单位为秒
 		/// </summary>
-		[NumericType("timespan_s", "时间间隔", 0, 10, 2)]
+		[NumericType("timespan_s", "时间间隔", 23, 10, 2)]
 		public int Duration { get; set; }
 		/// <summary>
 		/// 过期时间
 		/// </summary>
-		[PropertyFlag(PropertyFlag.DataOnly)]
+		[RedundanceProperty("TimeSpan", "过期时间", 41)]
 		public TimeSpan TimeSpan
 		{
 			get
@@ -122,7 +122,7 @@ namespace Torlador.Melbetro.Web.Core
 		/// <summary>
 		/// 显示文本
 		/// </summary>
-		[StringType("Text", "Text", 0, 256)]
+		[StringType("Text", "Text", 34, 256)]
 		[PropertyFlag(PropertyFlag.DataOnly)]
 		public string Text => "SESSION(" + UserId + ")";
 

@@ -63,6 +63,10 @@ namespace Torlador.Melbetro.Exception
         /// </summary>
         public static string Submit(this IExceptionService service, string code, int codeValue, string title, string content, OperationType type, LogSourceType sourceType)
         {
+            if (service is ExceptionService exceptionService)
+            {
+                return exceptionService.Submit(code, codeValue, title, content, type, sourceType.ToLogSource());
+            }
             var exception = new ExceptionObject(code, codeValue, title, content, type, sourceType.ToLogSource());
             ServicesContainer.GetService<IExceptionObjectContainerService>()?.GetContainer().TryAdd(exception.Id, exception);
             return exception.ToString();

@@ -117,7 +117,7 @@ public class ExceptionService : ExecutorServicesFactoryBase<IExceptionHandlerSer
     /// <param name="type">异常类型</param>
     /// <param name="source">来源类型</param>
     /// <returns>异常记录(@链接)</returns>
-    private string Submit(string code, int codeValue, string title, string content, OperationType type = OperationType.CommitAndError, LogSource source = LogSource.System)
+    public string Submit(string code, int codeValue, string title, string content, OperationType type = OperationType.CommitAndError, LogSource source = LogSource.System)
     {
         var exception = new ExceptionObject(code, codeValue, title, content, type, source);
         AddExceptionObject(exception);

@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text.Json;
+using System.Threading;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace Tests.P001;
+
+/// <summary>
+/// 001's site as the README starts it (Mono, the self-host of 001_TorladorMelbetroWeb/Site) on a free port of 127.0.0.1,
+/// with a file host of its own for the UI service's sources. The settings given pick the session and UI log stores.
+/// </summary>
+public abstract class P001Site : IDisposable
+{
+    public const string Db = "Server=127.0.0.1;Port=3306;Database=backend;Uid=backend;Pwd=backend;";
+    public const string ProjectId = "7c2e9a41-3b5d-4f60-8a1c-2d3e4f5a6b7c";
+
+    private readonly Process _site;
+    private readonly HttpListener _files = new HttpListener();
+    private readonly string _log = Path.GetTempFileName();
+    public HttpClient Client { get; }
+
+    protected P001Site(params string[] settings)
+    {
+        var root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "Backend.slnx"))) root = Path.GetDirectoryName(root);
+        var filesPort = FreePort();
+        _files.Prefixes.Add($"http://127.0.0.1:{filesPort}/");
+        _files.Start();
+        new Thread(ServeFiles) { IsBackground = true }.Start();
+
+        var port = FreePort();
+        var start = new ProcessStartInfo("mono", string.Join(" ", new[]
+        {
+            Path.Combine(root, "001_TorladorMelbetroWeb/Site/bin/Torlador.Melbetro.Web.Site.exe"),
+            $"--Url=http://127.0.0.1:{port}/", $"--UI:SourceHost=http://127.0.0.1:{filesPort}/"
+        }.Concat(settings))) { RedirectStandardOutput = true, RedirectStandardError = true };
+        _site = Process.Start(start);
+        _site.OutputDataReceived += (s, e) => { lock (_log) File.AppendAllText(_log, e.Data + "\n"); };
+        _site.ErrorDataReceived += (s, e) => { lock (_log) File.AppendAllText(_log, e.Data + "\n"); };
+        _site.BeginOutputReadLine();
+        _site.BeginErrorReadLine();
+        Client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/"), Timeout = TimeSpan.FromSeconds(60) };
+        for (var i = 0; i < 300; i++)
+        {
+            try
+            {
+                if (Get("Developer/Index").GetProperty("success").GetBoolean()) return;
+            }
+            catch (Exception) { }
+            Thread.Sleep(500);
+        }
+        throw new Exception("the site did not start: " + File.ReadAllText(_log));
+    }
+
+    /// <summary>
+    /// The UI service's source host: app.js and index.html.
+    /// </summary>
+    private void ServeFiles()
+    {
+        while (_files.IsListening)
+        {
+            HttpListenerContext context;
+            try { context = _files.GetContext(); }
+            catch (HttpListenerException) { return; }
+            var text = context.Request.Url.AbsolutePath switch
+            {
+                "/app.js" => "function add(first, second) {\n  var result = first + second;\n  return result;\n}\n",
+                "/index.html" => "<html><body>P001 index</body></html>",
+                _ => null
+            };
+            context.Response.StatusCode = text == null ? 404 : 200;
+            var bytes = System.Text.Encoding.UTF8.GetBytes(text ?? "");
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+    }
+
+    public string Text(string url, string referer = null, string forwardedFor = null, HttpContent post = null)
+    {
+        var request = new HttpRequestMessage(post == null ? HttpMethod.Get : HttpMethod.Post, url) { Content = post };
+        if (referer != null) request.Headers.Referrer = new Uri(referer);
+        if (forwardedFor != null) request.Headers.Add("X-Forwarded-For", forwardedFor);
+        return Client.Send(request).Content.ReadAsStringAsync().Result;
+    }
+
+    public JsonElement Get(string url, string referer = null, string forwardedFor = null, HttpContent post = null)
+    {
+        var text = Text(url, referer, forwardedFor, post);
+        // an error found after the answer is written follows it as a second object
+        return JsonDocument.Parse(text.Substring(0, EndOfFirst(text))).RootElement;
+    }
+
+    private static int EndOfFirst(string json)
+    {
+        var reader = new Utf8JsonReader(System.Text.Encoding.UTF8.GetBytes(json), new JsonReaderOptions { AllowMultipleValues = true });
+        reader.Read();
+        reader.Skip();
+        return (int)reader.BytesConsumed;
+    }
+
+    /// <summary>
+    /// A signed-in session of the site (its own sign-in: User/Login), as pages of this host call it.
+    /// </summary>
+    public string Login(string name) =>
+        Get($"User/Login?name={name}&appId=p001&appToken=p001", "http://127.0.0.1/").GetProperty("data").GetString();
+
+    public static T Scalar<T>(string sql, params (string, object)[] values)
+    {
+        using var connection = new MySqlConnection(Db);
+        connection.Open();
+        var command = new MySqlCommand(sql, connection);
+        foreach (var (name, value) in values) command.Parameters.AddWithValue(name, value);
+        var result = command.ExecuteScalar();
+        return result == null || result is DBNull ? default : (T)Convert.ChangeType(result, typeof(T));
+    }
+
+    public static void WaitFor(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++) Thread.Sleep(200);
+        Assert.True(condition());
+    }
+
+    public void Dispose()
+    {
+        _files.Stop();
+        if (!_site.HasExited) _site.Kill(true);
+    }
+
+    private static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+}
+
+/// <summary>
+/// The site as Web.config has it: sessions in the HttpRuntime cache, UI logs in the DB.
+/// </summary>
+public sealed class P001RuntimeSite : P001Site
+{
+    public P001RuntimeSite() : base() { }
+}
+
+/// <summary>
+/// The site with sessions in the DB memory table and UI logs on Redis.
+/// </summary>
+public sealed class P001DbSite : P001Site
+{
+    public P001DbSite() : base("--Session:Store=Db", "--UILog:Store=Redis") { }
+}
+
+public class WebSiteTests : IClassFixture<P001RuntimeSite>
+{
+    private readonly P001RuntimeSite _site;
+
+    public WebSiteTests(P001RuntimeSite site) => _site = site;
+
+    [Fact]
+    public void TheDeveloperHandlerProbeAnswersTheRequestsParameters()
+    {
+        var result = _site.Get("Developer/Index?probe=p001");
+        Assert.Equal("p001", result.GetProperty("data").GetProperty("probe").GetString());
+    }
+
+    [Fact]
+    public void ASignedInSessionIsKeptInTheRuntimeCacheAndEndsOnSignOut()
+    {
+        var token = _site.Login("alice");
+        var sessions = _site.Get($"Developer/GetSessionList?___key={token}");
+        Assert.True(sessions.GetProperty("success").GetBoolean());
+        Assert.Contains(sessions.GetProperty("data").GetProperty("rows").EnumerateArray(), s => s.GetProperty("UserId").GetString() == "alice");
+
+        _site.Get($"User/Logout?___key={token}&appId=p001&appToken=p001", "http://127.0.0.1/");
+        Assert.False(_site.Get($"Developer/GetSessionList?___key={token}").GetProperty("success").GetBoolean());
+    }
+
+    [Fact]
+    public void TheFormsFilterLetsOnlyATicketThrough()
+    {
+        var cookies = new CookieContainer();
+        using var client = new HttpClient(new HttpClientHandler { CookieContainer = cookies }) { BaseAddress = _site.Client.BaseAddress };
+        var login = new HttpRequestMessage(HttpMethod.Get, "User/Login?name=carol&appId=p001&appToken=p001");
+        login.Headers.Referrer = new Uri("http://127.0.0.1/");
+        client.Send(login);
+        Assert.Contains("\"carol\"", client.GetStringAsync("Member/Me").Result);
+
+        // refused: forms authentication sends the browser to the site's login page
+        using var anonymous = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = _site.Client.BaseAddress };
+        var refused = anonymous.GetAsync("Member/Me").Result;
+        Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
+        Assert.StartsWith("/User/Login", refused.Headers.Location.OriginalString);
+    }
+
+    [Fact]
+    public void TheCrossDomainCheckTurnsAwayAnotherSitesPage()
+    {
+        var result = _site.Get("User/Login?name=mallory&appId=p001&appToken=p001", "http://other.example/page");
+        Assert.False(result.GetProperty("success").GetBoolean());
+        Assert.Contains("W1007", result.GetProperty("msg").GetString());
+    }
+
+    [Fact]
+    public void AUILogIsSavedToTheDbAndListed()
+    {
+        var token = _site.Login("dave");
+        var message = "p001 ui log " + Guid.NewGuid();
+        var post = new FormUrlEncodedContent(new[]
+        {
+            KeyValuePair.Create("projectId", P001Site.ProjectId), KeyValuePair.Create("logTime", "1797196896"),
+            KeyValuePair.Create("user", "dave"), KeyValuePair.Create("___key", token),
+            KeyValuePair.Create("logData", JsonSerializer.Serialize(new[] { new { message, url = "http://127.0.0.1/page" } }))
+        });
+        Assert.True(_site.Get("Log/Info", post: post).GetProperty("success").GetBoolean());
+        P001Site.WaitFor(() => P001Site.Scalar<long>("select count(*) from web_log_page where message = @m", ("@m", message)) == 1);
+
+        var where = JsonSerializer.Serialize(new[] { new { name = "message", op = "Equal", value = message } });
+        var list = _site.Get($"Log/GetUILogList?___key={token}&modelType=Torlador.Melbetro.Web.Log.PageLog&where={Uri.EscapeDataString(where)}");
+        Assert.Equal(1, list.GetProperty("data").GetProperty("total").GetInt32());
+    }
+
+    [Fact]
+    public void TheUIServiceServesTheSourceHostsFilesAndMinifiesScripts()
+    {
+        Assert.Equal("function add(n,t){return n+t};", _site.Text("UI/app.js"));
+        Assert.Contains("P001 index", _site.Text("UI/index.html"));
+    }
+
+    [Fact]
+    public void TheAsmxServicesAnswer()
+    {
+        var apis = _site.Get("Base.asmx/GetDes");
+        Assert.Contains(apis.GetProperty("data").EnumerateArray(), a => a.GetProperty("Name").GetString() == "GetDes");
+        Assert.Contains("p001系统已启动", _site.Text("Dev.asmx/Startup?name=p001"));
+    }
+}
+
+public class WebSiteDbTests : IClassFixture<P001DbSite>
+{
+    private readonly P001DbSite _site;
+
+    public WebSiteDbTests(P001DbSite site) => _site = site;
+
+    [Fact]
+    public void ASessionIsKeptInTheDbMemoryTable()
+    {
+        var token = _site.Login("erin");
+        Assert.Equal("erin", P001Site.Scalar<string>("select user_id from web_memory_session where `key` = @k", ("@k", token)));
+        Assert.True(_site.Get($"Developer/GetSessionList?___key={token}").GetProperty("success").GetBoolean());
+    }
+
+    [Fact]
+    public void AUILogGoesToARedisList()
+    {
+        var token = _site.Login("frank");
+        var message = "p001 redis log " + Guid.NewGuid();
+        var post = new FormUrlEncodedContent(new[]
+        {
+            KeyValuePair.Create("projectId", P001Site.ProjectId), KeyValuePair.Create("logTime", "1797196896"),
+            KeyValuePair.Create("user", "frank"), KeyValuePair.Create("___key", token),
+            KeyValuePair.Create("logData", JsonSerializer.Serialize(new[] { new { message } }))
+        });
+        Assert.True(_site.Get("Log/Info", post: post).GetProperty("success").GetBoolean());
+        using var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("127.0.0.1:6379");
+        var list = "TORLADOR_UILOG_" + P001Site.ProjectId.Replace("-", "_");
+        P001Site.WaitFor(() => redis.GetDatabase().ListRange(list, 0, 50).Any(v => v.ToString().Contains(message)));
+    }
+}
