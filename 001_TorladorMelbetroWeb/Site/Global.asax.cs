@@ -61,11 +61,13 @@ namespace Torlador.Melbetro.Web.Site
                 UILogDbService.InitialTable(db, UILogLevelTypes.AllLog, TableExistOperationType.Alter);
                 uiLog = new UILogDbService(db);
             }
-            ServicesContainer.AddServices(sessions, uiLog, new WebUIService(Setting("UI:SourceHost"), "UI/", "index.html"));
+            // the permission service of the Perm handler (pages, buttons, roles, APIs), its tables made when missing
+            Permission.PermService.InitialTable(db, TableExistOperationType.Alter);
+            ServicesContainer.AddServices(sessions, uiLog, new WebUIService(Setting("UI:SourceHost"), "UI/", "index.html"), new Permission.PermService(db));
 
             var web = new PluginConfig(typeof(WebApplication).Assembly, "", "Web", db)
             {
-                Controllers = new[] { typeof(DeveloperController), typeof(LogController), typeof(TestController) }
+                Controllers = new[] { typeof(DeveloperController), typeof(LogController), typeof(TestController), typeof(PermController) }
             };
             var site = new PluginConfig(typeof(Global).Assembly, "", "Site", db)
             {

@@ -81,7 +81,7 @@ namespace Torlador.Melbetro.Web
             Context.HandleException(apiName, sessionId, true);
             if (!this.HasResponsed)
             {
-                this.Context.Route(methodInfo, apiService, this.GetAppId("appId"), this.GetAppToken("appToken"), "", "");
+                this.Context.Route(methodInfo, apiService, sessionId, this.GetAppId("appId"), this.GetAppToken("appToken"), "", this);
                 Context.HandleException(apiName, sessionId, true);
                 return;
             }

@@ -121,7 +121,8 @@ namespace Torlador.Melbetro.Web
         /// <param name="appId">应用程序Id。</param>
         /// <param name="appToken">应用令箭。</param>
         /// <param name="accessToken">访问令箭。</param>
-        public static void Route(this HttpContext context, MethodInfo method, IApiService serviceFlag, string sessionId, string appId = "", string appToken = "", string accessToken = "")
+        /// <param name="target">接口方法所在的对象（.asmx 服务调用自身的接口时）；默认为当前的处理程序。</param>
+        public static void Route(this HttpContext context, MethodInfo method, IApiService serviceFlag, string sessionId, string appId = "", string appToken = "", string accessToken = "", object target = null)
         {
             var result = "";
             dynamic data = null;
@@ -131,7 +132,7 @@ namespace Torlador.Melbetro.Web
             var inThread = false;
             var encryptKey = (string)null;
             var encryptHandler = (string)null;
-            var caller = context.Handler;
+            var caller = target ?? context.Handler;
             var level = ServiceAccessLevel.Public;
 
             if (serviceFlag != null)

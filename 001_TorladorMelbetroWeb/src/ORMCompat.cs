@@ -116,6 +116,12 @@ namespace Torlador.Melbetro.ORM
         public static T[] GetObjects<T, T1>(this IMyType<T> type, IDBSession session, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType sortType, int limit, int offset, params string[] tableNameSuffixList) where T : IOperation, new()
             => type.GetObjects<T1>(session, null, expression, orderBy, sortType, limit, offset, tableNameSuffixList);
 
+        /// <summary>
+        /// 权限服务的对象（页面、角色、API，排序读取），数据库会话为服务注册表中的 IDBSession
+        /// </summary>
+        public static T[] GetObjects<T, T1>(this Permission.IPermService service, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy) where T : IOperation, new()
+            => MyType.GetType<T>().GetObjects<T1>(Session, null, expression, orderBy, SortType.ASC);
+
         public static IDBOperator<T> GetDBOperator<T>(this IMyType<T> type, IDBSession session, string tableNameSuffix) where T : IOperation, new()
         {
             var op = MyType.GetDBOperator<T>(session, tableNameSuffix);
@@ -222,6 +228,11 @@ namespace Torlador.Melbetro.ORM
             => (T)Values(MyType.GetType<T>(), json ?? new JsonObject()).ConvertToObject(objectState);
 
         /// <summary>
+        /// 数据表的行转为对象（已存在的对象）
+        /// </summary>
+        public static T[] ConvertToBizObjects<T>(this DataTable table) where T : IOperation, new() => table.ToBizObjects<T>();
+
+        /// <summary>
         /// 对象转为JSON（字段名不混淆）
         /// </summary>
         public static JsonObject ConvertToJsonObject(this IOperation obj) => obj?.ToJson(NameObfuscateType.None);
@@ -233,6 +244,17 @@ namespace Torlador.Melbetro.ORM
                 var type = MyType.GetType(modelType);
                 return Remember(MyType.GetDBOperator(session, type, tableNameSuffix), type);
             }
+
+            /// <summary>
+            /// 服务注册表中的数据库会话上的操作对象
+            /// </summary>
+            public static IDBOperator<T> GetDBOperator<T>() where T : IOperation, new() => MyType.GetDBOperator<T>(Session);
+
+            /// <summary>
+            /// 创建（或按 operationType 处理已有的）模型的表
+            /// </summary>
+            public static int InitialTable<T>(IDBSession dbSession, TableExistOperationType operationType) where T : IOperation, new()
+                => dbSession.InitialTableOrViewAsync<T>(operationType).Result;
 
             /// <summary>
             /// 在本进程中登记模型类型

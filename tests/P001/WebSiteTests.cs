@@ -242,6 +242,35 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
         var apis = _site.Get("Base.asmx/GetDes");
         Assert.Contains(apis.GetProperty("data").EnumerateArray(), a => a.GetProperty("Name").GetString() == "GetDes");
         Assert.Contains("p001系统已启动", _site.Text("Dev.asmx/Startup?name=p001"));
+        // the V2 entry routes by api to the service's own interface
+        var routed = _site.Get("BizV2.asmx/Cgi_Bin?token=p001&api=GetDes");
+        Assert.Contains(routed.GetProperty("data").EnumerateArray(), a => a.GetProperty("Name").GetString() == "Cgi_Bin");
+        var message = "p001 asmx log " + Guid.NewGuid();
+        var post = new FormUrlEncodedContent(new[]
+        {
+            KeyValuePair.Create("projectId", P001Site.ProjectId), KeyValuePair.Create("logTime", "1797196896"), KeyValuePair.Create("user", "asmx"),
+            KeyValuePair.Create("logData", JsonSerializer.Serialize(new[] { new { message } }))
+        });
+        Assert.True(_site.Get("Log.asmx/Info", post: post).GetProperty("success").GetBoolean());
+        P001Site.WaitFor(() => P001Site.Scalar<long>("select count(*) from web_log_page where message = @m", ("@m", message)) == 1);
+    }
+
+    [Fact]
+    public void ThePermHandlerAddsAndListsPagesAndRoles()
+    {
+        var name = "p001" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        Assert.True(_site.Get($"Perm/AddPage?name={name}&text=P001&code=001&icon=i&viewType=grid").GetProperty("success").GetBoolean());
+        Assert.Single(_site.Get($"Perm/GetPageList?keyword={name}").GetProperty("data").EnumerateArray());
+        _site.Get($"Perm/AddRole?name={name}&desc=p001");
+        Assert.Contains(_site.Get("Perm/GetRoleList").GetProperty("data").EnumerateArray(), r => r.GetProperty("Name").GetString() == name);
+    }
+
+    [Fact]
+    public void TheTestHandlerSavesARowOfNullsIntoEveryModelTable()
+    {
+        var before = P001Site.Scalar<long>("select count(*) from web_sys_p_role where name is null");
+        Assert.True(_site.Get("Test/TestAllNullValue").GetProperty("success").GetBoolean());
+        Assert.Equal(before + 1, P001Site.Scalar<long>("select count(*) from web_sys_p_role where name is null"));
     }
 }
 

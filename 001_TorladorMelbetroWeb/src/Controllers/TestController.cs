@@ -31,7 +31,7 @@ namespace Torlador.Melbetro.Web.Controllers
 				var data = new JsonObject();
 				var type = MyType.GetType(typeName);
 				var informl = SchemasContainer.GetSchemaInfo(type.Owner);
-				var formfields = informl.Get<List<JsonObject>>("formfields");
+				var formfields = informl.Get<List<JsonObject>>("formFields");
 				foreach (var field in formfields)
 				{
 					data.Set(field.Get("name").ToString(), null);
@@ -48,7 +48,7 @@ namespace Torlador.Melbetro.Web.Controllers
 				var data = new JsonObject();
 				var type = MyType.GetType(typeName);
 				var informl = SchemasContainer.GetSchemaInfo(type.Owner);
-				var formfields = informl.Get<List<JsonObject>>("formfields");
+				var formfields = informl.Get<List<JsonObject>>("formFields");
 				foreach (var field in formfields)
 				{
 					data.Set(field.Get("name").ToString(), value);

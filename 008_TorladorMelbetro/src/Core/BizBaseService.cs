@@ -19,6 +19,9 @@ namespace Torlador.Melbetro.Core
         /// </summary>
         /// <param name="isDebug">是否输出调试信息</param>
         public BizBaseService(bool isDebug) : base(isDebug) { }
+
+        // the form the permission service of 014's System.Web generation (built into 001) uses: not in debug
+        protected BizBaseService() : this(false) { }
         /// <summary>
         /// 数据库会话
         /// </summary>

@@ -25,13 +25,13 @@ namespace Torlador.Melbetro.Permission
     /// <summary>
     /// 权限操作
     /// </summary>
-    public interface IPermService
+    public interface IPermService : Core.IService
     {
         /// <summary>
         /// 初始化
         /// </summary>
         /// <param name="drop">操作表存在的方式</param>
-        void InitialTable(TableExistOperationType drop = TableExistOperationType.ExistDrop);
+        void InitialTable(TableExistOperationType drop = TableExistOperationType.Drop);
         /// <summary>
         /// Registers an API path; by default it needs a session, is logged and enabled, and is
         /// neither threaded nor blocked.

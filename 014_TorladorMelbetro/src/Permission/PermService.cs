@@ -19,8 +19,8 @@ namespace Torlador.Melbetro.Permission
         /// <summary>
         /// 代理类型
         /// </summary>
-        public override ServiceProxcy Proxcy { get { return ServiceProxcy.InProcess; } }
-        public override IDBSession DbSession { get { return this.dbSession; } }
+        public override ServiceProxcy LifeScope { get { return ServiceProxcy.Sington; } }
+        protected override IDBSession DbSession { get { return this.dbSession; } }
 
         /// <summary>
         /// Registers every permission entity type with MyType before this service reads or saves
@@ -54,7 +54,7 @@ namespace Torlador.Melbetro.Permission
         /// creation, so calling this on an existing database applies that mode to tables that
         /// already hold data.
         /// </summary>
-        public static void InitialTable(IDBSession dbSession, TableExistOperationType drop = TableExistOperationType.Overwrite)
+        public static void InitialTable(IDBSession dbSession, TableExistOperationType drop = TableExistOperationType.Drop)
         {
             Permission.PermService.InitialTable<Api>(dbSession, drop);
             Permission.PermService.InitialTable<Page>(dbSession, drop);
@@ -62,14 +62,14 @@ namespace Torlador.Melbetro.Permission
             Permission.PermService.InitialTable<Role>(dbSession, drop);
             Permission.PermService.InitialTable<RolePermList>(dbSession, drop);
         }
-        public static void InitialTable<T>(IDBSession dbSession, TableExistOperationType drop = TableExistOperationType.Overwrite) where T : BizObjectBase, new()
+        public static void InitialTable<T>(IDBSession dbSession, TableExistOperationType drop = TableExistOperationType.Drop) where T : BizObjectBase, new()
         {
             MyType.InitialTable<T>(dbSession, drop);
         }
         /// <summary>
         /// Uses this instance's session, which is null when the parameterless constructor was used.
         /// </summary>
-        public void InitialTable(TableExistOperationType drop = TableExistOperationType.Overwrite)
+        public void InitialTable(TableExistOperationType drop = TableExistOperationType.Drop)
         {
             InitialTable(this.DbSession, drop);
         }
@@ -335,7 +335,7 @@ namespace Torlador.Melbetro.Permission
         /// <summary>
         /// This service reports no monitoring data.
         /// </summary>
-        public override object GetMonitorInfo()
+        public override IMonitorInfo GetMonitorInfo()
         {
             return null;
         }
