@@ -8,8 +8,10 @@ namespace Torlador.Melbetro.Web.Site
 {
     /// <summary>
     /// The site's sign-in (the login page WebApplication.Initial names): a session in the layer's session store and a
-    /// forms-authentication ticket. Answers only pages of this host (its Referer on 127.0.0.1 or localhost).
+    /// forms-authentication ticket. Answers only this machine (the bind-IP check) and pages of this host (the cross-domain
+    /// check: a Referer on 127.0.0.1 or localhost).
     /// </summary>
+    [ServiceBindIP(true, "127.0.0.1")]
     [ServiceCrossDomain(true, "127.0.0.1", "localhost")]
     public class UserController : BaseController
     {

@@ -211,6 +211,14 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
     }
 
     [Fact]
+    public void TheBindIPCheckTurnsAwayAnotherMachine()
+    {
+        var result = _site.Get("User/Login?name=mallory&appId=p001&appToken=p001", "http://127.0.0.1/", forwardedFor: "203.0.113.9");
+        Assert.False(result.GetProperty("success").GetBoolean());
+        Assert.Contains("W1006", result.GetProperty("msg").GetString());
+    }
+
+    [Fact]
     public void AUILogIsSavedToTheDbAndListed()
     {
         var token = _site.Login("dave");
