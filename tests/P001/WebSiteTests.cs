@@ -293,6 +293,8 @@ public class WebSiteDbTests : IClassFixture<P001DbSite>
     {
         var token = _site.Login("erin");
         Assert.Equal("erin", P001Site.Scalar<string>("select user_id from web_memory_session where `key` = @k", ("@k", token)));
+        // the session data (serialised) is kept with it
+        Assert.False(string.IsNullOrEmpty(P001Site.Scalar<string>("select data from web_memory_session where `key` = @k", ("@k", token))));
         Assert.True(_site.Get($"Developer/GetSessionList?___key={token}").GetProperty("success").GetBoolean());
     }
 

@@ -58,15 +58,16 @@ namespace Torlador.Melbetro.Web.Core
 		[StringType("data_type", "数据类型", 19, 256)]
 		public string DataType { get; set; }
 		/// <summary>
-		/// 对象数据
-		/// </summary>
-		[RedundanceProperty("ObjectData", "对象数据", 40)]
-		public object Data { get; private set; }
-		/// <summary>
 		/// 数据流
 		/// </summary>
 		[TextType("data", "数据", 20, 10000)]
 		public string DataStream { get; set; }
+		/// <summary>
+		/// 对象数据（declared after DataStream: the ORM names a field's alias after its property, and a column named like an
+		/// earlier alias is skipped)
+		/// </summary>
+		[RedundanceProperty("ObjectData", "对象数据", 40)]
+		public object Data { get; private set; }
 		/// <summary>
 		/// 失效时间
 		/// </summary>
