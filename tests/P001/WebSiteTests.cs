@@ -250,6 +250,8 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
         var apis = _site.Get("Base.asmx/GetDes");
         Assert.Contains(apis.GetProperty("data").EnumerateArray(), a => a.GetProperty("Name").GetString() == "GetDes");
         Assert.Contains("p001系统已启动", _site.Text("Dev.asmx/Startup?name=p001"));
+        Assert.True(_site.Get("Biz.asmx/GetDes").GetProperty("success").GetBoolean());
+        Assert.Contains(_site.Get("BaseV2.asmx/GetDes").GetProperty("data").EnumerateArray(), a => a.GetProperty("Type").GetString() == "Torlador.Melbetro.Web.BaseWebServiceV2");
         // the V2 entry routes by api to the service's own interface
         var routed = _site.Get("BizV2.asmx/Cgi_Bin?token=p001&api=GetDes");
         Assert.Contains(routed.GetProperty("data").EnumerateArray(), a => a.GetProperty("Name").GetString() == "Cgi_Bin");
