@@ -160,6 +160,8 @@ public sealed class P001DbSite : P001Site
     public P001DbSite() : base("--Session:Store=Db", "--UILog:Store=Redis") { }
 }
 
+// the two sites start one after the other: both make the permission tables when missing
+[Collection("P001 sites")]
 public class WebSiteTests : IClassFixture<P001RuntimeSite>
 {
     private readonly P001RuntimeSite _site;
@@ -284,6 +286,7 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
     }
 }
 
+[Collection("P001 sites")]
 public class WebSiteDbTests : IClassFixture<P001DbSite>
 {
     private readonly P001DbSite _site;
