@@ -121,7 +121,8 @@ namespace Torlador.Melbetro.Web
         /// <param name="appId">应用程序Id。</param>
         /// <param name="appToken">应用令箭。</param>
         /// <param name="accessToken">访问令箭。</param>
-        public static void Route(this HttpContext context, MethodInfo method, IApiService serviceFlag, string sessionId, string appId = "", string appToken = "", string accessToken = "")
+        /// <param name="target">接口方法所在的对象（.asmx 服务调用自身的接口时）；默认为当前的处理程序。</param>
+        public static void Route(this HttpContext context, MethodInfo method, IApiService serviceFlag, string sessionId, string appId = "", string appToken = "", string accessToken = "", object target = null)
         {
             var result = "";
             dynamic data = null;
@@ -131,7 +132,7 @@ namespace Torlador.Melbetro.Web
             var inThread = false;
             var encryptKey = (string)null;
             var encryptHandler = (string)null;
-            var caller = context.Handler;
+            var caller = target ?? context.Handler;
             var level = ServiceAccessLevel.Public;
 
             if (serviceFlag != null)
@@ -490,7 +491,7 @@ namespace Torlador.Melbetro.Web
 
                 message = str.ToString();
 
-                context.Response.Headers.Add("ContentType", "text/html;charset=utf-8");
+                context.Response.AppendHeader("ContentType", "text/html;charset=utf-8");
                 context.Response.Write(message);
                 context.ApplicationInstance.CompleteRequest();
             }
@@ -541,7 +542,7 @@ namespace Torlador.Melbetro.Web
         /// <param name="encryptHandler">加密句柄。</param>
         public static void ResponseData(this HttpContext context, string bizFlag, IResponseResult data, bool apiLogEnable, string encryptKey, string encryptHandler)
         {
-            context.Response.Headers.Add("ContentType", "text/html;charset=utf-8");
+            context.Response.AppendHeader("ContentType", "text/html;charset=utf-8");
             var resTxt = data.ToString();
 
             if (apiLogEnable)
@@ -589,7 +590,7 @@ namespace Torlador.Melbetro.Web
         /// <param name="apiLogEnable">是否启用Api日志。</param>
         public static void ResponseXml(this HttpContext context, string bizFlag, object data, bool apiLogEnable)
         {
-            context.Response.Headers.Add("ContentType", "text/html;charset=utf-8");
+            context.Response.AppendHeader("ContentType", "text/html;charset=utf-8");
             var resTxt = data.ToString();
 
             if (apiLogEnable)
