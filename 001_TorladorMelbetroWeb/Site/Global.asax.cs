@@ -63,7 +63,7 @@ namespace Torlador.Melbetro.Web.Site
             }
             // the permission service of the Perm handler (pages, buttons, roles, APIs), its tables made when missing
             Permission.PermService.InitialTable(db, TableExistOperationType.Alter);
-            ServicesContainer.AddServices(sessions, uiLog, new WebUIService(Setting("UI:SourceHost"), "UI/", "index.html"), new Permission.PermService(db));
+            ServicesContainer.AddServices(sessions, uiLog, new Torlador.Melbetro.UI.Services.WebUIService(Setting("UI:SourceHost"), "UI/", "index.html"), new Permission.PermService(db));
 
             var web = new PluginConfig(typeof(WebApplication).Assembly, "", "Web", db)
             {
