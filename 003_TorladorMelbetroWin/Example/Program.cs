@@ -9,12 +9,14 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.ORM.Cache;
 using Torlador.Melbetro.Win.DataControls;
+using Torlador.Ladder.Wechat.Core;
+using Torlador.Ladder.Wechat.Models;
 
 namespace Torlador.Melbetro.Win.Example
 {
     /// <summary>
-    /// A menu editor: the menus in a grid, the chosen one in a field set (the flag editor for its
-    /// environments), saved from the tool bar. Without --stay it goes through its forms in turn (an
+    /// A Wechat app configuration editor (007's VxConfig): the configurations in a grid, the chosen
+    /// one in a field set (the enum editor for its app type), saved from the tool bar. Without --stay it goes through its forms in turn (an
     /// edit, the data form, the wait form, the message box) and closes itself.
     /// </summary>
     static class Program
@@ -28,9 +30,9 @@ namespace Torlador.Melbetro.Win.Example
                 "http://127.0.0.1:5100/project/regist", RegistMethodType.RemoteHost, SystemEnvironment.Development, Log.LogLevel.Error));
             ServicesContainer.GetService<ICacheChannelHubService>().AddCacheChannel("FOR_MYTYPE", MyTypeCacheService.DefaultProvider, "MyType缓存通道");
             ServicesContainer.AddServices(new MyTypeCacheService("FOR_MYTYPE"));
-            // the flag editor's items (the core loads them on a thread of its own)
-            MyType.InitialEnum<EnvVersion>();
-            while (MyType.GetEnumItems<EnvVersion>() == null)
+            // the enum editor's items (the core loads them on a thread of its own)
+            MyType.InitialEnum<AppType>();
+            while (MyType.GetEnumItems<AppType>() == null)
                 Thread.Sleep(10);
 
             Application.EnableVisualStyles();
@@ -41,22 +43,22 @@ namespace Torlador.Melbetro.Win.Example
 
     class MainForm : Form
     {
-        private readonly ObjectDataGridView<AppMenu> _grid = new ObjectDataGridView<AppMenu>(true) { Dock = DockStyle.Fill };
-        private readonly FieldSetControl<AppMenu> _fields = new FieldSetControl<AppMenu>(ReadAlignmentType.LeftRight, 2) { Location = new Point(5, 20) };
+        private readonly ObjectDataGridView<VxConfig> _grid = new ObjectDataGridView<VxConfig>(true) { Dock = DockStyle.Fill };
+        private readonly FieldSetControl<VxConfig> _fields = new FieldSetControl<VxConfig>(ReadAlignmentType.LeftRight, 2) { Location = new Point(5, 20) };
         private readonly System.Windows.Forms.Timer _demo = new System.Windows.Forms.Timer { Interval = 1500 };
         private int _step;
 
         public MainForm(bool stay)
         {
             Size = new Size(800, 400);
-            var menus = new[]
+            var configs = new[]
             {
-                new AppMenu { Code = "home", Text = "首页", Width = 80, Enable = true, Env = EnvVersion.Release },
-                new AppMenu { Code = "report", Text = "报表", Width = 100, Enable = true, Env = EnvVersion.Develop | EnvVersion.Alpha },
-                new AppMenu { Code = "lab", Text = "实验室", Width = 120, Enable = false, Env = EnvVersion.Demo },
+                new VxConfig { AppName = "服务号", AppId = "wx0000000000000001", AppType = AppType.ServiceMp, MerchId = "1900000001", Status = 1 },
+                new VxConfig { AppName = "订阅号", AppId = "wx0000000000000002", AppType = AppType.SubscribeMp, Status = 1 },
+                new VxConfig { AppName = "移动应用", AppId = "wx0000000000000003", AppType = AppType.App, MerchId = "1900000003" },
             };
-            _grid.SetDataSource(menus);
-            _fields.SetDataSource(menus);
+            _grid.SetDataSource(configs);
+            _fields.SetDataSource(configs);
             _grid.SelectionChanged += (s, e) =>
             {
                 if (_grid.CurrentRow != null)
@@ -65,7 +67,7 @@ namespace Torlador.Melbetro.Win.Example
 
             var bar = new DynamicMenuStrip();
             bar.Items.Add("保存", null, (s, e) => { _fields.WriteValue(); _grid.Refresh(); });
-            bar.Items.Add("详情", null, (s, e) => new FormDataView<AppMenu>(_fields.GetCurrentObject()).ShowDialog(this));
+            bar.Items.Add("详情", null, (s, e) => new FormDataView<VxConfig>(_fields.GetCurrentObject()).ShowDialog(this));
             var box = new GroupBox { Dock = DockStyle.Right, Width = 280 };
             box.Controls.Add(_fields);
             Controls.AddRange(new Control[] { _grid, box, bar });
@@ -85,9 +87,9 @@ namespace Torlador.Melbetro.Win.Example
             _demo.Stop();
             switch (_step++)
             {
-                case 0: // the second menu, edited: the flag editor set to Alpha | Beta, then saved
+                case 0: // the second configuration, edited: the enum editor set to App, then saved
                     _grid.CurrentCell = _grid.Rows[1].Cells[0];
-                    ((EnumTypeEditControl)_fields.FindControl("ctr_example_menu__env")).SetValue((int)(EnvVersion.Alpha | EnvVersion.Beta));
+                    ((ComboBox)_fields.FindControl("ctr_vx_config__app_type")).SelectedValue = AppType.App;
                     Controls.OfType<DynamicMenuStrip>().First().Items[0].PerformClick();
                     break;
                 case 1:
@@ -99,8 +101,8 @@ namespace Torlador.Melbetro.Win.Example
                     break;
                 case 3:
                     CloseLater();
-                    MultiLineMessageBox.Show(MultiLineMessageBoxInfoType.INFO_INFO, "菜单",
-                        string.Join("\r\n", _grid.GetObjectList().Select(m => $"{m.Code}\t{m.Text}\t{m.Env}")),
+                    MultiLineMessageBox.Show(MultiLineMessageBoxInfoType.INFO_INFO, "微信配置",
+                        string.Join("\r\n", _grid.GetObjectList().Select(c => $"{c.AppName}\t{c.AppId}\t{c.AppType}")),
                         MultiLineMessageBoxButton.BUTTON_OK, MultiLineMessageBoxButton.BUTTON_CLOSE);
                     break;
                 default:
