@@ -50,7 +50,7 @@ namespace Torlador.Melbetro.Win.Example
 
         public MainForm(bool stay)
         {
-            Size = new Size(800, 400);
+            Size = new Size(800, 480);
             var configs = new[]
             {
                 new VxConfig { AppName = "服务号", AppId = "wx0000000000000001", AppType = AppType.ServiceMp, MerchId = "1900000001", Status = 1 },
@@ -88,7 +88,7 @@ namespace Torlador.Melbetro.Win.Example
             switch (_step++)
             {
                 case 0: // the second configuration, edited: the enum editor set to App, then saved
-                    _grid.CurrentCell = _grid.Rows[1].Cells[0];
+                    _grid.CurrentCell = _grid.Rows[1].Cells["col_AppType"];
                     ((ComboBox)_fields.FindControl("ctr_vx_config__app_type")).SelectedValue = AppType.App;
                     Controls.OfType<DynamicMenuStrip>().First().Items[0].PerformClick();
                     break;

@@ -51,7 +51,8 @@ namespace Torlador.Melbetro.Win.DataControls
         }
 
         /// <summary>
-        /// An enum's items: the value is the enum value itself, the text the item's text.
+        /// An enum's items: the value is the enum value itself, the text the item's text (its name
+        /// where the enum gives it no text).
         /// </summary>
         public void BindingDataSource(Type enumType, ComboBox ctr)
         {
@@ -70,7 +71,7 @@ namespace Torlador.Melbetro.Win.DataControls
         private static List<KeyValuePair<object, string>> GetEnumItems(Type enumType)
         {
             return (MyType.GetEnumItems(enumType) ?? new EnumTypeItem[0])
-                .Select(i => new KeyValuePair<object, string>(Enum.ToObject(enumType, i.Value), i.Text))
+                .Select(i => new KeyValuePair<object, string>(Enum.ToObject(enumType, i.Value), string.IsNullOrEmpty(i.Text) ? i.Code : i.Text))
                 .ToList();
         }
     }
