@@ -73,11 +73,13 @@ namespace Torlador.Melbetro.Web.Site
             {
                 Controllers = new[] { typeof(UserController), typeof(MemberController) }
             };
-            // more plug-ins: "Namespace.Config, Assembly" names whose static GetConfig(IDBSession, ...) gives their PluginConfig
+            // more plug-ins: "Namespace.Config, Assembly" names whose static GetConfig(IDBSession, ...) gives their PluginConfig;
+            // a further parameter is the setting "Namespace.Config:parameter" (e.g. the route path), else its default
             var plugins = (Setting("Plugins") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(name =>
             {
-                var method = Type.GetType(name.Trim(), true).GetMethods().First(m => m.Name == "GetConfig" && m.GetParameters().FirstOrDefault()?.ParameterType == typeof(IDBSession));
-                return (PluginConfig)method.Invoke(null, new object[] { db }.Concat(method.GetParameters().Skip(1).Select(p => p.DefaultValue)).ToArray());
+                var config = Type.GetType(name.Trim(), true);
+                var method = config.GetMethods().First(m => m.Name == "GetConfig" && m.GetParameters().FirstOrDefault()?.ParameterType == typeof(IDBSession));
+                return (PluginConfig)method.Invoke(null, new object[] { db }.Concat(method.GetParameters().Skip(1).Select(p => Setting(config.FullName + ":" + p.Name) ?? p.DefaultValue)).ToArray());
             });
             WebApplication.LoadPlugins(new[] { web, site }.Concat(plugins).ToArray());
         }

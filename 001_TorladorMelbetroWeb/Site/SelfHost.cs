@@ -66,6 +66,9 @@ namespace Torlador.Melbetro.Web.Site
             }
         }
 
+        // as IIS and xsp split it: path info only after a file segment (Base.asmx/GetDes), none on a routed path (dev/Dev/Index)
+        public override string GetFilePath() { var path = _context.Request.Url.AbsolutePath; var end = path.IndexOf('/', path.IndexOf('.') + 1); return path.Contains(".") && end > 0 ? path.Substring(0, end) : path; }
+        public override string GetPathInfo() => _context.Request.Url.AbsolutePath.Substring(GetFilePath().Length);
         public override string GetHttpVerbName() => _context.Request.HttpMethod;
         public override string GetRawUrl() => _context.Request.RawUrl;
         public override string GetRemoteAddress() => _context.Request.RemoteEndPoint.Address.ToString();

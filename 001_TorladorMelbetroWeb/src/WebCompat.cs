@@ -82,6 +82,14 @@ namespace Torlador.Melbetro.Log
         {
             DbSession = dbSession;
         }
+
+        /// <summary>
+        /// 初始化日志表：在其数据库会话上建立本层的日志表（Developer 插件的 InitialLogDb）
+        /// </summary>
+        public void InitialTables(Torlador.Melbetro.DBServices.TableExistOperationType operation)
+        {
+            Torlador.Melbetro.Web.Log.UILogDbService.InitialTable(DbSession, UILogLevelTypes.AllLog, operation);
+        }
     }
 
     /// <summary>

@@ -57,6 +57,7 @@ public abstract class P001Site : IDisposable
             catch (Exception) { }
             Thread.Sleep(500);
         }
+        Dispose();
         throw new Exception("the site did not start: " + File.ReadAllText(_log));
     }
 

@@ -102,7 +102,7 @@ namespace Torlador.Melbetro.Web.Controllers
 
             try
             {
-                var session = GetService<IDBSession>();
+                var session = DbSession;
                 result = myType.SaveObject(session, json, objectState);
             }
             catch (System.Exception ex)
@@ -125,7 +125,7 @@ namespace Torlador.Melbetro.Web.Controllers
             try
             {
                 var myType = MyType.GetType<T>();
-                myType.SaveObjects(GetService<IDBSession>(), objs);
+                myType.SaveObjects(DbSession, objs);
             }
             catch (System.Exception ex)
             {
@@ -160,7 +160,7 @@ namespace Torlador.Melbetro.Web.Controllers
                 var myType = MyType.GetType<T>();
                 // The saved object returned by the type replaces the local reference, so the
                 // caller gets that instance rather than its own argument.
-                obj = myType.SaveObject(GetService<IDBSession>(), obj, null);
+                obj = myType.SaveObject(DbSession, obj, null);
             }
             catch (System.Exception ex)
             {
@@ -181,7 +181,7 @@ namespace Torlador.Melbetro.Web.Controllers
             try
             {
                 var myType = MyType.GetType<T>();
-                result = myType.SaveObject(GetService<IDBSession>(), json, objectState);
+                result = myType.SaveObject(DbSession, json, objectState);
             }
             catch (System.Exception ex)
             {
@@ -248,7 +248,7 @@ namespace Torlador.Melbetro.Web.Controllers
         {
             var myType = MyType.GetType<T>();
 
-            var table = myType.GetDBOperator<T>(GetService<IDBSession>(), tableNameSuffix).Select().Where(expression).OrderBy<T1>(orderBy, type).Execute<DataTable>();
+            var table = myType.GetDBOperator<T>(DbSession, tableNameSuffix).Select().Where(expression).OrderBy<T1>(orderBy, type).Execute<DataTable>();
             return table.ToJsonList(typeof(T));
         }
 
@@ -288,7 +288,7 @@ namespace Torlador.Melbetro.Web.Controllers
 
         protected List<JsonObject> GetListJson(IMyType myType, WhereCondition[] where = null, SortCondition[] sort = null, string tableNameSuffix = "", bool bizFormat = false, params string[] fields)
         {
-            return GetListJson(GetService<IDBSession>(), myType, where, sort, tableNameSuffix, bizFormat, fields);
+            return GetListJson(DbSession, myType, where, sort, tableNameSuffix, bizFormat, fields);
         }
 
         /// <summary>
@@ -366,7 +366,7 @@ namespace Torlador.Melbetro.Web.Controllers
             List<JsonObject> rows = null;
 
             JsonObject json = new JsonObject();
-            var dbSession = GetService<IDBSession>();
+            var dbSession = DbSession;
 
             // Where and sort conditions whose field is unknown to the type or has no column are
             // dropped without notice, so a misspelt field widens the result instead of failing.
@@ -524,7 +524,7 @@ namespace Torlador.Melbetro.Web.Controllers
 
         protected JsonObject GetPaggingJson<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, int pageIndex, int pageSize, SortType type = SortType.ASC, string tableNameSuffix = "") where T : IOperation, new()
         {
-            var session = GetService<IDBSession>();
+            var session = DbSession;
             int total = MyType.GetDBOperator<T>(session, tableNameSuffix).Count().Where(expression).Execute<int>();
             var table = MyType.GetDBOperator<T>(session, tableNameSuffix).Select().Where(expression).OrderBy<T1>(orderBy, type).Pagging(pageIndex, pageSize).Execute<DataTable>();
             return GetPaggingJson<T>(pageIndex, pageSize, table, total);
@@ -578,7 +578,7 @@ namespace Torlador.Melbetro.Web.Controllers
         protected object GetObject(Type type, string key, params string[] tableNameSuffixList)
         {
             var myType = MyType.GetType(type);
-            return myType.GetObject(GetService<IDBSession>(), key, false, tableNameSuffixList);
+            return myType.GetObject(DbSession, key, false, tableNameSuffixList);
         }
         /// <summary>
         /// 读取指定类型的业务对象。
@@ -590,12 +590,12 @@ namespace Torlador.Melbetro.Web.Controllers
         protected T GetObject<T>(string key, params string[] tableNameSuffixList) where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
-            return myType.GetObject(GetService<IDBSession>(), key, false, tableNameSuffixList);
+            return myType.GetObject(DbSession, key, false, tableNameSuffixList);
         }
         protected T GetObject<T>(long id, params string[] tableNameSuffixList) where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
-            return myType.GetObject(GetService<IDBSession>(), id, tableNameSuffixList);
+            return myType.GetObject(DbSession, id, tableNameSuffixList);
         }
         /// <summary>
         /// 读取指定类型的业务对象。
@@ -606,7 +606,7 @@ namespace Torlador.Melbetro.Web.Controllers
         protected T GetObject<T>(Expression<Func<T, bool>> expression, params string[] tableNameSuffixList) where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
-            var objs = myType.GetObjects(GetService<IDBSession>(), expression, tableNameSuffixList);
+            var objs = myType.GetObjects(DbSession, expression, tableNameSuffixList);
             // Only the first match is returned, and default(T) when none match.
             if (objs.Length == 0)
                 return default(T);
@@ -622,7 +622,7 @@ namespace Torlador.Melbetro.Web.Controllers
         protected T[] GetObjects<T>(Expression<Func<T, bool>> expression, params string[] tableNameSuffixList) where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
-            return myType.GetObjects(GetService<IDBSession>(), expression, tableNameSuffixList);
+            return myType.GetObjects(DbSession, expression, tableNameSuffixList);
         }
 
         /// <summary>
@@ -636,7 +636,7 @@ namespace Torlador.Melbetro.Web.Controllers
         protected T[] GetObjects<T, T1>(Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType type = SortType.ASC, params string[] tableNameSuffixList) where T : IOperation, new()
         {
             var myType = MyType.GetType<T>();
-            return myType.GetObjects(GetService<IDBSession>(), expression, orderBy, type, tableNameSuffixList);
+            return myType.GetObjects(DbSession, expression, orderBy, type, tableNameSuffixList);
         }
 
         /// <summary>
@@ -654,13 +654,13 @@ namespace Torlador.Melbetro.Web.Controllers
             // the paged read below.
             if (pageIndex < 1 || pageSize < 1)
             {
-                var objs1 = MyType.GetType<T>().GetObjects(GetService<IDBSession>(), expression, orderBy, type);
+                var objs1 = MyType.GetType<T>().GetObjects(DbSession, expression, orderBy, type);
             }
 
             var myType = MyType.GetType<T>();
             // The skip count is pageSize * pageIndex, so pageIndex is zero-based here: index 2
             // with size 10 skips 20 rows and returns rows 21 to 30.
-            var objs = myType.GetObjects(GetService<IDBSession>(), expression, orderBy, type, pageSize, pageSize * pageIndex, tableNameSuffixList);
+            var objs = myType.GetObjects(DbSession, expression, orderBy, type, pageSize, pageSize * pageIndex, tableNameSuffixList);
             return objs;
         }
 

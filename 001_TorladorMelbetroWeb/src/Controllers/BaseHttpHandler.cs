@@ -380,6 +380,11 @@ namespace Torlador.Melbetro.Web.Controllers
         }
 
         /// <summary>
+        /// 数据库会话（插件的控制器可改为插件自己的会话）
+        /// </summary>
+        public virtual IDBSession DbSession => GetService<IDBSession>();
+
+        /// <summary>
         /// 获取服务。
         /// </summary>
         /// <typeparam name="T"></typeparam>

@@ -1,5 +1,5 @@
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Web.Controllers;
+using Torlador.Melbetro.Developer.Controllers;
 using Torlador.Melbetro.Web.Core;
 using System.Reflection;
 

@@ -206,7 +206,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             }
             // Drops the existing log tables and creates them again, so all stored log rows are
             // lost.
-            logService.InitialTables(TableExistOperationType.DropIfExistsAndAdd);
+            logService.InitialTables(TableExistOperationType.Drop);
             return "初始化完成";
         }
         /// <summary>
@@ -223,7 +223,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             {
                 type = MyType.GetType(modelType, true);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 this.LogError(ResultCode.W2006, modelType, ex.ToString());
             }
@@ -237,7 +237,7 @@ namespace Torlador.Melbetro.Developer.Controllers
                 {
                     result = SchemasContainer.GetSchemaInfo(type.Owner, 80);
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     this.LogError(ResultCode.W2007, modelType, ex.ToString());
                 }
@@ -288,7 +288,7 @@ namespace Torlador.Melbetro.Developer.Controllers
             var dt = GetService<IMyTypeCacheService>(MyTypeCacheService.Default).GetMonitorInfo() as DataTable;
             if (dt != null)
             {
-                result.Add("rows", dt.ToJsonList(StringFormatType.CamelCasHump, pageIndex, pageSize).ToArray());
+                result.Add("rows", dt.ToJsonList(StringFormatType.RemoveLineAndFirstLower, pageIndex, pageSize).ToArray());
                 result.Set("total", dt.Rows.Count);
                 // Page count is rounded up. Example: 250 rows at size 100 gives 2 + 1 = 3. The
                 // rule keeps pageSize at 1 or more, so the division is defined.
@@ -338,6 +338,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         /// <summary>
         /// 清除缓存
         /// </summary>
+        [PramaRule("modelType", "类型名【modelType】", 0, 100, false, "")]
         [ApiService("清除缓存")]
         public dynamic ClearCache(string modelType)
         {
@@ -379,7 +380,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         {
             JsonObject result = new JsonObject();
             var dt = ServicesContainer.GetMonitorInfo();
-            result.Add("rows", dt.ToJsonList(StringFormatType.CamelCasHump, pageIndex, pageSize).ToArray());
+            result.Add("rows", dt.ToJsonList(StringFormatType.RemoveLineAndFirstLower, pageIndex, pageSize).ToArray());
             result.Set("total", dt.Rows.Count);
             result.Set("pagecount", dt.Rows.Count / pageSize + (dt.Rows.Count % pageSize == 0 ? 0 : 1));
             result.Set("pageindex", pageIndex);
@@ -416,23 +417,22 @@ namespace Torlador.Melbetro.Developer.Controllers
         {
             DataTable dt = null;
             JsonObject result = new JsonObject();
-            var sysMonitor = new SysMonitor();
             // Any other type leaves dt null, and the result is then an empty object.
             switch (type)
             {
                 case SysMonitorDataType.ErrorCode:
-                    dt = sysMonitor.GetErrorCodesInfo();
+                    dt = SysMonitor.GetErrorCodesInfo();
                     break;
-                case SysMonitorDataType.Service:
-                    dt = sysMonitor.GetServicesInfo();
+                case SysMonitorDataType.Services:
+                    dt = SysMonitor.GetServicesInfo();
                     break;
                 case SysMonitorDataType.Session:
-                    dt = SessionContainer.GetSessionInfo(sysMonitor);
+                    dt = SessionContainer.GetSessionInfo();
                     break;
             }
             if (dt != null)
             {
-                result.Add("rows", dt.ToJsonList(StringFormatType.CamelCasHump, pageIndex, pageSize).ToArray());
+                result.Add("rows", dt.ToJsonList(StringFormatType.RemoveLineAndFirstLower, pageIndex, pageSize).ToArray());
                 result.Set("total", dt.Rows.Count);
                 result.Set("pagecount", dt.Rows.Count / pageSize + (dt.Rows.Count % pageSize == 0 ? 0 : 1));
                 result.Set("pageindex", pageIndex);

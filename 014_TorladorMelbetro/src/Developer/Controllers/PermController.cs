@@ -16,7 +16,7 @@ namespace Torlador.Melbetro.Developer.Controllers
     /// <summary>
     /// 开发框架控制器
     /// </summary>
-    public sealed class PermController : BaseHttpHandler
+    public sealed class PermController : BaseController
     {
         #region Implements Overrides
         /// <summary>
@@ -45,9 +45,9 @@ namespace Torlador.Melbetro.Developer.Controllers
             // when any listed text field contains the keyword as a substring.
             if (string.IsNullOrEmpty(keyword))
             {
-                return this.GetObjects<Page, string>(null, obj => obj.SortCode, SortType.Asc, "*");
+                return this.GetObjects<Page, string>(null, obj => obj.SortCode, SortType.ASC);
             }
-            return this.GetObjects<Page, string>(obj => obj.Text.Contains(keyword) || obj.Name.Contains(keyword)||obj.ViewType.Contains(keyword) || obj.ServiceName.Contains(keyword) || obj.Group.Contains(keyword) || obj.Description.Contains(keyword), obj => obj.SortCode, SortType.Asc, "*");
+            return this.GetObjects<Page, string>(obj => obj.Text.Contains(keyword) || obj.Name.Contains(keyword)||obj.ViewType.Contains(keyword) || obj.ServiceName.Contains(keyword) || obj.Group.Contains(keyword) || obj.Description.Contains(keyword), obj => obj.SortCode, SortType.ASC);
         }
 
         /// <summary>
@@ -79,9 +79,9 @@ namespace Torlador.Melbetro.Developer.Controllers
             // description must contain the keyword.
             if (string.IsNullOrEmpty(keyword))
             {
-                return this.GetObjects<Role, int>(null, obj => obj.SortIndex, SortType.Asc, "*");
+                return this.GetObjects<Role, int>(null, obj => obj.SortIndex, SortType.ASC);
             }
-            return this.GetObjects<Role, int>(obj => obj.Name.Contains(keyword) || obj.Description.Contains(keyword), obj => obj.SortIndex, SortType.Asc, "*");
+            return this.GetObjects<Role, int>(obj => obj.Name.Contains(keyword) || obj.Description.Contains(keyword), obj => obj.SortIndex, SortType.ASC);
         }
         [PramaRule("name", "名称", 1, 100)]
         [PramaRule("desc", "描述", 1, 100, false, "")]
@@ -106,9 +106,9 @@ namespace Torlador.Melbetro.Developer.Controllers
             // Matches on path, group, text or description, ordered by SortIndex.
             if (string.IsNullOrEmpty(keyword))
             {
-                return this.GetObjects<Api, int>(null, obj => obj.SortIndex, SortType.Asc, "*");
+                return this.GetObjects<Api, int>(null, obj => obj.SortIndex, SortType.ASC);
             }
-            return this.GetObjects<Api, int>(obj => obj.Path.Contains(keyword) || obj.Group.Contains(keyword) || obj.Text.Contains(keyword) || obj.Description.Contains(keyword), obj => obj.SortIndex, SortType.Asc, "*");
+            return this.GetObjects<Api, int>(obj => obj.Path.Contains(keyword) || obj.Group.Contains(keyword) || obj.Text.Contains(keyword) || obj.Description.Contains(keyword), obj => obj.SortIndex, SortType.ASC);
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         {
             // Each row of the monitor info names one registered type; its "TypeName" column is
             // read below.
-            dynamic monitorInfo = GetService<IMyTypeCacheService>(MyTypeCacheService.Default).GetMonitorInfo();
+            var monitorInfo = GetService<IMyTypeCacheService>(MyTypeCacheService.Default).GetMonitorInfo();
             foreach (DataRow item in monitorInfo.Rows)
             {
                 string typeName = item["TypeName"].ToString();
@@ -57,7 +57,7 @@ namespace Torlador.Melbetro.Developer.Controllers
                 // the rest of the loop.
                 var type = MyType.GetType(typeName, true);
                 var info = SchemasContainer.GetSchemaInfo(type.Owner);
-                var list = info.Get<List<JsonObject>>("formfields");
+                var list = info.Get<List<JsonObject>>("formFields");
                 foreach (JsonObject item1 in list)
                 {
                     // Every field gets null here, so despite the method name this run matches
@@ -71,14 +71,14 @@ namespace Torlador.Melbetro.Developer.Controllers
 
         private void TestAll(object value)
         {
-            dynamic monitorInfo = GetService<IMyTypeCacheService>(MyTypeCacheService.Default).GetMonitorInfo();
+            var monitorInfo = GetService<IMyTypeCacheService>(MyTypeCacheService.Default).GetMonitorInfo();
             foreach (DataRow item in monitorInfo.Rows)
             {
                 string typeName = item["TypeName"].ToString();
                 JsonObject data = new JsonObject();
                 var type = MyType.GetType(typeName, true);
                 var info = SchemasContainer.GetSchemaInfo(type.Owner);
-                var list = info.Get<List<JsonObject>>("formfields");
+                var list = info.Get<List<JsonObject>>("formFields");
                 foreach (JsonObject item1 in list)
                 {
                     // The same value is set on every field, and a duplicate field name just
@@ -101,7 +101,7 @@ namespace Torlador.Melbetro.Developer.Controllers
                 // Each model is saved as a new object, so every run adds rows.
                 SaveObject(target, data, ObjectStateType.Add);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // A failed save is logged, not rethrown, so the remaining models are still tried.
                 LogError(ResultCode.W9101, ex.ToString());
