@@ -61,13 +61,13 @@ namespace Torlador.Melbetro.Web.Site
                 UILogDbService.InitialTable(db, UILogLevelTypes.AllLog, TableExistOperationType.Alter);
                 uiLog = new UILogDbService(db);
             }
-            // the permission service of the Perm handler (pages, buttons, roles, APIs), its tables made when missing
+            // the permission service of the Developer plug-in's Perm handler (pages, buttons, roles, APIs), its tables made when missing
             Permission.PermService.InitialTable(db, TableExistOperationType.Alter);
             ServicesContainer.AddServices(sessions, uiLog, new Torlador.Melbetro.UI.Services.WebUIService(Setting("UI:SourceHost"), "UI/", "index.html"), new Permission.PermService(db));
 
             var web = new PluginConfig(typeof(WebApplication).Assembly, "", "Web", db)
             {
-                Controllers = new[] { typeof(DeveloperController), typeof(LogController), typeof(TestController), typeof(PermController) }
+                Controllers = new[] { typeof(DeveloperController), typeof(LogController) }
             };
             var site = new PluginConfig(typeof(Global).Assembly, "", "Site", db)
             {

@@ -267,24 +267,6 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
         Assert.True(_site.Get("Log.asmx/Info", post: post).GetProperty("success").GetBoolean());
         P001Site.WaitFor(() => P001Site.Scalar<long>("select count(*) from web_log_page where message = @m", ("@m", message)) == 1);
     }
-
-    [Fact]
-    public void ThePermHandlerAddsAndListsPagesAndRoles()
-    {
-        var name = "p001" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        Assert.True(_site.Get($"Perm/AddPage?name={name}&text=P001&code=001&icon=i&viewType=grid").GetProperty("success").GetBoolean());
-        Assert.Single(_site.Get($"Perm/GetPageList?keyword={name}").GetProperty("data").EnumerateArray());
-        _site.Get($"Perm/AddRole?name={name}&desc=p001");
-        Assert.Contains(_site.Get("Perm/GetRoleList").GetProperty("data").EnumerateArray(), r => r.GetProperty("Name").GetString() == name);
-    }
-
-    [Fact]
-    public void TheTestHandlerSavesARowOfNullsIntoEveryModelTable()
-    {
-        var before = P001Site.Scalar<long>("select count(*) from web_sys_p_role where name is null");
-        Assert.True(_site.Get("Test/TestAllNullValue").GetProperty("success").GetBoolean());
-        Assert.Equal(before + 1, P001Site.Scalar<long>("select count(*) from web_sys_p_role where name is null"));
-    }
 }
 
 [Collection("P001 sites")]
