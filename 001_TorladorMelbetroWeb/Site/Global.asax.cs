@@ -80,6 +80,17 @@ namespace Torlador.Melbetro.Web.Site
                 return (PluginConfig)method.Invoke(null, new object[] { db }.Concat(method.GetParameters().Skip(1).Select(p => p.DefaultValue)).ToArray());
             });
             WebApplication.LoadPlugins(new[] { web, site }.Concat(plugins).ToArray());
+            // the Wechat plug-in (007) when loaded: its tables (vx_config too), the cache of its access tokens, the program's pay hook and image store
+            var wechat = ServicesContainer.GetService<Torlador.Ladder.Wechat.Core.IWxDbStorage>();
+            if (wechat != null)
+            {
+                wechat.InitialTable(TableExistOperationType.Alter);
+                wechat.InitialTable<Torlador.Ladder.Wechat.Models.VxConfig>(TableExistOperationType.Alter);
+                var tokens = new CacheChannelService<ICacheObject>("FOR_WECHAT", new Torlador.Melbetro.Provider.MemoryCacheProvider<CacheObject>(), "微信AccessToken缓存通道");
+                ServicesContainer.GetService<ICacheChannelHubService>().AddCacheChannels(tokens);
+                ServicesContainer.AddServices(tokens, new Torlador.Ladder.Wechat.Host.PayIntercepter(),
+                    new Torlador.Ladder.Wechat.Host.ImageService(System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, "upload"), "/upload"));
+            }
         }
 
         /// <summary>

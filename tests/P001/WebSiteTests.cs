@@ -61,7 +61,7 @@ public abstract class P001Site : IDisposable
     }
 
     /// <summary>
-    /// The UI service's source host: app.js and index.html.
+    /// The UI service's source host: app.js, index.html, style.css and logo.gif.
     /// </summary>
     private void ServeFiles()
     {
@@ -74,14 +74,18 @@ public abstract class P001Site : IDisposable
             {
                 "/app.js" => "function add(first, second) {\n  var result = first + second;\n  return result;\n}\n",
                 "/index.html" => "<html><body>P001 index</body></html>",
+                "/style.css" => "body {\n  color: #ff0000;\n}\n",
+                "/logo.gif" => Gif,
                 _ => null
             };
             context.Response.StatusCode = text == null ? 404 : 200;
-            var bytes = System.Text.Encoding.UTF8.GetBytes(text ?? "");
+            var bytes = text == Gif ? Convert.FromBase64String(Gif) : System.Text.Encoding.UTF8.GetBytes(text ?? "");
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
         }
     }
+
+    public const string Gif = "R0lGODlhAQABAIAAAP///wAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==";
 
     public string Text(string url, string referer = null, string forwardedFor = null, HttpContent post = null)
     {
@@ -229,14 +233,42 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
         {
             KeyValuePair.Create("projectId", P001Site.ProjectId), KeyValuePair.Create("logTime", "1797196896"),
             KeyValuePair.Create("user", "dave"), KeyValuePair.Create("___key", token),
-            KeyValuePair.Create("logData", JsonSerializer.Serialize(new[] { new { message, url = "http://127.0.0.1/page" } }))
+            KeyValuePair.Create("logData", JsonSerializer.Serialize(new[] { new { message, url = "http://127.0.0.1/page", from = "p001 page" } }))
         });
         Assert.True(_site.Get("Log/Info", post: post).GetProperty("success").GetBoolean());
         P001Site.WaitFor(() => P001Site.Scalar<long>("select count(*) from web_log_page where message = @m", ("@m", message)) == 1);
+        // the column `from` of the UI log base model (004), a reserved word on MySQL
+        Assert.Equal("p001 page", P001Site.Scalar<string>("select `from` from web_log_page where message = @m", ("@m", message)));
 
         var where = JsonSerializer.Serialize(new[] { new { name = "message", op = "Equal", value = message } });
         var list = _site.Get($"Log/GetUILogList?___key={token}&modelType=Torlador.Melbetro.Web.Log.PageLog&where={Uri.EscapeDataString(where)}");
         Assert.Equal(1, list.GetProperty("data").GetProperty("total").GetInt32());
+    }
+
+    [Fact]
+    public void APerformanceEntryIsSavedToItsTable()
+    {
+        var name = "http://127.0.0.1/p001-" + Guid.NewGuid() + ".js";
+        var post = new FormUrlEncodedContent(new[]
+        {
+            KeyValuePair.Create("projectId", P001Site.ProjectId), KeyValuePair.Create("logTime", "1797196896"),
+            KeyValuePair.Create("user", "dave"), KeyValuePair.Create("___key", _site.Login("dave")),
+            KeyValuePair.Create("logData", JsonSerializer.Serialize(new[] { new { name, entryType = "resource", initiatorType = "script", duration = 12 } }))
+        });
+        Assert.True(_site.Get("Log/PageEntry", post: post).GetProperty("success").GetBoolean());
+        P001Site.WaitFor(() => P001Site.Scalar<long>("select count(*) from web_log_p_entry where name = @n", ("@n", name)) == 1);
+        // the level is the model's own, whatever the page sends
+        Assert.Equal("PerformanceEntry", P001Site.Scalar<string>("select log_level from web_log_p_entry where name = @n", ("@n", name)));
+        Assert.Equal(12, P001Site.Scalar<long>("select duration from web_log_p_entry where name = @n", ("@n", name)));
+    }
+
+    [Fact]
+    public void AnApiMarkedForLoggingIsLoggedToTheApiLogTable()
+    {
+        var probe = Guid.NewGuid().ToString("N");
+        Assert.True(_site.Get($"Developer/GetDes?probe={probe}").GetProperty("success").GetBoolean());
+        P001Site.WaitFor(() => P001Site.Scalar<long>("select count(*) from web_log_api where req_data like @p", ("@p", $"%{probe}%")) == 1);
+        Assert.Equal("获取描述信息", P001Site.Scalar<string>("select message from web_log_api where req_data like @p", ("@p", $"%{probe}%")));
     }
 
     [Fact]

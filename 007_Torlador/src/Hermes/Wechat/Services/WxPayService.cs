@@ -324,9 +324,10 @@ namespace Torlador.Hermes.Wechat.Services
 
                         var config = GetWechatConfig(notifyInfo.AppId);
                         // The signature is computed over every non-empty field except sign, sorted
-                        // by name, joined as name=value with "&" and ending in "key=<AppKey>". For
-                        // example, appid=a, total_fee=1 gives "appid=a&total_fee=1&key=K".
-                        if ((encrypt.MD5(ConvertXmlToString(config.AppKey, notifyInfo.NotifyXML)).ToUpper()) == sign)
+                        // by name, joined as name=value with "&" and ending in "key=<PayKey>" (the
+                        // merchant key Wechat Pay signs with). For example, appid=a, total_fee=1 gives
+                        // "appid=a&total_fee=1&key=K".
+                        if ((encrypt.MD5(ConvertXmlToString(config.PayKey, notifyInfo.NotifyXML)).ToUpper()) == sign)
                         {
                             notifyInfo.Success = true;
                             notifyInfo.ReturnXml = BuildReturnXml("SUCCESS", "OK");
@@ -526,9 +527,9 @@ namespace Torlador.Hermes.Wechat.Services
 
                     var config = GetWechatConfig(notifyInfo.AppId);
 
-                    // The decryption key is the 32-character lower-case hex MD5 digest of the app
-                    // key, not the app key itself.
-                    string key = encrypt.MD5(config.AppKey).ToLower();
+                    // The decryption key is the 32-character lower-case hex MD5 digest of the
+                    // merchant key, not the merchant key itself.
+                    string key = encrypt.MD5(config.PayKey).ToLower();
                     reqInfo = encrypt.AesDecrypt(reqInfo, key);
 
                     if (!string.IsNullOrWhiteSpace(reqInfo) && !string.IsNullOrEmpty(reqInfo))

@@ -17,19 +17,19 @@ namespace Torlador.Ladder.Wechat.Core
         /// Each {0} in these templates is a format placeholder, filled here with the order
         /// identifier.
         /// </summary>
-        [Description("订单操作失败，订单({0})不存在。")]
+        [Text("订单操作失败，订单({0})不存在。")]
         B0102 = 102,
 
-        [Description("订单({0})已支付。")]
+        [Text("订单({0})已支付。")]
         B0104 = 104,
 
-        [Description("订单({0})支付失败：微信OpenId信息不全。")]
+        [Text("订单({0})支付失败：微信OpenId信息不全。")]
         B0105 = 105,
 
-        [Description("生成小程序码失败：{0}。")]
+        [Text("生成小程序码失败：{0}。")]
         B0014 = 14,
 
-        [Description("获取小程序AccessToken失败。")]
+        [Text("获取小程序AccessToken失败。")]
         B0015 = 15,
     }
 }
