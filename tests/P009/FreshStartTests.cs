@@ -118,9 +118,14 @@ public sealed class FreshStartTests : IDisposable
         var output = Start();
         var phone = "139" + Random.Shared.Next(10000000, 99999999);
         Post("Account/GetCaptcha", $"usageType=MemberUserLogin&user={phone}&channelType=PhoneNumber&browserId=b1");
-        Thread.Sleep(500);
-        lock (_output) output = _output.ToString();
-        var captcha = Regex.Match(output, $"PhoneNumber {phone}: .* captcha (\\S+), valid").Groups[1].Value;
+        // the captcha's console line may reach this process some time after the answer (10 s at most)
+        var captcha = "";
+        for (var i = 0; i < 50 && captcha == ""; i++)
+        {
+            Thread.Sleep(200);
+            lock (_output) output = _output.ToString();
+            captcha = Regex.Match(output, $"PhoneNumber {phone}: .* captcha (\\S+), valid").Groups[1].Value;
+        }
         var token = Post("Account/LoginByCaptcha", $"captcha={captcha}&captchaChannel={phone}&browserId=b1").GetProperty("data").GetProperty("token").GetString();
 
         foreach (var action in new[] { "TestAllNullValue", "TestAllEmptyValue" })

@@ -128,6 +128,18 @@ public class MessageTests : IClassFixture<P017Bus>
     }
 
     [Fact]
+    public async Task AWebSocketClientLogsInWithTheAuthorizationItConnectedWith()
+    {
+        // the channel's own login (017's WebSocketClientMessageChannel, internal to it); its connect sent the code as its
+        // Authorization header
+        var channel = ServicesContainer.GetService<IClientMessageSendChannelHubService>().GetChannel("p017_ws");
+        await (Task)channel.GetType().GetMethod("LoginAsync")!.Invoke(channel, null)!;
+
+        var server = ServicesContainer.GetService<IWebSocketServerService>();
+        await P017Bus.Until(() => server.ClientMessageChannels.Any(c => ((IMessageClientApplication)c.ToApplication).IsLoggedIn));
+    }
+
+    [Fact]
     public async Task AScheduledMessageIsPublishedByTheProgramsPublishJob()
     {
         var note = new P017Note { Text = "scheduled" };

@@ -113,6 +113,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
             IMessageClientApplication app = new MessageClientApplication()
             {
                 FromIp = fromIp,
+                AuthorizationCode = context.Request.GetAuthorization(),
                 Name = ""
             };
 

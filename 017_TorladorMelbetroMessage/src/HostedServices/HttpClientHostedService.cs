@@ -27,9 +27,9 @@ namespace Torlador.Melbetro.Message.HostedServices
                     bool err = false;
                     try
                     {
-                        // Connect is async void, so this catch only sees exceptions thrown before
-                        // its first await. Connect failures are otherwise just logged.
-                        messageChannel.Connect();
+                        // the login waits for the connect, which records the channel on the server; connect failures
+                        // are logged from its result
+                        await messageChannel.Connect();
                     }
                     catch (Exception ex)
                     {

@@ -63,10 +63,10 @@ namespace Torlador.Melbetro.Message.Http
         }
 
         /// <summary>
-        /// async void: the caller cannot await it, and a failure after the first await never
-        /// reaches the caller's try/catch. Failures are only logged from the result.
+        /// Awaited before the login: the server records the channel while it answers the connect. Failures are only logged
+        /// from the result.
         /// </summary>
-        public async void Connect()
+        public async Task Connect()
         {
 
             var rs = await SendAsync(new HttpApiClientConnectMessage()

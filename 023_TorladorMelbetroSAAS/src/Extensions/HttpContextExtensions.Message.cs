@@ -73,6 +73,7 @@ public static partial class HttpContextExtensions
                             new MessageClientApplication
                             {
                                 HostKey = msg.HostKey,
+                                AuthorizationCode = msg.AuthorizationCode,
                                 FromIp = clientIp,
                                 Name = msg.ClientName,
                                 MerchId = message.MerchId
