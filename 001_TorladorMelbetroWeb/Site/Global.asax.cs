@@ -93,6 +93,14 @@ namespace Torlador.Melbetro.Web.Site
                 ServicesContainer.AddServices(tokens, new Torlador.Ladder.Wechat.Host.PayIntercepter(),
                     new Torlador.Ladder.Wechat.Host.ImageService(System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, "upload"), "/upload"));
             }
+
+            // the job plug-in (015's DB scheduler) when loaded: its tables, this site the job host that runs its jobs (told at Job/Notify)
+            var jobs = ServicesContainer.GetService<Torlador.Melbetro.Job.IJobService>();
+            if (jobs != null)
+            {
+                jobs.InitialTable(TableExistOperationType.Alter);
+                jobs.RegisterHost(Setting("Url") + "Job/Notify?key={0}&action={1}");
+            }
         }
 
         /// <summary>

@@ -35,6 +35,7 @@ namespace Torlador.Melbetro.Web.Site
         public void Run(string url, Dictionary<string, string> settings)
         {
             foreach (var s in settings) AppDomain.CurrentDomain.SetData("site:" + s.Key, s.Value);
+            AppDomain.CurrentDomain.SetData("site:Url", url);
             var listener = new HttpListener();
             listener.Prefixes.Add(url);
             listener.Start();

@@ -263,6 +263,13 @@ namespace Torlador.Melbetro.ORM
 
             public static int DeleteObject<T>(T obj, DeleteType type) where T : IOperation, new() => MyType.DeleteObject(Session, null, obj, type);
 
+            // the forms the older DB job scheduler (015's, built here) calls: no data owner
+            public static T GetObject<T>(IDBSession dbSession, string key) where T : IOperation, new() => MyType.GetObject<T>(dbSession, null, key);
+
+            public static T GetObject<T>(IDBSession dbSession, Expression<Func<T, bool>> expression) where T : IOperation, new() => MyType.GetObject(dbSession, null, expression);
+
+            public static T SaveObject<T>(IDBSession dbSession, T obj) where T : IOperation, new() => MyType.SaveObject(dbSession, null, obj);
+
             public static int DeleteObjects<T>(params T[] objs) where T : IOperation, new() => MyType.DeleteObjects(Session, null, objs);
 
             /// <summary>
@@ -352,6 +359,11 @@ namespace Torlador.Melbetro
         /// </summary>
         public static List<JsonObject> ToJsonList(this DataTable table, Type type = null, bool fromBiz = false, int pageIndex = 0, int pageSize = 0)
             => table.ToJsonList(StringFormatType.None, pageIndex * pageSize, pageSize);
+
+        /// <summary>
+        /// 毫秒时间戳（核心的 DateTime.ToLongTimeStamp）
+        /// </summary>
+        public static long ToLongTimeStamp(DateTime time) => time.ToLongTimeStamp();
     }
 }
 

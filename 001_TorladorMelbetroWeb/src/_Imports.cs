@@ -25,6 +25,9 @@ global using FilterLevel = Torlador.Melbetro.Core.ValueFilterLevel;
 global using PramaValueType = Torlador.Melbetro.Core.ValueType;
 global using LogLevelTypes = Torlador.Melbetro.Log.LogLevel;
 global using static Torlador.Melbetro.Web.Log.UILogConsts;
+global using TimerResult = Torlador.Melbetro.Job.JobResult;
+global using Prama = Torlador.Melbetro.Web.Prama;
+global using ApiResult = Torlador.Melbetro.Core.HttpRequestResult;
 
 // Older namespaces this part's files name, which no part declares now: what they held stands in the namespaces above.
 namespace Torlador.Melbetro.BizModel { }
@@ -42,3 +45,4 @@ namespace Torlador.Melbetro.Web.Utility { }
 namespace Torlador.Melbetro.Web.UI { }
 namespace Torlador.Melbetro.Db.MySql { }
 namespace Torlador.Melbetro.UI.Core { }
+namespace Torlador.Melbetro.Configuration { }

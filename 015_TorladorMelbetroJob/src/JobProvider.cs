@@ -6,6 +6,7 @@ using System.Text;
 
 namespace Torlador.Melbetro.Job
 {
+    using Exception = System.Exception;
     class JobProvider : TimerProvider
     {
         /// <summary>

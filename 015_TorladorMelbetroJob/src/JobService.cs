@@ -8,7 +8,7 @@ namespace Torlador.Melbetro.Job
 {
     class JobService : JobServiceBase
     {
-        IDBSession _dbSession;
+        IDBSession _dbSession => DbSession;
         /// <summary>
         /// Touches each model type once so its type data, and the TimerJobModel table schema, exist
         /// before any instance is used.
@@ -29,7 +29,7 @@ namespace Torlador.Melbetro.Job
             _dbSession.CreateTable(MyType.GetType<TimerJobModel>().GetTableSchema(), drop);
             _dbSession.CreateTable(MyType.GetType<TimerJobLogModel>().GetTableSchema(), drop);
         }
-        public static void InitialTable<T>(IDBSession _dbSession, TableExistOperationType drop = TableExistOperationType.Recreate) where T : Torlador.Melbetro.BizModel.IOperation, IJob, new()
+        public static void InitialTable<T>(IDBSession _dbSession, TableExistOperationType drop = TableExistOperationType.Recreate) where T : IOperation, IJob, new()
         {
             _dbSession.CreateTable(MyType.GetType<T>().GetTableSchema(), drop);
         }

@@ -15,6 +15,7 @@ using System.Timers;
 
 namespace Torlador.Melbetro.Job
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 作业调度基础服务类
     /// </summary>
@@ -35,9 +36,9 @@ namespace Torlador.Melbetro.Job
         static JobServiceBase()
         {
             //设置本地缓存
-            Melbetro.MyType.CacheInLocal<TimerJobHostModel>();
-            Melbetro.MyType.CacheInLocal<TimerJobModel>();
-            Melbetro.MyType.CacheInLocal<TimerJobLogModel>();
+            MyType.CacheInLocal<TimerJobHostModel>();
+            MyType.CacheInLocal<TimerJobModel>();
+            MyType.CacheInLocal<TimerJobLogModel>();
         }
 
         public abstract IDBSession DbSession { get; }
@@ -51,15 +52,16 @@ namespace Torlador.Melbetro.Job
         public abstract T GetObject<T>(string key) where T : IJob, IOperation, new();
         protected abstract T SaveObject<T>(T obj) where T : IJob, IOperation, new();
         protected abstract T[] SaveObjects<T>(params T[] objs) where T : IJob, IOperation, new();
-        public abstract void InitialTable(TableExistOperationType drop = TableExistOperationType.None);
-        public abstract void InitialTable<T>(TableExistOperationType drop = TableExistOperationType.None) where T : IOperation, IJob, new();
-        public override ServiceProxcy Proxcy
+        public abstract void InitialTable(TableExistOperationType drop = TableExistOperationType.Return);
+        public abstract void InitialTable<T>(TableExistOperationType drop = TableExistOperationType.Return) where T : IOperation, IJob, new();
+        public override ServiceProxcy LifeScope
         {
             get
             {
-                return ServiceProxcy.InProcess;
+                return ServiceProxcy.Sington;
             }
         }
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         /// <summary>
         /// 获取主机Id
@@ -282,7 +284,7 @@ namespace Torlador.Melbetro.Job
             // A SQL job records the database server as its run host and uses RunHostType.DBServer.
             // The load query only picks up ComputeServer jobs, so hosts never load it. Enable,
             // disable and unload go through the database session instead.
-            job.RunHostIP = dBOperator.DBSession.DbService.GetHost();
+            job.RunHostIP = dBOperator.DbSession.DbService.GetHost();
             job.RunHostType = RunHostType.DBServer;
             job.Group = group;
             job.SetState(ObjectStateType.Create);
@@ -361,7 +363,7 @@ namespace Torlador.Melbetro.Job
         /// <returns></returns>
         public IDBOperator NewDbJobOperator(IDBSession dbSession, Type modelType)
         {
-            return Melbetro.MyType.GetDBOperator(dbSession, modelType);
+            return MyType.GetDBOperator(dbSession, modelType);
         }
 
         /// <summary>
@@ -372,7 +374,7 @@ namespace Torlador.Melbetro.Job
         /// <returns></returns>
         public IDBOperator<T> NewDbJobOperator<T>(IDBSession dbSession) where T : IOperation, new()
         {
-            return Melbetro.MyType.GetDBOperator<T>(dbSession);
+            return MyType.GetDBOperator<T>(dbSession);
         }
         /// <summary>
         /// 创建数据库任务操作器
@@ -381,7 +383,7 @@ namespace Torlador.Melbetro.Job
         /// <returns></returns>
         public IDBOperator NewDbJobOperator(Type modelType)
         {
-            return Melbetro.MyType.GetDBOperator(Melbetro.ServicesContainer.GetService<IDBSession>(), modelType);
+            return MyType.GetDBOperator(ServicesContainer.GetService<IDBSession>(), modelType);
         }
 
         /// <summary>
@@ -391,7 +393,7 @@ namespace Torlador.Melbetro.Job
         /// <returns></returns>
         public IDBOperator<T> NewDbJobOperator<T>() where T : IOperation, new()
         {
-            return Melbetro.MyType.GetDBOperator<T>(Melbetro.ServicesContainer.GetService<IDBSession>());
+            return MyType.GetDBOperator<T>(ServicesContainer.GetService<IDBSession>());
         }
 
         /// <summary>
@@ -839,7 +841,7 @@ namespace Torlador.Melbetro.Job
                 var key = _job.Key;
                 // The outcome is stored as text. A null result is saved as the string "null" and
                 // counted as Fail. A success stores Data.ToString(), and a failure stores Message.
-                _job.SetCompleted(rs == null ? "null" : rs.Success ? rs.Data.ToString() : rs.Message, rs != null && rs.Success ? ProcessStatus.Success : ProcessStatus.Fail);
+                _job.SetCompleted(rs == null ? "null" : rs.Success ? rs.Data.ToString() : rs.Message, rs != null && rs.Success ? ProcessStatus.Success : ProcessStatus.Failure);
                 var _now = DateTime.Now.ToLongTimeStamp();
                 var next = _job.GetNextTime(_now);
                 if (next > _now)
@@ -1090,7 +1092,7 @@ namespace Torlador.Melbetro.Job
         /// <param name="key">任务键值</param>
         public void EnableJob(string key)
         {
-            var targetDbSession = Melbetro.ServicesContainer.GetService<IDBSession>();
+            var targetDbSession = ServicesContainer.GetService<IDBSession>();
             EnableJob(targetDbSession, key);
         }
 
@@ -1100,7 +1102,7 @@ namespace Torlador.Melbetro.Job
         /// <param name="key">任务键值</param>
         public void DisableJob(string key)
         {
-            var targetDbSession = Melbetro.ServicesContainer.GetService<IDBSession>();
+            var targetDbSession = ServicesContainer.GetService<IDBSession>();
             DisableJob(targetDbSession, key);
         }
         /// <summary>

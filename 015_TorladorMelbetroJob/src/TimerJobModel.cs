@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.Job
 {
+    using Exception = System.Exception;
     /// <summary>
     /// 定时任务{ 定时任务, timer_job, id }
     /// </summary>
@@ -116,7 +117,7 @@ namespace Torlador.Melbetro.Job
 
             // The state is set to Saved before SaveObject, and each transition below repeats this
             // step, so the save writes to the existing row.
-            SetState(ObjectStateType.Saved);
+            SetState(ObjectStateType.Update);
             //更新Job状态
             MyType.SaveObject(ServicesContainer.GetService<IJobService>().DbSession, this);
 
@@ -137,7 +138,7 @@ namespace Torlador.Melbetro.Job
             // HostExpireTime records when this load lease lapses; it is stored under the same
             // column name, expiretime, as the host's own expiry.
             HostExpireTime = hostExpireAt;
-            SetState(ObjectStateType.Saved);
+            SetState(ObjectStateType.Update);
             //更新Job状态
             MyType.SaveObject(ServicesContainer.GetService<IJobService>().DbSession, this);
 
@@ -157,7 +158,7 @@ namespace Torlador.Melbetro.Job
             // LastExeTime takes a second reading of the clock, so it can differ from
             // StatusChangeTime by a few milliseconds.
             LastExeTime = ExtendMethods.ToLongTimeStamp(System.DateTime.Now);
-            SetState(ObjectStateType.Saved);
+            SetState(ObjectStateType.Update);
             //更新Job状态
             MyType.SaveObject(ServicesContainer.GetService<IJobService>().DbSession, this);
 
@@ -171,7 +172,7 @@ namespace Torlador.Melbetro.Job
         {
             Status = LifeStatus.Sleep;
             StatusChangeTime = ExtendMethods.ToLongTimeStamp(System.DateTime.Now);
-            SetState(ObjectStateType.Saved);
+            SetState(ObjectStateType.Update);
             //更新Job状态
             MyType.SaveObject(ServicesContainer.GetService<IJobService>().DbSession, this);
 
@@ -192,7 +193,7 @@ namespace Torlador.Melbetro.Job
             // Count goes up only on completion, so runs that end in Sleep or Closed are never
             // counted.
             Count++;
-            SetState(ObjectStateType.Saved);
+            SetState(ObjectStateType.Update);
             //更新Job状态
             MyType.SaveObject(ServicesContainer.GetService<IJobService>().DbSession, this);
             AddJobLog("Job任务本次执行已完成：" + result + "。");
@@ -207,7 +208,7 @@ namespace Torlador.Melbetro.Job
             // Unlike the other transitions, closing leaves StatusChangeTime unchanged, so it still
             // shows the previous change.
             Status = LifeStatus.Closed;
-            SetState(ObjectStateType.Saved);
+            SetState(ObjectStateType.Update);
             //更新Job状态
             MyType.SaveObject(ServicesContainer.GetService<IJobService>().DbSession, this);
             AddJobLog("Job任务已关闭：" + reason + "。");

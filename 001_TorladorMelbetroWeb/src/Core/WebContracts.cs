@@ -110,7 +110,12 @@ namespace Torlador.Melbetro.Web.Service
         [Attributes.Text("定制")]
         Customized = 2,
         [Attributes.Text("管理员且需要权限")]
-        AdminAndPermssion = 4 | NeedPermssion
+        AdminAndPermssion = 4 | NeedPermssion,
+        // the older DB job scheduler's (015) list action: callers from a web site or an app client
+        [Attributes.Text("网站")]
+        WebSite = 8,
+        [Attributes.Text("应用客户端")]
+        AppClient = 16
     }
 
     /// <summary>

@@ -988,6 +988,14 @@ namespace Torlador.Melbetro.Core
             return SysMonitor.GetInternalIp(containsIpV6)[0];
         }
 
+        // the older forms the DB job scheduler (015's, built in 001) calls: the host's IP, a text logged as it is, an error
+        // by its code, a GET waited for
+        protected string GetInternalIP() => GetInternalIp();
+        protected void Info(string msg) => LogInfo(ServiceLogCode.Message, msg);
+        protected void Error<T>(T code, params string[] args) where T : Enum => LogError(code, args);
+        protected HttpRequestResult HttpGet(string url) => HttpGetAsync(url).Result;
+        private enum ServiceLogCode { [Attributes.Text("{0}")] Message = 0 }
+
         #endregion 获取上下文信息
 
         /// <summary>

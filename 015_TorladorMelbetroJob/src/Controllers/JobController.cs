@@ -115,7 +115,7 @@ namespace Torlador.Melbetro.Job.Controllers
         [PramaRule("pageindex", "pageindex", 0, 10000, false, "")]
         [PramaRule("where", "where", typeof(JsonObject[]), false)]
         [PramaRule("sort", "sort", typeof(JsonObject[]), false)]
-        [ApiService("获取列表数据", true, AccessLevel = ServiceAccessLevel.WebSite | ServiceAccessLevel.AppClient)]
+        [ApiService("获取列表数据", true, Level = ServiceAccessLevel.WebSite | ServiceAccessLevel.AppClient)]
         public object GetList([Prama.ServiceAttribute]IJobService jobService)
         {
             // Defaults apply when the parameters are absent: first page, 1000 rows. Present but

@@ -556,6 +556,9 @@ namespace Torlador.Melbetro.ORM.BizModel
         // the older name the System.Web layer's (001) models call
         protected string GetInternalIP() => GetInternalIp();
 
+        // the older form the DB job scheduler's (015, built in 001) models call: a service of the registry
+        protected IService GetService(Type type) => Containers.ServicesContainer.GetService(type);
+
         protected string GetInternalIp()
         {
             // Takes the first entry returned, so it throws when the lookup returns an empty array.

@@ -58,6 +58,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
             : this(name, title, index, size, 0, false, !isNullable) { }
 
         /// <summary>
+        /// The form the older DB job scheduler's (015, built in 001) models use: column, name, caption, order, length (the name is not kept)
+        /// </summary>
+        public IntegerTypeAttribute(string columnName, string name, string caption, int columnIndex, int length)
+            : this(columnName, caption, columnIndex, length) { }
+
+        /// <summary>
         /// Lists the constructor's parameter types in declaration order. Keep it in step with the
         /// constructor signature, or lookups by these types will fail.
         /// </summary>

@@ -27,6 +27,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
         }
 
         /// <summary>
+        /// The form the older DB job scheduler's (015, built in 001) models use: column, name, caption, order, length, scale (none unless given; the name is not kept)
+        /// </summary>
+        public NumericTypeAttribute(string columnName, string name, string caption, int columnIndex, int length, int scale = 0)
+            : this(columnName, caption, columnIndex, length, scale) { }
+
+        /// <summary>
         /// Must mirror the constructor's parameter order: name, caption, index, length, scale,
         /// default, notNull, unique.
         /// </summary>

@@ -49,7 +49,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
         [Text("表字段")]
         TableField = 262144,
         [Text("公共")]
-        Public = 524288
+        Public = 524288,
+        // the older DB job scheduler's (015, built in 001) models: a property computed from others and shown (no column)
+        [Text("计算")]
+        Calculated = 1048576,
+        [Text("显示")]
+        Display = 2097152
     }
 
     // BitEnumAttribute stands in 013 (Attributes/BitEnumAttribute.cs); its second copy here is left out.

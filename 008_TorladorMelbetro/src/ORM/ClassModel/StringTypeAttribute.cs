@@ -76,6 +76,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
             : this(name, title, index, size, "", formatType, !isNullable) { }
 
         /// <summary>
+        /// The form the older DB job scheduler's (015, built in 001) models use: column, name, caption, order, length (the name is not kept)
+        /// </summary>
+        public StringTypeAttribute(string columnName, string name, string caption, int columnIndex, int length)
+            : this(columnName, caption, columnIndex, length) { }
+
+        /// <summary>
         /// Must mirror the constructor's parameter order exactly: name, caption, index, length,
         /// default, format, notNull, unique.
         /// </summary>

@@ -38,6 +38,12 @@ namespace Torlador.Melbetro.ORM.ClassModel
 		}
 
 		/// <summary>
+		/// The form the older DB job scheduler's (015, built in 001) models use: column, name, caption, order, length (the name is not kept)
+		/// </summary>
+		public TextTypeAttribute(string columnName, string name, string caption, int columnIndex, int length)
+			: this(columnName, caption, columnIndex, length) { }
+
+		/// <summary>
 		/// Must match the constructor's parameter order exactly (columnName, caption, columnIndex,
 		/// length, defaultValue, notNull, unique) so reflection can find that constructor.
 		/// </summary>
