@@ -348,7 +348,8 @@ namespace Torlador.Melbetro.Web
         private static JsonObject[] GetEnumItemJsonList(Type type, StringFormatType formatType = StringFormatType.None)
         {
             List<JsonObject> tmpList = new List<JsonObject>();
-            EnumTypeItem[] tmpItems = MyType.GetEnumItems(type);
+            // the core's enum container loads an enum on a thread of its own: one it does not hold yet is read here
+            EnumTypeItem[] tmpItems = MyType.GetEnumItems(type) ?? new EnumType(type, LangCode.zh_CN).Items;
             foreach (EnumTypeItem item in tmpItems)
             {
                 JsonObject tmpItemOptions = new JsonObject(item.Code, formatType);

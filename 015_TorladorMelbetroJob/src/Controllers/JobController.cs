@@ -25,7 +25,7 @@ namespace Torlador.Melbetro.Job.Controllers
         /// <param name="key">任务唯一键值</param>
         /// <param name="action">处理方式：load,unload</param>
         [PramaRule("key", "任务唯一键值", typeof(string), true)]
-        [PramaRule("type", "处理方式", typeof(string), true)]
+        [PramaRule("action", "处理方式", typeof(string), true)]
         [ServiceBindIP(true, "127.0.0.1", "192.168.0.0", "172.16.0.0", "10.0.0.0")]
         [ApiService("接受管理节点发来的Job处理通知", false)]
         public void Notify([ServiceAttribute]IJobService jobService, string key, string action)
