@@ -167,9 +167,10 @@ public class AccountTests : IClassFixture<P009Server>
         var pair = keys.GetRsaKeyPair();
         var browserId = Unique("browser-");
 
-        var shown = _server.Get($"Account/GetKey?browserId={browserId}&key={pair.Key}").GetProperty("data").GetString();
-        Assert.Equal(pair.PublicKey.Length, shown.Length);
-        Assert.Equal(2, shown.Where((c, i) => c != pair.PublicKey[i]).Count());
+        // the browser id's first two characters open the key, so the two after them are shifted
+        var keyBrowserId = Uri.EscapeDataString(pair.PublicKey[..2] + browserId);
+        var shown = _server.Get($"Account/GetKey?browserId={keyBrowserId}&key={pair.Key}").GetProperty("data").GetString();
+        Assert.Equal(pair.PublicKey[..2] + (char)(pair.PublicKey[2] + 1) + (char)(pair.PublicKey[3] + 1) + pair.PublicKey[4..], shown);
 
         var phone = NewPhone();
         Post("Account/GetCaptcha", new() { ["usageType"] = "UploadPublicKey", ["user"] = phone, ["channelType"] = "PhoneNumber", ["browserId"] = browserId });
