@@ -42,6 +42,8 @@ public class DeveloperPluginTests : IClassFixture<P001RuntimeSite>
         var schema = Data("dev/Dev/GetSchema?modelType=Torlador.Melbetro.Permission.Role");
         Assert.Contains(schema.GetProperty("fields").EnumerateArray(), f => f.GetProperty("Name").GetString() == "Name");
         Assert.Contains(Data("dev/Dev/GetAllMyTypes").EnumerateArray(), t => t.GetString() == "Torlador.Melbetro.Permission.Role");
+        Assert.Contains(Data("dev/Dev/GetSchemaList?pageSize=1000").GetProperty("rows").EnumerateArray(),
+            t => t.GetProperty("typeFullName").GetString() == "Torlador.Melbetro.Permission.Role");
     }
 
     [Fact]

@@ -38,8 +38,13 @@ namespace Torlador.Melbetro.ORM.Cache
         /// </summary>
         public override IMonitorInfo GetMonitorInfo()
         {
-            return new MonitorInfo(this);
+            // the cached types' data view: the type list routes (GetSchemaList) read it as a DataTable
+            var info = new MonitorTable();
+            info.Merge(GetAllDataView());
+            return info;
         }
+
+        class MonitorTable : DataTable, IMonitorInfo { }
         /// <summary>
         /// 缓存类型
         /// </summary>
