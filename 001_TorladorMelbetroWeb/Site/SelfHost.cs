@@ -100,6 +100,13 @@ namespace Torlador.Melbetro.Web.Site
 
         public override void SendResponseFromMemory(byte[] data, int length) => _context.Response.OutputStream.Write(data, 0, length);
 
+        // a static file's body (the site's own files, e.g. the images under upload/)
+        public override void SendResponseFromFile(string filename, long offset, long length)
+        {
+            var data = File.ReadAllBytes(filename);
+            _context.Response.OutputStream.Write(data, (int)offset, (int)(length < 0 ? data.Length - offset : length));
+        }
+
         public override void FlushResponse(bool finalFlush) => _context.Response.OutputStream.Flush();
 
         public override void EndOfRequest() => _context.Response.Close();

@@ -143,6 +143,7 @@ public class WechatTests : IClassFixture<P007Site>
         try
         {
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
+            Assert.Equal(File.ReadAllBytes(file), _site.Client.GetByteArrayAsync(url.TrimStart('/')).Result);
         }
         finally
         {
