@@ -8,7 +8,6 @@ namespace Torlador.Melbetro.Web
     [MyClass("Web层错误代码", MyClassAttribute.ClassType.ReturnCode)]
     public enum ErrorCodes
     {
-        [Text("数据不存在\r\n{0}不存在。")] W0002 = 2,
         [Text("API查找失败\r\nAPI({0})：{1}")] W0003 = 3,
         [Text("API查找失败\r\nAPI({0})：{1}")] W0004 = 4,
         [Text("保存数据失败\r\n{0}：{1}")] W0005 = 5,
@@ -60,7 +59,6 @@ namespace Torlador.Melbetro.Web
         [Text("API执行失败\r\n{0}")] W9002 = 9002,
         [Text("会话处理失败\r\n{0}")] W9003 = 9003,
         [Text("路由注册失败\r\n{0}：{1}")] W9004 = 9004,
-        [Text("请求初始化失败\r\n{0}")] W9005 = 9005,
-        [Text("测试失败\r\n{0}")] W9101 = 9101
+        [Text("请求初始化失败\r\n{0}")] W9005 = 9005
     }
 }

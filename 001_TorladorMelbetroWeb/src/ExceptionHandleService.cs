@@ -23,12 +23,12 @@ namespace Torlador.Melbetro.Web
             }
         }
 
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
         /// <summary>
         /// Debug mode decides whether system exception messages are shown to users or replaced by a
         /// pointer to the log.
         /// </summary>
-        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
-
         public ExceptionHandleService(bool isDebug = false) : base(isDebug)
         {
         }

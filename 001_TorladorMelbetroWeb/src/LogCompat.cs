@@ -50,8 +50,6 @@ namespace Torlador.Melbetro.Log
 
         public static void Warn(this ILogService log, string msg) => log.Warn(msg, "", 0, LogSource.System);
 
-        public static void Warn(this ILogService log, string msg, string code, long logTime, LogSourceType source = LogSourceType.System) => log.Warn(msg, code, logTime, source.ToLogSource());
-
         public static void Warn(this ILogService log, string msg, string code, long logTime, LogSource source) => log.Warn(WebLogCodes.Message, Text(msg, code), logTime, source);
 
         public static void Debug(this ILogService log, string msg, long logTime, LogSource source) => log.Debug(WebLogCodes.Message, new[] { msg }, logTime, source);

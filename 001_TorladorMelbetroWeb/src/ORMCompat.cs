@@ -8,18 +8,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Torlador.Melbetro.DBServices;
 
-namespace Torlador.Melbetro.ORM.ClassModel
-{
-    /// <summary>
-    /// 主键列：列名 NAME（模型的默认排序字段）
-    /// </summary>
-    [AttributeUsage(AttributeTargets.Property)]
-    public class IDAttribute : Attribute
-    {
-        public const string NAME = "id";
-    }
-}
-
 namespace Torlador.Melbetro.ORM
 {
     /// <summary>
@@ -73,8 +61,6 @@ namespace Torlador.Melbetro.ORM
         public static T SaveObject<T>(this IMyType<T> type, IDBSession session, JsonObject json, ObjectStateType objectState = ObjectStateType.Normal) where T : IOperation, new()
             => (T)((IMyType)type).SaveObject(session, json, objectState);
 
-        public static IOperation SaveObject(this IMyType type, IDBSession session, IOperation obj) => type.SaveObject(session, null, obj);
-
         public static T SaveObject<T>(this IMyType<T> type, IDBSession session, T obj, Expression<Func<T, bool>> expression = null) where T : IOperation, new()
             => type.SaveObject(session, null, obj, expression);
 
@@ -115,12 +101,6 @@ namespace Torlador.Melbetro.ORM
 
         public static T[] GetObjects<T, T1>(this IMyType<T> type, IDBSession session, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy, SortType sortType, int limit, int offset, params string[] tableNameSuffixList) where T : IOperation, new()
             => type.GetObjects<T1>(session, null, expression, orderBy, sortType, limit, offset, tableNameSuffixList);
-
-        /// <summary>
-        /// 权限服务的对象（页面、角色、API，排序读取），数据库会话为服务注册表中的 IDBSession
-        /// </summary>
-        public static T[] GetObjects<T, T1>(this Permission.IPermService service, Expression<Func<T, bool>> expression, Expression<Func<T, T1>> orderBy) where T : IOperation, new()
-            => MyType.GetType<T>().GetObjects<T1>(Session, null, expression, orderBy, SortType.ASC);
 
         public static IDBOperator<T> GetDBOperator<T>(this IMyType<T> type, IDBSession session, string tableNameSuffix) where T : IOperation, new()
         {
@@ -302,7 +282,7 @@ namespace Torlador.Melbetro.ORM
         extension(IMonitorInfo info)
         {
             /// <summary>
-            /// 模型类型缓存的监控行：每个已登记的模型类型一行（TypeName）
+            /// 模型类型缓存的监控行：每个已登记的模型类型一行，TypeName 为全名（缓存的数据表中 TypeName 是短名，按短名查找可取到别的程序集中的同名类型）
             /// </summary>
             public DataRowCollection Rows
             {

@@ -115,8 +115,6 @@ namespace Torlador.Melbetro.Cache
 
         public string Group { get; private set; }
 
-        public IDBSession DBSession => _dbSession;
-
         /// <summary>
         /// initial：创建模型的表（已有的表按模型更新）
         /// </summary>

@@ -6,7 +6,7 @@ using Torlador.Melbetro.Web.Service;
 using Torlador.Melbetro.BizModel;
 namespace Torlador.Melbetro.Web.Controllers
 {
-    public class PermController : Torlador.Melbetro.Web.Controllers.BaseHttpHandler
+    public class PermController : Torlador.Melbetro.Web.BaseHttpHandler
     {
         /// <summary>
         /// 获取UI页面列表

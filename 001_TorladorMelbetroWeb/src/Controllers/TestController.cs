@@ -31,7 +31,7 @@ namespace Torlador.Melbetro.Web.Controllers
 				var data = new JsonObject();
 				var type = MyType.GetType(typeName);
 				var informl = SchemasContainer.GetSchemaInfo(type.Owner);
-				var formfields = informl.Get<List<JsonObject>>("formFields");
+				var formfields = informl.Get<List<JsonObject>>("formfields");
 				foreach (var field in formfields)
 				{
 					data.Set(field.Get("name").ToString(), null);
@@ -48,7 +48,7 @@ namespace Torlador.Melbetro.Web.Controllers
 				var data = new JsonObject();
 				var type = MyType.GetType(typeName);
 				var informl = SchemasContainer.GetSchemaInfo(type.Owner);
-				var formfields = informl.Get<List<JsonObject>>("formFields");
+				var formfields = informl.Get<List<JsonObject>>("formfields");
 				foreach (var field in formfields)
 				{
 					data.Set(field.Get("name").ToString(), value);
@@ -59,8 +59,8 @@ namespace Torlador.Melbetro.Web.Controllers
 		private void TestModel(IMyType target,JsonObject data)
 		{
 			try {
-				SaveObject(target, data, ObjectStateType.Add);
-			} catch (System.Exception ex) {
+				SaveObject(target, data, BizModel.ObjectStateType.Add);
+			} catch (Exception ex) {
 				ExtendMethods.SubmitError(ErrorCodes.W9101, ex.ToString());
 			}
 		}

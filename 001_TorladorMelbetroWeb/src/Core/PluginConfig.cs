@@ -21,15 +21,11 @@ namespace Torlador.Melbetro.Web.Core
         /// </summary>
         public string ControllerPath { get; set; }
 
-        public string Category { get; private set; }
-
         public IDBSession DbSession { get; private set; }
 
         public int ErrorCodeStart { get; set; }
 
         public int ErrorCodeEnd { get; set; }
-
-        public bool IsReady { get; private set; }
 
         public Type[] ModelTypes
         {
@@ -47,7 +43,6 @@ namespace Torlador.Melbetro.Web.Core
         {
             Assembly = assembly ?? throw new ArgumentNullException(nameof(assembly));
             ControllerPath = path;
-            Category = category;
             DbSession = dbSession;
         }
 
@@ -70,7 +65,6 @@ namespace Torlador.Melbetro.Web.Core
             {
                 EnumsContainer.InitialEnum(type);
             }
-            IsReady = true;
         }
 
         /// <summary>

@@ -31,11 +31,11 @@ namespace Torlador.Melbetro.Web.Core
             }
         }
 
+        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
+
         /// <summary>
         /// The default store keeps sessions in the ASP.NET runtime cache of this process only.
         /// </summary>
-        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
-
         public SessionCacheService()
             : this(new HttpRuntimeCacheProvider<Session>("TORLADOR_SESSION"))
         {

@@ -18,8 +18,6 @@ namespace Torlador.Melbetro.Web.Core
         bool CheckSession { get; }
         bool ApiLogEnable { get; }
         bool InThread { get; }
-        bool IsBlock { get; }
-        string BlockMsg { get; }
         string EncryptKey { get; }
         string EncryptHandler { get; }
     }
@@ -42,18 +40,15 @@ namespace Torlador.Melbetro.Web.Core
     /// </summary>
     public interface IPramaRule
     {
-        string Token { get; }
         string PramaName { get; set; }
         string PramaNameCN { get; set; }
         string RegularExpress { get; set; }
-        FilterLevel Filter { get; set; }
         bool NotEmpty { get; set; }
         object DefauleValue { get; set; }
         double Min { get; set; }
         double Max { get; set; }
         PramaValueType ValueType { get; }
         Type TargetType { get; }
-        void Validate(string value);
         void Validate(object value);
     }
 
@@ -68,16 +63,11 @@ namespace Torlador.Melbetro.Web.Core
         string DataType { get; set; }
         DateTime ExpireAt { get; set; }
         TimeSpan TimeSpan { get; set; }
-        int Duration { get; }
         DateTime CreateTime { get; }
         DateTime ModifyTime { get; set; }
         string ClientIP { get; set; }
-        string FromHost { get; set; }
-        string FromReferer { get; set; }
-        string FromUserAgent { get; set; }
         string Host { get; set; }
         T GetData<T>();
-        void SetData<T>(T data);
     }
 
     /// <summary>

@@ -31,12 +31,10 @@ namespace Torlador.Melbetro.Web.Core
         /// <summary>
         /// 获取代理,Web框架服务不需提供代理服务
         /// </summary>
-        public override ServiceProxcy LifeScope
+        public override ServiceProxcy Proxcy
         {
             get {return default(ServiceProxcy); }
         }
-
-        public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
         /// <summary>
         /// 框架来源

@@ -25,30 +25,11 @@ namespace Torlador.Melbetro.Web.Log
     }
 
     /// <summary>
-    /// UI日志表的列名与列序（UILogBase 的各列；派生日志的列序排在 LogBaseMaxOrdinal 之后）
+    /// UI日志表的列序（派生日志的列序排在 LogBaseMaxOrdinal 之后）
     /// </summary>
     public static class UILogConsts
     {
         public const int LogBaseMaxOrdinal = 202;
-
-        public const string LOG_LEVEL = "log_level";
-        public const string LOG_TIME = "log_time";
-        public const string LOG_TYPE = "log_type";
-        public const string OP_USER = "op_user";
-        public const string FROM = "log_from";
-        public const string METHOD = "method";
-        public const string ACCEPT = "accept";
-        public const string ACCEPT_ENCODING = "accept_encoding";
-        public const string CONTENT_LENGTH = "content_length";
-        public const string CONTENT_TYPE = "content_type";
-        public const string HOST = "host";
-        public const string CLIENT_IP = "client_ip";
-        public const string COOKIES = "cookies";
-        public const string ORIGIN = "origin";
-        public const string ORIGIN_DATA = "origin_data";
-        public const string REFERER = "referer";
-        public const string SESSION_ID = "session_id";
-        public const string USER_AGENT = "user_agent";
     }
 
     /// <summary>
@@ -57,9 +38,7 @@ namespace Torlador.Melbetro.Web.Log
     public interface IUILogService : IService
     {
         UILogLevelTypes LogLevel { get; set; }
-        void CaptureLog(UILogBase log, RequestClientInfo info, string key = null);
         void BeginCapture(string key = null);
-        void CancelCapture(string key = null);
         void CommitCapture(int sleep = 0, string key = null);
         void Debug(string appId, long logTime, string user, RequestClientInfo info, JsonObject logData);
         void Info(string appId, long logTime, string user, RequestClientInfo info, JsonObject logData);
@@ -71,6 +50,5 @@ namespace Torlador.Melbetro.Web.Log
         void PageMemory(string appId, long logTime, string user, RequestClientInfo info, JsonObject logData);
         void PageEntry(string appId, long logTime, string user, RequestClientInfo info, JsonObject logData);
         void WebApi(string appId, string user, string bizFlag, DateTime requestTime, DateTime responeTime, string reqData, string repData, RequestClientInfo info);
-        void Log<T>(T data, RequestClientInfo info) where T : UILogBase;
     }
 }

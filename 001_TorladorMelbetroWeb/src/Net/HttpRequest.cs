@@ -30,7 +30,5 @@ namespace Torlador.Melbetro.Net
         }
 
         public string GoSearch(string url, string method, string contentType, KeyValuePair<string, object>[] data) => GoSearch(url, method, contentType, new Core.JsonObject(data.ToDictionary(x => x.Key, x => x.Value)).ToString());
-
-        public string GoSearch(string url, string method, string contentType, byte[] data) => GoSearch(url, method, contentType, Encoding.UTF8.GetString(data ?? new byte[0]));
     }
 }
