@@ -115,7 +115,7 @@ namespace Torlador.Melbetro.Job
             RunHostId = hostId;
             IsFixed = isFixed;
 
-            // The state is set to Saved before SaveObject, and each transition below repeats this
+            // The state is set to Update before SaveObject, and each transition below repeats this
             // step, so the save writes to the existing row.
             SetState(ObjectStateType.Update);
             //更新Job状态

@@ -118,9 +118,9 @@ namespace Torlador.Melbetro.Job
         public void Dispose() => _timer.Dispose();
 
         /// <summary>
-        /// 定时器日志（默认写入核心日志服务）
+        /// 定时器日志
         /// </summary>
-        public virtual void AddTimerLog(string log) => ServicesContainer.GetService<ILogService>()?.Info(TimerLogCode.Timer, Key, log);
+        public abstract void AddTimerLog(string log);
 
         /// <summary>
         /// C#: the code is compiled (CodeDom; Mono's compiler under Mono) with the core and the referred assemblies (file
@@ -191,11 +191,5 @@ namespace Torlador.Melbetro.Job
         public object GetService(Type type) => ServicesContainer.GetService(type);
 
         protected void Error<T>(T code, params string[] args) where T : Enum => ServicesContainer.GetService<ILogService>()?.Error(code, args);
-
-        private enum TimerLogCode
-        {
-            [Attributes.Text("定时器{0}|{1}")]
-            Timer = 1
-        }
     }
 }

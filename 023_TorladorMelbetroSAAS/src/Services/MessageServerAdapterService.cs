@@ -10,12 +10,11 @@ namespace Torlador.Melbetro.SAAS.Services
 {
     /// <summary>
     /// 消息服务端适配服务: the host's side of the message server (017 ServerApp). It logs the clients in (MessageClientLoginService),
-    /// keeps in memory the message types, publishers, subscribers and publish schedules they register, and feeds the keys of
+    /// keeps in memory the publishers, subscribers and publish schedules they register, and feeds the keys of
     /// the scheduled messages to the publish job (PublishMessageJobWorker).
     /// </summary>
     public class MessageServerAdapterService : MessageClientLoginService, IMessageServerAdapterService, IPublishMessageJobFeedingService
     {
-        private readonly ConcurrentDictionary<string, string> _messageTypes = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<string, Publisher> _publishers = new ConcurrentDictionary<string, Publisher>();
         private readonly ConcurrentDictionary<string, Subscriber> _subscribers = new ConcurrentDictionary<string, Subscriber>();
         private readonly ConcurrentDictionary<string, MessageSchedule> _schedules = new ConcurrentDictionary<string, MessageSchedule>();
@@ -24,7 +23,6 @@ namespace Torlador.Melbetro.SAAS.Services
 
         public string MessageTypeRegister(IOwner owner, string hostKey, string msgTypeName, string msgTypeGuiId, AuthorizationScope scope, string schema, string description)
         {
-            _messageTypes[msgTypeName] = schema;
             return msgTypeGuiId;
         }
 
