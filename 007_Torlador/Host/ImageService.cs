@@ -10,23 +10,21 @@ namespace Torlador.Ladder.Wechat.Host
     /// </summary>
     public class ImageService : BaseService, IImageService
     {
-        public string Folder { get; private set; }
-
-        public string UrlPath { get; private set; }
+        private readonly string folder, urlPath;
 
         /// <param name="folder">the folder the images are written to</param>
         /// <param name="urlPath">the site's path of that folder, e.g. /upload</param>
         public ImageService(string folder, string urlPath) : base(false)
         {
-            Folder = folder;
-            UrlPath = urlPath;
+            this.folder = folder;
+            this.urlPath = urlPath;
         }
 
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
 
         public override IMonitorInfo GetMonitorInfo() => new MonitorInfo(this);
 
-        public string GetImageUrl(string path) => UrlPath.TrimEnd('/') + "/" + path;
+        public string GetImageUrl(string path) => urlPath.TrimEnd('/') + "/" + path;
 
         /// <summary>
         /// Writes a mini program code of a merchant to wxappcode/{merchId}/ and gives its key.
@@ -34,7 +32,7 @@ namespace Torlador.Ladder.Wechat.Host
         public string UploadWxAppCode(int merchId, Stream stream, string contentType = "image/jpeg")
         {
             string key = $"wxappcode/{merchId}/{Guid.NewGuid():N}.{contentType.Substring(contentType.IndexOf('/') + 1)}";
-            string file = Path.Combine(Folder, key.Replace('/', Path.DirectorySeparatorChar));
+            string file = Path.Combine(folder, key.Replace('/', Path.DirectorySeparatorChar));
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             if (stream.CanSeek)
             {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json;
 using System.Threading;
 using MySql.Data.MySqlClient;
@@ -15,7 +14,8 @@ namespace Tests.P001;
 
 /// <summary>
 /// 001's site as the README starts it (Mono, the self-host of 001_TorladorMelbetroWeb/Site) on a free port of 127.0.0.1,
-/// with a file host of its own for the UI service's sources. The settings given pick the session and UI log stores.
+/// the UI service's sources on the UI source host stand-in (stubs/UISourceHost) where Web.config points it. The settings
+/// given pick the session and UI log stores.
 /// </summary>
 public abstract class P001Site : IDisposable
 {
@@ -23,24 +23,18 @@ public abstract class P001Site : IDisposable
     public const string ProjectId = "7c2e9a41-3b5d-4f60-8a1c-2d3e4f5a6b7c";
 
     private readonly Process _site;
-    private readonly HttpListener _files = new HttpListener();
     private readonly string _log = Path.GetTempFileName();
     public HttpClient Client { get; }
+    public readonly string Root;
 
     protected P001Site(params string[] settings)
     {
-        var root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Backend.slnx"))) root = Path.GetDirectoryName(root);
-        var filesPort = FreePort();
-        _files.Prefixes.Add($"http://127.0.0.1:{filesPort}/");
-        _files.Start();
-        new Thread(ServeFiles) { IsBackground = true }.Start();
-
-        var port = FreePort();
+        Root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(Root, "Backend.slnx"))) Root = Path.GetDirectoryName(Root);
+        var port = Tests.P009.P009Server.FreePort();
         var start = new ProcessStartInfo("mono", string.Join(" ", new[]
         {
-            Path.Combine(root, "001_TorladorMelbetroWeb/Site/bin/Torlador.Melbetro.Web.Site.exe"),
-            $"--Url=http://127.0.0.1:{port}/", $"--UI:SourceHost=http://127.0.0.1:{filesPort}/"
+            Path.Combine(Root, "001_TorladorMelbetroWeb/Site/bin/Torlador.Melbetro.Web.Site.exe"), $"--Url=http://127.0.0.1:{port}/"
         }.Concat(settings))) { RedirectStandardOutput = true, RedirectStandardError = true };
         _site = Process.Start(start);
         _site.OutputDataReceived += (s, e) => { lock (_log) File.AppendAllText(_log, e.Data + "\n"); };
@@ -60,33 +54,6 @@ public abstract class P001Site : IDisposable
         Dispose();
         throw new Exception("the site did not start: " + File.ReadAllText(_log));
     }
-
-    /// <summary>
-    /// The UI service's source host: app.js, index.html, style.css and logo.gif.
-    /// </summary>
-    private void ServeFiles()
-    {
-        while (_files.IsListening)
-        {
-            HttpListenerContext context;
-            try { context = _files.GetContext(); }
-            catch (HttpListenerException) { return; }
-            var text = context.Request.Url.AbsolutePath switch
-            {
-                "/app.js" => "function add(first, second) {\n  var result = first + second;\n  return result;\n}\n",
-                "/index.html" => "<html><body>P001 index</body></html>",
-                "/style.css" => "body {\n  color: #ff0000;\n}\n",
-                "/logo.gif" => Gif,
-                _ => null
-            };
-            context.Response.StatusCode = text == null ? 404 : 200;
-            var bytes = text == Gif ? Convert.FromBase64String(Gif) : System.Text.Encoding.UTF8.GetBytes(text ?? "");
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
-        }
-    }
-
-    public const string Gif = "R0lGODlhAQABAIAAAP///wAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==";
 
     public string Text(string url, string referer = null, string forwardedFor = null, HttpContent post = null)
     {
@@ -135,17 +102,7 @@ public abstract class P001Site : IDisposable
 
     public void Dispose()
     {
-        _files.Stop();
         if (!_site.HasExited) _site.Kill(true);
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 }
 
@@ -275,8 +232,9 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
     [Fact]
     public void TheUIServiceServesTheSourceHostsFilesAndMinifiesScripts()
     {
-        Assert.Equal("function add(n,t){return n+t};", _site.Text("UI/app.js"));
-        Assert.Contains("P001 index", _site.Text("UI/index.html"));
+        Assert.Equal("(function(){function t(t){n.textContent=t}var n=document.getElementById(\"app\");t(\"Hello from the UI source host\")})();",
+            _site.Text("UI/js/app.js"));
+        Assert.Contains("UI sample page", _site.Text("UI/index.html"));
     }
 
     [Fact]

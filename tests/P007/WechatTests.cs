@@ -23,13 +23,11 @@ namespace Tests.P007;
 public sealed class P007Site : P001Site, IDisposable
 {
     public const string AppId = "wxp007", AppKey = "p007-app-secret", MerchId = "p007mch", PayKey = "p007-pay-key", AgentId = "p007-agent";
-    public readonly string Root, WechatHost;
+    public readonly string WechatHost;
     private readonly Process _hosts;
 
     public P007Site()
     {
-        Root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(Root, "Backend.slnx"))) Root = Path.GetDirectoryName(Root);
         var settings = XDocument.Load(Path.Combine(Root, "001_TorladorMelbetroWeb/Site/Web.config")).Descendants("appSettings").Elements("add")
             .ToDictionary(e => (string)e.Attribute("key"), e => (string)e.Attribute("value"));
         WechatHost = settings["Wechat:ApiHost"];

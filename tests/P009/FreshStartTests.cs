@@ -2,9 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -48,10 +46,7 @@ public sealed class FreshStartTests : IDisposable
         var testsBin = AppContext.BaseDirectory;
         var tests = $"{Path.DirectorySeparatorChar}tests{Path.DirectorySeparatorChar}";
         var serverDir = Path.Combine(testsBin.Substring(0, testsBin.LastIndexOf(tests)), "Server");
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        var port = P009Server.FreePort();
         var start = new ProcessStartInfo("dotnet", $"{Path.Combine(testsBin.Substring(testsBin.LastIndexOf(tests) + tests.Length), "Server.dll")} --Urls=http://127.0.0.1:{port} " +
             $"--Database:ConnectionString=Server=127.0.0.1;Port=3306;Database={_database};Uid=backend;Pwd=backend; --Message:PipePort={P009Server.FreePort()} " +
             $"--MessageClient:ServerEndpoint=http://127.0.0.1:{port}/message/{{channel}} --MessageClient:ClientCallbackUrl=http://127.0.0.1:{port}/notifymessage/{{channel}}")

@@ -44,17 +44,8 @@ public class AdminTests : IClassFixture<P009Server>
 
     private JsonElement Get(string url) => BizControllerTests.Send(_server, _token, HttpMethod.Get, url, clientId: AppId).GetProperty("data");
 
-    private JsonElement Post(string url, params (string Name, string Value)[] form)
-    {
-        var request = new HttpRequestMessage(HttpMethod.Post, url)
-        {
-            Content = new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Name, f.Value)))
-        };
-        request.Headers.Add("X-Requested-With", "XMLHttpRequest");
-        request.Headers.Add("token", _token);
-        request.Headers.Add("clientId", AppId);
-        return JsonDocument.Parse(_server.Client.Send(request).Content.ReadAsStringAsync().Result).RootElement;
-    }
+    private JsonElement Post(string url, params (string Name, string Value)[] form) => BizControllerTests.Send(_server, _token, HttpMethod.Post, url,
+        new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Name, f.Value))), AppId);
 
     /// <summary>
     /// A page of the app made through the program: a model page of Admin's Page model for account/Admin (saved at

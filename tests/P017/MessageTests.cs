@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Tests.P009;
 using Tests.P013;
+using Tests.P015;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Message;
@@ -74,10 +75,10 @@ public sealed class P017Bus
         var site = new P009Server().Client.BaseAddress!;
         var app = HostedApp.Instance;
         // the host is up once its job action handler (015) is subscribed on the program's server
-        await Until(() => ServerApp.Instance.GetAllSubscribers().Any(s => s.MessageTypeFullName == typeof(JobActionMessage).FullName));
+        await JobHostTests.Until(() => ServerApp.Instance.GetAllSubscribers().Any(s => s.MessageTypeFullName == typeof(JobActionMessage).FullName));
         await app.SubscribeAsync<P017NoteHandler>();
         await app.PublisherRegisterAsync<P017Note>();
-        await Until(() => ServerApp.Instance.GetAllSubscribers().Any(s => s.MessageTypeFullName == typeof(P017Note).FullName));
+        await JobHostTests.Until(() => ServerApp.Instance.GetAllSubscribers().Any(s => s.MessageTypeFullName == typeof(P017Note).FullName));
 
         await app.UseWebSocketClientMessageChannel(new MessageWebSocketClientConfig
         {
@@ -88,13 +89,7 @@ public sealed class P017Bus
             ChannelName = "p017_pipe", AuthorizationCode = "p017", ServerEndpointPort = P009Server.MessagePipePort
         }, CancellationToken.None);
         var hub = ServicesContainer.GetService<IClientMessageSendChannelHubService>();
-        await Until(() => new[] { "p017_ws", "p017_pipe" }.All(channel => !string.IsNullOrEmpty(hub.GetChannel(channel)?.OppositeName)));
-    }
-
-    public static async Task Until(Func<bool> done)
-    {
-        for (var i = 0; i < 300 && !done(); i++) await Task.Delay(100);
-        Assert.True(done());
+        await JobHostTests.Until(() => new[] { "p017_ws", "p017_pipe" }.All(channel => !string.IsNullOrEmpty(hub.GetChannel(channel)?.OppositeName)));
     }
 }
 
@@ -136,7 +131,7 @@ public class MessageTests : IClassFixture<P017Bus>
         await (Task)channel.GetType().GetMethod("LoginAsync")!.Invoke(channel, null)!;
 
         var server = ServicesContainer.GetService<IWebSocketServerService>();
-        await P017Bus.Until(() => server.ClientMessageChannels.Any(c => ((IMessageClientApplication)c.ToApplication).IsLoggedIn));
+        await JobHostTests.Until(() => server.ClientMessageChannels.Any(c => ((IMessageClientApplication)c.ToApplication).IsLoggedIn));
     }
 
     [Fact]
@@ -145,12 +140,12 @@ public class MessageTests : IClassFixture<P017Bus>
         var note = new P017Note { Text = "scheduled" };
         await HostedApp.Instance.SubmitPublishMessageRequest(note, MessagePublishPolicy.All, true, "Daily 15:30", "P017");
         var adapter = ServicesContainer.GetService<IMessageServerAdapterService>();
-        await P017Bus.Until(() => adapter.GetMessageSchedule(null, note.Key) != null);
+        await JobHostTests.Until(() => adapter.GetMessageSchedule(null, note.Key) != null);
         Assert.Contains(note.Key, await ((IPublishMessageJobFeedingService)adapter).GetMessageKeyListAsync());
 
         // the program's job host runs its publish job (017 PublishMessageJobWorker) now rather than at the next quarter hour
         var jobs = ServicesContainer.GetService<ITimerHostService>();
-        await P017Bus.Until(() => jobs.GetJobWorkerList().OfType<PublishMessageJobWorker>().Any());
+        await JobHostTests.Until(() => jobs.GetJobWorkerList().OfType<PublishMessageJobWorker>().Any());
         var key = jobs.GetJobWorkerList().OfType<PublishMessageJobWorker>().Single().Job.JobKey;
         ServicesContainer.GetService<ITimerJobActionService>().PutJobToQueue(key, JobActionType.Execution, "立即执行");
 

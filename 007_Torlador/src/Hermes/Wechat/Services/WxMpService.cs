@@ -9,7 +9,7 @@ using Torlador.Melbetro.Tasks;
 namespace Torlador.Hermes.Wechat.Services
 {
     /// <summary>
-    /// Holds no operations; reading Proxcy or calling GetMonitorInfo throws
+    /// Holds no operations; reading LifeScope or calling GetMonitorInfo throws
     /// NotImplementedException.
     /// </summary>
     public class WxMpService : BaseService
