@@ -46,6 +46,9 @@ namespace Torlador.Melbetro.Web.Site
             IDBSession db = new DefaultDBSession(new MySqlService((string)connection["Server"], (string)connection["Port"], (string)connection["Database"],
                 (string)connection["Uid"], (string)connection["Pwd"]), Setting("Database:TablePrefix"));
             ServicesContainer.AddServices(db);
+            // the log service of the core's start (console, the start's levels) on the site's DB session, whose log lists
+            // (Log/GetSysLogList) and log tables (dev/Dev/InitialLogDb) it serves
+            ServicesContainer.AddServices(new DbLogService(db, LogLevel.Error | LogLevel.Warn, new ConsoleLogProvider()));
 
             // sessions: the HttpRuntime cache of this process (Runtime) or the DB memory table memory_session (Db)
             ISessionCacheService sessions = Setting("Session:Store") == "Db" ? new DBMemorySessionCacheService(db, initial: true) : (ISessionCacheService)new SessionCacheService();

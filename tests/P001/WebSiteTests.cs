@@ -199,8 +199,11 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
         Assert.Equal("p001 page", P001Site.Scalar<string>("select `from` from web_log_page where message = @m", ("@m", message)));
 
         var where = JsonSerializer.Serialize(new[] { new { name = "message", op = "Equal", value = message } });
-        var list = _site.Get($"Log/GetUILogList?___key={token}&modelType=Torlador.Melbetro.Web.Log.PageLog&where={Uri.EscapeDataString(where)}");
-        Assert.Equal(1, list.GetProperty("data").GetProperty("total").GetInt32());
+        foreach (var action in new[] { "GetUILogList", "GetSysLogList" })
+        {
+            var list = _site.Get($"Log/{action}?___key={token}&modelType=Torlador.Melbetro.Web.Log.PageLog&where={Uri.EscapeDataString(where)}");
+            Assert.Equal(1, list.GetProperty("data").GetProperty("total").GetInt32());
+        }
     }
 
     [Fact]
