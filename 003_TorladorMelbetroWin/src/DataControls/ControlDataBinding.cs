@@ -17,9 +17,6 @@ namespace Torlador.Melbetro.Win.DataControls
         private readonly PropertyInfo _dataProperty;
 
         public Control Control { get; private set; }
-        public string PropertyName { get; private set; }
-        public Type ObjectType { get; private set; }
-        public string DataMember { get; private set; }
         /// <summary>
         /// The object bound now (set by BindingData).
         /// </summary>
@@ -28,9 +25,6 @@ namespace Torlador.Melbetro.Win.DataControls
         public ControlDataBinding(Control control, string propertyName, Type objectType, string dataMember)
         {
             Control = control;
-            PropertyName = propertyName;
-            ObjectType = objectType;
-            DataMember = dataMember;
             // the most derived property of that name (EnumTypeEditControl hides TextBox.Text)
             for (var t = control.GetType(); _controlProperty == null && t != null; t = t.BaseType)
                 _controlProperty = t.GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);

@@ -136,7 +136,7 @@ namespace Torlador.Melbetro.Win.DataControls
             this.Text = _modelSchema.GetITable().Caption;
 
             // A GroupBox parent shows only the table caption. Other parents get the caption plus a
-            // suffix chosen by the current object's Dirty state.
+            // suffix chosen by the current object's Update state.
             if (Parent == null)
                 return;
             if (Parent is GroupBox)

@@ -200,7 +200,7 @@ namespace Torlador.Melbetro.Win.DataControls
             IMyType t=MyType.GetType(ObjectType,false);
             if (t != null)
             {
-                // The parent caption becomes the table's OldName followed by "列表".
+                // The parent caption becomes the table's Caption followed by "列表".
                 Parent.Text = t.GetITable().Caption + "列表";
             }
         }

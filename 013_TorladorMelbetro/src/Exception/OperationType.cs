@@ -20,6 +20,6 @@ namespace Torlador.Melbetro.Exception
         // the older operations the System.Web layer (001) submits and its ExceptionHandleService handles: how the error is
         // answered (Log, Code, Warn, Info, Debug, Continue, Break, Exception) and what was being done when it arose
         Log = 20, Code, Warn, Info, Debug, Continue, Break, Exception,
-        Unknown = 40, Common, Read, ReadWrite, 写, ModifyData, Parser, DBConnect, MethodInvoke, SystemLaunch, SystemError, Desabled, Hander
+        Unknown = 40, Common, Read, ReadWrite, 写, ModifyData, Parser, DBConnect, SystemLaunch, SystemError, Desabled, Hander
     }
 }

@@ -52,12 +52,6 @@ namespace Torlador.Melbetro.ORM.ClassModel
         }
 
         /// <summary>
-        /// The form the System.Web layer's (001) models use: the older parameter names (a nullable column is one without NotNull)
-        /// </summary>
-        public IntegerTypeAttribute(string name, string title, int index, int size, int numericScale, bool isNullable, Type dataConverter)
-            : this(name, title, index, size, 0, false, !isNullable) { }
-
-        /// <summary>
         /// The form the older DB job scheduler's (015, built in 001) models use: column, name, caption, order, length (the name is not kept)
         /// </summary>
         public IntegerTypeAttribute(string columnName, string name, string caption, int columnIndex, int length)

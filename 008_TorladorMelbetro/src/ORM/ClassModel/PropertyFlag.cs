@@ -28,12 +28,6 @@ namespace Torlador.Melbetro.ORM.ClassModel
         [Text("仅数据")]
         DataOnly=256,
         // the System.Web layer's (001) models: where a property shows (pages, forms, filters), what reads and writes it
-        [Text("插入")]
-        IN_INSERT = 512,
-        [Text("更新")]
-        IN_UPDATE = 1024,
-        [Text("界面只读")]
-        IS_UI_READONLY = 2048,
         [Text("筛选列表")]
         IN_FILTER_LIST = 4096,
         [Text("默认分页列")]
@@ -44,8 +38,6 @@ namespace Torlador.Melbetro.ORM.ClassModel
         FormRead = 32768,
         [Text("非参数")]
         NotParameter = 65536,
-        [Text("需要主键")]
-        PrimaryKeyRequired = 131072,
         [Text("表字段")]
         TableField = 262144,
         [Text("公共")]

@@ -67,13 +67,9 @@ namespace Torlador.Melbetro.ORM.ClassModel
         }
 
         /// <summary>
-        /// The forms the System.Web layer's (001) models use: the column alone (caption, order and length set by name), and
-        /// the older parameter names (a nullable column is one without NotNull; the converter is not kept)
+        /// The form the System.Web layer's (001) models use: the column alone (caption, order and length set by name)
         /// </summary>
         public StringTypeAttribute(string columnName) : this(columnName, "") { }
-
-        public StringTypeAttribute(string name, string title, int index, int size, bool isNullable, Type dataConverter, StringFormatType formatType)
-            : this(name, title, index, size, "", formatType, !isNullable) { }
 
         /// <summary>
         /// The form the older DB job scheduler's (015, built in 001) models use: column, name, caption, order, length (the name is not kept)

@@ -169,14 +169,10 @@ namespace Torlador.Melbetro.ORM.ClassModel
 
         }
         /// <summary>
-        /// The forms the System.Web layer's (001) models use: the title field after the key field; the older parameter
-        /// names of a read-only view or table with its default order field (the id and key columns are "id" and "key")
+        /// The form the System.Web layer's (001) models use: the title field after the key field
         /// </summary>
         public TableAttribute(string capiton, string name, string idField, string keyField, string titleField, DbObjectType objectType)
             : this(capiton, name, idField, keyField, NameObfuscateType.None, titleField, "", objectType) { }
-
-        public TableAttribute(string title, string name, DbObjectType dboType, bool defReadOnly, string defOrderField, string remark)
-            : this(title, name, "id", "key", dboType) { }
 
         public TableAttribute(string capiton, string name, string idField, string keyField, 
              NameObfuscateType obfuscateType, string titleField, string tokenPrefix,

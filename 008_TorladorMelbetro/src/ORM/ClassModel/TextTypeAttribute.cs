@@ -29,15 +29,6 @@ namespace Torlador.Melbetro.ORM.ClassModel
 		public TextTypeAttribute(int dbType) : this("", "", 0, dbType) { }
 
 		/// <summary>
-		/// The form the System.Web layer's (001) models use: the field's remark after the default value
-		/// </summary>
-		public TextTypeAttribute(string columnName, string caption, int columnIndex, int length, string defaultValue, string remark, bool notNull = false, bool unique = false)
-			: this(columnName, caption, columnIndex, length, defaultValue, notNull, unique)
-		{
-			Remark = remark;
-		}
-
-		/// <summary>
 		/// The form the older DB job scheduler's (015, built in 001) models use: column, name, caption, order, length (the name is not kept)
 		/// </summary>
 		public TextTypeAttribute(string columnName, string name, string caption, int columnIndex, int length)
