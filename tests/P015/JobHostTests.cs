@@ -105,18 +105,21 @@ public class JobHostTests : IClassFixture<P009Server>
     }
 
     [Fact]
-    public async Task TheJobServersNoticeRunsAnHttpRequestJobAndItsLogReachesIt()
+    public async Task TheJobServersNoticesRunACodeJobAndAnHttpRequestJobAndTheirLogsReachIt()
     {
         await StartedAsync();
         using var listener = Listen(out var url);
+        var code = AddJob("p015-notice", new CodeExecuteJob { Language = CodeLanguage.CSharp, Code = "6 * 7" }, 3600);
         var http = AddJob("p015-http", new HttpRequestJob { Url = url, Method = "POST", FormData = "a=1" }, 3600);
         // the program's message client host takes the job action messages (015 JobActionMessageHandler)
         await Until(() => ServerApp.Instance.GetAllSubscribers().Any(s => s.MessageTypeFullName == typeof(JobActionMessage).FullName));
 
-        // the platform publishes its notice through the program's message server
+        // the platform publishes its notices through the program's message server
         var messageServer = new Uri(_server.Client.BaseAddress, "message").ToString();
+        SaasPlatform.SendJobAction(code, nameof(JobActionType.Execution), messageServer);
         SaasPlatform.SendJobAction(http, nameof(JobActionType.Execution), messageServer);
 
+        Assert.EndsWith("42", (await Notice(code, JobClientNoticeType.RunSuccess)).Get("text"));
         var context = await listener.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(30));
         Assert.Equal("a=1", new StreamReader(context.Request.InputStream).ReadToEnd());
         Answer(listener, context);
