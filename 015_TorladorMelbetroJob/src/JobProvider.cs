@@ -112,11 +112,11 @@ namespace Torlador.Melbetro.Job
                 if (runResult == null)
                     return null;
 
-                // The run number is Count + 1; with Count 4 the message reads as run 5.
+                // EndRun has already counted this run, so Count is its number.
                 if (runResult.Success)
-                    runResult.Message = $"第{Job.Count + 1}次执行成功,返回：{runResult.Data ?? "null"}";
+                    runResult.Message = $"第{Job.Count}次执行成功,返回：{runResult.Data ?? "null"}";
                 else
-                    runResult.Message = $"第{Job.Count + 1}次执行失败：{runResult.Message}";
+                    runResult.Message = $"第{Job.Count}次执行失败：{runResult.Message}";
 
                 AddJobLog(runResult.Message);
             }

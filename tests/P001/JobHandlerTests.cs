@@ -25,12 +25,12 @@ public class JobHandlerTests : IClassFixture<P001RuntimeSite>
     /// <summary>
     /// A shell job of this host that runs every 10 minutes (loaded when enabled: due within the hour) and may be run by hand; its code is kept GZip'd as the scheduler keeps it.
     /// </summary>
-    private static string NewJob(bool disabled = false)
+    private static string NewJob(bool disabled = false, string code = "echo hello")
     {
         var key = "p001" + Guid.NewGuid().ToString("N").Substring(0, 12);
         P001Site.Scalar<int>("insert into web_timer_job (`key`, title, status, codetype, code, manualenabled, disabled, runhostid, runhosttype, isinterval, `interval`) " +
             "values (@k, 'p001 job', 'Created', 'Shell', @code, 1, @disabled, 'web-site', 'ComputeServer', 1, 600)",
-            ("@k", key), ("@code", StringHelper.GZipCompressString("echo hello", Encoding.UTF8)), ("@disabled", disabled ? 1 : 0));
+            ("@k", key), ("@code", StringHelper.GZipCompressString(code, Encoding.UTF8)), ("@disabled", disabled ? 1 : 0));
         return key;
     }
 
@@ -46,7 +46,16 @@ public class JobHandlerTests : IClassFixture<P001RuntimeSite>
         Assert.Equal("hello\n", job.GetProperty("LastResult").GetString());
         Assert.Equal(1, job.GetProperty("Count").GetInt32());
         Assert.Equal("Completed", Status(key));
-        P001Site.WaitFor(() => P001Site.Scalar<int>("select count(*) from web_timer_job_log where job_id = @k and log like '%执行成功,返回：hello%'", ("@k", key)) == 1);
+        P001Site.WaitFor(() => P001Site.Scalar<int>("select count(*) from web_timer_job_log where job_id = @k and log like '第1次执行成功,返回：hello%'", ("@k", key)) == 1);
+    }
+
+    // the failure text kept only the standard error, so a script that wrote none logged no reason
+    [Fact]
+    public void AFailedScriptJobLogsItsExitCodeAndOutput()
+    {
+        var key = NewJob(code: "echo about to fail; exit 3");
+        Data($"Job/ExecuteJob?key={key}");
+        P001Site.WaitFor(() => P001Site.Scalar<int>("select count(*) from web_timer_job_log where job_id = @k and log like '第1次执行失败：%3%about to fail%'", ("@k", key)) == 1);
     }
 
     [Fact]

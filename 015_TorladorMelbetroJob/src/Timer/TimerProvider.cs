@@ -166,7 +166,7 @@ namespace Torlador.Melbetro.Job
         protected TimerResult ExecutePythonCode(string code) => ExecuteScript("python3", "", ".py", code);
 
         /// <summary>
-        /// A script: written to a file the program runs; its output is the data, an exit code other than 0 fails with its error output.
+        /// A script: written to a file the program runs; its output is the data, an exit code other than 0 fails with that code and its error output (its output when it wrote no error).
         /// </summary>
         private static TimerResult ExecuteScript(string program, string arguments, string extension, string code)
         {
@@ -179,7 +179,7 @@ namespace Torlador.Melbetro.Job
                     var output = process.StandardOutput.ReadToEndAsync();
                     var error = process.StandardError.ReadToEnd();
                     process.WaitForExit();
-                    return new TimerResult(process.ExitCode == 0, process.ExitCode == 0 ? "" : error, output.Result);
+                    return new TimerResult(process.ExitCode == 0, process.ExitCode == 0 ? "" : $"退出代码{process.ExitCode}：{(error == "" ? output.Result : error)}", output.Result);
                 }
             }
             finally
