@@ -111,8 +111,8 @@ namespace Torlador.Melbetro.Workflow
         private static Dictionary<string, object> _entity_copies = new Dictionary<string, object>();
 
         /// <summary>
-        /// The engine key is stored as given, without lowercasing, while RemoveEngine and GetEngine
-        /// look it up lowercased. A duplicate key throws from Dictionary.Add.
+        /// The engine key is stored lowercased, as RemoveEngine and GetEngine look it up. A duplicate
+        /// key throws from Dictionary.Add.
         /// </summary>
         public static void AddEngine(IWfDispatcher dispatcher)
         {
@@ -120,7 +120,7 @@ namespace Torlador.Melbetro.Workflow
             {
                 throw new System.ArgumentNullException("dispatcher");
             }
-            _cache.Add(dispatcher.Key, dispatcher);
+            _cache.Add(dispatcher.Key.ToLower(), dispatcher);
         }
 
         /// <summary>

@@ -141,11 +141,11 @@ namespace Torlador.Melbetro.Workflow
             {
                 throw new ArgumentNullException(nameof(key));
             }
-            if (_cache_engines.ContainsKey(key.ToLower()))
+            if (_cache_engines.ContainsKey(key))
             {
                 // The entity removed is the business entity NewEngine added under the engine's key.
-                RemoveWfEntity(_cache_engines[key.ToLower()].Key);
-                _cache_engines.Remove(key.ToLower());
+                RemoveWfEntity(_cache_engines[key].Key);
+                _cache_engines.Remove(key);
             }
         }
 
@@ -178,8 +178,6 @@ namespace Torlador.Melbetro.Workflow
                 throw new ArgumentNullException(nameof(key));
             }
 
-            // This lookup is case-sensitive, unlike the lower-cased lookup in RemoveEngine, so an
-            // engine stored under a mixed-case key is found here but not removed there.
             if (_cache_engines.ContainsKey(key))
             {
                 return _cache_engines[key];

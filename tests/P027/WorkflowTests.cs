@@ -113,7 +113,7 @@ public class WorkflowTests : IClassFixture<P009Server>
     public void EventsMoveTheOrderThroughItsStatesUntilTheEndStateEndsTheEngine()
     {
         HostedApp.LoadLocalTemplate<P027Order>();
-        var order = NewOrder();
+        var order = new P027OrderEntity(new P027Order { Key = "T-" + Guid.NewGuid() });   // a key with capitals
         var dispatcher = HostedApp.LoadEntity(order);
         Assert.Equal("Submitted", dispatcher.State.Code);
         Assert.False(dispatcher.InvokeEvent("Pay", new KeyValuePair<string, object>("paySn", "P1")).Success);
