@@ -276,6 +276,7 @@ namespace Torlador.Melbetro.DBServices
             bool isFirst = false;
 
             string tableNameTrimPrefix = tableNamePrefix + tableSchema.Table.Name + tableNameSuffix;
+            string now = "strftime('%Y-%m-%d %H:%M:%f','now','localtime')", onUpdate = "";
             //处理语句
             if (drop == TableExistOperationType.Drop)
             {
@@ -391,9 +392,14 @@ namespace Torlador.Melbetro.DBServices
                                     }
                                     else
                                     {
-                                        // Timestamp columns need no attribute and never get a
-                                        // default.
+                                        // Timestamp columns need no attribute. Their CURRENT_TIMESTAMP defaults are the local
+                                        // time, as MariaDB's; its ON UPDATE is a trigger after the table.
                                         sql.Append("timestamp ");
+                                        object timeDefault = currentTc.GetDataTypeAttribute<DateTimeTypeAttribute>()?.DefaultValue;
+                                        if (timeDefault is DateTimeDefaultValueTypes.CurrentTimeSpan or DateTimeDefaultValueTypes.CurrentTimeSpanOnUpdate)
+                                            sql.Append($" DEFAULT ({now})");
+                                        if (timeDefault is DateTimeDefaultValueTypes.CurrentTimeSpanOnUpdate)
+                                            onUpdate += $";\r\ncreate trigger if not exists [{tableNameTrimPrefix}_{currentTc.ColumnName}_on_update] after update on [{tableNameTrimPrefix}] for each row when NEW.{currentTc.ColumnName} IS OLD.{currentTc.ColumnName} begin update [{tableNameTrimPrefix}] set {currentTc.ColumnName} = {now} where rowid = NEW.rowid; end";
                                     }
                                 }
                                 else
@@ -466,7 +472,7 @@ namespace Torlador.Melbetro.DBServices
                     isFirst = true;
                 }
             }
-            sql.Append(")");
+            sql.Append(")" + onUpdate);
             return new string[] { sql.ToString() };
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.ORM;
@@ -57,6 +58,25 @@ public class SqliteServiceTests
         Assert.Equal(4, MyType.GetObjects<P019Item>(session, null, x => x.Qty > 0).Length);
         if (!inMemory)
             File.Delete(file);
+    }
+
+    [Fact]
+    public void ASavedRowGetsItsCreateAndModifyTimesAndAnUpdateChangesOnlyTheModifyTime()
+    {
+        var service = new SqliteService(null);
+        var session = new DefaultDBSession(service);
+        var key = NewTable(session)[0].Key;
+        var saved = service.GetDataTable(null, "select create_time, modify_time from p019_item where qty = 1").Rows[0];
+        Assert.All(new[] { saved[0], saved[1] }, t => Assert.InRange((DateTime)t, DateTime.Now.AddSeconds(-5), DateTime.Now));
+
+        Thread.Sleep(1100);
+        var one = MyType.GetObject<P019Item>(session, null, key);
+        one.Qty = 100;
+        one.SetState(ObjectStateType.Update);
+        MyType.SaveObject(session, null, one);
+        var updated = MyType.GetObject<P019Item>(session, null, key);
+        Assert.Equal((DateTime)saved[0], updated.CreateTime);
+        Assert.InRange(updated.ModifyTime, ((DateTime)saved[1]).AddSeconds(1), DateTime.Now);
     }
 
     [Fact]
