@@ -102,7 +102,7 @@ namespace Torlador.Melbetro.Web
                 }
             }
 
-            return ValueConverter.New().ConvertTo<T>(_value, DefaultValue == null ? default(T) : (T)DefaultValue);
+            return ValueConverter.New().ConvertTo<T>(_value, DefaultValue is T ? (T)DefaultValue : default(T));
         }
 
 

@@ -207,6 +207,21 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
     }
 
     [Fact]
+    public void AnAggregateUILogIsSavedAtTheLevelItNames()
+    {
+        var message = "p001 aggregate log " + Guid.NewGuid();
+        var post = new FormUrlEncodedContent(new[]
+        {
+            KeyValuePair.Create("___api", "Info"), KeyValuePair.Create("type", "Info"),
+            KeyValuePair.Create("projectId", P001Site.ProjectId), KeyValuePair.Create("logTime", "1797196896"),
+            KeyValuePair.Create("___key", _site.Login("dave")), KeyValuePair.Create("logData", JsonSerializer.Serialize(new[] { new { message } }))
+        });
+        Assert.True(_site.Get("Log/Log", post: post).GetProperty("success").GetBoolean());
+        P001Site.WaitFor(() => P001Site.Scalar<long>("select count(*) from web_log_page where message = @m", ("@m", message)) == 1);
+        Assert.Equal("Info", P001Site.Scalar<string>("select log_level from web_log_page where message = @m", ("@m", message)));
+    }
+
+    [Fact]
     public void APerformanceEntryIsSavedToItsTable()
     {
         var name = "http://127.0.0.1/p001-" + Guid.NewGuid() + ".js";
@@ -238,6 +253,9 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
         Assert.Equal("(function(){function t(t){n.textContent=t}var n=document.getElementById(\"app\");t(\"Hello from the UI source host\")})();",
             _site.Text("UI/js/app.js"));
         Assert.Contains("UI sample page", _site.Text("UI/index.html"));
+        // the root answers the default page
+        Assert.Contains("UI sample page", _site.Text("UI/"));
+        Assert.Contains("UI sample page", _site.Text("UI"));
     }
 
     [Fact]

@@ -135,17 +135,21 @@ public class WechatTests : IClassFixture<P007Site>
     [Fact]
     public void AMiniProgramCodeIsWrittenAsAnImageOfTheSite()
     {
-        var url = _site.WxApp("WxApp/GetWxAppCode?merchId=7&page=pages/p007/index&param=id7&color=red").GetProperty("data").GetProperty("imgUrl").GetString();
-        Assert.StartsWith("/upload/wxappcode/7/", url);
-        var file = Path.Combine(_site.Root, "001_TorladorMelbetroWeb/Site", url.TrimStart('/'));
-        try
+        // more calls than the two connections allowed to the Wechat host: each call's connection is given back
+        foreach (var merchId in new[] { 7, 8, 7 })
         {
-            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
-            Assert.Equal(File.ReadAllBytes(file), _site.Client.GetByteArrayAsync(url.TrimStart('/')).Result);
-        }
-        finally
-        {
-            File.Delete(file);
+            var url = _site.WxApp($"WxApp/GetWxAppCode?merchId={merchId}&page=pages/p007/index&param=id7&color=red").GetProperty("data").GetProperty("imgUrl").GetString();
+            Assert.StartsWith($"/upload/wxappcode/{merchId}/", url);
+            var file = Path.Combine(_site.Root, "001_TorladorMelbetroWeb/Site", url.TrimStart('/'));
+            try
+            {
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
+                Assert.Equal(File.ReadAllBytes(file), _site.Client.GetByteArrayAsync(url.TrimStart('/')).Result);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 

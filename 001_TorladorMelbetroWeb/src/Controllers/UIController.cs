@@ -105,7 +105,7 @@ namespace Torlador.Melbetro.Web.Controllers
             }
 
             strurl = strurl.Trim('/');
-            strurl = strurl.Substring(pathPrefix == null ? 0 : pathPrefix.Length);
+            strurl = strurl.Substring(pathPrefix == null ? 0 : Math.Min(pathPrefix.Length, strurl.Length));
 
             if (string.IsNullOrWhiteSpace(strurl) || string.IsNullOrEmpty(strurl))
             {

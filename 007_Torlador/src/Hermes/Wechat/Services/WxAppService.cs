@@ -98,7 +98,10 @@ namespace Torlador.Hermes.Wechat.Services
         public ApiResult<System.Drawing.Image> GetQrCode(string token, string page, string scene, string lineColor, int width = 280, bool isHyaline = false)
         {
             ApiResult<System.Drawing.Image> result = new ApiResult<System.Drawing.Image>(true);
-            Stream net_stream = GetQrCodeStream(token, page, scene, width, lineColor, false, isHyaline);
+            // The image is read from a copy, so the response (and its connection) is closed here.
+            Stream net_stream = new MemoryStream();
+            using (Stream wx_response = GetQrCodeStream(token, page, scene, width, lineColor, false, isHyaline)) { wx_response.CopyTo(net_stream); }
+            net_stream.Position = 0;
             System.Drawing.Image wx_stream = null;
             bool img_success = true;
             try
