@@ -94,7 +94,7 @@ public class JobHostTests : IClassFixture<P009Server>
     public async Task ARemoteCodeJobRunsOnItsScheduleAndClosesAtItsEndAndItsLogsReachTheJobServer()
     {
         await StartedAsync();
-        var key = AddJob("p015-code", new CodeExecuteJob { Language = CodeLanguage.CSharp, Code = "6 * 7" }, 1, DateTime.Now.ToLongTimeStamp() + 2500);
+        var key = AddJob("p015-code", new CodeExecuteJob { Language = CodeLanguage.CSharp, Code = "DateTime.Now.Second * 0 + 6 * 7" }, 1, DateTime.Now.ToLongTimeStamp() + 2500);
 
         // the host's next load of its jobs
         ServicesContainer.GetService<ITimerHostService>().LoadRemoteJobs();
@@ -116,6 +116,10 @@ public class JobHostTests : IClassFixture<P009Server>
 
         // the platform publishes its notices through the program's message server
         var messageServer = new Uri(_server.Client.BaseAddress, "message").ToString();
+        // a job the platform doesn't hold: noticed, and the program goes on
+        var unknown = "p015-unknown-" + Guid.NewGuid().ToString("N");
+        SaasPlatform.SendJobAction(unknown, nameof(JobActionType.Execution), messageServer);
+        await Notice(unknown, JobClientNoticeType.Other);
         SaasPlatform.SendJobAction(code, nameof(JobActionType.Execution), messageServer);
         SaasPlatform.SendJobAction(http, nameof(JobActionType.Execution), messageServer);
 

@@ -63,7 +63,7 @@ namespace Torlador.Melbetro.Job.Providers
                 var objLib = typeof(IObject).Assembly;
                 var jobLib = typeof(ITimerJob).Assembly;
                 options = options.AddReferences(sys).AddReferences(linq).AddReferences(objLib).AddReferences(jobLib);
-                options.AddImports("System", "System.dll", "System.Linq", "System.Collections.Generic", "Torlador.Melbetro.Core.dll", "Torlador.Melbetro.ORM.dll");
+                options = options.AddImports("System", "System.Linq", "System.Collections.Generic");
                 options.AddImports(dllList);
 
                 try

@@ -412,7 +412,9 @@ namespace Torlador.Melbetro.Job.Services
 
             if (job == null)
             {
-                throw new Exception("指定的Job任务(" + jobKey + ")不存在。");
+                LogError(ResultCode.ErrorInfo, "指定的Job任务(" + jobKey + ")不存在。");
+                _adapterService.SendJobNotice(null, jobKey, JobClientNoticeType.Other, "任务不存在");
+                return;
             }
 
             _queue.Enqueue(new JobAction(job, action, description));
