@@ -308,7 +308,7 @@ namespace Torlador.Melbetro.DBServices
                         sql.Append(" , \r\n");
                         isFirst = false;
                     }
-                    sql.Append(currentTc.ColumnName);
+                    sql.Append(GetFormatName(currentTc.ColumnName));
                     sql.Append(" ");
                     // Every exception in type rendering, including a missing type attribute, is
                     // caught and only printed to the console. The column is then emitted with its

@@ -13,6 +13,15 @@ using Xunit;
 
 namespace Tests.P024;
 
+[Table("P024 entry", "p024_entry")]
+public class P024Entry : BizObjectBase
+{
+    [IntegerType("order", "order", 1, 10)]   // a column named like an SQL keyword (014's dev_api has one)
+    public int Order { get; set; }
+
+    public override void LogicDelete() => Flag = 1;
+}
+
 /// <summary>
 /// The SQLite service (024) under the ORM (008), on a database file and in memory.
 /// </summary>
@@ -77,6 +86,17 @@ public class SqliteServiceTests
         var updated = MyType.GetObject<P019Item>(session, null, key);
         Assert.Equal((DateTime)saved[0], updated.CreateTime);
         Assert.InRange(updated.ModifyTime, ((DateTime)saved[1]).AddSeconds(1), DateTime.Now);
+    }
+
+    [Fact]
+    public void AColumnNamedLikeAnSqlKeywordGetsItsTable()
+    {
+        var session = new DefaultDBSession(new SqliteService(null));
+        MyType.InitialTableOrViewAsync<P024Entry>(session, TableExistOperationType.Drop).GetAwaiter().GetResult();
+        var entry = new P024Entry { Order = 3 };
+        entry.SetState(ObjectStateType.New);
+        MyType.SaveObject(session, null, entry);
+        Assert.Equal(3, MyType.GetObject<P024Entry>(session, null, entry.Key).Order);
     }
 
     [Fact]
