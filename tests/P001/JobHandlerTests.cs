@@ -49,7 +49,7 @@ public class JobHandlerTests : IClassFixture<P001RuntimeSite>
         P001Site.WaitFor(() => P001Site.Scalar<int>("select count(*) from web_timer_job_log where job_id = @k and log like '第1次执行成功,返回：hello%'", ("@k", key)) == 1);
     }
 
-    // the failure text kept only the standard error, so a script that wrote none logged no reason
+    // a failed script logs its exit code and, having written no error, its output
     [Fact]
     public void AFailedScriptJobLogsItsExitCodeAndOutput()
     {
