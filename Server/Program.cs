@@ -175,11 +175,6 @@ namespace Server
             var log = ServicesContainer.GetService<ILogService>();
             switch (database["Service"])
             {
-                // "Sqlite": 024's SqliteService over the file that Database:ConnectionString names
-                case "Sqlite":
-                    if (!File.Exists(database["ConnectionString"]))
-                        SqliteService.CreateFile(database["ConnectionString"]);
-                    return new DefaultDBSession(new SqliteService(database["ConnectionString"], log), database["TablePrefix"]);
                 // "MsSqlServer": 025's MsSqlServerService over Database:ConnectionString (SQL Server 2012 or later)
                 case "MsSqlServer":
                     return new DefaultDBSession(new MsSqlServerService(database["ConnectionString"], MsSqlServerService.VersionType.V2012, log), database["TablePrefix"]);
