@@ -63,6 +63,7 @@ namespace Torlador.Melbetro.Web.Authorization
 				if (cookie != null)
 				{
 					ticket = FormsAuthentication.Decrypt(cookie.Value);
+					if (ticket != null && ticket.Expired) ticket = null;
 				}
 			}
 
