@@ -28,11 +28,16 @@ namespace Torlador.Melbetro.Web.Authorization
 		public static bool IsValid(string nonce, string nonceCount)
 		{
 			Tuple<int, DateTime> timeAndLastCount = null;
-			nonces.TryRemove(nonce, out timeAndLastCount);
+			nonces.TryGetValue(nonce, out timeAndLastCount);
 
 			if (timeAndLastCount != null && int.Parse(nonceCount) > timeAndLastCount.Item1 && timeAndLastCount.Item2 > DateTime.Now)
 			{
-				return true;
+				return nonces.TryUpdate(nonce, new Tuple<int, DateTime>(int.Parse(nonceCount), timeAndLastCount.Item2), timeAndLastCount);
+			}
+
+			if (timeAndLastCount != null && timeAndLastCount.Item2 <= DateTime.Now)
+			{
+				nonces.TryRemove(nonce, out timeAndLastCount);
 			}
 
 			return false;
