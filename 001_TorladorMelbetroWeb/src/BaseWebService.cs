@@ -863,7 +863,7 @@ namespace Torlador.Melbetro.Web
 
         public object ConvertTo(object value, Type targetType)
         {
-            return ValueConverter.New().ConvertTo<Type>(value, targetType);
+            return ValueConverter.New().ConvertTo(value, targetType);
         }
 
         public T ConvertTo<T>(object value)
