@@ -283,11 +283,11 @@ namespace Torlador.Melbetro.Web
                 ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
             }
             // The count runs after the page query and outside the try block, so an exception here
-            // propagates to the caller. It is given the where array as passed in, not the filtered
-            // list.
+            // propagates to the caller. It is given the same filtered conditions as the page
+            // query.
             count = MyType.GetDBOperator(session, type)
                     .Count()
-                    .Where(where)
+                    .Where(wheres.ToArray())
                     .Execute<int>()
                     ;
             rv.Set("total", count);
@@ -379,10 +379,10 @@ namespace Torlador.Melbetro.Web
                     ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
                 }
                 // As in the overload without a session, the count is outside the try block and
-                // uses the unfiltered where.
+                // uses the filtered conditions.
                 count = MyType.GetDBOperator(session, type)
                         .Count()
-                        .Where(where)
+                        .Where(wheres.ToArray())
                         .Execute<int>()
                         ;
             }
