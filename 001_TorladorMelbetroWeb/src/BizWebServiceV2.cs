@@ -298,10 +298,10 @@ namespace Torlador.Melbetro.Web
                 ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
             }
             // The count runs outside the try block, so its exceptions reach the caller. It
-            // receives the original where array, not the filtered one.
+            // receives the filtered where array, like the row query.
             count = MyType.GetDBOperator(session, type)
                     .Count()
-                    .Where(where)
+                    .Where(wheres.ToArray())
                     .Execute<int>()
                     ;
             rv.Set("total", count);
@@ -391,10 +391,10 @@ namespace Torlador.Melbetro.Web
                 {
                     ExtendMethods.SubmitError(ErrorCodes.W2002, type.FullName, ex.ToString());
                 }
-                // The count is again outside the try block and uses the unfiltered where.
+                // The count is again outside the try block and uses the filtered where.
                 count = MyType.GetDBOperator(session, type)
                         .Count()
-                        .Where(where)
+                        .Where(wheres.ToArray())
                         .Execute<int>()
                         ;
             }
