@@ -1,3 +1,4 @@
+using System;
 using System.Xml;
 
 namespace Torlador.Melbetro.Web
@@ -22,9 +23,9 @@ namespace Torlador.Melbetro.Web
             // A null resolver stops the loader from fetching external entities or DTDs named in
             // the file.
             _default.XmlResolver = null;
-            // The relative path is resolved against the process's current directory, which need
-            // not be the site root.
-            _default.Load("web.config");
+            // The file is the application domain's configuration file: the site's web.config, by
+            // full path.
+            _default.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
         }
         public static string GetNodeValue(string path)
         {
@@ -42,9 +43,9 @@ namespace Torlador.Melbetro.Web
         /// <returns></returns>
         public static string GetConfigProperty(string path, string propertyName)
         {
-            // propertyName is not used. The value comes only from the node that path selects.
+            // The value comes from the named attribute of the node that path selects.
             var value = _default.SelectSingleNode(path);
-            return value.Value;
+            return value.Attributes[propertyName].Value;
         }
 
         /// <summary>
@@ -54,11 +55,11 @@ namespace Torlador.Melbetro.Web
         /// <returns></returns>
         public static string GetConnectionString(string name)
         {
-            // The name is added to the path as an element step, for example
-            // "connectionStrings/Main".
-            var path = "connectionStrings/" + name;
+            // The name selects the add element by its name attribute, for example
+            // "/configuration/connectionStrings/add[@name='Main']".
+            var path = "/configuration/connectionStrings/add[@name='" + name + "']";
             var value = _default.SelectSingleNode(path);
-            return value.Value;
+            return value.Attributes["connectionString"].Value;
         }
     }
 }
