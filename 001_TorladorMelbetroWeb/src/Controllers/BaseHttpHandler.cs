@@ -59,9 +59,15 @@ namespace Torlador.Melbetro.Web.Controllers
             get{ return this.Context.Request.GetPrama(name); }
         }
 
-        public string SessionId { get; private set; }
+        [ThreadStatic]
+        private static string currentSessionId;
 
-        public HttpContext Context { get; set; }
+        [ThreadStatic]
+        private static HttpContext currentContext;
+
+        public string SessionId { get { return currentSessionId; } private set { currentSessionId = value; } }
+
+        public HttpContext Context { get { return currentContext; } set { currentContext = value; } }
 
         public bool HasResponsed
         {
@@ -372,7 +378,7 @@ namespace Torlador.Melbetro.Web.Controllers
 
         /// <summary>
         /// The route hands back this instance itself and does not create a new one, so the
-        /// handler's state is shared between the requests it serves.
+        /// handler instance is shared between the requests it serves; its request context is kept per thread.
         /// </summary>
         public System.Web.IHttpHandler GetHttpHandler(RequestContext requestContext)
         {
