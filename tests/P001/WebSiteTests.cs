@@ -137,6 +137,15 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
         Assert.Equal("p001", result.GetProperty("data").GetProperty("probe").GetString());
     }
 
+    // a model of another assembly (the Wechat plug-in's) is found by its plain full name
+    [Fact]
+    public void TheDeveloperHandlerFindsAModelOfAnotherAssembly()
+    {
+        var result = _site.Get("Developer/GetMyType?modelType=Torlador.Ladder.Wechat.Models.VxConfig");
+        Assert.True(result.GetProperty("success").GetBoolean());
+        Assert.Equal("Torlador.Ladder.Wechat.Models.VxConfig", result.GetProperty("msg").GetString());
+    }
+
     [Fact]
     public void ASignedInSessionIsKeptInTheRuntimeCacheAndEndsOnSignOut()
     {

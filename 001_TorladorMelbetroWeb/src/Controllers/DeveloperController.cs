@@ -295,11 +295,6 @@ namespace Torlador.Melbetro.Web.Controllers
         public object GetMyType()
         {
             var modelType = this["modelType"].ToString();
-            var type = System.Type.GetType(modelType, false, true);
-            if (type == null)
-            {
-                return new DataResult(false, "未获取到类型：" + modelType);
-            }
             var t = MyType.GetType(modelType, true);
             return new DataResult(t != null, t == null ? "未获取到类型：" + modelType : t.Owner.FullName);
         }
@@ -307,7 +302,7 @@ namespace Torlador.Melbetro.Web.Controllers
         /// <summary>
         /// 清除缓存
         /// </summary>
-        [ApiService("清除缓存", false, ServiceAccessLevel.Public, true)]
+        [ApiService("清除缓存", true, ServiceAccessLevel.Public, true)]
         public object ClearCache(string modelType)
         {
             MyType.ClearCache();
