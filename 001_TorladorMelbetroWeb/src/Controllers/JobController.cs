@@ -22,7 +22,7 @@ namespace Torlador.Melbetro.Web.Controllers
 
 		[ApiService("接受管理节点发来的Job处理通知", false, ServiceAccessLevel.Public, true, false)]
 		[PramaRule("key", "任务唯一键值", typeof(string), true, null, FilterLevel.None)]
-		[PramaRule("type", "处理方式", typeof(string), true, null, FilterLevel.None)]
+		[PramaRule("action", "处理方式", typeof(string), true, null, FilterLevel.None)]
 		[ServiceBindIP(enable: true,ipv4s:new []{"127.0.0.1","192.168.0.0","172.16.0.0","10.0.0.0"})]
 		public void Notify([Service]IJobService jobService, string key,string action)
 		{
