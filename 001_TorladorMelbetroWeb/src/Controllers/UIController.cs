@@ -43,7 +43,14 @@ namespace Torlador.Melbetro.Web.Controllers
         /// <summary>
         /// 当前会话上下文
         /// </summary>
-        public HttpContext Context { get; set; }
+        public HttpContext Context
+        {
+            get { return _context; }
+            set { _context = value; }
+        }
+
+        [ThreadStatic]
+        private static HttpContext _context;
 
 
         /// <summary>
