@@ -53,9 +53,8 @@ namespace Torlador.Melbetro.Web.Core
 
         public ISession Add(string key, string userId, object data, string clientIP, string host, string referer, string userAgent, TimeSpan timeSpan)
         {
-            // The key is stored exactly as given, while Get and Remove lower-case and trim it; a
-            // key with capitals or surrounding spaces can be added but not found or removed again.
-            var sess = new Session(this._cacheProvider.Group, key, data, timeSpan)
+            // The key is lower-cased and trimmed, as Get and Remove do when they look it up.
+            var sess = new Session(this._cacheProvider.Group, key.ToLower().Trim(), data, timeSpan)
             {
                 UserId = userId,
                 // 附加的 http 头信息
@@ -71,7 +70,7 @@ namespace Torlador.Melbetro.Web.Core
         public ISession Add(string key, string userId, object data, string clientIP, string host, string referer, string userAgent, int minutes = 30)
         {
             // With the default of 30, the session expires 30 minutes after it is added.
-            var sess = new Session(this._cacheProvider.Group, key, data, new TimeSpan(0, minutes, 0))
+            var sess = new Session(this._cacheProvider.Group, key.ToLower().Trim(), data, new TimeSpan(0, minutes, 0))
             {
                 UserId= userId,
                 // 附加的 http 头信息
