@@ -121,7 +121,7 @@ namespace Torlador.Melbetro.Web.Core
                 var filePath = Path.Combine(uiHost.Replace("\\", "/").TrimEnd(new char[] { '/' }), srcFile.TrimStart(new char[] { '/' }).Split(new char[] { '?' })[0]);
                 if (IsInsideFolder(uiHost, filePath) && File.Exists(filePath))
                 {
-                    using (FileStream stream = new FileStream(filePath, FileMode.Open))
+                    using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         result = new byte[(int)stream.Length];
                         stream.Read(result, 0, result.Length);
@@ -168,7 +168,7 @@ namespace Torlador.Melbetro.Web.Core
                         var filePath = Path.Combine(uiHost.Replace("\\", "/").TrimEnd(new char[] { '/' }), srcFile.TrimStart(new char[] { '/' }).Split(new char[] { '?' })[0]);
                         if (IsInsideFolder(uiHost, filePath) && File.Exists(filePath))
                         {
-                            using (FileStream stream = new FileStream(filePath, FileMode.Open))
+                            using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                             {
                                 byte[] data = new byte[(int)stream.Length];
                                 stream.Read(data, 0, data.Length);
@@ -241,11 +241,11 @@ namespace Torlador.Melbetro.Web.Core
                         {
                             if (isAjax)
                             {
-                                result = "alert('请求" + srcFile + "失败 - 不存在。');";
+                                result = "alert('请求" + HttpUtility.JavaScriptStringEncode(srcFile) + "失败 - 不存在。');";
                             }
                             else
                             {
-                                result = "<script language=javascript>alert('请求" + srcFile + " - 失败- 不存在。');</script>";
+                                result = "<script language=javascript>alert('请求" + HttpUtility.JavaScriptStringEncode(srcFile) + " - 失败- 不存在。');</script>";
                             }
                         }
 
@@ -807,7 +807,7 @@ namespace Torlador.Melbetro.Web.Core
                             var __appId = context.Request.QueryString["appid"];
                             context.Response.Write("window.Torlador.__isAgentHost=" + (urlEn ? "true" : "false") + ";");
                             context.Response.Write("window.Torlador.__jsHomePath= '" + jsHomePath + "';");
-                            context.Response.Write("window.Torlador.__appId= '" + __appId + "';");
+                            context.Response.Write("window.Torlador.__appId= '" + HttpUtility.JavaScriptStringEncode(__appId) + "';");
                             context.Response.Write("window.Torlador.__requestUrl='" + (context.Request.Url != null ? context.Request.Url.AbsoluteUri : "") + "';");
                             context.Response.Write("window.Torlador.__refererHost='" + (context.Request.UrlReferrer != null ? context.Request.UrlReferrer.AbsoluteUri : "") + "';");
                             context.Response.Write("window.Torlador.__buildStartTime=" + buildStartTime + ";");
@@ -1149,7 +1149,7 @@ namespace Torlador.Melbetro.Web.Core
             }
             string s = val;
 
-            Regex reg_properties = new Regex("<([^>]+)( [^>]+)>");
+            Regex reg_properties = new Regex("<([^>]+?)( [^>]+)>");
             Regex reg_error = new Regex("<[^>^/]+></[^>]+>");
             var s2 = reg_properties.Replace(s, "<$1>");
             return reg_error.Replace(s2, "");
