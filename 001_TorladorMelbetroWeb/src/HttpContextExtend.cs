@@ -477,15 +477,17 @@ namespace Torlador.Melbetro.Web
                 str.Append("{");
                 if (!string.IsNullOrEmpty(returnHtml))
                 {
-                    str.Append("data:'" + returnHtml + "'");
+                    str.Append("data:'" + HttpUtility.JavaScriptStringEncode(returnHtml) + "'");
                 }
                 if (!string.IsNullOrEmpty(returnMsg))
                 {
-                    str.Append("msg:'" + returnMsg + "'");
+                    if (str.Length > 1) str.Append(",");
+                    str.Append("msg:'" + HttpUtility.JavaScriptStringEncode(returnMsg) + "'");
                 }
                 if (!string.IsNullOrEmpty(returnUrl))
                 {
-                    str.Append("returnUrl:'" + returnUrl + "'");
+                    if (str.Length > 1) str.Append(",");
+                    str.Append("returnUrl:'" + HttpUtility.JavaScriptStringEncode(returnUrl) + "'");
                 }
                 str.Append("}");
 
@@ -633,7 +635,7 @@ namespace Torlador.Melbetro.Web
                     {
                         ErrorCodes.W2008.SubmitError(OperationType.Unknown, ex.Message);
                     }
-                    exsvc.Handle();
+                    if (exsvc != null) exsvc.Handle();
                 })) { IsBackground = true }.Start();
             }
         }
