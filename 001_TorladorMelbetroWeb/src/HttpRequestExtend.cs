@@ -489,6 +489,10 @@ namespace Torlador.Melbetro.Web
                     Directory.CreateDirectory(pathtemp);
                 }
                 string name = Guid.NewGuid().ToString() + "_" + Path.GetFileName(file.FileName);
+                if (IsServerExecutable(name))
+                {
+                    throw new System.Exception("不允许上传该类型的文件。");
+                }
 
                 file.SaveAs(pathtemp + "/" + name);
 
@@ -496,6 +500,22 @@ namespace Torlador.Melbetro.Web
             }
 
             return results.ToArray();
+        }
+
+        private static readonly HashSet<string> __server_executable_exts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ".aspx", ".asp", ".asa", ".ashx", ".asmx", ".ascx", ".asax", ".axd", ".svc", ".soap", ".rem",
+            ".cshtml", ".vbhtml", ".master", ".config", ".cer", ".cdx", ".shtml", ".shtm", ".stm",
+            ".xamlx", ".xoml", ".rules"
+        };
+
+        /// <summary>
+        /// 是否为服务端可执行的文件类型
+        /// </summary>
+        private static bool IsServerExecutable(string fileName)
+        {
+            string ext = Path.GetExtension(fileName.TrimEnd('.', ' '));
+            return __server_executable_exts.Contains(ext);
         }
 
         #endregion
