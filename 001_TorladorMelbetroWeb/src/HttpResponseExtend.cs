@@ -24,7 +24,7 @@ namespace Torlador.Melbetro.Web
                 }
 
 
-                FileStream fs = new FileStream(filePath, FileMode.Open);
+                FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 byte[] bytes = new byte[(int)fs.Length];
                 fs.Read(bytes, 0, bytes.Length);
                 fs.Close();
