@@ -92,8 +92,8 @@ namespace Torlador.Melbetro.Web.Log
         }
 
         /// <summary>
-        /// The sleep parameter is not used. The batch stays stored after commit, so capturing more
-        /// and committing again pushes earlier entries a second time.
+        /// The sleep parameter is not used. The batch stays stored but is emptied after commit, so
+        /// capturing more and committing again pushes only the new entries.
         /// </summary>
         public override void CommitCapture(int sleep = 0, string key = null)
         {            
@@ -106,6 +106,7 @@ namespace Torlador.Melbetro.Web.Log
             // One LPush per project pushes that project's whole list at once.
             foreach (var pk in dict.Keys)
                 RedisListCache.LPush(KeyPrefix + pk.Replace("-", "_"), dict[pk].ToArray());
+            dict.Clear();
         }
 
         public override IMonitorInfo GetMonitorInfo()
