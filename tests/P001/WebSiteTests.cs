@@ -248,6 +248,21 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
     }
 
     [Fact]
+    public void APageEventIsSavedWithItsData()
+    {
+        var name = "p001" + Guid.NewGuid().ToString("N").Substring(0, 12);
+        var post = new FormUrlEncodedContent(new[]
+        {
+            KeyValuePair.Create("projectId", P001Site.ProjectId), KeyValuePair.Create("logTime", "1797196896"),
+            KeyValuePair.Create("user", "dave"), KeyValuePair.Create("___key", _site.Login("dave")),
+            KeyValuePair.Create("logData", JsonSerializer.Serialize(new[] { new { elementName = name, data = "clicked" } }))
+        });
+        Assert.True(_site.Get("Log/PageEvent", post: post).GetProperty("success").GetBoolean());
+        P001Site.WaitFor(() => P001Site.Scalar<long>("select count(*) from web_log_p_event where element_name = @n", ("@n", name)) == 1);
+        Assert.Equal("clicked", P001Site.Scalar<string>("select data from web_log_p_event where element_name = @n", ("@n", name)));
+    }
+
+    [Fact]
     public void AnApiMarkedForLoggingIsLoggedToTheApiLogTable()
     {
         var probe = Guid.NewGuid().ToString("N");

@@ -117,6 +117,6 @@ namespace Torlador.Melbetro.Web.Log
 
         [PropertyFlag(PropertyFlag.DbRead | PropertyFlag.FormRead), StringType("data", "数据", 128, 500)]
         [DisplayName("数据")]
-        string Data { get; set; }
+        public string Data { get; set; }
     }
 }
