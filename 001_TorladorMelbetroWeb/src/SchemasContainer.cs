@@ -243,11 +243,11 @@ namespace Torlador.Melbetro.Web
                         case TypeCode.UInt64:
                         case TypeCode.Single:
                         case TypeCode.Byte:
-                            // This branch reads tmpColumn.DataType, and tmpColumn is always null
-                            // in this else block.
+                            // tmpColumn is always null in this else block, so an enum takes the
+                            // default case.
                             if (p.PropertyType.IsEnum)
                             {
-                                switch (tmpColumn.DataType)
+                                switch (tmpColumn?.DataType)
                                 {
                                     case BaseDataType.Decimal:
                                     case BaseDataType.Double:
