@@ -123,6 +123,10 @@ namespace Torlador.Melbetro.Web.Service
 
         private static bool RefererMatchesEntry(string referer, string entry)
         {
+            if (entry == "%")
+            {
+                return true;
+            }
             if (!referer.StartsWith(entry))
             {
                 return false;
