@@ -182,7 +182,7 @@ namespace Torlador.Melbetro.Web
         {
             string result = "";
             var tmpSession = _cache.Get(key);
-            if (tmpSession != null)
+            if (tmpSession != null && tmpSession.ExpireAt > DateTime.Now)
             {
                 // Renewal creates a new token with the old user, data and client IP but the new
                 // host, referer, user agent and lifetime; the caller must switch to the returned
