@@ -302,36 +302,39 @@ namespace Torlador.Melbetro.Web
                     }
                 }
 
-                // Plugins returns a snapshot copy, so plugins added by LoadPlugins while this loop
-                // runs are not initialised here.
-                if (Plugins != null)
+                // Plugins returns a snapshot copy; LoadPlugins waits on the same lock until IsReady
+                // is set, so plugins it adds are initialised either here or by LoadPlugins.
+                lock (_plugins)
                 {
-                    foreach (var plugin in Plugins)
+                    if (Plugins != null)
                     {
-                        if (plugin != null)
+                        foreach (var plugin in Plugins)
                         {
-                            // A plugin that throws is recorded and skipped; the remaining plugins
-                            // are still initialised, in order.
-                            try
+                            if (plugin != null)
                             {
-                                plugin.Initial();
-                                plugin.CacheModelTypes();
-                                plugin.RegistControllers(plugin.ControllerPath);
+                                // A plugin that throws is recorded and skipped; the remaining plugins
+                                // are still initialised, in order.
+                                try
+                                {
+                                    plugin.Initial();
+                                    plugin.CacheModelTypes();
+                                    plugin.RegistControllers(plugin.ControllerPath);
+                                }
+                                catch (System.Exception ex)
+                                {
+                                    _error_list.Add(string.Format("{0}-插件异常：{1}", _error_list.Count + 1, ex.ToString()));
+                                }
                             }
-                            catch (System.Exception ex)
+                            else
                             {
-                                _error_list.Add(string.Format("{0}-插件异常：{1}", _error_list.Count + 1, ex.ToString()));
+                                _error_list.Add(string.Format("{0}-插件异常：{1}", _error_list.Count + 1, "插件列表存在空对象"));
                             }
-                        }
-                        else
-                        {
-                            _error_list.Add(string.Format("{0}-插件异常：{1}", _error_list.Count + 1, "插件列表存在空对象"));
                         }
                     }
+                    // IsReady becomes true even when errors were recorded; check Success or Errors to
+                    // know whether startup worked.
+                    IsReady = true;
                 }
-                // IsReady becomes true even when errors were recorded; check Success or Errors to
-                // know whether startup worked.
-                IsReady = true;
                 // StartTime and EndTime come from the same ToLongTimeStamp conversion, so their
                 // difference is the startup duration logged below in milliseconds.
                 EndTime = DateTime.Now.ToLongTimeStamp();
@@ -596,8 +599,13 @@ namespace Torlador.Melbetro.Web
         {
             // Plugins added before startup finishes are picked up by the startup task; after
             // IsReady, they are initialised here instead.
-            WebApplication.Instance._plugins.AddRange(plugins);
-            if (WebApplication.Instance.IsReady)
+            bool ready;
+            lock (WebApplication.Instance._plugins)
+            {
+                WebApplication.Instance._plugins.AddRange(plugins);
+                ready = WebApplication.Instance.IsReady;
+            }
+            if (ready)
             {
                 // Once ready, every plugin in the list is initialised again, including ones
                 // already loaded, and exceptions propagate to the caller instead of being
@@ -671,7 +679,7 @@ namespace Torlador.Melbetro.Web
             {
                 action = handler.DefaultAction
             });
-            using (RouteTable.Routes.GetReadLock())
+            using (RouteTable.Routes.GetWriteLock())
             {
                 lock (RouteTable.Routes)
                 {
@@ -705,7 +713,7 @@ namespace Torlador.Melbetro.Web
             {
                 action = handler.DefaultAction
             });
-            using (RouteTable.Routes.GetReadLock())
+            using (RouteTable.Routes.GetWriteLock())
             {
                 lock (RouteTable.Routes)
                 {
