@@ -104,9 +104,9 @@ namespace Torlador.Melbetro.Ladder.Aliyun
             {
                 dic.Add(key, data[key]);
             }
-            // Keys are sorted with the default string comparer before being joined. Both keys and
+            // Keys are sorted with the ordinal string comparer before being joined. Both keys and
             // values are percent-encoded, for example "Action=X&Format=JSON".
-            string str1 = string.Join("&", dic.OrderBy(x => x.Key).Select(x => $"{PercentEncode(x.Key)}={PercentEncode(x.Value)}"));
+            string str1 = string.Join("&", dic.OrderBy(x => x.Key, StringComparer.Ordinal).Select(x => $"{PercentEncode(x.Key)}={PercentEncode(x.Value)}"));
             // String to sign is METHOD&%2F&encoded-query; the whole query is encoded a second
             // time, so '=' becomes %3D.
             string str2 = $"{method.ToString().ToUpper()}&{PercentEncode("/")}&{PercentEncode(str1)}";
