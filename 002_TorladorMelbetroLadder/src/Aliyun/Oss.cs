@@ -360,8 +360,8 @@ namespace Torlador.Melbetro.Ladder.Aliyun
             logService.BeginCapture();
             try
             {
-                // ASCII encoding turns each non-ASCII character into '?'.
-                System.IO.MemoryStream stream = new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes(str));
+                // UTF-8 encoding keeps non-ASCII characters intact.
+                System.IO.MemoryStream stream = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(str));
                 var result = client.PutObject(bucketName, key, stream);
             }
             catch (OssException ex)
@@ -543,11 +543,14 @@ namespace Torlador.Melbetro.Ladder.Aliyun
                     metadata.ContentType = "text/html";
 
                     var pic = "Notice user: put object finish";
-                    client.BeginPutObject(bucketName, key, fs, metadata, PutObjectCallback, pic.ToCharArray());
-                    // The wait must stay inside the using block, so fs is not disposed while the
-                    // upload still reads it. It is reached only if BeginPutObject returned without
-                    // throwing.
-                    _event.WaitOne();
+                    lock (_event)
+                    {
+                        client.BeginPutObject(bucketName, key, fs, metadata, PutObjectCallback, pic.ToCharArray());
+                        // The wait must stay inside the using block, so fs is not disposed while the
+                        // upload still reads it. It is reached only if BeginPutObject returned without
+                        // throwing.
+                        _event.WaitOne();
+                    }
                 }
 
             }
@@ -608,34 +611,35 @@ namespace Torlador.Melbetro.Ladder.Aliyun
             {
                 byte[] buffer = new byte[bufferSize];
                 long totalRead = 0;
-                // Example: a length of 2500 runs two 1024-byte chunks (totalRead goes 1024, then
+                long offset = target.Position - source.Position;
+                // Example: a length of 2500 runs two 1024-byte chunks (the position goes 1024, then
                 // 2048 > 1476), then writes a 452-byte tail. A length of exactly 1024 takes the
                 // else branch.
-                while (totalRead <= source.Length - bufferSize)
+                while (source.Position <= source.Length - bufferSize)
                 {
                     readCount = source.Read(buffer, 0, bufferSize);
                     source.Flush();
 
-                    target.Write(buffer, 0, bufferSize);
+                    target.Write(buffer, 0, readCount);
                     target.Flush();
-                    // Keeps target at the same offset as source after each chunk.
-                    target.Position = source.Position;
+                    // Keeps target in step with source after each chunk.
+                    target.Position = source.Position + offset;
 
                     totalRead += readCount;
                 }
-                int tmBufferSize = (int)(source.Length - totalRead);
+                int tmBufferSize = (int)(source.Length - source.Position);
                 readCount = source.Read(buffer, 0, tmBufferSize);
                 source.Flush();
 
-                target.Write(buffer, 0, tmBufferSize);
+                target.Write(buffer, 0, readCount);
                 target.Flush();
             }
             else
             {
                 byte[] buffer = new byte[source.Length];
-                source.Read(buffer, 0, buffer.Length);
+                readCount = source.Read(buffer, 0, buffer.Length);
                 source.Flush();
-                target.Write(buffer, 0, buffer.Length);
+                target.Write(buffer, 0, readCount);
                 target.Flush();
 
             }
