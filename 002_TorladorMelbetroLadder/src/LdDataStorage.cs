@@ -100,9 +100,8 @@ namespace Torlador.Melbetro.Ladder
         #region PayInfo
 
         /// <summary>
-        /// Failures are logged and swallowed, so the caller is never told whether the insert
-        /// happened. The returned saved object is assigned only to the local parameter, so the
-        /// caller's reference is not replaced.
+        /// Failures are logged and then rethrown to the caller. The returned saved object is
+        /// assigned only to the local parameter, so the caller's reference is not replaced.
         /// </summary>
         public void InsertPayInfo(PayInfo info)
         {
@@ -117,6 +116,7 @@ namespace Torlador.Melbetro.Ladder
                 catch (System.Exception ex)
                 {
                     logger.Error("新增支付信息失败：" + ex.Message, User, "", OperationType: Melbetro.Exception.OperationType.Post, SourceType: LogSourceType.CloudPlatform);
+                    throw;
                 }
 
                 return null;
@@ -124,8 +124,8 @@ namespace Torlador.Melbetro.Ladder
         }
 
         /// <summary>
-        /// Marks the record Modified so SaveObject updates rather than inserts. Errors are only
-        /// logged, as with the insert.
+        /// Marks the record Modified so SaveObject updates rather than inserts. Errors are logged
+        /// and rethrown, as with the insert.
         /// </summary>
         public void UpdatePayInfo(PayInfo info)
         {
@@ -140,6 +140,7 @@ namespace Torlador.Melbetro.Ladder
                 catch (System.Exception ex)
                 {
                     logger.Error("更新支付信息失败：" + ex.Message, User, "", OperationType: Melbetro.Exception.OperationType.Post, SourceType: LogSourceType.CloudPlatform);
+                    throw;
                 }
 
                 return null;
@@ -167,6 +168,7 @@ namespace Torlador.Melbetro.Ladder
                 catch (System.Exception ex)
                 {
                     logger.Error("新增退款信息失败：" + ex.Message, User, "", OperationType: Melbetro.Exception.OperationType.Post, SourceType: LogSourceType.CloudPlatform);
+                    throw;
                 }
 
                 return null;
@@ -186,6 +188,7 @@ namespace Torlador.Melbetro.Ladder
                 catch (System.Exception ex)
                 {
                     logger.Error("更新退款信息失败：" + ex.Message, User, "", OperationType: Melbetro.Exception.OperationType.Post, SourceType: LogSourceType.CloudPlatform);
+                    throw;
                 }
 
                 return null;
