@@ -35,9 +35,9 @@ namespace Torlador.Melbetro.Ladder.Wechat
 
             this.Success = false;
             var encryptService = ServicesContainer.GetService<IEncryptService>(null);
-            // All spaces are removed before the XML is parsed and signed, so any value that
-            // contains a space is verified and stored without it.
-            this.NotifyXML = notifyXML.Replace(" ", "");
+            // The XML is parsed and signed as received, so any value that
+            // contains a space is verified and stored with it.
+            this.NotifyXML = notifyXML;
             try
             {
                 var doc = GetXmDoc(this.NotifyXML);
