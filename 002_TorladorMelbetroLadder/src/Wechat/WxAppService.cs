@@ -47,12 +47,12 @@ namespace Torlador.Melbetro.Ladder.Wechat
             // appID and secret are placed into the query string as given, without URL encoding.
             var longUrl = $"https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid={appID}&secret={secret}";
             var jobj = JsonHelper.FormatJsonString(HttpGetAsync(longUrl).Result.Respone);
-            // The result is marked successful whenever the call returns; an error reply still
+            // The result is marked successful only when an access token is returned; an error reply still
             // lands in ReturnJson, with Token and ExpiresIn at whatever Get yields for absent
             // keys.
-            result.Success = true;
+            result.Success = !string.IsNullOrEmpty(jobj.Get<string>("access_token"));
             result.ReturnJson = jobj;
-            result.ReturnSuccess = true;
+            result.ReturnSuccess = result.Success;
             result.ReturnData = new AccessToken
             {
                 ExpiresIn = jobj.Get<int>("expires_in"),
@@ -359,6 +359,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
         {
             int bufferLength = 1024;//流分片的大小,可以根据需要自己修改  
             int count = 0;
+            source.Position = 0;
             // A source of 1024 bytes or fewer is copied in a single read.
             if (bufferLength < source.Length)
             {
