@@ -100,7 +100,8 @@ namespace Torlador.Melbetro.Win.DataControls
         {
             // The checkboxes are rebuilt from the column's EnumType every time the popup opens.
             SetEnumType((DataGridView.Columns[ColumnIndex] as DataGridViewEnumTypeColumn).EnumType);
-            SetValue(value);
+            if (value is Int32)
+                SetValue(value);
             _frm.ShowInTaskbar = false;
             _frm.ShowIcon = false;
             _frm.ControlBox = false;
@@ -112,7 +113,7 @@ namespace Torlador.Melbetro.Win.DataControls
             _frm.Show();
             
             Int32 val = 0;
-            if (Int32.TryParse(value.ToString(), out val))
+            if (Int32.TryParse(Convert.ToString(value), out val))
             {
                 SetValue(val);
             }

@@ -75,6 +75,23 @@ namespace Tests.P003
         }
 
         /// <summary>
+        /// The flag cell's editor opens on a cell whose value is text, and checks the flags of the number it holds.
+        /// </summary>
+        [Fact]
+        public void TheFlagCellsEditorOpensOnATextValue()
+        {
+            var grid = new DataGridView { AllowUserToAddRows = false };
+            grid.Columns.Add(new DataGridViewEnumTypeColumn(typeof(EnvVersion)));
+            grid.Rows.Add("9");
+            using (P003App.Show(grid))
+            {
+                var cell = (DataGridViewEnumTypeCell)grid.Rows[0].Cells[0];
+                cell.ShowEditControl(cell.Value);
+                Assert.Equal(9, cell.GetValue());
+            }
+        }
+
+        /// <summary>
         /// The master/detail editor: the header in its field set, the details as the grid's rows;
         /// the current object carries the grid's rows as its details, each once.
         /// </summary>
