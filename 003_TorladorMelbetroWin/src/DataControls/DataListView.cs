@@ -115,6 +115,7 @@ namespace Torlador.Melbetro.Win.DataControls
         {
             _isBusy = true;
             this.Refresh(); 
+            _isBusy = false;
         }
         /// <summary>
         /// 
