@@ -62,7 +62,7 @@ namespace Torlador.Melbetro.Win.DataControls
                     node.Nodes.Add(objNode);
 
                     // Each element of an array property becomes a grandchild node. Elements must
-                    // be IXmlNode, and a null array makes the foreach throw.
+                    // be IXmlNode, and a null array adds no grandchild nodes.
                     if (p.PropertyType.IsArray)
                     {
                         AddChildren(objNode, p.GetValue(obj, null) as IEnumerable);
@@ -75,6 +75,8 @@ namespace Torlador.Melbetro.Win.DataControls
         private void AddChildren(TreeNode parent, IEnumerable list)
         {
             TreeNode node = null;
+            if (list == null)
+                return;
             foreach (var child in list)
             {
                 node = new TreeNode((child as IXmlNode).Text);
