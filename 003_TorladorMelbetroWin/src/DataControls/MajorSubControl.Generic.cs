@@ -15,9 +15,9 @@ namespace Torlador.Melbetro.Win.DataControls
         where T2 : class, IBizObject, new()
     {
         /// <summary>
-        /// Reports this control's own generic type, not the MajorSubObject type the base reports.
+        /// Reports the MajorSubObject type this control holds.
         /// </summary>
-        public override Type ObjectType { get { return typeof(MajorSubControl<T1, T2>); } }
+        public override Type ObjectType { get { return typeof(MajorSubObject<T1, T2>); } }
         public MajorSubControl(ReadAlignmentType type, Int32 columnCount, String text)
             : base(typeof(T1), typeof(T2), type, columnCount, text)
         {
