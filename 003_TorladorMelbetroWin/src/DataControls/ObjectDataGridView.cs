@@ -71,6 +71,7 @@ namespace Torlador.Melbetro.Win.DataControls
             {
                 Int32 vis = 1;
                 text = item.Name;
+                table = null;
                 objs = item.GetCustomAttributes(typeof(ITableField), true);
                 if (objs.Length > 0)
                 {
