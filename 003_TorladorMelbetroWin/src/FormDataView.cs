@@ -52,6 +52,7 @@ namespace Torlador.Melbetro.Win
         {
             // Only the toolbar is added here. This constructor does not run the protected one, so
             // it sets no AutoSize, docking or border settings.
+            int top = _bar.Height + 5;
             Controls.Add(_bar);            
             foreach (var type in types)
             {
@@ -60,8 +61,11 @@ namespace Torlador.Melbetro.Win
                 // assembly, which needs a public parameterless constructor. A type that is not an
                 // IObject gives a null data source.
                 fs.SetDataSource<IObject>(type.Assembly.CreateInstance(type.FullName) as IObject);
-                fs.Location = new Point(0, _bar.Height + 5);
+                fs.Location = new Point(0, top);
+                // A panel grows once its fields are built, so the panels below it move down.
+                fs.SizeChanged += (s, e) => { int y = _bar.Height + 5; foreach (var f in _fsList) { f.Top = y; y = f.Bottom + 5; } };
                 this.Controls.Add(fs);
+                top = fs.Bottom + 5;
                 // Panels are indexed in the order the types were passed, and that index is what
                 // every method below takes.
                 _fsList.Add(fs);
