@@ -116,11 +116,21 @@ namespace Torlador.Melbetro.Win
                 {
                     new System.Threading.Thread(() =>
                     {
-                        Invoke(new WaitTask(() =>
+                        try
                         {
-                            _task();
-                            this.Close();
-                        }));
+                            Invoke(new WaitTask(() =>
+                            {
+                                try
+                                {
+                                    _task();
+                                }
+                                finally
+                                {
+                                    this.Close();
+                                }
+                            }));
+                        }
+                        catch { }
                     }).Start();
                 };
 
