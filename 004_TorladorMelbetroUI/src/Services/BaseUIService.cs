@@ -101,7 +101,7 @@ namespace Torlador.Melbetro.UI.Services
             }
             else
             {
-                var vFileName = Path.Combine(fileName.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
+                var vFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
                 if (File.Exists(vFileName))
                 {
                     using (FileStream fs = new FileStream(vFileName, FileMode.Open))
@@ -135,8 +135,8 @@ namespace Torlador.Melbetro.UI.Services
             {
                 try
                 {
-                    var vFileName = Path.Combine(fileName.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
-                    if (File.Exists(file))
+                    var vFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
+                    if (File.Exists(vFileName))
                     {
                         using (FileStream fs = new FileStream(vFileName, FileMode.Open))
                         {
@@ -177,8 +177,8 @@ namespace Torlador.Melbetro.UI.Services
             {
                 try
                 {
-                    var vFileName = Path.Combine(fileName.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
-                    if (File.Exists(file))
+                    var vFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
+                    if (File.Exists(vFileName))
                     {
                         cont = File.ReadAllText(vFileName, Encoding.UTF8);
                     }
@@ -242,7 +242,7 @@ namespace Torlador.Melbetro.UI.Services
                 {
                     try
                     {
-                        var vFileName = Path.Combine(fileName.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
+                        var vFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
                         if (File.Exists(vFileName))
                         {
                             var cont = File.ReadAllText(vFileName, Encoding.UTF8);
@@ -327,7 +327,7 @@ namespace Torlador.Melbetro.UI.Services
                 {
                     try
                     {
-                        var vFileName = Path.Combine(fileName.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
+                        var vFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
                         if (File.Exists(vFileName))
                         {
                             var cont = File.ReadAllText(vFileName, Encoding.UTF8);
@@ -497,10 +497,11 @@ namespace Torlador.Melbetro.UI.Services
                 return string.Empty;
             }
             string content = val;
-            Regex regex1 = new Regex(@"<([^>]+)( [^>]+)>");
+            Regex regex0 = new Regex(@"<script[^>]*>[\s\S]*?</script[^>]*>", RegexOptions.IgnoreCase);
+            Regex regex1 = new Regex(@"<([^>\s]+)\s[^>]*>");
             Regex regex2 = new Regex(@"<[^>^/]+></[^>]+>");
 
-            string ret = regex1.Replace(content, "<$1>");
+            string ret = regex1.Replace(regex0.Replace(content, ""), "<$1>");
             return regex2.Replace(ret, "");
         }
     }
