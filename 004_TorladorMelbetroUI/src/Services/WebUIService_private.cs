@@ -117,7 +117,7 @@ namespace Torlador.Melbetro.UI.Services
                 var path = GetLocalFilePath(uiHost, filePath);
                 if (File.Exists(path))
                 {
-                    using (FileStream fs = new FileStream(path, FileMode.Open))
+                    using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         jsCode = new byte[fs.Length];
                         fs.Read(jsCode, 0, jsCode.Length);
@@ -174,7 +174,7 @@ namespace Torlador.Melbetro.UI.Services
                         var path = GetLocalFilePath(uiHost, filePath);
                         if (File.Exists(path))
                         {
-                            using (FileStream fs = new FileStream(path, FileMode.Open))
+                            using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
                             {
                                 byte[] jsCode = new byte[fs.Length];
                                 fs.Read(jsCode, 0, jsCode.Length);
@@ -261,11 +261,11 @@ namespace Torlador.Melbetro.UI.Services
                         {
                             if (isAjax)
                             {
-                                jsCode = "alert('请求" + filePath + "失败 - 不存在。');";
+                                jsCode = "alert('请求" + HttpUtility.JavaScriptStringEncode(filePath) + "失败 - 不存在。');";
                             }
                             else 
                             {
-                                jsCode = "<script language=javascript>alert('请求" + filePath + " - 失败- 不存在。');</script>";
+                                jsCode = "<script language=javascript>alert('请求" + HttpUtility.JavaScriptStringEncode(filePath) + " - 失败- 不存在。');</script>";
                             }
 
                         }
@@ -486,7 +486,7 @@ namespace Torlador.Melbetro.UI.Services
                                     }
                                     else
                                     {
-                                        temp = temp.TrimEnd(';') + "<script language=javascript>alert('请求" + filePath + "失败 - " + ex.Message + "');</script>";
+                                        temp = temp.TrimEnd(';') + ";alert('请求" + filePath + "失败 - " + ex.Message + "');";
                                     }
 
                                 }
@@ -824,7 +824,7 @@ namespace Torlador.Melbetro.UI.Services
                     //从远端加载
                     var configFiles = new string[] { "config.js?v=" + DateTime.Now.ToLongTimeStamp().ToString() };
                     var scripts = this.CompressJs(context.Request.IsAjaxRequest(), sourceHost, true, configFiles);
-                    if (scripts.Length > 0)
+                    if (scripts.Length > 0 && !scripts[0].StartsWith("alert('请求", StringComparison.Ordinal) && !scripts[0].StartsWith("<script language=javascript>alert('请求", StringComparison.Ordinal))
                         config = new ObrorenConfig(scripts[0]);
                     //配置文件读取失败
                     if (config == null)
@@ -863,7 +863,7 @@ namespace Torlador.Melbetro.UI.Services
                     var appId = context.Request.QueryString["appid"];
                     context.Response.Write("window.Torlador.__isAgentHost=" + (urlEn ? "true" : "false") + ";");
                     context.Response.Write("window.Torlador.__jsHomePath= '" + jsPath + "';");
-                    context.Response.Write("window.Torlador.__appId= '" + appId + "';");
+                    context.Response.Write("window.Torlador.__appId= '" + HttpUtility.JavaScriptStringEncode(appId) + "';");
                     context.Response.Write("window.Torlador.__requestUrl='" + (context.Request.Url != null ? context.Request.Url.AbsoluteUri : "") + "';");
                     context.Response.Write("window.Torlador.__refererHost='" + (context.Request.UrlReferrer != null ? context.Request.UrlReferrer.AbsoluteUri : "") + "';");
                     context.Response.Write("window.Torlador.__buildStartTime=" + startTime + ";");
