@@ -286,7 +286,7 @@ namespace Torlador.Melbetro.UI.Services
                 return string.Empty;
             }
             string html = val;
-            var attributeRegex = new Regex("<([^>]+)( [^>]+)>");
+            var attributeRegex = new Regex("<([^>\\s]+)(\\s[^>]*)>");
             var emptyTagRegex = new Regex("<[^>^/]+></[^>]+>");
             string stripped = attributeRegex.Replace(html, "<$1>");
             return emptyTagRegex.Replace(stripped, "");
