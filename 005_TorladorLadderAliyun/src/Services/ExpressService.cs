@@ -95,8 +95,12 @@ namespace Torlador.Ladder.Aliyun.Services
             Console.WriteLine(httpResponse.StatusCode);
             Console.WriteLine(httpResponse.Method);
             Console.WriteLine(httpResponse.Headers);
-            // Neither the response nor the reader is disposed here.
-            Console.WriteLine(new System.IO.StreamReader(httpResponse.GetResponseStream(), System.Text.Encoding.GetEncoding("utf-8")).ReadToEnd());
+            // The response and the reader are disposed here.
+            using (httpResponse)
+            using (var reader = new System.IO.StreamReader(httpResponse.GetResponseStream(), System.Text.Encoding.GetEncoding("utf-8")))
+            {
+                Console.WriteLine(reader.ReadToEnd());
+            }
             Console.WriteLine("\n");
         }
 
@@ -157,7 +161,11 @@ namespace Torlador.Ladder.Aliyun.Services
             Console.WriteLine(httpResponse.StatusCode);
             Console.WriteLine(httpResponse.Method);
             Console.WriteLine(httpResponse.Headers);
-            Console.WriteLine(new System.IO.StreamReader(httpResponse.GetResponseStream(), System.Text.Encoding.GetEncoding("utf-8")).ReadToEnd());
+            using (httpResponse)
+            using (var reader = new System.IO.StreamReader(httpResponse.GetResponseStream(), System.Text.Encoding.GetEncoding("utf-8")))
+            {
+                Console.WriteLine(reader.ReadToEnd());
+            }
             Console.WriteLine("\n");
         }
 
