@@ -136,7 +136,7 @@ namespace Torlador.Melbetro.Web.Controllers
             }
             else
                 Context.ResponseMsg("初始化数据库",
-                    $"{Context.Request.QueryString["name"]}dll文件不存在，<span style=\"color:red;\">{path}</span>");
+                    $"{System.Web.HttpUtility.HtmlEncode(Context.Request.QueryString["name"])}dll文件不存在，<span style=\"color:red;\">{path}</span>");
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace Torlador.Melbetro.Web.Controllers
             }
             else
                 Context.ResponseMsg("更新数据库",
-                    $"{Context.Request.QueryString["name"]}dll文件不存在，<span style=\"color:red;\">{path}</span>");
+                    $"{System.Web.HttpUtility.HtmlEncode(Context.Request.QueryString["name"])}dll文件不存在，<span style=\"color:red;\">{path}</span>");
         }
 
         /// <summary>
@@ -379,7 +379,8 @@ namespace Torlador.Melbetro.Web.Controllers
         {
             var name = this["modelType"].ToString();
 
-            if (Type.GetType(name, false, true) == null)
+            if (Type.GetType(name, false, true) == null &&
+                AppDomain.CurrentDomain.GetAssemblies().All(a => a.GetType(name, false, true) == null))
             {
                 return new DataResult(false, "未获取到类型：" + name);
             }
