@@ -74,6 +74,7 @@ namespace Torlador.Hermes.Wechat.Services
                 result.ReturnSuccess = false;
                 // A second identical request is made just to read the error body as JSON; this
                 // costs one more call.
+                net_stream.Dispose();
                 net_stream = GetQrCodeStream(token, page, scene, width, null, true, isHyaline);
                 using (StreamReader reader = new StreamReader(net_stream, Encoding.UTF8))
                 {
