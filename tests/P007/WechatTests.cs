@@ -124,6 +124,22 @@ public class WechatTests : IClassFixture<P007Site>
     }
 
     [Fact]
+    public void ARefundNoticeOfAClosedRefundLeavesTheRefundUnfinished()
+    {
+        var refundNo = "P007R-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+        P001Site.Scalar<object>("insert into web_vx_refund_info (`key`, appid, merchid, paykey, outrefundno, totalfee, refundfee, refundstatus) " +
+            "values (uuid(), @a, @m, @p, @r, 100, 50, 'Submit')", ("@a", P007Site.AppId), ("@m", P007Site.MerchId), ("@p", P007Site.PayKey), ("@r", refundNo));
+        using var aes = Aes.Create();
+        aes.Key = Encoding.UTF8.GetBytes(P007Site.Md5(P007Site.PayKey).ToLower());
+        var info = $"<root><out_refund_no>{refundNo}</out_refund_no><refund_status>REFUNDCLOSE</refund_status><refund_fee>50</refund_fee><total_fee>100</total_fee></root>";
+        var xml = new XElement("xml", new XElement("return_code", "SUCCESS"), new XElement("appid", P007Site.AppId), new XElement("mch_id", P007Site.MerchId),
+            new XElement("req_info", Convert.ToBase64String(aes.EncryptEcb(Encoding.UTF8.GetBytes(info), PaddingMode.PKCS7)))).ToString();
+
+        Assert.Contains("<return_code><![CDATA[SUCCESS]]>", _site.Text("WxPay/RefundNotify", post: new StringContent(xml, Encoding.UTF8, "text/xml")));
+        Assert.Equal("Submit", P001Site.Scalar<string>("select refundstatus from web_vx_refund_info where outrefundno = @r", ("@r", refundNo)));
+    }
+
+    [Fact]
     public void APageAddedForSearchIsFound()
     {
         var page = "pages/p007/" + Guid.NewGuid().ToString("N");

@@ -464,7 +464,7 @@ namespace Torlador.Hermes.Wechat.Services
 
                 _wxStorage.InsertRefundInfo(_refundInfo);
 
-                ((VxRefundInfo)_orderInfo).Remark = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "退款";
+                ((VxPayInfo)_orderInfo).Remark = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "退款";
             }
 
             var refundPostData = _refundInfo.GetRefundPostData();
@@ -590,7 +590,10 @@ namespace Torlador.Hermes.Wechat.Services
                 }
                 else
                 {
-                    _refund.RefundStatus = 2;
+                    if (notifyInfo.RefundStatus == "SUCCESS")
+                    {
+                        _refund.RefundStatus = 2;
+                    }
                     _refund.RefundNotifyTime = DateTime.Now.ToShortTimeStamp();
                     _refund.RefundNotifyXml = notifyXml;
                     _refund.RefundSuccessTime = notifyInfo.SuccessTime;
