@@ -75,6 +75,17 @@ namespace Torlador.Ladder.Wechat.Controllers
 
             var config = GetWechatAppConfig();
             var args = payIntercepter.GetWxAppPaySignArgs(session, ordersn, config);
+            if (!args.OrderExists) {
+                return new ErrorResult<ResultCode>(ResultCode.B0102, ordersn);
+            }
+            if(args.IsPayed)
+            {
+                return new ErrorResult<ResultCode>(ResultCode.B0104, ordersn);
+            }
+            if (string.IsNullOrEmpty(args.OpenId))
+            {
+                return new ErrorResult<ResultCode>(ResultCode.B0105, ordersn);
+            }
             dynamic signData = payService.GetWxAppPaySign(
                 args.MerchId, args.PayKey, args.AppId, args.OpenId, args.OrderSn,
                 args.TotalFee, args.Body, args.NotifyUrl, args.Attach, args.ClientIp);
