@@ -184,11 +184,10 @@ namespace Torlador.Melbetro.Core
                 this.LogError(MetaCodes.S1502, GetType().FullName);
                 return null;
             }
-            // A page index or size below 1 turns paging off and returns all sorted rows; this
-            // branch also drops tableNameSuffixList.
+            // A page index or size below 1 turns paging off and returns all sorted rows.
             if (pageIndex < 1 || pageSize < 1)
             {
-                return MyType.GetType<T>(false).GetObjects<T1>(DbSession, owner, expression, orderBy, type);
+                return MyType.GetType<T>(false).GetObjects<T1>(DbSession, owner, expression, orderBy, type, tableNameSuffixList);
             }
             // The offset is pageSize * pageIndex, so with 1-based pages index 1 and size 20 skips
             // 20 rows; what the callee does with that number decides whether page 1 is the first
