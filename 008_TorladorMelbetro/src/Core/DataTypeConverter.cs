@@ -96,7 +96,7 @@ namespace Torlador.Melbetro.Core
                     basedatatype = BaseDataType.Int;
                     break;
                 case TypeCode.Single:
-                    basedatatype = BaseDataType.Int;
+                    basedatatype = BaseDataType.Numeric;
                     break;
                 case TypeCode.String:
                     basedatatype = BaseDataType.String;
