@@ -148,6 +148,9 @@ namespace Torlador.Melbetro.DBServices {
 
             try {
                 dbconn = OpenConnection(key: "Testing");
+                if (dbconn.DbConnection.State != ConnectionState.Open) {
+                    dbconn.Open();
+                }
             }
             catch (System.Exception ex) {
                 result = false;
@@ -289,8 +292,8 @@ namespace Torlador.Melbetro.DBServices {
         }
 
         /// <summary>
-        /// Opens a connection that nothing here closes. The reader keeps it open until the caller
-        /// disposes the reader. The paras argument is not attached to the command.
+        /// Opens a connection that the reader keeps open until the caller disposes the reader,
+        /// which then closes it.
         /// </summary>
         public IDataReader GetDataReader(string commandText, CommandType commandType = CommandType.Text, params DbParameter[] paras) {
 
@@ -298,7 +301,11 @@ namespace Torlador.Melbetro.DBServices {
             cmd.CommandType = commandType;
             cmd.CommandText = commandText;
 
-            IDataReader reader = cmd.ExecuteReader(CommandBehavior.Default);
+            foreach (var p in paras) {
+                cmd.Parameters.Add(p);
+            }
+
+            IDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
             return reader;
         }
@@ -308,25 +315,26 @@ namespace Torlador.Melbetro.DBServices {
         }
 
         /// <summary>
-        /// Each of the four commands gets its own new connection from OpenConnection, and all are
-        /// registered under the "default" key.
+        /// All four commands share one new connection that is left closed, so the adapter opens
+        /// and closes it around each Fill or Update.
         /// </summary>
         public IDbDataAdapter GetDataAdapter(string select, string delete, string insert, string update) {
             IDbDataAdapter adapter = GetDataAdapter();
 
-            IDbCommand commandSelect = OpenConnection(key: "default").DbConnection.CreateCommand();
+            IDbConnection adapterConn = CreateConnection();
+            IDbCommand commandSelect = adapterConn.CreateCommand();
             commandSelect.CommandType = CommandType.Text;
             commandSelect.CommandText = select;
 
-            IDbCommand commandDelete = OpenConnection(key: "default").DbConnection.CreateCommand();
+            IDbCommand commandDelete = adapterConn.CreateCommand();
             commandDelete.CommandType = CommandType.Text;
             commandDelete.CommandText = delete;
 
-            IDbCommand commandInsert = OpenConnection(key: "default").DbConnection.CreateCommand();
+            IDbCommand commandInsert = adapterConn.CreateCommand();
             commandInsert.CommandType = CommandType.Text;
             commandInsert.CommandText = insert;
 
-            IDbCommand commandUpdate = OpenConnection(key: "default").DbConnection.CreateCommand();
+            IDbCommand commandUpdate = adapterConn.CreateCommand();
             commandUpdate.CommandType = CommandType.Text;
             commandUpdate.CommandText = update;
 
