@@ -361,6 +361,8 @@ namespace Torlador.Melbetro.DBServices
             _page_index = -1;
             _page_size = -1;
             this._where.Clear();
+            this._whereExists.Clear();
+            this._whereNotExists.Clear();
             this._select.Clear();
             this._update.Clear();
             this._insert_fields.Clear();
@@ -375,8 +377,8 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         protected void Reset()
         {
-            // Neither Clear nor Reset touches _whereExists, _whereNotExists, _auto_id or the view,
-            // so these carry over into the next statement.
+            // Reset does not touch _whereExists, _whereNotExists, _auto_id or the view, and Clear
+            // does not touch _auto_id or the view, so these carry over into the next statement.
             _sql_type = SqlQueryType.None;
             _is_limit = false;
             _limit_length = -1;
