@@ -221,10 +221,10 @@ namespace Torlador.Melbetro.DBServices
             {
                 throw new System.Exception("在调用CommitTransaction方法前，未调用BeginTransaction方法或调用了CancelTransaction方法。");
             }
-            // An empty queue returns 0 and leaves the transaction open, because the counter is not
-            // advanced on this path.
+            // An empty queue returns 0 and ends the transaction.
             if (this._trans_command_list.Count == 0)
             {
+                this._transaction++;
                 return 0;
             }
 
