@@ -38,6 +38,7 @@ namespace Torlador.Melbetro.DBServices
 
         public string Prefix { get { if (this._prefix != null) return this._prefix; else return ""; } }
         string _prefix = "";
+        readonly string _slotName = "SqlQuerier_" + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString();
 
         JoinType _joinType = JoinType.Inner;
         System.Text.StringBuilder _left = new System.Text.StringBuilder();
@@ -68,7 +69,7 @@ namespace Torlador.Melbetro.DBServices
 
         ~SqlQuerier()
         {
-            System.Threading.Thread.FreeNamedDataSlot("SqlQuerier_" + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString());
+            System.Threading.Thread.FreeNamedDataSlot(_slotName);
         }
 
         string GetPramaPrefix(string prefix)
@@ -180,7 +181,7 @@ namespace Torlador.Melbetro.DBServices
         /// <returns></returns>
         public SqlQuerier Where(LogicType gLogic, string group, LogicType logic, string fieldName, OperatorType op, object value)
         {
-            return Where(WhereTypes.Where,new ConditionExpression(fieldName, op, value), group); 
+            return Where(WhereTypes.Where, gLogic, group, logic, new Condition(ConditionType.FieldName, fieldName), op, new Condition(ConditionType.Value, value));
         }
 
         /// <summary>
@@ -384,7 +385,7 @@ namespace Torlador.Melbetro.DBServices
                         }
                         else
                         {//其他
-                            returnVal = leftValue.ToString();
+                            returnVal = leftValue is DateTime ? "'" + ((DateTime)leftValue).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'" : Convert.ToString(leftValue, System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
 
@@ -638,6 +639,8 @@ namespace Torlador.Melbetro.DBServices
             _joinType = type;
             _left.Append("(" + leftTable.BuildSql() + ") " + leftTable.Alias);
             _right.Append("(" + rightTable.BuildSql() + ") " + rightTable.Alias);
+            _params.AddRange(leftTable.GetDbParameters());
+            _params.AddRange(rightTable.GetDbParameters());
             _leftTableName = leftTable.Alias;
             _rightTableName = rightTable.Alias;
             return this;
@@ -731,10 +734,10 @@ namespace Torlador.Melbetro.DBServices
                                     sbRtn.Append(" inner join ");
                                     break;
                                 case JoinType.Left:
-                                    sbRtn.Append(" left join");
+                                    sbRtn.Append(" left join ");
                                     break;
                                 case JoinType.Full:
-                                    sbRtn.Append(" out join ");
+                                    sbRtn.Append(" full outer join ");
                                     break;
                                 case JoinType.Right:
                                     sbRtn.Append(" right join ");
@@ -748,7 +751,7 @@ namespace Torlador.Melbetro.DBServices
                         {
                             sbRtn.Append(" ( ");
                             sbRtn.Append(_view.BuildSql());
-                            sbRtn.Append(" ) ");
+                            sbRtn.Append(" ) ) ");
                         }
 
                         if (_where.Length > 0)
@@ -928,7 +931,7 @@ namespace Torlador.Melbetro.DBServices
             }
             else
             {
-                _select.Append(" count('" + fieldExpression + "')");
+                _select.Append(" count(" + fieldExpression + ")");
             }
 
             return this;
@@ -1251,7 +1254,7 @@ namespace Torlador.Melbetro.DBServices
             switch (_dbSqlType)
             {
                 case SelectSqlLimitType.TopNoOffset://SQL Server2000,Sqlite
-                    top_part_sql = string.Format(" top {0}", _limit_length);
+                    top_part_sql = string.Format(" top {0} ", _limit_length);
                     break;
                 case SelectSqlLimitType.LimitNoOffset://mysql
                     break;
