@@ -11,8 +11,8 @@ namespace Torlador.Melbetro.DBServices
     public class WhereClauseBuilder
     {
         /// <summary>
-        /// Implicit top node joining all top-level groups and conditions; it is created once and
-        /// Clear never resets it.
+        /// Implicit top node joining all top-level groups and conditions; Clear replaces it with
+        /// an empty one.
         /// </summary>
         private WhereClauseExpression _root = new WhereClauseExpression("__root", LogicType.AND);
         /// <summary>
@@ -92,7 +92,7 @@ namespace Torlador.Melbetro.DBServices
         /// <param name="where">where条件</param>
         public void AppendWhere(LogicType logic, string where)
         {
-            AppendWhere(null, logic, where);
+            AppendWhere(Guid.NewGuid().ToString("N"), logic, where);
         }
         /// <summary>
         /// 增加表达式
@@ -132,9 +132,9 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         public void Clear()
         {
-            // Only the key map is cleared; nodes already attached under _root stay and still
-            // appear in ToString.
+            // The key map is cleared and the tree starts again from an empty root.
             this._mapping.Clear();
+            this._root = new WhereClauseExpression("__root", LogicType.AND);
         }
         /// <summary>
         /// 构造Sql表达式
