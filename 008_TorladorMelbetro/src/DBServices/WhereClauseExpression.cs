@@ -143,7 +143,7 @@ namespace Torlador.Melbetro.DBServices
                     }
                     // An emptied middle node passes its logic to the parent item; being empty with
                     // no Where, it is removed by the parent's own Adjust on the recursive call.
-                    if (c1.List.Count == 0 && c1.Logic != LogicType.None)
+                    if (c1.IsGroup && c1.List.Count == 0 && c1.Logic != LogicType.None)
                     {
                         item.Logic = c1.Logic;
                     }
