@@ -155,14 +155,13 @@ public abstract class CompositionObject<T> : OperationBase, ICompositionObjects,
 
     public void Delete(DeleteType type)
     {
-        // The major type's table schema is used for every key, companions included.
-        var tableSchema = MyType.GetType<T>(false).GetTableSchema();
         _seesion.BeginTransaction("CompositionObject Delete");
         foreach (var composition in _values)
         {
             // A null slot left by SetValues throws here before its delete is issued.
             IBizObject biz = (IBizObject)composition;
-            _seesion.Delete(_owner, tableSchema, biz.GetKey());
+            // Each key is deleted against the table schema of its own object's type.
+            _seesion.Delete(_owner, MyType.GetType(composition.GetType(), false).GetTableSchema(), biz.GetKey());
         }
         _seesion.CommitTransaction();
     }
