@@ -37,7 +37,7 @@ public class ObjectOperationPerm
     }
 
     /// <summary>
-    /// Has only a private setter that this class never calls, so it is null until set elsewhere.
+    /// Has only a private setter; the constructor assigns it an empty collection.
     /// </summary>
     public PropertyValueCollection ValueCollection { get; private set; }
 
@@ -46,6 +46,7 @@ public class ObjectOperationPerm
     {
         // The type's mapping is loaded once here and shared by every lookup.
         _myType = Torlador.Melbetro.ORM.MyType.GetType(type, false);
+        ValueCollection = new PropertyValueCollection(_myType);
     }
 
     public void SetValue(string propertyName, object value)
