@@ -25,16 +25,16 @@ namespace Torlador.Melbetro.ORM.ClassModel
             set { _formatString = value; }
         }
         /// <summary>
-        /// "hh" is the 12-hour clock with no AM/PM mark, so 13:05 prints as 01:05.
+        /// "HH" is the 24-hour clock, so 13:05 prints as 13:05.
         /// </summary>
-        private string _formatString = "yyyy-MM-dd hh:mm:ss";
+        private string _formatString = "yyyy-MM-dd HH:mm:ss";
 
 
         /// <summary>
         /// 构造方法
         /// </summary>
         /// <param name="formatString">日期格式化字符串</param>
-        public DateTimeFormatAttribute(string formatString = "yyyy-MM-dd hh:mm:ss")
+        public DateTimeFormatAttribute(string formatString = "yyyy-MM-dd HH:mm:ss")
         {
             this.FormatString = formatString;
         }
