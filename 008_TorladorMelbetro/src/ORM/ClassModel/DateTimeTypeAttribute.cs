@@ -86,7 +86,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
                                 field.Caption,
                                 field.ColumnIndex, 
                                 precision, 
-                                field.DefaultValue == null ?DateTimeDefaultValueTypes.None:(DateTimeDefaultValueTypes)field.DefaultValue,
+                                field.DefaultValue == null ?DateTimeDefaultValueTypes.Null:(DateTimeDefaultValueTypes)field.DefaultValue,
                                 field.Length,
                                 field.NotNull,
                                 field.Unique,
