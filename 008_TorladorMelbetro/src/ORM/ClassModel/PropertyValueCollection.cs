@@ -85,8 +85,8 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// <param name="value">键值对的值</param>
         public void SetValue(ITableField field, object? value)
         {
-            // This does not overwrite: setting an alias that already exists throws like Add.
-            Add(field, value);
+            // Overwrites the value when the alias already exists, otherwise adds it.
+            base[field.ColumnAlias] = value;
         }
 
 
