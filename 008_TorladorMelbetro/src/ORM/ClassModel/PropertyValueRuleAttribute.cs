@@ -88,7 +88,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
             // any message set above.
             if (!string.IsNullOrEmpty(RegularExpress) && !Validate(value, RegularExpress))
                 msg=("值（" + value + "）不符合规则约束（正则表达式）");
-            return result;
+            return result && msg.Length == 0;
         }
 
         public bool Validate(object value, out string msg)
