@@ -78,17 +78,17 @@ namespace Torlador.Melbetro.ORM.Core
             {
                 key = structToken;
             }
-            else if (indexPrefix >= 0 && indexDesc >= 0)
+            else if (indexPrefix >= 0 && indexDesc > indexPrefix)
             {
                 prefix = structToken.Substring(0, indexPrefix);
                 // Example: "ORG:Dept|Department" gives prefix "ORG", key "Dept" and description
-                // "Department". If '|' comes before ':', the length here is negative and Substring
-                // throws.
+                // "Department". If '|' comes before ':', the token is parsed as having no prefix
+                // below.
                 key = structToken.Substring(indexPrefix + 1, indexDesc - indexPrefix - 1);
                 desc = structToken.Substring(indexDesc + 1);
             }
 
-            if (indexPrefix < 0 && indexDesc >= 0)
+            if ((indexPrefix < 0 || indexPrefix > indexDesc) && indexDesc >= 0)
             {
                 // No prefix: "Dept|Department" gives key "Dept" and description "Department".
                 key = structToken.Substring(0, indexDesc);
