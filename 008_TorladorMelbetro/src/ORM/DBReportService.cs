@@ -306,7 +306,7 @@ namespace Torlador.Melbetro.ORM
                     builder.AddParameters(this.RightView.GetDbParameters());
                 }
                 builder.Join(this.JoinType, this.LeftView, this.RightView)
-                        .On(this.leftFieldName, OperatorType.Equal, this.rightFieldName);
+                        .On(this.leftFieldName, this.operatorType, this.rightFieldName);
             }
             //非join视图
             if (_where_expression != null)
@@ -349,7 +349,7 @@ namespace Torlador.Melbetro.ORM
             if (IsJoin)
             {
                 builder.Join(this.JoinType, this.LeftView, this.RightView)
-                        .On(this.leftFieldName, OperatorType.Equal, this.rightFieldName);
+                        .On(this.leftFieldName, this.operatorType, this.rightFieldName);
             }
             //非join视图
             if (_where_expression != null)
