@@ -26,6 +26,17 @@ public class P008Item : BizObjectBase
     public decimal Price { get; set; }
 }
 
+/// <summary>the column name of Number is the alias of Code</summary>
+[Table("P008别名", "p008_alias")]
+public class P008Alias : BizObjectBase
+{
+    [StringType("title", "标题", 1, 50)]
+    public string Code { get; set; }
+
+    [StringType("code", "编号", 2, 50)]
+    public string Number { get; set; }
+}
+
 [Collection(P013App.Name)]
 public class OrmTests
 {
@@ -59,6 +70,15 @@ public class OrmTests
         Assert.Equal(BaseDataType.Numeric, schema.Columns.Single(c => c.ColumnAlias == "Price").DataType);
         // the columns BizObjectBase brings
         Assert.Contains(schema.Columns, c => c.ColumnName == "create_time" && c.DataType == BaseDataType.DateTime);
+    }
+
+    [Fact]
+    public void AColumnNamedLikeAnotherPropertyStaysInTheSchema()
+    {
+        ItemType();
+        var schema = MyType.GetType<P008Alias>().GetTableSchema();
+
+        Assert.Equal(new[] { "title", "code" }, schema.Columns.Where(c => c.ColumnIndex > 0 && c.ColumnIndex < 100).Select(c => c.ColumnName));
     }
 
     [Fact]

@@ -103,9 +103,9 @@ public class TableSchema : ITableSchema
                     // still contributes its index.
                     _index_list.Add(indexAttr);
                 }
-                // A field whose lower-cased column name is already an alias key is reported and
-                // skipped entirely.
-                if (_colsMap_colAlias.ContainsKey(field.ColumnName.ToLower()))
+                // A field whose lower-cased alias is already an alias key is reported and
+                // skipped entirely. Columns read from the database have no alias and are all kept.
+                if (!string.IsNullOrEmpty(field.ColumnAlias) && _colsMap_colAlias.ContainsKey(field.ColumnAlias.ToLower()))
                 {
                     new ExceptionHook<MetaCodes>(
                              MetaCodes.S2007,
