@@ -161,7 +161,7 @@ static class ExpressionExtension
                     // A member read from a closure constant, such as a captured list in
                     // list.Contains(x.Prop), is a value and not a column, so the column is
                     // searched for in the arguments instead.
-                    if (member.Expression.NodeType == ExpressionType.Constant)
+                    if (member.Expression == null || member.Expression.NodeType == ExpressionType.Constant)
                     {
                         member = null;
                     }
