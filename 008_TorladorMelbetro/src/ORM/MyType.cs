@@ -113,7 +113,18 @@ namespace Torlador.Melbetro.ORM
         {
             // The scan runs on a separate thread that nobody joins. The caller returns at once,
             // and exceptions thrown there, including the argument checks, never reach the caller.
-            var thds = new System.Threading.Thread(() => { CacheModelTypes(assemblyName, filePath); });
+            var thds = new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    CacheModelTypes(assemblyName, filePath);
+                }
+                catch (System.Exception e)
+                {
+                    ServicesContainer.GetService<ILogService>(LogService.Default)?
+                        .Error(MetaCodes.S2002, assemblyName, e.Message, "");
+                }
+            });
             thds.Start();
         }
 
