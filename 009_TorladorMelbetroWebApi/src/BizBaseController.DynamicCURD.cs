@@ -79,15 +79,14 @@ namespace Torlador.Melbetro.WebApi
             {
                 if (record.ContainsKey("Key"))
                 {
-                    if ((curdAttr.CURDFlag & ModelCURDFlag.Create) == 0)
+                    if ((curdAttr.CURDFlag & ModelCURDFlag.Update) == 0)
                         return ErrorResult(MetaCodes.W2007);
                 }
-                else if ((curdAttr.CURDFlag & ModelCURDFlag.Update) == 0)
+                else if ((curdAttr.CURDFlag & ModelCURDFlag.Create) == 0)
                 {
                     return ErrorResult(MetaCodes.W2007);
                 }
             }
-            if (type.Owner.FullName.ToLower() != modelType.ToLower())
             {
                 foreach (var item in argument)
                 {
@@ -172,7 +171,6 @@ namespace Torlador.Melbetro.WebApi
             var curdAttr = type.Owner.GetCustomAttribute<CURDAttribute>();
             if (curdAttr is not null && ((curdAttr.CURDFlag & ModelCURDFlag.Update) == 0))
                 return ErrorResult(MetaCodes.W2007);
-            if (type.Owner.FullName.ToLower() != modelType.ToLower())
             {
                 foreach (var item in argument)
                 {
