@@ -73,9 +73,8 @@ namespace Torlador.Melbetro.WebApi.Cache
 
         private string GetKey(HttpRequest request)
         {
-            // The key is the hash of the lower-cased URL, so URLs that differ only in case share
-            // one entry, and unrelated URLs can clash on the same hash.
-            return (request.Url()).ToLower().GetHashCode().ToString();
+            // The key is the full URL, so each distinct URL has its own entry.
+            return request.Url();
         }
 
         /// <summary>
