@@ -179,10 +179,10 @@ public class SessionCacheService : BaseCacheService<ISession>, ISessionCacheServ
     /// <returns>新记录的键</returns>
     public string ResetSession<T>(string key, string host, string referer, string userAgent, int minutes = 30) where T : ISessionData, new()
     {
-        // An unknown key yields an empty string rather than a key, so callers must treat "" as
-        // failure.
+        // An unknown or expired key yields an empty string rather than a key, so callers must
+        // treat "" as failure.
         var s = Get(key);
-        if (s == null)
+        if (s == null || s.ExpireAt <= DateTime.Now)
             return "";
 
         // Data is carried over by reading it as T; if the stored data is not a T, the new session
