@@ -185,7 +185,7 @@ public enum ApiUsingType
     /// 测试接口
     /// </summary>
     [Text("测试接口")]
-    ForTesting = 1,
+    ForTesting = 2,
     /// <summary>
     /// 定制API
     /// </summary>

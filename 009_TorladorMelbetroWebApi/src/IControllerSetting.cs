@@ -16,9 +16,6 @@ namespace Torlador.Melbetro.WebApi
 
         ApiAccessScope AccessScope { get; }
 
-        /// <summary>
-        /// Note that ForDev and ForTesting share the value 1.
-        /// </summary>
         ApiUsingType UsingType { get; }
     }
 }
