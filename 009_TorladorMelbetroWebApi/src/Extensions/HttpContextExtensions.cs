@@ -228,9 +228,13 @@ namespace Torlador.Melbetro.WebApi.Extensions
         public static async Task<IResponseResult> HandleExceptionAsync(this HttpContext context, ExceptionHandleDelegate handler, string sessionId = "")
         {
             IResponseResult response = null;
-            // Unlike the overload above, the session id is passed as given and a missing exception
-            // service is not checked for.
+            // Unlike the overload above, the session id is passed as given.
             IExceptionService _exService = ServicesContainer.GetService<IExceptionService>(null, sessionId);
+            if (_exService == null)
+            {
+                var registInfo = new { RegistMessage = "授权信息：" + ServicesContainer.RegistMessage, ExpireAt = string.IsNullOrEmpty(ServicesContainer.ExpireAt) ? "0000-00-00" : ServicesContainer.ExpireAt };
+                return new ErrorResult<MetaCodes>(MetaCodes.W9999, registInfo, LangCode.Default, new string[] { typeof(IExceptionService).FullName });
+            }
             var exResult = await _exService.HandleAsync(handler);
             if (exResult != null && exResult.HangUp && exResult.ReusltData != null)
             {
