@@ -70,7 +70,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
             // 不含有字典项
             var result = new JsonObject("result", StringFormatType.Lower);
 
-            var list = new List<JsonObject>();
+            var list = new List<object>();
 
             // 是否是数组
             var isArray = true;
@@ -93,7 +93,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
                         result.Set(item, frames);
                     }
 
-                    list.Add(data[item] as JsonObject);
+                    list.Add((object)frames);
 
                     // 数组判断
                     isArray = isArray && int.TryParse(item, out key);
@@ -193,16 +193,16 @@ namespace Torlador.Melbetro.WebApi.Extensions{
             var result = "";
             if ((type & ArgumentNullKeyType.QueryString) == ArgumentNullKeyType.QueryString)
             {
-                var arg = request.Query[(string)null];
+                var arg = request.Query[string.Empty];
                 if (!string.IsNullOrEmpty(arg))
                 {
                     result = arg;
                 }
             }
 
-            if ((type & ArgumentNullKeyType.FormData) == ArgumentNullKeyType.FormData)
+            if ((type & ArgumentNullKeyType.FormData) == ArgumentNullKeyType.FormData && request.HasFormContentType)
             {
-                var arg = request.Form[(string)null];
+                var arg = request.Form[string.Empty];
                 if (!string.IsNullOrEmpty(arg))
                 {
                     result += (result.Length > 0 ? "," : "") + arg;
@@ -242,10 +242,13 @@ namespace Torlador.Melbetro.WebApi.Extensions{
             {
                 try
                 {
-                    using (StreamReader reader = new StreamReader(request.Body))
+                    request.EnableBuffering();
+                    request.Body.Position = 0;
+                    using (StreamReader reader = new StreamReader(request.Body, Encoding.UTF8, true, 1024, true))
                     {
                         result = reader.ReadToEndAsync().GetAwaiter().GetResult();
                     }
+                    request.Body.Position = 0;
                 }
                 // 请求体不可用
                 catch (System.Exception ex)
@@ -389,7 +392,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
             {
                 scheme = request.Scheme;
             }
-            return scheme;
+            return scheme + "://" + GetHost(request);
         }
 
         /// <summary>
