@@ -49,7 +49,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
                     // With no name given, the download takes the file's own name from the path.
                     fileName = Path.GetFileName(filePath);
                 }
-                FileStream fs = new FileStream(filePath, FileMode.Open);
+                FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 // The whole file is loaded into memory, and the int cast limits it to files under
                 // 2 GB.
                 byte[] bytes = new byte[(int)fs.Length];
@@ -59,13 +59,13 @@ namespace Torlador.Melbetro.WebApi.Extensions
                 //通知浏览器下载文件而不是打开
                 response.Headers.Add("Content-Disposition", "attachment; filename=" + HttpUtility.UrlEncode(fileName, System.Text.Encoding.UTF8));
 
-                // These write calls are not awaited, so the method returns before the body has
-                // been flushed or completed.
-                response.BodyWriter.WriteAsync(bytes);
-                response.BodyWriter.FlushAsync();
+                // These write calls are waited on in turn, so the body is flushed and completed
+                // before the method returns.
+                response.BodyWriter.WriteAsync(bytes).GetAwaiter().GetResult();
+                response.BodyWriter.FlushAsync().GetAwaiter().GetResult();
 
-                response.BodyWriter.CompleteAsync();
-                response.CompleteAsync();
+                response.BodyWriter.CompleteAsync().GetAwaiter().GetResult();
+                response.CompleteAsync().GetAwaiter().GetResult();
             }
         }
 
@@ -107,11 +107,11 @@ namespace Torlador.Melbetro.WebApi.Extensions
                 //通知浏览器下载文件而不是打开
                 response.Headers.Add("Content-Disposition", "attachment; filename=" + HttpUtility.UrlEncode(fname, System.Text.Encoding.UTF8));
 
-                response.BodyWriter.WriteAsync(bytes);
-                response.BodyWriter.FlushAsync();
+                response.BodyWriter.WriteAsync(bytes).GetAwaiter().GetResult();
+                response.BodyWriter.FlushAsync().GetAwaiter().GetResult();
 
-                response.BodyWriter.CompleteAsync();
-                response.CompleteAsync();
+                response.BodyWriter.CompleteAsync().GetAwaiter().GetResult();
+                response.CompleteAsync().GetAwaiter().GetResult();
             }
         }
 
@@ -144,11 +144,11 @@ namespace Torlador.Melbetro.WebApi.Extensions
             //通知浏览器下载文件而不是打开
             response.Headers.Add("Content-Disposition", "attachment; filename=" + HttpUtility.UrlEncode(fname, System.Text.Encoding.UTF8));
             
-            response.BodyWriter.WriteAsync(bytes);
-            response.BodyWriter.FlushAsync();
+            response.BodyWriter.WriteAsync(bytes).GetAwaiter().GetResult();
+            response.BodyWriter.FlushAsync().GetAwaiter().GetResult();
 
-            response.BodyWriter.CompleteAsync();
-            response.CompleteAsync();
+            response.BodyWriter.CompleteAsync().GetAwaiter().GetResult();
+            response.CompleteAsync().GetAwaiter().GetResult();
             
         }
 
