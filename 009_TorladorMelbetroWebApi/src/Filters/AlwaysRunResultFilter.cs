@@ -71,9 +71,8 @@ namespace Torlador.Melbetro.WebApi.Filters
                 // only get the formatter.
                 if (_obj.Value is IResponseResult)
                 {
-                    return;
                 }
-                if (_obj.Value is ProblemDetails)
+                else if (_obj.Value is ProblemDetails)
                 {
                     // ProblemDetails, such as model-binding failures, becomes a failed envelope
                     // with code "-1" that names the request URL.
@@ -82,10 +81,13 @@ namespace Torlador.Melbetro.WebApi.Filters
                     return;
                 }
 
-                // Any other value becomes a successful envelope with code "0".
-                var _res = new ObjectResult( new DataResult( "0", true, "", _obj.Value ) );
-                _res.Formatters.Add( new SystemTextJsonOutputFormatter( _jsonOption ) );
-                context.Result = _res;
+                else
+                {
+                    // Any other value becomes a successful envelope with code "0".
+                    var _res = new ObjectResult( new DataResult( "0", true, "", _obj.Value ) );
+                    _res.Formatters.Add( new SystemTextJsonOutputFormatter( _jsonOption ) );
+                    context.Result = _res;
+                }
             }
 
             //响应数据加密
@@ -177,7 +179,13 @@ namespace Torlador.Melbetro.WebApi.Filters
                             new Hook.ExceptionHook<MetaCodes>( MetaCodes.W2008, exp.Message ).Submit(
                                 Torlador.Melbetro.Exception.OperationType.CommitAndError );
                         }
-                        await _exService.HandleAsync();
+                        try
+                        {
+                            if (_exService != null) await _exService.HandleAsync();
+                        }
+                        catch (System.Exception)
+                        {
+                        }
                     } )
                     { IsBackground = true }.Start();
                 }
