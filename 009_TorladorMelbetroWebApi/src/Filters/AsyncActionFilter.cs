@@ -97,7 +97,7 @@ namespace Torlador.Melbetro.WebApi.Filters
                 baseController.InitialAsync( _apiServiceNotation, _apiServiceNotation.IsCheckToken( _apiControllerSetting ), _apiServiceNotation.IsCheckAppAuthorization( _apiControllerSetting ) );
             }
             // The action runs only when no earlier step has set a result.
-            await next();
+            var _executedContext = await next();
 
             var _token = context.HttpContext.GetRequestToken();
             // Errors recorded while the action ran replace its result, and the executed hooks are
@@ -105,7 +105,7 @@ namespace Torlador.Melbetro.WebApi.Filters
             var _executedHandleResult = await context.HttpContext.HandleExceptionAsync( _token );
             if (_executedHandleResult != null)
             {
-                context.Result = new ObjectResult( _executedHandleResult );
+                _executedContext.Result = new ObjectResult( _executedHandleResult );
                 return;
             }
             var _executedAopFuncList = aopFactoryService.GetActionExecutedAsyncAopList( context );
