@@ -129,6 +129,8 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
                 // The loop ends only when the socket leaves the Open state or a Close frame
                 // arrives; after a failed receive it retries, so a socket that stays Open while
                 // ReceiveAsync keeps throwing keeps this loop running.
+                try
+                {
                 while (webSocket.State == WebSocketState.Open)
                 {
                     // Each pass opens its own capture, and every path out of the pass commits it.
@@ -171,9 +173,15 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
                         break;//退出继续接收消息的循环，就会结束这个连接的后端引用
                     }
 
-                    // Each receive is parsed on its own, so a message longer than 4096 bytes or
-                    // split across frames is parsed in pieces; EndOfMessage is not checked.
-                    MessageEntity receiveMsg = MessageEntity.Parse(bufferSegment.Slice(0, receiveResult.Count).ToArray(), MessageFromHostType.Client);
+                    // Receives are gathered until EndOfMessage, so a long or fragmented message
+                    // is parsed whole.
+                    List<byte> messageBytes = new(bufferSegment.Slice(0, receiveResult.Count));
+                    while (!receiveResult.EndOfMessage)
+                    {
+                        receiveResult = await webSocket.ReceiveAsync(bufferSegment, CancellationToken.None);
+                        messageBytes.AddRange(bufferSegment.Slice(0, receiveResult.Count));
+                    }
+                    MessageEntity receiveMsg = MessageEntity.Parse(messageBytes.ToArray(), MessageFromHostType.Client);
                     receiveMsg.FromIp = clientIp;
                     logger!.Info(MetaCodes.Info_WebSocketReceivedMessage, receiveMsg.ToString());
 
@@ -193,9 +201,13 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
 
                     receiveResult = null;
                 }
-                // Runs after a Close frame or once the state is no longer Open; an exception
-                // thrown elsewhere in the loop would skip it.
+                }
+                finally
+                {
+                // Runs after a Close frame, once the state is no longer Open, or when the loop
+                // throws.
                 _serverService.RemoveClientMessageChannel(sendChannel.ChannelName);
+                }
             });
         }
     }
