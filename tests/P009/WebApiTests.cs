@@ -5,8 +5,13 @@ using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Text.Json;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Tests.P013;
+using Tests.P017;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Message;
 using Torlador.Melbetro.WebApi;
 using Torlador.Melbetro.WebApi.Extensions;
 using Torlador.Melbetro.WebApi.Session;
@@ -181,5 +186,24 @@ public class WebApiTests : IClassFixture<P009Server>
 
         Assert.Equal(first, _server.Get("P009Test/Counter").GetProperty("data").GetInt32());
         Assert.Equal(first + 1, _server.Get("P009Test/Counter?other=1").GetProperty("data").GetInt32());
+    }
+}
+
+/// <summary>
+/// The program's WebSocket message server (009 WebSockesMessageServerManageMiddleware) with the client channel of P017Bus.
+/// </summary>
+[Collection(P013App.Name)]
+public class WebSocketMiddlewareTests : IClassFixture<P017Bus>
+{
+    [Fact]
+    public async Task AMessageLongerThanOneReceiveReachesItsSubscriber()
+    {
+        var text = new string('w', 6000);
+        var note = new MessageEntity(new P017Note { Text = text }, MessageFromHostType.Client);
+        var request = new MessageEntity(MessageFromHostType.Client).SetBodyString(Guid.NewGuid().ToString(), "Torlador.Melbetro.Message.ClientPublishMessageRequestMessage",
+            new JsonObject { ["MessageEntity"] = MessageEntity.ToBase64(note), ["PublishPolicy"] = MessagePublishPolicy.All });
+        await ServicesContainer.GetService<IClientMessageSendChannelHubService>().GetChannel("p017_ws").SendAsync(request);
+
+        await P017Received.Wait(text);
     }
 }

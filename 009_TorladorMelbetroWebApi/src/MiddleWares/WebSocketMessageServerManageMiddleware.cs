@@ -121,6 +121,8 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
             IMessageSendChannel sendChannel = _serverService.AddClientMessageChannel(requestId, webSocket, app, _serverService.MessageEncypt);
 
             MessageEntity connectMsg = new MessageEntity(_serverService.GetClientConnectedMessage("None", sendChannel), MessageFromHostType.Server, BodyFormatType.Json);
+            try
+            {
             // The welcome message is sent before any client message is read.
             await sendChannel.SendAsync(connectMsg);
             // Awaited so the request stays alive for the whole connection. The socket is only
@@ -135,18 +137,25 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
                         var buffer = new byte[1024 * 4];
                         var buff = new ArraySegment<byte>(buffer);
                         WebSocketReceiveResult result = null;
+                        var received = new System.IO.MemoryStream();
                         try
                         {
                             // After a receive error the result stays null and the loop goes on
                             // while the socket still reports Open.
-                            result = await webSocket.ReceiveAsync(new ArraySegment<byte>(buffer), System.Threading.CancellationToken.None);
+                            do
+                            {
+                                result = await webSocket.ReceiveAsync(new ArraySegment<byte>(buffer), System.Threading.CancellationToken.None);
+                                received.Write(buffer, 0, result.Count);
+                            } while (!result.EndOfMessage);
                         }
                         catch (WebSocketException wex)
                         {
+                            result = null;
                             logger.Error(MetaCodes.W4001, wex.WebSocketErrorCode.ToString());
                         }
                         catch (Exception ex)
                         {
+                            result = null;
                             logger.Error(MetaCodes.W4001, ex.ToString());
                         }
                         //close
@@ -162,7 +171,7 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
                                 break;
                             }
 
-                            MessageEntity msg = MessageEntity.Parse(buff.Slice(0, result.Count).ToArray(), MessageFromHostType.Client);
+                            MessageEntity msg = MessageEntity.Parse(received.ToArray(), MessageFromHostType.Client);
                             msg.FromIp = fromIp;
                             logger.Info(MetaCodes.Info_WebSocketReceivedMessage, msg.ToString());
 
@@ -172,10 +181,14 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
                         logger.CommitCapture();
                         result = null;
                     }
-                    // Runs for both a normal close and a socket that stopped being Open, so the
-                    // channel never outlives the connection.
-                    _serverService.RemoveClientMessageChannel(sendChannel.ChannelName);
                 });
+            }
+            finally
+            {
+                // Runs for a normal close, a socket that stopped being Open and an error, so the
+                // channel never outlives the connection.
+                _serverService.RemoveClientMessageChannel(sendChannel.ChannelName);
+            }
         }
     }
 
