@@ -32,14 +32,13 @@ public class Events : IApiAopService
     [ApiAopActionName("handle", ApiAopActionExecuteType.Executed)]
     public void Handle(ActionExecutedContext context)
     {
-        // Cast throws if the before-handler did not run for this request, because it registers
+        // The item is absent if the before-handler did not run for this request, because it registers
         // under "aop/ctrl/init" while this reads from "aop/ctrl/handle"; a request hits only one
         // of those paths.
-        var init = (int)context.HttpContext.Items["init"];
-        if (init == 1)
+        var init = context.HttpContext.Items["init"] as int?;
+        if (init == 1 && context.Exception == null)
         {
-            // Replaces whatever the action returned; result carries the exception text when the
-            // action threw, otherwise null.
+            // Replaces whatever the action returned when the action did not throw; result is null.
             context.Result = new ObjectResult(new {code = 200, msg = "操作成功" , result = context.Exception == null ? null : context.Exception.ToString()  });
         }
     }
@@ -74,7 +73,7 @@ public class AopTypeEvents : IApiAopService
     [ApiAopActionName("handle", ApiAopActionExecuteType.Executed)]
     public void Handle(ActionExecutedContext context)
     {
-        var init = (int)context.HttpContext.Items["init"];
+        var init = context.HttpContext.Items["init"] as int?;
         if (init == 1)
         {
             // Unlike Events, this result omits any exception details.
