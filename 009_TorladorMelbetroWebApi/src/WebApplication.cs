@@ -376,7 +376,7 @@ namespace Torlador.Melbetro.WebApi
                         }
                         if (service.LifeScope == ServiceLifeScope.Transient)
                         {
-                            services.AddTransient(provider => service);
+                            services.AddTransient(type, provider => service);
                         }
                     }
 
