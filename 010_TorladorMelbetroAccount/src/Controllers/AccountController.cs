@@ -407,6 +407,10 @@ namespace Torlador.Melbetro.Account.Controllers
                 return NoSessionRequest();
             }
             var auth = GetObject<AccountAppAuth>(obj => obj.OpenId == session.OpenId && obj.UnionAppId == app.AppId);
+            if (auth == null)
+            {
+                return LogError(ResultCode.CurrentAppNoAuth, "UnionAppId:" + app.AppId);
+            }
             Models.Account account = GetObject<Models.Account>(auth.AccountId);
             account.Telephone = telephoneNo;
             account.SetState(ObjectStateType.Modify);
