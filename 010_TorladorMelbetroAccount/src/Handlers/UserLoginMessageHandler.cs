@@ -87,9 +87,10 @@ namespace Torlador.Melbetro.Account.Handlers
                             else if (message.Method == LoginMethod.Captcha)
                             {
                                 // The captcha is looked up by app, usage, phone number and host
-                                // key. CheckCaptcha is passed true.
+                                // key, and counts only for the account's own phone number.
+                                // CheckCaptcha is passed true.
                                 var scap = accountService.GetCaptcha(unapp, usageType, message.PhoneNumber, message.HostKey);
-                                success = accountService.CheckCaptcha(scap, message.Captcha, true);
+                                success = account.PhoneNumber == message.PhoneNumber && accountService.CheckCaptcha(scap, message.Captcha, true);
                             }
                             else
                                 success = false;
