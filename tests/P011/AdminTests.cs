@@ -87,6 +87,12 @@ public class AdminTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void AFieldForAnUnknownPageAnswersObjectNotExists()
+    {
+        Assert.Equal("ObjectNotExists", Post("Page/AddFormField?pageNo=no-such-page", ("name", "title"), ("text", "标题"), ("sortIndex", "1")).GetProperty("code").GetString());
+    }
+
+    [Fact]
     public void TheSessionListAnswersAPage()
     {
         // the in-memory session provider of the program lists no sessions (009 MemoryCacheProvider.GetList)

@@ -74,6 +74,8 @@ namespace Torlador.Melbetro.Admin.Controllers
             string authorization = this.GetRequestAuthorization();
             string unappId = GetUnionAppId(authorization);
             Page page = GetObject<Page>(p => p.UnionAppId == unappId && p.PageNO == pageNo);
+            if (page == null)
+                return ObjectNotExists<Page>();
             return GetObject<PageConfig>(p => p.PageId == page.Id);
         }
 
@@ -106,6 +108,8 @@ namespace Torlador.Melbetro.Admin.Controllers
             string authorization = this.GetRequestAuthorization();
             string unappId = GetUnionAppId(authorization);
             Page page = GetObject<Page>(p => p.UnionAppId == unappId && p.PageNO == pageNo);
+            if (page == null)
+                return ObjectNotExists<Page>();
             PageFormField pff = GetObject<PageFormField>(p => p.PageId == page.Id && p.Name == name);
             if (pff == null)
             {
@@ -162,6 +166,8 @@ namespace Torlador.Melbetro.Admin.Controllers
             string authorization = this.GetRequestAuthorization();
             string unappId = GetUnionAppId(authorization);
             Page page = GetObject<Page>(p => p.UnionAppId == unappId && p.PageNO == pageNo);
+            if (page == null)
+                return ObjectNotExists<Page>();
             PageGridColumn pgc = GetObject<PageGridColumn>(p => p.PageId == page.Id && p.Name == name);
             if (pgc == null)
             {
@@ -211,6 +217,8 @@ namespace Torlador.Melbetro.Admin.Controllers
             string authorization = this.GetRequestAuthorization();
             string unappId = GetUnionAppId(authorization);
             Page page = GetObject<Page>(p => p.UnionAppId == unappId && p.PageNO == pageNo);
+            if (page == null)
+                return ObjectNotExists<Page>();
             PageSearchColumn psc = GetObject<PageSearchColumn>(p => p.PageId == page.Id && p.Name == name);
             if (psc == null)
             {
