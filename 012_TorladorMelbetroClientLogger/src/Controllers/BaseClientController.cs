@@ -124,9 +124,9 @@ public abstract class BaseClientController : BaseController
                                  [FromForm] long logTime, [FromForm] RequestJson[] logData)
     {
         var info = HttpContext.Request.GetClientInfo(GetAccessToken());
-        // This passes PageAction with PageActionType.None, and the loop handles that pair in the
-        // branch that writes no entry.
-        await LogSaveThreadAsync(info, title, url, referrer, platform, availHeight, availWidth, vendor, logTime, user, ClientLogType.PageAction, PageActionType.None, logData);
+        // This passes PageAction with PageActionType.Debug, so the loop writes a debug entry for
+        // each item.
+        await LogSaveThreadAsync(info, title, url, referrer, platform, availHeight, availWidth, vendor, logTime, user, ClientLogType.PageAction, PageActionType.Debug, logData);
         return new UsefulData();
     }
     /// <summary>
@@ -152,9 +152,9 @@ public abstract class BaseClientController : BaseController
                                  [FromForm] long logTime, [FromForm] RequestJson[] logData)
     {
         var info = HttpContext.Request.GetClientInfo(GetAccessToken());
-        // This passes PageAction with PageActionType.None, so it reaches the same no-entry branch
-        // of the loop.
-        await LogSaveThreadAsync(info, title, url, referrer, platform, availHeight, availWidth, vendor, logTime, user, ClientLogType.PageAction, PageActionType.None, logData);
+        // This passes PageAction with PageActionType.Info, so the loop writes an info entry for
+        // each item.
+        await LogSaveThreadAsync(info, title, url, referrer, platform, availHeight, availWidth, vendor, logTime, user, ClientLogType.PageAction, PageActionType.Info, logData);
         return new UsefulData();
     }
     /// <summary>
@@ -180,9 +180,9 @@ public abstract class BaseClientController : BaseController
                                  [FromForm] long logTime, [FromForm] RequestJson[] logData)
     {
         var info = HttpContext.Request.GetClientInfo(GetAccessToken());
-        // This passes PageAction with PageActionType.None, so it reaches the same no-entry branch
-        // of the loop.
-        await LogSaveThreadAsync(info, title, url, referrer, platform, availHeight, availWidth, vendor, logTime, user, ClientLogType.PageAction, PageActionType.None, logData);
+        // This passes PageAction with PageActionType.Warn, so the loop writes a warning entry for
+        // each item.
+        await LogSaveThreadAsync(info, title, url, referrer, platform, availHeight, availWidth, vendor, logTime, user, ClientLogType.PageAction, PageActionType.Warn, logData);
         return new UsefulData();
     }
     /// <summary>
@@ -208,9 +208,9 @@ public abstract class BaseClientController : BaseController
                                  [FromForm] long logTime, [FromForm] RequestJson[] logData)
     {
         var info = HttpContext.Request.GetClientInfo(GetAccessToken());
-        // This passes PageAction with PageActionType.None, so it reaches the same no-entry branch
-        // of the loop.
-        await LogSaveThreadAsync(info, title, url, referrer, platform, availHeight, availWidth, vendor, logTime, user, ClientLogType.PageAction, PageActionType.None, logData);
+        // This passes PageAction with PageActionType.Error, so the loop writes an error entry for
+        // each item.
+        await LogSaveThreadAsync(info, title, url, referrer, platform, availHeight, availWidth, vendor, logTime, user, ClientLogType.PageAction, PageActionType.Error, logData);
         return new UsefulData();
     }
     /// <summary>
