@@ -112,9 +112,9 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
         {
             var clientInfo = HttpContext.Request.GetClientInfo(GetAccessToken());
 
-            // Debug, Info, Warn and Error all pass PageAction with PageLogType.None. The action
-            // name alone does not choose the level used when saving.
-            LogSaveThreadAsync(clientInfo, title, url, referrer, logTime, user, ClientLogType.PageAction, PageLogType.None, logData);
+            // Debug, Info, Warn and Error all pass PageAction with the PageLogType named after the
+            // action. The action name chooses the level used when saving.
+            LogSaveThreadAsync(clientInfo, title, url, referrer, logTime, user, ClientLogType.PageAction, PageLogType.Debug, logData);
 
             return Succeed();
         }
@@ -137,7 +137,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
         {
             var clientInfo = HttpContext.Request.GetClientInfo(GetAccessToken());
 
-            LogSaveThreadAsync(clientInfo, title, url, referrer, logTime, user, ClientLogType.PageAction, PageLogType.None, logData);
+            LogSaveThreadAsync(clientInfo, title, url, referrer, logTime, user, ClientLogType.PageAction, PageLogType.Info, logData);
 
             return Succeed();
         }
@@ -159,7 +159,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
         {
             var clientInfo = HttpContext.Request.GetClientInfo(GetAccessToken());
 
-            LogSaveThreadAsync(clientInfo, title, url, referrer, logTime, user, ClientLogType.PageAction, PageLogType.None, logData);
+            LogSaveThreadAsync(clientInfo, title, url, referrer, logTime, user, ClientLogType.PageAction, PageLogType.Warn, logData);
 
             return Succeed();
         }
@@ -181,7 +181,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
         {
             var clientInfo = HttpContext.Request.GetClientInfo(GetAccessToken());
 
-            LogSaveThreadAsync(clientInfo, title, url, referrer, logTime, user, ClientLogType.PageAction, PageLogType.None, logData);
+            LogSaveThreadAsync(clientInfo, title, url, referrer, logTime, user, ClientLogType.PageAction, PageLogType.Error, logData);
 
             return Succeed();
         }
