@@ -92,6 +92,23 @@ public class ClientLoggerTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void APageTimingIsSavedWithItsRequestAndBlankScreenTimes()
+    {
+        var user = NewMessage();
+        Assert.True(Post("ClientLog/PageTiming", ("user", user), ("logTime", "1760000000000"), ("logData[navigationStart]", "1000"),
+            ("logData[domainLookupStart]", "1100"), ("logData[domainLookupEnd]", "1120"), ("logData[requestStart]", "1200"),
+            ("logData[responseStart]", "1300"), ("logData[responseEnd]", "1450")).GetProperty("success").GetBoolean());
+
+        using var connection = new MySqlConnection(Db);
+        connection.Open();
+        var command = new MySqlCommand("select concat(request_duration, ' ', white_duration) from log_p_timing where op_user = @u", connection);
+        command.Parameters.AddWithValue("@u", user);
+        for (var i = 0; i < 50 && command.ExecuteScalar() == null; i++) Thread.Sleep(100);
+        // the request lasts from its start to the response's end, the blank screen from the navigation to the first byte
+        Assert.Equal("250 300", command.ExecuteScalar());
+    }
+
+    [Fact]
     public void ThePageLogLevelSwitchDecidesWhichLogsAreKept()
     {
         // the program starts the plug-in with the page levels Warn and Error

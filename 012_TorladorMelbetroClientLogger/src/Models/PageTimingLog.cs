@@ -222,8 +222,8 @@ public class PageTimingLog : ClientLogBase
     [Text("request请求耗时")]
     public long RequestDuration
     {
-        // This uses the same two fields as DnsDuration, so it always equals DnsDuration.
-        get => DomainLookupEnd - DomainLookupStart;
+        // RequestStart 200 and ResponseEnd 450 gives 250.
+        get => ResponseEnd - RequestStart;
     }
 
     /// <summary>
@@ -246,8 +246,8 @@ public class PageTimingLog : ClientLogBase
     [Text("白屏时间")]
     public long WhiteDuration
     {
-        // This uses the same DNS fields, so it always equals DnsDuration.
-        get => DomainLookupEnd - DomainLookupStart;
+        // Measured from NavigationStart to the first response byte.
+        get => ResponseStart - NavigationStart;
     }
 
     /// <summary>
