@@ -210,8 +210,7 @@ namespace Torlador.Melbetro.ClientLogger.Models
 		{
 			// Pre-increment makes the first value after a reset "1", not "0". For example, after
 			// ResetIndex three calls return "1", "2", "3".
-			index++;
-			return	index.ToString();
+			return	System.Threading.Interlocked.Increment(ref index).ToString();
 		}
 
 	}
