@@ -28,7 +28,7 @@ public class ContentTypesContainer
         // Every entry goes through TryAdd, which leaves an existing key untouched and returns
         // false instead of throwing. When an extension appears more than once, the earliest line
         // wins and later ones have no effect. For example, ".tif" keeps "application/x-tif" and
-        // the two later "image/tiff" lines are ignored. ".jpg" keeps "application/x-jpg", ".png"
+        // the two later "image/tiff" lines are ignored. ".jpg" keeps "image/jpeg", ".png"
         // keeps "image/png" and ".ico" keeps "application/x-ico". To change the type for an
         // extension, edit its first occurrence or remove the earlier one; adding a new line below
         // does nothing.
@@ -93,7 +93,7 @@ public class ContentTypesContainer
         // This is the first ".jpg" entry, so its value is the one returned. The later ".jpg" to
         // "image/jpeg" line is skipped by TryAdd. Likewise, ".jpe" resolves to "image/jpeg" here,
         // and its later entry is skipped.
-        _mapping.TryAdd(".jpg", "application/x-jpg");
+        _mapping.TryAdd(".jpg", "image/jpeg");
         _mapping.TryAdd(".jsp", "text/html");
         _mapping.TryAdd(".lar", "application/x-laplayer-reg");
         _mapping.TryAdd(".lavs", "audio/x-liquid-secure");
