@@ -55,4 +55,22 @@ public class RegistryTests
         Assert.Same(service, ServicesContainer.GetService<IP013GreetService>(null, "p013-session"));
         ServicesContainer.DestroySession();
     }
+
+    [Fact]
+    public void StreamAndBase64HelpersCopyTheWholeContent()
+    {
+        var service = new P013GreetService("streams");
+        var bytes = Enumerable.Range(0, 3000).Select(i => (byte)i).ToArray();
+        var source = new MemoryStream(bytes) { Position = 1500 };
+        var clone = Task.Run(() => service.CloneStream(source));
+        Assert.True(clone.Wait(5000));
+        Assert.Equal(bytes, ((MemoryStream)clone.Result).ToArray());
+
+        // a shorter content replaces a longer file instead of leaving its tail
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, "0123456789");
+        service.Base64ToFile(Convert.ToBase64String(new byte[] { 65, 66 }), file);
+        Assert.Equal("AB", File.ReadAllText(file));
+        File.Delete(file);
+    }
 }

@@ -206,9 +206,9 @@ namespace Torlador.Melbetro.Core
             {
                 case ServiceLifeScope.Sington:
                     // Sington data lives in one static table shared by every instance and
-                    // subclass; Hashtable.Add throws if the lowered, trimmed key is already
-                    // present, so clear the key before setting it again.
-                    _singtonContext.Add(keyLower, data);
+                    // subclass; setting a lowered, trimmed key that is already present replaces
+                    // its value.
+                    _singtonContext[keyLower] = data;
                     break;
 
                 case ServiceLifeScope.Session:
@@ -694,7 +694,7 @@ namespace Torlador.Melbetro.Core
         {
             encoding = encoding ?? Encoding.UTF8;
             // 要模拟提交数据首先需要将数据转换为byte[]
-            var d = Encoding.UTF8.GetBytes((data ?? "").ToString());
+            var d = encoding.GetBytes((data ?? "").ToString());
 
             return await HttpRequestAsync(url, method, new MemoryStream(d), timeout, contentType, encoding, headers);
         }
@@ -870,7 +870,7 @@ namespace Torlador.Melbetro.Core
                 //将字符串转成字节，转成内存流
                 MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(base64String.Replace(' ', '+')));
                 //用FileStream写入
-                FileStream fileStream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write);
+                FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
 
                 var buffer = memoryStream.ToArray();
                 fileStream.Write(buffer, 0, buffer.Length);
@@ -939,6 +939,7 @@ namespace Torlador.Melbetro.Core
 
             int bufferSize = 1024; // 每次复制的字节数
             int bytesRead = 0; // 每次实际读取的字节数
+            source.Position = 0;
             //如果源流的长度大于1KB
             if (bufferSize < source.Length)
             {
@@ -949,7 +950,7 @@ namespace Torlador.Melbetro.Core
                 {
                     bytesRead = source.Read(buffer, 0, bufferSize); // 从源流中读取数据
                     source.Flush();
-                    memoryStream.Write(buffer, 0, bufferSize); // 将数据写入目标流
+                    memoryStream.Write(buffer, 0, bytesRead); // 将数据写入目标流
                     memoryStream.Flush();
                     memoryStream.Position = source.Position;
                     remainingBytes += bytesRead; // 更新已复制的字节数
@@ -959,7 +960,7 @@ namespace Torlador.Melbetro.Core
                 int remainingBytesCount = (int)(source.Length - remainingBytes);
                 bytesRead = source.Read(buffer, 0, remainingBytesCount);
                 source.Flush();
-                memoryStream.Write(buffer, 0, remainingBytesCount);
+                memoryStream.Write(buffer, 0, bytesRead);
                 memoryStream.Flush();
             }
             else
