@@ -88,8 +88,8 @@ namespace Torlador.Melbetro.Core
                 case TypeCode.DateTime:
                     return BaseDataType.DateTime;
 
-                // Decimal and Double count as Numeric, but Single is grouped with Int below, so a
-                // float is treated as an integer kind.
+                // Decimal and Double count as Numeric, and Single is also Numeric below, so a
+                // float is treated as a numeric kind.
                 case TypeCode.Decimal:
                 case TypeCode.Double:
                     return BaseDataType.Numeric;
@@ -103,7 +103,7 @@ namespace Torlador.Melbetro.Core
                     return BaseDataType.Int;
 
                 case TypeCode.Single:
-                    return BaseDataType.Int;
+                    return BaseDataType.Numeric;
 
                 case TypeCode.String:
                     return BaseDataType.String;
