@@ -320,7 +320,7 @@ namespace Torlador.Melbetro.Core
                     {
                         NumberHandling = JsonNumberHandling.AllowReadingFromString | JsonNumberHandling.WriteAsString,
                     };
-                    result = JsonSerializer.Deserialize<T>(item.ToString(), _opt);
+                    result = JsonSerializer.Deserialize<T>(((JsonElement)item).GetRawText(), _opt);
                 }
                 else
                     result = ResponeJson.Get<T>(dataMember);
