@@ -19,5 +19,8 @@ public class JavaScriptEngineTests
         data.Add("items", new[] { "x", "y" });
         Assert.Equal("<b>Ann</b><i>x</i><i>y</i>",
             engine.RenderHtmlTemplate("<b>{{=name}}</b><% for (var k = 0; k < items.length; k++) { %><i><%=items[k]%></i><% } %>", data));
+        // an apostrophe in the text and the double-brace statement form
+        Assert.Equal("Ann's x y ",
+            engine.RenderHtmlTemplate("{{=name}}'s {{ for (var k = 0; k < items.length; k++) { }}{{=items[k]}} {{ } }}", data));
     }
 }

@@ -208,7 +208,7 @@ namespace Torlador.Melbetro.Template
                 var input = tplCode;
                 var kvEncoder = new List<KeyValuePair<string, string>>();
                 kvEncoder.Add(new KeyValuePair<string, string>("\\", "\\\\"));
-                kvEncoder.Add(new KeyValuePair<string, string>("'", "''"));
+                kvEncoder.Add(new KeyValuePair<string, string>("'", "\\'"));
                 kvEncoder.Add(new KeyValuePair<string, string>("\n", "\\n"));
                 kvEncoder.Add(new KeyValuePair<string, string>("\r", "\\r"));
                 kvEncoder.Add(new KeyValuePair<string, string>("\u2028", "\\u2028"));
@@ -238,13 +238,13 @@ namespace Torlador.Melbetro.Template
                 });
                 input = Regex.Replace(input, reg2, delegate (Match match)
                 {
-                    return (match.Value.Substring(2, match.Value.Length - 4)).Replace("&lt;", "<").Replace("&rt;", ">");
+                    return ("';" + match.Value.Substring(2, match.Value.Length - 4) + "p+='").Replace("&lt;", "<").Replace("&rt;", ">");
                 });
 
-                var runCode = @"renderTpl = function(json){var data = JSON.parse(json);var p = ''; try{with(data){p += '" + input.Replace("\\n", "") + "';}}catch(err){p='render template failed:' + err.message;Console.WriteLine(err.message);Console.WriteLine(data);}return p;}";
-                Engine.Execute(runCode);
+                var runCode = @"(function(json){var data = JSON.parse(json);var p = ''; try{with(data){p += '" + input.Replace("\\n", "").Replace("&lt;", "<").Replace("&rt;", ">") + "';}}catch(err){p='render template failed:' + err.message;Console.WriteLine(err.message);Console.WriteLine(data);}return p;})";
+                dynamic renderFn = Engine.Evaluate(runCode);
 
-                dynamic resultx = Engine.Script.renderTpl(tplData==null||tplData.Count==0? "{}" :  tplData.ToString());
+                dynamic resultx = renderFn(tplData==null||tplData.Count==0? "{}" :  tplData.ToString());
                 result = resultx == null ? "" : resultx.ToString();
             }
 
@@ -261,7 +261,7 @@ namespace Torlador.Melbetro.Template
             }
 
 
-            return result.Replace("\\n", "").Replace("&lt;", "<").Replace("&rt;", ">");
+            return result.Replace("\\n", "");
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace Torlador.Melbetro.Template
             var result = await HttpGetAsync(tplUrl);
             if (result.Success)
             {
-                return RenderTextTemplate(result.Respone.Replace("<", "&lt;").Replace(">", "&rt;"), tplData).Replace("&lt;", "<").Replace("&rt;", ">");
+                return RenderTextTemplate(result.Respone, tplData);
             }
             return "";
         }
