@@ -213,7 +213,7 @@ namespace Torlador.Melbetro.Core
                 {
                     if (!toUnioncode)
                     {
-                        return "\"" + _valueObj.ToString() + "\"";
+                        return System.Text.Json.JsonSerializer.Serialize(_valueObj, new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
                     }
                     else
                     {
