@@ -61,7 +61,7 @@ namespace Torlador.Melbetro.Core
                 return (T)this[format_key];
             }
             if (typeof(T) == typeof(JsonObject)
-                && this[format_key].GetType() == typeof(Dictionary<string,object>))
+                && this[format_key]?.GetType() == typeof(Dictionary<string,object>))
             {
                 this[format_key] = new JsonObject((Dictionary<string, object>)this[format_key]);
             }
