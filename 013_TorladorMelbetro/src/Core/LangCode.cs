@@ -28,7 +28,7 @@ public enum LangCode
     zh_MO,
     zh_SG,
     zh_TW,
-    [Value("cn")]
+    [Value("en")]
     en,
     en_AU,
     en_BZ,
