@@ -28,7 +28,7 @@ namespace Torlador.Melbetro.Core
         {
             var success = true;
             var msg = "";
-            if (value == null)
+            if (value == null || (rule.NotEmpty && string.IsNullOrWhiteSpace(value.ToString())))
             {
                 if (rule.NotEmpty)
                 {
