@@ -105,7 +105,7 @@ namespace Torlador.Melbetro.Extensions
             {
                 return (T?)value;
             }
-            switch (Type.GetTypeCode(typeof(T)))
+            switch (Type.GetTypeCode(Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T)))
             {
                 case TypeCode.Boolean:
                     value = element.GetBoolean();
