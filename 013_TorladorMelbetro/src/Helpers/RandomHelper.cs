@@ -23,7 +23,7 @@ namespace Torlador.Melbetro.Helpers
                 return indexs;
             }
 
-            System.Random r = new System.Random(1);
+            System.Random r = new System.Random();
             List<int> indexs2 = new List<int>();
             while (indexs2.Count < count)
             {
