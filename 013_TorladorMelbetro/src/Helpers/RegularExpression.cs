@@ -63,10 +63,10 @@ namespace Torlador.Melbetro.Helpers
         [Value("^\\w+([-+.]\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*$")]
         Email = 9,
         /// <summary>
-        /// "验证InternetURL："^http(s)://([\\w-]+\\.)+[\\w-]+(/[\\w-./?%&=]*)?$";
+        /// "验证InternetURL："^http(s)?://([\\w-]+\\.)+[\\w-]+(/[\\w-./?%&=]*)?$";
         /// </summary>        
         [Text("验证InternetURL", LangCode.zh_CN)]
-        [Value("^http(s)://([\\w-]+\\.)+[\\w-]+(/[\\w-./?%&=]*)?$")]
+        [Value("^http(s)?://([\\w-]+\\.)+[\\w-]+(/[\\w-./?%&=]*)?$")]
         URL = 10,
         /// <summary>
         /// 验证电话号码："^(\\(\\d{3,4}\\)|\\d{3,4}-)?\\d{7,8}$"正确格式为："XXX-XXXXXXX"、"XXXX-XXXXXXXX"、"XXX-XXXXXXX"、"XXX-XXXXXXXX"、"XXXXXXX"和"XXXXXXXX";
