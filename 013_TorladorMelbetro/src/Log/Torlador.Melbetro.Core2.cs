@@ -117,6 +117,8 @@ namespace Torlador.Melbetro.Log {
 
         public string LogSavePath { get; private set; }
 
+        private string logFilePrefix = "";
+
 
         /// <summary>
         /// Priority is already set by the chained constructor; setting it again here changes
@@ -272,11 +274,11 @@ namespace Torlador.Melbetro.Log {
 
         /// <summary>
         /// With no LogSavePath set, the first call stores the entry assembly's folder (or the
-        /// executing assembly's) in LogSavePath. The file-name prefix is set only on that call, so
-        /// later files lose it. When no location is found, "./" and "unittest" are used.
+        /// executing assembly's) in LogSavePath. The file-name prefix found on that call is kept
+        /// for later files. When no location is found, "./" and "unittest" are used.
         /// </summary>
         private string GetLogFilePath(int year, int month, int day, LogSource type) {
-            string text = "";
+            string text = logFilePrefix;
             if (string.IsNullOrEmpty(LogSavePath)) {
                 System.Reflection.Assembly entryAssembly = System.Reflection.Assembly.GetEntryAssembly();
                 string text2 = ((entryAssembly != null) ? entryAssembly.Location : "");
@@ -291,6 +293,7 @@ namespace Torlador.Melbetro.Log {
                     LogSavePath = System.IO.Path.GetDirectoryName(text2);
                     text = System.IO.Path.GetFileName(text2);
                 }
+                logFilePrefix = text;
             }
             // For example, 2024, 3, 7 gives "20240307", and the file becomes
             // "20240307_App.dllOperationLog.Txt".
