@@ -89,11 +89,12 @@ namespace Torlador.Melbetro.Message {
 
         /// <summary>
         /// Drains until the queue reports empty, including items enqueued during processing; a null
-        /// dequeue is skipped. If a handler or the callback throws, the working flag stays true,
-        /// and enqueues will no longer wake the sleeper.
+        /// dequeue is skipped. If a handler or the callback throws, the working flag is cleared
+        /// before the exception propagates, so enqueues still wake the sleeper.
         /// </summary>
         public async System.Threading.Tasks.Task HandleMessageAllAsync(System.Func<IMessageEntity, IMessageHandleResult, System.Threading.Tasks.Task> callback) {
             _is_working = true;
+            try {
             while (this.MessageCacheQueue.Count > 0) {
                 IMessageCacheQueueItem messageCacheQueueItem = this.MessageCacheQueue.Dequeue();
                 if (messageCacheQueueItem != null) {
@@ -101,7 +102,9 @@ namespace Torlador.Melbetro.Message {
                     await callback.Invoke(messageCacheQueueItem.MessageEntity, arg);
                 }
             }
-            _is_working = false;
+            } finally {
+                _is_working = false;
+            }
         }
 
         public async System.Threading.Tasks.Task<IMessageHandleResult> HandleMessageAsync(IMessageApplication application, IMessageEntity messageEntity, IMessageSendChannel sendChannel) {
