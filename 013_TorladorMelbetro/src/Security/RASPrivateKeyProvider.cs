@@ -28,8 +28,8 @@ namespace Torlador.Melbetro.Security
 
         public string ExportPrivateKey()
         {
-            // Exports only the private exponent D, not a full key that could be imported again.
-            return Convert.ToBase64String(_privateKeyRsa.ExportParameters(true).D!);
+            // Exports the full private key as PKCS8, which can be imported again.
+            return Convert.ToBase64String(_privateKeyRsa.ExportPkcs8PrivateKey());
         }
         public string Sign(string? data, RSASignaturePadding signaturePadding, RSAAlgorithmType rsaType = RSAAlgorithmType.SHA256)
         {
