@@ -21,7 +21,7 @@ namespace Torlador.Melbetro.Security
 
         public string ExportPrivateKey()
         {
-            var privateKeyBits = _privateKeyRsa.ExportParameters(true).D;
+            var privateKeyBits = _privateKeyRsa.ExportPkcs8PrivateKey();
             return Convert.ToBase64String(privateKeyBits);
         }
 
