@@ -96,10 +96,8 @@ namespace Torlador.Melbetro.Template
             HttpRequestResult req = await HttpGetAsync(tplUrl);
             if (req.Success)
             {
-                // Angle brackets are turned into entities before rendering and restored
-                // afterwards. This also means "<%=" placeholders cannot match in remote templates,
-                // and any "&lt;" already in the source comes back as "<".
-                return RenderTextTemplate(req.Respone.Replace("<", "&lt;").Replace(">", "&rt;"), tplData, format).Replace("&lt;", "<").Replace("&rt;", ">");
+                // The response text is rendered as is, the same way as a local template file.
+                return RenderTextTemplate(req.Respone, tplData, format);
             }
             return "";
         }
