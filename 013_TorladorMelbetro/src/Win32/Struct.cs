@@ -9,7 +9,7 @@ public struct ComboBoxInfo
     public int cbSize;
     public RECT rcItem;
     public RECT rcButton;
-    public System.IntPtr stateButton;
+    public int stateButton;
     public System.IntPtr hwndCombo;
     public System.IntPtr hwndEdit;
     public System.IntPtr hwndList;
