@@ -4,6 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using Torlador.Melbetro.Core;
@@ -150,7 +151,7 @@ public class ContentController : Torlador.Melbetro.WebApi.Controllers.ViewContro
     if (controller1 == null)
       return this.Content("console.error( 'sdk not found');", "application/javascript; charset=utf-8");
     string lower1 = controller1.Template.ToLower().Replace("[controller]", controller1.ShortName).Replace("[action]", "").Trim('/');
-    string lower2 = this.Request.GetHost("X-Host").ToLower();
+    string lower2 = JavaScriptEncoder.Default.Encode(this.Request.GetHost("X-Host").ToLower());
     string lower3 = WebApplication.Instance.SysCode.Trim().ToLower();
     string stringToEscape = new StringBuilder().Append("var host = {").Append("            text:'" + controller1.ShortName + "服务',").Append("            name:'" + lower3 + "',").Append($"            url:'{this.Request.Scheme}://{lower2}/', ").Append("            index:'dev/index', ").Append("             isLoaded:false,").Append($"            useSSL:{(this.Request.Scheme == "https").ToString().ToLower()},").Append("             controllers:[").Append("                 " + "{name:'" + lower1.Replace('/', '.') + "',path:'" + lower1 + "',getDescription:'GetDes'}").Append("               ]").Append("           }; ").Append("           Torlador.loadServices(host,[],function(data,state){").Append("                  if(state=='serviceLoaded'){").Append("                  torlador.app.fire('" + controller1.ShortName + "-api',data);").Append("              }});").ToString();
     return this.Content(stringToEscape, "application/javascript; charset=utf-8");
