@@ -328,7 +328,8 @@ namespace Torlador.Melbetro.Developer.Controllers
             string modelType = this["modelType"].ToString();
             // The CLR type must resolve first, case-insensitively and without throwing, before
             // MyType is asked. Unknown names get a message without that lookup.
-            if (Type.GetType(modelType, false, true) == null)
+            if (Type.GetType(modelType, false, true) == null
+                && !AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetType(modelType, false, true) != null))
             {
                 return new DataResult(false, "未获取到类型：" + modelType);
             }
