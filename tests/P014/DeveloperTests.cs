@@ -167,6 +167,14 @@ public class DeveloperTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void TheRouteRedirectsToTheReturnUrlAsGiven()
+    {
+        var login = Json(HttpMethod.Post, "SSOLogin", SignIn(), new FormUrlEncodedContent(new Dictionary<string, string> { ["returnUrl"] = "home.html?q=a+b%" }));
+        var html = Text(new Uri(login.GetProperty("data").GetProperty("url").GetString()).PathAndQuery);
+        Assert.Contains("self.location.replace(\"./home.html?q=a+b%\")", html);
+    }
+
+    [Fact]
     public void ImageCaptchaDrawsTheCaptchaOfTheBrowser()
     {
         var once = Unique();

@@ -246,22 +246,22 @@ namespace Torlador.Melbetro.Developer.Controllers
                 html += "var session = window.sessionStorage;";
                 if (!string.IsNullOrEmpty(token))
                 {
-                    html += "session.setItem(\"token\",\"" + System.Web.HttpUtility.UrlDecode(token) + "\");";
+                    html += "session.setItem(\"token\",\"" + token + "\");";
                 }
                 if (!string.IsNullOrEmpty(authorization))
                 {
-                    html += "session.setItem(\"authorization\", \"" + System.Web.HttpUtility.UrlDecode(authorization) + "\");";
+                    html += "session.setItem(\"authorization\", \"" + authorization + "\");";
                 }
                 html += "</script>";
                 if (!string.IsNullOrEmpty(url))
                 {
-                    html += "<script> self.location.replace(\"./" + System.Web.HttpUtility.UrlDecode(url) + "\");</script>";
+                    html += "<script> self.location.replace(\"./" + url + "\");</script>";
                 }
                 html += "</head><body></body></html>";
 
                 return new Torlador.Melbetro.WebApi.ViewResult(html);
             }
-            return new SuccessResult(new { url = string.IsNullOrEmpty(url) ? "" : "./" + System.Web.HttpUtility.UrlDecode(url) }, "操作成功", 0);
+            return new SuccessResult(new { url = string.IsNullOrEmpty(url) ? "" : "./" + url }, "操作成功", 0);
         }
 
         /// <summary>
