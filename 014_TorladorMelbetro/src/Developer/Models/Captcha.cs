@@ -41,7 +41,7 @@ namespace Torlador.Melbetro.Developer.Models
         /// <summary>
         /// ACCESS_TOKEN
         /// </summary>
-        [IntegerType("ac_token", "API访问令牌", 22, 10)]
+        [StringType("ac_token", "API访问令牌", 22, 40)]
         [Text("API访问令牌", LangCode.zh_CN)]
         public string AccessToken { get; set; } = "";
 
