@@ -142,7 +142,7 @@ namespace Torlador.Melbetro.Developer.Services
                 p => p.BindDomainName == requestHostAddress
                 && p.ForClientHostKey == hostKey
                 && p.UsageType == ApiRsaKeyUsageType.PostFormData
-                && p.ExpireAt < DateTime.Now.ToLongTimeStamp());
+                && p.ExpireAt > DateTime.Now.ToLongTimeStamp());
 
             if (kp == null)
             {
@@ -181,7 +181,7 @@ namespace Torlador.Melbetro.Developer.Services
         public IApiRsaKeyPair[] GetExpiredObjects(ApiRsaKeyUsageType usageType)
         {
             var objs = GetObjects<ApiRsaKeyPair>(null
-                , p=> p.ExpireAt > DateTime.Now.ToLongTimeStamp() && p.UsageType == usageType
+                , p=> p.ExpireAt < DateTime.Now.ToLongTimeStamp() && p.UsageType == usageType
                 , null);
 
             return objs;
@@ -198,7 +198,7 @@ namespace Torlador.Melbetro.Developer.Services
             {
                 GetDBOperator<ApiRsaKeyPair>("",null,true)
                     .Delete()
-                    .Where(p => p.ExpireAt > DateTime.Now.AddDays(1).ToLongTimeStamp() && p.UsageType == usageType)
+                    .Where(p => p.ExpireAt < DateTime.Now.AddDays(-1).ToLongTimeStamp() && p.UsageType == usageType)
                     .Execute<int>();
 
                 //修正，防止前后端对应的秘钥被删除
