@@ -175,6 +175,18 @@ public class DeveloperTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void APageMadeAfterItWasAskedForIsFound()
+    {
+        var pages = ServicesContainer.GetService<Torlador.Melbetro.WebApi.Core.IModelPageCacheService>();
+        var pageNo = "14" + Random.Shared.Next(1000000, 9999999);
+        Assert.Null(pages.GetPageFromCache(pageNo));
+        Sql("insert into dev_page_m (`key`, project_id, page_no, page_class, name, `desc`, model_type, m_type_not_f, base_type, ctrl_type, enable, is_auto_coding, obfuscate, is_tpl, static_en, inherited, env) " +
+            "values (@k, @p, @n, 'P014', 'Tokens', '', 'Torlador.Melbetro.Developer.Models.AccessToken', 0, 'Torlador.zen.page.ListPage', '', 1, 1, 'None', 0, 0, 0, 'Release')",
+            ("@k", Unique()), ("@p", ServicesContainer.ProjectId), ("@n", pageNo));
+        Assert.Equal(pageNo, pages.GetPageFromCache(pageNo)?.PageNO);
+    }
+
+    [Fact]
     public void ImageCaptchaDrawsTheCaptchaOfTheBrowser()
     {
         var once = Unique();

@@ -37,9 +37,9 @@ namespace Torlador.Melbetro.Developer.Services
             {
                 var modelPage = this.GetService<IDevelopService>().GetModelPage(pageNO);
 
-                // This tests the page number, not the loaded page, so a null page from the lookup
-                // is still put into the cache.
-                if (pageNO is not null)
+                // This tests the loaded page, so a null page from the lookup
+                // is not put into the cache.
+                if (modelPage is not null)
                 {
                     WebApplication.PutDataToCache(WebApplication.Instance.ApplicationInnerCacheChannelName, "page" + pageNO, modelPage);
                 }
