@@ -92,22 +92,22 @@ namespace Torlador.Melbetro.Job.Entities
         /// </summary>
         public bool IsEmpty { get; set; }
         /// <summary>
-        /// Get-only, so nothing in this class ever assigns the schedule fields.
+        /// Get-only; the schedule fields start out empty.
         /// </summary>
         public bool IsWeekDay { get; }
         /// <summary>
         /// 表示每月的某些天
         /// </summary>
         public bool IsDay { get; }
-        public string Second { get; }
-        public string Minute { get; }
-        public string Hour { get; }
-        public string Day { get; }
-        public string Month { get; }
-        public string Year { get; }
+        public string Second { get; } = "";
+        public string Minute { get; } = "";
+        public string Hour { get; } = "";
+        public string Day { get; } = "";
+        public string Month { get; } = "";
+        public string Year { get; } = "";
         /// <summary>
         /// The schedule fields are comma-separated integers with empty entries dropped; a
-        /// non-numeric entry makes int.Parse throw, and a null field throws on Split.
+        /// non-numeric entry makes int.Parse throw.
         /// </summary>
         public int[] Seconds => Second.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(item => int.Parse(item)).ToArray();
         public int[] Minutes => Minute.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(item => int.Parse(item)).ToArray();
