@@ -46,6 +46,13 @@ namespace Torlador.Melbetro.Job.HostedServices
                         {
                             _executorService.ExecuteAll();
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.Error.WriteLine(ex);
+                    }
+                    try
+                    {
                         // Waits up to 10 minutes but wakes as soon as a job is queued; reset gives
                         // a new token after each cancel.
                         await Task.Delay(10 * 60 * 1000, _executorService.GetWaitingCancellationToken(true));
