@@ -285,9 +285,10 @@ namespace Torlador.Melbetro.Job
         /// <returns>时间戳列表</returns>
         public long[] GetNextTimeList(long current, int count)
         {
-            // A start of 0 or less is never advanced, so every slot repeats that value; a positive
-            // start returns the following count times, each computed from the one before.
-            long _t = current;
+            // A start of 0 begins from the current time; a negative start is never advanced, so
+            // every slot repeats that value; a positive start returns the following count times,
+            // each computed from the one before.
+            long _t = current == 0 ? ExtendMethods.ToLongTimeStamp(System.DateTime.Now) : current;
             // count sets the array length, so a count of 0 returns an empty array and a negative
             // count throws.
             long[] _arr = new long[count];
