@@ -32,7 +32,7 @@ namespace Torlador.Melbetro.Logger.HostedServices
 
             await Task.Run(async () =>
             {
-                while (stoppingToken.IsCancellationRequested)
+                while (!stoppingToken.IsCancellationRequested)
                 {
                     // Waits in 2 second steps until a project id is available, since tables are
                     // only created after that.
@@ -81,9 +81,11 @@ namespace Torlador.Melbetro.Logger.HostedServices
                     catch (System.Exception ex)
                     {
                         // Errors are only written to the console, and the loop then goes on to the
-                        // next pass.
+                        // next pass after the delay.
                         System.Console.WriteLine($"{System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")}-核验日志表是否存在发生异常:{ex}");
                     }
+
+                    await Task.Delay(2000);
                 }
             });
         }
