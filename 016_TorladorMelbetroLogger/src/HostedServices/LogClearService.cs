@@ -53,25 +53,32 @@ namespace Torlador.Melbetro.Logger.HostedServices
 
                 notification = false;
                 //删除各个日志记录时间：系统日志[DbSqlLog DebugLog]:24h，系统日志[InfoLog ]：7天，系统日志[WarnLog ]：5天，系统日志[ErrorLog]/功能日志[ApiLog]：3天
-                nCount = logDeleteService.DeleteDbSqlLogs(endTime.AddDays(-1), limit);
-                // A count equal to the limit means the batch was full, and one full batch is
-                // enough to schedule the quick retry.
-                notification |= (nCount == limit);
+                try
+                {
+                    nCount = logDeleteService.DeleteDbSqlLogs(endTime.AddDays(-1), limit);
+                    // A count equal to the limit means the batch was full, and one full batch is
+                    // enough to schedule the quick retry.
+                    notification |= (nCount == limit);
 
-                nCount = logDeleteService.DeleteDebugLogs(endTime.AddDays(-1), limit);
-                notification |= (nCount == limit);
+                    nCount = logDeleteService.DeleteDebugLogs(endTime.AddDays(-1), limit);
+                    notification |= (nCount == limit);
 
-                nCount = logDeleteService.DeleteInfoLogs(endTime.AddDays(-7), limit);
-                notification |= (nCount == limit);
+                    nCount = logDeleteService.DeleteInfoLogs(endTime.AddDays(-7), limit);
+                    notification |= (nCount == limit);
 
-                nCount = logDeleteService.DeleteWarnLogs(endTime.AddDays(-5), limit);
-                notification |= (nCount == limit);
+                    nCount = logDeleteService.DeleteWarnLogs(endTime.AddDays(-5), limit);
+                    notification |= (nCount == limit);
 
-                nCount = logDeleteService.DeleteErrorLogs(endTime.AddDays(-3), limit);
-                notification |= (nCount == limit);
+                    nCount = logDeleteService.DeleteErrorLogs(endTime.AddDays(-3), limit);
+                    notification |= (nCount == limit);
 
-                nCount = logDeleteService.DeleteApiLogs(endTime.AddDays(-3), limit);
-                notification |= (nCount == limit);
+                    nCount = logDeleteService.DeleteApiLogs(endTime.AddDays(-3), limit);
+                    notification |= (nCount == limit);
+                }
+                catch (System.Exception)
+                {
+                    // A failed delete (the database down, say) ends this pass; the next run tries again.
+                }
 
             }
         }
