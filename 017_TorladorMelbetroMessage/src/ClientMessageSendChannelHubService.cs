@@ -77,9 +77,9 @@ namespace Torlador.Melbetro.Message
         /// <returns></returns>
         public T[] GetClientChannels<T>(ChannelProtocolType protocolType) where T : IMessageChannel
         {
-            // Filters only on protocol, so the cast throws InvalidCastException if a channel of
-            // that protocol is not a T.
-            return _sendChannels.Values.Where(p => p.ProtocolType == protocolType).Select(p => (T)p).ToArray();
+            // Filters on protocol and type, so a channel of that protocol that is not a T is
+            // skipped.
+            return _sendChannels.Values.Where(p => p.ProtocolType == protocolType && p is T).Select(p => (T)p).ToArray();
         }
         /// <summary>
         /// 继承<see cref="IClientMessageSendChannelHubService.GetAllClientChannels()"/>
