@@ -32,9 +32,16 @@ namespace Torlador.Melbetro.Message.HostedServices
                     //已连接服务端，则直接发送登录登录消息
                     if (messageChannel.ClientConnected)
                     {
-                        // A login exception here escapes the loop and ends the hosted service,
-                        // unlike the guarded connect path.
-                        await messageChannel.LoginAsync();
+                        // A login exception here is logged so the loop keeps running,
+                        // like the guarded connect path.
+                        try
+                        {
+                            await messageChannel.LoginAsync();
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine($"{DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ffffff")}【Error】PipeClientHostedWorker LoginAsync occured Exception:" + ex.ToString());
+                        }
                         continue;
                     }
                     //没连接服务端，则由登录消息里面附带服务端连接：使用管道传输必须连接到服务器端
