@@ -28,7 +28,7 @@ namespace Torlador.Melbetro.Message.HostedWorkers
                     if(messageChannel.ClientConnected)
                     {
                         await messageChannel.LoginAsync();
-                        return;
+                        continue;
                     }
                     //异步执行
                     await Task.Run(async () =>
