@@ -34,8 +34,7 @@ namespace Torlador.Melbetro.Message.Http
                 throw new ArgumentNullException(nameof(serverApp));
             this.ServerApplication = serverApp;
             this.ServerId = serverId;
-            // adapterService may be null for the host-check methods, but OnReceivedAsync calls it
-            // without a check, so receiving needs it set.
+            // adapterService may be null; the host-check methods and OnReceivedAsync then skip it.
             _messageServerAdapterService = adapterService;
             this.MessageEncypt = messageEncrypt;
             this.UseQueun = useQueue;
@@ -49,7 +48,8 @@ namespace Torlador.Melbetro.Message.Http
         {
             if (!ServerApplication.IsStarted)
                 return;
-            await _messageServerAdapterService.ReceivedMessageAsync(null, _msg, replayChannel.ProtocolType,
+            if (_messageServerAdapterService != null)
+                await _messageServerAdapterService.ReceivedMessageAsync(null, _msg, replayChannel.ProtocolType,
                  (IMessageClientApplication)replayChannel.ToApplication);
 
             //服务端默认是自动回执;
@@ -58,7 +58,8 @@ namespace Torlador.Melbetro.Message.Http
                 var receiptMessage = CreateMessageReceiptedMessage(_msg);
                 await replayChannel.SendAsync(receiptMessage);
                 //日志：设置消息回执状态
-                await _messageServerAdapterService.LogSetReceiptedSendAsync(null, _msg);
+                if (_messageServerAdapterService != null)
+                    await _messageServerAdapterService.LogSetReceiptedSendAsync(null, _msg);
             }
 
             if (UseQueun)
@@ -66,13 +67,15 @@ namespace Torlador.Melbetro.Message.Http
                 // When queued, only the enqueue is logged here; the handled result is logged by
                 // the background handler.
                 ServerApp.Instance.PutMessageToQueue(ServerApplication, _msg, replayChannel);
-                await _messageServerAdapterService.LogMessageToQueueAsync(null, _msg);
+                if (_messageServerAdapterService != null)
+                    await _messageServerAdapterService.LogMessageToQueueAsync(null, _msg);
             }
             else
             {
                 //不需要排队：即收到消息马上处理
                 var rs = await ServerApp.Instance.HandleMessageAsync(ServerApplication, _msg, replayChannel);
-                await _messageServerAdapterService.LogHandledResultAsync(null, _msg, rs);
+                if (_messageServerAdapterService != null)
+                    await _messageServerAdapterService.LogHandledResultAsync(null, _msg, rs);
             }
         }
         private MessageEntity CreateMessageReceiptedMessage(IMessageEntity entity)
