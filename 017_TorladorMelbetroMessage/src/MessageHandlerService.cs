@@ -45,8 +45,8 @@ namespace Torlador.Melbetro.Message
                     Text = "From ClientConnectedMessage",
                     ChannelNameInClient = sendChannel.ChannelName
                 };
-                IMessageEntity entity = new MessageEntity(msg, MessageFromHostType.Client, BodyFormatType.JSON);
-                return new MessageHandleResult<ClientConnectedMessage>(true, "", null);
+                MessageEntity entity = new MessageEntity(msg, MessageFromHostType.Client, BodyFormatType.JSON);
+                return new MessageHandleResult<ClientConnectedMessage>(true, "", entity);
             });
         }
     }

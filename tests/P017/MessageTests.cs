@@ -135,6 +135,19 @@ public class MessageTests : IClassFixture<P017Bus>
     }
 
     [Fact]
+    public async Task AWebSocketClientLogsInOnceConnected()
+    {
+        // a channel of its own: the client answers the server's connection-success message with its login
+        await HostedApp.Instance.UseWebSocketClientMessageChannel(new MessageWebSocketClientConfig
+        {
+            ChannelName = "p017_ws_login", AuthorizationCode = "p017_login", ServerEndpoint = $"ws://{new P009Server().Client.BaseAddress!.Authority}/"
+        }, CancellationToken.None);
+
+        var server = ServicesContainer.GetService<IWebSocketServerService>();
+        await JobHostTests.Until(() => server.ClientMessageChannels.Any(c => c.ToApplication is IMessageClientApplication { AuthorizationCode: "p017_login", IsLoggedIn: true }));
+    }
+
+    [Fact]
     public async Task AScheduledMessageIsPublishedByTheProgramsPublishJob()
     {
         var note = new P017Note { Text = "scheduled" };
