@@ -84,6 +84,8 @@ namespace Torlador.Melbetro.Message.Pipelines
                 catch (Exception ex)
                 {
                     logger!.Error(ResultCodes.S508, ex.ToString());
+                    Socket.Dispose();
+                    Socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
                 }
                 if (Socket.Connected == true)
                 {
@@ -173,19 +175,16 @@ namespace Torlador.Melbetro.Message.Pipelines
         {
             var logger = ServicesContainer.GetService<ILogService>(LogService.Default);
 
-            foreach (var segment in buffer)
+            try
             {
-                try
-                {
-                    var b = segment.ToArray();
-                    var entity = MessageEntity.Parse(b, MessageFromHostType.Server);
-                    entity.FromIp = socket.RemoteEndPoint!.ToString()!;
-                    onMessage(entity);
-                }
-                catch (Exception ex)
-                {
-                    logger!.Error(ResultCodes.S509, ex.ToString());
-                }
+                var b = buffer.ToArray();
+                var entity = MessageEntity.Parse(b, MessageFromHostType.Server);
+                entity.FromIp = socket.RemoteEndPoint!.ToString()!;
+                onMessage(entity);
+            }
+            catch (Exception ex)
+            {
+                logger!.Error(ResultCodes.S509, ex.ToString());
             }
         }
     }
