@@ -107,7 +107,14 @@ namespace Torlador.Melbetro.Message.Pipelines
 
             await PipeClient.StartReceiveMessage(async (_msg) =>
             {
-                await OnReceivedAsync(_msg);
+                try
+                {
+                    await OnReceivedAsync(_msg);
+                }
+                catch (System.Exception ex)
+                {
+                    Console.WriteLine("PipeClientMessageChannel occured Exception:" + ex.ToString());
+                }
             });
         }
 
