@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Tests.P009;
@@ -11,6 +13,7 @@ using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Message;
 using Torlador.Melbetro.Job;
 using Torlador.Melbetro.Job.Messages;
+using Torlador.Melbetro.Message.Pipelines;
 using Torlador.Melbetro.Message.Workers;
 using Torlador.Melbetro.SAAS.Entities;
 using Xunit;
@@ -163,5 +166,24 @@ public class MessageTests : IClassFixture<P017Bus>
         ServicesContainer.GetService<ITimerJobActionService>().PutJobToQueue(key, JobActionType.Execution, "立即执行");
 
         Assert.Equal(ChannelProtocolType.HttpApi, await P017Received.Wait("scheduled"));
+    }
+}
+
+[Collection(P013App.Name)]
+public class PipeServerTests
+{
+    [Fact]
+    public async Task APipeServerOnAHostNameReceivesAMessageLongerThanItsReadBuffer()
+    {
+        var port = P009Server.FreePort();
+        var received = new TaskCompletionSource<MessageEntity>();
+        var server = new PipeServer("p017_pipe_test", "localhost", port, null);
+        await server.StartListenAsync(channel => _ = server.StartReceiveAsync(channel, entity => received.TrySetResult(entity)), false);
+
+        using var client = new TcpClient();
+        await client.ConnectAsync(IPAddress.Loopback, port);
+        var text = new string('x', 6000);
+        await client.GetStream().WriteAsync(new MessageEntity(new P017Note { Text = text }, MessageFromHostType.Client).GetBytes());
+        Assert.Equal(text, (await received.Task.WaitAsync(TimeSpan.FromSeconds(30))).GetBody<P017Note>().Text);
     }
 }

@@ -38,7 +38,7 @@ namespace Torlador.Melbetro.Message.Pipelines
         public PipeServer(string serverId, string host, int listenPort, Action<Exception> onError)
         {
             ServerId = serverId;
-            var ip = IPAddress.Parse(host);
+            IPAddress.TryParse(host, out var ip);
             if (ip != null)
             {
                 EndPoint = new IPEndPoint(ip, listenPort);
@@ -69,7 +69,8 @@ namespace Torlador.Melbetro.Message.Pipelines
             var logger = ServicesContainer.GetService<ILogService>(LogService.Default);
 
             Socket _listenSocket = new Socket(SocketType.Stream, ProtocolType.Tcp);
-            _listenSocket.Bind(EndPoint);
+            // a host name is bound at its first address: a socket binds no DnsEndPoint
+            _listenSocket.Bind(EndPoint is DnsEndPoint dns ? new IPEndPoint(Dns.GetHostAddresses(dns.Host)[0], dns.Port) : EndPoint);
             _listenSocket.Listen(120);
             Console.WriteLine($"{ServerId}>>>>>>>>>启动监听({EndPoint.ToString()})<<<<<<<<<<<<");
 
@@ -117,18 +118,36 @@ namespace Torlador.Melbetro.Message.Pipelines
             var reader = System.IO.Pipelines.PipeReader.Create(stream);
             System.IO.Pipelines.ReadResult result;
 
-            do
+            try
             {
-                result = await reader.ReadAsync();
-                var buffer = result.Buffer;
-                while (TryReadLine(ref buffer, out var line))
+                do
                 {
-                    ProcessLine(line, socket, onMessage);
+                    result = await reader.ReadAsync();
+                    var buffer = result.Buffer;
+                    while (TryReadLine(ref buffer, out var line))
+                    {
+                        ProcessLine(line, socket, onMessage);
+                    }
+                    reader.AdvanceTo(buffer.Start, buffer.End);
+                } while (!result.IsCompleted);
+            }
+            catch (Exception ex)
+            {
+                // a reset connection ends the reading here, not in the caller
+                _onError?.Invoke(ex);
+            }
+            finally
+            {
+                await reader.CompleteAsync();
+                foreach (var item in _clientSockets)
+                {
+                    if (item.Value == socket)
+                    {
+                        _clientSockets.TryRemove(item.Key, out _);
+                    }
                 }
-                reader.AdvanceTo(buffer.Start, buffer.End);
-            } while (!result.IsCompleted);
-
-            await reader.CompleteAsync();
+                socket.Close();
+            }
         }
 
         private bool TryReadLine(ref System.Buffers.ReadOnlySequence<byte> buffer, out System.Buffers.ReadOnlySequence<byte> line)
@@ -141,7 +160,11 @@ namespace Torlador.Melbetro.Message.Pipelines
                 return false;
             }
 
-            line = buffer.Slice(0, new System.SequencePosition(position.Value.GetObject()!, position.Value.GetInteger() - 1));
+            line = buffer.Slice(0, position.Value);
+            if (!line.IsEmpty && line.Slice(line.Length - 1).FirstSpan[0] == (byte)'\r')
+            {
+                line = line.Slice(0, line.Length - 1);
+            }
             buffer = buffer.Slice(buffer.GetPosition(1, position.Value));
             return true;
         }
@@ -151,7 +174,7 @@ namespace Torlador.Melbetro.Message.Pipelines
             var logger = ServicesContainer.GetService<ILogService>(LogService.Default);
             var serverAdapterService = ServicesContainer.GetService<IMessageServerAdapterService>();
 
-            foreach (var segment in buffer)
+            foreach (var segment in new ReadOnlySequence<byte>(buffer.ToArray()))
             {
                 try
                 {
