@@ -2,7 +2,9 @@ using Torlador.Melbetro.Core;
 using System.IO;
 using System.IO.Pipelines;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Text;
+using System.Threading;
 
 namespace Torlador.Melbetro.Message.Pipelines
 {
@@ -25,6 +27,7 @@ namespace Torlador.Melbetro.Message.Pipelines
         public bool Encrypt { get; set; }
 
         private Socket _socket;
+        private static readonly ConditionalWeakTable<Socket, SemaphoreSlim> _sendLocks = new ConditionalWeakTable<Socket, SemaphoreSlim>();
 
         /// <summary>
         /// toApp must be an IMessageClientApplication, because the IMessage overload of SendAsync
@@ -61,15 +64,23 @@ namespace Torlador.Melbetro.Message.Pipelines
             var sign_svc = GetService<IMessageSignatureService>(null);
             if (sign_svc != null)
                 message.Signature = sign_svc.GenerateSignature(message);
-            // Only Encrypt is stored here; the bytes are always taken with false, so this channel
-            // sends unencrypted.
-            var data = message.GetBytes(false);
-            // A new stream and writer wrap the shared socket on each send. Two concurrent sends
-            // can therefore interleave their bytes.
-            var stream = new NetworkStream(socket);
-            var pw = PipeWriter.Create(stream);
-            await pw.WriteAsync(data);
-            await pw.FlushAsync();
+            // The bytes are taken according to the Encrypt setting of this channel.
+            var data = message.GetBytes(this.Encrypt);
+            // A new stream and writer wrap the shared socket on each send. Sends on the same
+            // socket are serialized so their bytes do not interleave.
+            var gate = _sendLocks.GetValue(socket, _ => new SemaphoreSlim(1, 1));
+            await gate.WaitAsync();
+            try
+            {
+                var stream = new NetworkStream(socket);
+                var pw = PipeWriter.Create(stream);
+                await pw.WriteAsync(data);
+                await pw.FlushAsync();
+            }
+            finally
+            {
+                gate.Release();
+            }
 
             // Success is reported once the flush returns. Socket or write errors are thrown to the
             // caller, not turned into a failed result.
