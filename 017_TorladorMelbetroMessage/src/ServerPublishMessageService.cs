@@ -98,28 +98,33 @@ namespace Torlador.Melbetro.Message
             // Set before draining, so items enqueued meanwhile are picked up by this loop and do
             // not trigger a wake-up.
             _is_working = true;
-            IServersCollectionManageService serversManager = base.GetService<IServersCollectionManageService>()!;
-            // Keeps dequeuing until the queue is empty, including items added during the loop;
-            // each publish is awaited before the next.
-            while (_queue.TryDequeue(out MessageSchedule!))
+            try
             {
+                IServersCollectionManageService serversManager = base.GetService<IServersCollectionManageService>()!;
+                // Keeps dequeuing until the queue is empty, including items added during the loop;
+                // each publish is awaited before the next.
+                while (_queue.TryDequeue(out MessageSchedule!))
+                {
 
 
-                // Every scheduled publication is rebuilt as a WebControlCreate entity from the
-                // fields stored on the schedule.
-                MessageEntity entity = new MessageEntity(MessageFromHostType.WebControlCreate);
-                entity.Authorization = MessageSchedule.Authorization;
-                entity.MerchId = MessageSchedule.MerchId;
-                entity.FromIp = MessageSchedule.FromIp;
-                entity.Receipt = MessageSchedule.Receipt;
-                entity.SetBodyString(MessageSchedule.MessageKey, MessageSchedule.MessageTypeFullName,
-                    MessageSchedule.MessageData, MessageSchedule.BodyFormat);
-                // If a publish throws, the loop stops, the remaining items stay queued and
-                // _is_working stays true.
-                await serversManager.PublishMessage(entity, MessageSchedule.PublishPolicy);
+                    // Every scheduled publication is rebuilt as a WebControlCreate entity from the
+                    // fields stored on the schedule.
+                    MessageEntity entity = new MessageEntity(MessageFromHostType.WebControlCreate);
+                    entity.Authorization = MessageSchedule.Authorization;
+                    entity.MerchId = MessageSchedule.MerchId;
+                    entity.FromIp = MessageSchedule.FromIp;
+                    entity.Receipt = MessageSchedule.Receipt;
+                    entity.SetBodyString(MessageSchedule.MessageKey, MessageSchedule.MessageTypeFullName,
+                        MessageSchedule.MessageData, MessageSchedule.BodyFormat);
+                    // If a publish throws, the loop stops, the remaining items stay queued and
+                    // _is_working is reset to false.
+                    await serversManager.PublishMessage(entity, MessageSchedule.PublishPolicy);
+                }
             }
-
-            _is_working = false;
+            finally
+            {
+                _is_working = false;
+            }
         }
 
 
