@@ -54,7 +54,8 @@ internal class ClientPublisherService : BaseService, IClientPublisherService
         var body = new ClientPublishMessageRequestMessage()
         {
             MessageEntity = MessageEntity.ToBase64(new MessageEntity(message, MessageFromHostType.Client)),
-            MessageType = messageSchema.SchemaKey,
+            SchemaKey = messageSchema.SchemaKey,
+            MessageType = messageType.FullName,
             CronExpression = cronExpression,
             DefaultReceipt = receipt,
             PublishPolicy = publishPolicy
