@@ -67,15 +67,7 @@ namespace Torlador.Melbetro.Message.WebSocket
             // built here with the same headers.
             if (wsClient == null)
             {
-                wsClient = new ClientWebSocket();
-                wsClient.Options.UseDefaultCredentials = true;
-                if (_Headers != null && _Headers.Length > 0)
-                {
-                    foreach (var header in _Headers)
-                    {
-                        wsClient.Options.SetRequestHeader(header.Key, header.Value);
-                    }
-                }
+                wsClient = CreateSocket();
             }
             // Any state other than None means a connect was already attempted on this instance, so
             // a second call does nothing.
@@ -86,7 +78,7 @@ namespace Torlador.Melbetro.Message.WebSocket
             var logger = ServicesContainer.GetService<ILogService>(LogService.Default);
             // This makes up to five attempts. Setting i to 5 ends the loop after a success, but
             // the 1 s sleep still runs once. A failed ConnectAsync leaves the socket unusable, so
-            // later attempts on the same instance keep failing.
+            // each retry uses a freshly built instance.
             for (int i = 0; i < 5; i++)
             {
                 try
@@ -98,6 +90,8 @@ namespace Torlador.Melbetro.Message.WebSocket
                 {
                     logger.Error(ResultCodes.S514, ex.ToString());
                     _onError?.Invoke(ex);
+                    wsClient.Dispose();
+                    wsClient = CreateSocket();
                 }
                 System.Threading.Thread.Sleep(1000);
             }
@@ -124,6 +118,19 @@ namespace Torlador.Melbetro.Message.WebSocket
                 }
             });
         }
+        private ClientWebSocket CreateSocket()
+        {
+            var socket = new ClientWebSocket();
+            socket.Options.UseDefaultCredentials = true;
+            if (_Headers != null)
+            {
+                foreach (var header in _Headers)
+                {
+                    socket.Options.SetRequestHeader(header.Key, header.Value);
+                }
+            }
+            return socket;
+        }
         /// <summary>
         /// 中断链接
         /// </summary>
@@ -134,8 +141,8 @@ namespace Torlador.Melbetro.Message.WebSocket
             {
                 return;
             }
-            // Only an open socket is closed and released. In any other state, wsClient stays as it
-            // is and onClosed is not called.
+            // An open socket is closed and released. A closed or aborted socket is only released,
+            // without calling onClosed. In any other state, wsClient stays as it is.
             if (wsClient.State == WebSocketState.Open)
             {
                 string desc = "客户端主动关闭链接";
@@ -143,6 +150,11 @@ namespace Torlador.Melbetro.Message.WebSocket
                 wsClient.Dispose();
                 wsClient = null;
                 onClosed?.Invoke(desc);
+            }
+            else if (wsClient.State == WebSocketState.Closed || wsClient.State == WebSocketState.Aborted)
+            {
+                wsClient.Dispose();
+                wsClient = null;
             }
         }
 
@@ -161,10 +173,11 @@ namespace Torlador.Melbetro.Message.WebSocket
                 throw new Exception("未链接无法接收");
             }
             var logger = ServicesContainer.GetService<ILogService>(LogService.Default);
-            // Each ReceiveAsync reads at most 4096 bytes. EndOfMessage is not checked, so a longer
-            // frame arrives split across iterations and each piece is parsed on its own.
+            // Each ReceiveAsync reads at most 4096 bytes. Pieces are collected until EndOfMessage
+            // and the whole message is parsed once.
             var _bytes = new byte[4096];
             var receiveBuffer = new ArraySegment<byte>(_bytes);
+            var messageBuffer = new List<byte>();
             Console.WriteLine("开始接收服务端消息");
             while (true)
             {
@@ -210,11 +223,14 @@ namespace Torlador.Melbetro.Message.WebSocket
                 }
                 try
                 {
-                    // The close reply is sent only while the socket still reports Open. Either way
+                    // The close reply is sent while the socket reports Open or CloseReceived. Either way
                     // a Close frame is never parsed as a message.
-                    if (response.MessageType == WebSocketMessageType.Close && wsClient.State == WebSocketState.Open)
+                    if (response.MessageType == WebSocketMessageType.Close)
                     {
-                        await wsClient.CloseAsync(WebSocketCloseStatus.NormalClosure, "收到服务端关闭消息", CancellationToken.None);
+                        if (wsClient.State == WebSocketState.Open || wsClient.State == WebSocketState.CloseReceived)
+                        {
+                            await wsClient.CloseAsync(WebSocketCloseStatus.NormalClosure, "收到服务端关闭消息", CancellationToken.None);
+                        }
                         break;
                     }
                     if (onMessage == null)
@@ -223,7 +239,14 @@ namespace Torlador.Melbetro.Message.WebSocket
                     }
                     // Only the received count is copied. Clearing the buffer afterward keeps one
                     // frame's bytes out of the next.
-                    var messageBytes = receiveBuffer.Slice(0, response.Count).ToArray();
+                    messageBuffer.AddRange(receiveBuffer.Slice(0, response.Count));
+                    if (!response.EndOfMessage)
+                    {
+                        Array.Clear(_bytes, 0, _bytes.Length);
+                        continue;
+                    }
+                    var messageBytes = messageBuffer.ToArray();
+                    messageBuffer.Clear();
                     var entityOfMessage = MessageEntity.Parse(messageBytes, MessageFromHostType.Server);
                     entityOfMessage.FromIp = "Server";
                     // The callback is invoked without awaiting. An async handler's exceptions
