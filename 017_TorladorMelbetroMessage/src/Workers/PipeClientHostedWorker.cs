@@ -67,7 +67,15 @@ namespace Torlador.Melbetro.Message.Workers
                         continue;
                     }
 
-                    await messageChannel.LoginAsync();
+                    try
+                    {
+                        await messageChannel.LoginAsync();
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex.ToString());
+                        return;
+                    }
                     Console.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ffffff") + "-发送登录消息");
                     // Returning here means later channels in the list are not visited on this
                     // call.
