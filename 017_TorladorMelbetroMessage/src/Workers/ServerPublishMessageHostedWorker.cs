@@ -39,9 +39,12 @@ namespace Torlador.Melbetro.Message.Workers
                     {
                         try
                         {
-                            // Sleeps up to 5 minutes; enqueuing a key cancels this token, so the
-                            // loop wakes and publishes.
-                            await Task.Delay(TimeSpan.FromMilliseconds(300000), publishService.GetSleepCanncelToken(reset: true));
+                            // Sleeps up to 5 minutes; enqueuing a key or stopping the host cancels the
+                            // wait, so the loop wakes and publishes or exits.
+                            using (var sleepCts = CancellationTokenSource.CreateLinkedTokenSource(publishService.GetSleepCanncelToken(reset: true), stoppingToken))
+                            {
+                                await Task.Delay(TimeSpan.FromMilliseconds(300000), sleepCts.Token);
+                            }
                         }
                         catch (TaskCanceledException)
                         {
@@ -50,8 +53,15 @@ namespace Torlador.Melbetro.Message.Workers
                     }
                     else
                     {
-                        // A pass that throws ends this loop, and no later pass runs.
-                        await publishService.PublishAllAsync();
+                        // A pass that throws does not end this loop; the next pass still runs.
+                        try
+                        {
+                            await publishService.PublishAllAsync();
+                        }
+                        catch (Exception)
+                        {
+
+                        }
                     }
                 }
             });
