@@ -17,11 +17,11 @@ namespace Torlador.Melbetro.Message.Workers
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
         {
             var testService = ServicesContainer.GetService<ISubscriberChannelTestService>();
-            // Blocks the calling thread and polls every 100 ms until the test service is
+            // Waits asynchronously and polls every 100 ms until the test service is
             // registered.
             while (testService == null)
             {
-                Thread.Sleep(100);
+                await Task.Delay(100, stoppingToken);
 
                 testService = ServicesContainer.GetService<ISubscriberChannelTestService>();
             }
