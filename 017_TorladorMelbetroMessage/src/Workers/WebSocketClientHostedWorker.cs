@@ -52,9 +52,9 @@ namespace Torlador.Melbetro.Message.Workers
 
 
 
-                        // A socket that is not open gets a login, and the reconnect below is
+                        // A socket that is open gets a login, and the reconnect below is
                         // skipped.
-                        if (webSocketClient.State != System.Net.WebSockets.WebSocketState.Open)
+                        if (webSocketClient.State == System.Net.WebSockets.WebSocketState.Open)
                         {
                             await messageChannel.LoginAsync();
                             Console.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ffffff") + "-发送登录消息");
@@ -65,7 +65,7 @@ namespace Torlador.Melbetro.Message.Workers
 
                         try
                         {
-                            // An open socket is disconnected, connected again, and then starts
+                            // A socket that is not open is disconnected, connected again, and then starts
                             // receiving.
                             await webSocketClient.Disconnect(description =>
                             {
