@@ -98,6 +98,14 @@ public class OfficeTests
     }
 
     [Fact]
+    public void ReaderReadsNothingFromAnEmptySheet()
+    {
+        using var reader = new ExcelReader<Goods>(Xlsx(new string[0]));
+        Assert.Empty(reader.Read(Mapping()));
+        Assert.Empty(reader.ErrorMessageList);
+    }
+
+    [Fact]
     public void ExcelServiceReadsATableThroughOleDbOnWindowsOnly()
     {
         if (OperatingSystem.IsWindows()) return;

@@ -106,8 +106,8 @@ namespace Torlador.Melbetro.Office.Excel
             Dictionary<int, string> colMapping = new();
             if (excelSheet is not null)
             {
-                // Dimension is null on an empty sheet, so this line throws there.
-                var totalCol = excelSheet.Dimension.End.Column;
+                // Dimension is null on an empty sheet, which then yields no titles.
+                var totalCol = excelSheet.Dimension?.End.Column ?? 0;
                 for (int col = 1; col <= totalCol; col++)
                 {
                     var colValue = excelSheet.Cells[titleIndex, col].Value;
@@ -144,7 +144,7 @@ namespace Torlador.Melbetro.Office.Excel
                 // Two mapped columns with the same Title make Columns.Add throw.
                 dataTable.Columns.Add(new DataColumn(tableheader.Title));
             }
-            var totalRow = worksheet.Dimension.End.Row;
+            var totalRow = worksheet.Dimension?.End.Row ?? 0;
             for (; rowIndex <= totalRow; rowIndex++)
             {
                 DataRow dataRow = dataTable.NewRow();
