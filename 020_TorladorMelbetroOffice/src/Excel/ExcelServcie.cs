@@ -54,9 +54,9 @@ namespace Torlador.Melbetro.Office.Excel
                 using (var command = odbcConn.CreateCommand())
                 {
                     // Brackets are removed so the name cannot close the bracketed identifier; a
-                    // name that already ends in $ gets a second $.
+                    // name that already ends in $ is used as given.
                     var safeSheetName = sheetName?.Replace("[", "").Replace("]", "");
-                    command.CommandText = "select * from [" + safeSheetName + "$]";
+                    command.CommandText = "select * from [" + safeSheetName + (safeSheetName != null && safeSheetName.EndsWith("$") ? "" : "$") + "]";
                     var adapter = new OleDbDataAdapter(command);
                     var ds = new DataSet();
                     adapter.Fill(ds, sheetName);
