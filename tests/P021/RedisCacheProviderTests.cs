@@ -49,4 +49,17 @@ public class RedisCacheProviderTests
         channel.PutData("k", "new", DateTime.Now.AddMinutes(1));
         Assert.Equal("new", channel.GetData<string>("k"));
     }
+
+    [Fact]
+    public void AGroupWhoseNameBeginsAnotherIsListedAndClearedAlone()
+    {
+        var shorter = NewChannel("p021-pre:");
+        var longer = NewChannel("p021-pre:2");
+
+        shorter.PutData("a", 1, TimeSpan.FromMinutes(1));
+        longer.PutData("b", 2, TimeSpan.FromMinutes(1));
+        Assert.Equal(new[] { "a" }, shorter.GetList().Select(o => o.ObjectKey));
+        shorter.Clear();
+        Assert.Equal(2, longer.GetData<int>("b"));
+    }
 }

@@ -107,8 +107,11 @@ namespace Torlador.Melbetro.Cache
         public override void Clear(string group)
         {
             // The pattern group plus "*" also matches every group whose name starts with this one,
-            // so clearing "user" also clears keys of "user2".
-            var keys = RedisDriver.GetKeys(group + "*").ToArray();
+            // so only keys whose stored entry has exactly this Group are kept.
+            var keys = RedisDriver.GetAll<ICacheObject>(RedisDriver.GetKeys(group + "*").ToArray())
+                .Where(kv => kv.Value != null && kv.Value.Group == group)
+                .Select(kv => kv.Key)
+                .ToArray();
             // Keys are read first and removed in a second call, so entries added between the two
             // calls survive the clear.
             RedisDriver.RemoveAll(keys);
@@ -141,12 +144,12 @@ namespace Torlador.Melbetro.Cache
         public override T[] GetList(string group)
         {
             // Like Clear, this prefix pattern also picks up groups whose names begin with this
-            // group's name.
+            // group's name, so only entries of exactly this Group are kept.
             var keys = RedisDriver.GetKeys(group + "*").ToArray();
 
             // Keys that expire between listing and fetching come back without a usable value, so
             // the result can hold default entries.
-            return RedisDriver.GetAll<T>(keys).Values.ToArray();
+            return RedisDriver.GetAll<T>(keys).Values.Where(v => v == null || v.Group == group).ToArray();
         }
         /// <summary>
         /// 获取指定缓存内容
