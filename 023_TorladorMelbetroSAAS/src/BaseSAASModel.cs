@@ -201,8 +201,8 @@ namespace Torlador.Melbetro.SAAS {
         /// <returns></returns>
         internal static long GetRealMerchId(string merchVKey) {
             // Returns 0 when the joined text does not parse as a long.
-            long.TryParse(string.Join(' ', merchVKey.Split('_').Select(p => { return p.Substring(p.Length - 2, 2); }).ToArray()).Trim(' '), out var realId);
-            return realId;
+            long.TryParse(string.Join(string.Empty, merchVKey.Split('-').Select(p => { return p.Substring(p.Length - 2, 2); }).ToArray()).Trim(' '), out var realId);
+            return GetRealMerchId(realId);
         }
     }
 }
