@@ -91,7 +91,7 @@ namespace Torlador.Melbetro.SAAS.Entities
         {
         }
         /// <summary>
-        /// Computed properties such as UnionAppId have no setter, so SetValue on them throws during
+        /// Computed properties such as UnionAppId have no setter, so they are skipped during
         /// deserialization.
         /// </summary>
         public SDKAppInfo(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
@@ -100,13 +100,14 @@ namespace Torlador.Melbetro.SAAS.Entities
                 _list = this.GetType().GetProperties();
             foreach (PropertyInfo p in _list)
             {
-                p.SetValue(this, info.GetValue(p.Name, p.PropertyType));
+                if (p.CanWrite)
+                    p.SetValue(this, info.GetValue(p.Name, p.PropertyType));
             }
         }
 
         /// <summary>
         /// Also writes get-only properties such as UnionAppId, adding keys that the constructor
-        /// then tries to set.
+        /// then skips.
         /// </summary>
         public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
         {
