@@ -110,7 +110,7 @@ namespace Torlador.Melbetro.SAAS.Entities
         {
         }
         /// <summary>
-        /// UnionAppId has no setter, so SetValue on it throws whenever the stored data is read
+        /// UnionAppId has no setter, so it is skipped when the stored data is read
         /// back.
         /// </summary>
         public WebAppInfo(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
@@ -119,7 +119,8 @@ namespace Torlador.Melbetro.SAAS.Entities
                 _list = this.GetType().GetProperties();
             foreach (PropertyInfo p in _list)
             {
-                p.SetValue(this, info.GetValue(p.Name, p.PropertyType));
+                if (p.CanWrite)
+                    p.SetValue(this, info.GetValue(p.Name, p.PropertyType));
             }
         }
 
