@@ -81,6 +81,11 @@ internal class WxAppInfo : IWxApp
         {
             // Setter-less properties such as UnionAppId are listed by GetProperties, so their
             // names must be handled here.
+            if (!pi.CanWrite)
+            {
+                continue;
+            }
+
             pi.SetValue(this, info.GetValue(pi.Name, pi.PropertyType));
         }
     }
