@@ -84,8 +84,9 @@ internal class WxMpInfo : IWxApp
 
         foreach (PropertyInfo pi in _list)
         {
-            // Computed and explicit-interface properties are absent from the list, since
-            // GetProperties returns only public properties and UnionAppId has no setter.
+            // Explicit-interface properties are absent from the list, since GetProperties returns
+            // only public properties; UnionAppId has no setter and is skipped.
+            if (!pi.CanWrite) continue;
             pi.SetValue(this, info.GetValue(pi.Name, pi.PropertyType));
         }
     }
