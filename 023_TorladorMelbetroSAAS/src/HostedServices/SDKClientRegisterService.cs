@@ -77,6 +77,7 @@ namespace Torlador.Melbetro.SAAS.HostedServices
                 catch (Exception ex)
                 {
                     //登录异常，记日志，继续登录后续项
+                    result++;
                     logger.Info(ResultCode.SDKClientLoginError, type.FullName, ex.ToString());
                 }
             }
