@@ -8,6 +8,7 @@ using Torlador.Melbetro.WebApi;
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Torlador.Melbetro.SAAS.Hosts
@@ -26,6 +27,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
         private Entities.MessageWebSocketClientConfig _ws_config;
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
         private string _hostKey = "";
+        private static readonly SemaphoreSlim _logLock = new SemaphoreSlim(1, 1);
         /// <summary>
         /// The SDK client is resolved once here, so it must be registered before this adapter is
         /// constructed.
@@ -255,7 +257,15 @@ namespace Torlador.Melbetro.SAAS.Hosts
                 Directory.CreateDirectory(dir);
             }
             var path = dir + "/" + DateTime.Now.ToString("yyyyMMdd") + ".txt";
-            await File.AppendAllTextAsync(path, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + msg + "\r\n");
+            await _logLock.WaitAsync();
+            try
+            {
+                await File.AppendAllTextAsync(path, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + msg + "\r\n");
+            }
+            finally
+            {
+                _logLock.Release();
+            }
         }
     }
 
