@@ -196,7 +196,7 @@ namespace Torlador.Melbetro.SAAS.OSS
             {
                 new ExceptionHook<ResultCode>(ResultCode.BucketNotExsit, spCode.ToString()).Throw();
             }
-            return await ossService.DeleteOssObject(bucketKey, _path + fileName);
+            return await ossService.DeleteOssObject(bucketKey, string.IsNullOrEmpty(_path) ? fileName : _path + "/" + fileName);
         }
 
         public async Task<Boolean> DeleteOssObject(IMerchant merchant, OssServiceCode spCode, string bucketKey, string fileName)
