@@ -53,7 +53,10 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             }
             // The job is created before its schedule is set; the schedule calls use the same key
             // to find it.
-            var re = InvokeSDKMethod<object>(ClientType, "NewJob", new object[] { key, title, group, content, manualEnabled});
+            var newJob = ClientType.GetMethods()
+                .FirstOrDefault(m => m.Name == "NewJob" && m.IsGenericMethodDefinition && m.GetParameters().Length == 5)
+                ?.MakeGenericMethod(typeof(T));
+            var re = InvokeSDKMethod<object>(ClientType, newJob, new object[] { key, title, group, content, manualEnabled});
             // If creation fails, no schedule is set and null is returned.
             if (!re.Success)
             {
