@@ -345,9 +345,13 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 {
                     await (Task)execRs;
                     // Reads Result by reflection because the task's result type is not known
-                    // statically; for a plain non-generic Task this lookup finds an internal
-                    // VoidTaskResult result object rather than null.
-                    execRs = execRs.GetType().GetProperty("Result").GetValue(execRs);
+                    // statically; a plain non-generic Task has no Result property, so the
+                    // completed task itself is kept as the result.
+                    PropertyInfo resultProperty = execRs.GetType().GetProperty("Result");
+                    if (resultProperty != null)
+                    {
+                        execRs = resultProperty.GetValue(execRs);
+                    }
                 }
                 
             }
