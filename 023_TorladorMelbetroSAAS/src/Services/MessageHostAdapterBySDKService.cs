@@ -7,6 +7,7 @@ using Torlador.Melbetro.Message;
 using Torlador.Melbetro.SAAS.HttpSDK;
 using Torlador.Melbetro.Containers;
 using System.IO;
+using System.Threading;
 
 namespace Torlador.Melbetro.SAAS.Services
 {
@@ -27,6 +28,10 @@ namespace Torlador.Melbetro.SAAS.Services
         /// 消息中间件唯一标识
         /// </summary>
         private string _hostKey = "";
+        /// <summary>
+        /// 日志文件写入锁
+        /// </summary>
+        private static readonly SemaphoreSlim _logLock = new SemaphoreSlim(1, 1);
 
         /// <summary>
         /// 构造方法
@@ -283,7 +288,15 @@ namespace Torlador.Melbetro.SAAS.Services
                 Directory.CreateDirectory(fullPath);
             }
             fullPath = $"{fullPath}/{DateTime.Now.ToString("yyyyMMdd")}.txt";
-            await File.AppendAllTextAsync(fullPath, $"{DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")} - {msg}\r\n");
+            await _logLock.WaitAsync();
+            try
+            {
+                await File.AppendAllTextAsync(fullPath, $"{DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")} - {msg}\r\n");
+            }
+            finally
+            {
+                _logLock.Release();
+            }
         }
     }
 }
