@@ -121,7 +121,9 @@ namespace Torlador.Melbetro.SAAS.Services
             foreach (var item in DomainList)
             {
                 if (string.IsNullOrEmpty(item)) continue;
-                var url = referer.Trim().ToLower().StartsWith(item.Trim().ToLower());
+                var r = referer.Trim().ToLower();
+                var d = item.Trim().ToLower();
+                var url = d == "%" || (r.StartsWith(d) && (r.Length == d.Length || d.EndsWith("/") || "/?#".IndexOf(r[d.Length]) >= 0));
                 if (url)
                 {
                     ret = true;
