@@ -113,7 +113,7 @@ namespace Torlador.Melbetro.SAAS.Services
 
         public void LogError<T>(T code, params object[] args) where T : Enum
         {
-            base.LogError(code,args.Select(item => { return (string)item; }).ToArray());
+            base.LogError(code,args.Select(item => { return item?.ToString()!; }).ToArray());
         }
     }
 }
