@@ -40,7 +40,7 @@ namespace Torlador.Melbetro.WebApi
             this._targetType = targetType;
             this.Filter = filterLevel;
 
-            if (this._targetType.IsValueType)
+            if (this._targetType.IsValueType && !this._targetType.IsEnum)
             {
                 this._valueType = ValueType.Decimal;
             }
@@ -52,7 +52,7 @@ namespace Torlador.Melbetro.WebApi
             {
                 this._valueType = ValueType.Enum;
             }
-            else if (this._targetType.IsArray)
+            else if (this._targetType.IsArray && this._targetType != typeof(JsonObject[]) && this._targetType.GetElementType() != typeof(Microsoft.AspNetCore.Http.IFormFile) && this._targetType.GetElementType() != typeof(Microsoft.AspNetCore.Http.FormFile))
             {
                 this._valueType = ValueType.Array;
             }
@@ -68,7 +68,7 @@ namespace Torlador.Melbetro.WebApi
             {
                 this._valueType = ValueType.File;
             }
-            else if (this._targetType.IsArray && (this._targetType.GetElementType() == typeof(Microsoft.AspNetCore.Http.IFormFile)) || this._targetType == typeof(Microsoft.AspNetCore.Http.FormFile))
+            else if (this._targetType.IsArray && (this._targetType.GetElementType() == typeof(Microsoft.AspNetCore.Http.IFormFile) || this._targetType.GetElementType() == typeof(Microsoft.AspNetCore.Http.FormFile)))
             {
                 this._valueType = ValueType.FileArray;
             }
