@@ -102,15 +102,14 @@ namespace Torlador.Melbetro.Web
             this._targetType = targetType;
             this._defaultValue = defaultValue;
             this.Filter = filterLevel;
-            // The checks run in order and the first match wins. long, int and enums are value
-            // types, so they all become Decimal, and the Enum branch is never reached.
-            if (this._targetType.IsValueType) { this._valueType = PramaValueType.Decimal; return; }
+            // The checks run in order and the first match wins. long, int and other non-enum
+            // value types become Decimal.
+            if (this._targetType.IsValueType && !this._targetType.IsEnum) { this._valueType = PramaValueType.Decimal; return; }
             if (this._targetType == typeof(string)) { this._valueType = PramaValueType.String; return; }
             if (this._targetType.IsEnum) { this._valueType = PramaValueType.Enum; return; }
-            if (this._targetType.IsArray) { this._valueType = PramaValueType.Array; return; }
+            if (this._targetType.IsArray && this._targetType != typeof(JsonObject[])) { this._valueType = PramaValueType.Array; return; }
             if (this._targetType == typeof(JsonObject)) { this._valueType = PramaValueType.Json; return; }
-            // No branch sets JsonArray, because JsonObject[] is an array and is caught by the
-            // IsArray check above. A type matching none of these keeps the default value.
+            // A type matching none of these keeps the default value.
             if (this._targetType == typeof(JsonObject[])) { this._valueType = PramaValueType.JsonArray; return; }
         }
         /// <summary>
