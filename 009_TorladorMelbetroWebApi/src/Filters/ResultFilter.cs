@@ -210,7 +210,7 @@ namespace Torlador.Melbetro.WebApi.Filters
                             .Submit(OperationType.CommitAndWarn);
                     }
 
-                    excepSvr.HandleAsync();
+                    excepSvr?.HandleAsync();
 
                 });
                 // Background threads do not keep the process alive, so pending logs may be lost on
