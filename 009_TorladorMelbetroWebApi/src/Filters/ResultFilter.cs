@@ -71,7 +71,6 @@ namespace Torlador.Melbetro.WebApi.Filters
                 // formatter.
                 if (uoriginRes.Value is IResponseResult)//标准返回结果
                 {
-                    return;
                 }
                 else if (uoriginRes.Value is ProblemDetails)//请求问题返回结果
                 {
