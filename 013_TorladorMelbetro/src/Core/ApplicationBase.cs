@@ -150,6 +150,7 @@ public abstract class ApplicationBase
                         }
                         else
                         {
+                            success = false;
                             msg = resp.Get<string>("msg")!;
                         }
                     }
