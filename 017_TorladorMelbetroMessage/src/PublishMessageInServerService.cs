@@ -87,7 +87,8 @@ internal class PublishMessageInServerService : BaseService, IPublishMessageToQue
         // Set before the loop so that keys queued during this pass do not cancel the sleep token
         // again.
         _is_working = true;
-
+        try
+        {
         while (_queue.TryDequeue(out message_key) == true)
         {
 
@@ -123,7 +124,11 @@ internal class PublishMessageInServerService : BaseService, IPublishMessageToQue
 
             }
         }
-        _is_working=false;
+        }
+        finally
+        {
+            _is_working = false;
+        }
     }
 
 }
