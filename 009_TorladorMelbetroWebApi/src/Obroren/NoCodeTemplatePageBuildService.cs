@@ -253,11 +253,10 @@ namespace Torlador.Melbetro.WebApi.Obroren
                 var response = await HttpGetAsync(tplUrl);
                 if (response.Success)
                 {
-                    // Angle brackets are escaped before caching and rendering, and are turned back
-                    // after rendering; the replacement tokens must match the ones reversed below.
-                    tplHtml = response.Respone.Replace("<", "&lt;").Replace(">", "&rt;");
+                    // The template is cached and rendered as fetched.
+                    tplHtml = response.Respone;
                     //缓存1小时
-                    WebApplication.PutDataToCache(appInnerCacheChannel, cache_key, response.Respone.Replace("<", "&lt;").Replace(">", "&rt;"), DateTime.Now.AddHours(1), "模板缓存：" + _url);
+                    WebApplication.PutDataToCache(appInnerCacheChannel, cache_key, response.Respone, DateTime.Now.AddHours(1), "模板缓存：" + _url);
                 }
                 else
                 {
@@ -269,7 +268,7 @@ namespace Torlador.Melbetro.WebApi.Obroren
             var tpl_engine = GetService<ITextTemplateEngineService>();
             if (!string.IsNullOrEmpty(tplHtml))
             {
-                return tpl_engine.RenderTextTemplate(tplHtml, data, TemplateFormat.Double).Replace("&lt;", "<").Replace("&rt;", ">");
+                return tpl_engine.RenderTextTemplate(tplHtml, data, TemplateFormat.Double);
             }
             else
             {
