@@ -72,11 +72,11 @@ namespace Torlador.Melbetro.Web.Service
             {
                 return false;
             }
-            if (this.Allowed && !IpHelper.IpInRanges(ip, this.IPList))
+            if (this.Allowed && !IpInList(ip))
             {
                 state = false;
             }
-            if (!this.Allowed && IpHelper.IpInRanges(ip, this.IPList))
+            if (!this.Allowed && IpInList(ip))
             {
                 state = false;
             }
@@ -90,15 +90,23 @@ namespace Torlador.Melbetro.Web.Service
         public bool Validate(string ip)
         {
             bool state = true;
-            if (this.Allowed && !IpHelper.IpInRanges(ip, this.IPList))
+            if (this.Allowed && !IpInList(ip))
             {
                 state = false;
             }
-            if (!this.Allowed && IpHelper.IpInRanges(ip, this.IPList))
+            if (!this.Allowed && IpInList(ip))
             {
                 state = false;
             }
             return state;
+        }
+
+        /// <summary>
+        /// The entry "%" (the default list) matches any address.
+        /// </summary>
+        private bool IpInList(string ip)
+        {
+            return (this.IPList != null && Array.IndexOf(this.IPList, "%") >= 0) || IpHelper.IpInRanges(ip, this.IPList);
         }
     }
 }
