@@ -157,7 +157,7 @@ public class MongoDbService:BaseService,IMongoDbService
         var id = "";
         // FileMode.Open throws if the local file does not exist. The path string as passed is also
         // stored as the GridFS file name.
-        using (Stream myfile = new FileStream(fileName, FileMode.Open))
+        using (Stream myfile = new FileStream(fileName, FileMode.Open, FileAccess.Read))
         {
             // 上传并获ObjectId
             var objectId = bucket.UploadFromStream(fileName, myfile);
