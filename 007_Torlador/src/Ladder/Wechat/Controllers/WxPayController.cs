@@ -157,7 +157,8 @@ namespace Torlador.Ladder.Wechat.Controllers
             var info = payService.GetRefundNotifyInfo(content_xml);
             if (info.Success)
             {
-                payIntercepter.OnRefundNotify(info.OutRefundNo, DateTime.Parse(info.SuccessTime));
+                if (info.RefundStatus == "SUCCESS")
+                    payIntercepter.OnRefundNotify(info.OutRefundNo, DateTime.Parse(info.SuccessTime));
             }
             else
             {
