@@ -124,6 +124,24 @@ public class WechatTests : IClassFixture<P007Site>
     }
 
     [Fact]
+    public void APayNoticeWhoseValuesHoldSpacesMarksTheOrderPaid()
+    {
+        var openId = "o" + Guid.NewGuid().ToString("N");
+        var orderSn = P007Site.Order(openId);
+        var fields = new SortedDictionary<string, string>(StringComparer.Ordinal)
+        {
+            ["appid"] = P007Site.AppId, ["attach"] = "gift box", ["mch_id"] = P007Site.MerchId, ["openid"] = openId, ["out_trade_no"] = orderSn,
+            ["total_fee"] = "100", ["transaction_id"] = "4200" + Guid.NewGuid().ToString("N").Substring(0, 12), ["time_end"] = "20261213220000",
+            ["nonce_str"] = "p007", ["return_code"] = "SUCCESS", ["result_code"] = "SUCCESS"
+        };
+        var sign = P007Site.Md5(string.Join("&", fields.Select(f => $"{f.Key}={f.Value}")) + "&key=" + P007Site.PayKey);
+        var xml = new XElement("xml", fields.Select(f => new XElement(f.Key, f.Value)), new XElement("sign", sign)).ToString();
+
+        Assert.Contains("<return_code><![CDATA[SUCCESS]]>", _site.Text("WxPay/PayNotify", post: new StringContent(xml, Encoding.UTF8, "text/xml")));
+        Assert.Equal(fields["transaction_id"], P001Site.Scalar<string>("select transactionid from web_vx_pay_info where outtradeno = @n", ("@n", orderSn)));
+    }
+
+    [Fact]
     public void ARefundNoticeOfAClosedRefundLeavesTheRefundUnfinished()
     {
         var refundNo = "P007R-" + Guid.NewGuid().ToString("N").Substring(0, 12);

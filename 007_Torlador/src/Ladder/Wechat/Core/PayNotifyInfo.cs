@@ -52,8 +52,8 @@ namespace Torlador.Ladder.Wechat.Core
 		/// </summary>
 		internal PayNotifyInfo(string notifyXml)
 		{
-			// Every space in the notify XML is removed, including any spaces inside values.
-			this.NotifyXML = notifyXml.Replace(" ", "");
+			// The notify XML is kept as received, so values keep their spaces.
+			this.NotifyXML = notifyXml;
 		}
 	}
 }
