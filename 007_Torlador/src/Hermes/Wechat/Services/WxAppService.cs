@@ -32,11 +32,11 @@ namespace Torlador.Hermes.Wechat.Services
             // The secret travels in the query string, so this URL must not be logged as-is.
             string url = WechatHosts.Url($"https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid={appID}&secret={secret}");
             JsonObject json = Torlador.Melbetro.Helpers.JsonHelper.FormatJsonString(HttpGetAsync(url).Result.Respone);
-            // Success is set even when the reply is an error body; callers must check Token or
-            // ReturnJson rather than Success alone.
-            result.Success = true;
+            // Success is set only when the reply holds an access token; an error body still
+            // lands in ReturnJson.
+            result.Success = !string.IsNullOrEmpty(json.Get<string>("access_token"));
             result.ReturnJson = json;
-            result.ReturnSuccess = true;
+            result.ReturnSuccess = result.Success;
             // ExpiresAt is computed in whole minutes from local time: an expires_in of 7200 gives
             // now plus 120 minutes, and any remainder under 60 seconds is dropped.
             result.ReturnData = new Torlador.Hermes.Wechat.Services.AccessToken()
@@ -270,6 +270,7 @@ namespace Torlador.Hermes.Wechat.Services
         {
             int bufferLenth = 1024; //缓冲区大小
             int distLenth = 0;
+            source.Position = 0;
             // Streams no longer than 1024 bytes are copied in one read; longer ones in 1024-byte
             // chunks.
             if (bufferLenth < source.Length)
