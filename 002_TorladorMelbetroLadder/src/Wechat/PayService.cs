@@ -364,9 +364,9 @@ namespace Torlador.Melbetro.Ladder.Wechat
                 else
                 {
                     //修改退款状态
-                    refundinfo.RefundStatus = RefundStatusType.Success;
-                    // The record is marked successful whenever the notice decrypts. The
-                    // refund_status value in the notice is not checked.
+                    // The record is marked successful only when the notice reports SUCCESS.
+                    if (result.RefundStatus == "SUCCESS")
+                        refundinfo.RefundStatus = RefundStatusType.Success;
                     refundinfo.RefundNotifyTime = DateTime.Now.ToShortTimeStamp();
                     refundinfo.RefundNotifyXml = notifyXml;
                     refundinfo.RefundSuccessTime = result.SuccessTime;
