@@ -96,7 +96,11 @@ namespace Torlador.Melbetro.Ladder.AliyunMarket
             Console.WriteLine(httpResponse.StatusCode);
             Console.WriteLine(httpResponse.Method);
             Console.WriteLine(httpResponse.Headers);
-            Console.WriteLine(new System.IO.StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding("utf-8")).ReadToEnd());
+            using (httpResponse)
+            using (var reader = new System.IO.StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding("utf-8")))
+            {
+                Console.WriteLine(reader.ReadToEnd());
+            }
             Console.WriteLine("\n");
         }
 
@@ -152,7 +156,11 @@ namespace Torlador.Melbetro.Ladder.AliyunMarket
             Console.WriteLine(httpResponse.StatusCode);
             Console.WriteLine(httpResponse.Method);
             Console.WriteLine(httpResponse.Headers);
-            Console.WriteLine(new System.IO.StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding("utf-8")).ReadToEnd());
+            using (httpResponse)
+            using (var reader = new System.IO.StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding("utf-8")))
+            {
+                Console.WriteLine(reader.ReadToEnd());
+            }
             Console.WriteLine("\n");
         }
 
