@@ -104,7 +104,7 @@ namespace Torlador.Melbetro.UI.Services
                 var vFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
                 if (File.Exists(vFileName))
                 {
-                    using (FileStream fs = new FileStream(vFileName, FileMode.Open))
+                    using (FileStream fs = new FileStream(vFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
 
                         bytes = new byte[(int)fs.Length];
@@ -138,7 +138,7 @@ namespace Torlador.Melbetro.UI.Services
                     var vFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory.Replace("\\", "/").TrimEnd('/'), fileName.TrimStart('/').Split('?')[0]);
                     if (File.Exists(vFileName))
                     {
-                        using (FileStream fs = new FileStream(vFileName, FileMode.Open))
+                        using (FileStream fs = new FileStream(vFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                         {
                             byte[] bytes = new byte[(int)fs.Length];
                             fs.Read(bytes, 0, bytes.Length);
