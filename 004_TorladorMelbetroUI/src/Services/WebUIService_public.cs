@@ -275,7 +275,7 @@ namespace Torlador.Melbetro.UI.Services
         }
 
         /// <summary>
-        /// 获取安全的HTML（去除标签属性和空标签）
+        /// 获取安全的HTML（去除脚本、标签属性和空标签）
         /// </summary>
         /// <param name="val">HTML内容</param>
         /// <returns>处理后的HTML</returns>
@@ -286,9 +286,10 @@ namespace Torlador.Melbetro.UI.Services
                 return string.Empty;
             }
             string html = val;
+            var scriptRegex = new Regex("<script[^>]*>[\\s\\S]*?</script[^>]*>", RegexOptions.IgnoreCase);
             var attributeRegex = new Regex("<([^>\\s]+)(\\s[^>]*)>");
             var emptyTagRegex = new Regex("<[^>^/]+></[^>]+>");
-            string stripped = attributeRegex.Replace(html, "<$1>");
+            string stripped = attributeRegex.Replace(scriptRegex.Replace(html, ""), "<$1>");
             return emptyTagRegex.Replace(stripped, "");
         }
     }
