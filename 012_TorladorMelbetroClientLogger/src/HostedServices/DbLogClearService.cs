@@ -31,15 +31,22 @@ public class DbLogClearService : BackgroundService
             // page views and info 7; warn 5; error 3.
             while (!stoppingToken.IsCancellationRequested)
             {
-                service.DeletePageEventLogs(DateTime.Now.AddDays(-1.0));
-                service.DeletePerformanceEntryLogs(DateTime.Now.AddDays(-1.0));
-                service.DeleteClientMemoryLogs(DateTime.Now.AddDays(-1.0));
-                service.DeletePageTimingLogs(DateTime.Now.AddDays(-1.0));
-                service.DeletePageViewLogs(DateTime.Now.AddDays(-7.0));
-                service.DeleteDebugLogs(DateTime.Now.AddDays(-1.0));
-                service.DeleteInfoLogs(DateTime.Now.AddDays(-7.0));
-                service.DeleteWarnLogs(DateTime.Now.AddDays(-5.0));
-                service.DeleteErrorLogs(DateTime.Now.AddDays(-3.0));
+                try
+                {
+                    service.DeletePageEventLogs(DateTime.Now.AddDays(-1.0));
+                    service.DeletePerformanceEntryLogs(DateTime.Now.AddDays(-1.0));
+                    service.DeleteClientMemoryLogs(DateTime.Now.AddDays(-1.0));
+                    service.DeletePageTimingLogs(DateTime.Now.AddDays(-1.0));
+                    service.DeletePageViewLogs(DateTime.Now.AddDays(-7.0));
+                    service.DeleteDebugLogs(DateTime.Now.AddDays(-1.0));
+                    service.DeleteInfoLogs(DateTime.Now.AddDays(-7.0));
+                    service.DeleteWarnLogs(DateTime.Now.AddDays(-5.0));
+                    service.DeleteErrorLogs(DateTime.Now.AddDays(-3.0));
+                }
+                catch (System.Exception)
+                {
+                    // A failed delete (the database down, say) ends this pass; the next day's run tries again.
+                }
                 // If a purge overruns past the next 3:00 target, delay is negative, no wait
                 // happens and the next purge starts at once.
                 TimeSpan delay = dateTime2 - DateTime.Now;
