@@ -122,7 +122,7 @@ internal class ClientKeyPairService : BizBaseService, IClientKeyPairService, IRe
         var svrKey = GetObject<ClientRsaKeyPair>(null,
             p => p.ForClientHostKey == hostKey &&
             p.UsageType == RsaUsageType.ForResponse &&
-            p.ExpireAt < DateTime.Now.ToLongTimeStamp());
+            p.ExpireAt > DateTime.Now.ToLongTimeStamp());
         if (svrKey == null)
         {
             // An uploaded response key has no private half. Only the client's public key is kept.
