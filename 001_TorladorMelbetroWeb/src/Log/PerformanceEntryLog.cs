@@ -17,8 +17,8 @@ namespace Torlador.Melbetro.Web.Log
       
 
         /// <summary>
-        /// Kept separate from the counters of the other log types; it is not thread safe and starts
-        /// again from zero when the process restarts.
+        /// Kept separate from the counters of the other log types; it starts again from zero when the
+        /// process restarts.
         /// </summary>
         static Int64 index = 0;
         [PropertyFlag(PropertyFlag.DefaultColumnsPage)]
@@ -41,8 +41,7 @@ namespace Torlador.Melbetro.Web.Log
 
         public override string GetIndex()
         {
-            index++;
-            return index.ToString();
+            return System.Threading.Interlocked.Increment(ref index).ToString();
         }
          
         /// <summary>
