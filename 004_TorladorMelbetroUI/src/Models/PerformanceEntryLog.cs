@@ -54,8 +54,7 @@ namespace Torlador.Melbetro.UI.Models
         {
             // The counter is incremented before it is read, so the first call returns "1", the
             // second "2", and so on. The number repeats after a restart.
-            index++;
-            return index.ToString();
+            return System.Threading.Interlocked.Increment(ref index).ToString();
         }
 
 
