@@ -165,7 +165,11 @@ namespace Torlador.Melbetro.Message.Pipelines
                 return false;
             }
 
-            line = buffer.Slice(0, new System.SequencePosition(position.Value.GetObject()!, position.Value.GetInteger() - 1));
+            line = buffer.Slice(0, position.Value);
+            if (!line.IsEmpty && line.Slice(line.Length - 1).FirstSpan[0] == (byte)'\r')
+            {
+                line = line.Slice(0, line.Length - 1);
+            }
             buffer = buffer.Slice(buffer.GetPosition(1, position.Value));
             return true;
         }
