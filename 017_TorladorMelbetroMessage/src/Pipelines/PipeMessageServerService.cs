@@ -142,24 +142,28 @@ namespace Torlador.Melbetro.Message.Pipelines
             if (!ServerApplication.IsStarted)
                 return;
 
-            await _messageServerAdapterService.ReceivedMessageAsync(null, _msg, replayChannel.ProtocolType,
-                (IMessageClientApplication)replayChannel.ToApplication!);
+            if (_messageServerAdapterService != null)
+                await _messageServerAdapterService.ReceivedMessageAsync(null, _msg, replayChannel.ProtocolType,
+                    (IMessageClientApplication)replayChannel.ToApplication!);
 
             if (_msg.Receipt && _msg.ContentType != typeof(MessageReceiptedFromClientMessage).FullName)
             {
                 var msgReceived = CreateMessageReceiptedMessage(_msg);
                 await replayChannel.SendAsync(msgReceived);
-                await _messageServerAdapterService.LogSetReceiptedSendAsync(null, _msg);
+                if (_messageServerAdapterService != null)
+                    await _messageServerAdapterService.LogSetReceiptedSendAsync(null, _msg);
             }
             if (UseQueun)
             {
                 ServerApp.Instance.PutMessageToQueue(ServerApplication, _msg, replayChannel);
-                await _messageServerAdapterService.LogMessageToQueueAsync(null, _msg);
+                if (_messageServerAdapterService != null)
+                    await _messageServerAdapterService.LogMessageToQueueAsync(null, _msg);
             }
             else
             {
                 var result = await ServerApp.Instance.HandleMessageAsync(ServerApplication, _msg, replayChannel);
-                await _messageServerAdapterService.LogHandledResultAsync(null, _msg, result);
+                if (_messageServerAdapterService != null)
+                    await _messageServerAdapterService.LogHandledResultAsync(null, _msg, result);
             }
         }
 
