@@ -78,7 +78,14 @@ namespace Torlador.Melbetro.Message.Pipelines
 
                 await _pipeServer.StartReceiveAsync(channel, async (_msg) =>
                 {
-                    await OnReceivedAsync(channel, _msg);
+                    try
+                    {
+                        await OnReceivedAsync(channel, _msg);
+                    }
+                    catch (System.Exception ex)
+                    {
+                        Console.WriteLine("PipeServerService occured Exception:" + ex.ToString());
+                    }
                 });
 
             }, this.MessageEncypt);
