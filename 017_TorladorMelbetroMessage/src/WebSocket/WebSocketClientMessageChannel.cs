@@ -151,8 +151,19 @@ namespace Torlador.Melbetro.Message.WebSocket
         {
             this._useQueue = useQueue;
             // StartReceiveMessage does not await the async lambda. Messages can therefore be
-            // handled concurrently and out of order when handling awaits.
-            await ClientSocket.StartReceiveMessage(async (_msg) => { await this.OnReceivedAsync(_msg); });
+            // handled concurrently and out of order when handling awaits; a handling error is
+            // written to the console.
+            await ClientSocket.StartReceiveMessage(async (_msg) =>
+            {
+                try
+                {
+                    await this.OnReceivedAsync(_msg);
+                }
+                catch (System.Exception ex)
+                {
+                    Console.WriteLine("WebSocketClientMessageChannel occured Exception:" + ex.ToString());
+                }
+            });
         }
         /// <summary>
         /// 收到服务端的消息事件
