@@ -12,11 +12,11 @@ namespace Torlador.Melbetro.Message.HostedServices
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
         {
             var testService = ServicesContainer.GetService<ISubscriberChannelTestService>();
-            // This blocks hosted-service startup until the test service is registered, since it
-            // runs before the first await.
+            // Waits asynchronously until the test service is registered, so hosted-service startup
+            // goes on meanwhile.
             while (testService == null)
             {
-                Thread.Sleep(100);
+                await Task.Delay(100, stoppingToken);
                 testService = ServicesContainer.GetService<ISubscriberChannelTestService>();
             }
 
