@@ -17,7 +17,7 @@ namespace Torlador.Melbetro.Message.HostedWorkers
 
             while (testService == null)
             {
-                System.Threading.Thread.Sleep(100);
+                await Task.Delay(100, stoppingToken);
                 testService = ServicesContainer.GetService<ISubscriberChannelTestService>();
             }
 
