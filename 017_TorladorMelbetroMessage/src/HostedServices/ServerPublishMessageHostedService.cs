@@ -33,16 +33,27 @@ namespace Torlador.Melbetro.Message.HostedServices
                     {
                         try
                         {//--可以长时间休眠，因为不是使用轮询模式
-                            // It wakes early when new messages cancel the sleep token, and after
-                            // at most 300 seconds otherwise.
-                            await Task.Delay(300000, publishService.GetSleepCanncelToken(true));
+                            // It wakes early when new messages cancel the sleep token or the host
+                            // stops, and after at most 300 seconds otherwise.
+                            using (var sleepCts = CancellationTokenSource.CreateLinkedTokenSource(publishService.GetSleepCanncelToken(true), stoppingToken))
+                            {
+                                await Task.Delay(300000, sleepCts.Token);
+                            }
                         }
                         catch (TaskCanceledException) { }
                     }
                     else
                     {
-                        // It drains the whole queue before checking IsEmpty again.
-                        await publishService.PublishAllFromQueueAsync();
+                        // It drains the whole queue before checking IsEmpty again; a pass that
+                        // throws does not end this loop.
+                        try
+                        {
+                            await publishService.PublishAllFromQueueAsync();
+                        }
+                        catch (System.Exception ex)
+                        {
+                            Console.WriteLine("ServerPublishMessageHostedService occured Exception:" + ex.ToString());
+                        }
                     }
                 }
             });
