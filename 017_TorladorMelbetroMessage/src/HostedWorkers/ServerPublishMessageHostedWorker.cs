@@ -29,7 +29,10 @@ namespace Torlador.Melbetro.Message.HostedWorkers
                     {
                         try
                         {
-                            await Task.Delay(1000 * 60 * 5, serverPublishMessageService.GetSleepCanncelToken());
+                            using (var sleepCts = System.Threading.CancellationTokenSource.CreateLinkedTokenSource(serverPublishMessageService.GetSleepCanncelToken(), stoppingToken))
+                            {
+                                await Task.Delay(1000 * 60 * 5, sleepCts.Token);
+                            }
                         }
                         catch (TaskCanceledException)
                         {
@@ -38,7 +41,14 @@ namespace Torlador.Melbetro.Message.HostedWorkers
                     }
                     else
                     {
-                        await serverPublishMessageService.PublishAllFromQueueAsync();
+                        try
+                        {
+                            await serverPublishMessageService.PublishAllFromQueueAsync();
+                        }
+                        catch (System.Exception ex)
+                        {
+                            Console.WriteLine("ServerPublishMessageHostedWorker occured Exception:" + ex.ToString());
+                        }
                     }
                 }
             });
