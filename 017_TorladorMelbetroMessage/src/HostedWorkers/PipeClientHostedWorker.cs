@@ -27,7 +27,14 @@ namespace Torlador.Melbetro.Message.HostedWorkers
                 {
                     if(messageChannel.ClientConnected)
                     {
-                        await messageChannel.LoginAsync();
+                        try
+                        {
+                            await messageChannel.LoginAsync();
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ffffff") + "【Error】PipeClientHostedWorker LoginAsync occured Exception:" + ex.ToString());
+                        }
                         continue;
                     }
                     //异步执行
