@@ -32,8 +32,8 @@ namespace Torlador.Melbetro.Message.Workers
 
             var channelsHub = ServicesContainer.GetService<IClientMessageSendChannelHubService>() ?? throw new NullReferenceException("服务IClientMessageSendChannelHubService未注册,需要在项目启动时，调用app.UsePipeClientMessageChannel方法");
 
-            // A channel that is not connected is connected and receives; the first connected
-            // channel gets a login message, and then the function returns.
+            // A channel that is not connected is connected and receives; a connected channel
+            // gets a login message.
             Action _msgClientFn = async () =>
             {
                 var messageChannels = channelsHub.GetClientChannels<PipeClientMessageChannel>(ChannelProtocolType.Pipe);
@@ -74,12 +74,9 @@ namespace Torlador.Melbetro.Message.Workers
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex.ToString());
-                        return;
+                        continue;
                     }
                     Console.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ffffff") + "-发送登录消息");
-                    // Returning here means later channels in the list are not visited on this
-                    // call.
-                    return;
                 }
 
             };
