@@ -28,6 +28,9 @@ namespace Torlador.Melbetro.Message.Pipelines
 
         public Socket Socket { get; private set; } = new Socket(SocketType.Stream, ProtocolType.Tcp);
 
+        // sends on the socket one at a time, so two messages' bytes do not interleave
+        private readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
+
         public PipeClient(string clientId, int port, Action<Exception> onError)
         {
             ClientApplicationId = clientId;
@@ -145,11 +148,19 @@ namespace Torlador.Melbetro.Message.Pipelines
             if (signService != null)
                 message.Signature = signService.GenerateSignature(message);
 
-            var stream = new NetworkStream(Socket);
-            var writer = System.IO.Pipelines.PipeWriter.Create(stream);
+            await _sendLock.WaitAsync();
+            try
+            {
+                var stream = new NetworkStream(Socket);
+                var writer = System.IO.Pipelines.PipeWriter.Create(stream);
 
-            await writer.WriteAsync(message.GetBytes(false)); // 发送消息
-            await writer.FlushAsync();
+                await writer.WriteAsync(message.GetBytes(false)); // 发送消息
+                await writer.FlushAsync();
+            }
+            finally
+            {
+                _sendLock.Release();
+            }
             return new SendMessageResult(true);
         }
 
