@@ -87,7 +87,8 @@ namespace Torlador.Melbetro.Message.Pipelines
                         Console.WriteLine("PipeServerService occured Exception:" + ex.ToString());
                     }
                 });
-
+                // the client has gone: its channel goes too
+                _clientMessageChannels.TryRemove(new KeyValuePair<string, IMessageSendChannel>(channel.ChannelName, channel));
             }, this.MessageEncypt);
         }
 
