@@ -136,12 +136,13 @@ internal class SDKAppInfo : ISDKApp, IUnionApp, IClientApp
 
 	public SDKAppInfo(SerializationInfo info, StreamingContext context)
 	{
-		// AppType is public and therefore in the list, although it always returns JsSDK.
+		// AppType is public and therefore in the list; having no setter, it is skipped.
 		_list ??= GetType().GetProperties();
 		foreach (var item in _list)
 		{
 			// A missing name in the stored data makes GetValue throw. Renaming or adding
 			// properties breaks reading older data.
+			if (!item.CanWrite) continue;
 			item.SetValue(this, info.GetValue(item.Name, item.PropertyType));
 		}
 	}
