@@ -193,6 +193,7 @@ internal class WebAppInfo : IWebApp, IUnionApp, IClientApp
 		{
 			// Each listed property must have a stored entry. Otherwise GetValue throws and the
 			// whole object fails to load.
+			if (!item.CanWrite) continue;
 			item.SetValue(this, info.GetValue(item.Name, item.PropertyType));
 		}
 	}
