@@ -144,6 +144,7 @@ internal class WxAppInfo: IWxApp, IUnionApp, IClientApp
 		foreach (var item in _list)
 		{
 			// Every listed property needs a stored entry or GetValue throws during load.
+			if (!item.CanWrite) continue;
 			item.SetValue(this, info.GetValue(item.Name, item.PropertyType));
 		}
 	}
