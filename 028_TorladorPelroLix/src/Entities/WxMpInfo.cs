@@ -139,12 +139,13 @@ internal class WxMpInfo:IWxApp, IUnionApp, IClientApp
 
 	public WxMpInfo(SerializationInfo info, StreamingContext context)
 	{
-		// AppType is public and so is in the list, even though its value is fixed.
+		// AppType is public and so is in the list; its value is fixed, so it is skipped.
 		_list ??= GetType().GetProperties();
 		foreach (var item in _list)
 		{
 			// A missing name makes GetValue throw, so adding properties breaks reading older
 			// serialized data.
+			if (!item.CanWrite) continue;
 			item.SetValue(this, info.GetValue(item.Name, item.PropertyType));
 		}
 	}
