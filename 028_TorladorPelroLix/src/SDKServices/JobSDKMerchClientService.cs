@@ -69,7 +69,10 @@ namespace Torlador.PelroLix.SDKServices
 
             // The job is created first and its schedule is set afterwards; if creation fails, no
             // schedule is sent. title, group and content are not checked.
-            var result = this.InvokeSDKMethod<object>(sdkClientType, "NewJob", key, title, group, content, manualEnabled);
+            var newJob = sdkClientType.GetMethods()
+                .FirstOrDefault(m => m.Name == "NewJob" && m.IsGenericMethodDefinition && m.GetParameters().Length == 5)
+                ?.MakeGenericMethod(typeof(T));
+            var result = this.InvokeSDKMethod<object>(sdkClientType, newJob, key, title, group, content, manualEnabled);
             if (!result.Success)
             {
                 return null;
