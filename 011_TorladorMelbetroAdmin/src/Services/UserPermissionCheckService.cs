@@ -20,12 +20,11 @@ namespace Torlador.Melbetro.Admin.Services
         }
 
         /// <summary>
-        /// Every arg must be a string or null, because each one is cast to string and any other
-        /// type throws InvalidCastException.
+        /// Each arg is logged as its text; a null arg stays null.
         /// </summary>
         public void LogError<T>(T code, params object[] args) where T : Enum
         {
-            base.LogError<T>(code, (from item in args select (string)item).ToArray());
+            base.LogError<T>(code, (from item in args select item?.ToString()).ToArray());
         }
     }
 }
