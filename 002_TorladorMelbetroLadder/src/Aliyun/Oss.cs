@@ -610,7 +610,6 @@ namespace Torlador.Melbetro.Ladder.Aliyun
             if (bufferSize < source.Length)
             {
                 byte[] buffer = new byte[bufferSize];
-                long totalRead = 0;
                 long offset = target.Position - source.Position;
                 // Example: a length of 2500 runs two 1024-byte chunks (the position goes 1024, then
                 // 2048 > 1476), then writes a 452-byte tail. A length of exactly 1024 takes the
@@ -624,8 +623,6 @@ namespace Torlador.Melbetro.Ladder.Aliyun
                     target.Flush();
                     // Keeps target in step with source after each chunk.
                     target.Position = source.Position + offset;
-
-                    totalRead += readCount;
                 }
                 int tmBufferSize = (int)(source.Length - source.Position);
                 readCount = source.Read(buffer, 0, tmBufferSize);

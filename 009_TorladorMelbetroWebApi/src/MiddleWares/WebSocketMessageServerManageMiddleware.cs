@@ -135,7 +135,6 @@ namespace Torlador.Melbetro.WebApi.MiddleWares
                         logger.BeginCapture("");
                         // Each receive reads at most 4096 bytes.
                         var buffer = new byte[1024 * 4];
-                        var buff = new ArraySegment<byte>(buffer);
                         WebSocketReceiveResult result = null;
                         var received = new System.IO.MemoryStream();
                         try

@@ -174,25 +174,22 @@ namespace Torlador.Melbetro.Message.Pipelines
             var logger = ServicesContainer.GetService<ILogService>(LogService.Default);
             var serverAdapterService = ServicesContainer.GetService<IMessageServerAdapterService>();
 
-            foreach (var segment in new ReadOnlySequence<byte>(buffer.ToArray()))
+            try
             {
-                try
+                var b = buffer.ToArray();
+                var entity = MessageEntity.Parse(b, MessageFromHostType.Client);
+                if (entity.ContentType == typeof(ClientLoginMessage).FullName)
                 {
-                    var b = segment.ToArray();
-                    var entity = MessageEntity.Parse(b, MessageFromHostType.Client);
-                    if (entity.ContentType == typeof(ClientLoginMessage).FullName)
-                    {
-                        var body = entity.GetBody<ClientLoginMessage>();
+                    var body = entity.GetBody<ClientLoginMessage>();
 
-                        var auth = serverAdapterService!.DecryptAuthorizationCode(body!.AuthorizationCode);
-                        _clientSockets.TryAdd(auth.Get<string>("ClientId"), socket);
-                    }
-                    onMessage(entity);
+                    var auth = serverAdapterService!.DecryptAuthorizationCode(body!.AuthorizationCode);
+                    _clientSockets.TryAdd(auth.Get<string>("ClientId"), socket);
                 }
-                catch (Exception ex)
-                {
-                    logger!.Error(ResultCodes.S507, ex.ToString());
-                }
+                onMessage(entity);
+            }
+            catch (Exception ex)
+            {
+                logger!.Error(ResultCodes.S507, ex.ToString());
             }
         }
     }
