@@ -214,7 +214,7 @@ namespace Torlador.Melbetro.DBServices
 
                 string dbTypeName = ConvertToDbTypeName(tableField.DataType);
                 // The branch is chosen by the type name from ConvertToDbTypeName, so any data type
-                // that maps to "varchar", including unlisted ones and Text, falls into the default
+                // that maps to "varchar", including unlisted ones, falls into the default
                 // branch and needs a StringTypeAttribute.
                 switch (dbTypeName)
                 {
@@ -255,6 +255,9 @@ namespace Torlador.Melbetro.DBServices
                         // Timestamp columns never read an attribute, so they get no default value
                         // and no length.
                         sb.Append("timestamp ");
+                        break;
+                    case "text":
+                        sb.Append("text ");
                         break;
                     case "char":
                         CharTypeAttribute cta = tableField.GetDataTypeAttribute<CharTypeAttribute>();
