@@ -152,15 +152,15 @@ namespace Torlador.Melbetro.DBServices
         }
 
         /// <summary>
-        /// An empty or null password is ignored. The password is applied to a fresh connection from
-        /// CreateConnection.
+        /// An empty or null password is ignored. The password is applied to the database through
+        /// ChangePassword.
         /// </summary>
         public void SetPassword(string password)
         {
             bool flag = string.IsNullOrEmpty(password);
             if (!flag)
             {
-                ((SQLiteConnection)CreateConnection()).SetPassword(password);
+                ChangePassword(password);
             }
         }
 
