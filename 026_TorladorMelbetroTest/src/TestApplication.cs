@@ -102,9 +102,8 @@ namespace Torlador.Melbetro.Test
                     {
                     }, msg =>
                     {
-                        // Plugin errors go through the static Instance, so they land in the
-                        // instance built by Create.
-                        TestApplication.Instance.AddError(msg);
+                        // Plugin errors are recorded on the instance that loads the plugins.
+                        this.AddError(msg);
                     });
                     // Model types are cached only after Initial has run.
                     plugin.CacheModelTypes();
