@@ -167,7 +167,7 @@ namespace Torlador.Melbetro.Workflow.Action
                     {
                         return value(default(T1));
                     }
-                    return value(args as T1);
+                    return typeof(T1) == typeof(object[]) ? value(args as T1) : value(args[0] as T1);
                 }
                 ;
             }
