@@ -25,7 +25,7 @@ namespace Torlador.Melbetro.Workflow.Action
             }
             set
             {
-                Handler = (args) => value(args);
+                base.Handler = (args) => value(((object[])args)[0] as JsonObject);
             }
         }
 
