@@ -532,7 +532,7 @@ namespace Torlador.Melbetro.Workflow.Model
             // All conditions are combined with AND, and evaluation stops at the first failure. An
             // empty set validates as true.
             bool ret = true;
-            foreach (IWfStateCondition con in Conditions)
+            foreach (IWfStateCondition con in Conditions ?? new IWfStateCondition[0])
             {
                 ret = ret && con.Validate(data);
                 if (!ret)
@@ -658,8 +658,8 @@ namespace Torlador.Melbetro.Workflow.Model
                 return;
             }
             ModelType = modelType;
-            // The stored name is the full type name, including the namespace.
-            _modelTypeName = ModelType.FullName;
+            // When the type is known, the stored name is its full type name, including the namespace.
+            _modelTypeName = ModelType != null ? ModelType.FullName : _modelTypeName;
         }
         /// <summary>
         /// 数据类型信息。
