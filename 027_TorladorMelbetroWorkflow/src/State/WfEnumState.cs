@@ -83,7 +83,7 @@ namespace Torlador.Melbetro.Workflow.State
 
         /// <summary>
         /// Conditions sharing a Group fold left to right into one result per group; Or
-        /// short-circuits only when the running result is false.
+        /// short-circuits when the running result is true.
         /// </summary>
         public bool Validate(object data, bool isStart = false)
         {
@@ -101,7 +101,7 @@ namespace Torlador.Melbetro.Workflow.State
                 if (tempState.ContainsKey(condition.Group))
                 {
                     result = tempState[condition.Group];
-                    if (!result && condition.LogicOp == LogicType.Or)
+                    if (condition.LogicOp == LogicType.Or)
                     {
                         tempState[condition.Group] = result || condition.Validate(data);
                     }
@@ -116,14 +116,20 @@ namespace Torlador.Melbetro.Workflow.State
                 }
             }
 
-            // With one group the group result is returned. With several, only the last fold result
-            // is returned, and a group seen once contributes nothing to it.
+            // With one group the group result is returned. With several, each group joins the
+            // groups before it by the GroupLogicOp of its first condition (And by default).
             if (tempState.Keys.Count == 1)
             {
                 return tempState.First().Value;
             }
             else
             {
+                result = tempState.First().Value;
+                foreach (var group in tempState.Keys.Skip(1))
+                {
+                    var groupOp = (Conditions.First(c => c.Group == group) as WfStateConditionAttribute)?.GroupLogicOp;
+                    result = groupOp == LogicType.Or ? result || tempState[group] : result && tempState[group];
+                }
                 return result;
             }
         }
