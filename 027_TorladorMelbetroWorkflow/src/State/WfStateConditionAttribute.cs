@@ -323,8 +323,7 @@ namespace Torlador.Melbetro.Workflow.State
                         }
                     }
                     break;
-                // This tests for NOT starting with the reference value, not ending with it. For
-                // example, "abc" against "bc" gives true.
+                // Case is ignored. For example, "ABC" ends with "bc" is true.
                 case OperatorType.Endswith结束于:
                     if (value == null || this.Values == null || this.Values.Length == 0)
                     {
@@ -332,7 +331,7 @@ namespace Torlador.Melbetro.Workflow.State
                     }
                     else
                     {
-                        flag = !value.ToString().ToLower().StartsWith(this.Values[0].ToString().ToLower());
+                        flag = value.ToString().ToLower().EndsWith(this.Values[0].ToString().ToLower());
                     }
                     break;
                 // Any operator not listed always fails.
