@@ -286,8 +286,14 @@ namespace Torlador.Melbetro.Workflow
                     break;
                 case WfSeflEntityState.Started:
                     ProcessBegin();
-                    WfBizEngine.InvokeEvent(eventName, args);
-                    ProcessEnd();
+                    try
+                    {
+                        WfBizEngine.InvokeEvent(eventName, args);
+                    }
+                    finally
+                    {
+                        ProcessEnd();
+                    }
                     break;
                 case WfSeflEntityState.Processing:
                     //状态为Processing,说明业务正在进行中处理当前Event的业务，此时业务发送过来的Event加入给待触发的Event待执行
