@@ -87,9 +87,12 @@ namespace Torlador.PelroLix.SDKServices
                 var methodInt = sdkClientType.GetMethod("SetJobSchedule", new Type[] { typeof(string), typeof(long), typeof(long), typeof(long) });
                 var result2 = this.InvokeSDKMethod<object>(sdkClientType, methodInt,
                                                 key, schedule.Interval, schedule.StartTime, schedule.EndTime);
+                if (!result2.Success)
+                {
+                    return null;
+                }
             }
-            // The results of the schedule calls are ignored, so the job is still returned when
-            // setting its schedule fails.
+            // When setting its schedule fails, no job is returned.
             if (schedule.Type == ScheduleType.Day)
             {
                 var methodDatetime = sdkClientType.GetMethod("SetJobSchedule", new Type[] { typeof(string),
@@ -100,6 +103,10 @@ namespace Torlador.PelroLix.SDKServices
                                                 key, schedule.Years, schedule.Months, schedule.Days,
                                                         schedule.Hours, schedule.Minutes, schedule.Seconds,
                                                         schedule.StartTime, schedule.EndTime);
+                if (!result2.Success)
+                {
+                    return null;
+                }
             }
             if (schedule.Type == ScheduleType.Week)
             {
@@ -113,6 +120,10 @@ namespace Torlador.PelroLix.SDKServices
                                                 key, schedule.Years, schedule.Months, schedule.Days.Select(item => (DayOfWeek)item).ToArray(),
                                                         schedule.Hours, schedule.Minutes, schedule.Seconds,
                                                         schedule.StartTime, schedule.EndTime);
+                if (!result2.Success)
+                {
+                    return null;
+                }
             }
 
             // The returned job is the one from NewJob, taken before the schedule was applied.
