@@ -63,8 +63,8 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 return null;
             }
 
-            // Schedule results are not checked, so a failed schedule still returns the created
-            // job. A null schedule throws here, after the job has been created.
+            // When setting its schedule fails, no job is returned. A null schedule throws here,
+            // after the job has been created.
             switch (schedule.Type)
             {
                 case ScheduleType.固定时间:
@@ -74,6 +74,10 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                         typeof(string),typeof(long) ,typeof(long),typeof(long) });
                     
                     var re1 = InvokeSDKMethod<object>(ClientType, setJob_cron, new object[] { key, schedule.Interval, schedule.StartTime, schedule.EndTime });
+                    if (!re1.Success)
+                    {
+                        return null;
+                    }
                     break;
                 case ScheduleType.星期_日_月:
                     var setJob_weel = ClientType.GetMethod("SetJobSchedule", new Type[] {
@@ -82,11 +86,19 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                     // Days are cast to DayOfWeek, so 0 is Sunday and 6 is Saturday.
                     var hoy= InvokeSDKMethod<object>(ClientType, setJob_weel, new object[] { key, schedule.Years, schedule.Months, schedule.Days
                         .Select(item=>(DayOfWeek)item).ToArray(), schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime });
+                    if (!hoy.Success)
+                    {
+                        return null;
+                    }
                     break;
                 case ScheduleType.年_月_日:
                     var setJob_date = ClientType.GetMethod("SetJobSchedule", new Type[] {
                         typeof(string),typeof(int[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(long),typeof(long) });
                     var hoy2 = InvokeSDKMethod<object>(ClientType, setJob_date, new object[] { key, schedule.Years, schedule.Months, schedule.Days, schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime });
+                    if (!hoy2.Success)
+                    {
+                        return null;
+                    }
                     break;
             }
 
