@@ -61,16 +61,25 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             {
                 case ScheduleType.Minutely:
                     MethodInfo setMethod1 = clientType.GetMethod("SetJobSchedule", new Type[] { typeof(string), typeof(long), typeof(long), typeof(long) });
-                    InvokeSDKMethod<object>(clientType, setMethod1, new object[] { key, schedule.Interval, schedule.StartTime, schedule.EndTime });
+                    if (!InvokeSDKMethod<object>(clientType, setMethod1, new object[] { key, schedule.Interval, schedule.StartTime, schedule.EndTime }).Success)
+                    {
+                        return null;
+                    }
                     break;
                 case ScheduleType.OneTimer:
                     MethodInfo setMethod2 = clientType.GetMethod("SetJobSchedule", new Type[] { typeof(string), typeof(int[]), typeof(int[]), typeof(DayOfWeek[]), typeof(int[]), typeof(int[]), typeof(int[]), typeof(long), typeof(long) });
-                    InvokeSDKMethod<object>(clientType, setMethod2, new object[] { key, schedule.Years, schedule.Months, schedule.Days.Select(item => (DayOfWeek)item).ToArray(), schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime });
+                    if (!InvokeSDKMethod<object>(clientType, setMethod2, new object[] { key, schedule.Years, schedule.Months, schedule.Days.Select(item => (DayOfWeek)item).ToArray(), schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime }).Success)
+                    {
+                        return null;
+                    }
                     break;
                 case ScheduleType.Loops:
                 case ScheduleType.Timers:
                     MethodInfo setMethod3 = clientType.GetMethod("SetJobSchedule", new Type[] { typeof(string), typeof(int[]), typeof(int[]), typeof(int[]), typeof(int[]), typeof(int[]), typeof(int[]), typeof(long), typeof(long) });
-                    InvokeSDKMethod<object>(clientType, setMethod3, new object[] { key, schedule.Years, schedule.Months, schedule.Days, schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime });
+                    if (!InvokeSDKMethod<object>(clientType, setMethod3, new object[] { key, schedule.Years, schedule.Months, schedule.Days, schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime }).Success)
+                    {
+                        return null;
+                    }
                     break;
             }
             if (newresult.Result == null)
