@@ -13,6 +13,7 @@ using Torlador.Melbetro.Workflow.Core;
 using Torlador.Melbetro.Workflow.Engine;
 using Torlador.Melbetro.Workflow.Model;
 using Torlador.Melbetro.Workflow.Path;
+using Torlador.Melbetro.Workflow.State;
 using Xunit;
 // 015 (Job) and 017 (Message) have a HostedApp too
 using HostedApp = Torlador.Melbetro.Workflow.HostedApp;
@@ -157,6 +158,32 @@ public class WorkflowTests : IClassFixture<P009Server>
         Assert.Same(adapter, ServicesContainer.GetService<IWorkflowHostAdapterService>());
         // loaded: a second load of the same key is refused
         Assert.Throws<ArgumentException>(() => HostedApp.LoadTemplate(new P027TemplateInfo { Key = "p027-remote-b", Name = "b" }));
+    }
+
+    [Fact]
+    public void AnEventThatThrowsLeavesTheEngineReadyForTheNextEvent()
+    {
+        HostedApp.LoadLocalTemplate<P027Order>();
+        var dispatcher = HostedApp.LoadEntity(NewOrder());
+        dispatcher.Start();
+        Assert.ThrowsAny<Exception>(() => dispatcher.InvokeEvent("Pay", new KeyValuePair<string, object>("paySn", 5)));
+
+        Assert.True(dispatcher.InvokeEvent("Pay", new KeyValuePair<string, object>("paySn", "P1")).Success);
+        Assert.Equal("Paid", dispatcher.State.Code);
+    }
+
+    [Fact]
+    public void AStateFoldsTheConditionsOfAGroupAndJoinsGroupsByTheirLogic()
+    {
+        var order = new P027Order { PaySn = "P1" };
+        var paid = new WfStateConditionAttribute("PaySn", OperatorType.IsNotNull);
+        var orDelivered = new WfStateConditionAttribute(LogicType.AND, "default", LogicType.Or, "DeliverySn", OperatorType.IsNotNull, null);
+        Assert.True(new WfEnumState<P027OrderState>("paid", P027OrderState.Paid, paid, orDelivered).Validate(order));
+
+        var delivered = new WfStateConditionAttribute(LogicType.AND, "delivery", "DeliverySn", OperatorType.IsNotNull);
+        Assert.False(new WfEnumState<P027OrderState>("both", P027OrderState.Paid, paid, delivered).Validate(order));
+        var orDeliveredGroup = new WfStateConditionAttribute(LogicType.Or, "delivery", "DeliverySn", OperatorType.IsNotNull);
+        Assert.True(new WfEnumState<P027OrderState>("either", P027OrderState.Paid, paid, orDeliveredGroup).Validate(order));
     }
 
     [Fact]
