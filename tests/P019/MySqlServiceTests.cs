@@ -69,6 +69,16 @@ public class MySqlServiceTests
     }
 
     [Fact]
+    public void AReportJoinsTwoFilteredViewsWithTheirParameters()
+    {
+        NewTable();
+        var left = MyType.GetReportService<P019Item>(_session).Select(x => x.Name).Where(x => x.Qty > 1).View("a");
+        var right = MyType.GetReportService<P019Item>(_session).Select(x => x.Name).Where(x => x.Qty < 4).View("b");
+        var joined = MyType.GetReportService(_session).Join(left, JoinType.Inner, right, "j").On("name", OperatorType.Equal, "name").Execute();
+        Assert.Equal(new[] { "n2", "n3" }, joined.Rows.Cast<System.Data.DataRow>().Select(r => (string)r[0]).OrderBy(n => n));
+    }
+
+    [Fact]
     public void AnUnknownFieldAndADuplicateKeyComeBackAsTheErrorsTheCodeGives()
     {
         MyType.InitialTableOrViewAsync<P019Item>(_session, TableExistOperationType.Drop).GetAwaiter().GetResult();

@@ -100,7 +100,7 @@ namespace Torlador.Melbetro.Win.DataControls
         {
             // The checkboxes are rebuilt from the column's EnumType every time the popup opens.
             SetEnumType((DataGridView.Columns[ColumnIndex] as DataGridViewEnumTypeColumn).EnumType);
-            if (value is Int32)
+            if (value is Int32 || value is Enum)
                 SetValue(value);
             _frm.ShowInTaskbar = false;
             _frm.ShowIcon = false;

@@ -295,16 +295,7 @@ namespace Torlador.Melbetro.ORM
             //joQin视图
             if (IsJoin)
             {
-                if (this.LeftView != null)
-                {
-                    // Parameters of both views are copied into the outer command so that
-                    // placeholders inside the joined sub-queries have values.
-                    builder.AddParameters(this.LeftView.GetDbParameters());
-                }
-                if (this.RightView != null)
-                {
-                    builder.AddParameters(this.RightView.GetDbParameters());
-                }
+                // Join copies the parameters of both views into the outer command.
                 builder.Join(this.JoinType, this.LeftView, this.RightView)
                         .On(this.leftFieldName, this.operatorType, this.rightFieldName);
             }
@@ -335,8 +326,7 @@ namespace Torlador.Melbetro.ORM
 
         /// <summary>
         /// Builds the same query as Execute but does not run it. The prefix is passed to Table so
-        /// the parameters get distinct names when this query is embedded in another one. Join view
-        /// parameters are not copied here.
+        /// the parameters get distinct names when this query is embedded in another one.
         /// </summary>
         private SqlQuerier GetSqlQuerier(string paramsPrefix)
         {

@@ -75,7 +75,7 @@ namespace Tests.P003
         }
 
         /// <summary>
-        /// The flag cell's editor opens on a cell whose value is text, and checks the flags of the number it holds.
+        /// The flag cell's editor opens on a cell whose value is text or the enum, and checks the flags of the number it holds.
         /// </summary>
         [Fact]
         public void TheFlagCellsEditorOpensOnATextValue()
@@ -83,11 +83,15 @@ namespace Tests.P003
             var grid = new DataGridView { AllowUserToAddRows = false };
             grid.Columns.Add(new DataGridViewEnumTypeColumn(typeof(EnvVersion)));
             grid.Rows.Add("9");
+            grid.Rows.Add(EnvVersion.Beta);
             using (P003App.Show(grid))
             {
-                var cell = (DataGridViewEnumTypeCell)grid.Rows[0].Cells[0];
-                cell.ShowEditControl(cell.Value);
-                Assert.Equal(9, cell.GetValue());
+                foreach (var (row, flags) in new[] { (0, 9), (1, 8) })
+                {
+                    var cell = (DataGridViewEnumTypeCell)grid.Rows[row].Cells[0];
+                    cell.ShowEditControl(cell.Value);
+                    Assert.Equal(flags, cell.GetValue());
+                }
             }
         }
 
