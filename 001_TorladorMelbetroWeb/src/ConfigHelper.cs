@@ -57,9 +57,7 @@ namespace Torlador.Melbetro.Web
         {
             // The name selects the add element by its name attribute, for example
             // "/configuration/connectionStrings/add[@name='Main']".
-            var path = "/configuration/connectionStrings/add[@name='" + name + "']";
-            var value = _default.SelectSingleNode(path);
-            return value.Attributes["connectionString"].Value;
+            return GetConfigProperty("/configuration/connectionStrings/add[@name='" + name + "']", "connectionString");
         }
     }
 }

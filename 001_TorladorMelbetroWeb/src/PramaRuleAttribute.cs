@@ -109,8 +109,8 @@ namespace Torlador.Melbetro.Web
             if (this._targetType.IsEnum) { this._valueType = PramaValueType.Enum; return; }
             if (this._targetType.IsArray && this._targetType != typeof(JsonObject[])) { this._valueType = PramaValueType.Array; return; }
             if (this._targetType == typeof(JsonObject)) { this._valueType = PramaValueType.Json; return; }
-            // A type matching none of these keeps the default value.
             if (this._targetType == typeof(JsonObject[])) { this._valueType = PramaValueType.JsonArray; return; }
+            // A type matching none of these keeps the default value.
         }
         /// <summary>
         /// 正则表达式验证的构造器

@@ -243,24 +243,13 @@ namespace Torlador.Melbetro.Web
                         case TypeCode.UInt64:
                         case TypeCode.Single:
                         case TypeCode.Byte:
-                            // tmpColumn is always null in this else block, so an enum takes the
-                            // default case.
                             if (p.PropertyType.IsEnum)
                             {
-                                switch (tmpColumn?.DataType)
-                                {
-                                    case BaseDataType.Decimal:
-                                    case BaseDataType.Double:
-                                    case BaseDataType.DateTime:
-                                        break;
-                                    default:
-                                        tmpFormField.Set("xtype", "text");
-                                        tmpFormField.Set("enum", p.PropertyType.FullName);
+                                tmpFormField.Set("xtype", "text");
+                                tmpFormField.Set("enum", p.PropertyType.FullName);
 
-                                        tmpGridColumn.Set("xtype", "string");
-                                        tmpGridColumn.Set("enum", p.PropertyType.FullName);
-                                        break;
-                                }
+                                tmpGridColumn.Set("xtype", "string");
+                                tmpGridColumn.Set("enum", p.PropertyType.FullName);
                             }
                             else
                             {

@@ -190,7 +190,7 @@ namespace Torlador.Melbetro.Web
                 result = AddSession(tmpSession.UserId, tmpSession.GetData<object>(), tmpSession.ClientIP,
                     host, referer, userAgent, minutes);
                 // The old key is removed on a background task, so for a short time both keys may
-                // resolve; an unknown key returns an empty string and starts no task.
+                // resolve; an unknown or expired key returns an empty string and starts no task.
                 System.Threading.Tasks.Task tmpTask = new System.Threading.Tasks.Task(() =>
                    {
                        RemoveSession(key);

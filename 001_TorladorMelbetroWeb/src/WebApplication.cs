@@ -681,23 +681,20 @@ namespace Torlador.Melbetro.Web
             });
             using (RouteTable.Routes.GetWriteLock())
             {
-                lock (RouteTable.Routes)
+                try
                 {
-                    try
-                    {
-                        // The route URL is the handler name and RoutePath joined with one slash,
-                        // outer slashes trimmed; e.g. "/User/" and "{action}" give
-                        // "User/{action}".
-                        RouteTable.Routes.Add(new Route($"{handlerName.Trim('/')}/{handler.RoutePath.Trim('/')}", defs, handler));
-                        return;
-                    }
-                    catch (System.Exception ex)
-                    {//在某些情况下路由注册可能抛出异常，但是不影响正常访问
-                        ExtendMethods.SubmitError(ErrorCodes.W9004, handler.GetType().FullName, ex.ToString());
-                        // Before Initial, Instance is null and the error is only submitted, not
-                        // listed.
-                        Instance?._error_list.Add(string.Format("{0}-注册异常:{1}", Instance._error_list.Count + 1, ex.ToString()));
-                    }
+                    // The route URL is the handler name and RoutePath joined with one slash,
+                    // outer slashes trimmed; e.g. "/User/" and "{action}" give
+                    // "User/{action}".
+                    RouteTable.Routes.Add(new Route($"{handlerName.Trim('/')}/{handler.RoutePath.Trim('/')}", defs, handler));
+                    return;
+                }
+                catch (System.Exception ex)
+                {//在某些情况下路由注册可能抛出异常，但是不影响正常访问
+                    ExtendMethods.SubmitError(ErrorCodes.W9004, handler.GetType().FullName, ex.ToString());
+                    // Before Initial, Instance is null and the error is only submitted, not
+                    // listed.
+                    Instance?._error_list.Add(string.Format("{0}-注册异常:{1}", Instance._error_list.Count + 1, ex.ToString()));
                 }
             }
         }
@@ -715,18 +712,15 @@ namespace Torlador.Melbetro.Web
             });
             using (RouteTable.Routes.GetWriteLock())
             {
-                lock (RouteTable.Routes)
+                try
                 {
-                    try
-                    {
-                        RouteTable.Routes.Add(new Route($"{handlerName.Trim('/')}/{handler.RoutePath.Trim('/')}", defs, handler));
-                        return;
-                    }
-                    catch (System.Exception ex)
-                    {//在某些情况下路由注册可能抛出异常，但是不影响正常访问
-                        ExtendMethods.SubmitError(ErrorCodes.W9004, typeof(T).FullName, ex.ToString());
-                        Instance?._error_list.Add(string.Format("{0}-注册异常:{1}", Instance._error_list.Count + 1, ex.ToString()));
-                    }
+                    RouteTable.Routes.Add(new Route($"{handlerName.Trim('/')}/{handler.RoutePath.Trim('/')}", defs, handler));
+                    return;
+                }
+                catch (System.Exception ex)
+                {//在某些情况下路由注册可能抛出异常，但是不影响正常访问
+                    ExtendMethods.SubmitError(ErrorCodes.W9004, typeof(T).FullName, ex.ToString());
+                    Instance?._error_list.Add(string.Format("{0}-注册异常:{1}", Instance._error_list.Count + 1, ex.ToString()));
                 }
             }
         }

@@ -103,7 +103,7 @@ namespace Torlador.Melbetro.Job
 
                 // BeginRun and EndRun bracket the run the same way on every path, including a null
                 // result.
-                BeginRun(null);
+                BeginRun();
 
                 runResult = Run(Refers);
 

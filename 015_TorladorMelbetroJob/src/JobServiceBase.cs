@@ -276,7 +276,7 @@ namespace Torlador.Melbetro.Job
             }
             // The timer is created on the database side before the row is saved. If SaveObject
             // fails, that database timer is left with no job row for it.
-            dBOperator.ExecuteAt(schedule, true);
+            dBOperator.ExecuteAt(TimerSchedule.ToPlan(schedule), true);
             var hostIp = GetInternalIP();
             job = new TimerJobModel(key, title, schedule, JobCodeType.Sql, "", false);
             job.Disabled = false;
@@ -939,8 +939,8 @@ namespace Torlador.Melbetro.Job
                 var host = GetObject<TimerJobHostModel>(obj => obj.HostId == this.HostId);
                 if (host != null)
                 {
-                    // The weight given back is the job's own GetWeight, while loading added the
-                    // provider's Weight. The two only balance when they agree.
+                    // The weight given back is the job's GetWeight; loading added the provider's
+                    // Weight, which is the same job's GetWeight (the job is its plan).
                     host.LoadedWeight -= job.GetWeight();
                     host.SetState(ObjectStateType.Update);
                     SaveObject(host);

@@ -399,7 +399,7 @@ namespace Torlador.Melbetro.DBServices
                                         if (timeDefault is DateTimeDefaultValueTypes.CurrentTimeSpan or DateTimeDefaultValueTypes.CurrentTimeSpanOnUpdate)
                                             sql.Append($" DEFAULT ({now})");
                                         if (timeDefault is DateTimeDefaultValueTypes.CurrentTimeSpanOnUpdate)
-                                            onUpdate += $";\r\ncreate trigger if not exists [{tableNameTrimPrefix}_{currentTc.ColumnName}_on_update] after update on [{tableNameTrimPrefix}] for each row when NEW.{currentTc.ColumnName} IS OLD.{currentTc.ColumnName} begin update [{tableNameTrimPrefix}] set {currentTc.ColumnName} = {now} where rowid = NEW.rowid; end";
+                                            onUpdate += $";\r\ncreate trigger if not exists [{tableNameTrimPrefix}_{currentTc.ColumnName}_on_update] after update on [{tableNameTrimPrefix}] for each row when NEW.{GetFormatName(currentTc.ColumnName)} IS OLD.{GetFormatName(currentTc.ColumnName)} begin update [{tableNameTrimPrefix}] set {GetFormatName(currentTc.ColumnName)} = {now} where rowid = NEW.rowid; end";
                                     }
                                 }
                                 else

@@ -9,9 +9,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Tests.P013;
 using Tests.P017;
-using Torlador.Melbetro.Containers;
-using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Message;
 using Torlador.Melbetro.WebApi;
 using Torlador.Melbetro.WebApi.Extensions;
 using Torlador.Melbetro.WebApi.Session;
@@ -199,10 +196,7 @@ public class WebSocketMiddlewareTests : IClassFixture<P017Bus>
     public async Task AMessageLongerThanOneReceiveReachesItsSubscriber()
     {
         var text = new string('w', 6000);
-        var note = new MessageEntity(new P017Note { Text = text }, MessageFromHostType.Client);
-        var request = new MessageEntity(MessageFromHostType.Client).SetBodyString(Guid.NewGuid().ToString(), "Torlador.Melbetro.Message.ClientPublishMessageRequestMessage",
-            new JsonObject { ["MessageEntity"] = MessageEntity.ToBase64(note), ["PublishPolicy"] = MessagePublishPolicy.All });
-        await ServicesContainer.GetService<IClientMessageSendChannelHubService>().GetChannel("p017_ws").SendAsync(request);
+        await MessageTests.PublishOn("p017_ws", new P017Note { Text = text });
 
         await P017Received.Wait(text);
     }

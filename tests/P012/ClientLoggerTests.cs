@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Threading;
 using MySql.Data.MySqlClient;
+using Tests.P001;
 using Tests.P009;
 using Tests.P013;
 using Torlador.Melbetro.ClientLogger.Core;
@@ -99,13 +100,10 @@ public class ClientLoggerTests : IClassFixture<P009Server>
             ("logData[domainLookupStart]", "1100"), ("logData[domainLookupEnd]", "1120"), ("logData[requestStart]", "1200"),
             ("logData[responseStart]", "1300"), ("logData[responseEnd]", "1450")).GetProperty("success").GetBoolean());
 
-        using var connection = new MySqlConnection(Db);
-        connection.Open();
-        var command = new MySqlCommand("select concat(request_duration, ' ', white_duration) from log_p_timing where op_user = @u", connection);
-        command.Parameters.AddWithValue("@u", user);
-        for (var i = 0; i < 50 && command.ExecuteScalar() == null; i++) Thread.Sleep(100);
+        const string sql = "select concat(request_duration, ' ', white_duration) from log_p_timing where op_user = @u";
+        P001Site.WaitFor(() => P001Site.Scalar<string>(sql, ("@u", user)) != null);
         // the request lasts from its start to the response's end, the blank screen from the navigation to the first byte
-        Assert.Equal("250 300", command.ExecuteScalar());
+        Assert.Equal("250 300", P001Site.Scalar<string>(sql, ("@u", user)));
     }
 
     [Fact]

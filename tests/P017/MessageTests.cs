@@ -102,7 +102,7 @@ public class MessageTests : IClassFixture<P017Bus>
     /// <summary>
     /// A publish request (017's ClientPublishMessageRequestMessage, internal to it) sent on one of the client's channels.
     /// </summary>
-    private static async Task PublishOn(string channel, P017Note note)
+    internal static async Task PublishOn(string channel, P017Note note)
     {
         var request = new MessageEntity(MessageFromHostType.Client).SetBodyString(Guid.NewGuid().ToString(), "Torlador.Melbetro.Message.ClientPublishMessageRequestMessage",
             new JsonObject { ["MessageEntity"] = MessageEntity.ToBase64(new MessageEntity(note, MessageFromHostType.Client)), ["PublishPolicy"] = MessagePublishPolicy.All });

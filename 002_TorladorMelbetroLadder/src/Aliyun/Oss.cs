@@ -610,7 +610,6 @@ namespace Torlador.Melbetro.Ladder.Aliyun
             if (bufferSize < source.Length)
             {
                 byte[] buffer = new byte[bufferSize];
-                long offset = target.Position - source.Position;
                 // Example: a length of 2500 runs two 1024-byte chunks (the position goes 1024, then
                 // 2048 > 1476), then writes a 452-byte tail. A length of exactly 1024 takes the
                 // else branch.
@@ -621,8 +620,6 @@ namespace Torlador.Melbetro.Ladder.Aliyun
 
                     target.Write(buffer, 0, readCount);
                     target.Flush();
-                    // Keeps target in step with source after each chunk.
-                    target.Position = source.Position + offset;
                 }
                 int tmBufferSize = (int)(source.Length - source.Position);
                 readCount = source.Read(buffer, 0, tmBufferSize);

@@ -510,21 +510,18 @@ namespace Torlador.Melbetro.Win.DataControls
             int rowCount = GetRowCount(parent.Controls.Count - buttonCount, columnCount);
             parent.Size = new Size((__LabelWidth + __InputWidth) * columnCount + __ColumnMargin * (columnCount + 1),
                                    rowCount * (__RowHeight + __RowMargin) + 10);
-            int skipped = 0;
             Control lastInput = null;
             foreach (Control c in parent.Controls)
             {
                 if (c is Button)
                 {
                     // Add buttons take no grid slot and stay 5 px right of their input.
-                    ++skipped;
                     if (lastInput != null)
                         c.Location = new Point(lastInput.Location.X + lastInput.Width + 5, lastInput.Location.Y);
                     continue;
                 }
-                // The child's z-order index, less the add buttons before it, decides its grid slot.
-                index = parent.Controls.GetChildIndex(c, true) - skipped;
-                c.Location = this.GetControlLocation(index, type, rowCount, columnCount);
+                // The other children take the grid slots in z-order.
+                c.Location = this.GetControlLocation(index++, type, rowCount, columnCount);
                 lastInput = c;
             }
         }

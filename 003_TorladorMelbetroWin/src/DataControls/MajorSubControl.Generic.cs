@@ -14,10 +14,6 @@ namespace Torlador.Melbetro.Win.DataControls
         where T1 : class, IBizObject, new()
         where T2 : class, IBizObject, new()
     {
-        /// <summary>
-        /// Reports the MajorSubObject type this control holds.
-        /// </summary>
-        public override Type ObjectType { get { return typeof(MajorSubObject<T1, T2>); } }
         public MajorSubControl(ReadAlignmentType type, Int32 columnCount, String text)
             : base(typeof(T1), typeof(T2), type, columnCount, text)
         {

@@ -78,7 +78,7 @@ namespace Torlador.Melbetro.DBServices
             if (string.IsNullOrEmpty(returnVal))
             {
                 string random_prefix = StringHelper.GetRandomString(2, true, true, false, false, "");
-                string nameSpaceString = "SqlQuerier_" + System.Threading.Thread.CurrentThread.ManagedThreadId.ToString();
+                string nameSpaceString = _slotName;
                 System.LocalDataStoreSlot ns = System.Threading.Thread.GetNamedDataSlot(nameSpaceString);
                 if (ns == null)
                 {

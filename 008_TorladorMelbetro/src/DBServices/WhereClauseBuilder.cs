@@ -104,8 +104,8 @@ namespace Torlador.Melbetro.DBServices
         {
             if (string.IsNullOrEmpty(where)) throw new ArgumentNullException("where");
             string gKey = (string.IsNullOrEmpty(key) ? "default" : key.ToLower());
-            // A repeated condition key is ignored silently, so two unnamed conditions both map to
-            // "default" and only the first is kept.
+            // A repeated condition key is ignored silently: an empty key maps to "default", so only
+            // the first such condition is kept (the keyless overload gives each its own key).
             if (this._mapping.ContainsKey(gKey)) return;
             WhereClauseExpression gExpression = new WhereClauseExpression(logic, gKey, where);
             this._mapping.Add(gKey, gExpression);

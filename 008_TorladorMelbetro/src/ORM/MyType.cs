@@ -111,8 +111,9 @@ namespace Torlador.Melbetro.ORM
         /// <param name="filePath"></param>
         public static void AsyncCacheModelTypes(string assemblyName, string filePath)
         {
-            // The scan runs on a separate thread that nobody joins. The caller returns at once,
-            // and exceptions thrown there, including the argument checks, never reach the caller.
+            // The scan runs on a separate thread that nobody joins. The caller returns at once;
+            // exceptions thrown there, including the argument checks, are logged under S2002 (when
+            // a log service is registered) and never reach the caller.
             var thds = new System.Threading.Thread(() =>
             {
                 try

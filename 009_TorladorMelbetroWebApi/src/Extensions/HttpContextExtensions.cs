@@ -185,8 +185,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
             if (_exService == null)
             {
                 //未授权，系统级别异常，使用自定义错误码
-                var registInfo = new { RegistMessage = "授权信息：" + ServicesContainer.RegistMessage, ExpireAt = string.IsNullOrEmpty(ServicesContainer.ExpireAt) ? "0000-00-00" : ServicesContainer.ExpireAt };
-                response = new ErrorResult<MetaCodes>(MetaCodes.W9999, registInfo, LangCode.Default, new string[] { typeof(IExceptionService).FullName });
+                response = NoExceptionServiceResult();
             }
             else
             {
@@ -225,6 +224,11 @@ namespace Torlador.Melbetro.WebApi.Extensions
             }
             return response;
         }
+        private static IResponseResult NoExceptionServiceResult()
+        {
+            var registInfo = new { RegistMessage = "授权信息：" + ServicesContainer.RegistMessage, ExpireAt = string.IsNullOrEmpty(ServicesContainer.ExpireAt) ? "0000-00-00" : ServicesContainer.ExpireAt };
+            return new ErrorResult<MetaCodes>(MetaCodes.W9999, registInfo, LangCode.Default, new string[] { typeof(IExceptionService).FullName });
+        }
         public static async Task<IResponseResult> HandleExceptionAsync(this HttpContext context, ExceptionHandleDelegate handler, string sessionId = "")
         {
             IResponseResult response = null;
@@ -232,8 +236,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
             IExceptionService _exService = ServicesContainer.GetService<IExceptionService>(null, sessionId);
             if (_exService == null)
             {
-                var registInfo = new { RegistMessage = "授权信息：" + ServicesContainer.RegistMessage, ExpireAt = string.IsNullOrEmpty(ServicesContainer.ExpireAt) ? "0000-00-00" : ServicesContainer.ExpireAt };
-                return new ErrorResult<MetaCodes>(MetaCodes.W9999, registInfo, LangCode.Default, new string[] { typeof(IExceptionService).FullName });
+                return NoExceptionServiceResult();
             }
             var exResult = await _exService.HandleAsync(handler);
             if (exResult != null && exResult.HangUp && exResult.ReusltData != null)

@@ -385,15 +385,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
         /// </summary>
         /// <param name="request"></param>
         /// <returns></returns>
-        public static string GetSchemeAndHost(this HttpRequest request)
-        {
-            var scheme = GetHeaderValue(request, "X-Scheme");
-            if (string.IsNullOrEmpty(scheme))
-            {
-                scheme = request.Scheme;
-            }
-            return scheme + "://" + GetHost(request);
-        }
+        public static string GetSchemeAndHost(this HttpRequest request) => request.GetScheme() + "://" + request.GetHost();
 
         /// <summary>
         /// 获取客户端HTTP IP

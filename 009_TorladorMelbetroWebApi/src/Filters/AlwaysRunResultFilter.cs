@@ -67,12 +67,7 @@ namespace Torlador.Melbetro.WebApi.Filters
                 _jsonOption.TypeInfoResolver = new System.Text.Json.Serialization.Metadata.DefaultJsonTypeInfoResolver();
 
                 _obj.Formatters.Add( new SystemTextJsonOutputFormatter( _jsonOption ) );
-                // IResponseResult values are already enveloped, so they keep their own shape and
-                // only get the formatter.
-                if (_obj.Value is IResponseResult)
-                {
-                }
-                else if (_obj.Value is ProblemDetails)
+                if (_obj.Value is ProblemDetails)
                 {
                     // ProblemDetails, such as model-binding failures, becomes a failed envelope
                     // with code "-1" that names the request URL.
@@ -81,7 +76,9 @@ namespace Torlador.Melbetro.WebApi.Filters
                     return;
                 }
 
-                else
+                // IResponseResult values are already enveloped, so they keep their own shape and
+                // only get the formatter.
+                else if (!(_obj.Value is IResponseResult))
                 {
                     // Any other value becomes a successful envelope with code "0".
                     var _res = new ObjectResult( new DataResult( "0", true, "", _obj.Value ) );

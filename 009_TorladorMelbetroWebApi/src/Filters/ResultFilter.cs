@@ -67,12 +67,7 @@ namespace Torlador.Melbetro.WebApi.Filters
                 uoriginRes.Formatters.Add(new SystemTextJsonOutputFormatter(options));
 
 
-                // Values that already implement IResponseResult keep their shape and only gain the
-                // formatter.
-                if (uoriginRes.Value is IResponseResult)//标准返回结果
-                {
-                }
-                else if (uoriginRes.Value is ProblemDetails)//请求问题返回结果
+                if (uoriginRes.Value is ProblemDetails)//请求问题返回结果
                 {
                     // Problem details are wrapped with code "-1" and success false so clients see
                     // one envelope shape; this new result gets no custom formatter.
@@ -85,7 +80,9 @@ namespace Torlador.Melbetro.WebApi.Filters
                     context.Result = new ObjectResult(reqFailRes);
                     return;
                 }
-                else //数据数据返回
+                // Values that already implement IResponseResult keep their shape and only gain the
+                // formatter.
+                else if (!(uoriginRes.Value is IResponseResult))//数据数据返回
                 {
                     // Plain values become code "0" with success true; the formatter is re-added
                     // because a fresh ObjectResult has none.

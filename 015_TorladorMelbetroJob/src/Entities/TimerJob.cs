@@ -92,7 +92,7 @@ namespace Torlador.Melbetro.Job.Entities
         /// </summary>
         public bool IsEmpty { get; set; }
         /// <summary>
-        /// Get-only; the schedule fields start out empty.
+        /// Get-only and never set, so always false; the schedule fields below are always empty.
         /// </summary>
         public bool IsWeekDay { get; }
         /// <summary>
@@ -106,8 +106,8 @@ namespace Torlador.Melbetro.Job.Entities
         public string Month { get; } = "";
         public string Year { get; } = "";
         /// <summary>
-        /// The schedule fields are comma-separated integers with empty entries dropped; a
-        /// non-numeric entry makes int.Parse throw.
+        /// The schedule fields are read as comma-separated integers with empty entries dropped;
+        /// the fields are always empty, so these arrays (and DaysOfWeek) are always empty.
         /// </summary>
         public int[] Seconds => Second.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(item => int.Parse(item)).ToArray();
         public int[] Minutes => Minute.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(item => int.Parse(item)).ToArray();

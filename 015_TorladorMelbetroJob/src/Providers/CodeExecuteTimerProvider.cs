@@ -64,7 +64,7 @@ namespace Torlador.Melbetro.Job.Providers
                 var jobLib = typeof(ITimerJob).Assembly;
                 options = options.AddReferences(sys).AddReferences(linq).AddReferences(objLib).AddReferences(jobLib);
                 options = options.AddImports("System", "System.Linq", "System.Collections.Generic");
-                options.AddImports(dllList);
+                options = options.AddImports(dllList);
 
                 try
                 {

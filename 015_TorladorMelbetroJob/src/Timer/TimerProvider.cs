@@ -73,7 +73,7 @@ namespace Torlador.Melbetro.Job
         private void Tick()
         {
             TimerResult result;
-            BeginRun(null);
+            BeginRun();
             try
             {
                 result = Run(Refers);
@@ -86,7 +86,7 @@ namespace Torlador.Melbetro.Job
             if (AutoReset && Status == TimerStatus.Started) Start();
         }
 
-        protected void BeginRun(object args)
+        protected void BeginRun()
         {
             if (Status != TimerStatus.Closed) Status = TimerStatus.Running;
             OnBeforeRun?.Invoke(this, EventArgs.Empty);

@@ -1,6 +1,5 @@
 extern alias core;
 using System;
-using Torlador.Melbetro.ORM;
 
 namespace Torlador.Melbetro.Job
 {
@@ -32,17 +31,6 @@ namespace Torlador.Melbetro.Job
             plan.StartTime = schedule.StartTime;
             plan.EndTime = schedule.EndTime;
             return plan;
-        }
-    }
-
-    /// <summary>
-    /// A DB timer (019: a MariaDB event) on a plan of the older shape: the plan as the ORM's (013's newer) plan
-    /// </summary>
-    public static class TimerScheduleExtend
-    {
-        public static int ExecuteAt(this IDBOperator op, ITimerSchedule schedule, bool selfDestruct)
-        {
-            return op.ExecuteAt(TimerSchedule.ToPlan(schedule), selfDestruct);
         }
     }
 }

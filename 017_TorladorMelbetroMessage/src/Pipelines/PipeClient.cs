@@ -115,7 +115,7 @@ namespace Torlador.Melbetro.Message.Pipelines
                 {
                     result = await reader.ReadAsync();
                     var buffer = result.Buffer;
-                    while (TryReadLine(ref buffer, out var line))
+                    while (PipeServer.TryReadLine(ref buffer, out var line))
                     {
                         ProcessLine(line, Socket, onMessage);
                     }
@@ -165,25 +165,6 @@ namespace Torlador.Melbetro.Message.Pipelines
         }
 
 
-
-        private bool TryReadLine(ref System.Buffers.ReadOnlySequence<byte> buffer, out System.Buffers.ReadOnlySequence<byte> line)
-        {
-            const byte delimiter = (byte)'\n';
-            var position = buffer.PositionOf(delimiter);
-            if (position is null)
-            {
-                line = default;
-                return false;
-            }
-
-            line = buffer.Slice(0, position.Value);
-            if (!line.IsEmpty && line.Slice(line.Length - 1).FirstSpan[0] == (byte)'\r')
-            {
-                line = line.Slice(0, line.Length - 1);
-            }
-            buffer = buffer.Slice(buffer.GetPosition(1, position.Value));
-            return true;
-        }
 
         private void ProcessLine(in System.Buffers.ReadOnlySequence<byte> buffer, Socket socket,
             Action<MessageEntity> onMessage)

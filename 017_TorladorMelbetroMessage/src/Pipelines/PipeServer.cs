@@ -38,8 +38,7 @@ namespace Torlador.Melbetro.Message.Pipelines
         public PipeServer(string serverId, string host, int listenPort, Action<Exception> onError)
         {
             ServerId = serverId;
-            IPAddress.TryParse(host, out var ip);
-            if (ip != null)
+            if (IPAddress.TryParse(host, out var ip))
             {
                 EndPoint = new IPEndPoint(ip, listenPort);
             }
@@ -150,7 +149,7 @@ namespace Torlador.Melbetro.Message.Pipelines
             }
         }
 
-        private bool TryReadLine(ref System.Buffers.ReadOnlySequence<byte> buffer, out System.Buffers.ReadOnlySequence<byte> line)
+        internal static bool TryReadLine(ref System.Buffers.ReadOnlySequence<byte> buffer, out System.Buffers.ReadOnlySequence<byte> line)
         {
             const byte delimiter = (byte)'\n';
             var position = buffer.PositionOf(delimiter);

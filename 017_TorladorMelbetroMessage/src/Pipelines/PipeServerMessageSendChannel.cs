@@ -2,7 +2,6 @@ using Torlador.Melbetro.Core;
 using System.IO;
 using System.IO.Pipelines;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 
@@ -27,7 +26,7 @@ namespace Torlador.Melbetro.Message.Pipelines
         public bool Encrypt { get; set; }
 
         private Socket _socket;
-        private static readonly ConditionalWeakTable<Socket, SemaphoreSlim> _sendLocks = new ConditionalWeakTable<Socket, SemaphoreSlim>();
+        private readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
 
         /// <summary>
         /// toApp must be an IMessageClientApplication, because the IMessage overload of SendAsync
@@ -64,12 +63,11 @@ namespace Torlador.Melbetro.Message.Pipelines
             var sign_svc = GetService<IMessageSignatureService>(null);
             if (sign_svc != null)
                 message.Signature = sign_svc.GenerateSignature(message);
-            // The bytes are taken according to the Encrypt setting of this channel.
+            // Encrypt is passed on, but GetBytes ignores the flag, so this channel sends plain bytes.
             var data = message.GetBytes(this.Encrypt);
-            // A new stream and writer wrap the shared socket on each send. Sends on the same
-            // socket are serialized so their bytes do not interleave.
-            var gate = _sendLocks.GetValue(socket, _ => new SemaphoreSlim(1, 1));
-            await gate.WaitAsync();
+            // A new stream and writer wrap the socket on each send. Sends on this channel (the
+            // socket's only one) are serialized so their bytes do not interleave.
+            await _sendLock.WaitAsync();
             try
             {
                 var stream = new NetworkStream(socket);
@@ -79,7 +77,7 @@ namespace Torlador.Melbetro.Message.Pipelines
             }
             finally
             {
-                gate.Release();
+                _sendLock.Release();
             }
 
             // Success is reported once the flush returns. Socket or write errors are thrown to the

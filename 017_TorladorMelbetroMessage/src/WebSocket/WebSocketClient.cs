@@ -223,11 +223,12 @@ namespace Torlador.Melbetro.Message.WebSocket
                 }
                 try
                 {
-                    // The close reply is sent while the socket reports Open or CloseReceived. Either way
-                    // a Close frame is never parsed as a message.
+                    // A received Close frame leaves the socket CloseReceived (or Closed if a close was
+                    // already sent); the close reply is sent only in CloseReceived. Either way a Close
+                    // frame is never parsed as a message.
                     if (response.MessageType == WebSocketMessageType.Close)
                     {
-                        if (wsClient.State == WebSocketState.Open || wsClient.State == WebSocketState.CloseReceived)
+                        if (wsClient.State == WebSocketState.CloseReceived)
                         {
                             await wsClient.CloseAsync(WebSocketCloseStatus.NormalClosure, "收到服务端关闭消息", CancellationToken.None);
                         }
@@ -242,7 +243,6 @@ namespace Torlador.Melbetro.Message.WebSocket
                     messageBuffer.AddRange(receiveBuffer.Slice(0, response.Count));
                     if (!response.EndOfMessage)
                     {
-                        Array.Clear(_bytes, 0, _bytes.Length);
                         continue;
                     }
                     var messageBytes = messageBuffer.ToArray();

@@ -107,7 +107,7 @@ namespace Torlador.Melbetro.Cache
         public override void Clear(string group)
         {
             // The pattern group plus "*" also matches every group whose name starts with this one,
-            // so only keys whose stored entry has exactly this Group are kept.
+            // so only the keys whose stored entry has exactly this Group are removed.
             var keys = RedisDriver.GetAll<ICacheObject>(RedisDriver.GetKeys(group + "*").ToArray())
                 .Where(kv => kv.Value != null && kv.Value.Group == group)
                 .Select(kv => kv.Key)

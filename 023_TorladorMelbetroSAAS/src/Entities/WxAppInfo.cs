@@ -67,7 +67,7 @@ internal class WxAppInfo : IWxApp
     {}
 
     /// <summary>
-    /// Every public property must appear in the stored data, so old payloads fail to load after a
+    /// Every settable public property must appear in the stored data, so old payloads fail to load after a
     /// property is added.
     /// </summary>
     public WxAppInfo(SerializationInfo info, StreamingContext context)
@@ -79,8 +79,7 @@ internal class WxAppInfo : IWxApp
 
         foreach (PropertyInfo pi in _list)
         {
-            // Setter-less properties such as UnionAppId are listed by GetProperties, so their
-            // names must be handled here.
+            // Setter-less properties such as UnionAppId are listed by GetProperties and skipped.
             if (!pi.CanWrite)
             {
                 continue;

@@ -345,8 +345,8 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 {
                     await (Task)execRs;
                     // Reads Result by reflection because the task's result type is not known
-                    // statically; a plain non-generic Task has no Result property, so the
-                    // completed task itself is kept as the result.
+                    // statically (an async Task method gives its internal VoidTaskResult); a task
+                    // whose type is exactly Task has no Result property, so it is kept itself.
                     PropertyInfo resultProperty = execRs.GetType().GetProperty("Result");
                     if (resultProperty != null)
                     {

@@ -25,7 +25,7 @@ namespace Torlador.Melbetro.Workflow.Action
             }
             set
             {
-                base.Handler = (args) => value(((object[])args)[0] as JsonObject);
+                base.Handler = (args) => value(args[0] as JsonObject);
             }
         }
 

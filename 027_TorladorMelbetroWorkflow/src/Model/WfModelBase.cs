@@ -659,7 +659,10 @@ namespace Torlador.Melbetro.Workflow.Model
             }
             ModelType = modelType;
             // When the type is known, the stored name is its full type name, including the namespace.
-            _modelTypeName = ModelType != null ? ModelType.FullName : _modelTypeName;
+            if (ModelType != null)
+            {
+                _modelTypeName = ModelType.FullName;
+            }
         }
         /// <summary>
         /// 数据类型信息。

@@ -39,9 +39,7 @@ namespace Torlador.Melbetro.ORM.Cache
         public override IMonitorInfo GetMonitorInfo()
         {
             // the cached types' data view: the type list routes (GetSchemaList) read it as a DataTable
-            var info = new MonitorTable();
-            info.Merge(GetAllDataView());
-            return info;
+            return (MonitorTable)GetAllDataView();
         }
 
         class MonitorTable : DataTable, IMonitorInfo { }
@@ -185,7 +183,7 @@ namespace Torlador.Melbetro.ORM.Cache
         public DataTable GetAllDataView()
         {
             var types = (this as IMyTypeCacheService).GetAll();
-            var dt = new DataTable();
+            var dt = new MonitorTable();
             dt.Columns.Add("GUID");
             dt.Columns.Add("TypeName");
             dt.Columns.Add("TypeFullName");

@@ -4,8 +4,8 @@ using System;
 namespace Torlador.Melbetro.ORM.ClassModel
 {
     /// <summary>
-    /// Values are distinct powers of two so several flags can be OR-ed into one value; 1 and 16 are
-    /// unused, and 0 means no flag set.
+    /// Values are distinct powers of two so several flags can be OR-ed into one value; 1, 16, 512,
+    /// 1024, 2048 and 131072 are unused, and 0 means no flag set.
     /// </summary>
     [BitEnum("字段特性标识,用于控制页面展示和数据库表创建")]
     public enum PropertyFlag

@@ -48,7 +48,6 @@ namespace Torlador.Melbetro.ORM.ClassModel
         }
         public bool Validate(string value, out string msg)
         {
-            bool result = true;
             msg = "";
             // Min and Max are inclusive bounds. For example, with Min 1 and Max 1000, "0" fails
             // and "1000" passes.
@@ -88,7 +87,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
             // any message set above.
             if (!string.IsNullOrEmpty(RegularExpress) && !Validate(value, RegularExpress))
                 msg=("值（" + value + "）不符合规则约束（正则表达式）");
-            return result && msg.Length == 0;
+            return msg.Length == 0;
         }
 
         public bool Validate(object value, out string msg)

@@ -118,7 +118,7 @@ namespace Torlador.Hermes.Wechat.Services
             if (!img_success)
             {
                 result.ReturnSuccess = false;
-                net_stream = GetQrCodeStream(token, page, scene, width, lineColor, false, isHyaline);
+                net_stream.Position = 0;
                 using (StreamReader reader = new StreamReader(net_stream, Encoding.UTF8))
                 {
                     result.ReturnJson = Torlador.Melbetro.Helpers.JsonHelper.FormatJsonString(reader.ReadToEnd());

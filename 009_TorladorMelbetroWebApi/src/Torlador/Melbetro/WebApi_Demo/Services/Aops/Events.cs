@@ -39,7 +39,7 @@ public class Events : IApiAopService
         if (init == 1 && context.Exception == null)
         {
             // Replaces whatever the action returned when the action did not throw; result is null.
-            context.Result = new ObjectResult(new {code = 200, msg = "操作成功" , result = context.Exception == null ? null : context.Exception.ToString()  });
+            context.Result = new ObjectResult(new {code = 200, msg = "操作成功" , result = (string)null });
         }
     }
 }
@@ -76,7 +76,7 @@ public class AopTypeEvents : IApiAopService
         var init = context.HttpContext.Items["init"] as int?;
         if (init == 1)
         {
-            // Unlike Events, this result omits any exception details.
+            // Unlike Events, this replaces the result even when the action threw, and has no result field.
             context.Result = new ObjectResult(new { code = 200, msg = "操作成功2" });
         }
     }
