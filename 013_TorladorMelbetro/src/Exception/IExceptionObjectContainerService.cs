@@ -1,16 +1,15 @@
 using System.Collections.Concurrent;
-
-namespace Torlador.Melbetro.Exception;
-
-/// <summary>
-/// 异常对象容器提供程序
-/// </summary>
-public interface IExceptionObjectContainerService
+namespace Torlador.Melbetro.Exception
 {
     /// <summary>
-    /// 获取容器对象
+    /// 异常对象容器服务
     /// </summary>
-    /// <returns>容器对象</returns>
-    ConcurrentDictionary<string, ExceptionObject> GetContainer();
-
+    public interface IExceptionObjectContainerService:Core.IService
+    {
+        /// <summary>
+        /// 获取容器
+        /// </summary>
+        /// <returns></returns>
+        ConcurrentDictionary<string, ExceptionObject> GetContainer();
+    }
 }
