@@ -185,20 +185,20 @@ namespace Torlador.Melbetro.Log {
                     xmlAttribute = xmlDocument.CreateAttribute("PropertyCode");
                     xmlAttribute.Value = type.ToString();
                     xmlElement.Attributes.Append(xmlAttribute);
-                    System.Xml.XmlElement xmlElement2 = xmlDocument.CreateElement("Time");
+                    System.Xml.XmlElement fieldElement = xmlDocument.CreateElement("Time");
                     // InnerXml is fed the current time as text; this relies on the formatted time
                     // containing no markup characters.
-                    xmlElement2.InnerXml = System.DateTime.Now.ToString();
-                    xmlElement.AppendChild(xmlElement2);
-                    xmlElement2 = xmlDocument.CreateElement("Opusr");
-                    xmlElement2.InnerText = User;
-                    xmlElement.AppendChild(xmlElement2);
-                    xmlElement2 = xmlDocument.CreateElement("OperationCode");
-                    xmlElement2.InnerText = code;
-                    xmlElement.AppendChild(xmlElement2);
-                    xmlElement2 = xmlDocument.CreateElement("Description");
-                    xmlElement2.InnerText = description;
-                    xmlElement.AppendChild(xmlElement2);
+                    fieldElement.InnerXml = System.DateTime.Now.ToString();
+                    xmlElement.AppendChild(fieldElement);
+                    fieldElement = xmlDocument.CreateElement("Opusr");
+                    fieldElement.InnerText = User;
+                    xmlElement.AppendChild(fieldElement);
+                    fieldElement = xmlDocument.CreateElement("OperationCode");
+                    fieldElement.InnerText = code;
+                    xmlElement.AppendChild(fieldElement);
+                    fieldElement = xmlDocument.CreateElement("Description");
+                    fieldElement.InnerText = description;
+                    xmlElement.AppendChild(fieldElement);
                     // Requires the root element to be named Logs; any other root gives null here
                     // and the exception is passed to the hook.
                     xmlDocument["Logs"].AppendChild(xmlElement);
@@ -278,37 +278,37 @@ namespace Torlador.Melbetro.Log {
         /// for later files. When no location is found, "./" and "unittest" are used.
         /// </summary>
         private string GetLogFilePath(int year, int month, int day, LogSource type) {
-            string text = logFilePrefix;
+            string filePrefix = logFilePrefix;
             if (string.IsNullOrEmpty(LogSavePath)) {
                 System.Reflection.Assembly entryAssembly = System.Reflection.Assembly.GetEntryAssembly();
-                string text2 = ((entryAssembly != null) ? entryAssembly.Location : "");
-                if (string.IsNullOrEmpty(text2)) {
+                string assemblyLocation = ((entryAssembly != null) ? entryAssembly.Location : "");
+                if (string.IsNullOrEmpty(assemblyLocation)) {
                     entryAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-                    text2 = ((entryAssembly != null) ? entryAssembly.Location : "");
+                    assemblyLocation = ((entryAssembly != null) ? entryAssembly.Location : "");
                 }
-                if (string.IsNullOrEmpty(text2)) {
+                if (string.IsNullOrEmpty(assemblyLocation)) {
                     LogSavePath = "./";
-                    text = "unittest";
+                    filePrefix = "unittest";
                 } else {
-                    LogSavePath = System.IO.Path.GetDirectoryName(text2);
-                    text = System.IO.Path.GetFileName(text2);
+                    LogSavePath = System.IO.Path.GetDirectoryName(assemblyLocation);
+                    filePrefix = System.IO.Path.GetFileName(assemblyLocation);
                 }
-                logFilePrefix = text;
+                logFilePrefix = filePrefix;
             }
             // For example, 2024, 3, 7 gives "20240307", and the file becomes
             // "20240307_App.dllOperationLog.Txt".
-            string text3 = year.ToString() + month.ToString().PadLeft(2, '0') + day.ToString().PadLeft(2, '0');
-            string text4 = "";
+            string datePart = year.ToString() + month.ToString().PadLeft(2, '0') + day.ToString().PadLeft(2, '0');
+            string logFilePath = "";
             // Any LogSource other than Operation or System gives an empty path.
             switch (type) {
                 case LogSource.Operation:
-                    text4 = System.IO.Path.Combine(LogSavePath, $"{text3}_{text}OperationLog.{LogFileType}");
+                    logFilePath = System.IO.Path.Combine(LogSavePath, $"{datePart}_{filePrefix}OperationLog.{LogFileType}");
                     break;
                 case LogSource.System:
-                    text4 = System.IO.Path.Combine(LogSavePath, $"{text3}_{text}SystemLog.{LogFileType}");
+                    logFilePath = System.IO.Path.Combine(LogSavePath, $"{datePart}_{filePrefix}SystemLog.{LogFileType}");
                     break;
             }
-            return text4;
+            return logFilePath;
         }
 
         public void BeginCapture(string flagMsg = "") {
