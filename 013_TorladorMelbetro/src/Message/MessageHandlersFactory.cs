@@ -98,8 +98,8 @@ namespace Torlador.Melbetro.Message {
             while (this.MessageCacheQueue.Count > 0) {
                 IMessageCacheQueueItem messageCacheQueueItem = this.MessageCacheQueue.Dequeue();
                 if (messageCacheQueueItem != null) {
-                    IMessageHandleResult arg = await this.HandleMessageAsync(messageCacheQueueItem.Application, messageCacheQueueItem.MessageEntity, messageCacheQueueItem.SendMessageChannel);
-                    await callback.Invoke(messageCacheQueueItem.MessageEntity, arg);
+                    IMessageHandleResult handleResult = await this.HandleMessageAsync(messageCacheQueueItem.Application, messageCacheQueueItem.MessageEntity, messageCacheQueueItem.SendMessageChannel);
+                    await callback.Invoke(messageCacheQueueItem.MessageEntity, handleResult);
                 }
             }
             } finally {
@@ -152,8 +152,8 @@ namespace Torlador.Melbetro.Message {
                 // succeeded; the handler's own result carries the real outcome.
                 return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(rs, hangup: false);
             }
-            IMessageHandleResult item2 = new MessageHandleResult(messageEntity.ContentType, success: false, $"消息类型({messageEntity.ContentType})与处理程序类型({handler.GetType().FullName})不匹配", null);
-            return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(item2, hangup: false);
+            IMessageHandleResult typeMismatchResult = new MessageHandleResult(messageEntity.ContentType, success: false, $"消息类型({messageEntity.ContentType})与处理程序类型({handler.GetType().FullName})不匹配", null);
+            return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(typeMismatchResult, hangup: false);
         }
 
         public override IMessageHandlerService[] GetAllInnerServices(params object[] args) {
