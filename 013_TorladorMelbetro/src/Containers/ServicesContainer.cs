@@ -562,8 +562,8 @@ namespace Torlador.Melbetro.Containers
                     return type;
             }
             Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
-            int num = assemblies.Length;
-            for (int i = 0; i < num; i++)
+            int assemblyCount = assemblies.Length;
+            for (int i = 0; i < assemblyCount; i++)
             {
                 type = assemblies[i].GetType(typeName);
                 if (type != null)
@@ -571,16 +571,15 @@ namespace Torlador.Melbetro.Containers
             }
             if (type != null)
                 return type;
-            for (int j = 0; j < num; j++)
+            for (int j = 0; j < assemblyCount; j++)
             {
-                Type[] serviceImplementTypes = assemblies[j].GetTypes();
-                Type[] array = serviceImplementTypes;
-                int j2 = array.Length;
-                for (int k = 0; k < j2; k++)
+                Type[] assemblyTypes = assemblies[j].GetTypes();
+                int typeCount = assemblyTypes.Length;
+                for (int k = 0; k < typeCount; k++)
                 {
-                    if (array[k].Name.Equals(typeName))
+                    if (assemblyTypes[k].Name.Equals(typeName))
                     {
-                        type = array[k];
+                        type = assemblyTypes[k];
                         break;
                     }
                 }
