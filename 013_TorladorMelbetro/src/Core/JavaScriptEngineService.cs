@@ -150,7 +150,7 @@ namespace Torlador.Melbetro.Template
 
             var reg = "{(.+?)}";
 
-            var result1 = Regex.Replace(Regex.Replace(Regex.Replace(tpl, regTow, delegate (Match match)
+            return Regex.Replace(Regex.Replace(Regex.Replace(tpl, regTow, delegate (Match match)
             {
                 var strKey = match.Value.Substring(3, match.Value.Length - 5);
                 if (!tplData.ContainsKey(strKey))
@@ -184,8 +184,6 @@ namespace Torlador.Melbetro.Template
                     return tplData[strKey].ToString();
                 }
             });
-
-            return result1;
         }
 
         /// <summary>

@@ -103,8 +103,7 @@ namespace Torlador.Melbetro.Factory
                         {
                             // Services run one after another, each awaited before the next starts,
                             // so a slow service delays the rest.
-                            var result2 = await OnInnerServiceExecuteAsync(item, args);
-                            result = result2.Result;
+                            result = (await OnInnerServiceExecuteAsync(item, args)).Result;
                         }
                     }
                     break;
