@@ -304,7 +304,7 @@ namespace Torlador.Melbetro.Core
                         {
                             if (float.TryParse(value.ToString(), out float float_single))
                             {
-                                result = (float)float_single;
+                                result = float_single;
                             }
                             else
                             {

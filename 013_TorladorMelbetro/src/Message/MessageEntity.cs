@@ -33,7 +33,7 @@ namespace Torlador.Melbetro.Message
             }
             set
             {
-                _from = (int)_from == 0 ? value : _from;
+                _from = _from == MessageFromHostType.Unknown ? value : _from;
             }
         }
 
@@ -593,7 +593,7 @@ namespace Torlador.Melbetro.Message
             jsonStr2.Append("{");
             foreach (PropertyInfo pInfo in pInfos)
             {
-                object value = (object)pInfo.GetValue(obj);
+                object value = pInfo.GetValue(obj);
                 if (value == null)
                 {
                     jsonStr2.Append($"{pInfo.Name}:null,");
