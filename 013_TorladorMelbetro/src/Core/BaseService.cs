@@ -1146,8 +1146,7 @@ namespace Torlador.Melbetro.Core
         /// <returns></returns>
         protected T? GetService<T>(T? defaultValue = default) where T : IService
         {
-            var s = ServicesContainer.GetService<T>(defaultValue, SessionId);
-            return s;
+            return ServicesContainer.GetService<T>(defaultValue, SessionId);
         }
 
         #region IDisposable接口实现

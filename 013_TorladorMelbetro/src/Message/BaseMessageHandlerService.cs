@@ -79,8 +79,7 @@ namespace Torlador.Melbetro.Message
 
         public async Task<IMessageHandleResult> ExecuteAsync(params object[] args)
         {
-            var handleResult = await HandleMessageAsync((IMessageApplication)args[0], (IMessageEntity)args[1], (IMessageSendChannel)args[2]);
-            return handleResult;
+            return await HandleMessageAsync((IMessageApplication)args[0], (IMessageEntity)args[1], (IMessageSendChannel)args[2]);
         }
 
         public async Task<IMessageHandleResult> HandleMessageAsync(IMessageApplication application, IMessageEntity messageEntity, IMessageSendChannel sendChannel)
@@ -97,8 +96,7 @@ namespace Torlador.Melbetro.Message
                 if ((messageEntity.From == MessageFromHostType.Server && this.HostType == HostType.Client) || (messageEntity.From == MessageFromHostType.Client && this.HostType == HostType.Server))
                 {
                     TMessage targetMessage = messageEntity.GetBody<TMessage>();
-                    var result = await HandleMessageAsync(application, targetMessage, sendChannel);
-                    return result;
+                    return await HandleMessageAsync(application, targetMessage, sendChannel);
                 }
                 else
                 {

@@ -29,9 +29,7 @@ namespace Torlador.Melbetro.Security
             };
             var dataBytes = _encoding.GetBytes(data);
             var signBytes = Convert.FromBase64String(sign);
-            var pass = _publicKeyRsa.VerifyData(dataBytes, signBytes, hashAlgorithmName, signaturePadding);
-
-            return pass;
+            return _publicKeyRsa.VerifyData(dataBytes, signBytes, hashAlgorithmName, signaturePadding);
         }
 
 
