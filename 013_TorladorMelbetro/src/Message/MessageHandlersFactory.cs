@@ -108,16 +108,16 @@ namespace Torlador.Melbetro.Message {
         }
 
         public async System.Threading.Tasks.Task<IMessageHandleResult> HandleMessageAsync(IMessageApplication application, IMessageEntity messageEntity, IMessageSendChannel sendChannel) {
-            IMessageHandleResult iMessageHandleResult = await base.InnerServiceExecuteAsync(application, messageEntity, sendChannel);
+            IMessageHandleResult handleResult = await base.InnerServiceExecuteAsync(application, messageEntity, sendChannel);
             // A null result means no handler ran, which usually means none is registered for this
             // ContentType; it becomes an explicit failure so callers never receive null.
-            if (iMessageHandleResult == null) {
-                iMessageHandleResult = new MessageHandleResult(messageEntity.ContentType, success: false, "消息处理失败:无返回结果，检查是否注册相应Handler", null);
+            if (handleResult == null) {
+                handleResult = new MessageHandleResult(messageEntity.ContentType, success: false, "消息处理失败:无返回结果，检查是否注册相应Handler", null);
             }
-            if (!iMessageHandleResult.Success) {
-                this.LogError(Torlador.Melbetro.Core.MetaCodes.MessageHandleFailed, iMessageHandleResult.Message, iMessageHandleResult.MessageType);
+            if (!handleResult.Success) {
+                this.LogError(Torlador.Melbetro.Core.MetaCodes.MessageHandleFailed, handleResult.Message, handleResult.MessageType);
             }
-            return iMessageHandleResult;
+            return handleResult;
         }
 
         protected override async System.Threading.Tasks.Task<Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>> OnInnerServiceExecuteAsync(IMessageHandlerService handler, params object[] args) {
