@@ -70,8 +70,8 @@ namespace Torlador.Melbetro.DBServices
             Password = pwd;
             // Fails at construction rather than on first use, so a missing file is reported before
             // any connection string is built.
-            bool flag = !File.Exists(FilePath);
-            if (flag)
+            bool fileMissing = !File.Exists(FilePath);
+            if (fileMissing)
             {
                 throw new System.Exception("File is not exist.");
             }
@@ -86,8 +86,8 @@ namespace Torlador.Melbetro.DBServices
         {
             DBType = DatabaseType.Sqlite;
             FilePath = filePath;
-            bool flag = !File.Exists(FilePath);
-            if (flag)
+            bool fileMissing = !File.Exists(FilePath);
+            if (fileMissing)
             {
                 throw new System.Exception("File is not exist.");
             }
@@ -116,11 +116,10 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         public override IDbConnection CreateConnection()
         {
-            SQLiteConnection result = new SQLiteConnection
+            return new SQLiteConnection
             {
                 ConnectionString = GetConnectionString()
             };
-            return result;
         }
 
         public override IDbDataAdapter CreateDataAdapter()
@@ -135,12 +134,12 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         public override string GetConnectionString()
         {
-            bool flag = FilePath == ":memory:";
+            bool inMemory = FilePath == ":memory:";
 
             // The in-memory string names this service's shared-cache memory database, so all its
             // connections see the same data. A file path is concatenated as is, so a
             // path containing ';' would split the connection string.
-            return flag
+            return inMemory
                 ? "FullUri=file:" + _memoryName + "?mode=memory&cache=shared;Version=3; Cache Size = 30000;New=True;Pooling=False;Max Pool Size=100;LongNames = 0; Timeout = 1000; NoTXN = 0; SyncPragma = NORMAL; StepAPI = 0"
                 : "Data Source = " + FilePath + (string.IsNullOrEmpty(Password) ? "" : ";password=" + Password);
 
@@ -157,8 +156,8 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         public void SetPassword(string password)
         {
-            bool flag = string.IsNullOrEmpty(password);
-            if (!flag)
+            bool noPassword = string.IsNullOrEmpty(password);
+            if (!noPassword)
             {
                 ChangePassword(password);
             }
@@ -171,14 +170,14 @@ namespace Torlador.Melbetro.DBServices
         public void ChangePassword(string password)
         {
             SQLiteConnection connection = (SQLiteConnection)CreateConnection();
-            bool flag = connection.State == ConnectionState.Closed;
-            if (flag)
+            bool wasClosed = connection.State == ConnectionState.Closed;
+            if (wasClosed)
             {
                 connection.Open();
             }
             connection.ChangePassword(password);
-            bool flag2 = connection.State == ConnectionState.Open;
-            if (flag2)
+            bool isOpen = connection.State == ConnectionState.Open;
+            if (isOpen)
             {
                 connection.Close();
             }
@@ -255,25 +254,25 @@ namespace Torlador.Melbetro.DBServices
         public override string[] GetInitialTableSql(TableSchema tableSchema, string tableNamePrefix, string tableNameSuffix, TableExistOperationType drop, DbObjectType type = DbObjectType.Table)
         {
             // Null schema, empty table name and zero columns are rejected before any SQL is built.
-            bool flag5 = tableSchema == null;
-            if (flag5)
+            bool schemaMissing = tableSchema == null;
+            if (schemaMissing)
             {
                 throw new System.Exception("This tableSchema is null.");
             }
-            bool flag6 = tableSchema.Table.Name == "";
-            if (flag6)
+            bool nameMissing = tableSchema.Table.Name == "";
+            if (nameMissing)
             {
                 throw new System.Exception("This tableSchema's 'TableName' is null.");
             }
-            bool flag7 = tableSchema.Columns.Length == 0;
-            if (flag7)
+            bool noColumns = tableSchema.Columns.Length == 0;
+            if (noColumns)
             {
                 throw new System.Exception("This tableSchema has no data column.");
             }
             StringBuilder sql = new StringBuilder();
-            // Despite its name, this flag is true once a column has been written, so the separator
-            // is emitted before every column except the first.
-            bool isFirst = false;
+            // True once a column has been written, so the separator is emitted before every column
+            // except the first.
+            bool separatorNeeded = false;
 
             string tableNameTrimPrefix = tableNamePrefix + tableSchema.Table.Name + tableNameSuffix;
             string now = "strftime('%Y-%m-%d %H:%M:%f','now','localtime')", onUpdate = "";
@@ -299,14 +298,13 @@ namespace Torlador.Melbetro.DBServices
             foreach (ITableField currentTc in tableSchema.Columns)
             {
                 // Redundant fields are never written as table columns.
-                bool flag8 = !currentTc.IsRedundance;
-                if (flag8)
+                bool notRedundant = !currentTc.IsRedundance;
+                if (notRedundant)
                 {
-                    bool flag9 = isFirst;
-                    if (flag9)
+                    if (separatorNeeded)
                     {
                         sql.Append(" , \r\n");
-                        isFirst = false;
+                        separatorNeeded = false;
                     }
                     sql.Append(GetFormatName(currentTc.ColumnName));
                     sql.Append(" ");
@@ -316,36 +314,35 @@ namespace Torlador.Melbetro.DBServices
                     try
                     {
                         string dataType = ConvertToDbTypeName(currentTc.DataType);
-                        string text2 = dataType;
                         // Dispatches on the type name from ConvertToDbTypeName, so renaming a name
                         // there changes which branch runs here.
-                        if (text2 != null)
+                        if (dataType != null)
                         {
-                            if (!(text2 == "int"))
+                            if (!(dataType == "int"))
                             {
-                                if (!(text2 == "numeric"))
+                                if (!(dataType == "numeric"))
                                 {
-                                    if (!(text2 == "timestamp"))
+                                    if (!(dataType == "timestamp"))
                                     {
-                                        if (!(text2 == "char"))
+                                        if (!(dataType == "char"))
                                         {
-                                            if (!(text2 == "text"))
+                                            if (!(dataType == "text"))
                                             {
                                                 // Reached for "varchar", which also covers every
                                                 // unmapped data type. Length comes from the
                                                 // attribute, for example Length 50 gives
                                                 // "varchar(50)".
                                                 StringTypeAttribute stringTypeAttribute = currentTc.GetDataTypeAttribute<StringTypeAttribute>();
-                                                bool flag20 = stringTypeAttribute == null;
-                                                if (flag20)
+                                                bool attributeMissing = stringTypeAttribute == null;
+                                                if (attributeMissing)
                                                 {
                                                     throw new System.Exception(currentTc.ColumnName + "未设置StringTypeAttribute。");
                                                 }
                                                 sql.Append("varchar(");
                                                 sql.Append(stringTypeAttribute.Length);
                                                 sql.Append(") ");
-                                                bool flag21 = stringTypeAttribute.DefaultValue != null;
-                                                if (flag21)
+                                                bool hasDefault = stringTypeAttribute.DefaultValue != null;
+                                                if (hasDefault)
                                                 {
                                                     // The default value is wrapped in single quotes as
                                                     // is; quote characters inside the value are not
@@ -356,8 +353,8 @@ namespace Torlador.Melbetro.DBServices
                                             else
                                             {
                                                 TextTypeAttribute textTypeAttribute = currentTc.GetDataTypeAttribute<TextTypeAttribute>();
-                                                bool flag18 = textTypeAttribute == null;
-                                                if (flag18)
+                                                bool attributeMissing = textTypeAttribute == null;
+                                                if (attributeMissing)
                                                 {
                                                     throw new System.Exception(currentTc.ColumnName + "未设置TextTypeAttribute。");
                                                 }
@@ -366,8 +363,8 @@ namespace Torlador.Melbetro.DBServices
                                                 sql.Append("text(");
                                                 sql.Append(textTypeAttribute.Length);
                                                 sql.Append(") ");
-                                                bool flag19 = textTypeAttribute.DefaultValue != null;
-                                                if (flag19)
+                                                bool hasDefault = textTypeAttribute.DefaultValue != null;
+                                                if (hasDefault)
                                                 {
                                                     sql.Append(" DEFAULT('" + textTypeAttribute.DefaultValue + "')");
                                                 }
@@ -376,15 +373,15 @@ namespace Torlador.Melbetro.DBServices
                                         else
                                         {
                                             CharTypeAttribute charTypeAttribute = currentTc.GetDataTypeAttribute<CharTypeAttribute>();
-                                            bool flag16 = charTypeAttribute == null;
-                                            if (flag16)
+                                            bool attributeMissing = charTypeAttribute == null;
+                                            if (attributeMissing)
                                             {
                                                 throw new System.Exception(currentTc.ColumnName + "未设置CharTypeAttribute。");
                                             }
                                             // Written without a length, unlike varchar and text.
                                             sql.Append("char");
-                                            bool flag17 = charTypeAttribute.DefaultValue != null;
-                                            if (flag17)
+                                            bool hasDefault = charTypeAttribute.DefaultValue != null;
+                                            if (hasDefault)
                                             {
                                                 sql.Append(" DEFAULT('" + charTypeAttribute.DefaultValue + "')");
                                             }
@@ -405,8 +402,8 @@ namespace Torlador.Melbetro.DBServices
                                 else
                                 {
                                     NumericTypeAttribute numberTypeAttribute = currentTc.GetDataTypeAttribute<NumericTypeAttribute>();
-                                    bool flag14 = numberTypeAttribute == null;
-                                    if (flag14)
+                                    bool attributeMissing = numberTypeAttribute == null;
+                                    if (attributeMissing)
                                     {
                                         throw new System.Exception(currentTc.ColumnName + "未设置NumericTypeAttribute。");
                                     }
@@ -417,8 +414,8 @@ namespace Torlador.Melbetro.DBServices
                                     sql.Append(",");
                                     sql.Append(numberTypeAttribute.Scale);
                                     sql.Append(") ");
-                                    bool flag15 = numberTypeAttribute.DefaultValue != null;
-                                    if (flag15)
+                                    bool hasDefault = numberTypeAttribute.DefaultValue != null;
+                                    if (hasDefault)
                                     {
                                         sql.Append(" DEFAULT('" + numberTypeAttribute.DefaultValue + "')");
                                     }
@@ -427,35 +424,34 @@ namespace Torlador.Melbetro.DBServices
                             else
                             {
                                 IntegerTypeAttribute intTypeAttribute = currentTc.GetDataTypeAttribute<IntegerTypeAttribute>();
-                                bool flag12 = intTypeAttribute == null;
-                                if (flag12)
+                                bool attributeMissing = intTypeAttribute == null;
+                                if (attributeMissing)
                                 {
                                     throw new System.Exception(currentTc.ColumnName + "未设置IntegerTypeAttribute。");
                                 }
                                 // an identity column is "integer" with no default: as the PRIMARY KEY below it is SQLite's auto-numbered rowid
                                 sql.Append(intTypeAttribute.Identity ? "integer " : "int ");
-                                bool flag13 = !intTypeAttribute.Identity && intTypeAttribute.DefaultValue != null;
-                                if (flag13)
+                                bool hasDefault = !intTypeAttribute.Identity && intTypeAttribute.DefaultValue != null;
+                                if (hasDefault)
                                 {
                                     sql.Append(" DEFAULT('" + intTypeAttribute.DefaultValue + "')");
                                 }
                             }
                         }
                     }
-                    catch (System.Exception ex)
+                    catch (System.Exception e)
                     {
-                        System.Exception e = ex;
                         Console.WriteLine("获取创建表SQL异常:" + e.ToString());
                     }
                     // The IdField is the primary key. The KeyField becomes the primary key only
                     // when there is no IdField, so at most one of the two applies.
-                    bool flag22 = tableSchema.IdField == currentTc;
-                    if (flag22)
+                    bool isIdField = tableSchema.IdField == currentTc;
+                    if (isIdField)
                     {
                         sql.Append(" PRIMARY KEY ");
                     }
-                    bool flag23 = tableSchema.IdField == null && tableSchema.KeyField == currentTc;
-                    if (flag23)
+                    bool isKeyField = tableSchema.IdField == null && tableSchema.KeyField == currentTc;
+                    if (isKeyField)
                     {
                         sql.Append(" PRIMARY KEY ");
                     }
@@ -469,7 +465,7 @@ namespace Torlador.Melbetro.DBServices
                     {
                         sql.Append(" NOT NULL ");
                     }
-                    isFirst = true;
+                    separatorNeeded = true;
                 }
             }
             sql.Append(")" + onUpdate);
@@ -481,17 +477,17 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         public override string[] GetInitialUnionViewSql(TableSchema baseTable, string tableNamePrefix, ITable[] subTables, TableExistOperationType opType)
         {
-            bool flag = baseTable == null;
-            if (flag)
+            bool baseTableMissing = baseTable == null;
+            if (baseTableMissing)
             {
                 throw new ArgumentNullException("baseTable");
             }
             // When the view already exists and the mode is None, no SQL is returned and the
             // existing view is left as it is.
             TableSchema[] dbTableSchemas = GetDbTableSchemas(baseTable.Table.Name);
-            bool flag2 = dbTableSchemas.Length != 0 && opType == TableExistOperationType.Return;
+            bool keepExisting = dbTableSchemas.Length != 0 && opType == TableExistOperationType.Return;
             string[] result;
-            if (flag2)
+            if (keepExisting)
             {
                 result = new string[0];
             }
@@ -499,10 +495,10 @@ namespace Torlador.Melbetro.DBServices
             {
                 ITableField[] viewFields = baseTable.Columns;
                 StringBuilder sbSelect = new StringBuilder();
-                bool flag3 = false;
+                bool separatorNeeded = false;
                 // Null arguments are checked here, after Columns has already been read.
-                bool flag4 = baseTable == null || viewFields == null || subTables == null;
-                if (flag4)
+                bool argumentMissing = baseTable == null || viewFields == null || subTables == null;
+                if (argumentMissing)
                 {
                     throw new System.Exception(" Arguments view ,viewFields or subTables is null.");
                 }
@@ -510,22 +506,21 @@ namespace Torlador.Melbetro.DBServices
                 // separated.
                 foreach (ITableField f in viewFields)
                 {
-                    bool flag5 = f.IsRedundance;
-                    if (!flag5)
+                    bool redundant = f.IsRedundance;
+                    if (!redundant)
                     {
-                        bool flag7 = flag3;
-                        if (flag7)
+                        if (separatorNeeded)
                         {
                             sbSelect.Append(",");
                         }
                         sbSelect.Append(GetFormatName(f.ColumnName));
-                        flag3 = true;
+                        separatorNeeded = true;
                     }
                 }
-                flag3 = false;
+                separatorNeeded = false;
                 StringBuilder sql = new StringBuilder();
-                bool flag8 = opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn || opType == TableExistOperationType.Alter;
-                if (flag8)
+                bool replaceView = opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn || opType == TableExistOperationType.Alter;
+                if (replaceView)
                 {
                     // DropAndCreate, DropAndUpdate and Update all replace the view. The view name
                     // takes the prefix but no suffix.
@@ -534,8 +529,7 @@ namespace Torlador.Melbetro.DBServices
                 sql.AppendFormat("create view {0} as  ", tableNamePrefix + baseTable.Table.Name);
                 foreach (ITable st in subTables)
                 {
-                    bool flag9 = flag3;
-                    if (flag9)
+                    if (separatorNeeded)
                     {
                         // UNION, not UNION ALL, so rows that are identical across sub-tables are
                         // merged into one.
@@ -543,7 +537,7 @@ namespace Torlador.Melbetro.DBServices
                     }
 
                     sql.AppendFormat("select {0} from {1} ", sbSelect.ToString(),tableNamePrefix + st.Name);
-                    flag3 = true;
+                    separatorNeeded = true;
                 }
                 sql.Append(";");
                 result = new string[] { sql.ToString() };
@@ -557,22 +551,22 @@ namespace Torlador.Melbetro.DBServices
         /// </summary>
         public override string[] GetInitialJoinViewSql(TableSchema tableSchema, string tableNamePrefix, TableExistOperationType opType)
         {
-            bool flag = tableSchema == null;
-            if (flag)
+            bool schemaMissing = tableSchema == null;
+            if (schemaMissing)
             {
                 throw new ArgumentNullException("tableSchema");
             }
             TableSchema[] dbTableSchemas = GetDbTableSchemas(tableSchema.Table.Name);
             // When the view already exists and the mode is None, no SQL is returned.
-            bool flag2 = dbTableSchemas.Length != 0 && opType == TableExistOperationType.Return;
+            bool keepExisting = dbTableSchemas.Length != 0 && opType == TableExistOperationType.Return;
             string[] result;
-            if (flag2)
+            if (keepExisting)
             {
                 result = new string[0];
             }
             else
             {
-                ITableField[] array = tableSchema.Columns;
+                ITableField[] viewFields = tableSchema.Columns;
                 StringBuilder sbSelect = new StringBuilder("");
                 StringBuilder sbJoin = new StringBuilder();
                 // The table must be an IJoinView; for any other table, joinView is null.
@@ -582,26 +576,26 @@ namespace Torlador.Melbetro.DBServices
                 string leftTableName = tableNamePrefix + leftType.GetTableName();
                 // 65 is the character code of 'A', the alias of the left table. Each new join
                 // increments it first, so the first join gets 'B' and the second gets 'C'.
-                int num = 65;
+                int aliasCode = 65;
                 // Maps a join key to its alias code, so fields that share a join reuse one alias
                 // instead of adding a second join.
-                Dictionary<string, int> dic = new Dictionary<string, int>();
-                foreach (ITableField f in array)
+                Dictionary<string, int> aliasCodes = new Dictionary<string, int>();
+                foreach (ITableField f in viewFields)
                 {
                     bool isRedundance = f.IsRedundance;
                     if (!isRedundance)
                     {
-                        bool flag5 = f is IViewField;
-                        if (flag5)
+                        bool isViewField = f is IViewField;
+                        if (isViewField)
                         {
                             IViewField viewField = (IViewField)f;
                             string selectName = "";
-                            char cZimu = (char)num;
+                            char tableAlias = (char)aliasCode;
                             // A view field whose OnField is not a property of the left model is
                             // skipped entirely and produces no select column.
-                            PropertyInfo key = leftType.GetProperty(viewField.OnField, true);
-                            bool flag6 = key == null;
-                            if (!flag6)
+                            PropertyInfo onProperty = leftType.GetProperty(viewField.OnField, true);
+                            bool onPropertyMissing = onProperty == null;
+                            if (!onPropertyMissing)
                             {
                                 FieldMode fieldMode = viewField.FieldMode;
                                 // This branch covers Text and Extension modes and any lower mode
@@ -609,23 +603,23 @@ namespace Torlador.Melbetro.DBServices
                                 // left model's property.
                                 if (fieldMode <= FieldMode.Merge)
                                 {
-                                    ForeignerKeyAttribute fkAttribute = Attribute.GetCustomAttribute(key, typeof(ForeignerKeyAttribute)) as ForeignerKeyAttribute;
-                                    bool flag7 = fkAttribute == null;
-                                    if (flag7)
+                                    ForeignerKeyAttribute fkAttribute = Attribute.GetCustomAttribute(onProperty, typeof(ForeignerKeyAttribute)) as ForeignerKeyAttribute;
+                                    bool attributeMissing = fkAttribute == null;
+                                    if (attributeMissing)
                                     {
                                         throw new System.Exception("字段" + viewField.OnField + "未设置ForeignerKeyAttribute特性");
                                     }
                                     IMyType fkType = MyType.GetType(fkAttribute.ModelType, false);
                                     // The join key here is the OnField alone, so every foreign-key
                                     // field on the same left column shares one join.
-                                    bool exist = !dic.ContainsKey(viewField.OnField);
-                                    if (exist)
+                                    bool newJoin = !aliasCodes.ContainsKey(viewField.OnField);
+                                    if (newJoin)
                                     {
                                         string refTableName = tableNamePrefix + fkType.GetTableName();
                                         string fkKeyField = GetFormatName(fkType.GetTableField(fkAttribute.KeyColumn).ColumnName);
                                         string onField = GetFormatName(leftType.GetTableField(viewField.OnField).ColumnName);
-                                        num++;
-                                        dic.Add(viewField.OnField, num);
+                                        aliasCode++;
+                                        aliasCodes.Add(viewField.OnField, aliasCode);
                                         string onOpName = "=";
                                         // Less and Greater both produce "=". Include produces
                                         // "like", and any other operator keeps "=".
@@ -659,45 +653,45 @@ namespace Torlador.Melbetro.DBServices
                                                 joinName = "right join";
                                                 break;
                                         }
-                                        sbJoin.Append($" {joinName} {refTableName} as {((char)num)} on A.{onField} {onOpName} {((char)num)}.{fkKeyField}");
+                                        sbJoin.Append($" {joinName} {refTableName} as {((char)aliasCode)} on A.{onField} {onOpName} {((char)aliasCode)}.{fkKeyField}");
                                     }
                                     // In Text mode the column comes from the foreign key's
                                     // TextColumn. In Extension mode it comes from FromField, which
                                     // must exist on the referenced model.
-                                    bool flag8 = viewField.FieldMode == FieldMode.Text;
-                                    if (flag8)
+                                    bool textMode = viewField.FieldMode == FieldMode.Text;
+                                    if (textMode)
                                     {
                                         selectName = GetFormatName(fkType.GetTableField(fkAttribute.TextColumnFormatString).ColumnName);
                                     }
-                                    bool flag9 = viewField.FieldMode == FieldMode.Merge;
-                                    if (flag9)
+                                    bool mergeMode = viewField.FieldMode == FieldMode.Merge;
+                                    if (mergeMode)
                                     {
                                         ITableField fkField = fkType.GetTableField(viewField.FromField);
-                                        bool flag10 = fkField == null;
-                                        if (flag10)
+                                        bool fromFieldMissing = fkField == null;
+                                        if (fromFieldMissing)
                                         {
                                             throw new System.Exception($"字段{viewField.ColumnName}关联的扩展字段{viewField.FromField}不存在");
                                         }
 
                                         selectName = GetFormatName(fkField.ColumnName);
                                     }
-                                    cZimu = (char)dic[viewField.OnField];
+                                    tableAlias = (char)aliasCodes[viewField.OnField];
                                 }
                                 else
                                 {
                                     // Fields mode joins a separate model. The model GUID is
                                     // combined with OnField in the key, so the same OnField can
                                     // join different models under different aliases.
-                                    bool flag11 = fieldMode == FieldMode.Extend;
-                                    if (flag11)
+                                    bool extendMode = fieldMode == FieldMode.Extend;
+                                    if (extendMode)
                                     {
-                                        string key2 = viewField.FromModel.GUID.ToString() + viewField.OnField;
+                                        string joinKey = viewField.FromModel.GUID.ToString() + viewField.OnField;
                                         IMyType fromType = MyType.GetType(viewField.FromModel, false);
-                                        bool exist2 = !dic.ContainsKey(key2);
-                                        if (exist2)
+                                        bool newJoin = !aliasCodes.ContainsKey(joinKey);
+                                        if (newJoin)
                                         {
-                                            num++;
-                                            dic.Add(key2, num);
+                                            aliasCode++;
+                                            aliasCodes.Add(joinKey, aliasCode);
                                             string refTableName = tableNamePrefix + fromType.GetTableName();
                                             string fkKeyField = GetFormatName(fromType.GetTableField(viewField.FromFkField).ColumnName);
                                             string onField = GetFormatName(leftType.GetTableField(viewField.OnField).ColumnName);
@@ -732,15 +726,15 @@ namespace Torlador.Melbetro.DBServices
                                                     joinName = "right join";
                                                     break;
                                             }
-                                            sbJoin.Append($" {joinName} {refTableName} as {((char)num)} on A.{onField} {onOpName} {((char)num)}.{fkKeyField}");
+                                            sbJoin.Append($" {joinName} {refTableName} as {((char)aliasCode)} on A.{onField} {onOpName} {((char)aliasCode)}.{fkKeyField}");
                                         }
                                         selectName = GetFormatName(fromType.GetTableField(viewField.FromField).ColumnName);
-                                        cZimu = (char)dic[key2];
+                                        tableAlias = (char)aliasCodes[joinKey];
                                     }
                                 }
                                 // Each view column is aliased to the view field's ColumnName. The
                                 // trailing comma is trimmed when the statement is assembled.
-                                sbSelect.Append($"{cZimu}.{selectName} as '{viewField.ColumnName}'");
+                                sbSelect.Append($"{tableAlias}.{selectName} as '{viewField.ColumnName}'");
                                 sbSelect.Append(",");
                             }
                         }
@@ -753,8 +747,8 @@ namespace Torlador.Melbetro.DBServices
                     }
                 }
                 StringBuilder sql = new StringBuilder();
-                bool flag12 = opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn || opType == TableExistOperationType.Alter;
-                if (flag12)
+                bool replaceView = opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn || opType == TableExistOperationType.Alter;
+                if (replaceView)
                 {
                     sql.Append("drop view if exists " + viewName + ";\r\n");
                 }
@@ -772,25 +766,25 @@ namespace Torlador.Melbetro.DBServices
             // Lists only objects of type 'table'. The KEY column is always the literal 'id', and
             // IS_VIEW is always 0.
             string sql = "SELECT a.type,a.tbl_name as 'ALIAS', a.name as 'NAME',0 as 'IS_VIEW','id' as 'KEY'  ,a.sql   from sqlite_master a where a.`type` = 'table' ";
-            string w = "";
+            string nameFilter = "";
             List<DbParameter> parameters = new List<DbParameter>();
-            bool flag = tableNameList != null && tableNameList.Length != 0;
-            if (flag)
+            bool hasNames = tableNameList != null && tableNameList.Length != 0;
+            if (hasNames)
             {
                 // The filter starts from the always-false "1<>1", so each name can be added with
                 // "or"; a row matches if any name matches.
-                w = "1<>1";
+                nameFilter = "1<>1";
                 int index = 0;
                 foreach (string tableName in tableNameList)
                 {
                     // Names are matched with LIKE, so '%' and '_' in a name act as wildcards. Each
                     // name gets its own numbered parameter: @tableName0, @tableName1 and so on.
                     string parameterName = "@tableName" + index;
-                    w = w + " or a.NAME like " + parameterName;
+                    nameFilter = nameFilter + " or a.NAME like " + parameterName;
                     parameters.Add(new SQLiteParameter(parameterName, tableName));
                     index++;
                 }
-                sql = sql + " and (" + w + ")";
+                sql = sql + " and (" + nameFilter + ")";
             }
             return GetDataTable(null, sql, CommandType.Text, parameters.ToArray());
         }
@@ -838,34 +832,34 @@ namespace Torlador.Melbetro.DBServices
         public override SqlDbType ConvertToSqlDbType(object type)
         {
             string t = type.ToString().ToLower();
-            bool flag = t.StartsWith("medium");
-            if (flag)
+            bool isMedium = t.StartsWith("medium");
+            if (isMedium)
             {
                 // Only one prefix is removed at each step: "medium" is checked first, then "long".
                 t = t.Remove(0, 6);
             }
-            bool flag2 = t.StartsWith("long");
-            if (flag2)
+            bool isLong = t.StartsWith("long");
+            if (isLong)
             {
                 t = t.Remove(0, 4);
             }
-            bool flag3 = t.Equals("blob");
-            if (flag3)
+            bool isBlob = t.Equals("blob");
+            if (isBlob)
             {
                 t = "image";
             }
-            bool flag4 = t.Equals("double");
-            if (flag4)
+            bool isDouble = t.Equals("double");
+            if (isDouble)
             {
                 t = "float";
             }
-            bool flag5 = t.Equals("enum");
-            if (flag5)
+            bool isEnum = t.Equals("enum");
+            if (isEnum)
             {
                 t = "int";
             }
-            bool flag6 = t.Equals("tinytext");
-            if (flag6)
+            bool isTinyText = t.Equals("tinytext");
+            if (isTinyText)
             {
                 t = "text";
             }
