@@ -777,7 +777,7 @@ namespace Torlador.Melbetro.DBServices
                     sbwhere.Append(" "+TableNameMember + " like " + parameterName + " or ");
                     // A null pattern becomes an empty string, and an empty LIKE pattern matches
                     // only empty names.
-                    parameters.Add(new SqlParameter(parameterName, (object)table ?? string.Empty));
+                    parameters.Add(new SqlParameter(parameterName, table ?? string.Empty));
                 }
                 // The trailing "1<>1" closes the final "or" without changing the result. With no
                 // patterns, " 1=1 " is used instead so every user table is returned.
@@ -797,7 +797,7 @@ namespace Torlador.Melbetro.DBServices
             // object_id resolves the name as given, so a name that does not resolve yields null
             // and matches no rows.
             var sql = "select a.name as 'ALIAS', a.colid as 'INDEX', a.* from syscolumns a  where [id] = object_id(@tableName)";
-            return GetDataTable(null, sql, CommandType.Text, new SqlParameter("@tableName", (object)tableName ?? string.Empty));
+            return GetDataTable(null, sql, CommandType.Text, new SqlParameter("@tableName", tableName ?? string.Empty));
         }
 
         /// <summary>
