@@ -94,8 +94,7 @@ namespace Torlador.Melbetro.DBServices
         {
             get
             {
-                object[] vs = values;
-                return vs;
+                return values;
             }
         }
         /// <summary>

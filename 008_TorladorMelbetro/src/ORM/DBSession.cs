@@ -754,14 +754,12 @@ namespace Torlador.Melbetro.ORM
             // createNew is false, so a missing builder gives a logged error and a return of 0
             // rather than committing a new, empty builder.
             var builder = GetSqlBuilder(flag, SqlBuilderType.ForTransaction, createNew: false);
-            int tmp = 0;
             if (builder == null)
             {
                 new LogHook<MetaCodes>(MetaCodes.GetSqlBuilderReturnNull).Error();
-                return tmp;
+                return 0;
             }
-            tmp = builder.CommitTransaction();
-            return tmp;
+            return builder.CommitTransaction();
         }
 
         /// <summary>

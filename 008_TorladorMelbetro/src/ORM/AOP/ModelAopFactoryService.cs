@@ -69,8 +69,7 @@ public class ModelAopFactoryService : ServicesFactoryBase<IModelAopService>, IMo
     /// </summary>
     public object[] GetAllAOPServicesInfo()
     {
-        var info = GetAllInnerServices().Select(p => new { Model = p.ModelType.FullName, Service = p.GetType().FullName }).ToArray();
-        return info;
+        return GetAllInnerServices().Select(p => new { Model = p.ModelType.FullName, Service = p.GetType().FullName }).ToArray();
     }
 
     #region Get

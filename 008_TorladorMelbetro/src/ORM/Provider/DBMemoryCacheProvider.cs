@@ -451,8 +451,7 @@ namespace Torlador.Melbetro.ORM.Provider
 
         ICacheObject[] ICacheProvider<ICacheObject>.GetList(string channelName)
         {
-            var res = GetList(channelName);
-            return res;
+            return GetList(channelName);
         }
 
         ICacheObject ICacheProvider<ICacheObject>.Get(string channelName, string key)
