@@ -236,7 +236,6 @@ public class MongoDbService:BaseService,IMongoDbService
         var db = client.GetDatabase(dbName);
         ObjectId objId = new(fileId);
         var bucket = new GridFSBucket(db);
-        var bytes = bucket.DownloadAsBytes(objId);
-        return bytes;
+        return bucket.DownloadAsBytes(objId);
     }
 }

@@ -751,8 +751,7 @@ namespace Torlador.Melbetro.DBServices
             string sql = "SELECT a.COLUMN_NAME as 'NAME',a.IS_NULLABLE as 'ISNULLABLE',a.DATA_TYPE as 'XTYPE',a.COLUMN_COMMENT as 'ALIAS',a.ORDINAL_POSITION as 'INDEX',"
                 + "a.CHARACTER_MAXIMUM_LENGTH as 'LENGTH',a.NUMERIC_PRECISION as 'PREC',a.NUMERIC_SCALE as 'SCALE',a.DATETIME_PRECISION as 'PRECISION',a.* "
                 + " from information_schema.`COLUMNS` a where a.TABLE_SCHEMA like @dbName and a.TABLE_NAME like @tableName0";
-            DataTable dt = this.GetDataTable(null, sql, CommandType.Text, CreateTableParameters(new string[] { tableName }));
-            return dt;
+            return this.GetDataTable(null, sql, CommandType.Text, CreateTableParameters(new string[] { tableName }));
         }
 
         private DbParameter[] CreateTableParameters(string[] tableNameList)

@@ -851,8 +851,7 @@ namespace Torlador.Melbetro.DBServices
                 typeName = "decimal";
             // Parsing ignores case, so "bigint" matches SqlDbType.BigInt. A name with no SqlDbType
             // counterpart throws an ArgumentException.
-            System.Data.SqlDbType result = (System.Data.SqlDbType)Enum.Parse(typeof(System.Data.SqlDbType), typeName, true);
-            return result;
+            return (System.Data.SqlDbType)Enum.Parse(typeof(System.Data.SqlDbType), typeName, true);
         }
 
         public override DbParameter CreateParameter()
