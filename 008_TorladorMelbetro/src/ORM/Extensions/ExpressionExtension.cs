@@ -254,19 +254,19 @@ static class ExpressionExtension
                 }
                 if (item is MemberExpression)
                 {
-                    var temp = item as MemberExpression;
+                    var memberExpression = item as MemberExpression;
                     // A string member is taken as text, with null becoming "". A non-array member
                     // stops the search here; an array member is re-evaluated and used as the raw
                     // value.
-                    if (temp.Type == typeof(string))
+                    if (memberExpression.Type == typeof(string))
                     {
-                        value = temp.DynamicComputeValue(_field)?.ToString() ?? "";
+                        value = memberExpression.DynamicComputeValue(_field)?.ToString() ?? "";
                     }
 
-                    if (!temp.Type.IsArray)
+                    if (!memberExpression.Type.IsArray)
                         break;
 
-                    value = temp.DynamicComputeValue(_field);
+                    value = memberExpression.DynamicComputeValue(_field);
                     break;
                 }
             }
