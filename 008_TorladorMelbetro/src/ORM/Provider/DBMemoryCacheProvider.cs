@@ -86,7 +86,7 @@ namespace Torlador.Melbetro.ORM.Provider
                 throw new ArgumentNullException(nameof(channelName));
             if (string.IsNullOrEmpty(key))
                 throw new ArgumentNullException(nameof(key));
-            if (key.Length > 60)
+            if (key.Length > DBMemoryCacheObject.ObjectKeyMaxLength)
                 throw new ArgumentException($"参数{nameof(key)}长度不能超过60。");
 
             #endregion
@@ -153,7 +153,7 @@ namespace Torlador.Melbetro.ORM.Provider
                 throw new ArgumentNullException(nameof(channelName));
             if (string.IsNullOrEmpty(objectKey))
                 throw new ArgumentNullException(nameof(objectKey));
-            if (objectKey.Length > 60)
+            if (objectKey.Length > DBMemoryCacheObject.ObjectKeyMaxLength)
                 throw new ArgumentException($"参数{nameof(objectKey)}长度不能超过60。");
 
             #endregion
@@ -184,7 +184,7 @@ namespace Torlador.Melbetro.ORM.Provider
             {
                 if (o != null)
                 {
-                    if (o.ObjectKey.Length > 60)
+                    if (o.ObjectKey.Length > DBMemoryCacheObject.ObjectKeyMaxLength)
                         throw new ArgumentException($"属性{nameof(o.ObjectKey)}长度不能超过60。");
                     if (!string.IsNullOrEmpty(o.Group))
                     {
@@ -234,7 +234,7 @@ namespace Torlador.Melbetro.ORM.Provider
                 throw new ArgumentNullException(nameof(key));
             if (data == null)
                 throw new ArgumentNullException(nameof(data));
-            if (key.Length > 60)
+            if (key.Length > DBMemoryCacheObject.ObjectKeyMaxLength)
                 throw new ArgumentException($"参数{nameof(key)}长度不能超过60。");
             // An expiry time already in the past is ignored silently, so nothing is saved and
             // nothing is scheduled.
@@ -301,7 +301,7 @@ namespace Torlador.Melbetro.ORM.Provider
                 throw new ArgumentNullException(nameof(key));
             if (data == null)
                 throw new ArgumentNullException(nameof(data));
-            if (key.Length > 60)
+            if (key.Length > DBMemoryCacheObject.ObjectKeyMaxLength)
                 throw new ArgumentException($"参数{nameof(key)}长度不能超过60。");
             // A zero or negative duration stores nothing and returns quietly; it does not throw.
             if (timeSpan.Ticks == 0 || timeSpan.Ticks < 0)
@@ -362,7 +362,7 @@ namespace Torlador.Melbetro.ORM.Provider
                 throw new ArgumentNullException(nameof(channelName));
             if (string.IsNullOrEmpty(key))
                 throw new ArgumentNullException(nameof(key));
-            if (key.Length > 60)
+            if (key.Length > DBMemoryCacheObject.ObjectKeyMaxLength)
                 throw new ArgumentException($"参数{nameof(key)}长度不能超过60。");
 
             #endregion
@@ -387,7 +387,7 @@ namespace Torlador.Melbetro.ORM.Provider
                 throw new ArgumentNullException(nameof(channelName));
             if (string.IsNullOrEmpty(key))
                 throw new ArgumentNullException(nameof(key));
-            if (key.Length > 60)
+            if (key.Length > DBMemoryCacheObject.ObjectKeyMaxLength)
                 throw new ArgumentException($"参数{nameof(key)}长度不能超过60。");
 
             #endregion
