@@ -362,25 +362,25 @@ namespace Torlador.Hermes.Wechat.Services
                 string outTradeNo = notifyInfo.OutTradeNo;
                 string openId = notifyInfo.OpenId;
 
-                var _logService = ServicesContainer.GetService<IWxDbStorage>();
-                var _orderService = _logService.GetPayInfo(openId, outTradeNo);
+                var _wxStorage = ServicesContainer.GetService<IWxDbStorage>();
+                var _orderInfo = _wxStorage.GetPayInfo(openId, outTradeNo);
 
-                if (_orderService == null)
+                if (_orderInfo == null)
                 {
                     SetOrderNotExists(notifyInfo);
                 }
                 else
                 {
                     //保存支付通知信息
-                    _orderService.NotifyXml = notifyXml;
-                    _orderService.TransactionId = notifyInfo.TransactionId;
-                    _logService.UpdatePayInfo(_orderService);
+                    _orderInfo.NotifyXml = notifyXml;
+                    _orderInfo.TransactionId = notifyInfo.TransactionId;
+                    _wxStorage.UpdatePayInfo(_orderInfo);
 
                     // The record is read back after the update; a stored transaction id that
                     // differs means the write did not stick, and the callback is answered with
                     // FAIL.
-                    _orderService = _logService.GetPayInfo(openId, outTradeNo);
-                    if (string.IsNullOrEmpty(_orderService.TransactionId) || _orderService.TransactionId != notifyInfo.TransactionId)
+                    _orderInfo = _wxStorage.GetPayInfo(openId, outTradeNo);
+                    if (string.IsNullOrEmpty(_orderInfo.TransactionId) || _orderInfo.TransactionId != notifyInfo.TransactionId)
                     {
                         SetOrderUpdateFail(notifyInfo);
                     }
@@ -720,21 +720,21 @@ namespace Torlador.Hermes.Wechat.Services
                 for (int i = 0; i < count; i++)
                 {
                     string name = documentElement.ChildNodes[i].Name.Trim();
-                    string str2 = documentElement.ChildNodes[i].InnerText.Trim();
+                    string innerText = documentElement.ChildNodes[i].InnerText.Trim();
                     // Dictionary.Add throws on a repeated element name, so a document with
                     // duplicate fields ends up in the swallowed catch.
-                    dictionary.Add(name, str2);
+                    dictionary.Add(name, innerText);
                     list.Add(name);
                 }
                 // ArrayList.Sort uses the current culture's string comparison, which gives the
                 // ascending name order for lower-case ASCII field names.
                 list.Sort();
-                foreach (object obj2 in list)
+                foreach (object fieldName in list)
                 {
-                    string str3 = dictionary[obj2.ToString()];
-                    if (!(obj2.ToString().ToLower() == "sign") && ((str3 != null) && (str3 != "")))
+                    string fieldValue = dictionary[fieldName.ToString()];
+                    if (!(fieldName.ToString().ToLower() == "sign") && ((fieldValue != null) && (fieldValue != "")))
                     {
-                        builder.Append(obj2.ToString().Trim() + "=" + str3.Trim() + "&");
+                        builder.Append(fieldName.ToString().Trim() + "=" + fieldValue.Trim() + "&");
                     }
                 }
                 builder.Append("key=" + payKey.Trim());
