@@ -106,14 +106,14 @@ namespace Torlador.Melbetro.Ladder.Aliyun
             }
             // Keys are sorted with the ordinal string comparer before being joined. Both keys and
             // values are percent-encoded, for example "Action=X&Format=JSON".
-            string str1 = string.Join("&", dic.OrderBy(x => x.Key, StringComparer.Ordinal).Select(x => $"{PercentEncode(x.Key)}={PercentEncode(x.Value)}"));
+            string canonicalQuery = string.Join("&", dic.OrderBy(x => x.Key, StringComparer.Ordinal).Select(x => $"{PercentEncode(x.Key)}={PercentEncode(x.Value)}"));
             // String to sign is METHOD&%2F&encoded-query; the whole query is encoded a second
             // time, so '=' becomes %3D.
-            string str2 = $"{method.ToString().ToUpper()}&{PercentEncode("/")}&{PercentEncode(str1)}";
+            string stringToSign = $"{method.ToString().ToUpper()}&{PercentEncode("/")}&{PercentEncode(canonicalQuery)}";
             var encodedKey = new HMACSHA1();
             // The HMAC key is the secret followed by '&'. A secret "abc" gives the key "abc&".
             encodedKey.Key = System.Text.Encoding.UTF8.GetBytes(AccessKeySecret + "&");
-            var hmacsha1Str = Convert.ToBase64String(encodedKey.ComputeHash(System.Text.Encoding.UTF8.GetBytes(str2)));
+            var hmacsha1Str = Convert.ToBase64String(encodedKey.ComputeHash(System.Text.Encoding.UTF8.GetBytes(stringToSign)));
             // Added after hashing so that the signature is not part of the signed string.
             dic.Add("signature", hmacsha1Str);
             return dic;
