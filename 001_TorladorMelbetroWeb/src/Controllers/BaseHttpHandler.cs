@@ -290,10 +290,10 @@ namespace Torlador.Melbetro.Web.Controllers
                 BeginBusying(saa.BlockMsg);
             }
 
-            IResponseResult result2 = OnBeforeRoute(actionName, saa.Level);
-            if (result2 != null)
+            IResponseResult beforeRouteResult = OnBeforeRoute(actionName, saa.Level);
+            if (beforeRouteResult != null)
             {
-                this.Context.ResponseData(saa.Description, result2, saa.ApiLogEnable);
+                this.Context.ResponseData(saa.Description, beforeRouteResult, saa.ApiLogEnable);
                 return;
             }
 

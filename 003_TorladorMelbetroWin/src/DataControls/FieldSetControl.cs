@@ -371,15 +371,15 @@ namespace Torlador.Melbetro.Win.DataControls
         private void AddInputControl(PropertyInfo p, int controlCount)
         {
             Type type = this.ObjectType;
-            PropertyFlagAttribute attr1 = null;
+            PropertyFlagAttribute flagAttr = null;
             ITableField f = this._modelSchema.GetTableField(p);
             try
             {
                 Control input = null;
-                attr1 = p.GetCustomAttribute<PropertyFlagAttribute>();
-                if (attr1 != null)
+                flagAttr = p.GetCustomAttribute<PropertyFlagAttribute>();
+                if (flagAttr != null)
                 {
-                    PropertyFlag flag = attr1.Flag;
+                    PropertyFlag flag = flagAttr.Flag;
                 }
                 ForeignerKeyAttribute fkAttr = p.GetCustomAttribute<ForeignerKeyAttribute>();
                 // Only a foreign key to another type gets a lookup dropdown. A key to the
