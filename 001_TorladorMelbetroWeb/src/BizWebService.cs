@@ -159,14 +159,14 @@ namespace Torlador.Melbetro.Web
             List<JsonObject> rv = null;
             var session = this.GetService<IDBSession>();
             var wheres = new List<WhereCondition>();
-            var type1 = MyType.GetType(type);
+            var myType = MyType.GetType(type);
             // Conditions whose field is unknown to the type, or has no existing column, are
             // dropped without notice. A null where means no filtering.
             if (where != null)
             {
                 foreach (var whe in where)
                 {
-                    var field = type1.GetTableField(whe.Field);
+                    var field = myType.GetTableField(whe.Field);
                     if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         wheres.Add(whe);
                 }
@@ -177,7 +177,7 @@ namespace Torlador.Melbetro.Web
             {
                 foreach (var s in sort)
                 {
-                    var field = type1.GetTableField(s.Field);
+                    var field = myType.GetTableField(s.Field);
                     if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         sorts.Add(s);
                 }
@@ -244,12 +244,12 @@ namespace Torlador.Melbetro.Web
             JsonObject rv = new JsonObject();
             var session = this.GetService<IDBSession>();
             var wheres = new List<WhereCondition>();
-            var type1 = MyType.GetType(type);
+            var myType = MyType.GetType(type);
             if (where != null)
             {
                 foreach (var whe in where)
                 {
-                    var field = type1.GetTableField(whe.Field);
+                    var field = myType.GetTableField(whe.Field);
                     if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         wheres.Add(whe);
                 }
@@ -259,7 +259,7 @@ namespace Torlador.Melbetro.Web
             {
                 foreach (var s in sort)
                 {
-                    var field = type1.GetTableField(s.Field);
+                    var field = myType.GetTableField(s.Field);
                     if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         sorts.Add(s);
                 }
@@ -342,12 +342,12 @@ namespace Torlador.Melbetro.Web
             JsonObject rv = new JsonObject();
             if(session != null) {
                 var wheres = new List<WhereCondition>();
-                var type1 = MyType.GetType(type);
+                var myType = MyType.GetType(type);
                 if (where != null)
                 {
                     foreach (var whe in where)
                     {
-                        var field = type1.GetTableField(whe.Field);
+                        var field = myType.GetTableField(whe.Field);
                         if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                             wheres.Add(whe);
                     }
@@ -357,7 +357,7 @@ namespace Torlador.Melbetro.Web
                 {
                     foreach (var s in sort)
                     {
-                        var field = type1.GetTableField(s.Field);
+                        var field = myType.GetTableField(s.Field);
                         if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                             sorts.Add(s);
                     }

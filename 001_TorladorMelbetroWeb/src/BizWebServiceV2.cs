@@ -179,14 +179,14 @@ namespace Torlador.Melbetro.Web
             List<JsonObject> rv = null;
             var session = this.GetService<IDBSession>();
             var wheres = new List<WhereCondition>();
-            var type1 = MyType.GetType(type);
+            var myType = MyType.GetType(type);
             // Conditions on fields that are unknown, or that lack an existing column, are silently
             // dropped. A null where means no filter.
             if (where != null)
             {
                 foreach (var whe in where)
                 {
-                    var field = type1.GetTableField(whe.Field);
+                    var field = myType.GetTableField(whe.Field);
                     if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         wheres.Add(whe);
                 }
@@ -197,7 +197,7 @@ namespace Torlador.Melbetro.Web
             {
                 foreach (var s in sort)
                 {
-                    var field = type1.GetTableField(s.Field);
+                    var field = myType.GetTableField(s.Field);
                     if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         sorts.Add(s);
                 }
@@ -261,12 +261,12 @@ namespace Torlador.Melbetro.Web
             JsonObject rv = new JsonObject();
             var session = this.GetService<IDBSession>();
             var wheres = new List<WhereCondition>();
-            var type1 = MyType.GetType(type);
+            var myType = MyType.GetType(type);
             if (where != null)
             {
                 foreach (var whe in where)
                 {
-                    var field = type1.GetTableField(whe.Field);
+                    var field = myType.GetTableField(whe.Field);
                     if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         wheres.Add(whe);
                 }
@@ -276,7 +276,7 @@ namespace Torlador.Melbetro.Web
             {
                 foreach (var s in sort)
                 {
-                    var field = type1.GetTableField(s.Field);
+                    var field = myType.GetTableField(s.Field);
                     if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                         sorts.Add(s);
                 }
@@ -355,12 +355,12 @@ namespace Torlador.Melbetro.Web
             // With a null session, no query runs and the result reports total 0 with null rows.
             if(session != null) {
                 var wheres = new List<WhereCondition>();
-                var type1 = MyType.GetType(type);
+                var myType = MyType.GetType(type);
                 if (where != null)
                 {
                     foreach (var whe in where)
                     {
-                        var field = type1.GetTableField(whe.Field);
+                        var field = myType.GetTableField(whe.Field);
                         if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                             wheres.Add(whe);
                     }
@@ -370,7 +370,7 @@ namespace Torlador.Melbetro.Web
                 {
                     foreach (var s in sort)
                     {
-                        var field = type1.GetTableField(s.Field);
+                        var field = myType.GetTableField(s.Field);
                         if(field != null && field.ColumnExist != ColumnExistState.NotExists)
                             sorts.Add(s);
                     }

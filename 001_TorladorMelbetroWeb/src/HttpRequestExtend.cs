@@ -65,11 +65,11 @@ namespace Torlador.Melbetro.Web
 
         private static JsonObject LoadPramas(this HttpRequest request)
         {
-            var data2 = CallContext.LogicalGetData(__name_pramas_json);
+            var cachedJson = CallContext.LogicalGetData(__name_pramas_json);
 
-            if (data2 != null)
+            if (cachedJson != null)
             {
-                return (JsonObject)data2;
+                return (JsonObject)cachedJson;
             }
 
             JsonObject json = new JsonObject("root");
@@ -262,10 +262,10 @@ namespace Torlador.Melbetro.Web
 
                 if (data[key] is JsonObject)
                 {
-                    var newdata2 = request.ArrayFormat((JsonObject)data[key]);
-                    if (data[key] != newdata2)
+                    var formattedChild = request.ArrayFormat((JsonObject)data[key]);
+                    if (data[key] != formattedChild)
                     {
-                        newdata.Set(key, newdata2);
+                        newdata.Set(key, formattedChild);
                     }
 
                     datalist.Add((JsonObject)data[key]);
