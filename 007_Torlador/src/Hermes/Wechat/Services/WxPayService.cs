@@ -592,7 +592,7 @@ namespace Torlador.Hermes.Wechat.Services
                 {
                     if (notifyInfo.RefundStatus == "SUCCESS")
                     {
-                        _refund.RefundStatus = 2;
+                        _refund.RefundStatus = (int)RefundStatusType.Success;
                     }
                     _refund.RefundNotifyTime = DateTime.Now.ToShortTimeStamp();
                     _refund.RefundNotifyXml = notifyXml;
