@@ -660,8 +660,7 @@ namespace Torlador.Melbetro.Web.Controllers
             var myType = MyType.GetType<T>();
             // The skip count is pageSize * pageIndex, so pageIndex is zero-based here: index 2
             // with size 10 skips 20 rows and returns rows 21 to 30.
-            var objs = myType.GetObjects(DbSession, expression, orderBy, type, pageSize, pageSize * pageIndex, tableNameSuffixList);
-            return objs;
+            return myType.GetObjects(DbSession, expression, orderBy, type, pageSize, pageSize * pageIndex, tableNameSuffixList);
         }
 
         #endregion

@@ -212,8 +212,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
             }
             sb.Append("key=" + PayKey.Trim());
 
-            var encrypt = encryptService.MD5(sb.ToString()).ToUpper();
-            return encrypt;
+            return encryptService.MD5(sb.ToString()).ToUpper();
         }
         /// <summary>
         /// 解析退款返回信息

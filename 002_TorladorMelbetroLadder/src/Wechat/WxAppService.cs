@@ -176,8 +176,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
         public ApiResult<Stream> GetQrCode(string token, string page, string scene, int width, string lineColor, bool autoColor = false, bool isHyaline = false)
         {
             Stream stream = GetQrCodeStream(token, page, scene, width, lineColor, autoColor, isHyaline);
-            var result = new ApiResult<Stream>(true) { ReturnData = stream };
-            return result;
+            return new ApiResult<Stream>(true) { ReturnData = stream };
         }
 
         /// <summary>

@@ -133,8 +133,7 @@ namespace Torlador.Ladder.Wechat.Controllers
             {
                 return new ErrorResult<ResultCode>(ResultCode.B0015);
             }
-            var info = wxAppService.SearchPages(token,keyword, nextPage);
-            return info;
+            return wxAppService.SearchPages(token,keyword, nextPage);
         }
 
         /// <summary>
@@ -179,8 +178,7 @@ namespace Torlador.Ladder.Wechat.Controllers
             {
                 return new ErrorResult<ResultCode>(ResultCode.B0015);
             }
-            var info = wxAppService.SubmitPage(token, page, args);
-            return info;
+            return wxAppService.SubmitPage(token, page, args);
         }
         #endregion
     }
