@@ -47,20 +47,19 @@ public class AliyunSDKService : SDKBaseService, IAliyunOssSDKService, IService, 
         }
         // The raw result is typed as object because the client's own bucket type is unknown here;
         // it is copied into a local type below.
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
         // CloneObject copies the client's result onto a fresh OssBucketInfo so callers only ever
         // see this assembly's type.
-        OssBucketInfo dst = CloneObject(sDKMethodExecutedResult.Result, new OssBucketInfo());
-        return dst;
+        return CloneObject(result.Result, new OssBucketInfo());
     }
 
     /// <summary>
@@ -96,18 +95,17 @@ public class AliyunSDKService : SDKBaseService, IAliyunOssSDKService, IService, 
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey, ossKey);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey, ossKey);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        OssObjectSummary dst = CloneObject(sDKMethodExecutedResult.Result, new OssObjectSummary());
-        return dst;
+        return CloneObject(result.Result, new OssObjectSummary());
     }
 
     /// <summary>
@@ -131,13 +129,13 @@ public class AliyunSDKService : SDKBaseService, IAliyunOssSDKService, IService, 
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<bool> sDKMethodExecutedResult = await InvokeSDKMethodAsync<bool>(clientType, methodName, bucketKey, objectKey);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<bool> result = await InvokeSDKMethodAsync<bool>(clientType, methodName, bucketKey, objectKey);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return false;
         }
-        return sDKMethodExecutedResult.Result;
+        return result.Result;
     }
 
     /// <summary>
@@ -160,19 +158,19 @@ public class AliyunSDKService : SDKBaseService, IAliyunOssSDKService, IService, 
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey, theOssFolderPath);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey, theOssFolderPath);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
-            return new ActionExecuteResult<OssObjectListRespone>(null, success: false, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
+            return new ActionExecuteResult<OssObjectListRespone>(null, success: false, result.Message);
         }
         // A successful call with no result still counts as failure here, with the message taken
         // from the call.
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
-            return new ActionExecuteResult<OssObjectListRespone>(null, success: false, sDKMethodExecutedResult.Message);
+            return new ActionExecuteResult<OssObjectListRespone>(null, success: false, result.Message);
         }
-        return new ActionExecuteResult<OssObjectListRespone>(CloneObject(sDKMethodExecutedResult.Result, new OssObjectListRespone()), success: true, "");
+        return new ActionExecuteResult<OssObjectListRespone>(CloneObject(result.Result, new OssObjectListRespone()), success: true, "");
     }
 
     /// <summary>
@@ -198,18 +196,17 @@ public class AliyunSDKService : SDKBaseService, IAliyunOssSDKService, IService, 
         }
         // Argument order must match the client's PutOssObject signature; the stream and byte-array
         // overloads share one method name and differ only in the third argument.
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey, filePath, fileStream, fileName, withMd5);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey, filePath, fileStream, fileName, withMd5);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        OssObjectPutResponse dst = CloneObject(sDKMethodExecutedResult.Result, new OssObjectPutResponse());
-        return dst;
+        return CloneObject(result.Result, new OssObjectPutResponse());
     }
 
     /// <summary>
@@ -233,18 +230,17 @@ public class AliyunSDKService : SDKBaseService, IAliyunOssSDKService, IService, 
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey, filePath, file, fileName, withMd5);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey, filePath, file, fileName, withMd5);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        OssObjectPutResponse dst = CloneObject(sDKMethodExecutedResult.Result, new OssObjectPutResponse());
-        return dst;
+        return CloneObject(result.Result, new OssObjectPutResponse());
     }
 
     /// <summary>
@@ -267,13 +263,13 @@ public class AliyunSDKService : SDKBaseService, IAliyunOssSDKService, IService, 
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<string> sDKMethodExecutedResult = await InvokeSDKMethodAsync<string>(clientType, methodName, bucketKey, ossKey);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<string> result = await InvokeSDKMethodAsync<string>(clientType, methodName, bucketKey, ossKey);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        return sDKMethodExecutedResult.Result;
+        return result.Result;
     }
 
     /// <summary>
@@ -297,14 +293,14 @@ public class AliyunSDKService : SDKBaseService, IAliyunOssSDKService, IService, 
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey, ossKey);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, bucketKey, ossKey);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
         OssObject ossObject = new OssObject();
-        CloneObject(sDKMethodExecutedResult.Result, ossObject);
+        CloneObject(result.Result, ossObject);
         return ossObject;
     }
 
@@ -339,17 +335,16 @@ public class AliyunSDKService : SDKBaseService, IAliyunOssSDKService, IService, 
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, imageKey, imageUrl, segmentApiName, segmentBucketKey, segmentPath);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, imageKey, imageUrl, segmentApiName, segmentBucketKey, segmentPath);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        RequestSegmentImageRespone dst = CloneObject(sDKMethodExecutedResult.Result, new RequestSegmentImageRespone());
-        return dst;
+        return CloneObject(result.Result, new RequestSegmentImageRespone());
     }
 }

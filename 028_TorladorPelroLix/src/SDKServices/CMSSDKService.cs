@@ -34,18 +34,17 @@ public class CMSSDKService : SDKBaseService, ICMSShareSDKService, ICMSInvitation
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, accessToken);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, accessToken);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        ShareSettingsInfo dst = CloneObject(sDKMethodExecutedResult.Result, new ShareSettingsInfo());
-        return dst;
+        return CloneObject(result.Result, new ShareSettingsInfo());
     }
 
     /// <summary>
@@ -64,18 +63,18 @@ public class CMSSDKService : SDKBaseService, ICMSShareSDKService, ICMSInvitation
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, accessToken, pageSize);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, accessToken, pageSize);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result != null)
+        if (result.Result != null)
         {
             // Assumes the client returns an object array; each element is copied into a new
             // ShareSettingsInfo, so an empty array gives an empty array and a result of another
             // type throws an invalid cast.
-            return ((object[])sDKMethodExecutedResult.Result).Select((object p) => CloneObject<IShareSettings>(p, new ShareSettingsInfo())).ToArray();
+            return ((object[])result.Result).Select((object p) => CloneObject<IShareSettings>(p, new ShareSettingsInfo())).ToArray();
         }
         return null;
     }

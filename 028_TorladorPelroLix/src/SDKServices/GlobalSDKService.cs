@@ -44,18 +44,17 @@ public class GlobalSDKService : SDKBaseService, IGlobalSDKService, IService
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, merchKey, key);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, merchKey, key);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        MemberInfo dst = CloneObject(sDKMethodExecutedResult.Result, new MemberInfo());
-        return dst;
+        return CloneObject(result.Result, new MemberInfo());
     }
 
     public virtual async Task<IMerchant> GetMerchantAsync(string key)
@@ -71,18 +70,17 @@ public class GlobalSDKService : SDKBaseService, IGlobalSDKService, IService
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, key);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, key);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        MerchantInfo dst = CloneObject(sDKMethodExecutedResult.Result, new MerchantInfo());
-        return dst;
+        return CloneObject(result.Result, new MerchantInfo());
     }
 
     /// <summary>
@@ -104,18 +102,17 @@ public class GlobalSDKService : SDKBaseService, IGlobalSDKService, IService
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, app.AppId);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, app.AppId);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        MerchantInfo dst = CloneObject(sDKMethodExecutedResult.Result, new MerchantInfo());
-        return dst;
+        return CloneObject(result.Result, new MerchantInfo());
     }
 
     public virtual async Task<IMerchantUser> GetMerchantUserAsync(string merchKey, string key)
@@ -135,18 +132,17 @@ public class GlobalSDKService : SDKBaseService, IGlobalSDKService, IService
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, merchKey, key);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, merchKey, key);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        MerchantUserInfo dst = CloneObject(sDKMethodExecutedResult.Result, new MerchantUserInfo());
-        return dst;
+        return CloneObject(result.Result, new MerchantUserInfo());
     }
 
     /// <summary>
@@ -162,24 +158,23 @@ public class GlobalSDKService : SDKBaseService, IGlobalSDKService, IService
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, unionAppId, openId, once, state);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, unionAppId, openId, once, state);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             // On failure this returns a LoginDataResult carrying the client's message, but a
             // successful call with no result gives null, so callers must handle both.
             return new LoginDataResult
             {
                 Success = false,
-                Message = sDKMethodExecutedResult.Message
+                Message = result.Message
             };
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        LoginDataResult dst = CloneObject(sDKMethodExecutedResult.Result, new LoginDataResult());
-        return dst;
+        return CloneObject(result.Result, new LoginDataResult());
     }
 
     /// <summary>
@@ -195,17 +190,16 @@ public class GlobalSDKService : SDKBaseService, IGlobalSDKService, IService
         {
             throw new Exception("客户端类型" + interfaceName + "未注册");
         }
-        SDKMethodExecutedResult<object> sDKMethodExecutedResult = await InvokeSDKMethodAsync<object>(clientType, methodName, unionAppId, openId, once, state);
-        if (!sDKMethodExecutedResult.Success)
+        SDKMethodExecutedResult<object> result = await InvokeSDKMethodAsync<object>(clientType, methodName, unionAppId, openId, once, state);
+        if (!result.Success)
         {
-            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, sDKMethodExecutedResult.Message);
+            LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, methodName, GetType().FullName, result.Message);
             return null;
         }
-        if (sDKMethodExecutedResult.Result == null)
+        if (result.Result == null)
         {
             return null;
         }
-        LoginDataResult dst = CloneObject(sDKMethodExecutedResult.Result, new LoginDataResult());
-        return dst;
+        return CloneObject(result.Result, new LoginDataResult());
     }
 }
