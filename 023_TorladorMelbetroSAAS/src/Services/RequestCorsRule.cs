@@ -121,10 +121,10 @@ namespace Torlador.Melbetro.SAAS.Services
             foreach (var item in DomainList)
             {
                 if (string.IsNullOrEmpty(item)) continue;
-                var r = referer.Trim().ToLower();
-                var d = item.Trim().ToLower();
-                var url = d == "%" || (r.StartsWith(d) && (r.Length == d.Length || d.EndsWith("/") || "/?#".IndexOf(r[d.Length]) >= 0));
-                if (url)
+                var lowerReferer = referer.Trim().ToLower();
+                var lowerDomain = item.Trim().ToLower();
+                var matches = lowerDomain == "%" || (lowerReferer.StartsWith(lowerDomain) && (lowerReferer.Length == lowerDomain.Length || lowerDomain.EndsWith("/") || "/?#".IndexOf(lowerReferer[lowerDomain.Length]) >= 0));
+                if (matches)
                 {
                     ret = true;
                     break;
