@@ -43,13 +43,13 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         {
             // The job client is looked up by this type name on every call, so a client registered
             // after startup is still found.
-            var clientType = "Torlador.SDK.Job.Client";
-            var ClientType = GetClientType(clientType);
+            var clientTypeName = "Torlador.SDK.Job.Client";
+            var clientType = GetClientType(clientTypeName);
             // An unregistered client is a setup error and throws, unlike a failed SDK call, which
             // returns null.
-            if (ClientType == null)
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
             if (string.IsNullOrEmpty(hostKey))
             {
@@ -57,7 +57,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             }
             // The host key is passed as the only argument; the SDK result is copied into a local
             // JobHost so callers never hold the SDK's own type.
-            var re = await InvokeSDKMethodAsync(ClientType, "HostRegister", new object[] { hostKey });
+            var re = await InvokeSDKMethodAsync(clientType, "HostRegister", new object[] { hostKey });
             // A failed call and an empty result both give null, so the caller cannot tell them
             // apart.
             if (!re.Success)
@@ -80,11 +80,11 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <param name="job"></param>
         public async Task<ITimerJob> HostJobsRegisterAsync(string hostKey, ITimerJob job)
         {
-            var clientType = "Torlador.SDK.Job.Client";
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientTypeName = "Torlador.SDK.Job.Client";
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
             if (string.IsNullOrEmpty(hostKey))
             {
@@ -98,12 +98,12 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             // The SDK method expects its own TimerJob type, so an instance is built by reflection
             // from the client assembly and filled from the caller's job; this needs a public
             // parameterless constructor.
-            var cls_ITimerJob = ClientType.Assembly.GetType("Torlador.SDK.Job.TimerJob");
-            object job1 = cls_ITimerJob.GetConstructor(new Type[] { }).Invoke(new object[] { });
+            var sdkTimerJobType = clientType.Assembly.GetType("Torlador.SDK.Job.TimerJob");
+            object sdkJob = sdkTimerJobType.GetConstructor(new Type[] { }).Invoke(new object[] { });
             // The copy must happen before the call, or an empty TimerJob would be registered.
-            CloneObject(job, job1);
+            CloneObject(job, sdkJob);
 
-            var re = await InvokeSDKMethodAsync(ClientType, "HostJobsRegister", new object[] { hostKey, job1 });
+            var re = await InvokeSDKMethodAsync(clientType, "HostJobsRegister", new object[] { hostKey, sdkJob });
             if (!re.Success)
             {
                 return null;
@@ -127,18 +127,18 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <returns></returns>
         public async Task<ITimerJob> GetJobAsync(string hostId, string key)
         {
-            var clientType = "Torlador.SDK.Job.Client";
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientTypeName = "Torlador.SDK.Job.Client";
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
             if (string.IsNullOrEmpty(hostId))
             {
                 throw new ArgumentNullException(nameof(hostId));
             }
             // Only hostId is checked; key is passed through as given, even when null or empty.
-            var re = await InvokeSDKMethodAsync(ClientType, "GetJob", new object[] { hostId, key });
+            var re = await InvokeSDKMethodAsync(clientType, "GetJob", new object[] { hostId, key });
             if (!re.Success)
             {
                 return null;
@@ -153,11 +153,11 @@ namespace Torlador.Melbetro.SAAS.SDKServices
 
         public async Task<string> GetJobContentAsync(string hostId, string key)
         {
-            var clientType = "Torlador.SDK.Job.Client";
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientTypeName = "Torlador.SDK.Job.Client";
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
             if (string.IsNullOrEmpty(hostId))
             {
@@ -165,7 +165,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             }
             // The SDK result is cast straight to string, so a non-string result throws
             // InvalidCastException instead of returning null.
-            var re = await InvokeSDKMethodAsync(ClientType, "GetJobContent", new object[] { hostId, key });
+            var re = await InvokeSDKMethodAsync(clientType, "GetJobContent", new object[] { hostId, key });
             if (!re.Success)
             {
                 return null;
@@ -185,19 +185,19 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <param name="span"></param>
         public async Task<ITimerJob[]> GetJobListAsync(string hostId, int span = 0)
         {
-            var clientType = "Torlador.SDK.Job.Client";
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientTypeName = "Torlador.SDK.Job.Client";
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
                 // This message alone also asks for the SDK registration to be checked.
-                throw new Exception("客户端类型" + clientType + "未注册,请检查SDK是否已注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册,请检查SDK是否已注册");
             }
             if (string.IsNullOrEmpty(hostId))
             {
                 throw new ArgumentNullException(nameof(hostId));
             }
             // span is passed unchanged; 0 is the default.
-            var re = await InvokeSDKMethodAsync(ClientType, "GetJobList", new object[] { hostId, span });
+            var re = await InvokeSDKMethodAsync(clientType, "GetJobList", new object[] { hostId, span });
             if (!re.Success)
             {
                 // Lists return an empty array rather than null on failure or an empty result, so
@@ -224,12 +224,12 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <returns></returns>
         public async Task<ITimerJob> SendJobNoticeAsync(string key, string message, string text)
         {
-            var clientType = "Torlador.SDK.Job.Client";
+            var clientTypeName = "Torlador.SDK.Job.Client";
 
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
 
 
@@ -248,7 +248,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 throw new ArgumentNullException(nameof(text));
             }
 
-            var re = await this.InvokeSDKMethodAsync<object>(ClientType, "SendJobNotice", new object[] { key, message, text });
+            var re = await this.InvokeSDKMethodAsync<object>(clientType, "SendJobNotice", new object[] { key, message, text });
 
             if (!re.Success)
             {
@@ -270,12 +270,12 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <returns></returns>
         public async Task AddJobLogAsync(string key, string logMsg)
         {
-            var clientType = "Torlador.SDK.Job.Client";
+            var clientTypeName = "Torlador.SDK.Job.Client";
 
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
 
 
@@ -288,7 +288,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 throw new ArgumentNullException(nameof(logMsg));
             }
 
-            var re = await this.InvokeSDKMethodAsync<object>(ClientType, "AddJobLog", new object[] { key, logMsg });
+            var re = await this.InvokeSDKMethodAsync<object>(clientType, "AddJobLog", new object[] { key, logMsg });
 
             // A failed log write is ignored: the method neither throws nor reports it.
             if (!re.Success)
@@ -307,12 +307,12 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <returns></returns>
         public async Task AddTimerLogAsync(string key, string logMsg, string timerStatus)
         {
-            var clientType = "Torlador.SDK.Job.Client";
+            var clientTypeName = "Torlador.SDK.Job.Client";
 
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
 
 
@@ -332,7 +332,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 throw new ArgumentNullException(nameof(timerStatus));
             }
 
-            var re = await this.InvokeSDKMethodAsync<object>(ClientType, "AddTimerLog", new object[] { key, logMsg, timerStatus });
+            var re = await this.InvokeSDKMethodAsync<object>(clientType, "AddTimerLog", new object[] { key, logMsg, timerStatus });
 
             if (!re.Success)
             {
@@ -351,12 +351,12 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <returns></returns>
         public async Task AddHostLogAsync(string hostKey, string level, string logMsg)
         {
-            var clientType = "Torlador.SDK.Job.Client";
+            var clientTypeName = "Torlador.SDK.Job.Client";
 
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
 
 
@@ -376,7 +376,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
 
             // Arguments go in the order host key, level, message, which must match the SDK
             // method's parameter order.
-            var re = await this.InvokeSDKMethodAsync<object>(ClientType, "AddHostLog", new object[] { hostKey, level, logMsg });
+            var re = await this.InvokeSDKMethodAsync<object>(clientType, "AddHostLog", new object[] { hostKey, level, logMsg });
 
             if (!re.Success)
             {

@@ -40,11 +40,11 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             where T : IJobContent
         {
             // This uses the separate merch client type, not the plain job client.
-            var clientType = "Torlador.SDK.Job.MerchClient";
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientTypeName = "Torlador.SDK.Job.MerchClient";
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
 
             if (string.IsNullOrEmpty(key))
@@ -53,10 +53,10 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             }
             // The job is created before its schedule is set; the schedule calls use the same key
             // to find it.
-            var newJob = ClientType.GetMethods()
+            var newJob = clientType.GetMethods()
                 .FirstOrDefault(m => m.Name == "NewJob" && m.IsGenericMethodDefinition && m.GetParameters().Length == 5)
                 ?.MakeGenericMethod(typeof(T));
-            var re = InvokeSDKMethod<object>(ClientType, newJob, new object[] { key, title, group, content, manualEnabled});
+            var re = InvokeSDKMethod<object>(clientType, newJob, new object[] { key, title, group, content, manualEnabled});
             // If creation fails, no schedule is set and null is returned.
             if (!re.Success)
             {
@@ -70,32 +70,32 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 case ScheduleType.固定时间:
                     // Overloads are picked by exact parameter types; if the SDK signature changes,
                     // GetMethod returns null.
-                    var setJob_cron = ClientType.GetMethod("SetJobSchedule", new Type[] {
+                    var setJob_cron = clientType.GetMethod("SetJobSchedule", new Type[] {
                         typeof(string),typeof(long) ,typeof(long),typeof(long) });
                     
-                    var re1 = InvokeSDKMethod<object>(ClientType, setJob_cron, new object[] { key, schedule.Interval, schedule.StartTime, schedule.EndTime });
-                    if (!re1.Success)
+                    var intervalResult = InvokeSDKMethod<object>(clientType, setJob_cron, new object[] { key, schedule.Interval, schedule.StartTime, schedule.EndTime });
+                    if (!intervalResult.Success)
                     {
                         return null;
                     }
                     break;
                 case ScheduleType.星期_日_月:
-                    var setJob_weel = ClientType.GetMethod("SetJobSchedule", new Type[] {
+                    var setJob_week = clientType.GetMethod("SetJobSchedule", new Type[] {
                         typeof(string),typeof(int[]),typeof(int[]),typeof(DayOfWeek[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(long),typeof(long) });
 
                     // Days are cast to DayOfWeek, so 0 is Sunday and 6 is Saturday.
-                    var hoy= InvokeSDKMethod<object>(ClientType, setJob_weel, new object[] { key, schedule.Years, schedule.Months, schedule.Days
+                    var weekResult= InvokeSDKMethod<object>(clientType, setJob_week, new object[] { key, schedule.Years, schedule.Months, schedule.Days
                         .Select(item=>(DayOfWeek)item).ToArray(), schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime });
-                    if (!hoy.Success)
+                    if (!weekResult.Success)
                     {
                         return null;
                     }
                     break;
                 case ScheduleType.年_月_日:
-                    var setJob_date = ClientType.GetMethod("SetJobSchedule", new Type[] {
+                    var setJob_date = clientType.GetMethod("SetJobSchedule", new Type[] {
                         typeof(string),typeof(int[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(int[]),typeof(long),typeof(long) });
-                    var hoy2 = InvokeSDKMethod<object>(ClientType, setJob_date, new object[] { key, schedule.Years, schedule.Months, schedule.Days, schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime });
-                    if (!hoy2.Success)
+                    var dateResult = InvokeSDKMethod<object>(clientType, setJob_date, new object[] { key, schedule.Years, schedule.Months, schedule.Days, schedule.Hours, schedule.Minutes, schedule.Seconds, schedule.StartTime, schedule.EndTime });
+                    if (!dateResult.Success)
                     {
                         return null;
                     }

@@ -27,11 +27,11 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <returns></returns>
         public virtual IUnionApp CheckUnionAppAuthorization(IAuthorizationInfo auth)
         {
-            var clientType = "Torlador.SDK.Admin.Client";
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientTypeName = "Torlador.SDK.Admin.Client";
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
             if (auth == null)
             {
@@ -43,11 +43,11 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             }
             // The calling service's full type name is sent along with the code so the SDK knows
             // who is asking.
-            var re = this.InvokeSDKMethod<object>(ClientType, "CheckUnionAppAuthorization", new object[] { auth.Code, this.GetType().FullName });
+            var re = this.InvokeSDKMethod<object>(clientType, "CheckUnionAppAuthorization", new object[] { auth.Code, this.GetType().FullName });
             if (!re.Success)
             {
                 // Single quotes in the message are doubled before logging.
-                this.LogError(ResultCode.SDKClientInvokeMethodReturnFailed, ClientType.FullName, "CheckUnionAppAuthorization", this.GetType().FullName, re.Message.Replace("'", "''"));
+                this.LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, "CheckUnionAppAuthorization", this.GetType().FullName, re.Message.Replace("'", "''"));
                 return null;
             }
 
@@ -70,16 +70,16 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             {
                 throw new ArgumentNullException(nameof(key));
             }
-            var clientType = "Torlador.SDK.Admin.Client";
-            var ClientType = GetClientType(clientType);
-            if (ClientType == null)
+            var clientTypeName = "Torlador.SDK.Admin.Client";
+            var clientType = GetClientType(clientTypeName);
+            if (clientType == null)
             {
-                throw new Exception("客户端类型" + clientType + "未注册");
+                throw new Exception("客户端类型" + clientTypeName + "未注册");
             }
-            var re = await this.InvokeSDKMethodAsync<object>(ClientType, "GetAdminUser", new object[] { key });
+            var re = await this.InvokeSDKMethodAsync<object>(clientType, "GetAdminUser", new object[] { key });
             if (!re.Success)
             {
-                this.LogError(ResultCode.SDKClientInvokeMethodReturnFailed, ClientType.FullName, "GetAdminUser", this.GetType().FullName, re.Message);
+                this.LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, "GetAdminUser", this.GetType().FullName, re.Message);
                 return null;
             }
             return this.CloneObject<IAdminUser>(re.Result, new Entities.AdminUserInfo());

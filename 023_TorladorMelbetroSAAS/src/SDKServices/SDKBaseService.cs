@@ -179,31 +179,31 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                     argTypes.Add(item.GetType());
                 }
             }
-            SDKMethodExecutedResult<TResult> resultA = null;
+            SDKMethodExecutedResult<TResult> executedResult = null;
             try
             {
-                object obj = method.Invoke(sdkClient, args);
+                object returned = method.Invoke(sdkClient, args);
                 // Only a Task whose type argument is exactly TResult is unwrapped; .Result blocks
                 // the calling thread until the task ends. A Task of another type falls through to
                 // the type-mismatch branch.
-                if (obj is Task<TResult>)
+                if (returned is Task<TResult>)
                 {
-                    obj = ((Task<TResult>)obj).Result;
+                    returned = ((Task<TResult>)returned).Result;
                 }
                 // A null return counts as failure even when TResult allows null, so a method that
                 // legitimately returns null always shows as unsuccessful.
-                if (obj == null)
+                if (returned == null)
                 {
-                    resultA = new SDKMethodExecutedResult<TResult>(false, $"执行客户端({clientType.FullName})方法({method.Name})返回空值", default(TResult));
+                    executedResult = new SDKMethodExecutedResult<TResult>(false, $"执行客户端({clientType.FullName})方法({method.Name})返回空值", default(TResult));
                 }
-                else if (obj is TResult)
+                else if (returned is TResult)
                 {
-                    result = (TResult)obj;
-                    resultA = new SDKMethodExecutedResult<TResult>(true, "", result);
+                    result = (TResult)returned;
+                    executedResult = new SDKMethodExecutedResult<TResult>(true, "", result);
                 }
                 else
                 {
-                    resultA = new SDKMethodExecutedResult<TResult>(false, $"执行客户端({clientType.FullName})方法({method.Name})返回的类型{obj.GetType().FullName}不是目标类型{typeof(TResult).FullName}", result);
+                    executedResult = new SDKMethodExecutedResult<TResult>(false, $"执行客户端({clientType.FullName})方法({method.Name})返回的类型{returned.GetType().FullName}不是目标类型{typeof(TResult).FullName}", result);
                 }
             }
             catch (Exception ex)
@@ -211,9 +211,9 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 // Invoke wraps client exceptions in TargetInvocationException, so the inner
                 // exception carries the client's real error; null args render as empty entries in
                 // the joined list.
-                resultA = new SDKMethodExecutedResult<TResult>(false, $"执行客户端方法{clientType.FullName}.{method.Name}({string.Join(',', args)})异常===>" + ex.ToString() + (ex.InnerException != null ? "====>Inner Exception:" + ex.InnerException.ToString() : ""), result);
+                executedResult = new SDKMethodExecutedResult<TResult>(false, $"执行客户端方法{clientType.FullName}.{method.Name}({string.Join(',', args)})异常===>" + ex.ToString() + (ex.InnerException != null ? "====>Inner Exception:" + ex.InnerException.ToString() : ""), result);
             }
-            return resultA;
+            return executedResult;
 
 
         }
@@ -289,16 +289,16 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         }
         protected virtual async Task<SDKMethodExecutedResult<TResult>> InvokeSDKMethodAsync<TResult>(Type clientType, MethodInfo method, params object[] args)
         {
-            var nMethod = await InvokeSDKMethodAsync(clientType, method, args);
+            var untypedResult = await InvokeSDKMethodAsync(clientType, method, args);
             // A null result keeps the success flag and message of the inner call, which is false
             // for null returns and login or invocation failures.
-            if (nMethod.Result == null || nMethod.Result is TResult)
+            if (untypedResult.Result == null || untypedResult.Result is TResult)
             {
-                return new SDKMethodExecutedResult<TResult>(nMethod.Success, nMethod.Message, nMethod.Result == null ? default(TResult) : (TResult)nMethod.Result);
+                return new SDKMethodExecutedResult<TResult>(untypedResult.Success, untypedResult.Message, untypedResult.Result == null ? default(TResult) : (TResult)untypedResult.Result);
             }
             else
             {
-                return new SDKMethodExecutedResult<TResult>(false, $"执行客户端({clientType.FullName})方法({method.Name})返回的类型{nMethod.Result.GetType().FullName}不是目标类型{typeof(TResult).FullName}", default(TResult));
+                return new SDKMethodExecutedResult<TResult>(false, $"执行客户端({clientType.FullName})方法({method.Name})返回的类型{untypedResult.Result.GetType().FullName}不是目标类型{typeof(TResult).FullName}", default(TResult));
             }
         }
         /// <summary>

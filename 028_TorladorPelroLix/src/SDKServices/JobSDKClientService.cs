@@ -113,14 +113,14 @@ namespace Torlador.PelroLix.SDKServices
             // The SDK expects its own TimerJob type, so one is created from the client's assembly
             // and filled from the caller's job; this needs a public parameterless constructor on
             // that type.
-            var typeInfo = sdkClientType.Assembly.GetType("Torlador.SDK.Job.TimerJob");
-            var obj = typeInfo.GetConstructor(new Type[] { }).Invoke(new object[] { });
+            var sdkTimerJobType = sdkClientType.Assembly.GetType("Torlador.SDK.Job.TimerJob");
+            var sdkJob = sdkTimerJobType.GetConstructor(new Type[] { }).Invoke(new object[] { });
 
-            // Copying must finish before the SDK call, because the SDK receives obj and not the
+            // Copying must finish before the SDK call, because the SDK receives sdkJob and not the
             // caller's job.
-            this.CloneObject(job, obj);
+            this.CloneObject(job, sdkJob);
 
-            var result = await this.InvokeSDKMethodAsync(sdkClientType, "HostJobsRegister", hostKey, obj);
+            var result = await this.InvokeSDKMethodAsync(sdkClientType, "HostJobsRegister", hostKey, sdkJob);
             if (!result.Success)
             {
                 return null;

@@ -85,9 +85,9 @@ namespace Torlador.PelroLix.SDKServices
                 // The SetJobSchedule overload is chosen by exact parameter types; if the SDK
                 // changes a signature, GetMethod returns null.
                 var methodInt = sdkClientType.GetMethod("SetJobSchedule", new Type[] { typeof(string), typeof(long), typeof(long), typeof(long) });
-                var result2 = this.InvokeSDKMethod<object>(sdkClientType, methodInt,
+                var scheduleResult = this.InvokeSDKMethod<object>(sdkClientType, methodInt,
                                                 key, schedule.Interval, schedule.StartTime, schedule.EndTime);
-                if (!result2.Success)
+                if (!scheduleResult.Success)
                 {
                     return null;
                 }
@@ -99,11 +99,11 @@ namespace Torlador.PelroLix.SDKServices
                                                                         typeof(int[]), typeof(int[]), typeof(int[]),
                                                                         typeof(int[]), typeof(int[]), typeof(int[]),
                                                                         typeof(long), typeof(long) });
-                var result2 = this.InvokeSDKMethod<object>(sdkClientType, methodDatetime,
+                var scheduleResult = this.InvokeSDKMethod<object>(sdkClientType, methodDatetime,
                                                 key, schedule.Years, schedule.Months, schedule.Days,
                                                         schedule.Hours, schedule.Minutes, schedule.Seconds,
                                                         schedule.StartTime, schedule.EndTime);
-                if (!result2.Success)
+                if (!scheduleResult.Success)
                 {
                     return null;
                 }
@@ -116,11 +116,11 @@ namespace Torlador.PelroLix.SDKServices
                                                                         typeof(long), typeof(long) });
                 // Days holds ints here and each one is cast to DayOfWeek, where 0 is Sunday, to
                 // match the week-time overload.
-                var result2 = this.InvokeSDKMethod<object>(sdkClientType, methodWeektime,
+                var scheduleResult = this.InvokeSDKMethod<object>(sdkClientType, methodWeektime,
                                                 key, schedule.Years, schedule.Months, schedule.Days.Select(item => (DayOfWeek)item).ToArray(),
                                                         schedule.Hours, schedule.Minutes, schedule.Seconds,
                                                         schedule.StartTime, schedule.EndTime);
-                if (!result2.Success)
+                if (!scheduleResult.Success)
                 {
                     return null;
                 }
