@@ -111,8 +111,7 @@ namespace Torlador.Melbetro.SAAS.Hosts
             // types, so callers must handle a missing result.
             if (!string.IsNullOrEmpty(serializedJobContent))
             {
-                var jobContent = Helpers.JsonHelper.FormatJsonString<TJobContent>(serializedJobContent);
-                return jobContent;
+                return Helpers.JsonHelper.FormatJsonString<TJobContent>(serializedJobContent);
             }
             return default;
         }

@@ -46,8 +46,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 throw new ArgumentNullException("message");
             }
             var method = clientType.GetMethod("Publish").MakeGenericMethod(typeof(T));
-            var result = InvokeSDKMethod<object>(clientType, method, new object[] { message });
-            return result;
+            return InvokeSDKMethod<object>(clientType, method, new object[] { message });
         }
 
         #endregion

@@ -47,8 +47,7 @@ namespace Torlador.PelroLix.SDKServices
             }
             // Unlike the account service, a null Result is not checked here before cloning into
             // AdminUserInfo.
-            var result = CloneObject(executedResult.Result, (IAdminUser)new AdminUserInfo());
-            return result;
+            return CloneObject(executedResult.Result, (IAdminUser)new AdminUserInfo());
 
 
         }

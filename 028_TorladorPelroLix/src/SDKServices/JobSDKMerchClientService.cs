@@ -132,9 +132,7 @@ namespace Torlador.PelroLix.SDKServices
                 return null;
             }
 
-            var jobInfo = this.CloneObject(result.Result, new JobInfo());
-
-            return jobInfo;
+            return this.CloneObject(result.Result, new JobInfo());
         }
     }
 }

@@ -77,9 +77,7 @@ namespace Torlador.PelroLix.SDKServices
 
             // On success a null Result is still passed to CloneObject; there is no null check as
             // in the job methods.
-            var adminUser = this.CloneObject(result.Result, new UnionAppInfo() as IClientApp);
-
-            return adminUser;
+            return this.CloneObject(result.Result, new UnionAppInfo() as IClientApp);
         }
 
         /// <summary>
@@ -108,9 +106,7 @@ namespace Torlador.PelroLix.SDKServices
                 return null;
             }
 
-            var adminUser = this.CloneObject(result.Result, new AdminUserInfo() as IAdminUser);
-
-            return adminUser;
+            return this.CloneObject(result.Result, new AdminUserInfo() as IAdminUser);
         }
     }
 }
