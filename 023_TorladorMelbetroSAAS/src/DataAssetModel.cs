@@ -17,7 +17,7 @@ namespace Torlador.Melbetro.SAAS
         /// <summary>
         /// 资产名称
         /// </summary>
-        [PropertyView((ViewFlag)66, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.HiddenOnList, "default")]
         [RedundanceProperty("asset_name", "资产名称", 197, "{{=TitleColumn}}", 300)]
         [Text("资产名称", LangCode.zh_CN)]
         public string AssetName { get; set; }
@@ -25,7 +25,7 @@ namespace Torlador.Melbetro.SAAS
         /// <summary>
         /// 资产分类
         /// </summary>
-        [PropertyView((ViewFlag)66, "default")]
+        [PropertyView(ViewFlag.CanRead | ViewFlag.HiddenOnList, "default")]
         [RedundanceProperty("asset_cate", "资产分类", 198, "'{{=TokenPrefix}}'", 300)]
         [Text("资产分类", LangCode.zh_CN)]
         public string AssetCategory { get; set; }
@@ -34,7 +34,7 @@ namespace Torlador.Melbetro.SAAS
         /// 资产标识
         /// </summary>
         [RedundanceProperty("asset_vid", "资产标识", 199, "asset_cate + IIF(merch_id<=0,'0000000000',IIF(merch_id<1000,6597820563,IIF(merch_id<10000,8264305871,IIF(merch_id<100000,9681075436,IIF(merch_id<1000000,5860217243,IIF(merch_id<10000000,7901893146,1075463429))))))+merch_id", 10)]
-        [PropertyView((ViewFlag)26, "default")]//资产标识行详情界面显示
+        [PropertyView(ViewFlag.CanRead | ViewFlag.VisbileOnList | ViewFlag.VisbileOnDetail, "default")]//资产标识行详情界面显示
         [Text("资产标识", LangCode.zh_CN)]
         public string AssetID { get; set; }
 
