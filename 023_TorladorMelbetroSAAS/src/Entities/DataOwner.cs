@@ -14,7 +14,7 @@ namespace Torlador.Melbetro.SAAS.Entities
     /// </summary>
     internal class DataOwner : IDataOwner
     {
-        private BaseController _conroller;
+        private BaseController _controller;
 
         public long Id { get; private set; }
 
@@ -22,9 +22,9 @@ namespace Torlador.Melbetro.SAAS.Entities
 
         public string Name { get; private set; } = "";
 
-        public DataOwner(BaseController conroller)
+        public DataOwner(BaseController controller)
         {
-            this._conroller = conroller;
+            this._controller = controller;
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Torlador.Melbetro.SAAS.Entities
                         attr = item;
                         break;
                     }
-                    else if (item.ControllerType.IsInstanceOfType(this._conroller))
+                    else if (item.ControllerType.IsInstanceOfType(this._controller))
                     {
                         // Inherited attributes also match subclasses of the named controller;
                         // otherwise only the exact controller type matches.
@@ -58,7 +58,7 @@ namespace Torlador.Melbetro.SAAS.Entities
                             attr = item;
                             break;
                         }
-                        else if (this._conroller.GetType() == item.ControllerType)
+                        else if (this._controller.GetType() == item.ControllerType)
                         {
                             attr = item;
                             break;
@@ -76,7 +76,7 @@ namespace Torlador.Melbetro.SAAS.Entities
 
         public override string ToString()
         {
-            return this._conroller.GetType().FullName;
+            return this._controller.GetType().FullName;
         }
 
     }
