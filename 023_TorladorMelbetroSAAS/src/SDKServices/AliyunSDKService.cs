@@ -156,7 +156,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             }
             // An empty or null prefix becomes "/", so listing with no prefix asks for the bucket
             // root.
-            string podsexPath = string.IsNullOrEmpty(pathPrefix) ? "/" : pathPrefix;
+            string theOssFolderPath = string.IsNullOrEmpty(pathPrefix) ? "/" : pathPrefix;
             string clientKey = "Torlador.SDK.Aliyun.OssClient";
             string methodName = "GetOssObjectList";
             Type clientType = GetClientType(clientKey);
@@ -164,7 +164,7 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             {
                 throw new Exception("客户端类型" + clientKey + "未注册");
             }
-            var result = await InvokeSDKMethodAsync<object>(clientType, methodName, new object[] { bucketKey, podsexPath });
+            var result = await InvokeSDKMethodAsync<object>(clientType, methodName, new object[] { bucketKey, theOssFolderPath });
             if (!result.Success)
             {
                 LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName!, methodName, this.GetType().FullName!, result.Message);
