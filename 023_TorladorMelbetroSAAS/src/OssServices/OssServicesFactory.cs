@@ -345,8 +345,7 @@ namespace Torlador.Melbetro.SAAS.OssServices
             }
 
             //删除文件并返回结果
-            var resutl = await ossService.DeleteOssObject(bucketKey, string.IsNullOrEmpty(_path) ? fileName : _path + "/" + fileName);
-            return resutl;
+            return await ossService.DeleteOssObject(bucketKey, string.IsNullOrEmpty(_path) ? fileName : _path + "/" + fileName);
 
         }
 
