@@ -3,13 +3,13 @@ namespace Microsoft.CodeAnalysis;
 #pragma warning disable IDE0065 // Misplaced using directive
 using global::System;
 
-#pragma warning disable CA1801 // Peeling parameter is unused
+#pragma warning disable CA1801 // Review unused parameters
 /// <summary>
 /// The marker type lives in the Microsoft.CodeAnalysis namespace and is internal sealed, so it
 /// stays local to this assembly.
 /// </summary>
 internal sealed class EmbeddedAttribute
-#pragma warning restore CA1801 // Prevent removal of unused parameter warning
+#pragma warning restore CA1801 // Review unused parameters
     : System.Attribute
 {
 	/// <summary>
