@@ -241,11 +241,11 @@ namespace Torlador.Melbetro.Job
             {
                 using (StreamReader reader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream(), Encoding.UTF8))
                 {
-                    string text2 = reader.ReadToEnd();
+                    string responseBody = reader.ReadToEnd();
 
                     // The whole response body is stored as the job's last result. Failures are
                     // never stored here; they are only written to the job log.
-                    job.LastResult = text2;
+                    job.LastResult = responseBody;
                     job.SetState(ObjectStateType.Update);
                     SaveObject(job);
                 }
@@ -838,7 +838,6 @@ namespace Torlador.Melbetro.Job
             {
                 JobProvider prd = ((JobProvider)sender);
                 var _job = prd.Job;
-                var key = _job.Key;
                 // The outcome is stored as text. A null result is saved as the string "null" and
                 // counted as Fail. A success stores Data.ToString(), and a failure stores Message.
                 _job.SetCompleted(rs == null ? "null" : rs.Success ? rs.Data.ToString() : rs.Message, rs != null && rs.Success ? ProcessStatus.Success : ProcessStatus.Failure);
