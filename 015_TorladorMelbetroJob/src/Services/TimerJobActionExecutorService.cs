@@ -275,12 +275,12 @@ namespace Torlador.Melbetro.Job.Services
                     if (t > hostService.IntervalForLoadJob * 1000)
                     {
                         job.Status = JobLifeStatus.Stop;
-                        _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.Sleeped, "本次计划执行完,距下次执行还剩：" + new TimeSpan((long)t * 10000).GetSpanDisplay(true));
+                        _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.Sleeped, "本次计划执行完,距下次执行还剩：" + new TimeSpan(t * 10000).GetSpanDisplay(true));
                         provider.Stop("Job本次计划执行完,进入休眠等待。");
                     }
                     else
                     {
-                        provider.AddJobLog($"本次计划执行完，距下次执行还剩:{new TimeSpan((long)t * 10000).GetSpanDisplay(true)}");
+                        provider.AddJobLog($"本次计划执行完，距下次执行还剩:{new TimeSpan(t * 10000).GetSpanDisplay(true)}");
                     }
                 }
                 else
