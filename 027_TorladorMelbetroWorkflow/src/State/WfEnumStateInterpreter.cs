@@ -31,10 +31,10 @@ namespace Torlador.Melbetro.Workflow.State
         /// Builds one state per enum field from its attributes; parents are linked only after all
         /// states exist, so order of fields does not matter.
         /// </summary>
-        private void LoadStates(FieldInfo[] array)
+        private void LoadStates(FieldInfo[] fields)
         {
             var subStates = new Dictionary<TState, WfSubStateAttribute>();
-            foreach (var info in array)
+            foreach (var info in fields)
             {
                 // Skips the enum's backing field and any code already added.
                 if (info.Name == "value__" || ContainsState(info.Name))
@@ -153,9 +153,9 @@ namespace Torlador.Melbetro.Workflow.State
             }
         }
 
-        private void LoadPaths(FieldInfo[] array)
+        private void LoadPaths(FieldInfo[] fields)
         {
-            foreach (var info in array)
+            foreach (var info in fields)
             {
                 if (info.Name == "value__")
                 {
