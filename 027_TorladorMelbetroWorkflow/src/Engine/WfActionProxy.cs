@@ -48,8 +48,8 @@ namespace Torlador.Melbetro.Workflow.Engine
 
                     // GetMethod with a name alone throws AmbiguousMatchException if the service
                     // class has overloads of that name.
-                    var rs = serviceClass.GetMethod(methodName);
-                    if (rs == null)
+                    var hookMethod = serviceClass.GetMethod(methodName);
+                    if (hookMethod == null)
                     {
                         throw new Exception("在服务类【" + serviceClass.FullName + "】中，未找到可用方法【" + methodName + "】。");
                     }
@@ -60,8 +60,8 @@ namespace Torlador.Melbetro.Workflow.Engine
                         throw new Exception("未找到服务类【" + serviceClass.FullName + "】，确认服务已注册。");
                     }
                     var service = ServicesContainer.GetService(serviceClass);
-                    var rs2 = rs.Invoke(service, constructorCallParams);
-                    if (rs2 is bool ? (bool)rs2 : true)
+                    var hookResult = hookMethod.Invoke(service, constructorCallParams);
+                    if (hookResult is bool ? (bool)hookResult : true)
                     {
                         break;
                     }
@@ -106,8 +106,8 @@ namespace Torlador.Melbetro.Workflow.Engine
                         throw new ArgumentNullException("methodName");
                     }
 
-                    var rs = serviceClass.GetMethod(methodName);
-                    if (rs == null)
+                    var hookMethod = serviceClass.GetMethod(methodName);
+                    if (hookMethod == null)
                     {
                         throw new Exception("在服务【" + serviceClass.FullName + "】，未找到可用方法【" + methodName + "】。");
                     }
@@ -116,8 +116,8 @@ namespace Torlador.Melbetro.Workflow.Engine
                         throw new Exception("未找到服务【" + serviceClass.FullName + "】，确认服务已注册。");
                     }
                     var service = ServicesContainer.GetService(serviceClass);
-                    var rs2 = rs.Invoke(service, constructorCallParams);
-                    if (rs2 is bool ? (bool)rs2 : true)
+                    var hookResult = hookMethod.Invoke(service, constructorCallParams);
+                    if (hookResult is bool ? (bool)hookResult : true)
                     {
                         break;
                     }
@@ -177,8 +177,8 @@ namespace Torlador.Melbetro.Workflow.Engine
                                         throw new ArgumentNullException("methodName");
                                     }
 
-                                    var rs = serviceClass.GetMethod(methodName);
-                                    if (rs == null)
+                                    var hookMethod = serviceClass.GetMethod(methodName);
+                                    if (hookMethod == null)
                                     {
                                         throw new Exception("未找到可用方法【" + methodName + "】。");
                                     }
@@ -194,7 +194,7 @@ namespace Torlador.Melbetro.Workflow.Engine
                                         // A non-service hook must be static, declared on the
                                         // object's own type, or reached through an interface of
                                         // that type's name on the declaring type.
-                                        if ((method.DeclaringType.GetInterface(type.FullName, true) != null) || (serviceClass == type) || rs.IsStatic)
+                                        if ((method.DeclaringType.GetInterface(type.FullName, true) != null) || (serviceClass == type) || hookMethod.IsStatic)
                                         {
                                         }
                                         else
@@ -205,15 +205,15 @@ namespace Torlador.Melbetro.Workflow.Engine
                                     if (actionbf.IsService)
                                     {
                                         var service = ServicesContainer.GetService(serviceClass);
-                                        var rs2 = rs.Invoke(service, new object[] { e.Data });
-                                        e.Success = e.Success && (rs2 is bool ? (bool)rs2 : true);
+                                        var hookResult = hookMethod.Invoke(service, new object[] { e.Data });
+                                        e.Success = e.Success && (hookResult is bool ? (bool)hookResult : true);
                                     }
                                     else
                                     {
                                         // Instance hooks run on e.Data with no arguments, and
                                         // static hooks get e.Data as their single argument.
-                                        var rs2 = rs.Invoke(e.Data, rs.IsStatic ? new object[] { e.Data } : null);
-                                        e.Success = e.Success && (rs2 is bool ? (bool)rs2 : true);
+                                        var hookResult = hookMethod.Invoke(e.Data, hookMethod.IsStatic ? new object[] { e.Data } : null);
+                                        e.Success = e.Success && (hookResult is bool ? (bool)hookResult : true);
                                     }
                                     if (!e.Success)
                                     {
@@ -243,8 +243,8 @@ namespace Torlador.Melbetro.Workflow.Engine
                                         throw new ArgumentNullException("methodName");
                                     }
 
-                                    var rs = serviceClass.GetMethod(methodName);
-                                    if (rs == null)
+                                    var hookMethod = serviceClass.GetMethod(methodName);
+                                    if (hookMethod == null)
                                     {
                                         throw new Exception("未找到可用方法【" + methodName + "】。");
                                     }
@@ -257,7 +257,7 @@ namespace Torlador.Melbetro.Workflow.Engine
                                     }
                                     else
                                     {
-                                        if ((method.DeclaringType.GetInterface(type.FullName, true) != null) || (serviceClass == type) || rs.IsStatic)
+                                        if ((method.DeclaringType.GetInterface(type.FullName, true) != null) || (serviceClass == type) || hookMethod.IsStatic)
                                         {
                                         }
                                         else
@@ -268,13 +268,13 @@ namespace Torlador.Melbetro.Workflow.Engine
                                     if (actionaf.IsService)
                                     {
                                         var service = ServicesContainer.GetService(serviceClass);
-                                        var rs2 = rs.Invoke(service, new object[] { e.Data });
-                                        e.Success = e.Success && (rs2 is bool ? (bool)rs2 : true);
+                                        var hookResult = hookMethod.Invoke(service, new object[] { e.Data });
+                                        e.Success = e.Success && (hookResult is bool ? (bool)hookResult : true);
                                     }
                                     else
                                     {
-                                        var rs2 = rs.Invoke(e.Data, rs.IsStatic ? new object[] { e.Data } : null);
-                                        e.Success = e.Success && (rs2 is bool ? (bool)rs2 : true);
+                                        var hookResult = hookMethod.Invoke(e.Data, hookMethod.IsStatic ? new object[] { e.Data } : null);
+                                        e.Success = e.Success && (hookResult is bool ? (bool)hookResult : true);
                                     }
                                     if (!e.Success)
                                     {
@@ -302,8 +302,8 @@ namespace Torlador.Melbetro.Workflow.Engine
                             throw new ArgumentNullException("methodName");
                         }
 
-                        var rs = serviceClass.GetMethod(methodName);
-                        if (rs == null)
+                        var hookMethod = serviceClass.GetMethod(methodName);
+                        if (hookMethod == null)
                         {
                             throw new Exception("在服务【" + serviceClass.FullName + "】，未找到可用方法【" + methodName + "】。");
                         }
@@ -312,8 +312,8 @@ namespace Torlador.Melbetro.Workflow.Engine
                             throw new Exception("未找到服务【" + serviceClass.FullName + "】，确认服务已注册。");
                         }
                         var service = ServicesContainer.GetService(serviceClass);
-                        var rs2 = rs.Invoke(service, args);
-                        if (rs2 is bool ? (bool)rs2 : true)
+                        var hookResult = hookMethod.Invoke(service, args);
+                        if (hookResult is bool ? (bool)hookResult : true)
                         {
                             break;
                         }
@@ -330,8 +330,8 @@ namespace Torlador.Melbetro.Workflow.Engine
                             throw new ArgumentNullException("methodName");
                         }
 
-                        var rs = serviceClass.GetMethod(methodName);
-                        if (rs == null)
+                        var hookMethod = serviceClass.GetMethod(methodName);
+                        if (hookMethod == null)
                         {
                             throw new Exception("在服务【" + serviceClass.FullName + "】，未找到可用方法【" + methodName + "】。");
                         }
@@ -342,8 +342,8 @@ namespace Torlador.Melbetro.Workflow.Engine
 
                         var service = ServicesContainer.GetService(serviceClass);
 
-                        var rs2 = rs.Invoke(service, args);
-                        if (rs2 is bool ? (bool)rs2 : true)
+                        var hookResult = hookMethod.Invoke(service, args);
+                        if (hookResult is bool ? (bool)hookResult : true)
                         {
                             break;
                         }
