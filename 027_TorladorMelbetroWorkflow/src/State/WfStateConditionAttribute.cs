@@ -194,7 +194,7 @@ namespace Torlador.Melbetro.Workflow.State
             {
                 return false;
             }
-            bool flag = false;
+            bool matched = false;
             // The property is matched without regard to case. A missing property throws and is not
             // treated as false.
             var pInfo = data.GetType().GetProperty(this.Field, System.Reflection.BindingFlags.IgnoreCase |
@@ -213,25 +213,25 @@ namespace Torlador.Melbetro.Workflow.State
                     // boxed types too, so 1 (int) never equals 1L (long).
                     if (value == null || this.Values == null || this.Values.Length == 0)
                     {
-                        flag = false;
+                        matched = false;
                     }
                     else
                     {
-                        flag = value.Equals(this.Values[0]);
+                        matched = value.Equals(this.Values[0]);
                     }
                     break;
                 // True once any reference value equals the property value.
                 case OperatorType.包含In:
                     if (value == null || this.Values == null || this.Values.Length == 0)
                     {
-                        flag = false;
+                        matched = false;
                     }
                     else
                     {
                         foreach (var item in this.Values)
                         {
-                            flag = value.Equals(item);
-                            if (flag)
+                            matched = value.Equals(item);
+                            if (matched)
                             {
                                 break;
                             }
@@ -241,21 +241,21 @@ namespace Torlador.Melbetro.Workflow.State
                 case OperatorType.内容非空NotNull:
                     if (value == null)
                     {
-                        flag = false;
+                        matched = false;
                     }
                     else
                     {
-                        flag = true;
+                        matched = true;
                     }
                     break;
                 case OperatorType.内容为空IS_NULL:
                     if (value == null)
                     {
-                        flag = true;
+                        matched = true;
                     }
                     else
                     {
-                        flag = false;
+                        matched = false;
                     }
                     break;
                 // Both sides are converted to float. For example, 3 against "5" gives 3f < 5f,
@@ -263,32 +263,32 @@ namespace Torlador.Melbetro.Workflow.State
                 case OperatorType.小于Lessthan:
                     if (value == null || this.Values == null || this.Values.Length == 0)
                     {
-                        flag = false;
+                        matched = false;
                     }
                     else
                     {
-                        flag = value.ConvertTo<float>() < this.Values[0].ConvertTo<float>();
+                        matched = value.ConvertTo<float>() < this.Values[0].ConvertTo<float>();
                     }
                     break;
                 // Case is ignored. For example, "ABC" starts with "ab" is true.
                 case OperatorType.Startswith开始于:
                     if (value == null || this.Values == null || this.Values.Length == 0)
                     {
-                        flag = false;
+                        matched = false;
                     }
                     else
                     {
-                        flag = value.ToString().ToLower().StartsWith(this.Values[0].ToString().ToLower());
+                        matched = value.ToString().ToLower().StartsWith(this.Values[0].ToString().ToLower());
                     }
                     break;
                 case OperatorType.大于Greaterthan:
                     if (value == null || this.Values == null || this.Values.Length == 0)
                     {
-                        flag = false;
+                        matched = false;
                     }
                     else
                     {
-                        flag = value.ConvertTo<float>() > this.Values[0].ConvertTo<float>();
+                        matched = value.ConvertTo<float>() > this.Values[0].ConvertTo<float>();
                     }
                     break;
                 // A null value gives false here, not true, even though null differs from every
@@ -297,11 +297,11 @@ namespace Torlador.Melbetro.Workflow.State
                 case OperatorType.Unequal:
                     if (value == null || this.Values == null || this.Values.Length == 0)
                     {
-                        flag = false;
+                        matched = false;
                     }
                     else
                     {
-                        flag = !value.Equals(this.Values[0]);
+                        matched = !value.Equals(this.Values[0]);
                     }
                     break;
                 // True only if the value differs from every reference value. The loop stops at the
@@ -309,14 +309,14 @@ namespace Torlador.Melbetro.Workflow.State
                 case OperatorType.不包含NotIn:
                     if (value == null || this.Values == null || this.Values.Length == 0)
                     {
-                        flag = false;
+                        matched = false;
                     }
                     else
                     {
                         foreach (var item in this.Values)
                         {
-                            flag = !value.Equals(item);
-                            if (!flag)
+                            matched = !value.Equals(item);
+                            if (!matched)
                             {
                                 break;
                             }
@@ -327,19 +327,19 @@ namespace Torlador.Melbetro.Workflow.State
                 case OperatorType.Endswith结束于:
                     if (value == null || this.Values == null || this.Values.Length == 0)
                     {
-                        flag = false;
+                        matched = false;
                     }
                     else
                     {
-                        flag = value.ToString().ToLower().EndsWith(this.Values[0].ToString().ToLower());
+                        matched = value.ToString().ToLower().EndsWith(this.Values[0].ToString().ToLower());
                     }
                     break;
                 // Any operator not listed always fails.
                 default:
-                    flag = false;
+                    matched = false;
                     break;
             }
-            return flag;
+            return matched;
         }
     }
 }
