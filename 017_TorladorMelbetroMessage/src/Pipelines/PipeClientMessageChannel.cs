@@ -45,12 +45,12 @@ namespace Torlador.Melbetro.Message.Pipelines
             AuthorizationCode = authorizationCode;
             ToApplication = new MessageServerApplication($"{host}:{port}", host);
 
-            var host2 = SysMonitor.GetInternalIp(true);
+            var localIps = SysMonitor.GetInternalIp(true);
             FromApplication = new MessageClientApplication
             {
                 HostKey = hostKey,
                 AuthorizationCode = authorizationCode,
-                Name = $"{host2[0]}({channelName})"
+                Name = $"{localIps[0]}({channelName})"
             };
             PipeClient = new PipeClient(authorizationCode, host, port, ex =>
             {
@@ -66,12 +66,12 @@ namespace Torlador.Melbetro.Message.Pipelines
             var host = pipeClient.Socket.RemoteEndPoint.ToString();
             ToApplication = new MessageServerApplication(host, host);
 
-            var host2 = SysMonitor.GetInternalIp(true);
+            var localIps = SysMonitor.GetInternalIp(true);
             FromApplication = new MessageClientApplication
             {
                 HostKey = hostKey,
                 AuthorizationCode = authorizationCode,
-                Name = $"{host2[0]}({channelName})"
+                Name = $"{localIps[0]}({channelName})"
             };
             PipeClient = pipeClient;
         }
