@@ -143,9 +143,9 @@ namespace Torlador.Melbetro.Workflow.Engine
             bool result = false;
             // With no end states this returns false. The loop stops at the first state whose code
             // matches.
-            foreach (IWfState state2 in this.Template.StateMachine.EndStates)
+            foreach (IWfState endState in this.Template.StateMachine.EndStates)
             {
-                result = state2.Code == state.Code;
+                result = endState.Code == state.Code;
                 if (result)
                 {
                     break;
