@@ -1308,26 +1308,26 @@ namespace Torlador.Melbetro.Job
                 else if (type.IsArray)
                 {
                     var arr = (Array)item;
-                    StringBuilder sb2 = new StringBuilder("");
+                    StringBuilder elementsCode = new StringBuilder("");
                     foreach (var x in arr)
                     {
-                        sb2.Append(",");
+                        elementsCode.Append(",");
                         if (x == null)
                         {
-                            sb2.Append("null");
+                            elementsCode.Append("null");
                             continue;
                         }
                         if (x is string)
                         {
-                            sb2.Append(ToCodeString(x.ToString()));
+                            elementsCode.Append(ToCodeString(x.ToString()));
                             continue;
                         }
-                        sb2.Append(x.ToString());
+                        elementsCode.Append(x.ToString());
                     }
                     // Array elements that are not strings are written with ToString. type.FullName
                     // gives, for example, "System.Int32[]", so the result is "new
                     // System.Int32[]{1,2}".
-                    sb.Append("new " + type.FullName + "{" + sb2.ToString().Trim(',') + "}");
+                    sb.Append("new " + type.FullName + "{" + elementsCode.ToString().Trim(',') + "}");
                 }
                 else
                 {
