@@ -127,7 +127,7 @@ namespace Torlador.Melbetro.Workflow.Engine
             }
 
             var _methodMsg = msg as IMethodCallMessage;
-            IMessage ret2 = null;
+            IMessage returnMessage = null;
             try
             {
                 var obj = GetUnwrappedServer();//获取使用RealProxy创建的真实对象
@@ -287,11 +287,11 @@ namespace Torlador.Melbetro.Workflow.Engine
                     }
                     // ret holds whatever the callback set; if e.Success was false, the method
                     // never ran and ret stays null.
-                    ret2 = new ReturnMessage(ret, args, args.Length, _methodMsg.LogicalCallContext, _methodMsg);
+                    returnMessage = new ReturnMessage(ret, args, args.Length, _methodMsg.LogicalCallContext, _methodMsg);
                 }
                 // Methods without WfEventMethodAttribute skip the engine and only get the entry
                 // and exit service hooks.
-                if (ret2 == null)
+                if (returnMessage == null)
                 {
                     foreach (ActionEnterAttribute item in method.GetCustomAttributes<ActionEnterAttribute>(true))
                     {
@@ -348,14 +348,14 @@ namespace Torlador.Melbetro.Workflow.Engine
                             break;
                         }
                     }
-                    ret2 = new ReturnMessage(ret, args, args.Length, _methodMsg.LogicalCallContext, _methodMsg);
+                    returnMessage = new ReturnMessage(ret, args, args.Length, _methodMsg.LogicalCallContext, _methodMsg);
                 }
             }
             catch (SystemException ex)
             {
-                ret2 = new ReturnMessage(ex, _methodMsg);//返回异常信息
+                returnMessage = new ReturnMessage(ex, _methodMsg);//返回异常信息
             }
-            return ret2;
+            return returnMessage;
         }
     }
 }
