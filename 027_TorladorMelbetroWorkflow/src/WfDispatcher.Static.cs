@@ -185,12 +185,12 @@ namespace Torlador.Melbetro.Workflow
                 throw new Exception("类【" + type.FullName + "】未设置WfStateInterpreterAttribute");
             }
             object interpreter = WfStateInterpreter.BuildEnumStateInterpreter(atts[0].EnumType);
-            var atts1 = type.GetCustomAttributes<WfActionEntityAttribute>(true);
-            if (atts1.Length == 0)
+            var actionEntityAtts = type.GetCustomAttributes<WfActionEntityAttribute>(true);
+            if (actionEntityAtts.Length == 0)
             {
                 throw new Exception("类【" + type.FullName + "】未设置WfActionEntityAttribute");
             }
-            Type actionClass = atts1[0].ActionClass;
+            Type actionClass = actionEntityAtts[0].ActionClass;
             // With no action class given, the model type itself supplies the actions.
             if (actionClass == null)
             {
