@@ -94,8 +94,7 @@ namespace Torlador.Melbetro.Message
         /// <returns></returns>
         public ISubscriber[] GetAllSubscribers()
         {
-            ISubscriber[] rsList = _messageSubscribers.Values.ToArray();
-            return rsList;
+            return _messageSubscribers.Values.ToArray();
         }
         /// <summary>
         /// 按主机标识
@@ -106,8 +105,7 @@ namespace Torlador.Melbetro.Message
         {
             // An unknown hostKey yields whatever GetList returns for a missing group. The array
             // can be empty, and it is never filled in from _messageSubscribers.
-            var rsList = _subscribersGroupByHostKey.GetList(hostKey).Select(p => p.GetData<Subscriber>()).ToArray();
-            return rsList;
+            return _subscribersGroupByHostKey.GetList(hostKey).Select(p => p.GetData<Subscriber>()).ToArray();
         }
         /// <summary>
         /// 获取全部的发布者清单
@@ -115,8 +113,7 @@ namespace Torlador.Melbetro.Message
         /// <returns></returns>
         public IPublisher[] GetAllPublishers()
         {
-            IPublisher[] rsList = _messagePublishers.Values.ToArray();
-            return rsList;
+            return _messagePublishers.Values.ToArray();
         }
         /// <summary>
         /// 获取发布者
@@ -125,8 +122,7 @@ namespace Torlador.Melbetro.Message
         /// <returns></returns>
         public IPublisher[] GetPublishers(string hostKey)
         {
-            var rsList = _publishersGroupByHostKey.GetList(hostKey).Select(p => p.GetData<Publisher>()).ToArray();
-            return rsList;
+            return _publishersGroupByHostKey.GetList(hostKey).Select(p => p.GetData<Publisher>()).ToArray();
         }
 
         /// <summary>
@@ -161,8 +157,7 @@ namespace Torlador.Melbetro.Message
             // is ignored and nothing is registered with the adapter again.
             if (_subscribersGroupByMessageType.Contains(messageType, channel.ChannelName))
             {
-                var subscribeMessageType = _subscribersGroupByMessageType.Get(messageType, channel.ChannelName).GetData<Subscriber>();
-                return subscribeMessageType;
+                return _subscribersGroupByMessageType.Get(messageType, channel.ChannelName).GetData<Subscriber>();
             }
             Subscriber subscriber = new Subscriber()
             {
@@ -322,7 +317,6 @@ namespace Torlador.Melbetro.Message
         /// <returns></returns>
         public IMessageSendChannel GetSendChannel(string serverId, string channelName)
         {
-            var rs_list = new System.Collections.Generic.List<IMessageSendChannel>();
             var serverCMS = this.GetServer(serverId);
             if (serverCMS != null)
             {
