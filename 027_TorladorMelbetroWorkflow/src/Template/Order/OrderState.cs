@@ -29,8 +29,8 @@ namespace Torlador.Melbetro.Workflow.Template.Order
         [WfStateCondition("DeliveryTime", OperatorType.IsNull)]
         [WfStateCondition("CancelTime", OperatorType.IsNull)]
         [WfStateCondition("ConfirmTime", OperatorType.IsNull)]
-        [WfEnumPath("支付", 2, "DoPay")]      
-        [WfEnumPath("取消", 1, "DoCancel")]
+        [WfEnumPath("支付", (int)Payed, "DoPay")]      
+        [WfEnumPath("取消", (int)Canceled, "DoCancel")]
         Submit = 0,
 
         [Description("订单取消")]
@@ -50,8 +50,8 @@ namespace Torlador.Melbetro.Workflow.Template.Order
         [WfStateCondition("RefundId", OperatorType.IsNull)]
         [WfStateCondition("CancelTime", OperatorType.IsNull)]
         [WfStateCondition("ConfirmTime", OperatorType.IsNull)]
-        [WfEnumPath("申请退款", 6, "DoApplyRefund")]
-        [WfEnumPath("发货", 4, "DoDelivere")]
+        [WfEnumPath("申请退款", (int)Refund, "DoApplyRefund")]
+        [WfEnumPath("发货", (int)Delivered, "DoDelivere")]
         Payed = 2,
 
         [Description("退款-拒绝")]
@@ -74,8 +74,8 @@ namespace Torlador.Melbetro.Workflow.Template.Order
         [WfStateCondition("RefundId", OperatorType.IsNull)]
         [WfStateCondition("CancelTime", OperatorType.IsNull)]
         [WfStateCondition("ConfirmTime", OperatorType.IsNull)]
-        [WfEnumPath("申请退款", 6, "DoApplyRefund")]
-        [WfEnumPath("确认", 8, "DoConfirm")]     
+        [WfEnumPath("申请退款", (int)Refund, "DoApplyRefund")]
+        [WfEnumPath("确认", (int)Completed, "DoConfirm")]     
         Delivered = 4,
 
         [Description("退款/退货-拒绝")]
@@ -98,9 +98,9 @@ namespace Torlador.Melbetro.Workflow.Template.Order
         [WfStateCondition("RefundState", OperatorType.Equal, 0)]
         [WfStateCondition("CancelTime", OperatorType.IsNull)]
         [WfStateCondition("ConfirmTime", OperatorType.IsNull)]
-        [WfEnumPath("同意", 7, "DoRefundYes")]
-        [WfEnumPath("拒绝", 4, "DoRefundNoAfterDelivered")]
-        [WfEnumPath("拒绝", 2, "DoRefundNo")]
+        [WfEnumPath("同意", (int)Closed, "DoRefundYes")]
+        [WfEnumPath("拒绝", (int)Delivered, "DoRefundNoAfterDelivered")]
+        [WfEnumPath("拒绝", (int)Payed, "DoRefundNo")]
         Refund = 6,
 
         [Description("订单关闭")]
