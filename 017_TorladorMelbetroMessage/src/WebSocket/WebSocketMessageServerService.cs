@@ -128,7 +128,7 @@ internal class WebSocketMessageServerService : BaseService, IWebSocketServerServ
     {
         var channel = new WebSocketServerMessageSendChannel(this.ServerId, channelName, socket, toApp, encrypt);
         this.AddClientMessageChannel(channel);
-        return (WebSocketServerMessageSendChannel)channel;
+        return channel;
     }
 
     /// <summary>
