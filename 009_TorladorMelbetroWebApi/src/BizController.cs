@@ -87,7 +87,7 @@ namespace Torlador.Melbetro.WebApi
             CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
-                CURDAttribute a = null;
+                CURDAttribute matched = null;
                 foreach (CURDAttribute curdAttribute in attrs)
                 {
                     if (curdAttribute.CURDFlag == ModelCURDFlag.None)
@@ -95,7 +95,7 @@ namespace Torlador.Melbetro.WebApi
 
                     if (curdAttribute.ControllerType == null)
                     {
-                        a = curdAttribute;
+                        matched = curdAttribute;
                         break;
                     }
 
@@ -103,42 +103,42 @@ namespace Torlador.Melbetro.WebApi
                     {
                         if (curdAttribute.Inherited)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                         else if (GetType() == curdAttribute.ControllerType)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                     }
                 }
-                if (a == null)
+                if (matched == null)
                     return ErrorResult(MetaCodes.W2007);
                 if (record.ContainsKey("Key"))
                 {
-                    if ((a.CURDFlag & ModelCURDFlag.Update) == 0)
+                    if ((matched.CURDFlag & ModelCURDFlag.Update) == 0)
                         return ErrorResult(MetaCodes.W2007);
                 }
                 else
                 {
-                    if ((a.CURDFlag & ModelCURDFlag.Create) == 0)
+                    if ((matched.CURDFlag & ModelCURDFlag.Create) == 0)
                         return ErrorResult(MetaCodes.W2007);
                 }
 
             }
 
-            var obj2 = default(IOperation); 
+            var saved = default(IOperation); 
             try
             {
-                obj2 = SaveObject(type.Owner, obj);
+                saved = SaveObject(type.Owner, obj);
             }
             catch (System.Exception ex)
             {
                 new ExceptionHook(MetaCodes.S0204, page.ModelType, ex.ToString()).Submit(OperationType.CommitAndError, LogSource.System);
             }
 
-            return JsonHelper.GetJsonObject(obj2);
+            return JsonHelper.GetJsonObject(saved);
         }
         /// <summary>
         /// 通用修改数据(仅修改)，不涉及隐私和涉密数据
@@ -201,7 +201,7 @@ namespace Torlador.Melbetro.WebApi
             CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
-                CURDAttribute a = null;
+                CURDAttribute matched = null;
                 foreach (CURDAttribute curdAttribute in attrs)
                 {
                     if (curdAttribute.CURDFlag == ModelCURDFlag.None)
@@ -209,7 +209,7 @@ namespace Torlador.Melbetro.WebApi
 
                     if (curdAttribute.ControllerType == null)
                     {
-                        a = curdAttribute;
+                        matched = curdAttribute;
                         break;
                     }
 
@@ -217,35 +217,35 @@ namespace Torlador.Melbetro.WebApi
                     {
                         if (curdAttribute.Inherited)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                         else if (GetType() == curdAttribute.ControllerType)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                     }
                 }
-                if (a == null)
+                if (matched == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Update) == 0)
+                if ((matched.CURDFlag & ModelCURDFlag.Update) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
-            var obj2 = default(IOperation);
+            var saved = default(IOperation);
             obj.Add("Key", key);
 
             try
             {
-                obj2 = SaveObject(type.Owner, obj);
+                saved = SaveObject(type.Owner, obj);
             }
             catch (System.Exception ex)
             {
                 new ExceptionHook(MetaCodes.S0205, page.ModelType, ex.ToString()).Submit(OperationType.CommitAndError, LogSource.System);
             }
 
-            return JsonHelper.GetJsonObject(obj2);
+            return JsonHelper.GetJsonObject(saved);
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ namespace Torlador.Melbetro.WebApi
             CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
-                CURDAttribute a = null;
+                CURDAttribute matched = null;
                 foreach (CURDAttribute curdAttribute in attrs)
                 {
                     if (curdAttribute.CURDFlag == ModelCURDFlag.None)
@@ -306,7 +306,7 @@ namespace Torlador.Melbetro.WebApi
 
                     if (curdAttribute.ControllerType == null)
                     {
-                        a = curdAttribute;
+                        matched = curdAttribute;
                         break;
                     }
 
@@ -314,19 +314,19 @@ namespace Torlador.Melbetro.WebApi
                     {
                         if (curdAttribute.Inherited)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                         else if (GetType() == curdAttribute.ControllerType)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                     }
                 }
-                if (a == null)
+                if (matched == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Delete) == 0)
+                if ((matched.CURDFlag & ModelCURDFlag.Delete) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
@@ -380,7 +380,7 @@ namespace Torlador.Melbetro.WebApi
             CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
-                CURDAttribute a = null;
+                CURDAttribute matched = null;
                 foreach (CURDAttribute curdAttribute in attrs)
                 {
                     if (curdAttribute.CURDFlag == ModelCURDFlag.None)
@@ -388,7 +388,7 @@ namespace Torlador.Melbetro.WebApi
 
                     if (curdAttribute.ControllerType == null)
                     {
-                        a = curdAttribute;
+                        matched = curdAttribute;
                         break;
                     }
 
@@ -396,19 +396,19 @@ namespace Torlador.Melbetro.WebApi
                     {
                         if (curdAttribute.Inherited)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                         else if (GetType() == curdAttribute.ControllerType)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                     }
                 }
-                if (a == null)
+                if (matched == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Read) == 0)
+                if ((matched.CURDFlag & ModelCURDFlag.Read) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
@@ -452,7 +452,7 @@ namespace Torlador.Melbetro.WebApi
             CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
-                CURDAttribute a = null;
+                CURDAttribute matched = null;
                 foreach (CURDAttribute curdAttribute in attrs)
                 {
                     if (curdAttribute.CURDFlag == ModelCURDFlag.None)
@@ -460,7 +460,7 @@ namespace Torlador.Melbetro.WebApi
 
                     if (curdAttribute.ControllerType == null)
                     {
-                        a = curdAttribute;
+                        matched = curdAttribute;
                         break;
                     }
 
@@ -468,19 +468,19 @@ namespace Torlador.Melbetro.WebApi
                     {
                         if (curdAttribute.Inherited)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                         else if (GetType() == curdAttribute.ControllerType)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                     }
                 }
-                if (a == null)
+                if (matched == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Read) == 0)
+                if ((matched.CURDFlag & ModelCURDFlag.Read) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
@@ -531,7 +531,7 @@ namespace Torlador.Melbetro.WebApi
             CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
-                CURDAttribute a = null;
+                CURDAttribute matched = null;
                 foreach (CURDAttribute curdAttribute in attrs)
                 {
                     if (curdAttribute.CURDFlag == ModelCURDFlag.None)
@@ -539,7 +539,7 @@ namespace Torlador.Melbetro.WebApi
 
                     if (curdAttribute.ControllerType == null)
                     {
-                        a = curdAttribute;
+                        matched = curdAttribute;
                         break;
                     }
 
@@ -547,19 +547,19 @@ namespace Torlador.Melbetro.WebApi
                     {
                         if (curdAttribute.Inherited)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                         else if (GetType() == curdAttribute.ControllerType)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                     }
                 }
-                if (a == null)
+                if (matched == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Read) == 0)
+                if ((matched.CURDFlag & ModelCURDFlag.Read) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
@@ -624,7 +624,7 @@ namespace Torlador.Melbetro.WebApi
             CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
-                CURDAttribute a = null;
+                CURDAttribute matched = null;
                 foreach (CURDAttribute curdAttribute in attrs)
                 {
                     if (curdAttribute.CURDFlag == ModelCURDFlag.None)
@@ -632,7 +632,7 @@ namespace Torlador.Melbetro.WebApi
 
                     if (curdAttribute.ControllerType == null)
                     {
-                        a = curdAttribute;
+                        matched = curdAttribute;
                         break;
                     }
 
@@ -640,19 +640,19 @@ namespace Torlador.Melbetro.WebApi
                     {
                         if (curdAttribute.Inherited)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                         else if (GetType() == curdAttribute.ControllerType)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                     }
                 }
-                if (a == null)
+                if (matched == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Read) == 0)
+                if ((matched.CURDFlag & ModelCURDFlag.Read) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
@@ -663,8 +663,8 @@ namespace Torlador.Melbetro.WebApi
             ForeignerKeyAttribute kyAttr = tableField.GetOwnerCustomerAttribute<ForeignerKeyAttribute>();
             if (kyAttr != null && kyAttr.IsStructToken)
             {
-                var key2 = StructToken.Parse(type.GetObject(DbSession, DataOwner, key, suffix).GetPropertyValue(name).ToString());
-                key = key2.Key;
+                var token = StructToken.Parse(type.GetObject(DbSession, DataOwner, key, suffix).GetPropertyValue(name).ToString());
+                key = token.Key;
                 type = MyType.GetType(kyAttr.ModelType, false);
                 name = kyAttr.TextColumnFormatString;
                 tableField = type.GetTableField(name);
@@ -733,7 +733,7 @@ namespace Torlador.Melbetro.WebApi
             CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
-                CURDAttribute a = null;
+                CURDAttribute matched = null;
                 foreach (CURDAttribute curdAttribute in attrs)
                 {
                     if (curdAttribute.CURDFlag == ModelCURDFlag.None)
@@ -741,7 +741,7 @@ namespace Torlador.Melbetro.WebApi
 
                     if (curdAttribute.ControllerType == null)
                     {
-                        a = curdAttribute;
+                        matched = curdAttribute;
                         break;
                     }
 
@@ -749,19 +749,19 @@ namespace Torlador.Melbetro.WebApi
                     {
                         if (curdAttribute.Inherited)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                         else if (GetType() == curdAttribute.ControllerType)
                         {
-                            a = curdAttribute;
+                            matched = curdAttribute;
                             break;
                         }
                     }
                 }
-                if (a == null)
+                if (matched == null)
                     return ErrorResult(MetaCodes.W2007);
-                if ((a.CURDFlag & ModelCURDFlag.Update) == 0)
+                if ((matched.CURDFlag & ModelCURDFlag.Update) == 0)
                     return ErrorResult(MetaCodes.W2007);
             }
 
