@@ -54,45 +54,45 @@ public class ContentController : Torlador.Melbetro.WebApi.Controllers.ViewContro
     IMyType myType = MyType.GetTypeByCode(pageInfo.ModelType, true);
     if (myType == null)
       return new ViewResult<ResultCode>(ResultCode.W110, pageInfo.ModelType);
-    IEnumerable<CURDAttribute> source1 = ((MemberInfo) myType.Owner).GetCustomAttributes<CURDAttribute>();
-    if (source1.Count<CURDAttribute>() > 0)
+    IEnumerable<CURDAttribute> curdAttrs = ((MemberInfo) myType.Owner).GetCustomAttributes<CURDAttribute>();
+    if (curdAttrs.Count<CURDAttribute>() > 0)
     {
-      CURDAttribute curdAttribute = null;
-      foreach (CURDAttribute curdAttribute1 in source1)
+      CURDAttribute matched = null;
+      foreach (CURDAttribute curdAttribute in curdAttrs)
       {
-        if (curdAttribute1.CURDFlag != ModelCURDFlag.None)
+        if (curdAttribute.CURDFlag != ModelCURDFlag.None)
         {
-          if (curdAttribute1.ControllerType == null)
+          if (curdAttribute.ControllerType == null)
           {
-            curdAttribute = curdAttribute1;
+            matched = curdAttribute;
             break;
           }
-          if (curdAttribute1.ControllerType.IsInstanceOfType(this))
+          if (curdAttribute.ControllerType.IsInstanceOfType(this))
           {
-            if (curdAttribute1.Inherited)
+            if (curdAttribute.Inherited)
             {
-              curdAttribute = curdAttribute1;
+              matched = curdAttribute;
               break;
             }
-            if (this.GetType() == curdAttribute1.ControllerType)
+            if (this.GetType() == curdAttribute.ControllerType)
             {
-              curdAttribute = curdAttribute1;
+              matched = curdAttribute;
               break;
             }
           }
         }
       }
-      if (curdAttribute == null)
+      if (matched == null)
         return this.ErrorResult(ResultCode.D200);
-      if ((curdAttribute.CURDFlag & ModelCURDFlag.Read) == 0)
+      if ((matched.CURDFlag & ModelCURDFlag.Read) == 0)
         return this.ErrorResult(ResultCode.D200);
     }
     IOperation operation = this.GetObject(myType.Owner, key, suffix);
     if (operation == null)
       return new ViewResult<ResultCode>(ResultCode.ObjectNotExists);
     string templateText = pageInfo.BaseClass;
-    string str = await this.GetService<ITextTemplateEngineService>(null).RenderTextAsync(templateText, operation.ToJson(pageInfo.ObfuscateType), TemplateFormat.Html);
-    return new ViewResult(str);
+    string html = await this.GetService<ITextTemplateEngineService>(null).RenderTextAsync(templateText, operation.ToJson(pageInfo.ObfuscateType), TemplateFormat.Html);
+    return new ViewResult(html);
   }
 
   [HttpGetService("", "首页")]
@@ -130,31 +130,31 @@ public class ContentController : Torlador.Melbetro.WebApi.Controllers.ViewContro
   [HttpGetService("js/{key}.js", "应用启动脚本")]
   public async Task<object> AppJs(string key)
   {
-    string lower = WebApplication.Instance.SysCode.Trim().ToLower();
+    string sysCode = WebApplication.Instance.SysCode.Trim().ToLower();
     IObrorenWebApp webApp = this.GetService<IDevelopService>(null).GetWebApp(this.Request.GetHost("X-Host"));
     JsonObject data = new JsonObject();
     data.Add("accessToken", Guid.Empty.ToString());
-    data.Add("sysCode", lower);
-    data.Add("namespcae", $"Torlador.{lower}.");
+    data.Add("sysCode", sysCode);
+    data.Add("namespcae", $"Torlador.{sysCode}.");
     data.Add("appFolder", "./");
     data.Add("appAuth", webApp.Authorization);
     data.Add("gateway", webApp.GatewayType.ToString().ToLower());
     data.Add("endpoint", webApp.GatewayEndpoint);
-    string text = await this.JsSdkRenderAsync(webApp, "app.js", data);
-    return this.Content(text, "application/javascript; charset=utf-8");
+    string script = await this.JsSdkRenderAsync(webApp, "app.js", data);
+    return this.Content(script, "application/javascript; charset=utf-8");
   }
 
   [HttpGetService("js/sdk/{key}.js", "服务SDK脚本")]
   public object JsSdk(string key)
   {
-    Models.Controller controller1 = this.GetObject<Models.Controller>(key, Array.Empty<string>());
-    if (controller1 == null)
+    Models.Controller controller = this.GetObject<Models.Controller>(key, Array.Empty<string>());
+    if (controller == null)
       return this.Content("console.error( 'sdk not found');", "application/javascript; charset=utf-8");
-    string lower1 = controller1.Template.ToLower().Replace("[controller]", controller1.ShortName).Replace("[action]", "").Trim('/');
-    string lower2 = JavaScriptEncoder.Default.Encode(this.Request.GetHost("X-Host").ToLower());
-    string lower3 = WebApplication.Instance.SysCode.Trim().ToLower();
-    string stringToEscape = new StringBuilder().Append("var host = {").Append("            text:'" + controller1.ShortName + "服务',").Append("            name:'" + lower3 + "',").Append($"            url:'{this.Request.Scheme}://{lower2}/', ").Append("            index:'dev/index', ").Append("             isLoaded:false,").Append($"            useSSL:{(this.Request.Scheme == "https").ToString().ToLower()},").Append("             controllers:[").Append("                 " + "{name:'" + lower1.Replace('/', '.') + "',path:'" + lower1 + "',getDescription:'GetDes'}").Append("               ]").Append("           }; ").Append("           Torlador.loadServices(host,[],function(data,state){").Append("                  if(state=='serviceLoaded'){").Append("                  torlador.app.fire('" + controller1.ShortName + "-api',data);").Append("              }});").ToString();
-    return this.Content(stringToEscape, "application/javascript; charset=utf-8");
+    string controllerPath = controller.Template.ToLower().Replace("[controller]", controller.ShortName).Replace("[action]", "").Trim('/');
+    string host = JavaScriptEncoder.Default.Encode(this.Request.GetHost("X-Host").ToLower());
+    string sysCode = WebApplication.Instance.SysCode.Trim().ToLower();
+    string script = new StringBuilder().Append("var host = {").Append("            text:'" + controller.ShortName + "服务',").Append("            name:'" + sysCode + "',").Append($"            url:'{this.Request.Scheme}://{host}/', ").Append("            index:'dev/index', ").Append("             isLoaded:false,").Append($"            useSSL:{(this.Request.Scheme == "https").ToString().ToLower()},").Append("             controllers:[").Append("                 " + "{name:'" + controllerPath.Replace('/', '.') + "',path:'" + controllerPath + "',getDescription:'GetDes'}").Append("               ]").Append("           }; ").Append("           Torlador.loadServices(host,[],function(data,state){").Append("                  if(state=='serviceLoaded'){").Append("                  torlador.app.fire('" + controller.ShortName + "-api',data);").Append("              }});").ToString();
+    return this.Content(script, "application/javascript; charset=utf-8");
   }
 
   [HttpGetService("pages/{pageno}.js", "页面类脚本")]
@@ -174,31 +174,31 @@ public class ContentController : Torlador.Melbetro.WebApi.Controllers.ViewContro
     JsonObject schema = service.GetSchema(myType, modelPage.ObfuscateType);
     if (schema == null)
       return this.Content("alert('对象类型不存在');", "application/javascript;charset=utf-8");
-    string lower = WebApplication.Instance.SysCode.Trim().ToLower();
+    string sysCode = WebApplication.Instance.SysCode.Trim().ToLower();
     string uniqueClassName = $"Page{modelPage.PageNO}";
-    string fullNamespace = $"Torlador.{lower}.pages.{uniqueClassName}";
-    string stringToEscape = "";
+    string fullNamespace = $"Torlador.{sysCode}.pages.{uniqueClassName}";
+    string script = "";
     switch (modelPage.BaseClass)
     {
       case "Torlador.zen.page.ListPage":
-        stringToEscape = service.DefineListPage(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        script = service.DefineListPage(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
         break;
       case "Torlador.zen.page.FormPage":
-        stringToEscape = service.DefineFormPage(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        script = service.DefineFormPage(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
         break;
       case "Torlador.zen.dialog.ListDialog":
-        stringToEscape = service.DefineListDialog(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        script = service.DefineListDialog(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
         break;
       case "Torlador.zen.dialog.FormDialog":
-        stringToEscape = service.DefineFormDialog(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        script = service.DefineFormDialog(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
         break;
       case "Torlador.zen.page.FolderViewPage":
-        stringToEscape = service.DefineFolderViewPage(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        script = service.DefineFolderViewPage(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
         break;
       case "Torlador.zen.dialog.FolderViewDialog":
-        stringToEscape = service.DefineFolderViewDialog(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
+        script = service.DefineFolderViewDialog(modelPage.PageNO, modelPage.Name, fullNamespace, uniqueClassName, myType, modelPage.ControllerType, schema);
         break;
     }
-    return this.Content(stringToEscape.ToString(), "application/javascript; charset=utf-8");
+    return this.Content(script.ToString(), "application/javascript; charset=utf-8");
   }
 }
