@@ -118,13 +118,13 @@ namespace Torlador.Melbetro.WebApi.Filters
         }
 
         /// <summary>
-        /// Logs the request only when LogStatus is 0.
+        /// Logs the request only when LogStatus is Enable.
         /// </summary>
         public void OnResultExecuted( ResultExecutedContext context )
         {
             var _apiService = context.ActionDescriptor.EndpointMetadata.OfType<ApiServiceAttribute>().FirstOrDefault();
             if (_apiService == null) return;
-            if ((int)_apiService.LogStatus == 0)
+            if (_apiService.LogStatus == ApiLogStatus.Enable)
             {
                 object _obj = 0L;
                 long _requestTime = 0;
