@@ -373,26 +373,26 @@ namespace Torlador.Melbetro.WebApi
                             // wins; First throws if none of them is a HttpPostServiceAttribute.
                             var meth = meths.Count() > 1 ? meths.OfType<HttpPostServiceAttribute>().First() : meths.First();
                             // Only the first verb of the chosen attribute is reported.
-                            string method1 = meth.HttpMethods.First();
-                            string url1 = HttpContext.Request.GetScheme("X-Scheme") + "://" + host;
-                            string pathInfo1 = (rc.Template ?? "").ToLower();
-                            string pathInfo2 = pathInfo1 + "/" + (meth.Template ?? "").ToLower();
+                            string httpMethod = meth.HttpMethods.First();
+                            string baseUrl = HttpContext.Request.GetScheme("X-Scheme") + "://" + host;
+                            string controllerPath = (rc.Template ?? "").ToLower();
+                            string actionPath = controllerPath + "/" + (meth.Template ?? "").ToLower();
                             // "[controller]" becomes the lower-cased type name with every
                             // "controller" removed, e.g. "OrderController" gives "order";
                             // "[action]" keeps the method's original casing.
-                            pathInfo2 = pathInfo2.Replace("[controller]", controllerType.Name.ToLower().Replace("controller", "")).Replace("[action]", method.Name);
-                            var fullUrl1 = url1.Trim('/') + "/" + pathInfo2.Trim('/');
+                            actionPath = actionPath.Replace("[controller]", controllerType.Name.ToLower().Replace("controller", "")).Replace("[action]", method.Name);
+                            var fullUrl = baseUrl.Trim('/') + "/" + actionPath.Trim('/');
                             var apiDesc = new ApiDescription
                             {
                                 ControllerTypeName = controllerType.FullName,
                                 DeclaringTypeName = method.DeclaringType.FullName,
                                 MethodName = method.Name,
                                 AccessLevel = accessLevel,
-                                Url = fullUrl1,
-                                GatewayPath = Regex.Replace(pathInfo2, @"\{[^}]+\}", "").Trim('/').Replace('/', '.').ToLower(),
-                                Method = method1,
+                                Url = fullUrl,
+                                GatewayPath = Regex.Replace(actionPath, @"\{[^}]+\}", "").Trim('/').Replace('/', '.').ToLower(),
+                                Method = httpMethod,
                                 Description = description,
-                                Group = pathInfo1.Replace("[controller]", Request.RouteValues["Controller"].ToString()).Replace("[action]", "").Replace("/", ".").Trim('.'),
+                                Group = controllerPath.Replace("[controller]", Request.RouteValues["Controller"].ToString()).Replace("[action]", "").Replace("/", ".").Trim('.'),
                                 Template = meth.Template ?? "",
                                 IsWebSocket = isWebSocket,
                                 Order = meth.Order,
