@@ -112,8 +112,7 @@ namespace Torlador.Melbetro.Logger.Services
         {
             // Every query is scoped to the current project and matches both keyword and level;
             // results come newest first by LogTime.
-            var list = ListLogs<LogBase>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == level), limit, offset, tableNameSuffixList);
-            return list;
+            return ListLogs<LogBase>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == level), limit, offset, tableNameSuffixList);
         }
 
         public ILogData GetLog(LogLevel level, string key)
@@ -134,38 +133,32 @@ namespace Torlador.Melbetro.Logger.Services
 
         private T[] ListLogs<T>(System.Linq.Expressions.Expression<Func<T, bool>> expression, int limit, int offset, params string[] tableNameSuffixList) where T : LogBase, new()
         {
-            var list = MyType.GetType<T>().GetObjects(DbSession, null, expression, p => p.LogTime, SortType.Descending, limit, offset, tableNameSuffixList);
-            return list;
+            return MyType.GetType<T>().GetObjects(DbSession, null, expression, p => p.LogTime, SortType.Descending, limit, offset, tableNameSuffixList);
         }
 
         public object[] ListInfoLogs(string keywords, int limit, int offset, params string[] tableNameSuffixList)
         {
-            var list = ListLogs<InfoLog>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == LogLevel.Info), limit, offset, tableNameSuffixList);
-            return list;
+            return ListLogs<InfoLog>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == LogLevel.Info), limit, offset, tableNameSuffixList);
         }
 
         public object[] ListDebugLogs(string keywords, int limit, int offset, params string[] tableNameSuffixList)
         {
-            var list = ListLogs<DebugLog>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == LogLevel.Debug), limit, offset, tableNameSuffixList);
-            return list;
+            return ListLogs<DebugLog>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == LogLevel.Debug), limit, offset, tableNameSuffixList);
         }
 
         public object[] ListWarnLogs(string keywords, int limit, int offset, params string[] tableNameSuffixList)
         {
-            var list = ListLogs<WarnLog>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == LogLevel.Warn), limit, offset, tableNameSuffixList);
-            return list;
+            return ListLogs<WarnLog>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == LogLevel.Warn), limit, offset, tableNameSuffixList);
         }
 
         public object[] ListErrorLogs(string keywords, int limit, int offset, params string[] tableNameSuffixList)
         {
-            var list = ListLogs<ErrorLog>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == LogLevel.Error), limit, offset, tableNameSuffixList);
-            return list;
+            return ListLogs<ErrorLog>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == LogLevel.Error), limit, offset, tableNameSuffixList);
         }
 
         public object[] ListDbSqlLogs(string keywords, int limit, int offset, params string[] tableNameSuffixList)
         {
-            var list = ListLogs<DbSqlLog>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == LogLevel.Sql), limit, offset, tableNameSuffixList);
-            return list;
+            return ListLogs<DbSqlLog>((p => p.ProjectId == ServicesContainer.ProjectId && p.Content.Contains(keywords) && p.LogLevel == LogLevel.Sql), limit, offset, tableNameSuffixList);
         }
 
         public void Log<T>(T data) where T : LogBase
