@@ -133,8 +133,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
                     request.HttpContext.Items.TryGetValue("___req_data", out data);
                     if (data is not null)
                     {
-                        var postData = data as JsonObject;
-                        return postData;
+                        return data as JsonObject;
                     }
                 }
             }

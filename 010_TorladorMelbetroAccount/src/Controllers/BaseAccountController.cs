@@ -1071,8 +1071,7 @@ namespace Torlador.Melbetro.Account.Controllers
                 Response.Cookies.Append("Authorization", authToken);
             }
 
-            var res = new SuccessResult(json, msg);
-            return res;
+            return new SuccessResult(json, msg);
         }
 
         /// <summary>

@@ -84,8 +84,7 @@ namespace Torlador.Melbetro.Account.Core
 		/// </summary>
 		public IAccount GetAccount(string key)
 		{
-			var account = GetService<IAccountService>().GetAccount(key);
-			return account;
+			return GetService<IAccountService>().GetAccount(key);
 		}
 		/// <summary>
 		/// Reads the Account table directly with a null owner. Both the login name and the merchant

@@ -191,8 +191,7 @@ internal class ClientKeyPairService : BizBaseService, IClientKeyPairService, IRe
         {
             var encSvc = GetService<IEncryptService>();
             // The client must have encrypted with OAEP and SHA-256, or decryption fails.
-            var decryptedData = encSvc.RsaDecrypt(requestData, keyPair.PrivateKey, keyPair.PrivateKeyFormat, RSAEncryptionPadding.OaepSHA256);
-            return decryptedData;
+            return encSvc.RsaDecrypt(requestData, keyPair.PrivateKey, keyPair.PrivateKeyFormat, RSAEncryptionPadding.OaepSHA256);
         }
         return requestData;
     }

@@ -157,8 +157,7 @@ namespace Torlador.Melbetro.Admin.Services
 
         public ISDKReference[] GetSDKReferenceList()
         {
-            var data = GetObjects<SDKReference>();
-            return data;
+            return GetObjects<SDKReference>();
         }
 
         /// <summary>
