@@ -234,8 +234,8 @@ public class ApiLog:BizObjectBase
     {
         if (dbSession == null)
             return;
-        var b = MyType.GetType(GetType(), false);
-        b.SaveObject(dbSession, null, this,true);
+        var type = MyType.GetType(GetType(), false);
+        type.SaveObject(dbSession, null, this,true);
     }
 
     public void MergeLogInfo(IRequestClientInfo? info)
