@@ -187,13 +187,13 @@ public class SessionCacheService : BaseCacheService<ISession>, ISessionCacheServ
 
         // Data is carried over by reading it as T; if the stored data is not a T, the new session
         // receives whatever GetData returns for that mismatch.
-        var n = AddSession(s.UserKey, s.GetData<T>(), s.ClientIp, host, referer, userAgent, minutes);
+        var newSession = AddSession(s.UserKey, s.GetData<T>(), s.ClientIp, host, referer, userAgent, minutes);
 
         // The old session is removed on a separate task after the new one exists, so the caller
         // gets the new key without waiting and the old key may still resolve briefly.
         new Task(() => { Remove(key); }).Start();
 
-        return n.ObjectKey;
+        return newSession.ObjectKey;
     }
 
 
@@ -203,13 +203,13 @@ public class SessionCacheService : BaseCacheService<ISession>, ISessionCacheServ
     /// <param name="key">待检查的键</param>
     public bool ExistSession(string key)
     {
-        var b = false;
+        var exists = false;
         var s = Get(key);
         if (s != null)
         {
             if (s.ExpireAt > DateTime.Now)
             {
-                b = true;
+                exists = true;
             }
             else
             {
@@ -219,7 +219,7 @@ public class SessionCacheService : BaseCacheService<ISession>, ISessionCacheServ
             }
         }
 
-        return b;
+        return exists;
     }
 
     /// <summary>
