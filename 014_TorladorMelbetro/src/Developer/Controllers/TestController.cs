@@ -58,12 +58,12 @@ namespace Torlador.Melbetro.Developer.Controllers
                 var type = MyType.GetType(typeName, true);
                 var info = SchemasContainer.GetSchemaInfo(type.Owner);
                 var list = info.Get<List<JsonObject>>("formFields");
-                foreach (JsonObject item1 in list)
+                foreach (JsonObject field in list)
                 {
                     // Every field gets null here, so despite the method name this run matches
                     // TestAllNullValue.
-                    object value1 = null;
-                    data.Set(item1.Get("name").ToString(), value1);
+                    object fieldValue = null;
+                    data.Set(field.Get("name").ToString(), fieldValue);
                 }
                 TestModel(type, data);
             }
@@ -79,11 +79,11 @@ namespace Torlador.Melbetro.Developer.Controllers
                 var type = MyType.GetType(typeName, true);
                 var info = SchemasContainer.GetSchemaInfo(type.Owner);
                 var list = info.Get<List<JsonObject>>("formFields");
-                foreach (JsonObject item1 in list)
+                foreach (JsonObject field in list)
                 {
                     // The same value is set on every field, and a duplicate field name just
                     // overwrites the earlier entry.
-                    data.Set(item1.Get("name").ToString(), value);
+                    data.Set(field.Get("name").ToString(), value);
                 }
                 TestModel(type, data);
             }
