@@ -213,7 +213,7 @@ namespace Torlador.Melbetro.Account.Controllers
             [Service] IAccountSessionService sessionService, string token)
         {
             string msg = ""; 
-            bool flag = false;
+            bool valid = false;
             JsonObject json = new JsonObject();
 
             var app = adapterService.GetUnionApp(HttpContext);
@@ -225,12 +225,12 @@ namespace Torlador.Melbetro.Account.Controllers
             var session = sessionService.CheckAccessToken(app, token, GetClientInfo());
             if (session == null)
             {
-                flag = false;
+                valid = false;
                 msg = string.Format("会话({0})失效，请重新登陆。", token);
             }
             else if (HttpContext.GetRequestToken("token", false) != token)
             {
-                flag = false;
+                valid = false;
                 msg = string.Format("会话({0})数据不一致，请重新登陆。", token);
             }
             else
@@ -238,7 +238,7 @@ namespace Torlador.Melbetro.Account.Controllers
                 session = HttpContext.GetSessionData<AccountSession>();
                 if (session == null)
                 {
-                    flag = false;
+                    valid = false;
                     msg = string.Format("会话({0})数据丢失，请重新登陆。", token);
                 }
                 else
@@ -247,7 +247,7 @@ namespace Torlador.Melbetro.Account.Controllers
                         GetObject<AccountAppAuth>(obj => obj.OpenId == session.OpenId && obj.UnionAppId == unappid);
                     if (appAuth == null)
                     {
-                        flag = false;
+                        valid = false;
                         msg = string.Format("会话({0})验证失败，应用未授权。", token);
                     }
                     else
@@ -255,17 +255,17 @@ namespace Torlador.Melbetro.Account.Controllers
                         var account = GetObject<Models.Account>(appAuth.AccountId);
                         if (account == null)
                         {
-                            flag = false;
+                            valid = false;
                             msg = string.Format("会话({0})验收失败，账户不存在。", token);
                         }
                         else if (account.Status < 0)
                         {
-                            flag = false;
+                            valid = false;
                             msg = string.Format("会话({0})验收失败，账户异常。", token);
                         }
                         else
                         {
-                            flag = true;
+                            valid = true;
                             json.Add("token", token);
                             json.Add("XingMing", string.IsNullOrEmpty(session.NickName) ? account.LoginName : session.NickName);
 
@@ -289,13 +289,13 @@ namespace Torlador.Melbetro.Account.Controllers
                 }
             }
 
-            if (flag == false)
+            if (valid == false)
             {
                 LogInfo(ResultCode.CheckSessionFailed,msg);
                 return ErrorResult(ResultCode.CheckSessionFailed, msg);
             }
 
-            return new DataResult(flag, msg, json);
+            return new DataResult(valid, msg, json);
         }
 
         [HttpPostService("退出", true, false, true, true)]
