@@ -154,10 +154,10 @@ namespace Torlador.Melbetro.Admin.Models
         [PropertyView(ViewFlag.CanRead | ViewFlag.CanWrite | ViewFlag.VisbileOnDetail, "default")]
         [RedundanceProperty("is_list", "是列表", 500, 300, BaseDataType.Boolean)]
         public bool IsList {
-            // Type == 0 compares against the enum's zero value, which is also the default of an
+            // ListPage is the enum's zero value, which is also the default of an
             // unset Type. A Page whose Type was never assigned therefore reports as a list. Apart
             // from that, only ListDialog and ChooseDialog count as lists here.
-            get =>  Type == PageType.ListDialog || Type == 0 || Type == PageType.ChooseDialog;
+            get =>  Type == PageType.ListDialog || Type == PageType.ListPage || Type == PageType.ChooseDialog;
         }
         
         /// <summary>
