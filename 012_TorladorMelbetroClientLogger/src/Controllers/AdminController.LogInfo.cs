@@ -51,7 +51,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
                     modelType = MyType.GetType<PageActionLog>(false);
                     break;
             }
-            if (logType == 0)
+            if (logType == ClientLogType.NULL)
                 return LogError(ResultCode.L102, new string[] { logType.ToString() });
 
             if(GetService<ClientLogDbService>() == null)
@@ -85,7 +85,7 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
         [ArgumentRule("key", "key", 30, 40, true)]
         public object GetLog(ClientLogType logType, string key)
         {
-            if (logType == 0)
+            if (logType == ClientLogType.NULL)
             {
                 LogError(ResultCode.L102, new string[] { logType.ToString() });
                 return new { };
