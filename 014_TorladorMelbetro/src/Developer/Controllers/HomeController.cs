@@ -68,7 +68,7 @@ namespace Torlador.Melbetro.Developer.Controllers
         [HttpGetService("首页", ApiLogStatus.Enable, TokenCheckType.NotCheck, AuthorizationCheckType.NotCheck)]
         public object Startup()
         {
-            string url = (string)base.HttpContext.Request.Query["url"];
+            string url = base.HttpContext.Request.Query["url"];
             if (!string.IsNullOrEmpty(url) && base.Url.IsLocalUrl(url))
             {
                 return base.Redirect(url);
