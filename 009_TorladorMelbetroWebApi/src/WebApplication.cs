@@ -514,9 +514,9 @@ namespace Torlador.Melbetro.WebApi
             // The task is created unstarted and is started near the end of this method.
             var mergeT = new Task(() =>
             {
-                var logger0 = ServicesContainer.GetService<ILogService>(LogService.Default);
+                var configLogger = ServicesContainer.GetService<ILogService>(LogService.Default);
 
-                logger0.BeginCapture("");
+                configLogger.BeginCapture("");
 
                 if (this.Plugins != null && this.Plugins.Length > 0)
                 {
@@ -572,9 +572,9 @@ namespace Torlador.Melbetro.WebApi
                     {
                         var pos = 0;
                         var ht = new Hashtable();
-                        var logger2 = ServicesContainer.GetService<ILogService>(LogService.Default);
+                        var cacheLogger = ServicesContainer.GetService<ILogService>(LogService.Default);
 
-                        logger2.BeginCapture("");
+                        cacheLogger.BeginCapture("");
 
                         while (ht.Count < Plugins.Length)
                         {
@@ -608,7 +608,7 @@ namespace Torlador.Melbetro.WebApi
                                 catch (System.Exception ex)
                                 {
                                     this._errorList.Add("组件缓存MyType异常:" + ex.ToString());
-                                    logger2.Error(MetaCodes.W9008, ex.ToString());
+                                    cacheLogger.Error(MetaCodes.W9008, ex.ToString());
                                 }
 
                                 // The slot is recorded even when caching threw, so a failed plugin
@@ -619,7 +619,7 @@ namespace Torlador.Melbetro.WebApi
                             pos = pos + 1;
                         }                       
 
-                        logger2.CommitCapture();
+                        cacheLogger.CommitCapture();
                     });
 
                     tCache.Start();
@@ -631,9 +631,9 @@ namespace Torlador.Melbetro.WebApi
                 this.EndTime = DateTime.Now.ToLongTimeStamp();
 
                 // The elapsed time is EndTime minus StartTime. For example, 1600 - 1000 logs 600.
-                logger0.Info(MetaCodes.Info_InitialApp, "耗时(毫秒):" + (this.EndTime - this.StartTime).ToString());
+                configLogger.Info(MetaCodes.Info_InitialApp, "耗时(毫秒):" + (this.EndTime - this.StartTime).ToString());
 
-                logger0.CommitCapture();
+                configLogger.CommitCapture();
             });
 
             mergeT.Start();
