@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.P001;
 
 /// <summary>
-/// 001's site as the README starts it (Mono, the self-host of 001_TorladorMelbetroWeb/Site) on a free port of 127.0.0.1,
+/// 001's site as the README starts it (Mono, the self-host of Torlador.Melbetro.Web/Site) on a free port of 127.0.0.1,
 /// the UI service's sources on the UI source host stand-in (stubs/UISourceHost) where Web.config points it. The settings
 /// given pick the session and UI log stores.
 /// </summary>
@@ -34,7 +34,7 @@ public abstract class P001Site : IDisposable
         var port = Tests.P009.P009Server.FreePort();
         var start = new ProcessStartInfo("mono", string.Join(" ", new[]
         {
-            Path.Combine(Root, "001_TorladorMelbetroWeb/Site/bin/Torlador.Melbetro.Web.Site.exe"), $"--Url=http://127.0.0.1:{port}/"
+            Path.Combine(Root, "Torlador.Melbetro.Web/Site/bin/Torlador.Melbetro.Web.Site.exe"), $"--Url=http://127.0.0.1:{port}/"
         }.Concat(settings))) { RedirectStandardOutput = true, RedirectStandardError = true };
         _site = Process.Start(start);
         _site.OutputDataReceived += (s, e) => { lock (_log) File.AppendAllText(_log, e.Data + "\n"); };

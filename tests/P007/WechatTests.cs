@@ -28,7 +28,7 @@ public sealed class P007Site : P001Site, IDisposable
 
     public P007Site()
     {
-        var settings = XDocument.Load(Path.Combine(Root, "001_TorladorMelbetroWeb/Site/Web.config")).Descendants("appSettings").Elements("add")
+        var settings = XDocument.Load(Path.Combine(Root, "Torlador.Melbetro.Web/Site/Web.config")).Descendants("appSettings").Elements("add")
             .ToDictionary(e => (string)e.Attribute("key"), e => (string)e.Attribute("value"));
         WechatHost = settings["Wechat:ApiHost"];
         if (!Answers())
@@ -174,7 +174,7 @@ public class WechatTests : IClassFixture<P007Site>
         {
             var url = _site.WxApp($"WxApp/GetWxAppCode?merchId={merchId}&page=pages/p007/index&param=id7&color=red").GetProperty("data").GetProperty("imgUrl").GetString();
             Assert.StartsWith($"/upload/wxappcode/{merchId}/", url);
-            var file = Path.Combine(_site.Root, "001_TorladorMelbetroWeb/Site", url.TrimStart('/'));
+            var file = Path.Combine(_site.Root, "Torlador.Melbetro.Web/Site", url.TrimStart('/'));
             try
             {
                 Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
