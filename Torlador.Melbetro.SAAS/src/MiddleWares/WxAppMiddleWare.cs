@@ -45,7 +45,7 @@ namespace Torlador.Melbetro.SAAS.MiddleWares
                 return;
             }
 
-            object notCheckAuth = false;
+            object _nca = false;
             if (!context.Items.ContainsKey("_not_check_auth"))
             {
                 await context.ResponseDataAsync(
@@ -56,8 +56,8 @@ namespace Torlador.Melbetro.SAAS.MiddleWares
                     }));
                 return;
             }
-            context.Items.TryGetValue("_not_check_auth", out notCheckAuth);
-            if ((bool)notCheckAuth)
+            context.Items.TryGetValue("_not_check_auth", out _nca);
+            if ((bool)_nca)
             {
                 await this._next.Invoke(context);
                 return;

@@ -27,11 +27,11 @@ namespace Torlador.Melbetro.SAAS.SDKServices
         /// <returns></returns>
         public virtual IUnionApp CheckUnionAppAuthorization(IAuthorizationInfo auth)
         {
-            var clientTypeName = "Torlador.SDK.Admin.Client";
-            var clientType = GetClientType(clientTypeName);
-            if (clientType == null)
+            var clientType = "Torlador.SDK.Admin.Client";
+            var ClientType = GetClientType(clientType);
+            if (ClientType == null)
             {
-                throw new Exception("客户端类型" + clientTypeName + "未注册");
+                throw new Exception("客户端类型" + clientType + "未注册");
             }
             if (auth == null)
             {
@@ -43,11 +43,11 @@ namespace Torlador.Melbetro.SAAS.SDKServices
             }
             // The calling service's full type name is sent along with the code so the SDK knows
             // who is asking.
-            var re = this.InvokeSDKMethod<object>(clientType, "CheckUnionAppAuthorization", new object[] { auth.Code, this.GetType().FullName });
+            var re = this.InvokeSDKMethod<object>(ClientType, "CheckUnionAppAuthorization", new object[] { auth.Code, this.GetType().FullName });
             if (!re.Success)
             {
                 // Single quotes in the message are doubled before logging.
-                this.LogError(ResultCode.SDKClientInvokeMethodReturnFailed, clientType.FullName, "CheckUnionAppAuthorization", this.GetType().FullName, re.Message.Replace("'", "''"));
+                this.LogError(ResultCode.SDKClientInvokeMethodReturnFailed, ClientType.FullName, "CheckUnionAppAuthorization", this.GetType().FullName, re.Message.Replace("'", "''"));
                 return null;
             }
 

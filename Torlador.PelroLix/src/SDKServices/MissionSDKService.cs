@@ -77,7 +77,9 @@ namespace Torlador.PelroLix.SDKServices
 
             // On success a null Result is still passed to CloneObject; there is no null check as
             // in the job methods.
-            return this.CloneObject(result.Result, new UnionAppInfo() as IClientApp);
+            var adminUser = this.CloneObject(result.Result, new UnionAppInfo() as IClientApp);
+
+            return adminUser;
         }
 
         /// <summary>
