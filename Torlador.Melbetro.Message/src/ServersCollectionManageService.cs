@@ -322,8 +322,7 @@ namespace Torlador.Melbetro.Message
             {
                 // This returns null both when the server is unknown and when the server has no
                 // channel with this name.
-                var channel = serverCMS.GetClientMessageChannel(channelName);
-                return channel;
+                return serverCMS.GetClientMessageChannel(channelName);
             }
             return null;
         }

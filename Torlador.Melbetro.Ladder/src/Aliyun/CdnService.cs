@@ -110,10 +110,10 @@ namespace Torlador.Melbetro.Ladder.Aliyun
             // String to sign is METHOD&%2F&encoded-query; the whole query is encoded a second
             // time, so '=' becomes %3D.
             string stringToSign = $"{method.ToString().ToUpper()}&{PercentEncode("/")}&{PercentEncode(canonicalQuery)}";
-            var encodedKey = new HMACSHA1();
+            var hmac = new HMACSHA1();
             // The HMAC key is the secret followed by '&'. A secret "abc" gives the key "abc&".
-            encodedKey.Key = System.Text.Encoding.UTF8.GetBytes(AccessKeySecret + "&");
-            var hmacsha1Str = Convert.ToBase64String(encodedKey.ComputeHash(System.Text.Encoding.UTF8.GetBytes(stringToSign)));
+            hmac.Key = System.Text.Encoding.UTF8.GetBytes(AccessKeySecret + "&");
+            var hmacsha1Str = Convert.ToBase64String(hmac.ComputeHash(System.Text.Encoding.UTF8.GetBytes(stringToSign)));
             // Added after hashing so that the signature is not part of the signed string.
             dic.Add("signature", hmacsha1Str);
             return dic;

@@ -70,10 +70,10 @@ namespace Torlador.Melbetro.SAAS.SDKServices
                 case ScheduleType.固定时间:
                     // Overloads are picked by exact parameter types; if the SDK signature changes,
                     // GetMethod returns null.
-                    var setJob_cron = clientType.GetMethod("SetJobSchedule", new Type[] {
+                    var setJob_interval = clientType.GetMethod("SetJobSchedule", new Type[] {
                         typeof(string),typeof(long) ,typeof(long),typeof(long) });
                     
-                    var intervalResult = InvokeSDKMethod<object>(clientType, setJob_cron, new object[] { key, schedule.Interval, schedule.StartTime, schedule.EndTime });
+                    var intervalResult = InvokeSDKMethod<object>(clientType, setJob_interval, new object[] { key, schedule.Interval, schedule.StartTime, schedule.EndTime });
                     if (!intervalResult.Success)
                     {
                         return null;

@@ -142,28 +142,28 @@ namespace Torlador.Melbetro.WebApi.Extensions{
                 Console.WriteLine($"{DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss fff")}【Error】【Http Request Extension】GetRequestData Error:{ex}");
             }
 
-            var postData2 = new JsonObject();
+            var postData = new JsonObject();
             foreach (var item in request.RouteValues)
             {
-                postData2.Add(item.Key, item.Value);
+                postData.Add(item.Key, item.Value);
             }
 
             if (request.Method != "GET" && request.ContentType != null && request.HasFormContentType && request.Form != null)
             {
                 foreach (var item in request.Form)
                 {
-                    postData2.Add(item.Key, item.Value);
+                    postData.Add(item.Key, item.Value);
                 }
                 foreach (var file in request.Form.Files)
                 {
-                    postData2.Add(file.Name, $"Here is a file ,name:{file.Name},fileName:{file.FileName},size:{file.Length}");
+                    postData.Add(file.Name, $"Here is a file ,name:{file.Name},fileName:{file.FileName},size:{file.Length}");
                 }
             }
             if (request.Query != null && request.Query.Count > 0)
             {
                 foreach (var item in request.Query)
                 {
-                    postData2.Add(item.Key, item.Value);
+                    postData.Add(item.Key, item.Value);
                 }
             }
 
@@ -171,14 +171,14 @@ namespace Torlador.Melbetro.WebApi.Extensions{
             {
                 try
                 {
-                    request.HttpContext.Items.TryAdd("___req_data", postData2);
+                    request.HttpContext.Items.TryAdd("___req_data", postData);
                 }
                 catch (System.Exception ex)
                 {
                     Console.WriteLine($"{DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss fff")}【Error】【Http Request Extension】GetRequestData Error:{ex}");
                 }
             }
-            return postData2;
+            return postData;
         }
 
         /// <summary>

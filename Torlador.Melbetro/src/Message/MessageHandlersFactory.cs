@@ -127,12 +127,12 @@ namespace Torlador.Melbetro.Message {
             // HostType is tested as flags, so a handler marked for both Client and Server passes
             // either check.
             if (messageApplication.Type == ApplicationType.Client && (handler.HostType & HostType.Client) == 0) {
-                IMessageHandleResult item = new MessageHandleResult(messageEntity.ContentType, success: false, $"HostType不匹配，宿主程序类型:{messageApplication.Type},处理程序({handler.GetType().FullName})类型:{handler.HostType}", null);
-                return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(item, hangup: false);
+                IMessageHandleResult hostMismatchResult = new MessageHandleResult(messageEntity.ContentType, success: false, $"HostType不匹配，宿主程序类型:{messageApplication.Type},处理程序({handler.GetType().FullName})类型:{handler.HostType}", null);
+                return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(hostMismatchResult, hangup: false);
             }
             if (messageApplication.Type == ApplicationType.Server && (handler.HostType & HostType.Server) == 0) {
-                IMessageHandleResult item = new MessageHandleResult(messageEntity.ContentType, success: false, $"HostType不匹配，宿主程序类型:{messageApplication.Type},处理程序({handler.GetType().FullName})类型:{handler.HostType}", null);
-                return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(item, hangup: false);
+                IMessageHandleResult hostMismatchResult = new MessageHandleResult(messageEntity.ContentType, success: false, $"HostType不匹配，宿主程序类型:{messageApplication.Type},处理程序({handler.GetType().FullName})类型:{handler.HostType}", null);
+                return new Torlador.Melbetro.Factory.InnerServiceExecuteResult<IMessageHandleResult>(hostMismatchResult, hangup: false);
             }
             // Message type names are compared without regard to case.
             if (messageEntity.ContentType.ToLower() == handler.MessageTypeFullName.ToLower()) {
