@@ -248,7 +248,7 @@ namespace Torlador.Melbetro.DBServices
 
         /// <summary>
         /// Builds a single CREATE TABLE statement, preceded by DROP TABLE when the mode is
-        /// DropAndCreate. The table name is prefix + schema name + suffix, for example "t_" +
+        /// Drop. The table name is prefix + schema name + suffix, for example "t_" +
         /// "User" + "_bak" gives [t_User_bak].
         /// </summary>
         public override string[] GetInitialTableSql(TableSchema tableSchema, string tableNamePrefix, string tableNameSuffix, TableExistOperationType drop, DbObjectType type = DbObjectType.Table)
@@ -482,7 +482,7 @@ namespace Torlador.Melbetro.DBServices
             {
                 throw new ArgumentNullException("baseTable");
             }
-            // When the view already exists and the mode is None, no SQL is returned and the
+            // When the view already exists and the mode is Return, no SQL is returned and the
             // existing view is left as it is.
             TableSchema[] dbTableSchemas = GetDbTableSchemas(baseTable.Table.Name);
             bool keepExisting = dbTableSchemas.Length != 0 && opType == TableExistOperationType.Return;
@@ -522,7 +522,7 @@ namespace Torlador.Melbetro.DBServices
                 bool replaceView = opType == TableExistOperationType.Drop || opType == TableExistOperationType.AlterAndDropColumn || opType == TableExistOperationType.Alter;
                 if (replaceView)
                 {
-                    // DropAndCreate, DropAndUpdate and Update all replace the view. The view name
+                    // Drop, AlterAndDropColumn and Alter all replace the view. The view name
                     // takes the prefix but no suffix.
                     sql.AppendFormat("drop VIEW if EXISTS  {0}; ", tableNamePrefix + baseTable.Table.Name);
                 }
@@ -557,7 +557,7 @@ namespace Torlador.Melbetro.DBServices
                 throw new ArgumentNullException("tableSchema");
             }
             TableSchema[] dbTableSchemas = GetDbTableSchemas(tableSchema.Table.Name);
-            // When the view already exists and the mode is None, no SQL is returned.
+            // When the view already exists and the mode is Return, no SQL is returned.
             bool keepExisting = dbTableSchemas.Length != 0 && opType == TableExistOperationType.Return;
             string[] result;
             if (keepExisting)
@@ -598,7 +598,7 @@ namespace Torlador.Melbetro.DBServices
                             if (!onPropertyMissing)
                             {
                                 FieldMode fieldMode = viewField.FieldMode;
-                                // This branch covers Text and Extension modes and any lower mode
+                                // This branch covers the Text and Merge modes and any lower mode
                                 // value. These modes join through the ForeignerKeyAttribute on the
                                 // left model's property.
                                 if (fieldMode <= FieldMode.Merge)
@@ -656,7 +656,7 @@ namespace Torlador.Melbetro.DBServices
                                         sbJoin.Append($" {joinName} {refTableName} as {((char)aliasCode)} on A.{onField} {onOpName} {((char)aliasCode)}.{fkKeyField}");
                                     }
                                     // In Text mode the column comes from the foreign key's
-                                    // TextColumn. In Extension mode it comes from FromField, which
+                                    // TextColumn. In Merge mode it comes from FromField, which
                                     // must exist on the referenced model.
                                     bool textMode = viewField.FieldMode == FieldMode.Text;
                                     if (textMode)
@@ -679,7 +679,7 @@ namespace Torlador.Melbetro.DBServices
                                 }
                                 else
                                 {
-                                    // Fields mode joins a separate model. The model GUID is
+                                    // Extend mode joins a separate model. The model GUID is
                                     // combined with OnField in the key, so the same OnField can
                                     // join different models under different aliases.
                                     bool extendMode = fieldMode == FieldMode.Extend;

@@ -196,8 +196,8 @@ namespace Torlador.Melbetro.Ladder.Wechat
         public string GetRefundSign(Dictionary<string, string> param)
         {
             StringBuilder sb = new StringBuilder();
-            // Keys are sorted in ordinal order and joined as k=v&, with key=PayKey added last,
-            // then hashed with MD5 and upper-cased. Example: appid=a&mch_id=m&...&key=K.
+            // Keys are sorted (ArrayList.Sort: the current culture's string order) and joined as k=v&,
+            // with key=PayKey added last, then hashed with MD5 and upper-cased. Example: appid=a&mch_id=m&...&key=K.
             ArrayList akeys = new ArrayList(param.Keys);
             akeys.Sort();
             foreach (object k in akeys)
