@@ -1,5 +1,7 @@
+using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.WebApi.Action;
+using Torlador.Melbetro.WebApi.Core;
 using System;
 
 namespace Torlador.Melbetro.WebApi
@@ -66,7 +68,9 @@ namespace Torlador.Melbetro.WebApi
             if (string.IsNullOrEmpty(authorizationStr))
                 return false;
 
-            return true;
+            // the caller's app is the clientId of its authorization data, as GetClientId reads it
+            var auth = ServicesContainer.GetService<IAuthorizationCodeService>(null)?.Decrypt(authorizationStr);
+            return auth != null && auth.ContainsKey("clientid") && auth.Get<string>("clientid") == this.UnionAppId;
         }
 
         public bool ValidateIp(string ip)

@@ -20,6 +20,10 @@ public class P023TestController : Controller
     [ApiServiceIpBind(true, "10.0.0.1")]
     [HttpGetService("仅限10.0.0.1", ApiLogStatus.Disable)]
     public object FromTen() => "ran";
+
+    [ApiServiceIpBind("p023app", true, "%")]
+    [HttpGetService("仅限应用p023app", ApiLogStatus.Disable)]
+    public object FromApp() => "ran";
 }
 
 [Collection(P013App.Name)]
@@ -46,5 +50,12 @@ public class RequestChecksTests : IClassFixture<P009Server>
         result = _server.Get("P023Test/FromTen");
         Assert.False(result.GetProperty("success").GetBoolean());
         Assert.Equal("W1006", result.GetProperty("code").GetString());
+
+        // an action bound to an app refuses a caller whose authorization names no app
+        request = new HttpRequestMessage(HttpMethod.Get, "P023Test/FromApp");
+        request.Headers.Add("X-Requested-With", "XMLHttpRequest");
+        request.Headers.TryAddWithoutValidation("Authorization", "p023-code");
+        result = JsonDocument.Parse(_server.Client.Send(request).Content.ReadAsStringAsync().Result).RootElement;
+        Assert.Equal("W6003", result.GetProperty("code").GetString());
     }
 }

@@ -535,7 +535,7 @@ namespace Torlador.Melbetro.WebApi.Extensions{
             }
             // 获取当前授权码解析
             var validator = ServicesContainer.GetService<IAuthorizationCodeService>();
-            return validator.Decrypt(code);
+            return validator?.Decrypt(code);
         }
 
         /// <summary>
