@@ -73,6 +73,22 @@ public class AccountTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void TheAdminApiAndTheTestActionAskForASession()
+    {
+        // a client that has signed in nowhere (the server's client keeps the session cookies of the other tests)
+        var anonymous = new HttpClient(new HttpClientHandler { UseCookies = false }) { BaseAddress = _server.Client.BaseAddress };
+        string Code(HttpMethod method, string url)
+        {
+            var request = new HttpRequestMessage(method, url);
+            request.Headers.Add("X-Requested-With", "XMLHttpRequest");
+            return JsonDocument.Parse(anonymous.Send(request).Content.ReadAsStringAsync().Result).RootElement.GetProperty("code").GetString();
+        }
+
+        Assert.Equal("W2112", Code(HttpMethod.Post, "account/Admin/Save/p010"));
+        Assert.Equal("W2112", Code(HttpMethod.Get, "Account/Test"));
+    }
+
+    [Fact]
     public void APasswordWithTheImageCaptchaSignsInAndAWrongOneDoesNot()
     {
         var name = Unique("u");

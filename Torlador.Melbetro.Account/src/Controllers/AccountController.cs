@@ -8,6 +8,7 @@ using Torlador.Melbetro.Account.Session;
 using Torlador.Melbetro.Cache;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Core.Message;
+using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.WebApi;
@@ -373,6 +374,11 @@ namespace Torlador.Melbetro.Account.Controllers
             }
             AccountAppAuth auth = GetObject<AccountAppAuth>(session.OpenId);
 
+            // 验证发送到该邮箱的验证码
+            var captchaEntity = GetObject<AccountCaptcha>(p => p.User == email && p.UnionAppId == app.AppId && p.ExpiredTime > DateTime.Now.ToLongTimeStamp());
+            if (captchaEntity == null || !GetService<IAccountService>().CheckCaptcha(captchaEntity, code, true))
+                return LogError(ResultCode.CaptchaCodeCheckFailed, GetClientIp());
+
             Models.Account account = GetObject<Models.Account>(auth.AccountId);
             account.Email = email;
             account.SetState(ObjectStateType.Modify);
@@ -411,6 +417,10 @@ namespace Torlador.Melbetro.Account.Controllers
             {
                 return LogError(ResultCode.CurrentAppNoAuth, "UnionAppId:" + app.AppId);
             }
+            // 验证发送到该手机号码的短信验证码
+            var captchaEntity = GetObject<AccountCaptcha>(p => p.User == telephoneNo && p.UnionAppId == app.AppId && p.ExpiredTime > DateTime.Now.ToLongTimeStamp());
+            if (captchaEntity == null || !GetService<IAccountService>().CheckCaptcha(captchaEntity, code, true))
+                return LogError(ResultCode.CaptchaCodeCheckFailed, GetClientIp());
             Models.Account account = GetObject<Models.Account>(auth.AccountId);
             account.Telephone = telephoneNo;
             account.SetState(ObjectStateType.Modify);

@@ -14,6 +14,7 @@ namespace Torlador.Melbetro.Account.Controllers
     /// 账户管理API
     /// </summary>
     [ControllerRoute("account", "账户管理API")]
+    [ControllerApiAccessLevel(ApiAccessLevel.Admin)]
     public class AdminController : BizController<RequestTerminal>
     {
         protected override IDBSession DbSession => Config.GetConfig().DbSession;

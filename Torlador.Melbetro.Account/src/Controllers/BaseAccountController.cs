@@ -68,7 +68,7 @@ namespace Torlador.Melbetro.Account.Controllers
         /// 消核验接口是否正常工作的示例
         /// </summary>
         /// <param name="adapterService">客户端适配器服务</param>
-        [HttpGetService("核验接口是否正常工作的示例")]
+        [HttpGetService("核验接口是否正常工作的示例", ApiLogStatus.Enable, TokenCheckType.AlwaysCheck, AuthorizationCheckType.CheckAll, PermissionCheckType.AlwaysCheck)]
         public async Task<object> Test([Service] IAccountAdapterService adapterService)
         {
             var adminAccount = GetObject<Models.Account>(p => p.LoginName == "admin");
