@@ -11,6 +11,14 @@ namespace Torlador.Melbetro.Web.Authorization
 {
 	public class AuthenticationHandler
 	{
+		/// <summary>
+		/// The stored password of the user that the digest is checked against; null signs no one in.
+		/// </summary>
+		protected virtual string GetPassword(string userName)
+		{
+			return null;
+		}
+
 		protected void SendAsync()
 		{
 			HttpContext context = HttpContext.Current;
@@ -27,13 +35,13 @@ namespace Torlador.Melbetro.Web.Authorization
 					Header fullHeader = new Header(authHeader, httpRequest.HttpMethod);
 					if (NonceHelper.IsValid(fullHeader.Nonce, fullHeader.NounceCounter))
 					{
-						string user = fullHeader.UserName;
+						string password = GetPassword(fullHeader.UserName);
 
-						string ha1 = String.Format("{0}:{1}:{2}", fullHeader.UserName, fullHeader.Realm, user).ToMD5Hash();
+						string ha1 = String.Format("{0}:{1}:{2}", fullHeader.UserName, fullHeader.Realm, password).ToMD5Hash();
 						string ha2 = String.Format("{0}:{1}", fullHeader.Method, fullHeader.Uri).ToMD5Hash();
 						string fullHash = String.Format("{0}:{1}:{2}:{3}:{4}:{5}", ha1, fullHeader.Nonce, fullHeader.NounceCounter, fullHeader.Cnonce, "auth", ha2).ToMD5Hash();
 
-						if (String.CompareOrdinal(fullHeader.Response, fullHash) == 0)
+						if (password != null && String.CompareOrdinal(fullHeader.Response, fullHash) == 0)
 						{
 						// Sign the current user in!
 							var claims = new List<Claim> { 
