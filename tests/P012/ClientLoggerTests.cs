@@ -93,6 +93,23 @@ public class ClientLoggerTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void ALogKeepsNoCredentialOfItsRequest()
+    {
+        var message = NewMessage();
+        var request = new HttpRequestMessage(HttpMethod.Post, "ClientLog/Log?___api=PageLog")
+        {
+            Content = new FormUrlEncodedContent(new Dictionary<string, string> { ["pageLogType"] = "Error", ["user"] = "p012",
+                ["logTime"] = "1760000000000", ["logData[0][message]"] = message, ["logData[0][type]"] = "Error" })
+        };
+        request.Headers.TryAddWithoutValidation("Authorization", "p012-credential");
+        Assert.True(_server.Client.Send(request).IsSuccessStatusCode);
+
+        var authorization = WaitFor(message).Authorization;
+        Assert.False(string.IsNullOrEmpty(authorization));
+        Assert.DoesNotContain("p012-credential", authorization);
+    }
+
+    [Fact]
     public void APageTimingIsSavedWithItsRequestAndBlankScreenTimes()
     {
         var user = NewMessage();
