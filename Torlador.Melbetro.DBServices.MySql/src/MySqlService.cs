@@ -151,7 +151,7 @@ namespace Torlador.Melbetro.DBServices
 
         public override string GetConnectionString()
         {
-            return $"server={_server};port={_port};user id={_user}; password={_password}; database={_dbName}; Charset=utf8mb4;pooling=true;SslMode=None;Allow User Variables=True;Allow Zero Datetime={this.AllowZeroDatetime}";
+            return $"server={_server};port={_port};user id={_user}; password={_password}; database={_dbName}; Charset=utf8mb4;pooling=true;SslMode=Preferred;Allow User Variables=True;Allow Zero Datetime={this.AllowZeroDatetime}";
         }
 
         public override string GetHost()
