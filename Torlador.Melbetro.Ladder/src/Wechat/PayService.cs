@@ -293,10 +293,10 @@ namespace Torlador.Melbetro.Ladder.Wechat
                 throw new Exception("总退款金额不得大于订单总金额");//减少请求数据
             }
          
-            // Only one refund record per trade number is looked up. When one exists, it is sent
+            // The refund record is looked up by its refund number. When one exists, it is sent
             // again unchanged, with its stored OutRefundNo, RefundFee and nonce, and the new
-            // outRefundNo, refundFee and reason are not used.
-            RefundInfo refundinfo = ladderDbSessioin.GetRefundInfoByTradeNo(payinfo.OutTradeNo);
+            // refundFee and reason are not used.
+            RefundInfo refundinfo = ladderDbSessioin.GetRefundInfo(outRefundNo);
             if (refundinfo == null)
             {
                 //创建

@@ -443,9 +443,9 @@ namespace Torlador.Hermes.Wechat.Services
                 throw new Exception("总退款金额不得大于订单总金额");
             }
 
-            // Only one refund record is kept per trade number; when one exists, a new call resends
-            // that record and ignores outRefundNo, reason and notifyUrl.
-            var _refundInfo = _wxStorage.GetRefundInfoByTradeNo(_orderInfo.OutTradeNo);
+            // The refund record is looked up by its refund number; when one exists, the call resends
+            // that record and ignores refundFee, reason and notifyUrl.
+            var _refundInfo = _wxStorage.GetRefundInfo(outRefundNo);
 
             if (_refundInfo == null)
             {
