@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Linq;
 using Tests.P013;
 using Torlador.Melbetro.Cache;
@@ -9,6 +10,7 @@ using Torlador.Melbetro.ORM.BizModel;
 using Torlador.Melbetro.ORM.Cache;
 using Torlador.Melbetro.ORM.ClassModel;
 using Torlador.Melbetro.ORM.DBSchema;
+using Torlador.Melbetro.ORM.Extensions;
 using Xunit;
 
 namespace Tests.P008;
@@ -35,6 +37,14 @@ public class P008Alias : BizObjectBase
 
     [StringType("code", "编号", 2, 50)]
     public string Number { get; set; }
+}
+
+/// <summary>a blob column named apart from its property</summary>
+[Table("P008备注", "p008_memo")]
+public class P008Memo : BizObjectBase
+{
+    [TextType("memo", "备注", 1)]
+    public string Note { get; set; }
 }
 
 [Collection(P013App.Name)]
@@ -96,5 +106,54 @@ public class OrmTests
         Assert.Equal("name", ((ITableField)right.Left.GetObject()).ColumnName);
         Assert.True(right.Op.Operator is OperatorType.Equal or OperatorType.Equals);
         Assert.Equal("a'b", right.Right.GetObject());
+
+        // a negated pattern or set test selects the rows that fail it
+        where = (ConditionExpression)ItemType().GetWhere(p => p.StockQty >= 2 && !p.Name.Contains("x"));
+        Assert.Equal(OperatorType.NotLike, ((ConditionExpression)where.Right).Op.Operator);
+        var names = new System.Collections.Generic.List<string> { "a", "b" };
+        where = (ConditionExpression)ItemType().GetWhere(p => p.StockQty >= 2 && !names.Contains(p.Name));
+        Assert.Equal(OperatorType.NotIn, ((ConditionExpression)where.Right).Op.Operator);
+    }
+
+    [Fact]
+    public void ARestoredTableWithABlobColumnBecomesBizJson()
+    {
+        ItemType();
+        var type = MyType.GetType<P008Memo>();
+        var table = new DataTable();
+        table.Columns.Add("memo", typeof(string));
+        table.Rows.Add("text");
+
+        var rows = table.RestoreColumnName(type.GetTableSchema()).ToBizJsonList(type, NameObfuscateType.None, type.GetTableField("Note"));
+
+        Assert.Single(rows);
+    }
+
+    [Fact]
+    public void AMyTypeWithoutOwnerHasNoOwnerUntilOneIsSet()
+    {
+        var type = (MyType<P008Item>)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(MyType<P008Item>));
+
+        Assert.Null(type.Owner);
+        type.SetOwner(typeof(P008Item));
+        Assert.Equal(typeof(P008Item), type.Owner);
+    }
+
+    [Fact]
+    public void ACacheRecordThatCannotBeReadIsNoSuccess()
+    {
+        var record = new DBMemoryCacheObject("p008-number");
+        record.SetData(5);
+        Assert.True(record.TryGetData<int>(out var number));
+        Assert.Equal(5, number);
+
+        record.DataStream = "not a serialized value";
+        Assert.False(record.TryGetData<int>(out _));
+    }
+
+    [Fact]
+    public void AButtonWithTheDefaultConfigMakesAValidCall()
+    {
+        Assert.DoesNotContain(",,", new ColumnViewFNButtonAttribute("'编辑'", "alert(1)").Code);
     }
 }

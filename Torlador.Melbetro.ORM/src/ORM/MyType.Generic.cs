@@ -42,8 +42,8 @@ namespace Torlador.Melbetro.ORM
         {
             get
             {
-                // When Owner is null, it is resolved from Text. Text itself reads Owner.FullName,
-                // so this path only works once an owner has been set.
+                // When Owner is null, it is resolved from Text. Text is the owner's full name, so
+                // with no owner set this finds none and Owner stays null.
                 if (_owner == null)
                 {
                     _owner = Type.GetType(Text, false, true);
@@ -122,7 +122,7 @@ namespace Torlador.Melbetro.ORM
         /// </summary>
         public string Text
         {
-            get { return Owner.FullName; }
+            get { return _owner?.FullName ?? ""; }
         }
 
         /// <summary>

@@ -286,6 +286,7 @@ namespace Torlador.Melbetro.ORM.Cache
                 data = default(T);
                 new ExceptionHook<MetaCodes>(MetaCodes.S6003, new string[] { DataType, type.FullName, type.Name, ex.ToString().Replace("'","''") })
                     .Submit(OperationType.CommitAndError, LogSource.System);
+                return false;
             }
             if (data == null)
                 new ExceptionHook<MetaCodes>(MetaCodes.S4003, new string[] { type.FullName, ObjectKey })

@@ -243,7 +243,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// </summary>
         /// <param name="tip"></param>
         /// <param name="exeCode"></param>
-        public ColumnViewFNButtonAttribute(string text, string exeCode, string config = null, string tip = "")
+        public ColumnViewFNButtonAttribute(string text, string exeCode, string config = "null", string tip = "")
             : base("button", text, "function(evt){" + exeCode + "}", "null", "null", config, tip)
         {
         }

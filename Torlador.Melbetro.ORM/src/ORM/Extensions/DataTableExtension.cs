@@ -183,7 +183,7 @@ public static class DataTableExtension
                     DataType = typeof(string)
                 });
             }
-            else if (field.DataType == BaseDataType.Text && !dt.Columns.Contains(field.ColumnName))
+            else if (field.DataType == BaseDataType.Text && !dt.Columns.Contains(field.ColumnName) && !dt.Columns.Contains(field.ColumnAlias))
             {
                 dt.Columns.Add(new DataColumn
                 {

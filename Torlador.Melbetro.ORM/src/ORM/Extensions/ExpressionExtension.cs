@@ -313,7 +313,16 @@ static class ExpressionExtension
     /// <returns></returns>
     static ICondition GetCondition(this UnaryExpression expression)
     { 
-        return expression.Operand.GetCondition("UnaryExpression");
+        var condition = expression.Operand.GetCondition("UnaryExpression");
+        // A negated pattern or set test, such as !x.Name.Contains("a"), becomes not like / not in.
+        if (expression.NodeType == ExpressionType.Not && condition is ConditionExpression test
+            && (test.Op.Operator == OperatorType.Like || test.Op.Operator == OperatorType.In))
+        {
+            var op = test.Op;
+            op.Operator = op.Operator == OperatorType.Like ? OperatorType.NotLike : OperatorType.NotIn;
+            return new ConditionExpression(test.Left, op, test.Right);
+        }
+        return condition;
     }
 
     /// <summary>
