@@ -84,7 +84,7 @@ namespace Torlador.Melbetro.WebApi
             if (obj.Count == 0)
                 return ErrorResult(MetaCodes.W3014, "record");
 
-            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType == null || p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute matched = null;
@@ -198,7 +198,7 @@ namespace Torlador.Melbetro.WebApi
             if (obj.Count == 0)
                 return ErrorResult(MetaCodes.W3014, "record");
 
-            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType == null || p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute matched = null;
@@ -295,7 +295,7 @@ namespace Torlador.Melbetro.WebApi
             if (table == null)
                 return ErrorResult(MetaCodes.S0211, page.ModelType);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType == null || p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute matched = null;
@@ -377,7 +377,7 @@ namespace Torlador.Melbetro.WebApi
             if (type == null)
                 return ErrorResult(MetaCodes.W1002, page.ModelType);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType == null || p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute matched = null;
@@ -449,7 +449,7 @@ namespace Torlador.Melbetro.WebApi
             if (type == null)
                 return ErrorResult(MetaCodes.W1002, page.ModelType);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType == null || p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute matched = null;
@@ -528,7 +528,7 @@ namespace Torlador.Melbetro.WebApi
             if (type == null)
                 return ErrorResult(MetaCodes.W1002, page.ModelType);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType == null || p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute matched = null;
@@ -621,7 +621,7 @@ namespace Torlador.Melbetro.WebApi
             if (type == null)
                 return ErrorResult(MetaCodes.W1002, page.ModelType);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType == null || p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute matched = null;
@@ -730,7 +730,7 @@ namespace Torlador.Melbetro.WebApi
             if (tableField == null)
                 return ErrorResult(MetaCodes.W3016, name);
 
-            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType.IsInstanceOfType(this));
+            CURDAttribute[] attrs = type.GetOwnerCustomerAttributes<CURDAttribute>(p => p.ControllerType == null || p.ControllerType.IsInstanceOfType(this));
             if (attrs.Count() > 0)
             {
                 CURDAttribute matched = null;

@@ -77,6 +77,17 @@ public class BizControllerTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void AModelThatOnlyAnyControllerMayReadIsNotSaved()
+    {
+        var pageNo = "v" + Random.Shared.Next(100000000, 999999999);
+        SavePage(_server, _token, ("pageNO", pageNo), ("pageClassName", "P009"), ("name", "p009"), ("modelType", "Torlador.Melbetro.ClientLogger.Models.PageViewLog"), ("enable", "true"));
+
+        var result = Send(_server, _token, HttpMethod.Post, "dev/Devops/Save/" + pageNo, new FormUrlEncodedContent(new Dictionary<string, string> { ["record[page]"] = "/p009" }));
+
+        Assert.Equal("W2007", result.GetProperty("code").GetString());
+    }
+
+    [Fact]
     public void DeleteOfAnUnknownKeyAnswersItsErrorCode()
     {
         var result = Send(_server, _token, HttpMethod.Delete, $"dev/Devops/Delete/{ModelPagesPageNo()}/{Guid.NewGuid()}");

@@ -9,6 +9,9 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Tests.P013;
 using Tests.P017;
+using Torlador.Melbetro.Cache;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Provider;
 using Torlador.Melbetro.WebApi;
 using Torlador.Melbetro.WebApi.Extensions;
 using Torlador.Melbetro.WebApi.Session;
@@ -47,6 +50,10 @@ public class P009TestController : Controller
     [ResponeCache(5)]
     [HttpGetService("计数", ApiLogStatus.Disable)]
     public object Counter() => new SuccessResult(Interlocked.Increment(ref _counter));
+
+    [ResponeCache("P009_CACHE", 5)]
+    [HttpGetService("计数(P009_CACHE)", ApiLogStatus.Disable)]
+    public object ChannelCounter() => new SuccessResult(Interlocked.Increment(ref _counter));
 }
 
 /// <summary>
@@ -183,6 +190,18 @@ public class WebApiTests : IClassFixture<P009Server>
 
         Assert.Equal(first, _server.Get("P009Test/Counter").GetProperty("data").GetInt32());
         Assert.Equal(first + 1, _server.Get("P009Test/Counter?other=1").GetProperty("data").GetInt32());
+    }
+
+    [Fact]
+    public void AResponseCachedInANamedChannelIsKeptAndReadThere()
+    {
+        var hub = ServicesContainer.GetService<ICacheChannelHubService>();
+        if (hub.GetCacheChannel("P009_CACHE") == null) hub.AddCacheChannel("P009_CACHE", new MemoryCacheProvider<CacheObject>(), "P009");
+
+        var first = _server.Get("P009Test/ChannelCounter").GetProperty("data").GetInt32();
+
+        Assert.Equal(first, _server.Get("P009Test/ChannelCounter").GetProperty("data").GetInt32());
+        Assert.NotEmpty(hub.GetCacheChannel("P009_CACHE").CacheProvider.GetList("P009_CACHE"));
     }
 }
 

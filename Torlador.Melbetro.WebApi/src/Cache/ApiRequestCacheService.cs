@@ -49,7 +49,7 @@ namespace Torlador.Melbetro.WebApi.Cache
             {
                 throw new System.Exception("缓存通道" + channelName + "不存在");
             }
-            return this.GetData<IResponseResult>(key);
+            return base.GetService<ICacheChannelHubService>().GetCacheChannel(channelName).CacheProvider.GetData<IResponseResult>(channelName, key);
 
         }
 
@@ -67,7 +67,7 @@ namespace Torlador.Melbetro.WebApi.Cache
             }
             // The lifetime is given in whole minutes, so 5 means 5 minutes; 0 gives a zero
             // TimeSpan.
-            this.PutData<IResponseResult>(key, responseData, new TimeSpan(0, minutes, 0));
+            base.GetService<ICacheChannelHubService>().GetCacheChannel(channelName).CacheProvider.PutData<IResponseResult>(channelName, key, responseData, new TimeSpan(0, minutes, 0));
 
         }
 

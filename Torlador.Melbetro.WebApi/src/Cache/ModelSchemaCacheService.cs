@@ -436,6 +436,13 @@ namespace Torlador.Melbetro.WebApi.Cache
                 bool isFormHidden = propview != null && ((propview.Flag & ViewFlag.HiddenOnDetail) == ViewFlag.HiddenOnDetail);
                 bool isGridColumnHidden = propview != null && ((propview.Flag & ViewFlag.HiddenOnList) == ViewFlag.HiddenOnList);
 
+                // Fresh objects for each property; the form and grid entries are still filled even
+                // when they are not added to their lists, so the code below can set them without
+                // extra checks.
+                formfield = new JsonObject();
+                griditem = new JsonObject();
+                fieldItem = new JsonObject();
+
                 // The table field supplies the caption, column index, length, data type and the
                 // four name codes for this property.
                 tabfield = mytype.GetTableField(item.Name);
@@ -484,7 +491,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                         case TypeCode.Single:
                             if (item.PropertyType.IsEnum)
                             {
-                                switch (tabfield.DataType)
+                                switch (tabfield?.DataType)
                                 {
                                     case BaseDataType.Int:
                                     case BaseDataType.Numeric:
@@ -513,10 +520,10 @@ namespace Torlador.Melbetro.WebApi.Cache
                             break;
                         default:
                             formfield.Set("xtype", "text");
-                            formfield.Set("maxlength", tabfield.Length);
+                            formfield.Set("maxlength", tabfield?.Length);
                             if (propertyValueRule != null)
                             {
-                                formfield.Set("maxlength", propertyValueRule.Max < tabfield.Length ? propertyValueRule.Max : tabfield.Length);
+                                formfield.Set("maxlength", propertyValueRule.Max < tabfield?.Length ? propertyValueRule.Max : tabfield?.Length);
                                 formfield.Set("pattern", propertyValueRule.RegularExpress);
                                 formfield.Set("TrimType", propertyValueRule.TrimType.ToString());
                             }
@@ -535,22 +542,15 @@ namespace Torlador.Melbetro.WebApi.Cache
                 string column_xtype = "";
                 string column_xtype_align = "";
 
-                // Fresh objects for each property; the form and grid entries are still filled even
-                // when they are not added to their lists, so the code below can set them without
-                // extra checks.
-                formfield = new JsonObject();
-                griditem = new JsonObject();
-                fieldItem = new JsonObject();
-
                 // Every property that is not secret gets a "fields" entry; its Name and codes form
                 // the mapping used by GetSchemaInfo.
                 _fields.Add(fieldItem);
                 
                 fieldItem.Set("Name", item.Name);
-                fieldItem.Set("HashCode", tabfield.HashCode);
-                fieldItem.Set("ShortCode", tabfield.ShortCode);
-                fieldItem.Set("IndexCode", tabfield.IndexCode);
-                fieldItem.Set("DynamicCode", tabfield.DynamicCode);
+                fieldItem.Set("HashCode", tabfield?.HashCode);
+                fieldItem.Set("ShortCode", tabfield?.ShortCode);
+                fieldItem.Set("IndexCode", tabfield?.IndexCode);
+                fieldItem.Set("DynamicCode", tabfield?.DynamicCode);
                 fieldItem.Set("ValueType", item.PropertyType.FullName);
                 fieldItem.Set("Editable", isEditable);
                 fieldItem.Set("Readable", isReadable);
@@ -561,10 +561,10 @@ namespace Torlador.Melbetro.WebApi.Cache
                 {
                     _formFields.Add(formfield);
                     formfield.Set("name", item.Name);
-                    formfield.Set("hashcode", tabfield.HashCode);
-                    formfield.Set("shortcode", tabfield.ShortCode);
-                    formfield.Set("indexcode", tabfield.IndexCode);
-                    formfield.Set("dynamiccode", tabfield.DynamicCode);
+                    formfield.Set("hashcode", tabfield?.HashCode);
+                    formfield.Set("shortcode", tabfield?.ShortCode);
+                    formfield.Set("indexcode", tabfield?.IndexCode);
+                    formfield.Set("dynamiccode", tabfield?.DynamicCode);
                     formfield.Set("editable", isEditable);
                     formfield.Set("readable", isReadable);
                     // "readonly" is always the opposite of "editable".
@@ -575,10 +575,10 @@ namespace Torlador.Melbetro.WebApi.Cache
                 {
                     _gridColumns.Add(griditem);
                     griditem.Set("name", item.Name);
-                    griditem.Set("hashcode", tabfield.HashCode);
-                    griditem.Set("shortcode", tabfield.ShortCode);
-                    griditem.Set("indexcode", tabfield.IndexCode);
-                    griditem.Set("dynamiccode", tabfield.DynamicCode);
+                    griditem.Set("hashcode", tabfield?.HashCode);
+                    griditem.Set("shortcode", tabfield?.ShortCode);
+                    griditem.Set("indexcode", tabfield?.IndexCode);
+                    griditem.Set("dynamiccode", tabfield?.DynamicCode);
                     griditem.Set("editable", isEditable);
                     griditem.Set("readable", isReadable);
                     griditem.Set("sortable", false);
