@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
 using System.Threading;
 using MySql.Data.MySqlClient;
 using Tests.P009;
@@ -65,12 +67,19 @@ public class LoggerTests : IClassFixture<P009Server>
     public void AnApiRequestIsSavedWithItsResponse()
     {
         var marker = NewMarker();
-        Assert.Equal(5, _server.Get($"P009Test/Count?count=5&m={marker}").GetProperty("data").GetInt32());
+        var request = new HttpRequestMessage(HttpMethod.Get, $"P009Test/Count?count=5&m={marker}");
+        request.Headers.Add("X-Requested-With", "XMLHttpRequest");
+        request.Headers.TryAddWithoutValidation("Authorization", "p016-credential");
+        var answer = JsonDocument.Parse(_server.Client.Send(request).Content.ReadAsStringAsync().Result).RootElement;
+        Assert.Equal(5, answer.GetProperty("data").GetInt32());
 
         for (var i = 0; i < 50 && MyType.GetObjects<ApiLog>(Session, null, p => p.URL.Contains(marker)).Length == 0; i++) Thread.Sleep(100);
         var log = MyType.GetObjects<ApiLog>(Session, null, p => p.URL.Contains(marker)).Single();
         Assert.Equal("GET", log.Method);
         Assert.Matches("\"data\":\\s*5", log.ResponseData);
+        // the request's credential is not kept, only a hash that tells callers apart
+        Assert.False(string.IsNullOrEmpty(log.Authorization));
+        Assert.DoesNotContain("p016-credential", log.Authorization);
     }
 
     [Fact]

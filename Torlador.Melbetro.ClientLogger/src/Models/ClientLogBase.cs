@@ -218,7 +218,8 @@ public abstract class ClientLogBase : BizObjectBase, IClientLogData
             Origin = info.Origin;
             URL = info.Referer;
             SessionId = info.SessionId;
-            // Only a hash of the authorization is kept: the log tells callers apart without holding a reusable credential.
+            // Only a hash of the authorization is kept: the log tells callers apart without holding a
+            // reusable credential.
             Authorization = string.IsNullOrEmpty(info.Authorization) ? info.Authorization : StringHelper.GetXxHash3(info.Authorization).ToString("x");
             UserAgent = info.UserAgent;
             Method = info.Method;

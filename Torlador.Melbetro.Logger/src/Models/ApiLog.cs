@@ -256,7 +256,9 @@ public class ApiLog:BizObjectBase
         Origin = info.Origin;
         Referer = info.Referer;
         SessionId = info.SessionId;
-        Authorization = info.Authorization;
+        // Only a hash of the authorization is kept: the log tells callers apart without holding a reusable
+        // credential.
+        Authorization = string.IsNullOrEmpty(info.Authorization) ? info.Authorization : StringHelper.GetXxHash3(info.Authorization).ToString("x");
         URL = info.URL;
         UserAgent = info.UserAgent;
         Remark = info.RemoteHostName;
