@@ -294,8 +294,8 @@ namespace Torlador.Melbetro.Ladder.Wechat
             }
          
             // The refund record is looked up by its refund number. When one exists, it is sent
-            // again unchanged, with its stored OutRefundNo, RefundFee and nonce, and the new
-            // refundFee and reason are not used.
+            // again unchanged, with its stored RefundFee, reason and nonce; refundFee still goes
+            // into TotalRefundFee.
             RefundInfo refundinfo = ladderDbSessioin.GetRefundInfo(outRefundNo);
             if (refundinfo == null)
             {

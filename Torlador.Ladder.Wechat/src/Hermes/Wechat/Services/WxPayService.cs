@@ -444,7 +444,7 @@ namespace Torlador.Hermes.Wechat.Services
             }
 
             // The refund record is looked up by its refund number; when one exists, the call resends
-            // that record and ignores refundFee, reason and notifyUrl.
+            // that record with its stored fee, reason and notifyUrl; refundFee still goes into TotalRefundFee.
             var _refundInfo = _wxStorage.GetRefundInfo(outRefundNo);
 
             if (_refundInfo == null)
