@@ -113,6 +113,8 @@ public class OrmTests
         var names = new System.Collections.Generic.List<string> { "a", "b" };
         where = (ConditionExpression)ItemType().GetWhere(p => p.StockQty >= 2 && !names.Contains(p.Name));
         Assert.Equal(OperatorType.NotIn, ((ConditionExpression)where.Right).Op.Operator);
+        where = (ConditionExpression)ItemType().GetWhere(p => p.Name == "a" && !(p.StockQty > 2));
+        Assert.Equal(OperatorType.LessThanOrEqual, ((ConditionExpression)where.Right).Op.Operator);
     }
 
     [Fact]
@@ -152,8 +154,9 @@ public class OrmTests
     }
 
     [Fact]
-    public void AButtonWithTheDefaultConfigMakesAValidCall()
+    public void AButtonOrLabelWithTheDefaultConfigMakesAValidCall()
     {
         Assert.DoesNotContain(",,", new ColumnViewFNButtonAttribute("'编辑'", "alert(1)").Code);
+        Assert.DoesNotContain(",,", new ColumnViewFNLabelAttribute("'<b>标签</b>'").Code);
     }
 }

@@ -292,7 +292,7 @@ namespace Torlador.Melbetro.ORM.ClassModel
         /// 把有效的 html 放在这里
         /// </summary>
         /// <param name="tip"></param>
-        public ColumnViewFNLabelAttribute(string text, string config = null, string tip = "")
+        public ColumnViewFNLabelAttribute(string text, string config = "null", string tip = "")
             : base("label", text, config, tip)
         {
 

@@ -314,13 +314,27 @@ static class ExpressionExtension
     static ICondition GetCondition(this UnaryExpression expression)
     { 
         var condition = expression.Operand.GetCondition("UnaryExpression");
-        // A negated pattern or set test, such as !x.Name.Contains("a"), becomes not like / not in.
-        if (expression.NodeType == ExpressionType.Not && condition is ConditionExpression test
-            && (test.Op.Operator == OperatorType.Like || test.Op.Operator == OperatorType.In))
+        // A negated test, such as !x.Name.Contains("a") or !(x.Qty > 2), becomes the opposite test.
+        if (expression.NodeType == ExpressionType.Not && condition is ConditionExpression test)
         {
             var op = test.Op;
-            op.Operator = op.Operator == OperatorType.Like ? OperatorType.NotLike : OperatorType.NotIn;
-            return new ConditionExpression(test.Left, op, test.Right);
+            op.Operator = op.Operator switch
+            {
+                OperatorType.Like => OperatorType.NotLike,
+                OperatorType.NotLike => OperatorType.Like,
+                OperatorType.In => OperatorType.NotIn,
+                OperatorType.NotIn => OperatorType.In,
+                OperatorType.Equal or OperatorType.Equals => OperatorType.NotEqual,
+                OperatorType.NotEqual or OperatorType.NotEquals => OperatorType.Equal,
+                OperatorType.GreaterThan => OperatorType.LessThanOrEqual,
+                OperatorType.GreaterThanOrEqual => OperatorType.LessThan,
+                OperatorType.LessThan => OperatorType.GreaterThanOrEqual,
+                OperatorType.LessThanOrEqual => OperatorType.GreaterThan,
+                OperatorType.IsNull => OperatorType.IsNotNull,
+                OperatorType.IsNotNull => OperatorType.IsNull,
+                _ => op.Operator
+            };
+            if (op.Operator != test.Op.Operator) return new ConditionExpression(test.Left, op, test.Right);
         }
         return condition;
     }
