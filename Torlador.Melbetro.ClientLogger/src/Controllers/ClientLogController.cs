@@ -7,6 +7,8 @@ using Torlador.Melbetro.ClientLogger.Services;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Exception;
+using Torlador.Melbetro.Extensions;
+using Torlador.Melbetro.Log;
 using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.ORM.Core;
 using Torlador.Melbetro.ORM.DBServices;
@@ -504,14 +506,14 @@ namespace Torlador.Melbetro.ClientLogger.Controllers
                 }
                 try
                 {
-                    // Commit is kept in its own try so that a commit failure is recorded through
-                    // LogError with code L208 instead of being lost; 2000 is passed to the service
-                    // unchanged.
+                    // Commit is kept in its own try so that a commit failure is logged with code L208
+                    // instead of being lost (straight to the log service: the request has ended, so
+                    // LogError's reply would read a finished HttpContext); 2000 is passed unchanged.
                     clientLogSvr.CommitCapture(2000);
                 }
                 catch (System.Exception ex)
                 {
-                    LogError(ResultCode.L208, ex.Message);
+                    ServicesContainer.GetService<ILogService>()?.Error(ResultCode.L208, new[] { ex.Message }, DateTime.Now.ToLongTimeStamp(), LogSource.System);
                 }
                 var act = info.SessionId;
                 // Reads SessionId from the client info captured before the task started, because
