@@ -45,11 +45,12 @@ namespace Torlador.Melbetro.WebApi.Cache
             // An empty channel name falls back to this service's own channel, which must already
             // be registered.
             string channelName = string.IsNullOrEmpty(cacheChannelName) ? CacheChannelName : cacheChannelName;
-            if (base.GetService<ICacheChannelHubService>().GetCacheChannel(channelName) == null)
+            var channel = base.GetService<ICacheChannelHubService>().GetCacheChannel(channelName);
+            if (channel == null)
             {
                 throw new System.Exception("缓存通道" + channelName + "不存在");
             }
-            return base.GetService<ICacheChannelHubService>().GetCacheChannel(channelName).CacheProvider.GetData<IResponseResult>(channelName, key);
+            return channel.CacheProvider.GetData<IResponseResult>(channelName, key);
 
         }
 
@@ -61,13 +62,14 @@ namespace Torlador.Melbetro.WebApi.Cache
             string key = GetKey(request);
 
             string channelName = string.IsNullOrEmpty(cacheChannelName) ? CacheChannelName : cacheChannelName;
-            if (base.GetService<ICacheChannelHubService>().GetCacheChannel(channelName) == null)
+            var channel = base.GetService<ICacheChannelHubService>().GetCacheChannel(channelName);
+            if (channel == null)
             {
                 throw new System.Exception("缓存通道" + channelName + "不存在");
             }
             // The lifetime is given in whole minutes, so 5 means 5 minutes; 0 gives a zero
             // TimeSpan.
-            base.GetService<ICacheChannelHubService>().GetCacheChannel(channelName).CacheProvider.PutData<IResponseResult>(channelName, key, responseData, new TimeSpan(0, minutes, 0));
+            channel.CacheProvider.PutData<IResponseResult>(channelName, key, responseData, new TimeSpan(0, minutes, 0));
 
         }
 
