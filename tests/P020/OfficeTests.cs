@@ -132,4 +132,12 @@ public class OfficeTests
         var goods = new CsvReader<Goods>(new[] { "Price,名称", "abc,bad\r", "2,good" }).Read(Mapping(), ',');
         Assert.Equal(new[] { "good" }, goods.Select(g => g.Name));
     }
+
+    [Fact]
+    public void CsvReaderReadsTheSameRowsAgainWithASkip()
+    {
+        var reader = new CsvReader<Goods>(new[] { "goods", "名称", "a", "b" });
+        Assert.Equal(new[] { "a", "b" }, reader.Read(Mapping(), 1, ',').Select(g => g.Name));
+        Assert.Equal(new[] { "a", "b" }, reader.Read(Mapping(), 1, ',').Select(g => g.Name));
+    }
 }

@@ -45,17 +45,16 @@ namespace Torlador.Melbetro.Office.Excel
             // existing path.
             if (_content == null)
                 throw new Exception("Content Can't be empty!!!");
-            // The skip is applied to the cached lines, so repeated Read calls with skipRows above
-            // zero keep dropping more rows.
-            _content = _content.Skip(skipRows).ToArray();
-            var mapping = BuildMappingHeader(mappingProperties, () => ReaCSVTitle(_content, split));
+            // The skip is applied to a copy, so the cached lines stay whole for later Read calls.
+            var content = _content.Skip(skipRows).ToArray();
+            var mapping = BuildMappingHeader(mappingProperties, () => ReaCSVTitle(content, split));
             List<T> result = new();
             // Starts at 1 because line 0 holds the titles.
-            for (int i = 1; i < _content.Count(); i++)
+            for (int i = 1; i < content.Count(); i++)
             {
-                if (!string.IsNullOrEmpty(_content[i]))
+                if (!string.IsNullOrEmpty(content[i]))
                 {
-                    var strRow = _content[i].Split(split);
+                    var strRow = content[i].Split(split);
                     T t = new();
                     bool isSuccess = true;
                     // Columns beyond the title count are ignored because they have no mapping
