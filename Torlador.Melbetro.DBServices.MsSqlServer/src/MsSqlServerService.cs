@@ -358,9 +358,8 @@ namespace Torlador.Melbetro.DBServices
             if (drop == TableExistOperationType.Drop)
             {
 
-                // The guard matches xtype='V', a view, yet the statement drops a TABLE. So an
-                // existing user table (xtype 'U') does not satisfy the condition.
-                string sql_drop = $"if exists (select * from sysobjects where id = object_id('{tableName}') and xtype='V') begin drop TABLE {tableName}; end ";
+                // The guard matches xtype='U', a user table, which the statement drops.
+                string sql_drop = $"if exists (select * from sysobjects where id = object_id('{tableName}') and xtype='U') begin drop TABLE {tableName}; end ";
 
                 string[] sqls = new string[]
                 {
