@@ -271,6 +271,18 @@ public class WebSiteTests : IClassFixture<P001RuntimeSite>
         Assert.Equal("获取描述信息", P001Site.Scalar<string>("select message from web_log_api where req_data like @p", ("@p", $"%{probe}%")));
     }
 
+    // an .asmx API log is committed on the request's thread: a later request's commit writes only its own log
+    [Fact]
+    public void AnAsmxApiLogIsCommittedOnce()
+    {
+        var probe = Guid.NewGuid().ToString("N");
+        for (var i = 0; i < 4; i++) _site.Get($"Base.asmx/GetDes?probe={probe}");
+        P001Site.WaitFor(() => P001Site.Scalar<long>("select count(*) from web_log_api where req_data like @p", ("@p", $"%{probe}%")) == 4);
+        P001Site.Scalar<long>("delete from web_log_api where req_data like @p", ("@p", $"%{probe}%"));
+        for (var i = 0; i < 4; i++) _site.Get("Base.asmx/GetDes?probe=p001");
+        Assert.Equal(0, P001Site.Scalar<long>("select count(*) from web_log_api where req_data like @p", ("@p", $"%{probe}%")));
+    }
+
     [Fact]
     public void TheUIServiceServesTheSourceHostsFilesAndMinifiesScripts()
     {

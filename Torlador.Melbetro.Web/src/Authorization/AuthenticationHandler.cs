@@ -59,6 +59,14 @@ namespace Torlador.Melbetro.Web.Authorization
 								HttpContext.Current.User = principal; // Current HTTP request
 							}
 						}
+						else
+						{
+							httpResponse.StatusCode = 401;
+						}
+					}
+					else
+					{
+						httpResponse.StatusCode = 401;
 					}
 				}
 				else
@@ -68,13 +76,13 @@ namespace Torlador.Melbetro.Web.Authorization
 
 				if (httpResponse.StatusCode == 401)
 				{
-					httpResponse.AppendHeader("Digest", Header.UnauthorizedResponseHeader.ToString());
+					httpResponse.AppendHeader("WWW-Authenticate", Header.UnauthorizedResponseHeader.ToString());
 				}
 			}
 			catch (System.Exception)
 			{
 				httpResponse.StatusCode = 401;
-				httpResponse.AppendHeader("AuthenticationHeaderValue", Header.UnauthorizedResponseHeader.ToString());
+				httpResponse.AppendHeader("WWW-Authenticate", Header.UnauthorizedResponseHeader.ToString());
 			}
 		}
 	}

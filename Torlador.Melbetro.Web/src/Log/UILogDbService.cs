@@ -146,12 +146,15 @@ namespace Torlador.Melbetro.Web.Log
             if (!string.IsNullOrEmpty(key))
                 name = key;
             var session = this.DbSession;
-            // The transaction is opened before the buffer is read, so the early return on an empty
-            // buffer leaves the transaction open without a commit.
+            // The transaction is opened before the buffer is read, so a missing or empty buffer
+            // cancels it before returning.
             session.BeginTransaction();
             var ls = this.GetData<Dictionary<string, UILogBase>>(name, ServiceProxcy.Thread);
-            if (ls.Count == 0)
+            if (ls == null || ls.Count == 0)
+            {
+                session.CancelTransaction();
                 return;
+            }
             // Each row's table comes from the runtime type of the log, so a single buffer can hold
             // logs of different types.
             foreach (var k in ls.Values)
@@ -161,8 +164,8 @@ namespace Torlador.Melbetro.Web.Log
             }
             session.DbService.ErrorDefaultOperation = OperationType.Hander;
             session.CommitTransaction();
-            // The buffer is not cleared after the commit, so committing again on the same thread
-            // inserts the same logs again.
+            // The committed buffer ends here, so the thread's next capture starts empty.
+            this.ClearData(name, ServiceProxcy.Thread);
             Thread.Sleep(sleep);
         }
     }
