@@ -154,9 +154,22 @@ public class OrmTests
     }
 
     [Fact]
-    public void AButtonOrLabelWithTheDefaultConfigMakesAValidCall()
+    public void AFailedCommitRaisesWhereTheServiceSaysThrow()
+    {
+        // a mistyped port: the database service fails while it runs the queued commands
+        var session = new DefaultDBSession(new Torlador.Melbetro.DBServices.MySqlService("127.0.0.1", "33o6", "backend", "backend", "backend", null, Torlador.Melbetro.Exception.OperationType.Throw));
+        session.BeginTransaction("p008 commit");
+        session.Delete(null, ItemType().GetTableSchema(), "p008-none");
+
+        Assert.ThrowsAny<Exception>(() => session.CommitTransaction());
+    }
+
+    [Fact]
+    public void AControlAttributeMakesAValidCall()
     {
         Assert.DoesNotContain(",,", new ColumnViewFNButtonAttribute("'编辑'", "alert(1)").Code);
         Assert.DoesNotContain(",,", new ColumnViewFNLabelAttribute("'<b>标签</b>'").Code);
+        // the enum is named by a string, as the format-string form names it
+        Assert.Equal("Torlador.enumText('System.DayOfWeek',row.day)", new ColumnViewFNEnumAttribute("row.day", typeof(DayOfWeek)).Code);
     }
 }

@@ -238,14 +238,19 @@ namespace Torlador.Melbetro.DBServices
             }
             catch (System.Exception ex)
             {
-                // Errors are logged but not rethrown, and the result stays 0.
+                // Errors are logged; they are rethrown where the database service's
+                // ErrorDefaultOperation is Throw, otherwise the result stays 0.
                 logger.Error(Core.MetaCodes.S1004, ex.ToString());
+                if (DbService.ErrorDefaultOperation == Exception.OperationType.Throw) throw;
             }
-            // The transaction is ended and the queue emptied whether or not execution succeeded.
-            if (IsTransaction)
+            finally
             {
-                this._transaction++;
-                this._trans_command_list.Clear();
+                // The transaction is ended and the queue emptied whether or not execution succeeded.
+                if (IsTransaction)
+                {
+                    this._transaction++;
+                    this._trans_command_list.Clear();
+                }
             }
 
             return result;

@@ -340,9 +340,10 @@ namespace Torlador.Melbetro.ORM.ClassModel
     public class ColumnViewFNEnumAttribute : ColumnViewFormatControlAttribute
     {
         /// <summary>
-        /// Arguments are the enum FullName and then the column, both unquoted.
+        /// Arguments are the enum FullName in single quotes, as the client lookup takes it, and
+        /// then the column, unquoted.
         /// </summary>
-        public ColumnViewFNEnumAttribute(string columnName, Type enumType) : base("enumText", enumType.FullName, columnName)
+        public ColumnViewFNEnumAttribute(string columnName, Type enumType) : base("enumText", "'" + enumType.FullName + "'", columnName)
         {
 
         }
