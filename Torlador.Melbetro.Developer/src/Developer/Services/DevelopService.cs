@@ -577,8 +577,7 @@ internal class DevelopService : BizBaseService, IDevelopService
                     }
                     // Reference types other than string are treated as DTOs, and each writable
                     // property gets the parameter's binding source. A new rule takes the
-                    // parameter's name, not the property's, so a DTO with three unmatched
-                    // properties adds three rules named after the parameter.
+                    // property's name and type.
                     if (param.ParameterType.IsValueType == false
                         && param.ParameterType.IsAbstract == false
                         && param.ParameterType.IsAbstract == false
