@@ -4,6 +4,7 @@ using Torlador.Melbetro.DBServices;
 using Torlador.Melbetro.Helpers;
 using Torlador.Melbetro.Job.Core;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -23,11 +24,10 @@ namespace Torlador.Melbetro.Job
     {
         /// <summary>
         /// Process-wide table of running job providers keyed by job key. It is static, so every
-        /// JobServiceBase instance in the process shares one set of loaded jobs. It is a plain
-        /// Dictionary, yet the heartbeat, load and allocation timers all reach it from thread-pool
-        /// threads.
+        /// JobServiceBase instance in the process shares one set of loaded jobs. The heartbeat, load
+        /// and allocation timers all reach it from thread-pool threads, so it is a concurrent one.
         /// </summary>
-        static Dictionary<string, JobProvider> _container = new Dictionary<string, JobProvider>();
+        static IDictionary<string, JobProvider> _container = new ConcurrentDictionary<string, JobProvider>();
 
         /// <summary>
         /// Runs once per process, before the first instance is created, so the host, job and log
@@ -493,9 +493,9 @@ namespace Torlador.Melbetro.Job
                             // host's expiry. The load and allocation queries only take jobs whose
                             // HostExpireTime has passed, so a job stays tied to this host while it
                             // keeps beating.
-                            foreach (var key in _container.Keys)
+                            foreach (var provider in _container.Values)
                             {
-                                var job = _container[key].Job;
+                                var job = provider.Job;
                                 job.HostExpireTime = expire;
                                 ((TimerJobModel)job).SetState(ObjectStateType.Update);
                                 list.Add((TimerJobModel)job);
@@ -863,8 +863,8 @@ namespace Torlador.Melbetro.Job
                 {
                     // When there is no future run time, every planned run is done, so the job is
                     // closed and removed from this host.
-                    _job.SetClosed("所有计划执行完");
                     UnloadJob(_job, "所有计划执行完。");
+                    _job.SetClosed("所有计划执行完");
                 }
             };
             timer.OnAfterClosed += (sender, e) =>
@@ -912,9 +912,8 @@ namespace Torlador.Melbetro.Job
             {
                 throw new ArgumentNullException(nameof(job), "参数job不允许为null。");
             }
-            // Closed jobs are skipped. Callers that close a job before unloading it, such as
-            // DisableJob and the completion handler, therefore return here without releasing the
-            // provider or the weight.
+            // Closed jobs are skipped, so DisableJob and the completion handler unload a job before
+            // they close it.
             if (job.Status == LifeStatus.Closed)
             {
                 return;
@@ -1181,10 +1180,9 @@ namespace Torlador.Melbetro.Job
             }
             else
             {
-                // Setting the job to Closed before UnloadJob makes UnloadJob return early, so a
-                // provider that is running keeps its entry and weight here.
-                job.SetClosed("任务已禁用");
+                // Unloaded before it is set to Closed, since UnloadJob returns early on Closed.
                 UnloadJob(job, "任务被禁用");
+                job.SetClosed("任务已禁用");
             }
         }
 

@@ -25,12 +25,12 @@ public class JobHandlerTests : IClassFixture<P001RuntimeSite>
     /// <summary>
     /// A shell job of this host that runs every 10 minutes (loaded when enabled: due within the hour) and may be run by hand; its code is kept GZip'd as the scheduler keeps it.
     /// </summary>
-    private static string NewJob(bool disabled = false, string code = "echo hello")
+    private static string NewJob(bool disabled = false, string code = "echo hello", int interval = 600, long endTime = 0)
     {
         var key = "p001" + Guid.NewGuid().ToString("N").Substring(0, 12);
-        P001Site.Scalar<int>("insert into web_timer_job (`key`, title, status, codetype, code, manualenabled, disabled, runhostid, runhosttype, isinterval, `interval`) " +
-            "values (@k, 'p001 job', 'Created', 'Shell', @code, 1, @disabled, 'web-site', 'ComputeServer', 1, 600)",
-            ("@k", key), ("@code", StringHelper.GZipCompressString(code, Encoding.UTF8)), ("@disabled", disabled ? 1 : 0));
+        P001Site.Scalar<int>("insert into web_timer_job (`key`, title, status, codetype, code, manualenabled, disabled, runhostid, runhosttype, isinterval, `interval`, endtime) " +
+            "values (@k, 'p001 job', 'Created', 'Shell', @code, 1, @disabled, 'web-site', 'ComputeServer', 1, @interval, @end)",
+            ("@k", key), ("@code", StringHelper.GZipCompressString(code, Encoding.UTF8)), ("@disabled", disabled ? 1 : 0), ("@interval", interval), ("@end", endTime));
         return key;
     }
 
@@ -73,6 +73,27 @@ public class JobHandlerTests : IClassFixture<P001RuntimeSite>
         Data($"Job/EnableJob?key={key}");
         Assert.True(Data($"Job/DisableJob?key={key}").GetProperty("Disabled").GetBoolean());
         Assert.Equal("Closed", Status(key));
+    }
+
+    // a loaded job that runs every 3 seconds: once disabled (between runs) it runs no more, and stays disabled
+    [Fact]
+    public void ADisabledJobStopsRunning()
+    {
+        var key = NewJob(interval: 3);
+        Data($"Job/EnableJob?key={key}");
+        P001Site.WaitFor(() => Status(key) == "Completed");
+        Data($"Job/DisableJob?key={key}");
+        System.Threading.Thread.Sleep(4000);
+        Assert.Equal("Closed", Status(key));
+        Assert.Equal(1, P001Site.Scalar<int>("select disabled + 0 from web_timer_job where `key` = @k", ("@k", key)));
+    }
+
+    [Fact]
+    public void AJobWhoseLastRunIsOverIsUnloaded()
+    {
+        var key = NewJob(interval: 1, endTime: DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + 2500);
+        Data($"Job/EnableJob?key={key}");
+        P001Site.WaitFor(() => P001Site.Scalar<int>("select count(*) from web_timer_job_log where job_id = @k and log like 'Job任务已卸载：所有计划执行完%'", ("@k", key)) == 1);
     }
 
     // the notice's rule named its action "type", so no notice with the action the host's notify address carries got through

@@ -101,6 +101,8 @@ public class JobHostTests : IClassFixture<P009Server>
 
         Assert.EndsWith("42", (await Notice(key, JobClientNoticeType.RunSuccess)).Get("text"));
         await Notice(key, JobClientNoticeType.Closed);
+        // its last run ended Running: the host unloads it all the same
+        await Notice(key, JobClientNoticeType.Unloaded);
         await SaasPlatform.WaitAsync("logs", l => l.Get("key") == key && l.Get("type") == "timer");
     }
 

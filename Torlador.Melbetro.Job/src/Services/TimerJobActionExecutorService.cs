@@ -285,6 +285,8 @@ namespace Torlador.Melbetro.Job.Services
                 }
                 else
                 {
+                    // the run is over: it is no longer Running, which UnloadJob would refuse
+                    job.Status = JobLifeStatus.Completed;
                     UnloadJob(timerJob, "所有计划执行完。");
                     job.Status = JobLifeStatus.Closed;
                     _adapterService.SendJobNotice(null, job.JobKey, JobClientNoticeType.Closed, "所有计划执行完");

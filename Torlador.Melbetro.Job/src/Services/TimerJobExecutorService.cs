@@ -276,6 +276,8 @@ namespace Torlador.Melbetro.Job.Services
                 else
                 {
                     //所有计划执行完，卸载job
+                    // the run is over: it is no longer Running, which UnloadJob would refuse
+                    job.Status = JobLifeStatus.Executed;
                     UnloadJob(job, "所有计划执行完。");
                     // Status is set to Unload after the call, because UnloadJob returns early when
                     // the status is already Unload.
