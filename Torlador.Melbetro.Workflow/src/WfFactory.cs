@@ -123,10 +123,10 @@ namespace Torlador.Melbetro.Workflow
             var engine = new WfDispatcher<TEntity>();
             engine.Load(entity);
 
-            // The engine is cached before the entity is registered; if the entity key already
-            // exists, the add throws after the engine is already cached.
-            _cache_engines.Add(engine.Key, engine);
+            // The entity is registered before the engine is cached, so an entity key that already
+            // exists throws before any engine is cached.
             AddWfEntity(entity);
+            _cache_engines.Add(engine.Key, engine);
 
             return engine;
         }

@@ -136,6 +136,18 @@ public class WorkflowTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void ASecondLoadOfAnEntityKeyInOtherCaseIsRefusedWithoutKeepingItsEngine()
+    {
+        HostedApp.LoadLocalTemplate<P027Order>();
+        var order = new P027OrderEntity(new P027Order { Key = "T-" + Guid.NewGuid() });
+        var lower = new P027OrderEntity(new P027Order { Key = order.Key.ToLower() });
+        HostedApp.LoadEntity(order);
+
+        Assert.ThrowsAny<Exception>(() => HostedApp.LoadEntity(lower));
+        Assert.Null(HostedApp.GetEngine(lower.Key));
+    }
+
+    [Fact]
     public void ThePluginLogsTheEngineLifecycleToWfStateLog()
     {
         HostedApp.LoadLocalTemplate<P027Order>();
