@@ -17,6 +17,12 @@ public class P013Compensator : BaseService, ICacheCompensatorService
     public object GetData(string key) => key == "known" ? "from source" : null;
 }
 
+public class P013CacheService : BaseCacheService<CacheObject>
+{
+    public P013CacheService(string channelName) : base(channelName) { }
+    public override IMonitorInfo GetMonitorInfo() => null;
+}
+
 [Collection(P013App.Name)]
 public class CacheTests
 {
@@ -54,6 +60,17 @@ public class CacheTests
         Assert.Equal("from source", channel.Get("known").GetData<string>());
         Assert.True(channel.Contains("known"));
         Assert.Null(channel.Get("unknown"));
+    }
+
+    [Fact]
+    public void ATypedCacheServiceAsksTheChannelsCompensatorToo()
+    {
+        NewChannel("p013-comp-typed");
+        ServicesContainer.GetService<ICacheChannelHubService>().SetCompensator("p013-comp-typed", new P013Compensator());
+        var service = new P013CacheService("p013-comp-typed");
+
+        Assert.Equal("from source", service.Get("known").GetData<string>());
+        Assert.Null(service.Get("unknown"));
     }
 
     [Fact]

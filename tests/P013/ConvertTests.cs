@@ -25,6 +25,20 @@ public class ConvertTests
     }
 
     [Fact]
+    public void NumbersAndFlagsConvertToEveryIntegerAndFloatType()
+    {
+        Assert.Equal((sbyte)-3, (-3).ConvertTo<sbyte>(0));
+        Assert.Equal((ushort)7, 7L.ConvertTo<ushort>(0));
+        Assert.Equal(12u, "12".ConvertTo<uint>(0u));
+        Assert.Equal(5ul, 5.9.ConvertTo<ulong>(0ul));
+        Assert.Equal((byte)200, 200.ConvertTo<byte>(0));
+        Assert.Equal(1u, true.ConvertTo<uint>(0u));
+        Assert.Equal(1L, true.ConvertTo<long>(0L));
+        Assert.Equal((short)1, "true".ConvertTo<short>(0));
+        Assert.Equal(1f, true.ConvertTo<float>(0f));
+    }
+
+    [Fact]
     public void JsonObjectsReadNullValuesAndWriteValidJson()
     {
         var json = new JsonObject();

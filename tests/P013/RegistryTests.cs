@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
+using Torlador.Melbetro.Factory;
 using Torlador.Melbetro.Log;
 using Xunit;
 
@@ -28,9 +29,43 @@ public class P013GreetService : BaseService, IP013GreetService
     public string Greet() => "hello " + _name;
 }
 
+public class P013Step : BaseService, IExecutorFactoryInnerService<string>
+{
+    public P013Step(string key) : base(false) { Key = key; }
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
+    public override IMonitorInfo GetMonitorInfo() => null;
+    public string Key { get; }
+    public bool IsEnable { get; set; } = true;
+    public Task<string> ExecuteAsync(params object[] args) => Task.FromResult(Key);
+}
+
+public class P013HangupFactory : ExecutorServicesFactoryBase<P013Step, string>
+{
+    public int Runs;
+    public P013HangupFactory(params P013Step[] steps) : base(steps) { }
+    public override ServiceExecutePolicy ExecutePolicy { get; set; } = ServiceExecutePolicy.All;
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Sington;
+    public override IMonitorInfo GetMonitorInfo() => null;
+    protected override async Task<InnerServiceExecuteResult<string>> OnInnerServiceExecuteAsync(P013Step step, params object[] args)
+    {
+        Runs++;
+        return new InnerServiceExecuteResult<string>(await step.ExecuteAsync(args), true);
+    }
+    public Task<string> RunAsync() => InnerServiceExecuteAsync();
+}
+
 [Collection(P013App.Name)]
 public class RegistryTests
 {
+    [Fact]
+    public async Task AFactoryServiceThatHangsUpStopsTheOthersAndKeepsItsResult()
+    {
+        var factory = new P013HangupFactory(new P013Step("a"), new P013Step("b"), new P013Step("c"));
+
+        Assert.Equal(factory.GetAllInnerServices()[0].Key, await factory.RunAsync());
+        Assert.Equal(1, factory.Runs);
+    }
+
     [Fact]
     public void GlobalServicesResolveByInterfaceAndTheLastRegistrationWins()
     {

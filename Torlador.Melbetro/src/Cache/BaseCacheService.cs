@@ -66,7 +66,7 @@ public abstract class BaseCacheService<T> : BaseService, ICacheService<T>
     /// <returns></returns>
     public T? Get(string key)
     {
-        return ((T?)Provider.Get(CacheChannelName, key));
+        return ((T?)GetCacheChannel().Get(key));
     }
     /// <summary>
     /// 获取缓存列表

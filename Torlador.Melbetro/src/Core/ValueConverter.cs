@@ -154,7 +154,7 @@ namespace Torlador.Melbetro.Core
                         }
                         break;
                     case TypeCode.Byte:
-                        result = value;
+                        result = Convert.ToByte(value);
                         break;
                     case TypeCode.Char:
                         result = value;
@@ -218,7 +218,7 @@ namespace Torlador.Melbetro.Core
                     case TypeCode.Int16:
                         if (value is bool)
                         {
-                            result = ((bool)value) ? 1 : 0;
+                            result = ((bool)value) ? (short)1 : (short)0;
                         }
                         else
                         {
@@ -230,7 +230,7 @@ namespace Torlador.Melbetro.Core
                             {
                                 if (bool.TryParse(value.ToString(), out bool boolVal))
                                 {
-                                    result = boolVal ? 1 : 0;
+                                    result = boolVal ? (short)1 : (short)0;
                                 }
                                 else
                                 {
@@ -274,7 +274,7 @@ namespace Torlador.Melbetro.Core
                         }
                         else if (value is bool)
                         {
-                            result = ((bool)value) ? 1 : 0;
+                            result = ((bool)value) ? 1L : 0L;
                         }
                         else
                         {
@@ -286,7 +286,7 @@ namespace Torlador.Melbetro.Core
                             {
                                 if (bool.TryParse(value.ToString(), out bool boolVal))
                                 {
-                                    result = boolVal ? 1 : 0;
+                                    result = boolVal ? 1L : 0L;
                                 }
                                 else
                                 {
@@ -298,7 +298,7 @@ namespace Torlador.Melbetro.Core
                     case TypeCode.Single:
                         if (value is bool)
                         {
-                            result = ((bool)value) ? 1 : 0;
+                            result = ((bool)value) ? 1f : 0f;
                         }
                         else
                         {
@@ -318,13 +318,13 @@ namespace Torlador.Melbetro.Core
                     case TypeCode.UInt64:
                         if (value is bool)
                         {
-                            result = ((bool)value) ? 1 : 0;
+                            result = Convert.ChangeType(((bool)value) ? 1 : 0, targetType);
                         }
                         else
                         {
                             if (double.TryParse(value.ToString(), out double double_sbyte))
                             {
-                                result = (long)double_sbyte;
+                                result = Convert.ChangeType((long)double_sbyte, targetType);
                             }
                             else
                             {

@@ -103,7 +103,12 @@ namespace Torlador.Melbetro.Factory
                         {
                             // Services run one after another, each awaited before the next starts,
                             // so a slow service delays the rest.
-                            result = (await OnInnerServiceExecuteAsync(item, args)).Result;
+                            var executeResult = await OnInnerServiceExecuteAsync(item, args);
+                            result = executeResult.Result;
+                            if (executeResult.Hangup)
+                            {
+                                break;
+                            }
                         }
                     }
                     break;
