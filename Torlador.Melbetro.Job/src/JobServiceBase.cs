@@ -871,8 +871,8 @@ namespace Torlador.Melbetro.Job
             {
                 var _job = ((JobProvider)sender).Job;
                 // A provider that closes during a run is kept. Unloading it then would remove a
-                // job that is still running.
-                if (_job.Status != LifeStatus.Runing)
+                // job that is still running. One that UnloadJob has removed is unloaded already.
+                if (_job.Status != LifeStatus.Runing && _container.ContainsKey(_job.Key))
                 {
                     UnloadJob(_job, "定时器已关闭。");
                 }
@@ -946,11 +946,10 @@ namespace Torlador.Melbetro.Job
                 if (_container.ContainsKey(job.Key))
                 {
                     JobProvider timer = _container[job.Key];
-                    // The provider is closed before it is removed and disposed. Its close handler
-                    // may call UnloadJob again, but by then the entry is still present and status
-                    // checks apply.
-                    timer.Close("Job任务已卸载，关闭驱动。");
+                    // The provider is removed before it is closed and disposed, so its close
+                    // handler finds no entry and gives back no weight a second time.
                     _container.Remove(job.Key);
+                    timer.Close("Job任务已卸载，关闭驱动。");
 
                     timer.Dispose();
                 }

@@ -80,12 +80,15 @@ public class JobHandlerTests : IClassFixture<P001RuntimeSite>
     public void ADisabledJobStopsRunning()
     {
         var key = NewJob(interval: 3);
+        var weight = P001Site.Scalar<int>("select loadedweight from web_timer_job_host where hostid = 'web-site'");
         Data($"Job/EnableJob?key={key}");
         P001Site.WaitFor(() => Status(key) == "Completed");
         Data($"Job/DisableJob?key={key}");
         System.Threading.Thread.Sleep(4000);
         Assert.Equal("Closed", Status(key));
         Assert.Equal(1, P001Site.Scalar<int>("select disabled + 0 from web_timer_job where `key` = @k", ("@k", key)));
+        // the weight it took is given back once
+        Assert.Equal(weight, P001Site.Scalar<int>("select loadedweight from web_timer_job_host where hostid = 'web-site'"));
     }
 
     [Fact]
