@@ -153,9 +153,6 @@ namespace Torlador.Melbetro.Core
                             result = _boolVal;
                         }
                         break;
-                    case TypeCode.Byte:
-                        result = Convert.ToByte(value);
-                        break;
                     case TypeCode.Char:
                         result = value;
                         break;
@@ -312,6 +309,7 @@ namespace Torlador.Melbetro.Core
                             }
                         }
                         break;
+                    case TypeCode.Byte:
                     case TypeCode.SByte:
                     case TypeCode.UInt16:
                     case TypeCode.UInt32:
