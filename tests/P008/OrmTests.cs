@@ -171,5 +171,6 @@ public class OrmTests
         Assert.DoesNotContain(",,", new ColumnViewFNLabelAttribute("'<b>标签</b>'").Code);
         // the enum is named by a string, as the format-string form names it
         Assert.Equal("Torlador.enumText('System.DayOfWeek',row.day)", new ColumnViewFNEnumAttribute("row.day", typeof(DayOfWeek)).Code);
+        Assert.StartsWith("Torlador.formatTimestamp(row.time,'yyyy-MM-dd HH:mm:ss fff'", new ColumnViewFNTimestampAttribute("row.time").Code);
     }
 }

@@ -241,7 +241,10 @@ namespace Torlador.Melbetro.DBServices
                 // Errors are logged; they are rethrown where the database service's
                 // ErrorDefaultOperation is Throw, otherwise the result stays 0.
                 logger.Error(Core.MetaCodes.S1004, ex.ToString());
-                if (DbService.ErrorDefaultOperation == Exception.OperationType.Throw) throw;
+                if (DbService.ErrorDefaultOperation == Exception.OperationType.Throw)
+                {
+                    throw;
+                }
             }
             finally
             {

@@ -320,10 +320,10 @@ namespace Torlador.Melbetro.ORM.ClassModel
     {
 
         /// <summary>
-        /// Passes the format type's text as an argument, unquoted.
+        /// Passes the format type's text as an argument, in single quotes.
         /// </summary>
         public ColumnViewFNTimestampAttribute(string name, DateTimeFormatType formatType = DateTimeFormatType.yyyy_MM_dd_HH_mm_ss_fff, string config = null)
-            : base("formatTimestamp", name, formatType.GetValue(""), config)
+            : base("formatTimestamp", name, "'" + formatType.GetValue("") + "'", config)
         {
         }
     }
