@@ -101,8 +101,10 @@ namespace Torlador.Melbetro.Web.Log
             if (!string.IsNullOrEmpty(key))
                 batchKey = key;
 
-            // Throws NullReferenceException when no batch is open for this key on this thread.
+            // Nothing is pushed when no batch is open for this key on this thread.
             var dict = GetData<Dictionary<string, List<UILogBase>>>(batchKey, ServiceProxcy.Thread);
+            if (dict == null)
+                return;
             // One LPush per project pushes that project's whole list at once.
             foreach (var pk in dict.Keys)
                 RedisListCache.LPush(KeyPrefix + pk.Replace("-", "_"), dict[pk].ToArray());
