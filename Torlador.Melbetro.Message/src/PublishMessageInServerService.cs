@@ -113,7 +113,9 @@ internal class PublishMessageInServerService : BaseService, IPublishMessageToQue
                 }
 
 
-                bool rs = true;
+                // Nothing here sends the content (an IMessageContent is no IMessage), so the entry
+                // says it was not sent.
+                bool rs = false;
                 string infomation = "";
                 var channelName = subscriber.SubscribeChannel;
                 //获得可用的发送通道
