@@ -10,6 +10,7 @@ public class ConditionTests
     {
         public string Name { get; set; }
         public int Age { get; set; }
+        public int? Score { get; set; }
     }
 
     [Fact]
@@ -39,5 +40,12 @@ public class ConditionTests
         Assert.True(filter(new Person { Name = "Ann", Age = 30 }));
         Assert.False(filter(new Person { Name = "Bob", Age = 30 }));
         Assert.False(filter(new Person { Name = "Ann", Age = 31 }));
+
+        // a nullable member takes its values as constants of its own type
+        var scored = new DynamicLambda<Person>().In<int?>("Score", 1, 2).BuildExpression().Compile();
+        Assert.True(scored(new Person { Score = 2 }));
+        Assert.False(scored(new Person()));
+        Assert.True(new DynamicLambda<Person>().NotIn<int?>("Score", 1).BuildExpression().Compile()(new Person { Score = 3 }));
+        Assert.True(new DynamicLambda<Person>().GreaterThan(p => p.Score, 1).BuildExpression().Compile()(new Person { Score = 3 }));
     }
 }

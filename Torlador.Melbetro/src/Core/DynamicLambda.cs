@@ -123,10 +123,9 @@ namespace Torlador.Melbetro.Core
         {
             // The member name must exist on T, otherwise PropertyOrField throws.
             var propertyExp = Expression.PropertyOrField(parameter, propName);
-            // The constant takes the value's runtime type, and Expression.Equal requires it to
-            // match the member's type. A boxed int against an int? member, or a null value, makes
-            // Equal throw.
-            var valueExp = Expression.Constant(propValue);
+            // The constant takes the member's type, so a boxed int matches an int? member. A value
+            // (or null) the member's type cannot hold makes Constant throw.
+            var valueExp = Expression.Constant(propValue, propertyExp.Type);
             var equalExp = Expression.Equal(propertyExp, valueExp);
             return Append(equalExp);
         }
@@ -151,7 +150,7 @@ namespace Torlador.Melbetro.Core
         public DynamicLambda<T> NotEqual(string propName, object propValue)
         {
             var propertyExp = Expression.PropertyOrField(parameter, propName);
-            var valueExp = Expression.Constant(propValue);
+            var valueExp = Expression.Constant(propValue, propertyExp.Type);
             var equalExp = Expression.NotEqual(propertyExp, valueExp);
             return Append(equalExp);
         }
@@ -175,10 +174,10 @@ namespace Torlador.Melbetro.Core
         /// <returns>条件表达式</returns>
         public DynamicLambda<T> LessThan(string propName, object propValue)
         {
-            // As with Equal, the value's runtime type must match the member, and the type must
-            // define the comparison operator, otherwise LessThan throws.
+            // As with Equal, the value must fit the member's type, and the type must define the
+            // comparison operator, otherwise LessThan throws.
             var propertyExp = Expression.PropertyOrField(parameter, propName);
-            var valueExp = Expression.Constant(propValue);
+            var valueExp = Expression.Constant(propValue, propertyExp.Type);
             var operationExp = Expression.LessThan(propertyExp, valueExp);
             return Append(operationExp);
         }
@@ -203,7 +202,7 @@ namespace Torlador.Melbetro.Core
         public DynamicLambda<T> LessThanOrEqual(string propName, object propValue)
         {
             var propertyExp = Expression.PropertyOrField(parameter, propName);
-            var valueExp = Expression.Constant(propValue);
+            var valueExp = Expression.Constant(propValue, propertyExp.Type);
             var operationExp = Expression.LessThanOrEqual(propertyExp, valueExp);
             return Append(operationExp);
         }
@@ -228,7 +227,7 @@ namespace Torlador.Melbetro.Core
         public DynamicLambda<T> GreaterThan(string propName, object propValue)
         {
             var propertyExp = Expression.PropertyOrField(parameter, propName);
-            var valueExp = Expression.Constant(propValue);
+            var valueExp = Expression.Constant(propValue, propertyExp.Type);
             var operationExp = Expression.GreaterThan(propertyExp, valueExp);
             return Append(operationExp);
         }
@@ -253,7 +252,7 @@ namespace Torlador.Melbetro.Core
         public DynamicLambda<T> GreaterThanOrEqual(string propName, object propValue)
         {
             var propertyExp = Expression.PropertyOrField(parameter, propName);
-            var valueExp = Expression.Constant(propValue);
+            var valueExp = Expression.Constant(propValue, propertyExp.Type);
             var operationExp = Expression.GreaterThanOrEqual(propertyExp, valueExp);
             return Append(operationExp);
         }
@@ -289,7 +288,7 @@ namespace Torlador.Melbetro.Core
             var selectType = typeof(TProperty);
             // An empty values array builds an empty list, so In is always false for every element
             // and NotIn always true.
-            Expression[] selectItems = propValues.Select(item => Expression.Constant(item)).ToArray();
+            Expression[] selectItems = propValues.Select(item => Expression.Constant(item, selectType)).ToArray();
             var callExpression = Expression.Call(null, containsMethod, Expression.NewArrayInit(selectType, selectItems), propertyExp);
 
             return Append(callExpression);
@@ -323,7 +322,7 @@ namespace Torlador.Melbetro.Core
 
             var containsMethod = method;
             var selectType = typeof(TProperty);
-            Expression[] selectItems = propValues.Select(item => Expression.Constant(item)).ToArray();
+            Expression[] selectItems = propValues.Select(item => Expression.Constant(item, selectType)).ToArray();
             var callExpression = Expression.Call(null, containsMethod, Expression.NewArrayInit(selectType, selectItems), propertyExp);
 
             // The negated Contains keeps the same typing rules as In.
