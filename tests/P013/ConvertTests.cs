@@ -32,6 +32,7 @@ public class ConvertTests
         Assert.Equal(12u, "12".ConvertTo<uint>(0u));
         Assert.Equal(5ul, 5.9.ConvertTo<ulong>(0ul));
         Assert.Equal((byte)200, 200.ConvertTo<byte>(0));
+        Assert.Equal('x', "x".ConvertTo<char>(' '));
         Assert.Equal(1u, true.ConvertTo<uint>(0u));
         Assert.Equal(1L, true.ConvertTo<long>(0L));
         Assert.Equal((short)1, "true".ConvertTo<short>(0));

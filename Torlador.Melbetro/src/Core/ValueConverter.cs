@@ -154,7 +154,7 @@ namespace Torlador.Melbetro.Core
                         }
                         break;
                     case TypeCode.Char:
-                        result = value;
+                        result = Convert.ToChar(value);
                         break;
                     case TypeCode.DateTime:
                         if (value != DBNull.Value && value.ToString() != "")
