@@ -40,4 +40,16 @@ public class EncryptTests
         Assert.True(_encrypt.RsaVerifySign("data", sign, pair.PublicKey, publicFormat, RSASignaturePadding.Pkcs1));
         Assert.False(_encrypt.RsaVerifySign("other", sign, pair.PublicKey, publicFormat, RSASignaturePadding.Pkcs1));
     }
+
+    [Fact]
+    public void AnEncryptedPkcs8KeyImportsWithItsPassword()
+    {
+        using var rsa = RSA.Create(2048);
+        var key = Convert.ToBase64String(rsa.ExportEncryptedPkcs8PrivateKey("p013", new PbeParameters(PbeEncryptionAlgorithm.Aes256Cbc, HashAlgorithmName.SHA256, 1000)));
+
+        var sign = new RASPrivateKeyProvider(key, PrivateKeyFormat.EncryptedPKCS8, password: "p013").Sign("data", RSASignaturePadding.Pkcs1);
+        Assert.True(rsa.VerifyData(System.Text.Encoding.UTF8.GetBytes("data"), Convert.FromBase64String(sign), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+        var cipher = Convert.ToBase64String(rsa.Encrypt(System.Text.Encoding.UTF8.GetBytes("secret"), RSAEncryptionPadding.OaepSHA256));
+        Assert.Equal("secret", new RSAPrivateKeyProvider(key, PrivateKeyFormat.EncryptedPKCS8, password: "p013").Decrypt(cipher, RSAEncryptionPadding.OaepSHA256));
+    }
 }

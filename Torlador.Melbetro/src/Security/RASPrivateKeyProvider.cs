@@ -15,14 +15,14 @@ namespace Torlador.Melbetro.Security
         private readonly Encoding _encoding;
 
 
-        public RASPrivateKeyProvider(string? privateKey, PrivateKeyFormat privateKeyFormat, Encoding? encoding = null)
+        public RASPrivateKeyProvider(string? privateKey, PrivateKeyFormat privateKeyFormat, Encoding? encoding = null, string password = "")
         {
             _encoding = encoding == null ? Encoding.UTF8 : encoding;
             // With a null or empty key the RSA field stays null; Decrypt checks this, but Sign and
             // ExportPrivateKey do not.
             if (!string.IsNullOrEmpty(privateKey))
             {
-                _privateKeyRsa = CreateRsaFromPrivateKey(privateKey, privateKeyFormat);
+                _privateKeyRsa = CreateRsaFromPrivateKey(privateKey, privateKeyFormat, password: password);
             }
         }
 
@@ -54,8 +54,7 @@ namespace Torlador.Melbetro.Security
         }
 
         /// <summary>
-        /// The constructor never passes a password, so EncryptedPKCS8 keys import with an empty
-        /// password.
+        /// The password is used only by EncryptedPKCS8 keys; the constructor passes on the one it is given.
         /// </summary>
         public RSA CreateRsaFromPrivateKey(string? privateKey, PrivateKeyFormat privateKeyFormat, int keySize = 2048, string password = "")
         {

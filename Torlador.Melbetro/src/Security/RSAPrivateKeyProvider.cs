@@ -9,13 +9,13 @@ namespace Torlador.Melbetro.Security
         private readonly RSA _privateKeyRsa;
         private readonly System.Text.Encoding _encoding;
 
-        public RSAPrivateKeyProvider(string privateKey, PrivateKeyFormat privateKeyFormat, System.Text.Encoding? encoding = null)
+        public RSAPrivateKeyProvider(string privateKey, PrivateKeyFormat privateKeyFormat, System.Text.Encoding? encoding = null, string password = "")
         {
 
             _encoding = encoding == null ? System.Text.Encoding.UTF8 : encoding;
             if (!string.IsNullOrEmpty(privateKey))
             {
-                _privateKeyRsa = CreateRsaFromPrivateKey(privateKey, privateKeyFormat);
+                _privateKeyRsa = CreateRsaFromPrivateKey(privateKey, privateKeyFormat, password: password);
             }
         }
 
