@@ -6,9 +6,18 @@ using System.Threading.Tasks;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.Extensions;
 using Torlador.Melbetro.Helpers;
+using Torlador.Melbetro.Message;
 using Xunit;
 
 namespace Tests.P013;
+
+public class P013Note : SubscribeMessage
+{
+    public override bool DefaultReceipt { get; set; }
+    public string Text { get; set; } = "";
+    public int Count { get; set; }
+    public override string GetText() => Text;
+}
 
 [Collection(P013App.Name)]
 public class ConvertTests
@@ -37,6 +46,14 @@ public class ConvertTests
         Assert.Equal(1L, true.ConvertTo<long>(0L));
         Assert.Equal((short)1, "true".ConvertTo<short>(0));
         Assert.Equal(1f, true.ConvertTo<float>(0f));
+    }
+
+    [Fact]
+    public void AMessageBodyKeepsACommaAndAColonInItsText()
+    {
+        var body = new MessageEntity(new P013Note { Text = "a, b:c", Count = 2 }, MessageFromHostType.Client).GetBody<P013Note>();
+        Assert.Equal("a, b:c", body.Text);
+        Assert.Equal(2, body.Count);
     }
 
     [Fact]
