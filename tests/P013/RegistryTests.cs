@@ -88,6 +88,14 @@ public class RegistryTests
         Assert.Equal("p013-session", ServicesContainer.GetSessionId());
         Assert.Same(service, ServicesContainer.GetService<IP013GreetService>());
         Assert.Same(service, ServicesContainer.GetService<IP013GreetService>(null, "p013-session"));
+        // the session keeps its service when a later one is registered; a new session gets the later one
+        var later = new P013GreetService("later", ServiceLifeScope.Session);
+        ServicesContainer.AddServices(later);
+        Assert.Same(service, ServicesContainer.GetService<IP013GreetService>());
+        ServicesContainer.DestroySession();
+        ServicesContainer.NewSession("P013-Session");
+        Assert.Same(later, ServicesContainer.GetService<IP013GreetService>());
+        Assert.Same(later, ServicesContainer.GetService<IP013GreetService>());
         ServicesContainer.DestroySession();
     }
 

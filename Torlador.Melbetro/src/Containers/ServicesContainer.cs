@@ -1010,9 +1010,9 @@ namespace Torlador.Melbetro.Containers
             {
                 if (type.GetInterface(typeof(IService).FullName!, true) != null)
                 {
-                    // Interface rows reuse the implementation's name, so the uniqueness rule in
-                    // AddServiceMapping keeps only the last row written for that name.
-                    AddServiceMapping(service.GetType().FullName!, service.Token, type!.TypeGuid().ToString(), 1, service.LifeScope.ToString(), SessionId!, User!);
+                    // Interface rows carry the interface's name, as the global mapping does, so Exist
+                    // finds a service looked up by its interface.
+                    AddServiceMapping(type.FullName!, service.Token, type!.TypeGuid().ToString(), 1, service.LifeScope.ToString(), SessionId!, User!);
                 }
             }
         }
@@ -1051,6 +1051,8 @@ namespace Torlador.Melbetro.Containers
                     }
                 }
                 _session!.Clear();
+                foreach (string key in _cache.GetKeys())
+                    _cache.Remove(key);
             }
             catch (Exception err)
             {
