@@ -655,6 +655,7 @@ namespace Torlador.Melbetro.Job
                         // Every job goes to the host that was lightest at the start. The weights
                         // are not changed inside this loop, so sorting again leaves the order the
                         // same.
+                        item.RunHostId = sortedHosts[0].HostId;
                         item.RunHostIP = sortedHosts[0].HostIP;
                         item.HostExpireTime = sortedHosts[0].ExpireTime;
                         item.SetState(ObjectStateType.Update);
