@@ -44,7 +44,7 @@ namespace Torlador.Melbetro.Job.Services
         /// <summary>
         /// 所有Job执行任务驱动容器。
         /// </summary>
-        private static Dictionary<string, ITimerProvider> jobProviderContainer = new Dictionary<string, ITimerProvider>();
+        private static IDictionary<string, ITimerProvider> jobProviderContainer = new ConcurrentDictionary<string, ITimerProvider>();
 
         private ConcurrentQueue<JobAction> _queue = new ConcurrentQueue<JobAction>();
         CancellationTokenSource cancellationToken = new CancellationTokenSource();

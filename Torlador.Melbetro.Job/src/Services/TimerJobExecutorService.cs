@@ -15,9 +15,10 @@ namespace Torlador.Melbetro.Job.Services
     {
         /// <summary>
         /// Static, so every instance shares one map from job key to running provider; a key present
-        /// here means that job is loaded on this host.
+        /// here means that job is loaded on this host. Timer callbacks, the queue worker and manual
+        /// calls reach it from several threads, so it is a concurrent one.
         /// </summary>
-        private static Dictionary<string, ITimerProvider> jobProviderContainer = new Dictionary<string, ITimerProvider>();
+        private static IDictionary<string, ITimerProvider> jobProviderContainer = new ConcurrentDictionary<string, ITimerProvider>();
 
         IJobHostAdapterService _adapterService;
         public override ServiceLifeScope LifeScope => ServiceLifeScope.Single;
