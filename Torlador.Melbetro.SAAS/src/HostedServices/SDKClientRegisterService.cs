@@ -71,7 +71,14 @@ namespace Torlador.Melbetro.SAAS.HostedServices
                         continue;
                     }
                     //执行登录
-                    service.SDKClientLogin(type, out var message);
+                    var client = service.SDKClientLogin(type, out var message);
+                    if (client == null)
+                    {
+                        //登录被拒绝，记为失败，稍后重试
+                        result++;
+                        logger.Info(ResultCode.SDKClientLoginError, type.FullName, message);
+                        continue;
+                    }
                     logger.Info(ResultCode.SDKClientLoginOnStartup, type.FullName, message);
                 }
                 catch (Exception ex)
