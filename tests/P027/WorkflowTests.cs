@@ -63,8 +63,11 @@ public class P027OrderEntity : IWfEntity
     public IWfData GetData() => Data;
     public void Save() => Saved++;
 
-    [WfEventMethod("支付")]
+    // a hook of the ActionEventHandler shape: it refuses an empty pay number
+    [WfEventMethod("支付"), BeforeAction(nameof(CheckPay))]
     public void Pay(string paySn) => Data.PaySn = paySn;
+
+    public ActionInvokeReturn CheckPay(object sender, ActionEventArgs e) => new ActionInvokeReturn(e.Argument, null, !"".Equals(e.Argument["paySn"]));
 
     [WfEventMethod("发货"), AfterAction(nameof(Save))]
     public void Deliver(string company, string sn) => Data.DeliverySn = company + "-" + sn;
@@ -120,6 +123,8 @@ public class WorkflowTests : IClassFixture<P009Server>
         Assert.False(dispatcher.InvokeEvent("Pay", new KeyValuePair<string, object>("paySn", "P1")).Success);
 
         dispatcher.Start();
+        dispatcher.InvokeEvent("Pay", new KeyValuePair<string, object>("paySn", ""));
+        Assert.Equal("Submitted", dispatcher.State.Code);
         Assert.True(dispatcher.InvokeEvent("Pay", new KeyValuePair<string, object>("paySn", "P1")).Success);
         Assert.Equal("Paid", dispatcher.State.Code);
         Assert.Contains("Paid:" + order.Key, P027Actions.Entered);

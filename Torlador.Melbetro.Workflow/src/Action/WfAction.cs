@@ -84,10 +84,11 @@ namespace Torlador.Melbetro.Workflow.Action
                     // failure does not stop the action.
                     BeforeActions += (sender, e) =>
                     {
-                        // A hook with no parameters gets no arguments, and one with parameters
-                        // gets the entity's data as a single argument. Hook methods must return
-                        // ActionInvokeReturn, or the cast throws.
-                        return b_method.GetParameters().Length == 0 ? (ActionInvokeReturn)b_method.Invoke(ServicesContainer.GetService(b_atr.ServiceType), null) : (ActionInvokeReturn)b_method.Invoke(ServicesContainer.GetService(b_atr.ServiceType), new object[] { e.Entity.GetData() });
+                        // A hook with no parameters gets no arguments, one with two parameters
+                        // gets the action's sender and event arguments (the ActionEventHandler
+                        // shape), and any other gets the entity's data as a single argument. Hook
+                        // methods must return ActionInvokeReturn, or the cast throws.
+                        return b_method.GetParameters().Length == 0 ? (ActionInvokeReturn)b_method.Invoke(ServicesContainer.GetService(b_atr.ServiceType), null) : (ActionInvokeReturn)b_method.Invoke(ServicesContainer.GetService(b_atr.ServiceType), b_method.GetParameters().Length == 2 ? new object[] { sender, e } : new object[] { e.Entity.GetData() });
                     };
                 }
                 else
@@ -103,7 +104,7 @@ namespace Torlador.Melbetro.Workflow.Action
 
                     this.BeforeActions += (sender, e) =>
                     {
-                        return b_method.GetParameters().Length == 0 ? (ActionInvokeReturn)b_method.Invoke(e.Entity, null) : (ActionInvokeReturn)b_method.Invoke(e.Entity, new object[] { e.Entity.GetData() });
+                        return b_method.GetParameters().Length == 0 ? (ActionInvokeReturn)b_method.Invoke(e.Entity, null) : (ActionInvokeReturn)b_method.Invoke(e.Entity, b_method.GetParameters().Length == 2 ? new object[] { sender, e } : new object[] { e.Entity.GetData() });
                     };
                 }
             }
@@ -157,7 +158,7 @@ namespace Torlador.Melbetro.Workflow.Action
                     // Only the last after-hook's result reaches the caller.
                     AfterActions += (sender, e) =>
                     {
-                        return a_method.GetParameters().Length == 0 ? (ActionInvokeReturn)a_method.Invoke(ServicesContainer.GetService(a_atr.ServiceType), null) : (ActionInvokeReturn)a_method.Invoke(ServicesContainer.GetService(a_atr.ServiceType), new object[] { e.Entity.GetData() });
+                        return a_method.GetParameters().Length == 0 ? (ActionInvokeReturn)a_method.Invoke(ServicesContainer.GetService(a_atr.ServiceType), null) : (ActionInvokeReturn)a_method.Invoke(ServicesContainer.GetService(a_atr.ServiceType), a_method.GetParameters().Length == 2 ? new object[] { sender, e } : new object[] { e.Entity.GetData() });
                     };
                 }
                 else
@@ -170,7 +171,7 @@ namespace Torlador.Melbetro.Workflow.Action
 
                     this.AfterActions += (sender, e) =>
                     {
-                        return a_method.GetParameters().Length == 0 ? (ActionInvokeReturn)a_method.Invoke(e.Entity, null) : (ActionInvokeReturn)a_method.Invoke(e.Entity, new object[] { e.Entity.GetData() });
+                        return a_method.GetParameters().Length == 0 ? (ActionInvokeReturn)a_method.Invoke(e.Entity, null) : (ActionInvokeReturn)a_method.Invoke(e.Entity, a_method.GetParameters().Length == 2 ? new object[] { sender, e } : new object[] { e.Entity.GetData() });
                     };
                 }
             }
