@@ -211,6 +211,8 @@ namespace Torlador.Melbetro.DBServices
                 return new string[] { };
             }
             DataTable dt = null;
+            // old names of the columns renamed below: the drop of columns the model lacks leaves them
+            var renamed = new List<string>();
 
             if (dbOldTable.Length == 0 || drop == TableExistOperationType.Drop)
             {
@@ -289,6 +291,7 @@ namespace Torlador.Melbetro.DBServices
                             if (oldField != null)
                             {
                                 oldType = AlterTypes.Modify;
+                                renamed.Add(oldField.ColumnName);
                                 reVal.Append("alter table ");
                                 reVal.Append(tableName ?? "");
                                 reVal.Append(" change ");
@@ -333,7 +336,7 @@ namespace Torlador.Melbetro.DBServices
                 {
                     if (field.IsRedundance)
                         continue;
-                    if (tableSchema.GetColumn(field.ColumnName) == null)
+                    if (tableSchema.GetColumn(field.ColumnName) == null && !renamed.Contains(field.ColumnName))
                     {
                         reVal.AppendFormat("alter table {0} drop {1}; ", tableName, GetFormatName(field.ColumnName));
                     }

@@ -26,6 +26,24 @@ public class P019Item : BizObjectBase
     public override void LogicDelete() => Flag = 1;
 }
 
+[Table("P019 named", "p019_renamed")]
+public class P019Named : BizObjectBase
+{
+    [StringType("name", "name", 1, 50)]
+    public string Name { get; set; }
+
+    public override void LogicDelete() => Flag = 1;
+}
+
+[Table("P019 renamed", "p019_renamed")]
+public class P019Renamed : BizObjectBase
+{
+    [StringType("title", "title", 1, 50), OldName("name", "2")]
+    public string Title { get; set; }
+
+    public override void LogicDelete() => Flag = 1;
+}
+
 /// <summary>
 /// The MySQL service (019) under the ORM (008), against MariaDB on 127.0.0.1:3306, database,
 /// user and password `backend` (.ci/servers starts it, with the event scheduler on).
@@ -121,5 +139,19 @@ public class MySqlServiceTests
         Assert.Equal(BaseDataType.Int, columns["qty"]);
         Assert.Equal(BaseDataType.Numeric, columns["price"]);
         Assert.Equal(BaseDataType.DateTime, columns["create_time"]);
+    }
+
+    [Fact]
+    public void AColumnRenamedThroughItsOldNameKeepsItsValuesWhenOldColumnsAreDropped()
+    {
+        MyType.InitialTableOrViewAsync<P019Named>(_session, TableExistOperationType.Drop).GetAwaiter().GetResult();
+        var named = new P019Named { Name = "kept" };
+        named.SetState(ObjectStateType.New);
+        MyType.SaveObject(_session, null, named);
+
+        DbExceptionMessage error = null;
+        _service.CreateTable(m => error = m, MyType.GetType<P019Renamed>().GetTableSchema(), "", "", TableExistOperationType.AlterAndDropColumn);
+        Assert.Null(error?.Message);
+        Assert.Equal("kept", MyType.GetObject<P019Renamed>(_session, null, named.Key).Title);
     }
 }
