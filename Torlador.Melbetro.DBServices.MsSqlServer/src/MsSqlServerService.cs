@@ -90,9 +90,8 @@ namespace Torlador.Melbetro.DBServices
         }
 
         /// <summary>
-        /// The column of sysobjects that GetTables filters on and returns as ALIAS depends on the
-        /// configured server version. V2008 and V2012 use NAME, and every other value uses
-        /// table_name.
+        /// The column of sysobjects that GetTables filters on and returns as ALIAS: NAME for
+        /// every configured server version (sysobjects has no table_name column).
         /// </summary>
         private string TableNameMember
         {
@@ -101,14 +100,14 @@ namespace Torlador.Melbetro.DBServices
                 switch (DBVersion)
                 {
                     case VersionType.V2000:
-                        return "table_name";
+                        return "NAME";
                     case VersionType.V2005:
-                        return "table_name";
+                        return "NAME";
                     case VersionType.V2008:
                     case VersionType.V2012:
                        return "NAME";
                     default:
-                        return "table_name";
+                        return "NAME";
                 }
             }
         }
