@@ -309,8 +309,8 @@ namespace Torlador.Melbetro.DBServices
                     sql.Append(GetFormatName(currentTc.ColumnName));
                     sql.Append(" ");
                     // Every exception in type rendering, including a missing type attribute, is
-                    // caught and only printed to the console. The column is then emitted with its
-                    // name but no type and no default.
+                    // printed to the console and thrown on to the caller: no table is made without
+                    // the column's type.
                     try
                     {
                         string dataType = ConvertToDbTypeName(currentTc.DataType);
@@ -442,6 +442,7 @@ namespace Torlador.Melbetro.DBServices
                     catch (System.Exception e)
                     {
                         Console.WriteLine("获取创建表SQL异常:" + e.ToString());
+                        throw;
                     }
                     // The IdField is the primary key. The KeyField becomes the primary key only
                     // when there is no IdField, so at most one of the two applies.

@@ -22,6 +22,15 @@ public class P024Entry : BizObjectBase
     public override void LogicDelete() => Flag = 1;
 }
 
+[Table("P024 viewed", "p024_viewed")]
+public class P024Viewed : BizObjectBase
+{
+    [ViewField(BaseDataType.Int, "qty", "qty", 1, "key", "key")]   // a view's field: it has no column type to render
+    public int Qty { get; set; }
+
+    public override void LogicDelete() => Flag = 1;
+}
+
 /// <summary>
 /// The SQLite service (024) under the ORM (008), on a database file and in memory.
 /// </summary>
@@ -136,5 +145,13 @@ public class SqliteServiceTests
         NewTable(session);
         MyType.GetType<P019Item>().DeleteObjects(session, null, x => x.Qty > 0, 2);
         Assert.Equal(3, MyType.GetObjects<P019Item>(session, null, x => x.Qty > 0).Length);
+    }
+
+    [Fact]
+    public void AColumnWhoseTypeCannotBeRenderedFailsTheTableAsOnMySql()
+    {
+        var schema = MyType.GetType<P024Viewed>().GetTableSchema();
+        Assert.ThrowsAny<Exception>(() => new MySqlService("127.0.0.1", "3306", "backend", "backend", "backend").GetInitialTableSql(schema, "", "", TableExistOperationType.Drop));
+        Assert.ThrowsAny<Exception>(() => new SqliteService(null).GetInitialTableSql(schema, "", "", TableExistOperationType.Drop));
     }
 }
