@@ -220,6 +220,8 @@ namespace Torlador.Melbetro.DBServices
             // The existing table is looked up using the prefixed and suffixed name. That lookup
             // result is what selects the alter, create or skip path below.
             var tableSchemas = GetDbTableSchemas(tableName);
+            // old names of the columns renamed below: the drop of columns the model lacks leaves them
+            var renamed = new List<string>();
 
             if (tableSchemas.Length > 0 && drop == TableExistOperationType.Return)
             {
@@ -277,6 +279,7 @@ namespace Torlador.Melbetro.DBServices
                             if (dbTableSchema.GetColumn(oldName.OldName) != null)
                             {
                                 mstype = AlterTypes.Modify;
+                                renamed.Add(dbTableSchema.GetColumn(oldName.OldName).ColumnName);
 
                                 result.Append("alter table ");
                                 result.Append(tableName);
@@ -317,15 +320,15 @@ namespace Torlador.Melbetro.DBServices
             }
 
 
-            // In DROP_ALTER mode, every database column that has no matching model column is
-            // dropped.
+            // In DROP_ALTER mode, every database column that has no matching model column, and is
+            // not the old name of a renamed one, is dropped.
             if (tableSchemas.Length > 0 && drop == TableExistOperationType.AlterAndDropColumn)
             {
                 TableSchema dbTableSchema = tableSchemas[0];
                 foreach (ITableField dbField in dbTableSchema.Columns)
                 {
                     var modelField = tableSchema.GetColumn(dbField.ColumnName);
-                    if (modelField == null)
+                    if (modelField == null && !renamed.Contains(dbField.ColumnName))
                     {
                         result.AppendFormat("alter table {0} drop column {1}; ", tableName, GetFormatName(dbField.ColumnName));
                     }
