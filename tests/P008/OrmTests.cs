@@ -28,6 +28,11 @@ public class P008Item : BizObjectBase
     public decimal Price { get; set; }
 }
 
+public enum P008Size : long
+{
+    Large = 1,
+}
+
 /// <summary>the column name of Number is the alias of Code</summary>
 [Table("P008别名", "p008_alias")]
 public class P008Alias : BizObjectBase
@@ -162,6 +167,18 @@ public class OrmTests
         session.Delete(null, ItemType().GetTableSchema(), "p008-none");
 
         Assert.ThrowsAny<Exception>(() => session.CommitTransaction());
+    }
+
+    [Fact]
+    public void AValueThatCannotBeStoredFailsTheUpdate()
+    {
+        var session = new DefaultDBSession(new Torlador.Melbetro.DBServices.MySqlService("127.0.0.1", "3306", "backend", "backend", "backend", null, Torlador.Melbetro.Exception.OperationType.Throw));
+        var values = new PropertyValueCollection(ItemType()) { { "StockQty", P008Size.Large } };
+        session.BeginTransaction("p008 update");
+
+        // the enum cannot become the column's int, so nothing is written
+        Assert.ThrowsAny<Exception>(() => session.Update(null, ItemType().GetTableSchema(), values, "p008-none"));
+        session.CancelTransaction();
     }
 
     [Fact]

@@ -529,8 +529,8 @@ namespace Torlador.Melbetro.ORM
                 value = collection.GetValue(field);
                 if (value != null)
                 {
-                    // When conversion or encryption fails, the error is logged and the unconverted
-                    // value is still written.
+                    // When conversion or encryption fails, the error is logged and raised, as Insert
+                    // raises it, so the unconverted value is never written.
                     try
                     {
                         value = GetValueForDb(owner, schema, field, value, schema.Owner.Owner.FullName);
@@ -538,6 +538,7 @@ namespace Torlador.Melbetro.ORM
                     catch (System.Exception ex)
                     {
                         this.LogError(MetaCodes.UpdateObjectColumnError, schema.Owner.Owner.FullName, field.ColumnName, ex.ToString());
+                        throw;
                     }
                 }
 
