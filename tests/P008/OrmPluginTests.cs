@@ -44,6 +44,20 @@ public class P008NoteAop : ModelAopService<P008Note>
     public override void OnInserted(IDataOwner owner, P008Note obj) => Inserted.Add(obj.Key + ":" + obj.Text);
 }
 
+/// <summary>an item with its sub items</summary>
+public class P008ItemLines : MajorSubObject<P008Item, P008Item>
+{
+    public P008ItemLines() : base(null)
+    {
+    }
+
+    public P008ItemLines(IDBSession session, P008Item item, params P008Item[] lines) : base(session, item, lines)
+    {
+    }
+
+    public override void LogicDelete() => GetMajor().LogicDelete();
+}
+
 /// <summary>
 /// The ORM jobs as the started program (009's WebApplication) joins them: an ORM plug-in over its MariaDB session,
 /// the MyType and object caches and the model AOP factory the application registers.
@@ -95,5 +109,23 @@ public class OrmPluginTests : IClassFixture<P009Server>
         Session.DbService.ExecuteByTransaction(m => { }, "update p008_note set text = 'changed' where `key` = @k", Session.DbService.CreateParameter("@k", kept.Key));
         Assert.Equal(kept.Text, MyType.GetObject<P008Note>(Session, null, kept.Key).Text);
         Assert.Equal(kept.Text, ServicesContainer.GetService<IObjectCacheService>().GetData<P008Note>(kept.Key).Text);
+    }
+
+    [Fact]
+    public void AMajorAndItsSubsAreDeletedAsTheDeleteTypeSays()
+    {
+        MyType.InitialTableOrViewAsync<P008Item>(Session, TableExistOperationType.Alter).Wait();
+        var items = new[] { new P008Item { Name = "major" }, new P008Item { Name = "sub" } };
+        MyType.SaveObjects(Session, null, items);
+        var loaded = items.Select(i => MyType.GetObject<P008Item>(Session, null, i.Key)).ToArray();
+        long Rows(string where) => Convert.ToInt64(Session.DbService.GetScalar(m => { },
+            "select count(*) from p008_item where `key` in (@a, @b)" + where, CommandType.Text,
+            Session.DbService.CreateParameter("@a", items[0].Key), Session.DbService.CreateParameter("@b", items[1].Key)));
+
+        // a logic delete marks the rows and keeps them; None takes the table's default, which removes them
+        new P008ItemLines(Session, loaded[0], loaded[1]).Delete(DeleteType.Logic);
+        Assert.Equal(2, Rows(" and flag < 0"));
+        new P008ItemLines(Session, loaded[0], loaded[1]).Delete(DeleteType.None);
+        Assert.Equal(0, Rows(""));
     }
 }

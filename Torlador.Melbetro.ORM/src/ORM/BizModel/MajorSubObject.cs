@@ -135,14 +135,29 @@ public abstract class MajorSubObject<T1, T2> : OperationBase, IMajorSubObject<T1
     {
         var table = MyType.GetType<T1>(false).GetTableSchema();
         var table2 = MyType.GetType<T2>(false).GetTableSchema();
+        // Each object goes as the type says: None takes its table's default, as MyType's deletes
+        // do; Shift removes the row; Logic marks the object deleted and writes its changed values.
+        void DeleteOne(TableSchema schema, IBizObject obj)
+        {
+            switch (type == DeleteType.None ? schema.Table.DefaultDeleteType : type)
+            {
+                case DeleteType.Shift:
+                    _session.Delete(_owner, schema, obj.GetKey());
+                    break;
+                case DeleteType.Logic:
+                    obj.LogicDelete();
+                    _session.Update(_owner, schema, obj.ToChangedPVCollection(), obj.GetKey());
+                    break;
+            }
+        }
         _session.BeginTransaction("MajorSubObject Delete");
         // Subs are deleted before the major, all inside one transaction.
         foreach (IBizObject subBiz in GetSubList())
         {
-            _session.Delete(_owner, table2, subBiz.GetKey());
+            DeleteOne(table2, subBiz);
         }
 
-        _session.Delete(_owner, table, GetMajor().GetKey());
+        DeleteOne(table, GetMajor());
         _session.CommitTransaction();
     }
 
