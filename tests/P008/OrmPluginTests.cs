@@ -128,4 +128,22 @@ public class OrmPluginTests : IClassFixture<P009Server>
         new P008ItemLines(Session, loaded[0], loaded[1]).Delete(DeleteType.None);
         Assert.Equal(0, Rows(""));
     }
+
+    [Fact]
+    public void ASortedReadOfASuffixedTableComesBackSorted()
+    {
+        MyType.InitialTableOrViewAsync<P008Item>(Session, TableExistOperationType.Alter).Wait();
+        Session.DbService.ExecuteByTransaction(m => { }, "drop table if exists p008_item_s");
+        Session.DbService.ExecuteByTransaction(m => { }, "create table p008_item_s like p008_item");
+        var schema = MyType.GetType<P008Item>().GetTableSchema();
+        Session.BeginTransaction("p008 suffix");
+        foreach (var item in new[] { "b", "a", "c" }.Select(n => new P008Item { Name = n }))
+        {
+            Session.Insert(null, schema, "_s", item.ToPVCollection(), item.Key);
+        }
+        Session.CommitTransaction();
+
+        var read = MyType.GetType<P008Item>().GetObjects(Session, null, p => p.StockQty >= 0, p => p.Name, SortType.ASC, "_s");
+        Assert.Equal(new[] { "a", "b", "c" }, read.Select(p => p.Name));
+    }
 }

@@ -1105,11 +1105,14 @@ namespace Torlador.Melbetro.ORM
             }
             else
             {
+                // Each suffixed table is sorted on its own; their rows are concatenated in suffix
+                // order.
                 foreach (var item in tableNameSuffix)
                 {
                     DataTable dt = (DataTable)GetSqlBuilder(IsDebug ? SqlBuilderType.NotParameter : SqlBuilderType.UsingParameter).Table(schema.Table.Name, item)
                                                   .Select(columns)
                                                   .Where(whereExpression)
+                                                  .OrderBy(sort)
                                                   .Execute();
                     result.AddRange(ConvertToObjects(schema.Owner, dt.RestoreColumnName(schema)));
                 }
