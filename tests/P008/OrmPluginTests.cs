@@ -130,6 +130,20 @@ public class OrmPluginTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void AnUpdatedTextWithAQuoteIsStoredAsGiven()
+    {
+        MyType.InitialTableOrViewAsync<P008Item>(Session, TableExistOperationType.Alter).Wait();
+        var key = MyType.SaveObjects(Session, null, new P008Item { Name = "a" })[0].Key;
+        var item = MyType.GetObject<P008Item>(Session, null, key);
+        item.Name = "O'Neil";
+        MyType.SaveObjects(Session, null, item);
+
+        Assert.Equal("O'Neil", MyType.GetObject<P008Item>(Session, null, key).Name);
+        MyType.GetDBOperator<P008Item>(Session).Update(x => x.Name, "d'Arc").Where(x => x.Key == key).Execute<int>();
+        Assert.Equal("d'Arc", MyType.GetObject<P008Item>(Session, null, key).Name);
+    }
+
+    [Fact]
     public void ASortedReadOfASuffixedTableComesBackSorted()
     {
         MyType.InitialTableOrViewAsync<P008Item>(Session, TableExistOperationType.Alter).Wait();

@@ -146,9 +146,9 @@ namespace Torlador.Melbetro.ORM
                         break;
                     }
             }
-            // Single quotes are doubled before the value is passed on, so "O'Neil" is sent as
-            // "O''Neil"; every non-null value goes through as a string.
-            base.Insert(tableSchema, setValue == null ? null : setValue.ToString().Replace("'", "''"));
+            // Every non-null value goes through as a string; the querier quotes it, so "O'Neil" is
+            // stored as "O'Neil".
+            base.Insert(tableSchema, setValue == null ? null : setValue.ToString());
             return this;
         }
         public IDBOperator<T> Update<T1>(Expression<Func<T, T1?>> filed, T1? value)
@@ -183,7 +183,7 @@ namespace Torlador.Melbetro.ORM
                         break;
                     }
             }
-            base.Update(tableSchema, setValue == null ? null : setValue.ToString().Replace("'", "''"));
+            base.Update(tableSchema, setValue == null ? null : setValue.ToString());
             return this;
         }
         /// <summary>

@@ -542,9 +542,9 @@ namespace Torlador.Melbetro.ORM
                     }
                 }
 
-                // Null is written as SQL NULL. Other values are turned into strings with single
-                // quotes doubled, so O'Neil is passed as O''Neil.
-                querier.Update(DbService.GetFormatName(field.ColumnName), value == null ? null : value.ToString().Replace("'", "''"));
+                // Null is written as SQL NULL. Other values are turned into strings; the querier
+                // quotes them, so O'Neil is stored as O'Neil.
+                querier.Update(DbService.GetFormatName(field.ColumnName), value == null ? null : value.ToString());
                 continue;
 
             }
