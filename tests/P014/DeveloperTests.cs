@@ -104,6 +104,12 @@ public class DeveloperTests : IClassFixture<P009Server>
         var list = Json(HttpMethod.Get, $"dev/Devops/GetList/{pageNo}", SignIn()).GetProperty("data");
         Assert.Equal("Torlador.Melbetro.Developer.Models.ModelPage", list.GetProperty("modeltype").GetString());
         Assert.True(list.GetProperty("total").GetInt32() >= 3);
+
+        // a page flagged not found that a later sync finds again is saved with the flag cleared
+        Sql("update dev_page_m set m_type_not_f = 1 where project_id = @p and page_no = @n", ("@p", ServicesContainer.ProjectId), ("@n", pageNo));
+        var develop = ServicesContainer.GetService("Torlador.Melbetro.Developer.Core.IDevelopService");
+        develop.GetType().GetMethod("SyncModelPages").Invoke(develop, new object[] { 0L });
+        Assert.Equal(0, Count($"select count(*) from dev_page_m where project_id = @p and page_no = '{pageNo}' and m_type_not_f = 1"));
     }
 
     [Fact]

@@ -812,6 +812,7 @@ internal class DevelopService : BizBaseService, IDevelopService
         var oldItems = GetObjects<ModelPage>(obj => obj.ProjectId == ServicesContainer.ProjectId);
         List<ModelPage> posts = new List<ModelPage>();
         Dictionary<string, ModelPage> oldClasses = new Dictionary<string, ModelPage>();
+        HashSet<ModelPage> storedNotFound = new HashSet<ModelPage>();
         foreach (ModelPage item in oldItems)
         {
             // Pages are keyed by model type, base class and controller type. Every old page starts
@@ -819,6 +820,7 @@ internal class DevelopService : BizBaseService, IDevelopService
             if (!oldClasses.ContainsKey(item.ModelType + ":" + item.BaseClass + ":" + item.ControllerType))
             {
                 oldClasses.Add(item.ModelType + ":" + item.BaseClass + ":" + item.ControllerType, item);
+                if (item.ModelTypeNotFound) storedNotFound.Add(item);
                 //  此处设置为true，表示当前在数据库中的实体类型定义
                 item.ModelTypeNotFound = true;
                 item.SetState(ObjectStateType.Changed);
@@ -873,7 +875,8 @@ internal class DevelopService : BizBaseService, IDevelopService
                         var currentClass = oldClasses[type.Owner.FullName + ":" + attr.BaseClass + ":" + controllerType.FullName];
                         currentClass.ModelTypeNotFound = false;
                         // A matched page that already has a controller is dropped from the save
-                        // list and keeps its stored values.
+                        // list and keeps its stored values, unless it was stored as not found: it is
+                        // saved with the flag cleared.
                         if (string.IsNullOrEmpty(currentClass.ControllerType))
                         {
                             currentClass.ControllerType = controllerType?.FullName;
@@ -881,7 +884,7 @@ internal class DevelopService : BizBaseService, IDevelopService
                             currentClass.Inherited = inherit;
                             currentClass.SetState(ObjectStateType.Changed);
                         }
-                        else
+                        else if (!storedNotFound.Contains(currentClass))
                         {
                             currentClass.SetState(ObjectStateType.None);
                             posts.Remove(currentClass);
