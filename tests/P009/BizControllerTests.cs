@@ -6,7 +6,10 @@ using System.Text;
 using System.Text.Json;
 using System.Threading;
 using Tests.P013;
+using Torlador.Melbetro.Containers;
+using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM;
+using Torlador.Melbetro.WebApi.Core;
 using Xunit;
 
 namespace Tests.P009;
@@ -52,6 +55,14 @@ public class BizControllerTests : IClassFixture<P009Server>
 
     private string NewPage(string description = "p009") => SavePage(_server, _token, ("pageNO", "b" + Random.Shared.Next(100000000, 999999999)), ("pageClassName", "P009"),
         ("name", "p009"), ("description", description), ("modelType", "Torlador.Melbetro.Admin.Models.Page"), ("enable", "true")).GetProperty("data").GetProperty("Key").GetString();
+
+    [Fact]
+    public void TheSchemaInfoWithoutObfuscationGivesTheFormFieldsWithoutTheirCodes()
+    {
+        var schema = ServicesContainer.GetService<IModelSchemaCacheServcie>().GetSchemaInfo(MyType.GetType("Torlador.Melbetro.Developer.Models.ModelPage").Owner, NameObfuscateType.None);
+
+        Assert.DoesNotContain(schema.Get<JsonObject[]>("formFields"), f => f.ContainsKey("hashcode"));
+    }
 
     [Fact]
     public void GetObjectAnswersTheObjectOfThePagesModel()

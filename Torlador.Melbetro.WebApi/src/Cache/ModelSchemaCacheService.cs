@@ -110,8 +110,6 @@ namespace Torlador.Melbetro.WebApi.Cache
                         }
                         return view;
                     }).ToArray());
-                    _schema.Add("formFields", _schama.Get("formFields"));
-                    _schema.Add("gridColumns", _schama.Get("gridColumns"));
                     var _search = _schama.Get<JsonObject[]>("searchColumns");
                     var _sort = _schama.Get<JsonObject[]>("sortColumns");
                     if (_search != null) {
