@@ -184,6 +184,20 @@ public class WebApiTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public async Task AnAjaxMessageReplyIsJson()
+    {
+        var context = new DefaultHttpContext();
+        context.Request.Headers["X-Requested-With"] = "XMLHttpRequest";
+        context.Response.Body = new System.IO.MemoryStream();
+
+        await context.ResponseMsgAsync("it's \"done\"", "data", "home.html");
+
+        var reply = JsonDocument.Parse(((System.IO.MemoryStream)context.Response.Body).ToArray()).RootElement;
+        Assert.Equal("it's \"done\"", reply.GetProperty("msg").GetString());
+        Assert.Equal("home.html", reply.GetProperty("returnUrl").GetString());
+    }
+
+    [Fact]
     public void ARepeatedGetIsAnsweredFromTheRequestCache()
     {
         var first = _server.Get("P009Test/Counter").GetProperty("data").GetInt32();

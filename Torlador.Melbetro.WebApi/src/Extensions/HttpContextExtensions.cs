@@ -276,8 +276,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
             }
             string content = "";
             string contentType = "";
-            // Ajax callers get a JavaScript-style object literal with single-quoted, unquoted-key
-            // fields; others get an HTML paragraph.
+            // Ajax callers get a JSON object of the given fields; others get an HTML paragraph.
             if (context.Request.IsAjaxRequest())//请求为ajax请求
             {
                 JavaScriptEncoder jsEncoder = JavaScriptEncoder.Create(UnicodeRanges.All);
@@ -285,7 +284,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
                 result.Append("{");
                 if (!string.IsNullOrEmpty(returnData))
                 {
-                    result.Append("data:'" + jsEncoder.Encode(returnData) + "'");
+                    result.Append("\"data\":\"" + jsEncoder.Encode(returnData) + "\"");
                 }
                 if (!string.IsNullOrEmpty(returnMsg))
                 {
@@ -295,7 +294,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
                     {
                         result.Append(",");
                     }
-                    result.Append("msg:'" + jsEncoder.Encode(returnMsg) + "'");
+                    result.Append("\"msg\":\"" + jsEncoder.Encode(returnMsg) + "\"");
                 }
                 if (!string.IsNullOrEmpty(returnUrl))
                 {
@@ -303,7 +302,7 @@ namespace Torlador.Melbetro.WebApi.Extensions
                     {
                         result.Append(",");
                     }
-                    result.Append("returnUrl:'" + jsEncoder.Encode(returnUrl) + "'");
+                    result.Append("\"returnUrl\":\"" + jsEncoder.Encode(returnUrl) + "\"");
                 }
                 result.Append("}");
                 content = result.ToString();
