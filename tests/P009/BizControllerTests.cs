@@ -65,6 +65,15 @@ public class BizControllerTests : IClassFixture<P009Server>
     }
 
     [Fact]
+    public void TheSchemaInfoWithIndexCodesNamesTheFormFieldsByThem()
+    {
+        var type = MyType.GetType("Torlador.Melbetro.Developer.Models.ModelPage");
+        var schema = ServicesContainer.GetService<IModelSchemaCacheServcie>().GetSchemaInfo(type.Owner, NameObfuscateType.IndexCode);
+
+        Assert.Equal(type.GetTableField("PageNO").IndexCode, schema.Get<JsonObject[]>("formFields")[0].Get("name"));
+    }
+
+    [Fact]
     public void GetObjectAnswersTheObjectOfThePagesModel()
     {
         var key = NewPage();

@@ -253,9 +253,7 @@ namespace Torlador.Melbetro.WebApi.Cache
                 case NameObfuscateType.IndexCode:
                     //用于渲染字段模板(解析字段名)的字段对照集合
                     JsonObject name_mapping_ic = new JsonObject(_schama.Get<JsonObject[]>("fields").Select(p => new KeyValuePair<string, object>(p["Name"].ToString(), p["ShortCode"])).ToArray());
-                    // The form fields are read here as a list, while every other case reads them
-                    // as an array.
-                    _schema.Add("formFields", _schama.Get<List<JsonObject>>("formFields").Select(p => {
+                    _schema.Add("formFields", _schama.Get<JsonObject[]>("formFields").Select(p => {
                         JsonObject view = new JsonObject(p.ToArray());
                         view.Remove("name");
                         // The visible name becomes the field's index code.
