@@ -526,7 +526,7 @@ namespace Torlador.Melbetro.Message
             return msgType.GetCustomAttribute<MessageSchemaBoundAttribute>();
         }
 
-        private static KeyValuePair<string, string>[] FormatJsonString(string jsonString, Type type)
+        private static KeyValuePair<string, string>[] FormatJsonString(string jsonString)
         {
             Dictionary<string, string> dicValues = new Dictionary<string, string>();
             var jsonStrs = jsonString.Trim('{').Trim('}').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -537,9 +537,9 @@ namespace Torlador.Melbetro.Message
             {
                 int splitIndex = str.IndexOf(':');
                 name = splitIndex > 0 ? str.Substring(0, splitIndex) : "";
-                // After the first, a piece starts a property only where it names one of the type's properties not read
-                // yet; otherwise its comma and colon were in the value before it.
-                if (splitIndex > 0 && (pervName == "" || (!dicValues.ContainsKey(name) && type.GetProperty(name, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.SetProperty) != null)))
+                // The body writes each name right after its comma, so after the first a piece starts a new value only where
+                // its name holds no space and wasn't read yet; otherwise its comma and colon were in the value before it.
+                if (splitIndex > 0 && (pervName == "" || (!dicValues.ContainsKey(name) && !name.Any(char.IsWhiteSpace))))
                 {
                     dicValues.Add(name, str.Substring(splitIndex + 1).Trim('\'').Trim('"'));
                     pervName = name;
@@ -612,7 +612,7 @@ namespace Torlador.Melbetro.Message
 
         private static T DeserializeBodyFromJsonString<T>(string body)
         {
-            var kvs = FormatJsonString(body, typeof(T));
+            var kvs = FormatJsonString(body);
 
             #region 利用反射将KeyValue反序列化成对象
             Type t = typeof(T);
