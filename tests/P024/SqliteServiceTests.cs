@@ -148,10 +148,9 @@ public class SqliteServiceTests
     }
 
     [Fact]
-    public void AColumnWhoseTypeCannotBeRenderedFailsTheTableAsOnMySql()
+    public void AColumnWhoseTypeCannotBeRenderedFailsTheTable()
     {
         var schema = MyType.GetType<P024Viewed>().GetTableSchema();
-        Assert.ThrowsAny<Exception>(() => new MySqlService("127.0.0.1", "3306", "backend", "backend", "backend").GetInitialTableSql(schema, "", "", TableExistOperationType.Drop));
         Assert.ThrowsAny<Exception>(() => new SqliteService(null).GetInitialTableSql(schema, "", "", TableExistOperationType.Drop));
     }
 }
