@@ -32,6 +32,9 @@ public sealed class P013App
         var option = new ApplicationOption(ProjectId, ProjectKey, $"http://127.0.0.1:{port}/project/regist",
             RegistMethodType.RemoteHost, SystemEnvironment.Development, LogLevel.ALL);
         App = ConsoleApplication.Create(option);
+        // 026's harness is an application too: built here, before P009Server's web program, so the program's
+        // requests keep its exception service (one container a request), not a console one that a thread shares
+        Torlador.Melbetro.Test.TestApplication.Create(option, new Tests.P026.P026Calculator());
     }
 
     private static int FreePort()
