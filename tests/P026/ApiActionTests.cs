@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.Json;
 using Torlador.Melbetro;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Log;
 using Torlador.Melbetro.Test;
 using Torlador.Melbetro.Test.Core;
 using Torlador.Melbetro.Test.Models;
@@ -23,7 +22,7 @@ public class P026TestController : Controller
 }
 
 /// <summary>
-/// TestApplication's API action (026) against the started web program (P009Server), created beside P013App as in TestApplicationTests.
+/// TestApplication's API action (026) against the started web program (P009Server), with the TestApplication that P013App builds.
 /// </summary>
 [Collection(P013App.Name)]
 public class ApiActionTests : IClassFixture<P009Server>
@@ -34,8 +33,7 @@ public class ApiActionTests : IClassFixture<P009Server>
     public ApiActionTests(P009Server server)
     {
         _root = server.Client.BaseAddress.ToString();
-        _app = TestApplication.Create(new ApplicationOption(P013App.ProjectId, P013App.ProjectKey, "http://127.0.0.1:9/project/regist",
-            RegistMethodType.RemoteHost, SystemEnvironment.Development, LogLevel.ALL));
+        _app = TestApplication.Instance;
     }
 
     private static JsonElement Data(Torlador.Melbetro.Test.Models.ActionExecuteResult result)

@@ -6,7 +6,6 @@ using System.Net;
 using System.Threading.Tasks;
 using Torlador.Melbetro;
 using Torlador.Melbetro.Core;
-using Torlador.Melbetro.Log;
 using Torlador.Melbetro.Test;
 using Torlador.Melbetro.Test.Core;
 using Torlador.Melbetro.Test.Models;
@@ -29,8 +28,8 @@ public class P026Calculator : BaseService, IP026Calculator
 }
 
 /// <summary>
-/// TestApplication is an ApplicationBase like P013App's ConsoleApplication: it registers the same
-/// project id (a second registration of the same id is allowed) and runs in the same collection.
+/// TestApplication is an ApplicationBase like P013App's ConsoleApplication: P013App builds it with the same
+/// project id (a second registration of the same id is allowed) and this P026Calculator, and it runs in the same collection.
 /// </summary>
 [Collection(P013App.Name)]
 public class TestApplicationTests
@@ -39,8 +38,7 @@ public class TestApplicationTests
 
     public TestApplicationTests(P013App fixture)
     {
-        _app = TestApplication.Create(new ApplicationOption(P013App.ProjectId, P013App.ProjectKey, "http://127.0.0.1:9/project/regist",
-            RegistMethodType.RemoteHost, SystemEnvironment.Development, LogLevel.ALL), new P026Calculator());
+        _app = TestApplication.Instance;
     }
 
     [Fact]
