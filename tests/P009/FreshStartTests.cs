@@ -58,15 +58,17 @@ public sealed class FreshStartTests : IDisposable
         _process.BeginOutputReadLine();
         _process.BeginErrorReadLine();
         _client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") };
-        for (var i = 0; i < 300 && !Answers("Index"); i++) Thread.Sleep(200);
+        // a first start makes every table, which takes a minute or more while other tests load the database (3 min at most)
+        for (var i = 0; i < 900 && !_process.HasExited && !Answers("Index"); i++) Thread.Sleep(200);
+        lock (_output) Assert.True(Answers("Index"), "the program did not answer /Index:\n" + _output);
         Until("select (select count(*) from dev_page_m where page_no <> '') >= 3 and (select count(*) from dev_api) > 0 and (select count(*) from dev_enum_lang) > 0");
         lock (_output) return _output.ToString();
     }
 
-    /// <summary>waits (30 s at most) for a condition on the database, then 2 s for the log writes behind it</summary>
+    /// <summary>waits (60 s at most) for a condition on the database, then 2 s for the log writes behind it</summary>
     private void Until(string condition)
     {
-        for (var i = 0; i < 150 && Count(condition) == 0; i++) Thread.Sleep(200);
+        for (var i = 0; i < 300 && Count(condition) == 0; i++) Thread.Sleep(200);
         Thread.Sleep(2000);
     }
 
