@@ -58,7 +58,7 @@ public sealed class FreshStartTests : IDisposable
         _process.BeginOutputReadLine();
         _process.BeginErrorReadLine();
         _client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") };
-        // a first start makes every table, which takes a minute or more while other tests load the database (3 min at most)
+        // a first start makes every table, which can take a minute or more while other tests load the database (3 min at most)
         for (var i = 0; i < 900 && !_process.HasExited && !Answers("Index"); i++) Thread.Sleep(200);
         lock (_output) Assert.True(Answers("Index"), "the program did not answer /Index:\n" + _output);
         Until("select (select count(*) from dev_page_m where page_no <> '') >= 3 and (select count(*) from dev_api) > 0 and (select count(*) from dev_enum_lang) > 0");
