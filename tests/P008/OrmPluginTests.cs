@@ -127,6 +127,10 @@ public class OrmPluginTests : IClassFixture<P009Server>
         Assert.Equal(2, Rows(" and flag < 0"));
         new P008ItemLines(Session, loaded[0], loaded[1]).Delete(DeleteType.None);
         Assert.Equal(0, Rows(""));
+
+        // a physical delete of objects not read from the table writes no row
+        MyType.GetType<P008Item>().DeleteObjects(Session, null, items, DeleteType.Shift);
+        Assert.Equal(0, Rows(""));
     }
 
     [Fact]

@@ -1503,15 +1503,11 @@ namespace Torlador.Melbetro.ORM
                             try
                             {
                                 // Only objects marked Exist are deleted and counted in the result.
-                                // Any other object is inserted instead.
+                                // Any other object is skipped.
                                 if (o.HasState(ObjectStateType.Exist))
                                 {
                                     o.SetState(ObjectStateType.Delete);
                                     ret += tmp.Delete(owner, schema, o.GetKey());
-                                }
-                                else
-                                {
-                                    tmp.Insert(owner, schema, o.ToPVCollection(), o.GetKey());
                                 }
 
                             }
