@@ -443,7 +443,7 @@ namespace Torlador.Melbetro.DBServices
                         }
                         else if (attr.DefaultValue == null || attr.DefaultValue is string)
                         {
-                            reVal.Append($" DEFAULT {(attr.DefaultValue == null ? "1970-01-01 08:00:01" : attr.DefaultValue)}");
+                            reVal.Append($" DEFAULT '{(attr.DefaultValue == null ? "1970-01-01 08:00:01" : attr.DefaultValue)}'");
                         }
                     }
                     break;

@@ -26,6 +26,18 @@ public class P019Item : BizObjectBase
     public override void LogicDelete() => Flag = 1;
 }
 
+[Table("P019 dated", "p019_dated")]
+public class P019Dated : BizObjectBase
+{
+    [DateTimeType("due", "due", 1, DefaultValue = null)]
+    public DateTime Due { get; set; }
+
+    [DateTimeType("start", "start", 2, DefaultValue = "2020-01-02 03:04:05")]
+    public DateTime Start { get; set; }
+
+    public override void LogicDelete() => Flag = 1;
+}
+
 [Table("P019 named", "p019_renamed")]
 public class P019Named : BizObjectBase
 {
@@ -139,6 +151,12 @@ public class MySqlServiceTests
         Assert.Equal(BaseDataType.Int, columns["qty"]);
         Assert.Equal(BaseDataType.Numeric, columns["price"]);
         Assert.Equal(BaseDataType.DateTime, columns["create_time"]);
+
+        // timestamp columns with no default or a string default
+        DbExceptionMessage error = null;
+        _service.CreateTable(m => error = m, MyType.GetType<P019Dated>().GetTableSchema(), "", "", TableExistOperationType.Drop);
+        Assert.Null(error?.Message);
+        Assert.Equal(BaseDataType.DateTime, _service.GetDbTableSchemas("p019_dated")[0].GetColumn("start").DataType);
     }
 
     [Fact]
