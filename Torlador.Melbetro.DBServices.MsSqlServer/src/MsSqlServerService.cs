@@ -447,8 +447,9 @@ namespace Torlador.Melbetro.DBServices
 
                     result.Append("datetime ");
                     // LOCALTIME maps to GETDATE(). The NULL default is written only for nullable
-                    // columns.
-                    if (dateTimeType.DefaultValue != null && dateTimeType.DefaultValue is DateTimeDefaultValueTypes)
+                    // columns. Defaults are only emitted when a column is being added: an alter
+                    // column takes none.
+                    if (type == AlterTypes.Add && dateTimeType.DefaultValue != null && dateTimeType.DefaultValue is DateTimeDefaultValueTypes)
                     {
                         var defaultValueType = (DateTimeDefaultValueTypes)dateTimeType.DefaultValue;
                         if (defaultValueType == DateTimeDefaultValueTypes.CurrentTimeSpan)
@@ -460,9 +461,9 @@ namespace Torlador.Melbetro.DBServices
                             result.Append("NULL DEFAULT NULL");
                         }
                     }
-                    else if (dateTimeType.DefaultValue == null || dateTimeType.DefaultValue is string)
+                    else if (type == AlterTypes.Add && (dateTimeType.DefaultValue == null || dateTimeType.DefaultValue is string))
                     {
-                        result.Append(string.Format(" DEFAULT {0}", dateTimeType.DefaultValue == null ? "1970-01-01 08:00:01" : dateTimeType.DefaultValue));
+                        result.Append(string.Format(" DEFAULT '{0}'", dateTimeType.DefaultValue == null ? "1970-01-01 08:00:01" : dateTimeType.DefaultValue));
                     }
 
 
