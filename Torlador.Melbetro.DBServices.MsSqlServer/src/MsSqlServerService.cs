@@ -287,8 +287,8 @@ namespace Torlador.Melbetro.DBServices
                                 result.Append(base.Brackets[0] + oldName.OldName + base.Brackets[1]);
                                 result.Append(" ");
                                 result.Append(GetColumnSql(table_FIELD, mstype, false));
-                                result.Append(" RENAME COLUMN ");
-                                result.Append(base.Brackets[0] + table_FIELD.ColumnName + base.Brackets[1]);
+                                result.Append(";\r\nexec sp_rename '" + tableName + "." + oldName.OldName + "', '");
+                                result.Append(table_FIELD.ColumnName + "', 'COLUMN'");
                                 result.Append(";\r\n");
                             }
                             else
