@@ -8,6 +8,7 @@ using Torlador.Melbetro.Containers;
 using Torlador.Melbetro.Core;
 using Torlador.Melbetro.ORM;
 using Torlador.Melbetro.Workflow;
+using Torlador.Melbetro.Workflow.Action;
 using Torlador.Melbetro.Workflow.Attributes;
 using Torlador.Melbetro.Workflow.Core;
 using Torlador.Melbetro.Workflow.Engine;
@@ -71,6 +72,12 @@ public class P027OrderEntity : IWfEntity
 
     [WfEventMethod("发货"), AfterAction(nameof(Save))]
     public void Deliver(string company, string sn) => Data.DeliverySn = company + "-" + sn;
+
+    // an action (no event) with a result, and an after-hook that succeeds with none
+    [AfterAction(nameof(Done))]
+    public ActionInvokeReturn Quote(int amount) => new ActionInvokeReturn(null, amount * 2);
+
+    public ActionInvokeReturn Done() => new ActionInvokeReturn(null, null);
 }
 
 public static class P027Actions
@@ -187,6 +194,13 @@ public class WorkflowTests : IClassFixture<P009Server>
 
         Assert.True(dispatcher.InvokeEvent("Pay", new KeyValuePair<string, object>("paySn", "P1")).Success);
         Assert.Equal("Paid", dispatcher.State.Code);
+    }
+
+    [Fact]
+    public void AnActionReturnsItsHandlersResult()
+    {
+        var amount = new KeyValuePair<string, object>("amount", 21);
+        Assert.Equal(42, new WfAction(typeof(P027OrderEntity).GetMethod(nameof(P027OrderEntity.Quote))).Execute(NewOrder(), amount).Data);
     }
 
     [Fact]

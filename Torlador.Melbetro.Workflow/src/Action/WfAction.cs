@@ -266,10 +266,10 @@ namespace Torlador.Melbetro.Workflow.Action
             }
 
             //3.最后调用AfterAction
-            ret = this.OnAfterActions(e);
-            // After-hooks run only if both earlier steps succeeded, and their result replaces the
-            // handler's, so the handler's payload is not returned.
-            return ret;
+            var afterRet = this.OnAfterActions(e);
+            // After-hooks run only if both earlier steps succeeded. A failed after-hook's result is
+            // returned; else the handler's, so its payload (e.g. an HTTP response) reaches the caller.
+            return afterRet != null && afterRet.Success == false || ret == null ? afterRet : ret;
         }
 
         /// <summary>
