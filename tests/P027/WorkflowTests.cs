@@ -197,10 +197,14 @@ public class WorkflowTests : IClassFixture<P009Server>
     }
 
     [Fact]
-    public void AnActionReturnsItsHandlersResult()
+    public void AnActionReturnsItsHandlersResultWhetherBuiltFromAMethodOrANamedHandler()
     {
         var amount = new KeyValuePair<string, object>("amount", 21);
         Assert.Equal(42, new WfAction(typeof(P027OrderEntity).GetMethod(nameof(P027OrderEntity.Quote))).Execute(NewOrder(), amount).Data);
+
+        var named = new WfAction("Quote", (sender, e) => new ActionInvokeReturn(e.Argument, e.Argument["amount"]));
+        Assert.Equal("Quote", named.Name);
+        Assert.Equal(21, named.Execute(NewOrder(), amount).Data);
     }
 
     [Fact]

@@ -184,8 +184,8 @@ namespace Torlador.Melbetro.Workflow.Action
         /// <param name="actionHandler">动作方法</param>
         public WfAction(string actionName, ActionEventHandler actionHandler)
         {
-            // The name is not stored and ActionMethod stays null, so CheckArguments, which Execute
-            // calls first, fails on an action built this way.
+            // ActionMethod stays null: CheckArguments hands such an action its arguments as given.
+            this.Name = actionName;
             this.Handler = actionHandler;
         }
 
@@ -282,6 +282,9 @@ namespace Torlador.Melbetro.Workflow.Action
             // Starts empty and is filled in parameter order, not in the order the arguments
             // arrive.
             ActionInvokeArgument result = new ActionInvokeArgument(Array.Empty<KeyValuePair<string, object>>());
+            // an action built from a handler has no method whose parameters name its arguments
+            if (this.ActionMethod == null)
+                return new ActionInvokeArgument(args);
 
             var p_method = this.ActionMethod.GetParameters();
 
