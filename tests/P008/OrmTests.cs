@@ -52,6 +52,22 @@ public class P008Memo : BizObjectBase
     public string Note { get; set; }
 }
 
+/// <summary>a business service over the given session</summary>
+public class P008ItemService : BizBaseService
+{
+    private readonly IDBSession _session;
+
+    public P008ItemService(IDBSession session) : base(false) => _session = session;
+
+    protected override IDBSession DbSession => _session;
+
+    public override ServiceLifeScope LifeScope => ServiceLifeScope.Singleton;
+
+    public override IMonitorInfo GetMonitorInfo() => null;
+
+    public P008Item Save(P008Item item) => SaveObject(null, item);
+}
+
 [Collection(P013App.Name)]
 public class OrmTests
 {
@@ -167,6 +183,9 @@ public class OrmTests
         session.Delete(null, ItemType().GetTableSchema(), "p008-none");
 
         Assert.ThrowsAny<Exception>(() => session.CommitTransaction());
+
+        // a business service's save that fails gives no object back
+        Assert.Null(new P008ItemService(session).Save(new P008Item { Name = "p008" }));
     }
 
     [Fact]

@@ -247,12 +247,13 @@ namespace Torlador.Melbetro.Core
                     obj.SetState(ORM.BizModel.ObjectStateType.Update);
                 }
                 // The object the save returns replaces the caller's reference; if the save throws,
-                // the original object is returned unchanged after logging S1204.
+                // S1204 is logged and default(T) is returned, as by the JSON overload.
                 obj = MyType.GetType<T>(false).SaveObject(DbSession, owner, obj, null, usingAop);
             }
             catch (Exception exp)
             {
                 this.LogError(MetaCodes.S1204, typeof(T).FullName, exp.ToString());
+                return default(T);
             }
             return obj;
         }
