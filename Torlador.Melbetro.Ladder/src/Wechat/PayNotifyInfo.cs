@@ -22,6 +22,11 @@ namespace Torlador.Melbetro.Ladder.Wechat
 
         public bool Success { get; private set; }
 
+        /// <summary>
+        /// The ORM builds a model's type information through its public parameterless constructor.
+        /// </summary>
+        public PayNotifyInfo() { }
+
         internal PayNotifyInfo(string key, string notifyXML)
         {
             if (!CheckXmlString(notifyXML))

@@ -25,6 +25,11 @@ namespace Torlador.Melbetro.Ladder.Wechat
 
         public bool Success { get; private set; }
         /// <summary>
+        /// The ORM builds a model's type information through its public parameterless constructor.
+        /// </summary>
+        public RefundNotifyInfo() { }
+
+        /// <summary>
         /// 初始化
         /// </summary>
         /// <param name="notifyXML"></param>
