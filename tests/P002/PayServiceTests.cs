@@ -43,7 +43,7 @@ public class P002LadderDbSession : BaseService, ILadderDbSession
 public class PayServiceTests
 {
     [Fact]
-    public void APayNoticeIsVerifiedAndRecorded()
+    public void APayNoticeIsVerifiedWithTheMerchantKeyOfItsOrderAndRecorded()
     {
         // the MyType cache, as an ORM application registers it
         var hub = ServicesContainer.GetService<ICacheChannelHubService>();
@@ -55,8 +55,8 @@ public class PayServiceTests
         var storage = new P002LadderDbSession();
         ServicesContainer.AddServices(storage);
         var service = new PayService("p002mch", "p002-service-key", "wxp002");
-        // an order under the service's own merchant
-        foreach (var (orderSn, merchId, payKey) in new[] { ("P002-1", "p002mch", "p002-service-key") })
+        // an order under the service's own merchant, and one placed through an overload under another merchant key
+        foreach (var (orderSn, merchId, payKey) in new[] { ("P002-1", "p002mch", "p002-service-key"), ("P002-2", "p002other", "p002-order-key") })
         {
             storage.Orders.Add(new PayInfo(merchId, payKey, "wxp002", "o002", orderSn, 100, "p002 order", "http://127.0.0.1/notify", "", "127.0.0.1"));
             var fields = new[] { ("appid", "wxp002"), ("mch_id", merchId), ("openid", "o002"), ("out_trade_no", orderSn), ("result_code", "SUCCESS"),

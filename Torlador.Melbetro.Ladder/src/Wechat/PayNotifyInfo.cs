@@ -27,7 +27,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
         /// </summary>
         public PayNotifyInfo() { }
 
-        internal PayNotifyInfo(string key, string notifyXML)
+        internal PayNotifyInfo(string key, string notifyXML, System.Func<string, string, string> orderKey = null)
         {
             if (!CheckXmlString(notifyXML))
             {
@@ -46,6 +46,8 @@ namespace Torlador.Melbetro.Ladder.Wechat
             try
             {
                 var doc = GetXmDoc(this.NotifyXML);
+                // The key of the order the notice names (its prepay was signed with it), else the given key.
+                this.PayKey = orderKey?.Invoke(GetXmlValue(doc, "openid"), GetXmlValue(doc, "out_trade_no")) ?? key;
 
                 if (GetXmlValue(doc, "return_code") == "SUCCESS")
                 {
@@ -54,7 +56,7 @@ namespace Torlador.Melbetro.Ladder.Wechat
                         string sign = GetXmlValue(doc, "sign").ToUpper();
 
                         // Verifies the notice with the same sorted signing string, keyed with the
-                        // given PayKey. Field values are read only after the signatures match.
+                        // PayKey above. Field values are read only after the signatures match.
                         if (encryptService.MD5(ConvertXmlToString(this.NotifyXML)).ToUpper() == sign)
                         {
                             this.TransactionId = GetXmlValue(doc, "transaction_id");

@@ -54,8 +54,8 @@ namespace Torlador.Melbetro.Ladder.Wechat
 
         /// <summary>
         /// The three credentials are the defaults for overloads that don't take them;
-        /// SetPayNotifyInfo and SetRefundNotifyInfo always verify callbacks with this PayKey, so a
-        /// merchant passed per call is not used when checking its callbacks.
+        /// SetPayNotifyInfo verifies a callback with the PayKey stored on its order, while
+        /// SetRefundNotifyInfo always verifies callbacks with this PayKey.
         /// </summary>
         public PayService(string merchId, string payKey, string appId) : base(false)
         {
@@ -218,9 +218,9 @@ namespace Torlador.Melbetro.Ladder.Wechat
 
         public PayNotifyInfo SetPayNotifyInfo(string notifyXml)
         {
-            // The callback is verified with this service's own PayKey. A callback for an order
-            // placed under a different key is read with the wrong key.
-            PayNotifyInfo result = new PayNotifyInfo(PayKey, notifyXml);
+            // The callback is verified with the PayKey stored on its order, which an overload may
+            // have placed under another merchant key; with this service's own PayKey when none is stored.
+            PayNotifyInfo result = new PayNotifyInfo(PayKey, notifyXml, (openId, outTradeNo) => ServicesContainer.GetService<ILadderDbSession>().GetPayInfo(openId, outTradeNo)?.PayKey);
             if (result.Success)
             {
                 string outTradeNo = result.OutTradeNo;
