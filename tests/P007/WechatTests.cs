@@ -56,12 +56,12 @@ public sealed class P007Site : P001Site, IDisposable
     /// <summary>
     /// An unpaid order of the program for an open id: the plug-in's pay record, as the program stores it.
     /// </summary>
-    public static string Order(string openId)
+    public static string Order(string openId, string payKey = PayKey)
     {
         var orderSn = "P007-" + Guid.NewGuid().ToString("N").Substring(0, 12);
         Scalar<object>("insert into web_vx_pay_info (`key`, openid, outtradeno, totalfee, body, notifyurl, clientip, appid, merchid, paykey) " +
             "values (uuid(), @o, @n, 100, 'p007 order', 'http://127.0.0.1/WxPay/PayNotify', '127.0.0.1', @a, @m, @p)",
-            ("@o", openId), ("@n", orderSn), ("@a", AppId), ("@m", MerchId), ("@p", PayKey));
+            ("@o", openId), ("@n", orderSn), ("@a", AppId), ("@m", MerchId), ("@p", payKey));
         return orderSn;
     }
 
@@ -121,6 +121,11 @@ public class WechatTests : IClassFixture<P007Site>
         var paid = _site.WxApp($"WxPay/GetWxJsApiPayInfo?ordersn={orderSn}", _site.Login(openId));
         Assert.Equal("104", paid.GetProperty("code").GetString());
         Assert.Equal($"订单({orderSn})已支付。", paid.GetProperty("msg").GetString());
+
+        // an order placed under a merchant key of its own is paid with that key
+        orderSn = fields["out_trade_no"] = P007Site.Order(openId, "p007-order-key");
+        Assert.Contains("<return_code><![CDATA[SUCCESS]]>", Notify("p007-order-key"));
+        Assert.Equal(fields["transaction_id"], P001Site.Scalar<string>("select transactionid from web_vx_pay_info where outtradeno = @n", ("@n", orderSn)));
     }
 
     [Fact]

@@ -289,7 +289,7 @@ namespace Torlador.Hermes.Wechat.Services
 
         #region 支付通知
         /// <summary>
-        /// Parses a payment callback, checks its MD5 signature with the app key, and on success
+        /// Parses a payment callback, checks its MD5 signature with its order's key (else the app's), and on success
         /// stores the callback XML and transaction id on the matching order. ReturnXml always holds
         /// the answer to send back.
         /// </summary>
@@ -325,9 +325,11 @@ namespace Torlador.Hermes.Wechat.Services
                         var config = GetWechatConfig(notifyInfo.AppId);
                         // The signature is computed over every non-empty field except sign, sorted
                         // by name, joined as name=value with "&" and ending in "key=<PayKey>" (the
-                        // merchant key Wechat Pay signs with). For example, appid=a, total_fee=1 gives
+                        // merchant key Wechat Pay signs with: the one stored on the order, which signed
+                        // its prepay, else the app's). For example, appid=a, total_fee=1 gives
                         // "appid=a&total_fee=1&key=K".
-                        if ((encrypt.MD5(ConvertXmlToString(config.PayKey, notifyInfo.NotifyXML)).ToUpper()) == sign)
+                        var payKey = ServicesContainer.GetService<IWxDbStorage>().GetPayInfo(notifyInfo.OpenId, notifyInfo.OutTradeNo)?.PayKey ?? config.PayKey;
+                        if ((encrypt.MD5(ConvertXmlToString(payKey, notifyInfo.NotifyXML)).ToUpper()) == sign)
                         {
                             notifyInfo.Success = true;
                             notifyInfo.ReturnXml = BuildReturnXml("SUCCESS", "OK");
