@@ -96,8 +96,8 @@ public class JobHostTests : IClassFixture<P009Server>
         await StartedAsync();
         var key = AddJob("p015-code", new CodeExecuteJob { Language = CodeLanguage.CSharp, Code = "DateTime.Now.Second * 0 + 6 * 7" }, 1, DateTime.Now.ToLongTimeStamp() + 2500);
 
-        // the host's next load of its jobs
-        ServicesContainer.GetService<ITimerHostService>().LoadRemoteJobs();
+        // the host's next load of its jobs, which its caller can await
+        await ServicesContainer.GetService<ITimerHostService>().LoadRemoteJobs();
 
         Assert.EndsWith("42", (await Notice(key, JobClientNoticeType.RunSuccess)).Get("text"));
         await Notice(key, JobClientNoticeType.Closed);

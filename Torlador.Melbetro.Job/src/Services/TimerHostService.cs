@@ -218,7 +218,7 @@ namespace Torlador.Melbetro.Job.Services
         /// <summary>
         /// 加载远程Job任务
         /// </summary>
-        public async void LoadRemoteJobs()
+        public async Task LoadRemoteJobs()
         {
             var jobActionService = GetService<ITimerJobActionService>();
             var _now = DateTime.Now.ToLongTimeStamp();

@@ -91,7 +91,7 @@ namespace Torlador.Melbetro.Job.Services
         /// <param name="key">任务编号</param>
         /// <param name="force">强制加载</param>
         /// <param name="runAtOnce">加载后立即执行</param>
-        public async void LoadJob(string key, bool force, bool runAtOnce)
+        public async Task LoadJob(string key, bool force, bool runAtOnce)
         {
             var hostService = GetService<ITimerHostService>();
 
@@ -151,7 +151,7 @@ namespace Torlador.Melbetro.Job.Services
         /// 卸载远程Job任务
         /// </summary>
         /// <param name="key">任务编号</param>
-        public async void UnloadJob(string key, string reason)
+        public async Task UnloadJob(string key, string reason)
         {
             var hostService = GetService<ITimerHostService>();
             if (hostService.IsRegisterHost==false)
@@ -396,7 +396,7 @@ namespace Torlador.Melbetro.Job.Services
         /// </summary>
         /// <param name="jobKey">Job任务编号</param>
         /// <param name="action">Job动作类型</param>
-        public async void PutJobToQueue(string jobKey, JobActionType action, string description)
+        public async Task PutJobToQueue(string jobKey, JobActionType action, string description)
         {
             var hostService = GetService<ITimerHostService>();
             if (string.IsNullOrEmpty(jobKey))

@@ -65,7 +65,7 @@ namespace Torlador.Melbetro.Job
         /// <summary>
         /// 远程重新加载所有的任务配置信息
         /// </summary>
-        void LoadRemoteJobs();
+        Task LoadRemoteJobs();
         /// <summary>
         /// 获取当前服务支持的任务驱动类型实例
         /// </summary>

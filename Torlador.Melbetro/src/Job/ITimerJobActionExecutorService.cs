@@ -12,12 +12,12 @@ namespace Torlador.Melbetro.Job
         /// <summary>
         /// 载入任务
         /// </summary> 
-        void LoadJob(string key, bool force, bool runAtOnce);
+        Task LoadJob(string key, bool force, bool runAtOnce);
 
         /// <summary>
         /// 动作
         /// </summary>
-        void UnloadJob(string key, string reason);
+        Task UnloadJob(string key, string reason);
         /// <summary>
         /// 立刻执行任务，将任务加入队列
         /// </summary>

@@ -13,7 +13,7 @@ namespace Torlador.Melbetro.Job
         /// <param name="jobKey"></param>
         /// <param name="action"></param>
         /// <param name="description"></param>
-        void PutJobToQueue(string jobKey, JobActionType action, string description);
+        Task PutJobToQueue(string jobKey, JobActionType action, string description);
         /// <summary>
         /// 将任务放入队列
         /// </summary>
