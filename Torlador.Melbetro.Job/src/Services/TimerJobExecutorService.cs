@@ -57,11 +57,11 @@ namespace Torlador.Melbetro.Job.Services
                 throw new Exception("必须先引用Register注册该主机。");
             }
 
-            // A job that is not loaded yet is force-loaded with an immediate start, so a manual
-            // run works outside its load window.
+            // A job that is not loaded yet is force-loaded, so a manual run works outside its load
+            // window; without an immediate start, as Execute below is its one run.
             if (!jobProviderContainer.ContainsKey(key))
             {
-                LoadJob(key, true, true);
+                LoadJob(key, true, false);
             }
 
             object data = null;
