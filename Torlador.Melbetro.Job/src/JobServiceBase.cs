@@ -491,8 +491,8 @@ namespace Torlador.Melbetro.Job
                             var list = new List<TimerJobModel>();
                             // Each loaded job's HostExpireTime moves forward together with the
                             // host's expiry. The load and allocation queries only take jobs whose
-                            // HostExpireTime has passed, so a job stays tied to this host while it
-                            // keeps beating.
+                            // HostExpireTime has passed (the load query also sleeping ones), so a
+                            // job stays tied to this host while it keeps beating.
                             foreach (var provider in _container.Values)
                             {
                                 var job = provider.Job;
@@ -526,9 +526,10 @@ namespace Torlador.Melbetro.Job
             {
                 var _now = DateTime.Now.ToLongTimeStamp();
                 // Picks this host's jobs that are within their start and end window, enabled, not
-                // closed, of the compute type, and whose previous host binding has expired.
+                // closed, of the compute type, and whose previous host binding has expired or that
+                // sleep (the heartbeat keeps a sleeping job's binding, so it is woken here).
                 // EndTime == 0 means the job has no end.
-                var jobs = this.GetObjects<TimerJobModel>(obj => obj.RunHostId == HostId && (obj.EndTime == 0 || obj.EndTime > _now) && obj.StartTime < _now && obj.HostExpireTime < _now && obj.Disabled == false && obj.Status != LifeStatus.Closed && obj.RunHostType == RunHostType.ComputeServer);
+                var jobs = this.GetObjects<TimerJobModel>(obj => obj.RunHostId == HostId && (obj.EndTime == 0 || obj.EndTime > _now) && obj.StartTime < _now && (obj.HostExpireTime < _now || obj.Status == LifeStatus.Sleep) && obj.Disabled == false && obj.Status != LifeStatus.Closed && obj.RunHostType == RunHostType.ComputeServer);
                 base.Info($"主机({HostId})加载待执行任务(共：{jobs.Length}条)。[时间间隔:{LoadInterval}秒]");
                 foreach (var job in jobs)
                 {

@@ -108,6 +108,20 @@ public class JobHandlerTests : IClassFixture<P001RuntimeSite>
         Assert.Equal("Loaded", Status(key));
     }
 
+    // a job that sleeps between its runs while its host beats, which keeps its host binding (expiretime) ahead: the host's
+    // load pass (at a start, then each load interval) wakes it all the same
+    [Fact]
+    public void TheLoadPassWakesASleepingJob()
+    {
+        var key = NewJob();
+        P001Site.Scalar<int>("update web_timer_job set status = 'Sleep', expiretime = @e where `key` = @k",
+            ("@k", key), ("@e", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + 3600 * 1000));
+        using (new P001RuntimeSite())
+        {
+            P001Site.WaitFor(() => Status(key) == "Loaded");
+        }
+    }
+
     [Fact]
     public void TheCodeViewShowsAJobsCode()
     {
