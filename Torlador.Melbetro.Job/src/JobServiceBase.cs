@@ -995,8 +995,9 @@ namespace Torlador.Melbetro.Job
                 if (job.Status == LifeStatus.Loaded)
                 {
                     // A loaded job is unloaded and loaded again so it picks up the new schedule.
-                    // Since UnloadJob refuses the Loaded status, the old provider stays, and
-                    // LoadJob sees it is already present.
+                    // UnloadJob refuses the Loaded status, so the job is set back to Created first:
+                    // the old provider goes, and LoadJob makes one on the new schedule.
+                    job.Status = LifeStatus.Created;
                     UnloadJob(job, "执行计划发生变化，需重新加载。");
                     LoadJob(job);
                 }
